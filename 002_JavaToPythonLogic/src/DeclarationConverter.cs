@@ -1,0 +1,527 @@
+internal static class DeclarationConverter
+{
+    /// <summary>
+    /// Splits a declaration into modifiers, type and per-name data. names, initializers and
+    /// nameDims stay index-aligned, with an empty string wherever a name has no initializer or
+    /// dimension. Returns false when stopped early or when a name cannot be read.
+    /// </summary>
+    public static bool ParseDeclaration(string declaration, bool isField, out string modifiers, out string dims, out System.Collections.Generic.List<string> names, out bool hasInitializer, out System.Collections.Generic.List<string> initializers, out string generics, out bool isTransient, out System.Collections.Generic.List<string> nameDims, out bool hasNameDims, out string typeName, out bool isVar)
+    {
+        modifiers = "";
+        dims = "";
+        names = new System.Collections.Generic.List<string>();
+        initializers = new System.Collections.Generic.List<string>();
+        nameDims = new System.Collections.Generic.List<string>();
+        hasNameDims = false;
+        hasInitializer = false;
+        generics = "";
+        isTransient = false;
+        typeName = "";
+        isVar = false;
+        string types;
+        int pos;
+        string word;
+        bool isModifier;
+        System.Collections.Generic.List<string> fields;
+        declaration = declaration.Trim();
+        if (isField)
+        {
+            // Leading words are consumed only while they are recognised modifiers or "transient".
+            // The first other word is taken as the start of the type.
+            while ((pos = _g1270._g1309(declaration, ' ', 0)) > -1)
+            {
+                if (AppCore._g43)
+                {
+                    // Stops parsing at once when this flag is set; the out values are left partly
+                    // filled.
+                    return false;
+                }
+                word = declaration.Substring(0, pos);
+                isModifier = false;
+
+                if (word.IndexOf('<') == -1) // ignore something like "Map<String, V>"
+                {
+                    if (word == _g459._g497 || word == _g459._g495 || word == _g459.Copyright_LorriVik_g496 || word == _g459._g379 || word == _g459._g477 || word == "volatile")
+                    {
+                        isModifier = true;
+                    }
+                }
+                if (isModifier)
+                {
+                    if (modifiers.Length == 0)
+                    {
+                        modifiers = word;
+                    }
+                    else
+                    {
+                        modifiers = modifiers + " " + word;
+                    }
+
+                    declaration = declaration.Substring(word.Length + 1);
+                }
+                else
+                {
+                    if (word == "transient")
+                    {
+                        //ignore "transient" keyword used with Serialization
+                        isTransient = true;
+                        declaration = declaration.Substring(word.Length + 1);
+                        continue;
+                    }
+                    break;
+                }
+            }
+        }
+        // Runs for locals too, since locals can only carry the final modifier.
+        while ((pos = _g1270._g1309(declaration, ' ', 0)) > -1)
+        {
+            if (AppCore._g43)
+            {
+                return false;
+            }
+            string keyword = declaration.Substring(0, pos);
+            if (keyword == _g459._g477)
+            {
+                if (modifiers.Length == 0)
+                {
+                    modifiers = keyword;
+                }
+                else
+                {
+                    modifiers = modifiers + " " + keyword;
+                }
+                declaration = declaration.Substring(keyword.Length + 1);
+            }
+            else
+            {
+                break;
+            }
+        }
+        _g1879._g1883(declaration, out typeName, out generics, out dims, out types);
+
+        // var is recognised only for locals. A var declaration is never split on commas, so a
+        // single name is assumed.
+        if (!isField && typeName == "var")
+        {
+            isVar = true;
+        }
+        if (isVar)
+        {
+            fields = new System.Collections.Generic.List<string>(new string[] { types });
+        }
+        else
+        {
+            fields = _g1270.Copyright_LorriVik_g1306(types, ',', false);
+        }
+
+        for (int index = 0; index < fields.Count; index++)
+        {
+            string field = fields[index].Trim();
+            string fieldName = _g687.Copyright_LorriVik_g696(field, 0);
+            if (fieldName.Length == 0)
+            {
+                // An empty name makes the whole declaration fail rather than skip that entry.
+                return false;
+            }
+            names.Add(fieldName);
+
+            string rest = field.Trim().Substring(fieldName.Length);
+            if (isVar && !isField)
+            {
+                if (_g1270.Copyright_LorriVik_g1286(rest, 0, '=', true))
+                {
+                    int eqPos = rest.IndexOf('=');
+                    string value = rest.Substring(eqPos + 1).TrimStart().TrimEnd(';');
+                    string valueType;
+                    string valueGenerics;
+                    string valueDims;
+                    // For var, the type is inferred from the initializer when possible, otherwise
+                    // it stays "var". With several names, the last inferred one wins.
+                    if (_g1669._g1377(value, out valueType, out valueGenerics, out valueDims, false, false))
+                    {
+                        typeName = valueType;
+                        generics = valueGenerics;
+                        dims = valueDims;
+                    }
+                    initializers.Add(value);
+                }
+                else
+                {
+                    initializers.Add("");
+                }
+                // Set even when no '=' is present, so callers must also check that the initializer
+                // text is not empty.
+                hasInitializer = true;
+            }
+            else
+            {
+                string dim = "";
+                // A type-level dimension takes priority over a dimension written after the name,
+                // and in that case nothing is added to nameDims.
+                if (dims.Length > 0)
+                {
+                    dim = dims;
+                }
+                else if (_g1270.Copyright_LorriVik_g1286(rest, 0, '[', true))
+                {
+                    rest = rest.TrimStart();
+                    int closePos = _g107._g128(rest, 0);
+                    if (closePos > -1)
+                    {
+                        dim = rest.Substring(0, closePos + 1); //dim may be > 1
+                        rest = rest.Substring(closePos + 1);
+                        nameDims.Add(dim);
+                        hasNameDims = true;
+                    }
+                    else
+                    {
+                        nameDims.Add("");
+                    }
+                }
+                else
+                {
+                    nameDims.Add("");
+                }
+
+                if (_g1270.Copyright_LorriVik_g1286(rest, 0, '=', true))
+                {
+                    if (generics.Length > 0)
+                    {
+                        // A diamond is filled in with the declared generics, so "new
+                        // ArrayList<>()" gets the type arguments explicitly.
+                        rest = _g1270._g1303(rest, "<>", generics, false, true);
+                        rest = _g1270._g1303(rest, "< >", generics, false, true);
+                    }
+                    int eqPos = rest.IndexOf('=');
+                    if (dim.Length > 0)
+                    {
+                        // A bare brace initializer is given an explicit creation expression built
+                        // from the type, generics and dimension, so it can be converted like any
+                        // other array creation.
+                        if (_g1270._g1325(rest, eqPos + 1) == '{')
+                        {
+                            int bracePos = rest.IndexOf('{', eqPos + 1);
+                            rest = rest.Insert(bracePos, _g890._g927 + " " + typeName + generics + dim + " ");
+                        }
+                    }
+                    else
+                    {
+                        // A value that starts with '[' only has its matching brackets rewritten
+                        // when the match is found.
+                        char next = _g1270._g1325(rest, eqPos + 1);
+                        if (next == '[')
+                        {
+                            int bracketPos = rest.IndexOf('[');
+                            int match = _g107._g112(rest, bracketPos);
+                            if (match > -1)
+                            {
+                                rest = _g1237._g1243(rest, bracketPos, '[');
+                                rest = _g1237._g1243(rest, match, ']');
+                            }
+                        }
+                    }
+
+                    initializers.Add(rest.Substring(eqPos + 1).TrimStart().TrimEnd(';'));
+                    hasInitializer = true;
+                }
+                else
+                {
+                    initializers.Add("");
+                }
+            }
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Converts a local declaration line. Extra names are split onto following lines, lineIndex is
+    /// advanced past them, and the current line becomes a first-name assignment.
+    /// </summary>
+    public static void ConvertLocalDeclaration(ref string line, System.Collections.Generic.List<string> lines, ref int lineIndex, _g1957 context, out string typeHint)
+    {
+        typeHint = "";
+        bool isFinal = false;
+        if (_g1270._g1312(line, _g459._g477, 0, true) > -1) //remove "final" keyword before variable or field
+        {
+            isFinal = true;
+            int eqPos = _g1270._g1309(line, '=', 0);
+            // Final is kept only for a single value that this check accepts. Any other value, or
+            // no value at all, drops the keyword and records a notice.
+            if (eqPos > -1) //check if not assigned "final" constant, like "0", "true", "3.1"
+            {
+                string value = line.Substring(eqPos + 1).Trim().TrimEnd([';', ' ']);
+                if (_g1270.Copyright_LorriVik_g1306(value, ',', false).Count == 1 && !_g1435.Copyright_LorriVik_g1466(value))
+                {
+                    isFinal = false;
+                }
+            }
+            else
+            {
+                isFinal = false;
+            }
+            if (!isFinal)
+            {
+                line = _g1270._g1305(line, _g459._g477 + " ", "", false, true);
+                Copyright_LorriVik_g966._g988(_g397.OriginalVariableMarkedFinal);
+            }
+        }
+        else
+        {
+            isFinal = false;
+        }
+
+        string modifiers;
+        string dims;
+        System.Collections.Generic.List<string> names;
+        bool hasInitializer;
+        System.Collections.Generic.List<string> initializers;
+        string generics;
+        bool isTransient;
+        System.Collections.Generic.List<string> nameDims;
+        bool hasNameDims;
+        string typeName;
+        bool isVar;
+        if (ParseDeclaration(line, false, out modifiers, out dims, out names, out hasInitializer, out initializers, out generics, out isTransient, out nameDims, out hasNameDims, out typeName, out isVar))
+        {
+            if (names.Count > 1)
+            {
+                string typeText = typeName + generics + dims;
+                System.Collections.Generic.List<string> parts = _g1270.Copyright_LorriVik_g1306(line, ',', false);
+                // Extra lines are inserted right after the current one and processed later as
+                // separate declarations. The indexing assumes the comma parts line up with the
+                // parsed names.
+                for (int i = 1; i < parts.Count; i++)
+                {
+                    lineIndex = lineIndex + 1;
+                    if (initializers[i].Length > 0)
+                    {
+                        lines.Insert(lineIndex, _g1270.Copyright_LorriVik_g1281(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + " = " + initializers[i] + ";");
+                    }
+                    else
+                    {
+                        lines.Insert(lineIndex, _g1270.Copyright_LorriVik_g1281(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + ";");
+                    }
+                }
+            }
+
+            bool constant = isFinal;
+            string arrayDims;
+            if (hasNameDims)
+            {
+                arrayDims = nameDims[0];
+            }
+            else
+            {
+                arrayDims = dims;
+            }
+            // Here val becomes a typeof expression for a Class with generic arguments, but only
+            // when no array dimension is present.
+            bool declareClass = typeName == "java.lang.Class" && generics.Length > 0 && arrayDims.Length == 0; // something like "Class<?> c = char[].class;"
+
+            line = _g1270.Copyright_LorriVik_g1281(line) + names[0];
+            if (Options._g655._g664)
+            {
+                // The hint uses dims and not arrayDims, so a dimension written after the name is
+                // not reflected in the hint.
+                typeHint = ": " + _g1879.Copyright_LorriVik_g1881(typeName, generics, dims, context, false);
+            }
+            else
+            {
+                typeHint = "";
+            }
+
+            // An explicit initializer comes first, then None for arrays, then a constructor call
+            // for recognised types. Generic types without an initializer fall back to None.
+            string val;
+            if (hasInitializer && initializers[0].Length > 0)
+            {
+                val = initializers[0];
+            }
+            else if (arrayDims.Length > 0)
+            {
+                val = "None";
+            }
+            else if (declareClass)
+            {
+                val = "typeof(" + _g669._g684(generics) + ")";
+            }
+            else if (_g720.Copyright_LorriVik_g731(typeName))
+            {
+                val = "new " + typeName + "()";
+            }
+            else if (generics == "")
+            {
+                val = _g1879._g1880(typeName);
+            }
+            else
+            {
+                val = "None";
+            }
+
+            line = line + " = " + val;
+
+            // Records the variable against the current context depth so later steps can resolve
+            // it.
+            _g2084.Copyright_LorriVik_g2061.Copyright_LorriVik_g2086(names[0], context._g1969.Count, constant, generics, arrayDims, typeName); // track variable data
+        }
+    }
+
+    /// <summary>
+    /// Converts a field declaration. Static fields become class-level assignments; instance fields
+    /// are written into the field initializer output when section is FieldInitializers.
+    /// </summary>
+    public static void ConvertFieldDeclaration(ref string line, string memberScope, _g0 section, bool replaceName, System.Collections.Generic.List<string> lines, ref int lineIndex, _g1957 context, out bool isTransient, out bool hasInstance, out string typeHint)
+    {
+        typeHint = "";
+        bool isStatic = _g1270._g1312(line, _g459._g379, 0, true) > -1;
+        hasInstance = !isStatic;
+        bool isFinal = _g1270._g1312(line, _g459._g477, 0, true) > -1; // check if original field was marked final
+        // Marked constant only when static, final and initialised in the declaration.
+        bool isInitWithInstance = isStatic && isFinal && line.IndexOf('=') > -1; // a static field like "static final String s = new String("hi")";
+        if (isStatic && isFinal)
+        {
+            // Puts the modifiers into the "static final" order before parsing.
+            line = _g1270._g1305(line, _g459._g477 + " " + _g459._g379, _g459._g379 + " " + _g459._g477, false, true);
+        }
+
+        string modifiers;
+        string dims;
+        System.Collections.Generic.List<string> names;
+        bool hasInitializer;
+        System.Collections.Generic.List<string> initializers;
+        string generics;
+        System.Collections.Generic.List<string> nameDims;
+        bool hasNameDims;
+        string typeName;
+        bool isVar;
+        if (ParseDeclaration(line, true, out modifiers, out dims, out names, out hasInitializer, out initializers, out generics, out isTransient, out nameDims, out hasNameDims, out typeName, out isVar))
+        {
+
+            bool isVolatile = _g1270._g1312(line, _g459._g495 + " ", 0, true) > -1;
+            if (names.Count > 1)
+            {
+                string typeText = typeName + generics + dims;
+                System.Collections.Generic.List<string> parts = _g1270.Copyright_LorriVik_g1306(line, ',', false);
+                for (int i = 1; i < parts.Count; i++)
+                {
+                    lineIndex = lineIndex + 1;
+                    if (initializers[i].Length > 0)
+                    {
+                        lines.Insert(lineIndex, _g1270.Copyright_LorriVik_g1281(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + " = " + initializers[i] + ";");
+                    }
+                    else
+                    {
+                        lines.Insert(lineIndex, _g1270.Copyright_LorriVik_g1281(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + ";");
+                    }
+                }
+            }
+
+            bool constant = isInitWithInstance;
+            string arrayDims;
+            if (hasNameDims)
+            {
+                arrayDims = nameDims[0];
+            }
+            else
+            {
+                arrayDims = dims;
+            }
+
+            if (Options._g655._g664)
+            {
+                if (isStatic)
+                {
+                    // Static fields are wrapped in ClassVar so the hint marks them as class-level.
+                    typeHint = ": ClassVar[" + _g1879.Copyright_LorriVik_g1881(typeName, generics, dims, context, false) + "]";
+                }
+                else
+                {
+                    typeHint = ": " + _g1879.Copyright_LorriVik_g1881(typeName, generics, dims, context, false);
+                }
+            }
+            else
+            {
+                typeHint = "";
+            }
+
+            string initVal;
+            if (hasInitializer && initializers[0].Length > 0)
+            {
+                initVal = initializers[0];
+            }
+            else if (arrayDims.Length > 0)
+            {
+                initVal = "None";
+            }
+            else if (_g720.Copyright_LorriVik_g731(typeName))
+            {
+                initVal = "new " + typeName + "()";
+            }
+            else
+            {
+                initVal = _g1879._g1880(typeName);
+            }
+
+            if (isStatic)
+            {
+                line = _g1270.Copyright_LorriVik_g1281(line) + names[0] + " = " + initVal + ";";
+            }
+            else
+            {
+                if (section == _g0.FieldInitializers)
+                {
+                    _g2118 outputter = _g2084.Copyright_LorriVik_g2061._g1358;
+                    if (typeHint.Length > 0)
+                    {
+                        // Falls back to the static writer when no outputter is active.
+                        if (outputter != null)
+                        {
+                            outputter._g2128("this." + names[0] + " = " + initVal + "; //Quillon type hint: " + typeHint);
+                        }
+                        else
+                        {
+                            _g2118._g2129("this." + names[0] + " = " + initVal + "; //Quillon type hint: " + typeHint);
+                        }
+                    }
+                    else if (outputter != null)
+                    {
+                        outputter._g2128("this." + names[0] + " = " + initVal + ";");
+                    }
+                    else
+                    {
+                        _g2118._g2129("this." + names[0] + " = " + initVal + ";");
+                    }
+                }
+            }
+            if (section == _g0.Members)
+            {
+                _g2084.Copyright_LorriVik_g2061._g2087(names[0], isVolatile, memberScope, constant, isStatic, generics, arrayDims, typeName, replaceName);
+                // Instance fields need no separate declaration, because they are emitted as
+                // assignments in the initializer section.
+                if (isStatic) // only if field was static we need to write original field
+                {
+                    _g2118 writer = _g2084.Copyright_LorriVik_g2061._g1358;
+                    if (writer != null)
+                    {
+                        writer._g1209(names[0], arrayDims.Length > 0, Copyright_LorriVik_g156.UserCode, isVolatile);
+                    }
+                }
+            }
+            else
+            {
+                // For a local declaration whose name was already registered with a type, the
+                // registration is updated, and the name in the line is replaced with the stored
+                // one when replaceName is set.
+                if (section == _g0.LocalDeclaration && _g2084.Copyright_LorriVik_g2061._g1395(names[0], out var temp, out var tempType) && tempType != _g2083.None)
+                {
+                    _g2084.Copyright_LorriVik_g2061.Copyright_LorriVik_g2101(names[0], tempType);
+
+                    if (replaceName)
+                    {
+                        line = _g1270._g1305(line, names[0], temp, false, true);
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,367 @@
+using System;
+using System.Collections.Generic;
+
+namespace JavaToPythonLogicCS
+{
+    /// <summary>
+    /// Describes one method of a class being converted and rewrites references to it in converted
+    /// lines. Excluded members are never rewritten.
+    /// </summary>
+    internal sealed class CustomMemberDataCS
+    {
+        public bool IsInterfaceMember { get; }
+        public bool IsDefaultMember { get; }
+        public string Prefix { get; }
+        public bool IsPublic { get; }
+        public MemberInfoCS Member { get; }
+        public IReadOnlyList<MethodParam> Params { get; private set; }
+        public bool FoundReturnStatement { get; private set; }
+        public FileNodeCS? FileNode { get; private set; }
+        public string FullClassName { get; private set; }
+        public string ClassName { get; private set; }
+        public int ClassLevel { get; private set; }
+        public ClassInfoCS OwnerClass { get; private set; }
+        public string ReplacementName { get; private set; }
+        public List<string> EnclosingClassNames { get; private set; } = new List<string>();
+
+        /// <summary>
+        /// The class level is read from the shared conversion context at construction, not passed
+        /// in, so the object must be built while that context is on the owning class. A FileNode is
+        /// created only for generic members, so non-generic members skip all generic handling.
+        /// </summary>
+        public CustomMemberDataCS(string name, string fullClassName, string className, bool isPublic, string genericConstraints, string genericArguments, bool isStatic, bool isGeneric, int parameterCount, int typeParameterCount, IReadOnlyList<MethodParam> methodParams, bool isVarArgs, string genericDeclaration, ClassInfoCS ownerClass, string replacementName, bool isInterfaceMember, bool isDefaultMember, bool isExcluded)
+        {
+            Params = methodParams;
+            Member = new MemberInfoCS(name, isStatic, false, false, parameterCount, typeParameterCount, isVarArgs, isGeneric, isExcluded);
+            Prefix = GlobalSettings.MemberPrefix.Trim();
+            IsPublic = isPublic;
+            ClassLevel = ConversionContextCS.Instance.ClassLevel;
+            FullClassName = fullClassName;
+            ClassName = className;
+            OwnerClass = ownerClass;
+            ReplacementName = replacementName;
+            IsInterfaceMember = isInterfaceMember;
+            IsDefaultMember = isDefaultMember;
+            if (Member.IsGeneric)
+            {
+                FileNode = new FileNodeCS(genericDeclaration, genericConstraints, genericArguments);
+            }
+        }
+
+        /// <summary>
+        /// MemberwiseClone shares everything else, so Params and EnclosingClassNames are copied to
+        /// keep a clone's edits from reaching the original.
+        /// </summary>
+        public CustomMemberDataCS Clone
+        {
+            get
+            {
+                CustomMemberDataCS obj = (CustomMemberDataCS)MemberwiseClone();
+                obj.Params = CloneObjs.Clone<MethodParam>(Params, param => param.Clone);
+                obj.EnclosingClassNames = CloneObjs.Clone<string>(EnclosingClassNames, null);
+                return obj;
+            }
+        }
+
+        public bool HasFileNode
+        {
+            get
+            {
+                return FileNode != null;
+            }
+        }
+
+        public void FoundReturn()
+        {
+            FoundReturnStatement = true;
+        }
+
+        /// <summary>
+        /// Returns a copy bound to the anonymous class; the source object keeps its old class names
+        /// and level.
+        /// </summary>
+        public static CustomMemberDataCS FoundAnonymousClass(CustomMemberDataCS memberData, string fullClassName, int classLevel, string className, string enclosingClassName)
+        {
+            CustomMemberDataCS clone = memberData.Clone;
+            clone.EnclosingClassNames.Add(enclosingClassName);
+            clone.FullClassName = fullClassName;
+            clone.ClassName = className;
+            clone.ClassLevel = classLevel;
+            return clone;
+        }
+
+        public void UpdateClassNames()
+        {
+            FullClassName = ConversionContextCS.Instance.GetFullClassName();
+            ClassName = ConversionContextCS.Instance.ClassName;
+        }
+
+        /// <summary>
+        /// Rewrites the single reference at position. It reports false when the member is excluded,
+        /// has no class name, does not match, or its argument list cannot be found.
+        /// </summary>
+        public bool ReplaceGlobalReference(ref string line, string callerName, ref int position, bool isStaticCall, MethodContextCS context)
+        {
+            if (Member.IsExcluded)
+            {
+                return false;
+            }
+
+            if (FullClassName.Length > 0
+                && MemberMatcher.IsMethodReference(line, Member.Name, position, ReferenceScope.Global, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, out string typeArguments, true, callerName, Member, isStaticCall, CodeOrigin.UserCode, Params, FoundReturnStatement, false, false, false)
+                && AdjustReference(ref line, Member.Name, ref qualifier, typeArguments, false, 0, ref start, ref position, ref end, context))
+            {
+                return true;
+            }
+            return false;
+        }
+
+        public void ReplaceClassLevelReferences(ref string line, string callerName, bool isStaticCall, MethodContextCS context)
+        {
+            if (Member.IsExcluded)
+            {
+                return;
+            }
+
+            if (StringParser.IndexOfMember(line, Member.Name, 0, true) > -1)
+            {
+                ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, false, 0, context);
+            }
+        }
+
+        /// <summary>
+        /// Static members are qualified at class level only. Instance members go through two
+        /// passes: public ones are first matched as member accesses under the global caller, then
+        /// bare identifiers are matched at class level with outer-instance qualification.
+        /// </summary>
+        public void ReplaceReferences(ref string line, string globalCallerName, string callerName, int outerLevel, bool isStaticCall, MethodContextCS context)
+        {
+            if (Member.IsExcluded)
+            {
+                return;
+            }
+
+            if (ConverterState.Instance.IsIgnoredMethod(Member.Name))
+            {
+                return;
+            }
+
+            if (Member.IsStatic)
+            {
+                if (StringParser.IndexOfMember(line, Member.Name, 0, true) > -1)
+                {
+                    ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, false, outerLevel, context);
+                }
+            }
+            else
+            {
+                if (IsPublic && StringParser.IndexOfMember(line, Member.Name, 0, true) > -1)
+                {
+                    ReplaceAll(ref line, ReferenceScope.Global, globalCallerName, isStaticCall, false, 0, context);
+                }
+                if (StringParser.IndexOfIdentifier(line, Member.Name, 0, true) > -1)
+                {
+                    ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, true, outerLevel, context);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The search restarts at position + 1, where AdjustReference has moved position past
+        /// anything it inserted, so an added prefix is not matched again.
+        /// </summary>
+        private void ReplaceAll(ref string line, ReferenceScope scope, string callerName, bool isStaticCall, bool useOuterInstance, int outerLevel, MethodContextCS context)
+        {
+            int position = -1;
+            while ((position = StringParser.IndexOfMember(line, Member.Name, position + 1, true)) > -1)
+            {
+                if (AppCore.CancelRequested)
+                {
+                    return;
+                }
+
+                if (MemberMatcher.IsMethodReference(line, Member.Name, position, scope, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, out string typeArguments, false, callerName, Member, isStaticCall, CodeOrigin.UserCode, Params, FoundReturnStatement, false, false, false))
+                {
+                    AdjustReference(ref line, Member.Name, ref qualifier, typeArguments, useOuterInstance, outerLevel, ref start, ref position, ref end, context);
+                    // A reference left unqualified that still starts with the member name is
+                    // handed on so it can be qualified as an inherited member.
+                    if (qualifier.Length == 0 && scope == ReferenceScope.ClassLevel && position < line.Length && StringParser.IsWordAt(line, position, Member.Name, false, true))
+                    {
+                        ConverterState.Instance.QualifyInheritedMember(ref line, position, callerName, isStaticCall, context);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs in a fixed order: class qualifier, type arguments, static qualifier, generics,
+        /// outer instance, arguments, rename and self. Each step that inserts text advances
+        /// position and end by the inserted length, so later steps still point at the name. For
+        /// example, inserting "Foo." moves position forward by 4.
+        /// </summary>
+        private bool AdjustReference(ref string line, string name, ref string qualifier, string typeArguments, bool useOuterInstance, int outerLevel, ref int start, ref int position, ref int end, MethodContextCS context)
+        {
+            // In a static context, an unqualified static member gets the class name prepared. For
+            // example, "bar()" in class Foo becomes "Foo.bar()".
+            if (qualifier.Length == 0 && context != null && context.IsStatic && Member.IsStatic && ClassName.Length > 0)
+            {
+                qualifier = ClassName;
+                string classPrefix = ClassName + ".";
+                line = line.Insert(position, classPrefix);
+                position = position + classPrefix.Length;
+                end = end + classPrefix.Length;
+            }
+
+            // Explicit type arguments are removed from the name here, and end shrinks by their
+            // length.
+            if (typeArguments.Length > 0)
+            {
+                line = StringParser.ReplaceWord(line, name + typeArguments, name, false, true);
+                end = end - typeArguments.Length;
+            }
+
+            if (Member.IsStatic && qualifier.Length > 0)
+            {
+                ReferenceAdjuster.AdjustStaticQualifier(ref line, ClassName, ref qualifier, ref start, ref position, ref end);
+            }
+
+            if (FileNode != null)
+            {
+                // For a generic call written without type arguments, the arguments are inferred
+                // from the call so the generics can be resolved.
+                if (Member.IsGeneric && typeArguments.Length == 0 && Member.TypeParameterCount > 0)
+                {
+                    typeArguments = GenericResolver.InferTypeArguments(line, position, end, Params);
+                }
+
+                string declaration = FileNode.Declaration;
+                string constraints = FileNode.Constraints;
+                string arguments = FileNode.Arguments;
+                FileNodeCS resolvedNode;
+                if (GenericResolver.ResolveGenerics(typeArguments, FileNode.Origin, qualifier, ref declaration, ref constraints, ref arguments, false))
+                {
+                    resolvedNode = new FileNodeCS(declaration, constraints, arguments);
+                }
+                else
+                {
+                    resolvedNode = FileNode;
+                }
+
+                // Applying the node may add or remove text before the name, so position shifts by
+                // the same amount start moved.
+                int previousStart = start;
+                FileNodeCS.Apply(resolvedNode, ref line, ref start, ref end);
+                position = position + (start - previousStart);
+            }
+
+            // This and later steps act only if the name still sits at position. An earlier step
+            // may have rewritten it.
+            if (position < line.Length && StringParser.IsWordAt(line, position, name, false, true))
+            {
+                // Outer-instance chains are not added twice. outerLevel copies are inserted, so
+                // level 2 gives "outerInstance.outerInstance.".
+                if (useOuterInstance && qualifier != "outerInstance")
+                {
+                    string outerPrefix = StringParser.Repeat(outerLevel, "outerInstance.");
+                    line = line.Insert(position, outerPrefix);
+                    position = position + outerPrefix.Length;
+                    end = end + outerPrefix.Length;
+                    qualifier = outerPrefix.TrimEnd('.');
+                }
+            }
+
+            if (Params != null && position < line.Length && StringParser.IsWordAt(line, position, name, false, true))
+            {
+                int argumentStart = SignatureParser.FindArgumentListStart(line, position, name, out typeArguments);
+                if (argumentStart == -1)
+                {
+                    // With parameters known but no argument list found, this is not treated as a
+                    // call, and the method reports failure.
+                    return false;
+                }
+
+                string argumentText = Brackets.GetParenthesizedText(line, argumentStart);
+                if (argumentText.Length > 0)
+                {
+                    string convertedArguments = ReferenceAdjuster.ConvertArguments(argumentText, Member, Params, qualifier, typeArguments, out bool changed);
+                    if (changed)
+                    {
+                        int argumentEnd = Brackets.FindClosingParen(line, argumentStart);
+                        if (argumentEnd > -1)
+                        {
+                            line = TextUtils.ReplaceAt(line, argumentStart + 1, argumentEnd - argumentStart - 1, convertedArguments);
+                        }
+                    }
+                }
+            }
+
+            if (position < line.Length && StringParser.IsWordAt(line, position, name, false, true))
+            {
+                // Only unqualified instance members get "self.". Renaming happens whether or not a
+                // qualifier is present.
+                string selfPrefix = "";
+                if (ReplacementName.Length > 0)
+                {
+                    if (qualifier.Length == 0 && !Member.IsStatic)
+                    {
+                        selfPrefix = PythonKeywords.Self;
+                    }
+                    line = TextUtils.ReplaceAt(line, position, name.Length, ReplacementName);
+                }
+                else if (qualifier.Length == 0 && !Member.IsStatic)
+                {
+                    selfPrefix = PythonKeywords.Self;
+                }
+
+                if (selfPrefix.Length > 0)
+                {
+                    line = line.Insert(position, selfPrefix + ".");
+                    position = position + (selfPrefix + ".").Length;
+                }
+            }
+
+            // Type arguments still present between start and end are removed, so none are left in
+            // the converted text.
+            if (typeArguments.Length > 0)
+            {
+                int typeArgumentsIndex = TextUtils.IndexOf(line, typeArguments, start);
+                if (typeArgumentsIndex > -1 && typeArgumentsIndex < end)
+                {
+                    line = line.Remove(typeArgumentsIndex, typeArguments.Length);
+                    end = end - typeArguments.Length;
+                }
+            }
+            return true;
+        }
+
+        public void ResetParams()
+        {
+            if (Params == null || Params.Count == 0)
+            {
+                return;
+            }
+
+            for (int i = 0; i < Params.Count; i++)
+            {
+                Params[i].Reset();
+            }
+        }
+
+        /// <summary>
+        /// Reloads the generic declaration from the context when the origin id is valid, and keeps
+        /// the old node when nothing is stored. FileNode must not be null here.
+        /// </summary>
+        public void UpdateFileNode()
+        {
+            if (FileNode.Origin.Id > -1)
+            {
+                string declarationText = ConversionContextCS.Instance.GetGenericDeclaration(FileNode.Origin.Id);
+                if (declarationText.Length > 0)
+                {
+                    SignatureParser.SplitGenericDeclaration(declarationText, out string declaration, out string constraints, out string arguments);
+                    FileNode = new FileNodeCS(declaration, constraints, arguments);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,266 @@
+using System;
+using System.Collections.Generic;
+
+namespace JavaToPythonLogicCS
+{
+    /// <summary>
+    /// Describes a field or local variable and rewrites references to it in converted lines.
+    /// </summary>
+    internal sealed class MemberDataCS
+    {
+        public bool IsPublic { get; }
+        public bool IsClassMember { get; }
+        public string Name { get; }
+        public bool IsStatic { get; }
+        public bool IsShadowed { get; }
+        public int DeclarationLevel { get; }
+        public FileNodeCS FileNode { get; private set; }
+        public string FullClassName { get; private set; }
+        public string ClassName { get; private set; }
+        public int ClassLevel { get; private set; }
+        public ClassInfoCS OwnerClass { get; private set; }
+        public string ReplacementName { get; private set; }
+        public List<string> EnclosingClassNames { get; private set; } = new List<string>();
+
+        /// <summary>
+        /// The class level comes from the shared context at construction. Unlike methods, every
+        /// field gets a FileNode, so AdjustReference can always use it.
+        /// </summary>
+        public MemberDataCS(string name, bool isClassMember, string fullClassName, string className, bool isPublic, ClassInfoCS ownerClass, string replacementName, int declarationLevel, bool isShadowed, bool isStatic, string genericConstraints, string genericArguments, string genericDeclaration)
+        {
+            Name = name;
+            IsStatic = isStatic;
+            IsShadowed = isShadowed;
+            DeclarationLevel = declarationLevel;
+            IsClassMember = isClassMember;
+            IsPublic = isPublic;
+            ClassLevel = ConversionContextCS.Instance.ClassLevel;
+            FullClassName = fullClassName;
+            ClassName = className;
+            OwnerClass = ownerClass;
+            ReplacementName = replacementName;
+            FileNode = new FileNodeCS(genericDeclaration, genericConstraints, genericArguments);
+        }
+
+        /// <summary>
+        /// Only EnclosingClassNames is copied. The FileNode is shared until UpdateFileNode replaces
+        /// it.
+        /// </summary>
+        public MemberDataCS Clone
+        {
+            get
+            {
+                MemberDataCS obj = (MemberDataCS)MemberwiseClone();
+                obj.EnclosingClassNames = CloneObjs.Clone<string>(EnclosingClassNames, null);
+                return obj;
+            }
+        }
+
+        public static MemberDataCS FoundAnonymousClass(MemberDataCS memberData, string fullClassName, int classLevel, string className, string enclosingClassName)
+        {
+            MemberDataCS clone = memberData.Clone;
+            clone.EnclosingClassNames.Add(enclosingClassName);
+            clone.FullClassName = fullClassName;
+            clone.ClassName = className;
+            clone.ClassLevel = classLevel;
+            return clone;
+        }
+
+        public bool ReplaceGlobalReference(ref string line, string callerName, ref int position, bool isStaticCall, MethodContextCS context)
+        {
+            if (FullClassName.Length > 0 && MemberMatcher.IsFieldReference(line, Name, position, ReferenceScope.Global, IsStatic, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, true, callerName, isStaticCall, CodeOrigin.UserCode, false))
+            {
+                AdjustReference(ref line, ref qualifier, false, 0, ref start, ref position, ref end, context, isStaticCall);
+                return true;
+            }
+            return false;
+        }
+
+        public void ReplaceClassLevelReferences(ref string line, string callerName, bool isStaticCall, MethodContextCS context)
+        {
+            if (StringParser.IndexOfMember(line, Name, 0, true) > -1)
+            {
+                ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, false, 0, context);
+            }
+        }
+
+        /// <summary>
+        /// Ignored fields and enum constants are left as written. Static fields are qualified at
+        /// class level only. Instance fields get a global member pass when public, then a
+        /// class-level identifier pass, which is skipped for names equal to the Python self and cls
+        /// keywords.
+        /// </summary>
+        public void ReplaceReferences(ref string line, string globalCallerName, string callerName, int outerLevel, bool isStaticCall, MethodContextCS context)
+        {
+            if (ConverterState.Instance.IsIgnoredField(Name))
+            {
+                return;
+            }
+
+            if (ConverterState.Instance.IsEnumConstant(Name))
+            {
+                return;
+            }
+
+            if (IsStatic)
+            {
+                if (StringParser.IndexOfMember(line, Name, 0, true) > -1)
+                {
+                    ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, false, outerLevel, context);
+                }
+            }
+            else
+            {
+                if (IsPublic && StringParser.IndexOfMember(line, Name, 0, true) > -1)
+                {
+                    ReplaceAll(ref line, ReferenceScope.Global, globalCallerName, isStaticCall, false, 0, context);
+                }
+                if (Name != PythonKeywords.Self && Name != PythonKeywords.Cls && StringParser.IndexOfIdentifier(line, Name, 0, true) > -1)
+                {
+                    ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, true, outerLevel, context);
+                }
+            }
+        }
+
+        public void ReplaceLocalReferences(ref string line, string callerName, bool isStaticCall, MethodContextCS context)
+        {
+            if (StringParser.IndexOfIdentifier(line, Name, 0, true) > -1)
+            {
+                ReplaceAll(ref line, ReferenceScope.Local, callerName, isStaticCall, false, 0, context);
+            }
+        }
+
+        private void ReplaceAll(ref string line, ReferenceScope scope, string callerName, bool isStaticCall, bool useOuterInstance, int outerLevel, MethodContextCS context)
+        {
+            int position = -1;
+            // Local scope matches plain identifiers with no qualifier, so it uses an empty
+            // qualifier and its own search loop.
+            if (scope == ReferenceScope.Local)
+            {
+                while ((position = StringParser.IndexOfIdentifier(line, Name, position + 1, true)) > -1)
+                {
+                    if (AppCore.CancelRequested)
+                    {
+                        return;
+                    }
+
+                    int localStart = position;
+                    int localEnd = position + Name.Length;
+                    string localQualifier = "";
+                    if (MemberMatcher.IsLocalReference(line, Name, position, isStaticCall, false))
+                    {
+                        AdjustReference(ref line, ref localQualifier, useOuterInstance, outerLevel, ref localStart, ref position, ref localEnd, context, isStaticCall);
+                    }
+                }
+                return;
+            }
+
+            while ((position = StringParser.IndexOfMember(line, Name, position + 1, true)) > -1)
+            {
+                if (AppCore.CancelRequested)
+                {
+                    return;
+                }
+
+                if (MemberMatcher.IsFieldReference(line, Name, position, scope, IsStatic, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, false, callerName, isStaticCall, CodeOrigin.UserCode, false))
+                {
+                    AdjustReference(ref line, ref qualifier, useOuterInstance, outerLevel, ref start, ref position, ref end, context, isStaticCall);
+                    // this and super are never handed on for inherited-member qualification.
+                    if (qualifier.Length == 0 && scope == ReferenceScope.ClassLevel && Name != "this" && Name != "super" && position < line.Length && StringParser.IsWordAt(line, position, Name, false, true))
+                    {
+                        ConverterState.Instance.QualifyInheritedMember(ref line, position, callerName, isStaticCall, context);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same step order as the method version, but generics are always resolved with no type
+        /// arguments, and the static qualifier is changed only while the name is still at position.
+        /// </summary>
+        private void AdjustReference(ref string line, ref string qualifier, bool useOuterInstance, int outerLevel, ref int start, ref int position, ref int end, MethodContextCS context, bool isStaticCall)
+        {
+            if (qualifier.Length == 0 && context != null && context.IsStatic && IsStatic && ClassName.Length > 0)
+            {
+                qualifier = ClassName;
+                string classPrefix = ClassName + ".";
+                line = line.Insert(position, classPrefix);
+                position = position + classPrefix.Length;
+                end = end + classPrefix.Length;
+            }
+
+            string declaration = FileNode.Declaration;
+            string constraints = FileNode.Constraints;
+            string arguments = FileNode.Arguments;
+            FileNodeCS resolvedNode;
+            if (GenericResolver.ResolveGenerics("", FileNode.Origin, qualifier, ref declaration, ref constraints, ref arguments, false))
+            {
+                resolvedNode = new FileNodeCS(declaration, constraints, arguments);
+            }
+            else
+            {
+                resolvedNode = FileNode;
+            }
+
+            int previousStart = start;
+            FileNodeCS.Apply(resolvedNode, ref line, ref start, ref end);
+            position = position + (start - previousStart);
+
+            if (IsStatic && qualifier.Length > 0 && position < line.Length && StringParser.IsWordAt(line, position, Name, false, true))
+            {
+                ReferenceAdjuster.AdjustStaticQualifier(ref line, ClassName, ref qualifier, ref start, ref position, ref end);
+            }
+
+            // Fields named outerInstance are never given an outer-instance prefix.
+            if (position < line.Length && StringParser.IsWordAt(line, position, Name, false, true))
+            {
+                if (useOuterInstance && Name != "outerInstance" && qualifier != "outerInstance")
+                {
+                    string outerPrefix = StringParser.Repeat(outerLevel, "outerInstance.");
+                    line = line.Insert(position, outerPrefix);
+                    position = position + outerPrefix.Length;
+                    end = end + outerPrefix.Length;
+                    qualifier = outerPrefix.TrimEnd('.');
+                }
+            }
+
+            // Shadowed fields, non-class members and qualified or static names get no "self.". A
+            // rename still applies to them.
+            if (Name != "this" && Name != "super" && position < line.Length && StringParser.IsWordAt(line, position, Name, false, true))
+            {
+                string selfPrefix = "";
+                if (ReplacementName.Length > 0)
+                {
+                    if (IsClassMember && qualifier.Length == 0 && !IsStatic && !IsShadowed)
+                    {
+                        selfPrefix = PythonKeywords.Self;
+                    }
+                    line = TextUtils.ReplaceAt(line, position, Name.Length, ReplacementName);
+                }
+                else if (IsClassMember && qualifier.Length == 0 && !IsStatic && !IsShadowed)
+                {
+                    selfPrefix = PythonKeywords.Self;
+                }
+
+                if (selfPrefix.Length > 0)
+                {
+                    line = line.Insert(position, selfPrefix + ".");
+                    position = position + (selfPrefix + ".").Length;
+                }
+            }
+        }
+
+        public void UpdateFileNode()
+        {
+            if (FileNode.Origin.Id > -1)
+            {
+                string declarationText = ConversionContextCS.Instance.GetGenericDeclaration(FileNode.Origin.Id);
+                if (declarationText.Length > 0)
+                {
+                    SignatureParser.SplitGenericDeclaration(declarationText, out string declaration, out string constraints, out string arguments);
+                    FileNode = new FileNodeCS(declaration, constraints, arguments);
+                }
+            }
+        }
+    }
+}

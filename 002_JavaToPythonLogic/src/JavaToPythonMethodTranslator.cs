@@ -1,0 +1,2532 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// A collection of methods that translate Java code to Python
+/// using the source code text of both languages.
+/// </summary>
+internal static class JavaToPythonMethodTranslator
+{
+    private readonly static Dictionary<string, string> MathMethods
+         = new Dictionary<string, string>();
+
+    private readonly static Dictionary<string, string> CharacterMethods
+         = new Dictionary<string, string>();
+
+    private readonly static IReadOnlyList<string> TimeUnits
+         = ["Years", "Months", "Days", "Hours", "Minutes", "Seconds"];
+
+    static JavaToPythonMethodTranslator()
+    {
+        // Java Math methods that match Python methods.
+        MathMethods.Add("acos", "acos");
+        MathMethods.Add("asin", "asin");
+        MathMethods.Add("atan", "atan");
+        MathMethods.Add("atan2", "atan2");
+        MathMethods.Add("ceil", "ceil");
+        MathMethods.Add("copySign", "copysign");
+        MathMethods.Add("cos", "cos");
+        MathMethods.Add("cosh", "cosh");
+        MathMethods.Add("exp", "exp");
+        MathMethods.Add("expm1", "expm1");
+        MathMethods.Add("floor", "floor");
+        MathMethods.Add("floorMod", "fmod");
+        MathMethods.Add("hypot", "hypot");
+        MathMethods.Add("isfinite", "isfinite");
+        MathMethods.Add("isinf", "isinf");
+        MathMethods.Add("isnan", "isnan");
+        MathMethods.Add("log", "log");
+        MathMethods.Add("log10", "log10");
+        MathMethods.Add("log1p", "log1p");
+        MathMethods.Add("remainder", "remainder");
+        MathMethods.Add("sin", "sin");
+        MathMethods.Add("sinh", "sinh");
+        MathMethods.Add("sqrt", "sqrt");
+        MathMethods.Add("tan", "tan");
+        MathMethods.Add("tanh", "tanh");
+
+        // Java Character methods that match Python methods.
+        CharacterMethods.Add("isDigit", "isdigit");
+        CharacterMethods.Add("isLowerCase", "islower");
+        CharacterMethods.Add("isUpperCase", "isupper");
+        CharacterMethods.Add("isWhitespace", "isspace");
+        CharacterMethods.Add("toLowerCase", "casefold");
+        CharacterMethods.Add("toUpperCase", "upper");
+        CharacterMethods.Add("isLetter", "isalpha");
+        CharacterMethods.Add("isLetterOrDigit", "isalnum");
+    }
+
+    /// <summary>
+    /// Translates Objects methods from Java to Python.
+    /// </summary>
+    public static void TranslateObjectsMethods(ref string source)
+    {
+        int index = -1;
+        while ((index = SourceText.FindWord(source, "Objects.equals(", index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            int open_index = source.IndexOf('(', index);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string expression = Brackets.GetContents(source, open_index, close_index);
+                if (expression.Length > 0)
+                {
+                    List<string> arguments = SourceText.SplitArguments(expression, ',', false);
+                    if (arguments.Count == 2)
+                    {
+                        // A leading '!' is removed along with the call and becomes " != ". The
+                        // range replaced starts at the '!'.
+                        if (index > 0 && SourceText.PreviousChar(source, index - 1) == '!')
+                        {
+                            int not_index = source.LastIndexOf('!', index - 1);
+                            // Java's Objects.equals compares by value and is null-safe; Python's
+                            // "==" is used in its place.
+                            source = TextOps.ReplaceAt(source, not_index, close_index + 1 - not_index,
+                                arguments[0].Trim() + " != " + arguments[1].Trim());
+                        }
+                        else
+                            source = TextOps.ReplaceAt(source, index, close_index + 1 - index,
+                                arguments[0].Trim() + " == " + arguments[1].Trim());
+                    }
+                }
+            }
+        }
+
+        int isNull_index = -1;
+        while ((isNull_index = SourceText.FindWord(source, "Objects.isNull(",
+            isNull_index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            int open_index = source.IndexOf('(', isNull_index);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string argument = Brackets.GetContents(source, open_index, close_index);
+                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                {
+                    // A negated isNull reverses into "is not". Like Objects.equals above, the
+                    // replaced range starts at the '!'.
+                    if (isNull_index > 0 && SourceText.PreviousChar(source, isNull_index - 1) == '!')
+                    {
+                        int not_index = source.LastIndexOf('!', isNull_index - 1);
+                        source = TextOps.ReplaceAt(source, not_index, close_index + 1 - not_index,
+                            argument + " is not " + Keywords.NullValue);
+                    }
+                    else
+                        source = TextOps.ReplaceAt(source, isNull_index, close_index + 1 - isNull_index,
+                            argument + " is " + Keywords.NullValue);
+                }
+            }
+        }
+
+        int nonNull_index = -1;
+        while ((nonNull_index = SourceText.FindWord(source, "Objects.nonNull(",
+            nonNull_index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            int open_index = source.IndexOf('(', nonNull_index);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string argument = Brackets.GetContents(source, open_index, close_index);
+                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                {
+                    if (nonNull_index > 0 && SourceText.PreviousChar(source, nonNull_index - 1) == '!')
+                    {
+                        int not_index = source.LastIndexOf('!', nonNull_index - 1);
+                        // A negated nonNull reads as "is", the reverse of the plain case below.
+                        source = TextOps.ReplaceAt(source, not_index, close_index + 1 - not_index,
+                            argument + " is " + Keywords.NullValue);
+                    }
+                    else
+                        source = TextOps.ReplaceAt(source, nonNull_index, close_index + 1 - nonNull_index,
+                            argument + " is not " + Keywords.NullValue);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Translates Arrays methods from Java to Python.
+    /// </summary>
+    public static void TranslateArraysMethods(ref string source)
+    {
+        // Only a statement that starts with System.arraycopy is handled. It must copy the whole
+        // source array from index 0 into index 0, and then it becomes a .copy() assignment.
+        if (TextOps.StartsWith(source.TrimStart(), "System.arraycopy("))
+        {
+            int source_index = TextOps.IndexOf(source, "System.arraycopy(");
+            int source_open_index = source.IndexOf('(', source_index);
+            int source_close_index = Brackets.FindClose(source, source_open_index);
+            if (source_close_index > -1)
+            {
+                string expression = Brackets.GetContents(source, source_open_index, source_close_index);
+                if (expression.Length > 0)
+                {
+                    List<string> arguments = SourceText.SplitArguments(expression, ',', false);
+                    if (arguments.Count == 5 && arguments[1].Trim() == "0" && arguments[3].Trim() == "0")
+                    {
+                        string from_array = arguments[0].Trim();
+                        string to_array = arguments[2].Trim();
+                        // The second form matches code that has already had .length turned into
+                        // len().
+                        if (arguments[4].Trim() == from_array + ".length" ||
+                            arguments[4].Trim() == "len(" + from_array + ")") // C# to Python conversion
+                            source = TextOps.ReplaceAt(source, source_index, source_close_index + 1 - source_index,
+                                to_array + " = " + from_array + ".copy()");
+                    }
+                }
+            }
+        }
+
+        // A plain "Arrays" is qualified first when the import shows it means java.util.Arrays, so
+        // the loops below only need to search for the full name.
+        if (TypeAnalyzer.IsImported("Arrays", "java.util.Arrays"))
+            source = SourceText.ReplaceWord(source, "Arrays", "java.util.Arrays", true, true);
+
+        int fill_index = -1;
+        while ((fill_index = SourceText.FindWord(source, "java.util.Arrays.fill(", fill_index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            int open_index = source.IndexOf('(', fill_index);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string arguments = Brackets.GetContents(source, open_index, close_index);
+                if (arguments.Length > 0)
+                {
+                    List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                    // Two arguments fill the whole array and four fill a range; only the method
+                    // name is replaced, so the arguments are passed on to the helper unchanged.
+                    if (argument_list.Count == 2 || argument_list.Count == 4)
+                    {
+                        source = TextOps.ReplaceAt(source, fill_index, "java.util.Arrays.fill".Length,
+                            HelperClasses.ArrayHelperClassName + ".fill");
+
+                        HelperClassTracker.Require(HelperClassKind.ArrayHelper);
+                    }
+                }
+            }
+        }
+
+        int copyOf_index = -1;
+        while ((copyOf_index = SourceText.FindWord(source, "java.util.Arrays.copyOf(", copyOf_index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            int open_index = source.IndexOf('(', copyOf_index);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string arguments = Brackets.GetContents(source, open_index, close_index);
+                if (arguments.Length > 0)
+                {
+                    List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                    if (argument_list.Count == 2)
+                    {
+                        string id = argument_list[0].Trim();
+
+                        if (argument_list[1].Trim() == id + ".length" ||
+                            argument_list[1].Trim() == "len(" + id + ")") // C# to Python conversion
+                            source = TextOps.ReplaceAt(source, copyOf_index, close_index + 1 - copyOf_index,
+                                id + ".copy()");
+                        else
+                        {
+                            string type_name, extra, extra2;
+                            // A padded copy is only emitted when the first argument splits as an
+                            // array type. Padding uses the Java default for the element type: 0,
+                            // False, '\0' or None.
+                            if (TypeAnalyzer.SplitTypeName(argument_list[0], out type_name, out extra, out extra2, false, false) &&
+                                extra2 == "[]")
+                            {
+                                TypeSpec type_spec = TypeAnalyzer.GetTypeSpec(type_name);
+
+                                string initialization_value;
+                                if (TypeAnalyzer.IsNumeric(type_spec) == true)
+                                    initialization_value = "0";
+                                else if (type_spec == TypeSpec.Boolean)
+                                    initialization_value = "False";
+                                else if (type_spec == TypeSpec.Char)
+                                    initialization_value = @"'\0'";
+                                else
+                                    initialization_value = "None";
+
+                                source = TextOps.ReplaceAt(source, copyOf_index, close_index + 1 - copyOf_index,
+                                    HelperClasses.ArrayHelperClassName + "." + HelperClasses.ArrayHelperCopyOfMethodName + "(" +
+                                    argument_list[0].Trim() + ", " + argument_list[1].Trim() + ", " + initialization_value + ")");
+
+                                HelperClassTracker.Require(HelperClassKind.ArrayHelper);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        int copyOfRange_index = -1;
+        while ((copyOfRange_index = SourceText.FindWord(source, "java.util.Arrays.copyOfRange(",
+            copyOfRange_index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            int open_index = source.IndexOf('(', copyOfRange_index);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string arguments = Brackets.GetContents(source, open_index, close_index);
+                if (arguments.Length > 0)
+                {
+                    List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                    if (argument_list.Count == 3)
+                    {
+                        string array = argument_list[0].Trim();
+                        string arg2 = argument_list[1].Trim();
+                        string arg3 = argument_list[2].Trim();
+
+                        // Java copyOfRange(a, from, to) excludes "to", and so does the Python
+                        // slice a[from:to].
+                        source = TextOps.ReplaceAt(source, copyOfRange_index, close_index + 1 - copyOfRange_index,
+                            array + "[" + arg2 + ":" + arg3 + "]");
+                    }
+                }
+            }
+        }
+
+        int sort_index = -1;
+        while ((sort_index = SourceText.FindWord(source, "java.util.Arrays.sort(", sort_index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            int open_index = source.IndexOf('(', sort_index);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string arguments = Brackets.GetContents(source, open_index, close_index);
+                if (arguments.Length > 0)
+                {
+                    List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                    if (argument_list.Count == 1)
+                    {
+                        source = TextOps.ReplaceAt(source, sort_index, close_index + 1 - sort_index,
+                            argument_list[0].Trim() + ".sort()");
+                    }
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Translates System & PrintStream methods from Java to Python.
+    /// </summary>
+    public static void TranslateSystemMethods(ref string source, TranslationContext context)
+    {
+        // Under a static import, a bare out.print is qualified first so that the replacements
+        // below also match it.
+        if (context.OutStaticImport == true || context.SystemStaticImport == true)
+        {
+            source = SourceText.ReplaceWord(source, "out.print", "System.out.print", false, true);
+            source = SourceText.ReplaceWord(source, "out.println", "System.out.println", false, true);
+        }
+
+        source = SourceText.ReplaceWord(source, "new java.util.Scanner(System.in).nextLine()",
+            "input()", true, true);
+
+        source = SourceText.ReplaceWord(source, "(new java.util.Scanner(System.in)).nextLine()",
+            "input()", true, true);
+
+        source = SourceText.ReplaceWord(source, "new Scanner(System.in).nextLine()",
+            "input()", true, true);
+
+        source = SourceText.ReplaceWord(source, "(new Scanner(System.in)).nextLine()",
+            "input()", true, true);
+
+        // println must be replaced before print is handled; otherwise the print check below would
+        // match a println prefix.
+        source = SourceText.ReplaceWord(source, "System.out.println",
+            "python_print", true, true);
+
+        if (TextOps.StartsWith(source.TrimStart(), "System.out.print("))
+        {
+            // This takes the first '(' in the line, which is only the print call's '(' because the
+            // line was checked to start with System.out.print(.
+            int System_index = source.IndexOf('(');
+            int close_index = Brackets.FindClose(source, System_index);
+            if (close_index > -1)
+            {
+                string argument = Brackets.GetContents(source, System_index, close_index);
+                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                {
+                    int java_System_index = TextOps.IndexOf(source, "System");
+
+                    source = TextOps.ReplaceAt(source, java_System_index, close_index + 1 - java_System_index,
+                        "python_print(" + argument + ", end = \"\")");
+                }
+            }
+        }
+
+        TranslatePrintf(ref source, context);
+    }
+
+    /// <summary>
+    /// Translates System and PrintStream printf methods from Java to Python.
+    /// </summary>
+    private static bool TranslatePrintf(ref string source, TranslationContext context)
+    {
+        // format is renamed to printf first so that a single path handles both.
+        source = SourceText.ReplaceWord(source, "System.out.format", "System.out.printf", false, true);
+
+        if (context.OutStaticImport == true || context.SystemStaticImport == true)
+        {
+            source = SourceText.ReplaceWord(source, "out.printf", "System.out.printf", false, true);
+        }
+
+        int printf_index = SourceText.FindWord(source, "System.out.printf", 0, true);
+        if (printf_index > -1)
+        {
+            bool isPrintf_index = SourceText.MatchesAt(source, 0, "System.out.printf", true, true);
+
+            bool isFormatAssignedToString = false;
+            // An assignment counts only when the left side is a plain identifier or a declaration.
+            // The text before the call is then dropped, and the leading whitespace is kept.
+            if (!isPrintf_index && SourceText.PreviousChar(source, printf_index - 1) == '=')
+            {
+                int assignment_index = source.LastIndexOf('=', printf_index);
+                if (Identifiers.IsIdentifier(source.Substring(0, assignment_index).Trim()) || Expressions.IsDeclaration(source))
+                    isFormatAssignedToString = true;
+            }
+
+            if ((isPrintf_index || isFormatAssignedToString) && SourceText.NextChar(source, printf_index + "System.out.printf".Length) == '(')
+            {
+                int open_index = source.IndexOf('(', printf_index);
+                int close_index = Brackets.FindClose(source, open_index);
+
+                if (close_index == -1) // malformed code
+                    return false;
+
+                string arguments = Brackets.GetContents(source, open_index, close_index);
+                if (arguments.Length == 0)
+                    return false;
+
+                List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+
+                if (argument_list.Count == 1)
+                {
+                    // With only a format string there are no arguments to apply, so the call is
+                    // printed as is, with no trailing newline.
+                    source = source.Insert(close_index, ", end = \"\"");
+
+                    source = TextOps.ReplaceAt(source, printf_index, "System.out.printf".Length, "python_print");
+
+                    if (isFormatAssignedToString)
+                        source = SourceText.LeadingWhitespace(source) + source.Substring(printf_index);
+                }
+                else
+                {
+                    string format_String = argument_list[0].Trim();
+                    if (format_String.Length == 0) // malformed code
+                        return false;
+
+                    // Only literal format strings can be rewritten, because ConvertFormatString
+                    // works on the literal text.
+                    if (!TextOps.StartsWith(format_String, "\"")) // format string is not a literal
+                        return false;
+
+                    format_String = ConvertFormatString(format_String);
+
+                    string format = "python_print(" + format_String + ".format(";
+                    for (int i = 1; i < argument_list.Count; i++)
+                    {
+                        if (i > 1)
+                            format += ", ";
+                        format += argument_list[i].Trim();
+                    }
+                    format += "), end = \"\")";
+
+                    source = TextOps.ReplaceAt(source, printf_index, close_index + 1 - printf_index, format);
+
+                    if (isFormatAssignedToString)
+                        source = SourceText.LeadingWhitespace(source) + source.Substring(printf_index);
+                }
+
+                return true;
+            }
+            else
+                return false;
+        }
+        else
+            return false;
+    }
+
+    /// <summary>
+    /// Translates Math methods from Java to Python.
+    /// </summary>
+    public static void TranslateMathMethods(ref string source, TranslationContext context, ImportTracker imports)
+    {
+        source = SourceText.ReplaceWord(source, "Math.abs", "abs", true, true);
+        source = SourceText.ReplaceWord(source, "Math.max", "max", true, true);
+        source = SourceText.ReplaceWord(source, "Math.min", "min", true, true);
+        source = SourceText.ReplaceWord(source, "Math.round", "round", true, true);
+        source = SourceText.ReplaceWord(source, "Math.rint", "round", true, true);
+
+        if (context.MathStaticImport == true)
+        {
+            // Under a static import, bare names are rewritten as well. This runs after the
+            // qualified forms so that "Math.rint" is not turned into "Math.round".
+            source = SourceText.ReplaceWord(source, "rint", "round", true, true);
+        }
+
+        // Math.random needs the random module; the import is added before the call is rewritten.
+        if (SourceText.FindWord(source, "Math.random", 0, true) > -1)
+        {
+            imports.AddRandomImport();
+            source = SourceText.ReplaceWord(source, "Math.random()", "random.random()", true, true);
+        }
+        else if (context.MathStaticImport == true && SourceText.FindWord(source, "random()", 0, true) > -1)
+        {
+            imports.AddRandomImport();
+            source = SourceText.ReplaceWord(source, "random()", "random.random()", true, true);
+        }
+
+        source = SourceText.ReplaceWord(source, "Double.NaN", "math.nan", true, true);
+        source = SourceText.ReplaceWord(source, "Math.PI", "math.pi", true, true);
+
+        if (context.MathStaticImport == true)
+        {
+            // Under a static import, any separate word PI or E is rewritten, including an
+            // unrelated identifier with that name.
+            source = SourceText.ReplaceWord(source, "PI", "math.pi", true, true);
+        }
+
+        source = SourceText.ReplaceWord(source, "Math.E", "math.e", true, true);
+
+        if (context.MathStaticImport == true)
+        {
+            source = SourceText.ReplaceWord(source, "E", "math.e", true, true);
+        }
+
+        if (SourceText.FindWord(source, "Math.", 0, true) > -1 || context.MathStaticImport == true)
+        {
+            // This runs only when "Math." is present or the static import is on, so most lines
+            // skip the loop.
+            foreach (string method in MathMethods.Keys)
+            {
+                source = SourceText.ReplaceWord(source, "Math." + method, "math." + MathMethods[method], true, true);
+
+                if (context.MathStaticImport == true)
+                {
+                    source = SourceText.ReplaceWord(source, method, "math." + MathMethods[method], true, true);
+                }
+            }
+        }
+
+        // pow is not in the table above and is rewritten separately with its '(' included.
+        source = SourceText.ReplaceWord(source, "Math.pow(", "math.pow(", true, true);
+
+        if (context.MathStaticImport == true)
+        {
+            source = SourceText.ReplaceWord(source, "pow(", "math.pow(", true, true);
+        }
+
+        int signum_index = -1;
+        while ((signum_index = SourceText.FindWord(source, "Math.signum(",
+            signum_index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            int open_index = source.IndexOf('(', signum_index);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string expression = Brackets.GetContents(source, open_index, close_index);
+                if (expression.Length > 0 && SourceText.SplitArguments(expression, ',', false).Count == 1)
+                {
+                    // copysign(1, x) returns ±1.0 and never 0, so a zero argument does not give
+                    // the 0 that signum gives.
+                    source = TextOps.ReplaceAt(source, signum_index, close_index + 1 - signum_index,
+                        "math.copysign(1, " + expression + ")");
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Translates Character methods from Java to Python.
+    /// </summary>
+    public static void TranslateCharacterMethods(ref string source, TranslationContext context)
+    {
+        if (SourceText.FindWord(source, "Character.", 0, true) > -1 || context.CharacterStaticImport == true)
+        {
+            foreach (string method in CharacterMethods.Keys)
+            {
+                CallTranslator.ReplaceWithMethodCall(ref source, "Character." + method, CharacterMethods[method]);
+
+                if (context.CharacterStaticImport == true)
+                {
+                    CallTranslator.ReplaceWithMethodCall(ref source, method, CharacterMethods[method]);
+                }
+            }
+
+            // isalpha and isalnum are not exact matches for the Java letter tests, so a note is
+            // added when either one appears.
+            if (SourceText.FindWord(source, ".isalpha()", 0, true) > -1)
+            {
+                TranslationNotes.Add(NoteType.JavaIsLetterVsPythonIsAlpha);
+            }
+            if (SourceText.FindWord(source, ".isalnum()", 0, true) > -1)
+            {
+                TranslationNotes.Add(NoteType.JavaIsLetterOrDigitVsPythonIsAlnum);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Translates BigInteger methods from Java to Python.
+    /// </summary>
+    public static void TranslateBigInteger(ref string source)
+    {
+        source = SourceText.ReplaceWord(source, Keywords.New + " java.math.BigInteger", Keywords.New + " BigInteger", true, true);
+
+        int constructor_index = -1;
+        while ((constructor_index = SourceText.FindWord(source, Keywords.New + " BigInteger(", constructor_index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            int open_index = source.IndexOf('(', constructor_index);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index == -1) // malformed code
+                return;
+
+            string arguments = Brackets.GetContents(source, open_index, close_index);
+            if (arguments.Length == 0) // malformed code
+                return;
+
+            List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+            // Only string-literal arguments are converted. Length greater than 2 excludes the
+            // empty literal "", which is just its two quotes.
+            if (TypeAnalyzer.IsStringLiteral(argument_list[0].Trim()) == true) //String literal
+            {
+                string StringLiteral = argument_list[0].Trim();
+
+                if (StringLiteral.Length > 2)
+                {
+                    if (argument_list.Count == 1)
+                        source = TextOps.ReplaceAt(source, constructor_index, close_index + 1 - constructor_index, "int(" + StringLiteral + ")");
+                    else if (argument_list.Count == 2)
+                    {
+                        // Only radix 10 and 16 are rewritten; any other radix leaves the
+                        // constructor unchanged.
+                        if (argument_list[1].Trim() == "10")
+                            source = TextOps.ReplaceAt(source, constructor_index, close_index + 1 - constructor_index, "int(" + StringLiteral + ")");
+                        else if (argument_list[1].Trim() == "16")
+                            source = TextOps.ReplaceAt(source, constructor_index, close_index + 1 - constructor_index, "int(" + StringLiteral + ", 16)");
+                    }
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Translates Wrapper Classe's methods from Java to Python.
+    /// </summary>
+    public static void TranslateWrapperClassMethods(ref string source)
+    {
+        // Every pattern below contains a '.', so a line without one can be skipped early.
+        if (source.IndexOf('.') == -1)
+            return;
+
+        CallTranslator.ReplaceWithFunctionCall(ref source, "Boolean.parseBoolean", "bool", 1);
+        CallTranslator.ReplaceWithFunctionCall(ref source, "Float.parseFloat", "float", 1);
+        CallTranslator.ReplaceWithFunctionCall(ref source, "Double.parseDouble", "float", 1);
+        CallTranslator.ReplaceWithFunctionCall(ref source, "Integer.parseInt", "int", 1);
+        CallTranslator.ReplaceWithFunctionCall(ref source, "Byte.parseByte", "int", 1);
+        CallTranslator.ReplaceWithFunctionCall(ref source, "Short.parseShort", "int", 1);
+        CallTranslator.ReplaceWithFunctionCall(ref source, "Long.parseLong", "int", 1);
+
+        CallTranslator.ReplaceWithFunctionCall(ref source, "Boolean.toString", "str", 1);
+        CallTranslator.ReplaceWithFunctionCall(ref source, "Float.toString", "str", 1);
+        CallTranslator.ReplaceWithFunctionCall(ref source, "Double.toString", "str", 1);
+        CallTranslator.ReplaceWithFunctionCall(ref source, "Integer.toString", "str", 1);
+        CallTranslator.ReplaceWithFunctionCall(ref source, "Long.toString", "str", 1);
+        CallTranslator.ReplaceWithFunctionCall(ref source, "Byte.toString", "str", 1);
+        CallTranslator.ReplaceWithFunctionCall(ref source, "Short.toString", "str", 1);
+        CallTranslator.RemoveCallWrapper(ref source, "Character.toString", 1, true);
+
+        int valueOf_index = -1;
+        while ((valueOf_index = SourceText.FindText(source, ".valueOf(", valueOf_index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            string WrapperClass_name = Qualifiers.GetQualifier(source, valueOf_index + 1);
+            switch (WrapperClass_name)
+            {
+                case "Boolean":
+                case "Integer":
+                case "Float":
+                case "Short":
+                case "Double":
+                case "Long":
+                case "Byte":
+                case "Character":
+                    break;
+                default:
+                    // The search continues from this index, so a '.valueOf(' on another class is
+                    // passed over.
+                    continue;
+            }
+
+            int open_index = source.IndexOf('(', valueOf_index);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string argument = Brackets.GetContents(source, open_index);
+                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                {
+                    int java_index = TextOps.LastIndexOf(source, WrapperClass_name, valueOf_index);
+
+                    bool argument_conversion_done = false;
+
+                    string simple_name, extra, extra2;
+                    if (TypeAnalyzer.SplitTypeName(argument, out simple_name, out extra, out extra2, false, false) && extra2.Length == 0)
+                    {
+                        TypeSpec argument_type = TypeAnalyzer.GetTypeSpec(simple_name);
+                        TypeSpec WrapperClass_type = TypeAnalyzer.GetTypeSpec(JavaTypes.ToPrimitiveName(WrapperClass_name));
+                        // When the argument already has the wrapper's primitive type, the call is
+                        // removed and the bare argument is kept.
+                        if (argument_type == WrapperClass_type)
+                        {
+                            argument_conversion_done = true;
+                            source = TextOps.ReplaceAt(source, java_index, close_index + 1 - java_index, argument);
+                        }
+                    }
+
+                    if (!argument_conversion_done)
+                    {
+                        switch (WrapperClass_name)
+                        {
+                            case "Boolean":
+                                // Only the qualifier and method name are replaced, so
+                                // Boolean.valueOf(x) becomes bool(x) with its parentheses kept.
+                                source = TextOps.ReplaceAt(source, java_index, open_index - java_index, "bool");
+                                continue;
+                            case "Float":
+                            case "Double":
+                                source = TextOps.ReplaceAt(source, java_index, open_index - java_index, "float");
+                                continue;
+                            case "Integer":
+                            case "Short":
+                            case "Long":
+                            case "Byte":
+                                source = TextOps.ReplaceAt(source, java_index, open_index - java_index, "int");
+                                continue;
+                            default:
+                                continue;
+                        }
+                    }
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Translates givenObject.booleanValue(), intValue(), floatValue(), and doubleValue()
+    /// from Java to Python by translating 'givenObject' as necessary
+    /// before removing the hard-coded portions of the method invocations.
+    /// </summary>
+    public static void TranslateWrapperValueMethods(ref string source, string name,
+        ref int nameIndex,
+        ref int nameEndIndex)
+    {
+        if (nameEndIndex == source.Length)
+            return;
+
+        if (SourceText.MatchesAt(source, nameEndIndex, ".booleanValue()", false, true))
+        {
+            int close_index = source.IndexOf(')', nameEndIndex);
+            // The replaced range runs to the first ')' after the name, which is the ')' of the
+            // empty call.
+            source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                "bool(" + name + ")");
+            // The name now starts after "bool(", so later checks run against the new position.
+            nameIndex = nameIndex + "bool(".Length;
+            nameEndIndex = nameIndex + name.Length;
+        }
+        if (SourceText.MatchesAt(source, nameEndIndex, ".intValue()", false, true))
+        {
+            int close_index = source.IndexOf(')', nameEndIndex);
+            source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                "int(" + name + ")");
+            nameIndex = nameIndex + "int(".Length;
+            nameEndIndex = nameIndex + name.Length;
+        }
+        if (SourceText.MatchesAt(source, nameEndIndex, ".longValue()", false, true))
+        {
+            int close_index = source.IndexOf(')', nameEndIndex);
+            source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                "int(" + name + ")");
+            nameIndex = nameIndex + "int(".Length;
+            nameEndIndex = nameIndex + name.Length;
+        }
+        if (SourceText.MatchesAt(source, nameEndIndex, ".floatValue()", false, true))
+        {
+            int close_index = source.IndexOf(')', nameEndIndex);
+            source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                "float(" + name + ")");
+            nameIndex = nameIndex + "float(".Length;
+            nameEndIndex = nameIndex + name.Length;
+        }
+        if (SourceText.MatchesAt(source, nameEndIndex, ".doubleValue()", false, true))
+        {
+            int close_index = source.IndexOf(')', nameEndIndex);
+            source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                "float(" + name + ")");
+            nameIndex = nameIndex + "float(".Length;
+            nameEndIndex = nameIndex + name.Length;
+        }
+    }
+
+    /// <summary>
+    /// Translates clone(), equals(), toString(), hashCode(), and getClass() methods
+    /// from Java to Python.
+    /// </summary>
+    public static void TranslateObjectMethods(ref string source, ImportTracker imports)
+    {
+        int index;
+
+        index = -1;
+        while ((index = SourceText.FindText(source, ".clone()", index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            string id = Qualifiers.GetQualifier(source, index + 1);
+            // A clone() found in the symbol table means a user-defined method, which is left
+            // alone.
+            if (id.Length > 0 && SymbolTables.Current.Find(id + ".clone()", true) == null)
+            {
+                imports.AddCopyImport();
+
+                int id_index = TextOps.LastIndexOf(source, id, index);
+                int end = index + ".clone()".Length;
+                source = TextOps.ReplaceAt(source, id_index, end - id_index, "copy.copy(" + id + ")");
+            }
+        }
+
+        index = -1;
+        while ((index = SourceText.FindText(source, ".equals(", index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            string left_operand = Qualifiers.GetQualifier(source, index + 1);
+            if (left_operand.Length > 0)
+            {
+                if (TypeAnalyzer.IsStringLiteral(left_operand) == true) // string literal
+                {
+                    int open_index = source.IndexOf('(', index);
+                    int close_index = Brackets.FindClose(source, open_index);
+                    if (close_index > -1)
+                    {
+                        string argument = Brackets.GetContents(source, open_index, close_index);
+                        if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                        {
+                            int left_operand_index = TextOps.LastIndexOf(source, left_operand, index);
+                            // For a negated literal comparison, the '!' is removed after the
+                            // replacement, and then the extra spaces are collapsed.
+                            if (left_operand_index > 0 && SourceText.EndsWithAt(source, left_operand_index - 1, '!', true))
+                            {
+                                source = TextOps.ReplaceAt(source, left_operand_index, close_index + 1 - left_operand_index,
+                                    left_operand + " != " + argument);
+                                int not_index = source.LastIndexOf('!', left_operand_index);
+                                source = source.Remove(not_index, 1);
+                                SourceText.CollapseSpaces(ref source);
+                            }
+                            else
+                            {
+                                source = TextOps.ReplaceAt(source, left_operand_index, close_index + 1 - left_operand_index,
+                                    left_operand + " == " + argument);
+                            }
+                        }
+                    }
+                }
+                else if (SymbolTables.Current.Find(left_operand + ".equals", false) == null)
+                {
+                    int open_index = source.IndexOf('(', index);
+                    int close_index = Brackets.FindClose(source, open_index);
+                    if (close_index > -1)
+                    {
+                        string argument = Brackets.GetContents(source, open_index, close_index);
+                        if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                        {
+                            int left_operand_index = TextOps.LastIndexOf(source, left_operand, index);
+
+                            string name, extra, extra2;
+                            if (TypeAnalyzer.SplitTypeName(left_operand, out name, out extra, out extra2, false, false))
+                            {
+                                // Primitives and strings are compared by value with ==; other
+                                // types are compared with "is", which tests identity.
+                                if (extra.Length == 0 && extra2.Length == 0 && JavaTypes.IsPrimitiveOrString(name) == true)
+                                {
+                                    if (left_operand_index > 0 && SourceText.EndsWithAt(source, left_operand_index - 1, '!', true))
+                                    {
+                                        int not_index = source.LastIndexOf('!', left_operand_index - 1);
+                                        source = TextOps.ReplaceAt(source, not_index, close_index + 1 - not_index,
+                                            left_operand + " != " + argument);
+                                    }
+                                    else
+                                        source = TextOps.ReplaceAt(source, left_operand_index, close_index + 1 - left_operand_index,
+                                            left_operand + " == " + argument);
+                                }
+                                else
+                                {
+                                    if (left_operand_index > 0 && SourceText.EndsWithAt(source, left_operand_index - 1, '!', true))
+                                    {
+                                        int not_index = source.LastIndexOf('!', left_operand_index - 1);
+                                        source = TextOps.ReplaceAt(source, not_index, close_index + 1 - not_index,
+                                            left_operand + " is not " + argument);
+                                    }
+                                    else
+                                        source = TextOps.ReplaceAt(source, left_operand_index, close_index + 1 - left_operand_index,
+                                            left_operand + " is " + argument);
+                                }
+                            }
+                            else
+                            {
+                                if (left_operand_index > 0 && SourceText.EndsWithAt(source, left_operand_index - 1, '!', true))
+                                {
+                                    int not_index = source.LastIndexOf('!', left_operand_index - 1);
+                                    source = TextOps.ReplaceAt(source, not_index, close_index + 1 - not_index,
+                                        left_operand + " is not " + argument);
+                                }
+                                else
+                                    source = TextOps.ReplaceAt(source, left_operand_index, close_index + 1 - left_operand_index,
+                                        left_operand + " is " + argument);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        index = -1;
+        while ((index = SourceText.FindText(source, ".toString()", index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            string id = Qualifiers.GetQualifier(source, index + 1);
+            if (id.Length > 0 && SymbolTables.Current.Find(id + ".toString()", true) == null)
+            {
+                int id_index = TextOps.LastIndexOf(source, id, index);
+                int end = index + ".toString()".Length;
+                source = TextOps.ReplaceAt(source, id_index, end - id_index, "str(" + id + ")");
+            }
+        }
+
+        index = -1;
+        while ((index = SourceText.FindText(source, ".hashCode()", index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            string id = Qualifiers.GetQualifier(source, index + 1);
+            if (id.Length > 0 && SymbolTables.Current.Find(id + ".hashCode()", true) == null)
+            {
+                int id_index = TextOps.LastIndexOf(source, id, index);
+                int end = index + ".hashCode()".Length;
+                source = TextOps.ReplaceAt(source, id_index, end - id_index, "hash(" + id + ")");
+            }
+        }
+
+        index = -1;
+        while ((index = SourceText.FindText(source, ".getClass()", index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            string id = Qualifiers.GetQualifier(source, index + 1);
+            if (id.Length > 0)
+            {
+                int id_index = TextOps.LastIndexOf(source, id, index);
+                int end = index + ".getClass()".Length;
+                source = TextOps.ReplaceAt(source, id_index, end - id_index, "type(" + id + ")");
+            }
+        }
+    }
+
+    /// <summary>
+    /// Translates Java Date and Calendar methods to Python.
+    /// </summary>
+    public static void TranslateDateTime(ref string source, ImportTracker imports)
+    {
+        TranslateDate(ref source, imports); // Date
+        TranslateLocalDateTime(ref source, imports); //LocalDateTime
+        TranslateCustomDateTimeCalls(ref source, imports); // custom method calls
+    }
+    private static void TranslateDate(ref string source, ImportTracker imports)
+    {
+        // A Date built from 0 becomes the DateTimeFromDate marker before the general constructor
+        // loop runs, so the loop never sees it. The marker is rewritten later in
+        // TranslateCustomDateTimeCalls.
+        source = SourceText.ReplaceWord(source, "new java.util.Date(0)", "new DateTimeFromDate()", true, true);
+        source = SourceText.ReplaceWord(source, "new Date(0)", "new DateTimeFromDate()", true, true);
+
+        int index = -1;
+        while ((index = SourceText.FindWord(source, "new java.util.Date(", index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            int parametersOpenIndex = source.IndexOf('(', index);
+            int parametersCloseIndex = Brackets.FindClose(source, parametersOpenIndex);
+            if (parametersCloseIndex > -1)
+            {
+                string arguments = Brackets.GetContents(source, parametersOpenIndex);
+                if (arguments.Length == 0)
+                {
+                    source = TextOps.ReplaceAt(source, index, parametersCloseIndex + 1 - index, "datetime.datetime.now()");
+                    imports.AddDateTimeImport();
+                }
+                else if (SourceText.SplitArguments(arguments, ',', false).Count >= 3)
+                {
+                    source = TextOps.ReplaceAt(source, index, parametersCloseIndex + 1 - index, "datetime.datetime(" + arguments + ")");
+                    imports.AddDateTimeImport();
+                }
+            }
+        }
+    }
+    private static void TranslateLocalDateTime(ref string source, ImportTracker imports)
+    {
+        if (source.IndexOf('.') == -1)
+            return;
+
+        source = SourceText.ReplaceWord(source, "java.time.Instant.now().getEpochSecond()", "int(time.time())", true, true);
+        source = SourceText.ReplaceWord(source, "Instant.now().getEpochSecond()", "int(time.time())", true, true);
+
+        if (SourceText.FindText(source, "LocalDateTime.MIN", 0, true) > -1)
+        {
+            imports.AddDateTimeImport();
+
+            source = SourceText.ReplaceWord(source, "java.time.LocalDateTime.MIN", "datetime.min", true, true);
+            source = SourceText.ReplaceWord(source, "LocalDateTime.MIN", "datetime.min", true, true);
+        }
+        if (SourceText.FindText(source, "LocalDateTime.MAX", 0, true) > -1)
+        {
+            imports.AddDateTimeImport();
+
+            source = SourceText.ReplaceWord(source, "java.time.LocalDateTime.MAX", "datetime.max", true, true);
+            source = SourceText.ReplaceWord(source, "LocalDateTime.MAX", "datetime.max", true, true);
+        }
+
+        source = SourceText.ReplaceWord(source, "java.time.LocalDateTime.of(", "LocalDateTime.of(", true, true);
+
+        int index = -1;
+        while ((index = SourceText.FindWord(source, "LocalDateTime.of(", index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            int parametersOpenIndex = source.IndexOf('(', index);
+            // Only five- or six-argument calls are rewritten, because those are the forms whose
+            // arguments can be passed straight through to datetime.datetime in the same order.
+            int parametersCloseIndex = Brackets.FindClose(source, parametersOpenIndex);
+            if (parametersCloseIndex > -1)
+            {
+                string arguments = Brackets.GetContents(source, parametersOpenIndex);
+                if (arguments.Length > 0)
+                {
+                    int ArgumentsCount = SourceText.SplitArguments(arguments, ',', false).Count;
+                    if (ArgumentsCount == 5 || ArgumentsCount == 6)
+                    {
+                        source = TextOps.ReplaceAt(source, index, parametersCloseIndex + 1 - index, "datetime.datetime(" + arguments + ")");
+                        imports.AddDateTimeImport();
+                    }
+                }
+            }
+        }
+
+        source = SourceText.ReplaceWord(source, "java.time.LocalDateTime.now()", "LocalDateTime.now()", true, true);
+
+        if (SourceText.FindWord(source, "LocalDateTime.now()", 0, true) > -1)
+        {
+            imports.AddDateTimeImport();
+            source = SourceText.ReplaceWord(source, "LocalDateTime.now()", "datetime.datetime.now()", true, true);
+        }
+
+        //Month enum
+        if (TextOps.IndexOf(source, "Month.") > -1)
+        {
+            source = SourceText.ReplaceWord(source, "java.time.Month", "Month", true, true);
+            source = SourceText.ReplaceWord(source, "Month.JANUARY", "1", true, true);
+            source = SourceText.ReplaceWord(source, "Month.FEBRUARY", "2", true, true);
+            source = SourceText.ReplaceWord(source, "Month.MARCH", "3", true, true);
+            source = SourceText.ReplaceWord(source, "Month.APRIL", "4", true, true);
+            source = SourceText.ReplaceWord(source, "Month.MAY", "5", true, true);
+            source = SourceText.ReplaceWord(source, "Month.JUNE", "6", true, true);
+            source = SourceText.ReplaceWord(source, "Month.JULY", "7", true, true);
+            source = SourceText.ReplaceWord(source, "Month.AUGUST", "8", true, true);
+            source = SourceText.ReplaceWord(source, "Month.SEPTEMBER", "9", true, true);
+            source = SourceText.ReplaceWord(source, "Month.OCTOBER", "10", true, true);
+            source = SourceText.ReplaceWord(source, "Month.NOVEMBER", "11", true, true);
+            source = SourceText.ReplaceWord(source, "Month.DECEMBER", "12", true, true);
+        }
+
+        //DayOfWeek enum
+        if (TextOps.IndexOf(source, "DayOfWeek.") > -1)
+        {
+            source = SourceText.ReplaceWord(source, "java.time.DayOfWeek", "DayOfWeek", true, true);
+            // Monday is 0, which matches Python's weekday() numbering rather than Java's DayOfWeek
+            // values.
+            source = SourceText.ReplaceWord(source, "DayOfWeek.MONDAY", "0", true, true);
+            source = SourceText.ReplaceWord(source, "DayOfWeek.TUESDAY", "1", true, true);
+            source = SourceText.ReplaceWord(source, "DayOfWeek.WEDNESDAY", "2", true, true);
+            source = SourceText.ReplaceWord(source, "DayOfWeek.THURSDAY", "3", true, true);
+            source = SourceText.ReplaceWord(source, "DayOfWeek.FRIDAY", "4", true, true);
+            source = SourceText.ReplaceWord(source, "DayOfWeek.SATURDAY", "5", true, true);
+            source = SourceText.ReplaceWord(source, "DayOfWeek.SUNDAY", "6", true, true);
+        }
+
+        //Calendar enum constants
+        if (TextOps.IndexOf(source, "Calendar.") > -1)
+        {
+            // getInstance().getTime() must be replaced before the shorter getInstance(), or its
+            // "getTime()" tail would be left behind.
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.getInstance().getTime()",
+                Keywords.New + " DateTimeFromDate()", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.getInstance().getTime()",
+                Keywords.New + " DateTimeFromDate()", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.getInstance()",
+                Keywords.New + " DateTimeFromCalendar()", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.getInstance()",
+                Keywords.New + " DateTimeFromCalendar()", true, true);
+            // The qualified name must be replaced before the short one. Otherwise
+            // "java.util.Calendar.JANUARY" would become "java.util.1".
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.JANUARY", "1", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.JANUARY", "1", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.FEBRUARY", "2", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.FEBRUARY", "2", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.MARCH", "3", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.MARCH", "3", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.APRIL", "4", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.APRIL", "4", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.MAY", "5", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.MAY", "5", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.JUNE", "6", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.JUNE", "6", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.JULY", "7", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.JULY", "7", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.AUGUST", "8", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.AUGUST", "8", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.SEPTEMBER", "9", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.SEPTEMBER", "9", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.OCTOBER", "10", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.OCTOBER", "10", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.NOVEMBER", "11", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.NOVEMBER", "11", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.DECEMBER", "12", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.DECEMBER", "12", true, true);
+            // The day constants use the same Monday-based 0 to 6 numbering as DayOfWeek above.
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.MONDAY", "0", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.MONDAY", "0", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.TUESDAY", "1", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.TUESDAY", "1", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.WEDNESDAY", "2", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.WEDNESDAY", "2", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.THURSDAY", "3", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.THURSDAY", "3", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.FRIDAY", "4", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.FRIDAY", "4", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.SATURDAY", "5", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.SATURDAY", "5", true, true);
+            source = SourceText.ReplaceWord(source, "java.util.Calendar.SUNDAY", "6", true, true);
+            source = SourceText.ReplaceWord(source, "Calendar.SUNDAY", "6", true, true);
+        }
+    }
+    private static void TranslateCustomDateTimeCalls(ref string source, ImportTracker imports)
+    {
+        if (SourceText.FindWord(source, "DateTimeFromDate()", 0, true) > -1)
+        {
+            imports.AddDateTimeImport();
+
+            int index = -1;
+            while ((index = SourceText.FindWord(source, Keywords.New + " DateTimeFromDate()", index + 1, true)) > -1)
+            {
+                if (AppCore.IsCancelled == true)
+                    return;
+
+                // The index points just past "new ", at "DateTimeFromDate()". TranslateChainedCall
+                // searches from there for the '(' of the call.
+                int parametersOpenIndex = index + Keywords.New.Length + 1; //+1 for the space after the keyword
+
+                TranslateChainedCall(ref source, "java.util.Date", ref index, ref parametersOpenIndex);
+            }
+
+            // Only the "new" forms are rewritten here. A "DateTimeFromDate()" without "new" in
+            // front is left as it is.
+            source = SourceText.ReplaceWord(source, Keywords.New + " DateTimeFromDate()", "datetime.datetime()", true, true);
+        }
+        if (SourceText.FindWord(source, "DateTimeFromCalendar()", 0, true) > -1)
+        {
+            imports.AddDateTimeImport();
+
+            int index = -1;
+            while ((index = SourceText.FindWord(source, Keywords.New + " DateTimeFromCalendar()", index + 1, true)) > -1)
+            {
+                if (AppCore.IsCancelled == true)
+                    return;
+
+                int parametersOpenIndex = index + Keywords.New.Length + 1; //+1 for the space after the keyword
+
+                TranslateChainedCall(ref source, "java.util.Calendar", ref index, ref parametersOpenIndex);
+            }
+
+            source = SourceText.ReplaceWord(source, Keywords.New + " DateTimeFromCalendar()", "datetime.datetime()", true, true);
+        }
+    }
+    private static void TranslateChainedCall(ref string source, string typeName,
+        ref int nameIndex,
+        ref int nameEndIndex)
+    {
+        int parametersOpenIndex = source.IndexOf('(', nameEndIndex);
+        if (parametersOpenIndex > -1)
+        {
+            int parametersCloseIndex = Brackets.FindClose(source, parametersOpenIndex);
+            if (parametersCloseIndex > -1)
+            {
+                int checkIndex = parametersCloseIndex + 1;
+                // If the call is followed directly by the end of the text, ';' or ')', no member
+                // call is chained onto it, so there is nothing to translate.
+                if (checkIndex == source.Length || source[checkIndex] == ';' || source[checkIndex] == ')')
+                    return; // variable initialized on another line
+
+                int previousIndex = nameIndex;
+                TypedExpression.TranslateMemberCall(new TypedExpression(typeName, "", ""), ref source, ref nameIndex, ref checkIndex);
+                // TranslateMemberCall can move nameIndex, so the end index is shifted by the same
+                // amount to keep the span length unchanged.
+                nameEndIndex = nameEndIndex + (nameIndex - previousIndex);
+            }
+        }
+    }
+    private static void TranslateChainedIndexer(ref string source, string typeName,
+        ref int nameIndex,
+        ref int nameEndIndex)
+    {
+        int parametersOpenIndex = source.IndexOf('[', nameEndIndex);
+        if (parametersOpenIndex > -1)
+        {
+            int parametersCloseIndex = Brackets.FindClose(source, parametersOpenIndex);
+            if (parametersCloseIndex > -1)
+            {
+                int checkIndex = parametersCloseIndex + 1;
+                if (checkIndex == source.Length || source[checkIndex] == ';' || source[checkIndex] == ')')
+                    return; // variable initialized on another line
+
+                int previousIndex = nameIndex;
+                TypedExpression.TranslateMemberCall(new TypedExpression(typeName, "", ""), ref source, ref nameIndex, ref checkIndex);
+                nameEndIndex = nameEndIndex + (nameIndex - previousIndex);
+            }
+        }
+    }
+
+    public static void TranslateDateGetters(ref string source, string name,
+        ref int nameIndex,
+        ref int nameEndIndex)
+    {
+        if (nameEndIndex == source.Length)
+            return;
+
+        //DateTimeFromDate or DateTimeFromCalendar methods
+        if (CallTranslator.ReplaceGetter(ref source, nameEndIndex, "getYear()", "year"))
+            return;
+        if (CallTranslator.ReplaceGetter(ref source, nameEndIndex, "getDate()", "day"))
+            return;
+        if (CallTranslator.ReplaceGetter(ref source, nameEndIndex, "getHours()", "hour"))
+            return;
+        if (CallTranslator.ReplaceGetter(ref source, nameEndIndex, "getMinutes()", "minute"))
+            return;
+        if (CallTranslator.ReplaceGetter(ref source, nameEndIndex, "getSeconds()", "second"))
+            return;
+    }
+
+    /// <summary>
+    /// Converts Java java.util.Date methods to Python's datetime.datetime.
+    /// </summary>
+    public static void TranslateCalendarMethods(ref string source, string name,
+        ref int nameIndex, ref int nameEndIndex)
+    {
+        if (nameEndIndex == source.Length)
+            return;
+
+        if (SourceText.MatchesAt(source, nameEndIndex, ".getTime()", false, true))
+        {
+            source = source.Remove(nameEndIndex, ".getTime()".Length);
+            return;
+        }
+
+        if (SourceText.MatchesAt(source, nameEndIndex, ".setTime(", false, true))
+        {
+            int open_index = source.IndexOf('(', nameEndIndex);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string arguments = Brackets.GetContents(source, open_index, close_index);
+                if (arguments.Length > 0)
+                {
+                    List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                    if (argument_list.Count == 1)
+                    {
+                        string a = argument_list[0].Trim();
+                        source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex, name + " = " + a);
+                    }
+                }
+            }
+            return;
+        }
+
+        if (SourceText.MatchesAt(source, nameEndIndex, ".setTimeInMillis(System.currentTimeMillis())", false, true))
+        {
+            // The end is found by searching for "())" after the name; adding 2 makes close_index
+            // point at the last ')' of setTimeInMillis(System.currentTimeMillis()).
+            int close_index = TextOps.IndexOf(source, "())", nameEndIndex) + 2;
+            source = TextOps.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex, " = datetime.datetime.now()");
+            return;
+        }
+
+        if (SourceText.MatchesAt(source, 0, name + ".add(", true, true))
+        {
+            int open_index = source.IndexOf('(', nameEndIndex);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string arguments = Brackets.GetContents(source, open_index, close_index);
+                if (arguments.Length > 0)
+                {
+                    List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                    if (argument_list.Count == 2)
+                    {
+                        string change = "";
+                        switch (argument_list[0].Trim())
+                        {
+                            case "java.util.Calendar.YEAR":
+                            case "Calendar.YEAR":
+                            // The numeric cases are the Calendar field constant values, so calls
+                            // that use the literal numbers are treated the same as calls that name
+                            // the constant.
+                            case "1":
+                                change = "year = " + name + ".year + " + argument_list[1].Trim();
+                                break;
+                            case "java.util.Calendar.MONTH":
+                            case "Calendar.MONTH":
+                            case "2":
+                                change = "month = " + name + ".month + " + argument_list[1].Trim();
+                                break;
+                            case "java.util.Calendar.DATE":
+                            case "Calendar.DATE":
+                            case "java.util.Calendar.DAY_OF_MONTH":
+                            case "Calendar.DAY_OF_MONTH":
+                            case "5":
+                                change = "day = " + name + ".day + " + argument_list[1].Trim();
+                                break;
+                            case "java.util.Calendar.HOUR_OF_DAY":
+                            case "Calendar.HOUR_OF_DAY":
+                            case "11":
+                                change = "hour = " + name + ".hour + " + argument_list[1].Trim();
+                                break;
+                            case "java.util.Calendar.MINUTE":
+                            case "Calendar.MINUTE":
+                            case "12":
+                                change = "minute = " + name + ".minute + " + argument_list[1].Trim();
+                                break;
+                            case "java.util.Calendar.SECOND":
+                            case "Calendar.SECOND":
+                            case "13":
+                                change = "second = " + name + ".second + " + argument_list[1].Trim();
+                                break;
+                        }
+
+                        if (change.Length > 0)
+                        {
+                            // Python datetime objects are immutable, so add() becomes a
+                            // reassignment built from replace(). Adding past a field's range is
+                            // not carried into the next field.
+                            source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                                name + " = " +
+                                name +
+                                ".replace(" + change + ")");
+                        }
+                    }
+                }
+            }
+            return;
+        }
+
+        if (SourceText.MatchesAt(source, nameEndIndex, ".get(", false, true))
+        {
+            int open_index = source.IndexOf('(', nameEndIndex);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string argument = Brackets.GetContents(source, open_index, close_index);
+                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                {
+                    string changed = "";
+                    switch (argument)
+                    {
+                        case "java.util.Calendar.YEAR":
+                        case "Calendar.YEAR":
+                        case "1":
+                            changed = "year";
+                            break;
+                        case "java.util.Calendar.MONTH":
+                        case "Calendar.MONTH":
+                        case "2":
+                            changed = "month";
+                            break;
+                        case "java.util.Calendar.DATE":
+                        case "Calendar.DATE":
+                        case "java.util.Calendar.DAY_OF_MONTH":
+                        case "Calendar.DAY_OF_MONTH":
+                        case "5":
+                            changed = "day";
+                            break;
+                        case "java.util.Calendar.HOUR_OF_DAY":
+                        case "Calendar.HOUR_OF_DAY":
+                        case "11":
+                            changed = "hour";
+                            break;
+                        case "java.util.Calendar.MINUTE":
+                        case "Calendar.MINUTE":
+                        case "12":
+                            changed = "minute";
+                            break;
+                        case "java.util.Calendar.SECOND":
+                        case "Calendar.SECOND":
+                        case "13":
+                            changed = "second";
+                            break;
+                    }
+
+                    if (changed.Length > 0)
+                    {
+                        source = TextOps.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex,
+                            "." + changed);
+                    }
+                }
+            }
+            return;
+        }
+
+        if (SourceText.MatchesAt(source, nameEndIndex, ".set(", false, true))
+        {
+            int open_index = source.IndexOf('(', nameEndIndex);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string arguments = Brackets.GetContents(source, open_index, close_index);
+                if (arguments.Length > 0)
+                {
+                    List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                    if (argument_list.Count == 3 ||
+                        argument_list.Count == 5 ||
+                        argument_list.Count == 6)
+                    {
+                        // Three, five or six arguments are the counts that map onto the datetime
+                        // constructor, whose arguments are year, month, day and then hour, minute,
+                        // second.
+                        source = TextOps.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex,
+                            " = datetime(" + arguments + ")");
+                    }
+                }
+            }
+            return;
+        }
+    }
+
+    /// <summary>
+    /// Translates Java java.time.LocalDateTime methods to Python.
+    /// </summary>
+    public static void TranslateLocalDateTimeMethods(ref string source, string name,
+        ref int nameIndex,
+        ref int nameEndIndex)
+    {
+        if (nameEndIndex == source.Length)
+            return;
+
+        if (CallTranslator.ReplaceGetter(ref source, nameEndIndex, "getYear()", "year"))
+            return;
+        if (CallTranslator.ReplaceGetter(ref source, nameEndIndex, "getMonthValue()", "month"))
+            return;
+        if (CallTranslator.ReplaceGetter(ref source, nameEndIndex, "getDayOfMonth()", "day"))
+            return;
+        if (CallTranslator.ReplaceGetter(ref source, nameEndIndex, "getHour()", "hour"))
+            return;
+        if (CallTranslator.ReplaceGetter(ref source, nameEndIndex, "getMinute()", "minute"))
+            return;
+        if (CallTranslator.ReplaceGetter(ref source, nameEndIndex, "getSecond()", "second"))
+            return;
+
+        foreach (string unit in TimeUnits)
+        {
+            if (SourceText.MatchesAt(source, nameEndIndex, ".plus" + unit + "(",
+                false, true))
+            {
+                int open_index = source.IndexOf('(', nameEndIndex);
+                int close_index = Brackets.FindClose(source, open_index);
+                if (close_index > -1)
+                {
+                    string arguments = Brackets.GetContents(source, open_index, close_index);
+                    if (arguments.Length > 0 && SourceText.SplitArguments(arguments, ',', false).Count == 1)
+                    {
+                        // The plusYears and similar methods become replace() on the matching
+                        // field. For example, d.plusDays(3) becomes d.replace(day = d.day + 3),
+                        // which does not roll over into the next month.
+                        string change = unit.ToLower() + " = " +
+                            name + "." + unit.ToLower() + " + " + arguments;
+
+                        source = TextOps.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex,
+                            ".replace(" + change + ")");
+
+                        TranslateChainedCall(ref source, "java.time.LocalDateTime", ref nameIndex, ref nameEndIndex);
+                    }
+                    return;
+                }
+            }
+
+            if (SourceText.MatchesAt(source, nameEndIndex, ".minus" + unit + "(",
+                false, true))
+            {
+                int open_index = source.IndexOf('(', nameEndIndex);
+                int close_index = Brackets.FindClose(source, open_index);
+                if (close_index > -1)
+                {
+                    string arguments = Brackets.GetContents(source, open_index, close_index);
+                    if (arguments.Length > 0 && SourceText.SplitArguments(arguments, ',', false).Count == 1)
+                    {
+                        string change = unit.ToLower() + " = " +
+                            name + "." + unit.ToLower() + " - " + arguments;
+
+                        source = TextOps.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex,
+                            ".replace(" + change + ")");
+
+                        TranslateChainedCall(ref source, "java.time.LocalDateTime", ref nameIndex, ref nameEndIndex);
+                    }
+                    return;
+                }
+            }
+        }
+
+        if (SourceText.MatchesAt(source, nameEndIndex, ".compareTo(", false, true))
+        {
+            int open_index = source.IndexOf('(', nameEndIndex);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1 && close_index + 1 < source.Length)
+            {
+                string argument = Brackets.GetContents(source, open_index, close_index);
+                if (SourceText.SplitArguments(argument, ',', false).Count == 1)
+                {
+                    string overlay = source.Substring(close_index + 1).TrimStart();
+
+                    string operatorString = "";
+                    char afterArg = SourceText.NextChar(source, close_index + 1);
+                    // Only a comparison against literal 0 is folded, so a.compareTo(b) < 0 becomes
+                    // a < b. Other uses of compareTo are left unchanged.
+                    if (afterArg == '<')
+                    {
+                        if (TextOps.StartsWith(overlay, "<= 0") || TextOps.StartsWith(overlay, "<=0"))
+                            operatorString = "<=";
+                        else if (TextOps.StartsWith(overlay, "< 0") || TextOps.StartsWith(overlay, "<0"))
+                            operatorString = "<";
+                    }
+                    else if (afterArg == '>')
+                    {
+                        if (TextOps.StartsWith(overlay, ">= 0") || TextOps.StartsWith(overlay, ">=0"))
+                            operatorString = ">=";
+                        else if (TextOps.StartsWith(overlay, "> 0") || TextOps.StartsWith(overlay, ">0"))
+                            operatorString = ">";
+                    }
+                    else if (afterArg == '=')
+                    {
+                        if (TextOps.StartsWith(overlay, "== 0") || TextOps.StartsWith(overlay, "==0"))
+                            operatorString = "==";
+                    }
+
+                    if (operatorString.Length > 0)
+                    {
+                        int zeroIndex = source.IndexOf('0', close_index + 1);
+                        source = TextOps.ReplaceAt(source, nameIndex, zeroIndex + 1 - nameIndex,
+                            name + " " + operatorString + " " + argument);
+                    }
+                }
+            }
+            return;
+        }
+    }
+
+    /// <summary>
+    /// Translates Java Map methods to Python.
+    /// </summary>
+    public static void TranslateMapMethods(ref string source, string name,
+        ref int nameIndex,
+        ref int nameEndIndex)
+    {
+        // For a call on super, the name is rewritten as self, and the end index is moved back by
+        // the 1-character difference in length.
+        if (CallTranslator.GetToIndexer(ref source, name, nameIndex, "get"))
+        {
+            if (name == "super") //super.setProperty translation
+            {
+                source = TextOps.ReplaceAt(source, nameIndex, "super".Length, "self");
+                nameEndIndex = nameEndIndex - ("super".Length - "self".Length);
+            }
+            return;
+        }
+        if (CallTranslator.SetToIndexer(ref source, name, "put"))
+        {
+            if (name == "super") //super.setProperty translation
+            {
+                source = TextOps.ReplaceAt(source, nameIndex, "super".Length, "self");
+                nameEndIndex = nameEndIndex - ("super".Length - "self".Length);
+            }
+            return;
+        }
+
+        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".containsKey(", false, true))
+        {
+            int open_index = source.IndexOf('(', nameEndIndex);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string arguments = Brackets.GetContents(source, open_index, close_index);
+                if (arguments.Length > 0 && SourceText.SplitArguments(arguments, ',', false).Count == 1)
+                {
+                    if (nameIndex > 0 && SourceText.PreviousChar(source, nameIndex - 1) == '!')
+                    {
+                        // The '!' is removed after the replacement. It lies before nameIndex, so
+                        // removing it does not shift the rewritten text's start.
+                        int not_index = source.LastIndexOf('!', nameIndex);
+
+                        source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                            arguments + " not in " + name + ".keys()");
+                        source = source.Remove(not_index, 1);
+                    }
+                    else
+                        source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                            arguments + " in " + name + ".keys()");
+
+                    // The name moves inside the rewritten expression, so its indexes are found
+                    // again for later steps.
+                    nameIndex = TextOps.IndexOf(source, name + ".keys()", nameIndex);
+                    nameEndIndex = nameIndex + name.Length;
+                }
+            }
+            return;
+        }
+
+        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".containsValue(", false, true))
+        {
+            int open_index = source.IndexOf('(', nameEndIndex);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string argument = Brackets.GetContents(source, open_index, close_index);
+                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                {
+                    source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                        argument + " in " + name + ".values()");
+
+                    nameIndex = TextOps.IndexOf(source, name + ".values()", nameIndex);
+                    nameEndIndex = nameIndex + name.Length;
+                }
+            }
+            return;
+        }
+
+        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".contains(", false, true))
+        {
+            int open_index = source.IndexOf('(', nameEndIndex);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string argument = Brackets.GetContents(source, open_index, close_index);
+                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                {
+                    // For a map, contains is treated like containsValue.
+                    source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                        argument + " in " + name + ".values()");
+
+                    nameIndex = TextOps.IndexOf(source, name + ".values()", nameIndex);
+                    nameEndIndex = nameIndex + name.Length;
+                }
+            }
+            return;
+        }
+
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "remove", "pop", 1))
+            return;
+
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "clone", "copy", 0))
+            return;
+
+        //ArrayList and HashMap
+
+        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".size()", false, true))
+        {
+            source = TextOps.ReplaceAt(source, nameIndex, name.Length + ".size()".Length, "len(" + name + ")");
+            nameIndex = nameIndex + "len(".Length;
+            nameEndIndex = nameIndex + name.Length;
+            return;
+        }
+        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".isEmpty()", false, true))
+        {
+            if (nameIndex > 0 && SourceText.PreviousChar(source, nameIndex - 1) == '!')
+            {
+                // A negated isEmpty() becomes "len(x) > 0", replacing the '!' together with the
+                // call.
+                int not_index = source.LastIndexOf('!', nameIndex);
+                source = TextOps.ReplaceAt(source, not_index, nameEndIndex + ".isEmpty()".Length - not_index, "len(" + name + ") > 0");
+
+                nameIndex = TextOps.IndexOf(source, name, nameIndex);
+                nameEndIndex = nameIndex + name.Length;
+            }
+            else
+            {
+                source = TextOps.ReplaceAt(source, nameIndex, nameEndIndex + ".isEmpty()".Length - nameIndex, "len(" + name + ") == 0");
+
+                nameIndex = TextOps.IndexOf(source, name, nameIndex);
+                nameEndIndex = nameIndex + name.Length;
+            }
+            return;
+        }
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "values", "values", 0))
+        {
+            string values_variable = name + ".values()";
+            int values_variable_close_index = nameEndIndex + ".values()".Length;
+            // Collection calls chained onto values() are handled as calls on the view
+            // "name.values()".
+            TranslateCommonCollectionMethods(ref source, values_variable, ref nameIndex, ref values_variable_close_index);
+            return;
+        }
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "keySet", "keys", 0))
+        {
+            string keys_variable = name + ".keys()";
+            int keys_variable_close_index = nameEndIndex + ".keys()".Length;
+            TranslateCommonCollectionMethods(ref source, keys_variable, ref nameIndex, ref keys_variable_close_index);
+            return;
+        }
+    }
+
+    /// <summary>
+    /// Translates Java List methods to Python.
+    /// </summary>
+    public static void TranslateCollectionMethods(ref string source, string name, int nameIndex, int nameEndIndex)
+    {
+        // A two-argument add(i, x) becomes insert(i, x); other forms are handled further down.
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "add", "insert", 2))
+            return;
+
+        if (TranslateListSpecificMethods(ref source, name, ref nameIndex, ref nameEndIndex))
+            return;
+
+        if (TranslateCommonCollectionMethods(ref source, name, ref nameIndex, ref nameEndIndex))
+            return;
+
+        if (CallTranslator.SetToIndexer(ref source, name, "set"))
+        {
+            if (name == "super") //super.setProperty translation
+            {
+                source = TextOps.ReplaceAt(source, nameIndex, "super".Length, "self");
+                nameEndIndex -= "super".Length - "self".Length;
+            }
+            return;
+        }
+
+        if (CallTranslator.GetToIndexer(ref source, name, nameIndex, "get"))
+        {
+            if (name == "super") //super.setProperty translation
+            {
+                source = TextOps.ReplaceAt(source, nameIndex, "super".Length, "self");
+                nameEndIndex -= "super".Length - "self".Length;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Translates Java List methods to Python.
+    /// </summary>
+    public static void TranslateListMethods(ref string source, string name,
+        ref int nameIndex,
+        ref int nameEndIndex)
+    {
+        if (TranslateListSpecificMethods(ref source, name, ref nameIndex, ref nameEndIndex))
+            return;
+
+        if (TranslateCommonCollectionMethods(ref source, name, ref nameIndex, ref nameEndIndex))
+            return;
+
+        if (CallTranslator.SetToIndexer(ref source, name, "set"))
+        {
+            if (name == "super") //super.setProperty translation
+            {
+                source = TextOps.ReplaceAt(source, nameIndex, "super".Length, "self");
+                nameEndIndex = nameEndIndex - ("super".Length - "self".Length);
+            }
+            return;
+        }
+
+        if (CallTranslator.GetToIndexer(ref source, name, nameIndex, "get"))
+        {
+            if (name == "super") //super.setProperty translation
+            {
+                source = TextOps.ReplaceAt(source, nameIndex, "super".Length, "self");
+                nameEndIndex = nameEndIndex - ("super".Length - "self".Length);
+            }
+
+            // list.get(list.size()-1) was already turned into an index, and a last-element index
+            // is rewritten as Python's [-1].
+            if (SourceText.NextChar(source, nameEndIndex) == '[')
+            {
+                int arrayOpenIndex = source.IndexOf('[', nameEndIndex);
+                int arrayCloseIndex = Brackets.FindClose(source, arrayOpenIndex);
+                if (arrayCloseIndex > -1 &&
+                    TextOps.RemoveWhitespace(Brackets.GetContents(source, arrayOpenIndex, arrayCloseIndex)) ==
+                    name + ".size()-1")
+                {
+                    source = TextOps.ReplaceAt(source, arrayOpenIndex + 1, arrayCloseIndex - arrayOpenIndex - 1, "-1");
+                }
+            }
+            return;
+        }
+
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "addAll", "extend", 1))
+            return;
+
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "clone", "copy", 0))
+            return;
+
+        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".add(", false, true))
+        {
+            int open_index = source.IndexOf('(', nameEndIndex);
+            string arguments = Brackets.GetInnerText(source, open_index);
+            if (arguments.Length > 0)
+            {
+                List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                // One argument appends at the end; two arguments (index, element) insert.
+                if (argument_list.Count == 1)
+                    source = TextOps.ReplaceAt(source, nameEndIndex, ".add".Length, ".append");
+                else if (argument_list.Count == 2)
+                    source = TextOps.ReplaceAt(source, nameEndIndex, ".add".Length, ".insert");
+            }
+            return;
+        }
+    }
+
+    /// <summary>
+    /// Translates Java List methods to Python.
+    /// </summary>
+    public static bool TranslateCommonCollectionMethods(ref string source, string name,
+        ref int nameIndex,
+        ref int nameEndIndex)
+    {
+        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".isEmpty()", false, true))
+        {
+            if (nameIndex > 0 && SourceText.PreviousChar(source, nameIndex - 1) == '!')
+            {
+                int not_index = source.LastIndexOf('!', nameIndex);
+                source = TextOps.ReplaceAt(source, not_index, nameEndIndex + ".isEmpty()".Length - not_index, "len(" + name + ") > 0");
+
+                nameIndex = TextOps.IndexOf(source, name, nameIndex);
+                nameEndIndex = nameIndex + name.Length;
+            }
+            else
+            {
+                source = TextOps.ReplaceAt(source, nameIndex, nameEndIndex + ".isEmpty()".Length - nameIndex, "len(" + name + ") == 0");
+
+                nameIndex = TextOps.IndexOf(source, name, nameIndex);
+                nameEndIndex = nameIndex + name.Length;
+            }
+            return true;
+        }
+        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".size()", false, true))
+        {
+            source = TextOps.ReplaceAt(source, nameIndex,
+                name.Length + ".size()".Length,
+                "len(" + name + ")");
+            nameIndex = nameIndex + "len(".Length;
+            nameEndIndex = nameIndex + name.Length;
+            return true;
+        }
+        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".contains(", false, true))
+        {
+            int open_index = source.IndexOf('(', nameEndIndex);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string argument = Brackets.GetContents(source, open_index, close_index);
+                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                {
+                    source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex, argument + " in " + name);
+                }
+            }
+            return true;
+        }
+        return false;
+    }
+
+    private static bool TranslateListSpecificMethods(ref string source, string name,
+        ref int nameIndex,
+        ref int nameEndIndex)
+    {
+        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".indexOf(", false, true))
+        {
+            int open_index = source.IndexOf('(', nameEndIndex);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string argument = Brackets.GetContents(source, open_index, close_index);
+                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                {
+                    // Python's index() raises an exception when the item is missing; the guard
+                    // gives Java's -1 instead.
+                    source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                        "(" + name + ".index(" + argument + ") if " + argument + " in " + name + " else -1)");
+                    nameIndex = TextOps.IndexOf(source, name + " else -1)", nameIndex);
+                    nameEndIndex = nameIndex + name.Length;
+                }
+            }
+            return true;
+        }
+        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".remove(", false, true))
+        {
+            int open_index = source.IndexOf('(', nameEndIndex);
+            string arguments = Brackets.GetContents(source, open_index);
+            if (arguments.Length > 0 && SourceText.SplitArguments(arguments, ',', false).Count == 1)
+            {
+                // An integer literal argument is read as a position, so it becomes pop; anything
+                // else is treated as a value to remove.
+                if (TypeAnalyzer.IsIntegerLiteral(arguments) == true)
+                    source = TextOps.ReplaceAt(source, nameEndIndex, ".remove".Length, ".pop");
+                else
+                    source = TextOps.ReplaceAt(source, nameEndIndex, ".remove".Length, ".remove");
+                return true;
+            }
+        }
+        // This checks whether the name is the only argument of an enclosing Collections.reverse
+        // call; if so the whole call becomes an in-place reverse().
+        if (nameIndex > 0 && SourceText.EndsWithAt(source, nameIndex - 1, "Collections.reverse(", false, true))
+        {
+            int open_index = source.LastIndexOf('(', nameIndex);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string arguments = Brackets.GetContents(source, open_index, close_index);
+                if (arguments == name)
+                {
+                    int Collections_index;
+                    if (SourceText.EndsWithAt(source, nameIndex - 1, "java.util.Collections.reverse(", false, true))
+                        Collections_index = TextOps.LastIndexOf(source, "java", nameIndex);
+                    else
+                        Collections_index = TextOps.LastIndexOf(source, "Collections", nameIndex);
+
+                    source = TextOps.ReplaceAt(source, Collections_index, close_index + 1 - Collections_index, name + ".reverse()");
+
+                    nameIndex = SourceText.FindWord(source, name, Collections_index, true);
+                    nameEndIndex = nameIndex + name.Length;
+                    return true;
+                }
+            }
+        }
+        if (nameIndex > 0 && SourceText.EndsWithAt(source, nameIndex - 1, "Collections.sort(", false, true))
+        {
+            int open_index = source.LastIndexOf('(', nameIndex);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string arguments = Brackets.GetContents(source, open_index, close_index);
+                List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                if (argument_list.Count == 1)
+                {
+                    if (argument_list[0].Trim() == name)
+                    {
+                        int Collections_index;
+                        if (SourceText.EndsWithAt(source, nameIndex - 1, "java.util.Collections.sort(", false, true))
+                            Collections_index = TextOps.LastIndexOf(source, "java", nameIndex);
+                        else
+                            Collections_index = TextOps.LastIndexOf(source, "Collections", nameIndex);
+
+                        source = TextOps.ReplaceAt(source, Collections_index, close_index + 1 - Collections_index, name + ".sort()");
+
+                        nameIndex = SourceText.FindWord(source, name, Collections_index, true);
+                        nameEndIndex = nameIndex + name.Length;
+                        return true;
+                    }
+                }
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Translates String.format method calls from Java to Python.
+    /// </summary>
+    public static void TranslateStringFormat(ref string source)
+    {
+        CallTranslator.ReplaceWithFunctionCall(ref source, "String.valueOf", "str", 1);
+
+
+        int index = -1;
+        while ((index = SourceText.FindWord(source, "String.format(", index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            int open_index = source.IndexOf('(', index);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index == -1) // malformed code
+                return;
+
+            string arguments = Brackets.GetContents(source, open_index, close_index);
+            // An empty argument list skips this call, while an unclosed bracket ends the scan.
+            if (arguments.Length == 0) // malformed code
+                continue;
+
+            List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+
+            if (argument_list.Count == 1)
+            {
+                // With a single argument, the call and its parentheses are removed, leaving the
+                // string itself. The ')' is removed first so that the earlier index stays valid.
+                source = source.Remove(close_index, 1);
+                source = source.Remove(open_index, 1);
+                source = source.Remove(index, "String.format".Length);
+            }
+            else
+            {
+                string format_String = argument_list[0].Trim();
+
+                if (TextOps.StartsWith(format_String, "\"")) // format string is a literal
+                {
+                    string format = ConvertFormatString(format_String) + ".format(";
+                    for (int i = 1; i < argument_list.Count; i++)
+                    {
+                        if (i > 1)
+                            format += ", ";
+                        format += argument_list[i].Trim();
+                    }
+                    format += ")";
+                    source = TextOps.ReplaceAt(source, index, close_index + 1 - index, format);
+                }
+            }
+        }
+    }
+    private static string ConvertFormatString(string source)
+    {
+        string result = source;
+        // Literal braces are doubled first so that they survive str.format, and so that the "{n}"
+        // placeholders added below are not doubled. For example, "{%d}" becomes "{{{0:d}}}".
+        result = result.Replace("{", "{{");
+        result = result.Replace("}", "}}");
+
+        int index = 1;
+        int percentIndex = -1;
+        while ((percentIndex = result.IndexOf('%', percentIndex + 1)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return "";
+
+            if (percentIndex + 1 < result.Length)
+            {
+                // "%%" becomes "%" by dropping the second percent sign; the scan then resumes
+                // after the remaining one, so it is never read as a specifier.
+                if (result[percentIndex + 1] == '%')
+                    result = result.Remove(percentIndex + 1, 1);
+                else
+                {
+                    // A specifier that cannot be converted makes the whole string come back
+                    // unchanged, including the brace doubling, and no placeholder is left
+                    // half-rewritten.
+                    string originalResult = result; // set aside in case of error
+
+                    int lastCharacterIndex;
+                    bool isLeftJustified;
+                    int number;
+                    string width;
+                    string precision;
+                    bool isZeroFilled;
+                    char specifier;
+                    JavaTypes.ParseFormatSpecifier(ref result, percentIndex, index, out lastCharacterIndex, out isLeftJustified,
+                        out number, out width, out precision, out isZeroFilled, out specifier);
+
+                    char converted;
+                    bool stringSpecifier = false;
+                    // A '\0' specifier adds no type letter and 's' is left out as well, so only
+                    // width and precision go after the colon. Other listed letters are kept as
+                    // they are, because Python uses the same letters for them.
+                    switch (specifier)
+                    {
+                        case '\0':
+                            converted = '\0';
+                            break;
+                        case 's':
+                            converted = '\0';
+                            stringSpecifier = true;
+                            break;
+                        case 'E':
+                        case 'G':
+                        case 'X':
+                        case 'c':
+                        case 'd':
+                        case 'e':
+                        case 'f':
+                        case 'g':
+                        case 'o':
+                        case 'x':
+                            converted = specifier;
+                            break;
+                        default:
+                            TranslationNotes.Add(NoteType.JavaFormatSpecifierCannotBeConverted);
+                            return originalResult;
+                    }
+
+                    // Java argument indexes are 1-based and Python's are 0-based, so "%1$s"
+                    // becomes "{0}", and an unnumbered second specifier becomes "{1}".
+                    string substitution = "{" + (number - 1); // - 1 for 0 based index
+                    if (width.Length > 0 || converted != '\0' || precision.Length > 0)
+                    {
+                        substitution += ":";
+
+                        if (width.Length > 0)
+                        {
+                            // The "0" fill is written before the alignment sign, so "%05d" becomes
+                            // "{0:0>5d}".
+                            if (isZeroFilled == true)
+                                substitution += "0";
+
+                            if (isLeftJustified)
+                                substitution += "<";
+                            else
+                                substitution += ">";
+
+                            substitution += width;
+                        }
+
+                        if (precision.Length > 0)
+                        {
+                            // A precision on %s limits the length of the string in Java; here it
+                            // is dropped and a note is added instead.
+                            if (stringSpecifier == true)
+                                TranslationNotes.Add(NoteType.SettingFormatSpecifierMaximumStringWidth);
+                            else
+                                substitution += "." + precision;
+                        }
+
+                        if (converted != '\0')
+                            substitution += converted;
+                    }
+                    substitution += "}";
+
+                    result = TextOps.ReplaceAt(result, percentIndex, lastCharacterIndex + 1 - percentIndex, substitution);
+
+                    // The implicit argument counter advances only for real specifiers, not for
+                    // "%%".
+                    index++;
+                }
+            }
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Translates String methods from Java to Python.
+    /// </summary>
+    public static void TranslateStringMethods(ref string source, string name,
+        ref int nameIndex,
+        ref int nameEndIndex)
+    {
+        ConvertConcatenationOperands(ref source, name, ref nameIndex, ref nameEndIndex);
+
+        if (nameEndIndex < source.Length)
+        {
+            // String == and != are rewritten as is / is not, so they stay identity comparisons, as
+            // in Java.
+            if (SourceText.MatchesAt(source, nameEndIndex, "==", true, true))
+            {
+                int not_index = TextOps.IndexOf(source, "==", nameEndIndex);
+                source = TextOps.ReplaceAt(source, not_index, "==".Length, " is ");
+                SourceText.CollapseSpaces(ref source);
+                return;
+            }
+            if (SourceText.MatchesAt(source, nameEndIndex, "!=", true, true))
+            {
+                int not_index = TextOps.IndexOf(source, "!=", nameEndIndex);
+                source = TextOps.ReplaceAt(source, not_index, "!=".Length, " is not ");
+                SourceText.CollapseSpaces(ref source);
+                return;
+            }
+        }
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "toLowerCase", "casefold", 0))
+        {
+            TranslateChainedCall(ref source, "String", ref nameIndex, ref nameEndIndex);
+            return;
+        }
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "toUpperCase", "upper", 0))
+        {
+            TranslateChainedCall(ref source, "String", ref nameIndex, ref nameEndIndex);
+            return;
+        }
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "endsWith", "endswith", 1))
+            return;
+
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "startsWith", "startswith", 1))
+            return;
+
+        if (CallTranslator.GetToIndexer(ref source, name, nameIndex, "charAt"))
+            return;
+
+        // indexOf maps to find, which also returns -1 when the text is not found. One to three
+        // arguments are tried.
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "indexOf", "find", 1))
+            return;
+
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "indexOf", "find", 2))
+            return;
+
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "indexOf", "find", 3))
+            return;
+
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "lastIndexOf", "rfind", 1))
+            return;
+
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "lastIndexOf", "rfind", 2))
+            return;
+
+        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".isEmpty()", false, true))
+        {
+            if (nameIndex > 0 && SourceText.PreviousChar(source, nameIndex - 1) == '!')
+            {
+                int not_index = source.LastIndexOf('!', nameIndex);
+                source = TextOps.ReplaceAt(source, not_index, nameEndIndex + ".isEmpty()".Length - not_index, "len(" + name + ") > 0");
+
+                nameIndex = TextOps.IndexOf(source, name, nameIndex);
+                nameEndIndex = nameIndex + name.Length;
+            }
+            else
+            {
+                source = TextOps.ReplaceAt(source, nameIndex, nameEndIndex + ".isEmpty()".Length - nameIndex, "len(" + name + ") == 0");
+
+                nameIndex = TextOps.IndexOf(source, name, nameIndex);
+                nameEndIndex = nameIndex + name.Length;
+            }
+            return;
+        }
+        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".contains(", false, true))
+        {
+            int open_index = source.IndexOf('(', nameEndIndex);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string argument = Brackets.GetContents(source, open_index, close_index);
+                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                {
+                    source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex, argument + " in " + name);
+                }
+            }
+            return;
+        }
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "stripLeading", "lstrip", 0))
+        {
+            TranslateChainedCall(ref source, "String", ref nameIndex, ref nameEndIndex);
+            return;
+        }
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "stripTrailing", "rstrip", 0))
+        {
+            TranslateChainedCall(ref source, "String", ref nameIndex, ref nameEndIndex);
+            return;
+        }
+        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".length()", false, true))
+        {
+            source = TextOps.ReplaceAt(source, nameIndex,
+                name.Length + ".length()".Length,
+                "len(" + name + ")");
+            nameIndex = nameIndex + "len(".Length;
+            nameEndIndex = nameIndex + name.Length;
+            return;
+        }
+        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".substring(", false, true))
+        {
+            int open_index = source.IndexOf('(', nameEndIndex);
+            int close_index = Brackets.FindClose(source, open_index);
+            if (close_index > -1)
+            {
+                string arguments = Brackets.GetContents(source, open_index);
+                if (arguments.Length > 0)
+                {
+                    List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                    if (argument_list.Count == 1)
+                        source = TextOps.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex, "[" + arguments + ":]");
+                    else if (argument_list.Count == 2)
+                        source = TextOps.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex, "[" + argument_list[0].Trim() + ":" + argument_list[1].Trim() + "]");
+
+                    TranslateChainedIndexer(ref source, "String", ref nameIndex, ref nameEndIndex);
+                }
+            }
+            return;
+        }
+
+        if (nameEndIndex < source.Length)
+        {
+            bool isCompareToCalled = SourceText.MatchesAt(source, nameEndIndex, ".compareTo(", false, true);
+            bool isCompareToIgnoreCaseCalled = SourceText.MatchesAt(source, nameEndIndex, ".compareToIgnoreCase(", false, true);
+
+            if (isCompareToCalled || isCompareToIgnoreCaseCalled)
+            {
+                int open_index = source.IndexOf('(', nameEndIndex);
+                int close_index = Brackets.FindClose(source, open_index);
+                if (close_index > -1)
+                {
+                    string argument = Brackets.GetContents(source, open_index);
+                    if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                    {
+                        string operatorString;
+                        if (SourceText.MatchesAt(source, close_index + 1, "== 0", true, true) ||
+                            SourceText.MatchesAt(source, close_index + 1, "==0", true, true))
+                        {
+                            operatorString = "==";
+                        }
+                        else if (SourceText.MatchesAt(source, close_index + 1, "!= 0", true, true) ||
+                        SourceText.MatchesAt(source, close_index + 1, "!=0", true, true))
+                        {
+                            operatorString = "!=";
+                        }
+                        else if (SourceText.MatchesAt(source, close_index + 1, "> 0", true, true) ||
+                        SourceText.MatchesAt(source, close_index + 1, ">0", true, true))
+                        {
+                            operatorString = ">";
+                        }
+                        else if (SourceText.MatchesAt(source, close_index + 1, ">= 0", true, true) ||
+                        SourceText.MatchesAt(source, close_index + 1, ">=0", true, true))
+                        {
+                            operatorString = ">=";
+                        }
+                        else if (SourceText.MatchesAt(source, close_index + 1, "< 0", true, true) ||
+                        SourceText.MatchesAt(source, close_index + 1, "<0", true, true))
+                        {
+                            operatorString = "<";
+                        }
+                        else if (SourceText.MatchesAt(source, close_index + 1, "<= 0", true, true) ||
+                        SourceText.MatchesAt(source, close_index + 1, "<=0", true, true))
+                        {
+                            operatorString = "<=";
+                        }
+                        else
+                            return;
+
+                        int zeroIndex = source.IndexOf('0', close_index + 1);
+                        if (isCompareToCalled)
+                            source = TextOps.ReplaceAt(source, nameIndex, zeroIndex + 1 - nameIndex,
+                                name + " " + operatorString + " " + argument);
+                        else if (isCompareToIgnoreCaseCalled)
+                            source = TextOps.ReplaceAt(source, nameIndex, zeroIndex + 1 - nameIndex,
+                                name + ".upper() " + operatorString + " " + argument + ".upper()");
+                    }
+                }
+                return;
+            }
+        }
+    }
+    private static void ConvertConcatenationOperands(ref string source, string name,
+        ref int nameIndex,
+        ref int nameEndIndex)
+    {
+        char rightChar;
+        if (nameEndIndex < source.Length)
+        {
+            // When a member call follows the name, it is not a concatenation operand and nothing
+            // is wrapped.
+            rightChar = SourceText.NextChar(source, nameEndIndex);
+            if (rightChar == '.')
+                return;
+        }
+        else
+            rightChar = '\0';
+
+        if (nameIndex > 0 && SourceText.PreviousChar(source, nameIndex - 1) == '+')
+        {
+            char char_to_left = '+';
+            int index = nameIndex - 1;
+            // This walks left through a chain of '+' and wraps numeric operands in str(), so "a" +
+            // b + 1 is rewritten to concatenate strings in Python. It stops at the first operand
+            // that is not numeric.
+            while (char_to_left == '+')
+            {
+                if (AppCore.IsCancelled == true)
+                    return;
+
+                int plusOperatorIndex = source.LastIndexOf('+', index);
+                if (plusOperatorIndex == 0)
+                    break;
+
+                string operandToLeft = Expressions.LeftOperand(source, plusOperatorIndex, OperatorPrecedence.Multiplicative).Trim();
+                // An operand that starts with '+' means the left side continues into an earlier
+                // part of the chain, so the walk stops there.
+                if (operandToLeft.Length == 0 || operandToLeft.StartsWith('+')) // for String + String + int
+                    break;
+
+                int operandIndex = TextOps.LastIndexOf(source, operandToLeft, plusOperatorIndex);
+                if (!TypeAnalyzer.IsNumeric(TypeAnalyzer.InferTypeName(operandToLeft)))
+                    break;
+
+                int operandToLeftLength = operandToLeft.Length;
+                operandToLeft = Expressions.RemoveOuterParentheses(operandToLeft);  //remove left-associative parentheses
+                source = TextOps.ReplaceAt(source, operandIndex, operandToLeftLength, "str(" + operandToLeft + ")");
+                // Wrapping shifts the text, so the name's position is found again after the
+                // inserted str(...).
+                nameIndex = TextOps.IndexOf(source, name, operandIndex + ("str(" + operandToLeft + ")").Length);
+                nameEndIndex = nameIndex + name.Length;
+
+                if (operandIndex == 0)
+                    break;
+
+                index = operandIndex - 1;
+                char_to_left = SourceText.PreviousChar(source, index);
+            }
+        }
+
+        // The right-hand walk is skipped for "+=", which is an assignment rather than a
+        // concatenation.
+        if (nameEndIndex < source.Length && !SourceText.MatchesAt(source, nameEndIndex, "+=", true, true))
+        {
+            int plusOperatorIndex = nameEndIndex;
+            while (rightChar == '+')
+            {
+                if (AppCore.IsCancelled == true)
+                    return;
+
+                int nextPlusIndex = source.IndexOf('+', plusOperatorIndex);
+                if (nextPlusIndex == source.Length - 1)
+                    break;
+
+                string operandToRight = Expressions.RightOperand(source, nextPlusIndex, OperatorPrecedence.Multiplicative).Trim();
+                if (operandToRight.Length == 0)
+                    break;
+                int operandToRightIndex = TextOps.IndexOf(source, operandToRight, plusOperatorIndex);
+                int operandToRightEnd = operandToRightIndex + operandToRight.Length;
+                if (!TypeAnalyzer.IsNumeric(TypeAnalyzer.InferTypeName(operandToRight)))
+                    break;
+
+                int operandToRightLength = operandToRight.Length;
+                operandToRight = Expressions.RemoveOuterParentheses(operandToRight);  //remove left-associative parentheses
+                source = TextOps.ReplaceAt(source, operandToRightIndex, operandToRightLength, "str(" + operandToRight + ")");
+
+                // The next operator is searched for after the operand, which has grown by the five
+                // characters of "str()".
+                plusOperatorIndex = operandToRightEnd + "str()".Length;
+
+                if (plusOperatorIndex == source.Length)
+                    break;
+
+                rightChar = SourceText.NextChar(source, plusOperatorIndex);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Translates String literal+ string literal or String literal+ expression
+    /// or expression+ String literal.
+    /// </summary>
+    public static void TranslateStringLiteralMethods(ref string source)
+    {
+        int index;
+
+        // String-returning calls are translated first, so that later literal passes see their
+        // Python forms.
+        foreach (string method in StringCalls.StringReturningCalls)
+        {
+            index = -1;
+            while ((index = SourceText.FindWord(source, method, index + 1, true)) > -1)
+            {
+                if (AppCore.IsCancelled == true)
+                    return;
+
+                int closeIndex = index + method.Length;
+                TypedExpression.TranslateMemberCall(new TypedExpression("String", "", ""), ref source, ref index, ref closeIndex);
+            }
+        }
+
+        index = -1;
+        while ((index = SourceText.FindText(source, "\"", index + 1, true)) > -1)
+        {
+            if (AppCore.IsCancelled == true)
+                return;
+
+            int end_index = SourceText.FindStringLiteralEnd(source, index);
+            if (end_index == -1) // non-terminating string literal
+                return;
+
+            string stringLiteral = "";
+            int stringLiteralIndex = -1;
+            if (end_index + 1 < source.Length)
+            {
+                if (source[end_index + 1] == '.')
+                {
+                    stringLiteral = source.Substring(index, end_index + 1 - index);
+                    stringLiteralIndex = index;
+                }
+                else if (SourceText.NextChar(source, end_index + 1) == '+' || (index > 0 && SourceText.PreviousChar(source, index - 1) == '+'))
+                {
+                    // If the literal is inside parentheses that do not belong to a call, the whole
+                    // parenthesized group is treated as the string expression.
+                    if (Brackets.IsEnclosed(source, index, BracketType.Round) == true)
+                    {
+                        int startIndex = Brackets.FindOpen(source, index, BracketType.Round);
+                        if (startIndex > 0 && Identifiers.IsIdentifierCharacter(SourceText.PreviousChar(source, startIndex - 1)))
+                        {
+                            stringLiteral = source.Substring(index, end_index + 1 - index);
+                            stringLiteralIndex = index;
+                        }
+                        else
+                        {
+                            int roundCloseIndex = Brackets.FindClose(source, startIndex);
+                            if (roundCloseIndex > -1 && roundCloseIndex + 1 < source.Length)
+                            {
+                                stringLiteral = source.Substring(startIndex, roundCloseIndex + 1 - startIndex);
+                                stringLiteralIndex = startIndex;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        stringLiteral = source.Substring(index, end_index + 1 - index);
+                        stringLiteralIndex = index;
+                    }
+                }
+            }
+
+            if (stringLiteral.Length > 0 && stringLiteralIndex > -1)
+            {
+                // The literal is swapped for a placeholder identifier so that the member-call
+                // translator can treat it as a named String, and then it is put back.
+                source = TextOps.ReplaceAt(source, stringLiteralIndex, stringLiteral.Length, "uniquetempvar");
+                int uniquetempvarCloseIndex = stringLiteralIndex + "uniquetempvar".Length;
+                TypedExpression.TranslateMemberCall(new TypedExpression("String", "", ""), ref source, ref stringLiteralIndex, ref uniquetempvarCloseIndex);
+                source = SourceText.ReplaceWord(source, "uniquetempvar", stringLiteral, true, true);
+            }
+
+            // The scan continues from the end of this literal, so quotes inside it are not seen as
+            // new literals.
+            index = end_index;
+        }
+    }
+}

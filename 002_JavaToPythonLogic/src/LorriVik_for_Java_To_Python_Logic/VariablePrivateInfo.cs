@@ -1,0 +1,728 @@
+using System;
+using System.Collections.Generic;
+
+#nullable disable
+
+namespace LorriVik_for_Java_To_Python_Logic;
+				
+/// <summary>
+/// This class privately represents a variable's type details and converts the code that uses the variable.
+/// </summary>
+internal sealed class VariablePrivateInfo
+{
+    private readonly VariableTypeConverter TypeConverter;
+
+    private readonly bool UsesObjectMethods, IsString, IsBoxedPrimitive;
+    private readonly bool IsDateObject, IsCalendarObject, IsLocalDateTimeObject;
+
+    private readonly IReadOnlyList<MethodConversion> MethodConversions;
+    private readonly int TypeArrayDimensions, GenericParameterCount;
+
+    private bool IsList, IsMap, IsCollection, IsAbstractList;
+
+    private VariablePrivateInfo ElementInfo;
+
+    // *********************************************
+
+    /// <summary>
+    /// Gets a value indicating whether this instance represents an `enum` type.
+    /// </summary>
+    public bool IsEnum { get; }
+
+    /// <summary>
+    /// Gets the type details as they were declared.
+    /// </summary>
+    public DeclaredTypeInfo DeclaredType { get; }
+
+    /// <summary>
+    /// For an `array`, gets the info of the `array's` element.
+    /// </summary>
+    public VariablePrivateInfo ArrayElementInfo { get; }
+
+    /// <summary>
+    /// Gets a value indicating whether this instance represents a `list` or a collection with elements.
+    /// </summary>
+    public bool IsContainer { get; private set; }
+
+    /// <summary>
+    /// Gets a value indicating whether this instance represents a collection whose element info is known.
+    /// </summary>
+    public bool IsGenericCollection { get; private set; }
+
+    /// <summary>
+    /// Gets the `array` brackets of the type, such as `[][]`.
+    /// </summary>
+    public string ArrayBrackets { get; } = "";
+
+    /// <summary>
+    /// Gets the type of the `var` represented by this instance.
+    /// </summary>
+    public string TypeName { get; private set; } = "";
+
+    /// <summary>
+    /// <para>
+    /// Gets @this instance's generic parameter(s) as text.
+    /// </para>
+    /// <para>
+    /// Example result:    `&lt;String, Integer&gt;`
+    /// </para>
+    /// </summary>
+    public string GenericParameters { get; private set; } = "";
+
+    // *********************************************
+    
+    /// <summary>
+    /// Initializes a new instance of the <see cref="VariablePrivateInfo"/> class.
+    /// </summary>
+    /// <param name="typeName">The declared type.</param>
+    /// <param name="genericParameters">The declared generic parameters.</param>
+    /// <param name="arrayBrackets">The declared `array` brackets.</param>
+    public VariablePrivateInfo(string typeName, string genericParameters, string arrayBrackets)
+    {
+        // An empty type name leaves every member at its default, so DeclaredType, TypeConverter
+        // and MethodConversions stay null and TypeName stays empty.
+        if (typeName.Length == 0)
+            return;
+
+        // DeclaredType keeps the name and generic parameters as written, before any defaulting or
+        // alias rewriting below.
+        DeclaredType = new DeclaredTypeInfo(typeName, genericParameters);
+
+        // A list-like type declared without generic parameters is treated as holding Object, so it
+        // still gets element handling.
+        if (genericParameters.Length == 0 && CandidacyMap.IsDataStructPtr(typeName))
+            genericParameters = "<Object>";
+
+        string outputType, outputGenericParameters;    // the outputs
+        bool hasConflictingTypes = IdentifierTypeGroups.AddIfAppropriate(typeName, genericParameters,
+            out outputType, out outputGenericParameters);
+
+        // When type groups conflict, only the non-empty outputs replace the defaults, so an empty
+        // output leaves TypeName or GenericParameters empty.
+        if (hasConflictingTypes)
+        {
+            if (outputType.Length > 0)
+                TypeName = outputType;
+
+            if (outputGenericParameters.Length > 0)
+                GenericParameters = outputGenericParameters;
+        }
+        else
+        {
+            TypeName = typeName;
+            GenericParameters = genericParameters;
+        }
+            
+        // The count is needed before ResolveClass, because class lookup is keyed by name and
+        // generic parameter count.
+        if (GenericParameters.Length > 0)
+            GenericParameterCount = GenericParameterFunctions.CountParameters(GenericParameters);
+
+        if (arrayBrackets.Length > 0)
+        {
+            // The dimension count is the number of '[' characters, so "[][]" gives 2.
+            TypeArrayDimensions = LanguagePrimitives.CountOccurrences(arrayBrackets, '[');
+            ArrayBrackets = arrayBrackets;
+        }
+
+        ClassDefinition classDefinition = null;
+
+        // Class and alias resolution is skipped for conflicting types, which leaves
+        // classDefinition null and baseType null.
+        if (!hasConflictingTypes)
+            ResolveClass(out classDefinition);
+
+        TypeReference baseType;
+
+        if (classDefinition != null)
+            baseType = classDefinition.BaseType;
+        else
+            baseType = null;
+
+        // ***************** <> We determine various logical facts about the object <> *****************
+        if (ArrayBrackets.Length == 0)
+        {
+            BuiltInType builtInType;
+
+            // User classes and generic types never count as built-in, even if their simple name
+            // matches one.
+            if (classDefinition != null)
+                builtInType = BuiltInType.None;
+            else if (GenericParameters.Length > 0)
+                builtInType = BuiltInType.None;
+            else
+                builtInType = BuiltInTypes.GetBuiltInType(TypeName);
+
+            MethodConversions = MethodConversionMap.GetConversions(TypeName, GenericParameters, baseType);
+
+            if (classDefinition != null && classDefinition.Kind == ClassKind.EnumType)
+                IsEnum = true;
+
+            // Only non-generic built-in types can be boxed primitives.
+            if (builtInType != BuiltInType.None)
+                IsBoxedPrimitive = BoxedTypes.IsBoxedType(TypeName);
+
+            // Strings, boxed types and non-primitive types that are not user classes go through
+            // the object-method conversions.
+            if (builtInType == BuiltInType.String)
+                IsString = true;
+            else if (BoxedTypes.IsBoxedType(TypeName))
+                UsesObjectMethods = true;
+            else if (!BuiltInTypes.IsPrimitive(builtInType) && !ClassRegistry.Instance.IsDefinedClass(TypeName))
+                UsesObjectMethods = true;
+
+            // use "Date" & "Calendar" in type name so it works with both qualified & unqualified names
+            if (TypeName == "java.util.Date" || TypeName == "Date")
+                IsDateObject = true;
+            else if (TypeName == "java.time.LocalDateTime" || TypeName == "LocalDateTime")
+                IsLocalDateTimeObject = true;
+            else if (TypeName == "java.util.Calendar" || TypeName == "Calendar")
+                IsCalendarObject = true;
+            else if (builtInType == BuiltInType.None)
+            {
+                // The type's own name is checked first; for types outside java., the base classes
+                // and interfaces can add more collection flags.
+                SetCollectionFlags(TypeName);
+
+                if (!StringFunctions.StartsWithFast(TypeName, "java."))
+                    AddInheritedCollectionFlags(baseType, TypeName, GenericParameterCount, classDefinition != null);
+
+                // The element info is only built for non-array, non-built-in, non-date types, so
+                // arrays use ArrayElementInfo instead.
+                SetElementInfo();
+            }
+        }
+
+        // *************** Done determining logical facts about the object ***************
+
+        TypeConverter = new VariableTypeConverter(TypeName, GenericParameters, ArrayBrackets);
+
+        // The element info of an array keeps the resolved TypeName but the generic parameters
+        // passed in, not the defaulted or alias ones.
+        if (ArrayBrackets.Length > 0)
+            ArrayElementInfo = new VariablePrivateInfo(TypeName, genericParameters, "");
+
+        // This must come last, since SetElementInfo and SetCollectionFlags set the flags it
+        // combines.
+        IsContainer = IsGenericCollection || IsList;
+    }
+
+    /// <summary>
+    /// Gets a value indicating whether @this instance is an `array`, a `string` or a container.
+    /// </summary>
+    public bool IsIndexable => ArrayBrackets.Length > 0 || IsString || IsContainer;
+
+    #region Early construction methods
+    
+    // *********
+
+    /// <summary>
+    /// Looks up the user's class of @this type, or else follows a type alias.
+    /// </summary>
+    private void ResolveClass(out ClassDefinition classDefinition)
+    {
+        // A match replaces the name with the class's full name, and the alias is then not looked
+        // at.
+        if (ClassRegistry.Instance.TryGetClass(TypeName, GenericParameterCount, out classDefinition))
+        {
+            TypeName = classDefinition.FullName;
+            return;
+        }
+
+        ResolveAlias();
+    }
+
+    // *********
+
+    /// <summary>
+    /// Replaces @this type with the type that its alias stands for.
+    /// </summary>
+    private bool ResolveAlias()
+    {
+        string aliasTarget = TypeAliasRegistry.Instance.GetAliasTarget(TypeName);
+
+        if (aliasTarget.Length > 0)
+        {
+            string aliasType, aliasGenericParameters, aliasArrayBrackets;
+            CodeParser.SplitDeclaredType(aliasTarget, out aliasType, out aliasGenericParameters, out aliasArrayBrackets);
+
+            // The alias is skipped when its element parameter is the type's own name, which would
+            // make the type refer to itself.
+            if (aliasGenericParameters.Length <= 0 ||
+                TypeName != GenericParameterFunctions.GetElementParameter(aliasGenericParameters))
+            {
+                TypeName = aliasType;
+
+                // The alias's array brackets are ignored; only its type and generic parameters are
+                // kept.
+                if (aliasGenericParameters.Length > 0)
+                    GenericParameters = aliasGenericParameters;
+
+                return true;
+            }
+        }
+
+        return false;
+    }
+
+    // *********
+
+    /// <summary>
+    /// Sets the collection flags from the base classes and the interfaces of a user's class.
+    /// </summary>
+    private void AddInheritedCollectionFlags(TypeReference baseType, string typeName, int genericParameterCount,
+        bool isDefinedClass)
+    {
+        // Flags accumulate: a class can be list, map, collection and abstract list at once, since
+        // nothing resets them.
+        if (baseType != null)
+        {
+            SetCollectionFlags(baseType.Name);
+
+            ClassDefinition baseClass;
+
+            // Recursion stops at java. base types and at bases not found in the registry.
+            if (!StringFunctions.StartsWithFast(baseType.Name, "java.") &&
+                ClassRegistry.Instance.TryGetClass(baseType.Name, baseType.GenericParameterCount, out baseClass))
+            {
+                HashSet<TypeReference> baseInterfaces = new HashSet<TypeReference>();
+                ClassRegistry.Instance.CollectAllInterfaces(baseClass.FullName, baseClass.GenericParameterCount,
+                    baseInterfaces);
+
+                foreach (TypeReference baseInterface in baseInterfaces)
+                    SetCollectionFlags(baseInterface.Name);
+
+                // Cancellation is checked once per level, before going one base class further up.
+                if (AppCore.IsCancelled)
+                    return;
+
+                AddInheritedCollectionFlags(baseClass.BaseType, baseClass.FullName, baseClass.GenericParameterCount, true);
+            }
+        }
+
+        // The interfaces of the starting class are only looked up when it is a user class, which
+        // every recursive call passes as true.
+        if (isDefinedClass)
+        {
+            HashSet<TypeReference> interfaces = new HashSet<TypeReference>();
+            ClassRegistry.Instance.CollectImplementedInterfaces(typeName, genericParameterCount, interfaces);
+
+            foreach (TypeReference implementedInterface in interfaces)
+                SetCollectionFlags(implementedInterface.Name);
+        }
+    }
+
+    // *********
+
+    /// <summary>
+    /// Sets the flag of the collection kind that the given type belongs to.
+    /// </summary>
+    private void SetCollectionFlags(string typeName)
+    {
+        // The checks are ordered and each returns, so a type gets at most one flag from one call.
+        if (CandidacyMap.IsDataStructPtr(typeName))
+        {
+            IsList = true;
+            return;
+        }
+
+        if (MapTypeFunctions.IsFullyQualifiedMap(typeName))
+        {
+            IsMap = true;
+            return;
+        }
+
+        if (typeName == "java.util.Collection" || typeName == "Collection")
+        {
+            IsCollection = true;
+            return;
+        }
+
+        if (typeName == "java.util.AbstractList" || typeName == "AbstractList")
+            IsAbstractList = true;
+    }
+
+    // *********
+
+    /// <summary>
+    /// Gets a value indicating whether the element of @this collection is an `enum`.
+    /// </summary>
+    public bool IsElementEnum => ElementInfo != null && ElementInfo.IsEnum;
+
+    // *********
+
+    /// <summary>
+    /// For a collection with generic parameters, creates the info of its element.
+    /// </summary>
+    private void SetElementInfo()
+    {
+        if (GenericParameters.Length > 0)
+        {
+            // Only element containers get element info, and an empty element parameter turns the
+            // flag back off.
+            IsGenericCollection = CodeParser.IsElementContainer(TypeName);
+
+            if (IsGenericCollection)
+            {
+                string elementDeclaration = GenericParameterFunctions.GetElementParameter(GenericParameters);
+
+                if (elementDeclaration.Length == 0)
+                {
+                    IsGenericCollection = false;
+                    return;
+                }
+
+                IsContainer = true;
+
+                string elementType, elementGenericParameters, elementArrayBrackets;
+                CodeParser.SplitDeclaredType(elementDeclaration, out elementType, out elementGenericParameters,
+                    out elementArrayBrackets);
+                // The element info is built recursively, so nested generics such as
+                // List<List<String>> give a chain of infos.
+                ElementInfo = new VariablePrivateInfo(elementType, elementGenericParameters, elementArrayBrackets);
+            }
+        }
+    }
+
+    #endregion
+
+    // *********************************************
+
+    /// <summary>
+    /// Gets the info of the element that the code at <paramref name="end"/> accesses by an indexer or `.get()`,
+    /// and appends the access to <paramref name="accessText"/>.
+    /// </summary>
+    private VariablePrivateInfo GetAccessedElement(ref string code, ref string accessText, ref int end,
+        out ElementAccessKind accessKind)
+    {
+        accessKind = ElementAccessKind.None;
+
+        if (ArrayBrackets.Length > 0)
+        {
+            // Brackets that open empty, with a comma or with another bracket are declarations or
+            // creations, not index accesses.
+            if (end < code.Length && LanguagePrimitives.CharAtSkippingSpaces(code, end) == '[')
+            {
+                int openBracket = code.IndexOf('[', end);
+                char nextChar = LanguagePrimitives.CharAtSkippingSpaces(code, openBracket + 1);
+
+                if (nextChar != ']' && nextChar != ',' && nextChar != '[')
+                {
+                    int indexersEnd, indexerCount;
+                    indexersEnd = BracketFunctions.FindEndOfIndexers(code, openBracket, TypeArrayDimensions,
+                        out indexerCount);
+
+                    if (indexersEnd > -1)
+                    {
+                        end = indexersEnd + 1;
+
+                        // Only a full index down to the element type returns the element info; a
+                        // partial index renames length to Length and returns null.
+                        if (indexerCount == TypeArrayDimensions)
+                        {
+                            // accessText grows with each index, so the caller's variable text
+                            // spans the whole access chain.
+                            accessText = accessText + code.Substring(openBracket, 1 + indexersEnd - openBracket);
+
+                            if (ArrayElementInfo != null)
+                            {
+                                accessKind = ElementAccessKind.ArrayObjectType;
+                                return ArrayElementInfo;
+                            }
+
+                            return null;
+                        }
+
+                        MemberRenamer.RenameProperty(ref code, end, "length", "Length");
+                        return null;
+                    }
+                }
+            }
+        }
+        else if (IsGenericCollection)
+        {
+            if (ElementInfo == null)
+                return null;
+
+            if (end < code.Length)
+            {
+                if (LanguagePrimitives.CharAtSkippingSpaces(code, end) == '[')
+                {
+                    int openBracket = code.IndexOf('[', end);
+                    int closeBracket = BracketFunctions.FindClosingBracket(code, openBracket);
+
+                    if (closeBracket > -1)
+                    {
+                        // Collection access accepts both index brackets and .get(...), and both
+                        // give the same element info.
+                        accessText = accessText + code.Substring(end, 1 + closeBracket - end);
+                        end = closeBracket + 1;
+                        accessKind = ElementAccessKind.CollectionElement;
+                        return ElementInfo;
+                    }
+                }
+                else if (LanguagePrimitives.IsTextAt(code, end, ".get(", true, true))
+                {
+                    int openParenthesis = code.IndexOf('(', end);
+                    int closeParenthesis = BracketFunctions.FindClosingBracket(code, openParenthesis);
+
+                    if (closeParenthesis > -1)
+                    {
+                        accessText = accessText + code.Substring(end, 1 + closeParenthesis - end);
+                        end = closeParenthesis + 1;
+                        accessKind = ElementAccessKind.CollectionElement;
+                        return ElementInfo;
+                    }
+                }
+            }
+        }
+
+        return null;
+    }
+
+    // *********************************************
+
+    /// <summary>
+    /// Converts the usage of a variable between <paramref name="start"/> and <paramref name="end"/>
+    /// according to the variable's type, following element accesses.
+    /// </summary>
+    public static void ConvertUsage(VariablePrivateInfo info, ref string code, ref int start, ref int end)
+    {
+        // A parenthesized usage is widened by one character each side for the work, and narrowed
+        // again in finally, even after an early return.
+        bool isParenthesized = CodeParser.IsEnclosedInParentheses(code, start, end);
+
+        if (isParenthesized)
+        {
+            end = end + 1;
+            start = start - 1;
+        }
+
+        try
+        {
+            string variableText = code.Substring(start, end - start);
+
+            if (AppCore.IsCancelled)
+                return;
+
+            int innerStart, innerEnd;
+            bool isFirstPass;
+
+            // An inner nested expression is converted first; if that moves the variable text, the
+            // outer pass stops after updating the bounds.
+            if (NestedExpressions.TryFindInner(code, start, end, out innerStart, out innerEnd))
+            {
+                int innerEndExclusive = innerEnd + 1;
+                ConvertUsage(info, ref code, ref innerStart, ref innerEndExclusive);
+                int newStart = LanguagePrimitives.FindNearest(code, variableText, start, true);
+
+                if (newStart != start)
+                {
+                    if (newStart > -1)
+                    {
+                        start = newStart;
+                        end = start + variableText.Length;
+                    }
+
+                    return;
+                }
+            }
+
+            isFirstPass = true;
+
+            // The first pass handles the variable itself; further passes follow element accesses
+            // as long as the current info is an array or generic collection.
+            while (isFirstPass || (info.IsGenericCollection || info.ArrayBrackets.Length > 0))
+            {
+                ElementAccessKind accessKind;
+
+                if (isFirstPass)
+                    isFirstPass = false;
+                else
+                {
+                    info = info.GetAccessedElement(ref code, ref variableText, ref end, out accessKind);
+
+                    if (info == null)
+                        return;
+                }
+
+                // The adjacent operand is converted for every level reached, using that level's
+                // type.
+                info.TypeConverter.ConvertAdjacentOperand(ref code, ref start, ref end);
+
+                if (info.ArrayBrackets.Length > 0)
+                {
+                    if (end >= code.Length)
+                        continue;
+
+                    // For example, `arr.length` becomes `len(arr)`, and start moves past `len(` so
+                    // it still marks the variable.
+                    if (LanguagePrimitives.IsTextAt(code, end, ".length", false, true))
+                    {
+                        code = StringFunctions.ReplaceAt(code, start, variableText.Length + ".length".Length,
+                            "len(" + variableText + ")");
+                        start = start + "len(".Length;
+                        end = start + variableText.Length;
+                        return;
+                    }
+
+                    if (MemberRenamer.RenameMethod(ref code, end, "clone", "copy", 0))
+                        return;
+
+                    // A multi-dimensional array may have `arr[i].length`; it is only rewritten
+                    // when fewer index groups than dimensions come before .length.
+                    if (info.TypeArrayDimensions <= 1 || !code.Contains(".length"))
+                        continue;
+
+                    if (!code.Contains("].length") || LanguagePrimitives.CharAtSkippingSpaces(code, end) != '[')
+                        continue;
+
+                    int openBracket = code.IndexOf('[', end);
+                    int bracketsEnd = BracketFunctions.FindEndOfBracketGroups(code, openBracket);
+
+                    if (bracketsEnd <= -1 || bracketsEnd + 1 >= code.Length ||
+                        !LanguagePrimitives.IsTextAt(code, bracketsEnd + 1, ".length", false, true) ||
+                        BracketFunctions.CountBracketGroups(code.Substring(openBracket, 1 + bracketsEnd - openBracket),
+                            BracketType.Square) >= info.TypeArrayDimensions)
+                    {
+                        continue;
+                    }
+
+                    // For example, `grid[i].length` on a two-dimensional array becomes
+                    // `len(grid[i])`.
+                    code = StringFunctions.ReplaceAt(code, start, 1 + bracketsEnd + ".length".Length - start,
+                        "len(" + code.Substring(start, 1 + bracketsEnd - start) + ")");
+                    start = StringFunctions.IndexOfFast(code, variableText, start);
+                    end = start + variableText.Length;
+                    return;
+                }
+
+                MethodConversion appliedConversion;
+
+                // A matched method conversion ends the conversion of this usage.
+                if (info.MethodConversions != null && MethodCallConverter.TryConvert(ref code, info.MethodConversions,
+                        variableText, ref start, ref end, out appliedConversion))
+                {
+                    return;
+                }
+
+                if (info.UsesObjectMethods)
+                    ObjectMethodConverter.Convert(ref code, variableText, ref start, ref end);
+
+                if (info.IsString)
+                {
+                    MemberCallConverter.ConvertStringCall(ref code, variableText, ref start, ref end);
+
+                    if (end < code.Length && LanguagePrimitives.IsTextAt(code, end, '[', true))
+                    {
+                        int openBracket = end;
+
+                        // An index that starts with a double quote is not converted as a character
+                        // index.
+                        if (code[openBracket + 1] != '"')
+                        {
+                            int closeBracket = BracketFunctions.FindClosingBracket(code, openBracket);
+
+                            if (closeBracket > -1)
+                            {
+                                int indexerEnd = closeBracket + 1;
+                                int previousStart = start;
+                                // The index access is converted as a char operand, and end is
+                                // shifted by as much as start moved.
+                                new VariableTypeConverter("char", "", "").ConvertAdjacentOperand(ref code, ref start,
+                                    ref indexerEnd);
+
+                                if (previousStart != start)
+                                    end = end + (start - previousStart);
+                            }
+                        }
+                    }
+                }
+                else if (info.IsBoxedPrimitive)
+                    MemberCallConverter.ConvertBoxedCall(ref code, variableText, ref start, ref end);
+
+                if (info.IsList)
+                {
+                    MemberCallConverter.ConvertListCall(ref code, variableText, ref start, ref end);
+
+                    // The single argument of append is converted to the element type, for example
+                    // a numeric or char value.
+                    if (end < code.Length && LanguagePrimitives.IsTextAt(code, end, ".append(", false, true))
+                    {
+                        int openParenthesis = code.IndexOf('(', end);
+                        int closeParenthesis = BracketFunctions.FindClosingBracket(code, openParenthesis);
+
+                        if (closeParenthesis > -1)
+                        {
+                            string argument = BracketFunctions.GetBracketContents(code, openParenthesis, closeParenthesis);
+
+                            if (argument.Length > 0 &&
+                                LanguagePrimitives.SplitOutsideBrackets(argument, ',', false).Count == 1 &&
+                                info.ElementInfo != null)
+                            {
+                                string convertedArgument = argument;
+
+                                if (convertedArgument.Length > 0 &&
+                                    info.ElementInfo.TypeConverter.TryConvertValue(ref convertedArgument, false))
+                                {
+                                    code = StringFunctions.ReplaceAt(code, openParenthesis + 1,
+                                        closeParenthesis - openParenthesis - 1, convertedArgument);
+                                }
+                            }
+                        }
+                    }
+                    else if (end < code.Length && LanguagePrimitives.IsTextAt(code, end, ".insert(", false, true))
+                    {
+                        int openParenthesis = code.IndexOf('(', end);
+                        int closeParenthesis = BracketFunctions.FindClosingBracket(code, openParenthesis);
+
+                        if (closeParenthesis > -1)
+                        {
+                            string arguments = BracketFunctions.GetBracketContents(code, openParenthesis, closeParenthesis);
+
+                            if (arguments.Length > 0)
+                            {
+                                List<string> argumentList = LanguagePrimitives.SplitOutsideBrackets(arguments, ',', false);
+
+                                // insert needs exactly an index and a value, and only the value is
+                                // converted to the element type.
+                                if (argumentList.Count == 2 && info.ElementInfo != null)
+                                {
+                                    string convertedArgument = argumentList[1].Trim();
+
+                                    if (convertedArgument.Length > 0 &&
+                                        info.ElementInfo.TypeConverter.TryConvertValue(ref convertedArgument, false))
+                                    {
+                                        code = StringFunctions.ReplaceAt(code, openParenthesis + 1,
+                                            closeParenthesis - openParenthesis - 1,
+                                            argumentList[0].Trim() + ", " + convertedArgument);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                else if (info.IsMap)
+                    MemberCallConverter.ConvertMapCall(ref code, variableText, ref start, ref end);
+                else if (info.IsCollection)
+                    MemberCallConverter.ConvertCollectionCall(ref code, variableText, ref start, ref end);
+                else if (info.IsAbstractList)
+                    MemberCallConverter.ConvertAbstractListCall(ref code, variableText, start, end);
+                else if (info.IsDateObject)
+                    MemberCallConverter.ConvertDateCall(ref code, variableText, ref start, ref end);
+                else if (info.IsCalendarObject)
+                    MemberCallConverter.ConvertCalendarCall(ref code, variableText, ref start, ref end);
+                else if (info.IsLocalDateTimeObject)
+                    MemberCallConverter.ConvertLocalDateTimeCall(ref code, variableText, ref start, ref end);
+            }
+        }
+        finally
+        {
+            if (isParenthesized)
+            {
+                start = start + 1;
+                end = end - 1;
+            }
+        }
+    }
+}

@@ -1,0 +1,324 @@
+using System.Collections.Generic;
+
+#nullable disable
+
+namespace LorriVik_for_Java_To_Python_Logic;
+
+/// <summary>
+/// Converts values that are assigned to or compared with a variable of a given type.
+/// </summary>
+internal sealed class VariableTypeConverter
+{
+    private readonly string TypeName;
+    private readonly string ArrayBrackets;
+    private readonly string GenericParameters;
+    private readonly bool IsList;
+    private readonly bool IsMap;
+    private readonly bool IsNumeric;
+    private readonly bool IsOptional;
+
+    /// <summary>
+    /// Gets the built-in type that the variable's type corresponds to.
+    /// </summary>
+    public BuiltInType BuiltInKind { get; }
+
+    public VariableTypeConverter(string typeName, string genericParameters, string arrayBrackets)
+    {
+        TypeName = typeName;
+        GenericParameters = genericParameters;
+        ArrayBrackets = arrayBrackets;
+
+        // Any array, generic or bracket-suffixed type name is never a built-in kind.
+        if (ArrayBrackets.Length > 0 || GenericParameters.Length > 0 || TypeName.EndsWith('>') || TypeName.EndsWith(']'))
+            BuiltInKind = BuiltInType.None;
+        else
+            BuiltInKind = BuiltInTypes.GetBuiltInType(TypeName);
+
+        if (ArrayBrackets.Length == 0 && BuiltInKind == BuiltInType.None && GenericParameters.Length > 0)
+            IsOptional = TypeName == "java.util.Optional";
+
+        // An Optional of a built-in type takes on that type, so its values convert like the inner
+        // type.
+        if (IsOptional)
+        {
+            string optionalType = GenericParameterFunctions.GetElementParameter(GenericParameters);
+            BuiltInKind = BuiltInTypes.GetBuiltInType(optionalType);
+
+            if (BuiltInKind != BuiltInType.None)
+            {
+                TypeName = optionalType;
+                GenericParameters = "";
+            }
+        }
+
+        if (ArrayBrackets.Length == 0)
+        {
+            if (BuiltInKind == BuiltInType.None)
+            {
+                if (TypeName == "java.util.List" || TypeName == "List" || TypeName == "java.util.ArrayList" ||
+                    TypeName == "ArrayList")
+                {
+                    IsList = true;
+
+                    // A list without generic parameters is treated as a list of Object.
+                    if (GenericParameters.Length == 0)
+                        GenericParameters = "<Object>";
+                }
+                else if (GenericParameters.Length > 0 && (TypeName == "java.util.Map" || TypeName == "Map" ||
+                                                          TypeName == "java.util.HashMap" || TypeName == "HashMap" ||
+                                                          TypeName == "java.util.TreeMap" || TypeName == "TreeMap" ||
+                                                          TypeName == "java.util.SortedMap" || TypeName == "SortedMap" ||
+                                                          TypeName == "java.util.concurrent.ConcurrentHashMap" ||
+                                                          TypeName == "ConcurrentHashMap"))
+                {
+                    IsMap = true;
+                }
+            }
+            else
+                IsNumeric = BuiltInTypes.IsNumeric(BuiltInKind);
+        }
+    }
+
+    /// <summary>
+    /// Converts the given value to suit the variable's type.
+    /// </summary>
+    public bool TryConvertValue(ref string value, bool isAssignment)
+    {
+        // A conditional expression is tried first, so each branch gets the full conversion on its
+        // own.
+        if (TryConvertConditional(ref value))
+            return true;
+
+        if (IsNumeric)
+        {
+            if (ConvertNumericOperands(ref value, BuiltInKind))
+                return true;
+        }
+        else if (BuiltInKind == BuiltInType.Char && BuiltInTypes.IsIntegerExpression(value))
+        {
+            // An integer expression assigned to a char becomes chr(...), for example 65 becomes
+            // chr(65).
+            value = "chr(" + value + ")";
+            return true;
+        }
+
+        if (GenericParameters.Length > 0 && value.IndexOf('<') > -1)
+        {
+            // "Type <>" is joined to "Type<>" first, so the diamond search below finds it.
+            value = LanguagePrimitives.ReplaceAll(value, TypeName + " <>", TypeName + "<>", true, true);
+            int diamondIndex = LanguagePrimitives.IndexOfOutsideLiterals(value, "<>", 0, true);
+
+            // A diamond outside round brackets is removed and the types in the value are replaced.
+            if (diamondIndex > -1 && !BracketFunctions.IsInsideBrackets(value, diamondIndex, BracketType.Round))
+            {
+                value = LanguagePrimitives.ReplaceAll(value, "<>", "", true, true);
+                IdentifierTypeGroups.ReplaceTypes(ref value);
+                return true;
+            }
+        }
+
+        if (IsList)
+        {
+            if (CollectionInitializers.ConvertList(ref value, TypeName, GenericParameters))
+                return true;
+        }
+        else if (IsMap && CollectionInitializers.ConvertMap(ref value, TypeName, GenericParameters))
+            return true;
+
+        return false;
+    }
+
+    /// <summary>
+    /// Converts the operands of an arithmetic expression for the given numeric type.
+    /// </summary>
+    public static bool ConvertNumericOperands(ref string value, BuiltInType targetType)
+    {
+        // Outer parentheses are stripped only for the search; replacements are made in the
+        // original value.
+        string expression = CodeParser.StripOuterParentheses(value.Trim());
+        bool isConverted = false;
+
+        foreach (char operatorChar in OperatorCharacters.Arithmetic)
+        {
+            // An operator at index 0 is a sign, not a binary operator, so the expression is not
+            // split on it.
+            if (expression.IndexOf(operatorChar) > 0)
+            {
+                List<string> operands = LanguagePrimitives.SplitOutsideBrackets(expression, operatorChar, false);
+
+                if (operands.Count > 1)
+                {
+                    for (int i = 0; i < operands.Count; i++)
+                    {
+                        string operand = operands[i].Trim();
+
+                        if (AppCore.IsCancelled)
+                            return false;
+
+                        if (ConvertNumericOperands(ref operand, targetType))
+                        {
+                            // Only the first occurrence of the operand is replaced, so equal
+                            // operands elsewhere may be left as they were.
+                            value = LanguagePrimitives.ReplaceFirst(value, operands[i].Trim(), operand, true, true);
+                            isConverted = true;
+                        }
+                    }
+                }
+            }
+        }
+
+        // With no arithmetic operator, the result is false and the value is left as it was.
+        return isConverted;
+    }
+
+    /// <summary>
+    /// Converts both branches of a conditional expression, casting object creations of
+    /// different classes that share a base class to that base class.
+    /// </summary>
+    private bool TryConvertConditional(ref string value)
+    {
+        int trueStart;
+        string trueValue;
+        int falseStart;
+        string falseValue;
+
+        if (CodeParser.TrySplitConditional(value, out trueStart, out trueValue, out falseStart, out falseValue))
+        {
+            bool isFalseConverted, isTrueConverted;
+            string trueClass, trueGenerics, trueArrayBrackets;
+
+            // Only object creations without casts, generics or arrays are compared for a shared
+            // base class.
+            if (BuiltInKind == BuiltInType.None && !trueValue.StartsWith('(') && !falseValue.StartsWith('(') &&
+                BuiltInTypes.TryParseObjectCreation(trueValue, out trueClass, out trueGenerics, out trueArrayBrackets,
+                    false, false) &&
+                trueArrayBrackets.Length == 0 && trueGenerics.Length == 0)
+            {
+                TypeReference trueBaseType = ClassRegistry.Instance.GetBaseType(trueClass,
+                    GenericParameterFunctions.CountParameters(trueGenerics));
+                string falseClass, falseGenerics, falseArrayBrackets;
+
+                if (trueBaseType != null &&
+                    BuiltInTypes.TryParseObjectCreation(falseValue, out falseClass, out falseGenerics,
+                        out falseArrayBrackets, false, false) &&
+                    falseArrayBrackets.Length == 0 && falseGenerics.Length == 0 && trueClass != falseClass)
+                {
+                    TypeReference falseBaseType = ClassRegistry.Instance.GetBaseType(falseClass,
+                        GenericParameterFunctions.CountParameters(falseGenerics));
+
+                    // Both classes need the same named base; only the true branch gets the cast,
+                    // and the false branch is left as it was.
+                    if (falseBaseType != null && trueBaseType.Name == falseBaseType.Name)
+                    {
+                        value = StringFunctions.ReplaceAt(value, trueStart, trueValue.Length,
+                            "(" + trueBaseType.Name + ")" + trueValue);
+                        return true;
+                    }
+                }
+            }
+
+            isFalseConverted = false;
+
+            // A null branch is left as it was.
+            if (!CodeParser.IsNullLiteral(falseValue))
+            {
+                int originalLength = falseValue.Length;
+
+                // The false branch is replaced before the true branch, because it comes later in
+                // the text and so the true branch's start stays valid.
+                if (TryConvertValue(ref falseValue, false))
+                {
+                    isFalseConverted = true;
+                    value = StringFunctions.ReplaceAt(value, falseStart, originalLength, falseValue);
+                }
+            }
+
+            isTrueConverted = false;
+
+            if (!CodeParser.IsNullLiteral(trueValue))
+            {
+                int originalLength = trueValue.Length;
+
+                if (TryConvertValue(ref trueValue, false))
+                {
+                    isTrueConverted = true;
+                    value = StringFunctions.ReplaceAt(value, trueStart, originalLength, trueValue);
+                }
+            }
+
+            // The non-short-circuit operator is harmless here, since both flags are already set.
+            if (isTrueConverted | isFalseConverted)
+                return true;
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// Converts the operand that follows or precedes the variable's usage between
+    /// <paramref name="start"/> and <paramref name="end"/>.
+    /// </summary>
+    public void ConvertAdjacentOperand(ref string code, ref int start, ref int end)
+    {
+        // A usage just after a closing parenthesis, such as a cast, is left alone.
+        if (start > 0 && LanguagePrimitives.CharBeforeSkippingSpaces(code, start - 1) == ')')
+            return;
+
+        if (end < code.Length)
+        {
+            string followingOperator;
+            bool isAssignment;
+            followingOperator = CodeParser.GetFollowingOperator(code, end, out isAssignment);
+
+            if (followingOperator.Length > 0)
+            {
+                // The operand is searched for after the operator, and only its first match after
+                // operandStart is replaced.
+                int operandStart = StringFunctions.IndexOfFast(code, followingOperator, end) + followingOperator.Length;
+                string operand = CodeParser.GetFollowingOperand(code, operandStart - 1, ExpressionBoundary.None).Trim();
+                int operandLength = operand.Length;
+
+                if (operandLength == 0)
+                    return;
+
+                int operandIndex = StringFunctions.IndexOfFast(code, operand, operandStart);
+
+                if (TryConvertValue(ref operand, isAssignment))
+                    code = StringFunctions.ReplaceAt(code, operandIndex, operandLength, operand);
+
+                return;
+            }
+        }
+
+        if (start > 0)
+        {
+            // A member access such as x.y is not treated as the right side of a preceding
+            // operator.
+            if (end < code.Length && LanguagePrimitives.CharAtSkippingSpaces(code, end) == '.')
+                return;
+
+            string precedingOperator = CodeParser.GetPrecedingOperator(code, start);
+
+            if (precedingOperator.Length > 0)
+            {
+                int operatorIndex = StringFunctions.LastIndexOfFast(code, precedingOperator, start - 1);
+                string operand = CodeParser.GetPrecedingOperand(code, operatorIndex, ExpressionBoundary.None).Trim();
+                int operandLength = operand.Length;
+
+                if (operandLength == 0)
+                    return;
+
+                int operandIndex = StringFunctions.LastIndexOfFast(code, operand, operatorIndex);
+
+                if (TryConvertValue(ref operand, true))
+                {
+                    code = StringFunctions.ReplaceAt(code, operandIndex, operandLength, operand);
+                    // Replacing text before the usage shifts it, so start and end move by the
+                    // change in length.
+                    start = start + (operand.Length - operandLength);
+                    end = end + (operand.Length - operandLength);
+                }
+            }
+        }
+    }
+}
