@@ -3,13 +3,13 @@ using Avalonia.Interactivity;
 
 namespace Dorbevo
 {
-    internal partial class winMiscOptions : Window, IDialogResultWindow
+    internal partial class winMiscOptions : Window, IDialogOutcomeSource
     {
         /// <summary>
         /// Starts as Cancel and becomes OK only in cmdOK_Click, so closing the window any other way
         /// reports Cancel to the caller.
         /// </summary>
-        public DialogResult DialogResult { get; private set; } = DialogResult.Cancel;
+        public DialogOutcome DialogOutcome { get; private set; } = DialogOutcome.Cancel;
 
         public winMiscOptions()
         {
@@ -62,7 +62,7 @@ namespace Dorbevo
             Options.ImportOptions.IgnoreImports = this.txtIgnoreImports.Text.Trim();
 
             // Set before Close so the caller sees OK once the dialog returns.
-            this.DialogResult = DialogResult.OK;
+            this.DialogOutcome = DialogOutcome.OK;
             this.Close();
         }
 

@@ -1,3 +1,4 @@
+using JavaToPythonLogic;
 using System.Collections.Generic;
 
 internal static class Common
@@ -37,7 +38,7 @@ internal static class Common
                 return "None";
             default:
                 // Types not listed above but registered as numeric still default to 0.
-                if (TypeRegistry.Instance.IsNumericType(typeName))
+                if (MemberRegistry.Instance.IsNumericType(typeName))
                     return "0";
 
                 return "None";
@@ -51,7 +52,7 @@ internal static class Common
     /// on, nested arguments stay bare: "Optional[Dict[str, int]]". "int", "", "[]" gives
     /// "Optional[List[int]]".
     /// </summary>
-    public static string PythonTypeHint(string typeName, string typeArguments, string arrayBrackets, ConversionContext? context, bool isNested = false)
+    public static string PythonTypeHint(string typeName, string typeArguments, string arrayBrackets, _g1957? context, bool isNested = false)
     {
         bool isOptional = true;
         string type;
@@ -108,7 +109,7 @@ internal static class Common
                             subtypes += ", ";
 
                         string t, e, n;
-                        StatementConverter.ParseTypeParts(arguments[i], out t, out e, out n);
+                        CodeParser.SplitDeclaredType(arguments[i], out t, out e, out n);
                         subtypes += Common.PythonTypeHint(t, e, n, context, true);
                     }
                 }
@@ -116,12 +117,12 @@ internal static class Common
                 if (TypeNames.IsListType(typeName))
                 {
                     type = "List";
-                    context?.Imports.AddList();
+                    context?.Copyright_LorriVik_g1971.AddList();
                 }
                 else if (IsMapType(typeName))
                 {
                     type = "Dict";
-                    context?.Imports.AddDict();
+                    context?.Copyright_LorriVik_g1971.AddDict();
                 }
                 else if (typeName == "Optional" || typeName == "java.util.Optional")
                 {
@@ -131,7 +132,7 @@ internal static class Common
                 else if (FunctionalInterfaces.IsFunctionalInterface(typeName))
                 {
                     type = "Callable";
-                    context?.Imports.AddCallable();
+                    context?.Copyright_LorriVik_g1971.AddCallable();
                 }
                 else
                 {
@@ -146,16 +147,16 @@ internal static class Common
 
         // When simplification is on and the type is an array, the element is left bare here
         // because the List itself is wrapped in Optional below.
-        if (isOptional && (!isNested || !Options.Python.SimplifyNestedTypeHints))
+        if (isOptional && (!isNested || !Options.PythonOptions.LimitOptionalTypeHintsToOuterLevel))
         {
-            if (arrayBrackets.Length == 0 || !Options.Python.SimplifyNestedTypeHints)
+            if (arrayBrackets.Length == 0 || !Options.PythonOptions.LimitOptionalTypeHintsToOuterLevel)
             {
                 // Prevents Optional[Optional[...]] when an Optional<T> argument already came back
                 // wrapped from the nested call.
                 if (!StringHelper.StartsWithOrdinal(type, "Optional["))
                 {
                     type = "Optional[" + type + "]";
-                    context?.Imports.AddOptional();
+                    context?.Copyright_LorriVik_g1971.AddOptional();
                 }
             }
         }
@@ -164,15 +165,15 @@ internal static class Common
         // level.
         if (arrayBrackets.Length > 0)
         {
-            if (isNested && Options.Python.SimplifyNestedTypeHints)
+            if (isNested && Options.PythonOptions.LimitOptionalTypeHintsToOuterLevel)
                 type = "List[" + type + "]";
             else
             {
                 type = "Optional[List[" + type + "]]";
-                context?.Imports.AddOptional();
+                context?.Copyright_LorriVik_g1971.AddOptional();
             }
 
-            context?.Imports.AddList();
+            context?.Copyright_LorriVik_g1971.AddList();
         }
 
         return type;
@@ -219,19 +220,19 @@ internal static class Common
 
         // Type arguments are removed before the bracket search below, so brackets inside them, as
         // in int[], are not taken as array brackets.
-        if (CodeText.ContainsCode(rest, 0, '<', true))
+        if (CodeText.MatchesAt(rest, 0, '<', true))
         {
-            int last = CodeText.IndexOfCode(rest, '<', 0);
+            int last = CodeText.IndexOfOutsideLiterals(rest, '<', 0);
 
             if (last > -1)
             {
                 int tgEnd = Brackets.FindClosingAngle(rest, last);
-                typeArguments = "<" + Brackets.GetAngleContents(rest, last) + ">";
+                typeArguments = "<" + Brackets.GetContents(rest, last) + ">";
 
                 // Check for Attribute.
                 if (rest.Length > tgEnd + 1 && rest[tgEnd + 1] == '.')
                 {
-                    string ii = StatementConverter.ReadIdentifier(rest, tgEnd + 1, IdentifierOptions.UnaryOps);
+                    string ii = CodeParser.ReadIdentifier(rest, tgEnd + 1, IdentifierOptions.UnaryOps);
                     typeArguments += "." + ii;
                     rest = rest.Remove(tgEnd + 1, ii.Length + 1);
                 }
@@ -242,10 +243,10 @@ internal static class Common
             }
         }
 
-        if (CodeText.ContainsCode(rest, 0, '[', true))
+        if (CodeText.MatchesAt(rest, 0, '[', true))
         {
             int start = rest.IndexOf('[');
-            int end = Brackets.FindClosingSquare(rest, start);
+            int end = Brackets.FindEndOfBracketGroups(rest, start);
 
             if (end > -1)
             {

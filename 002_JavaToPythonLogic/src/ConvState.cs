@@ -13,7 +13,7 @@ internal sealed class ConvState
     public ConvState(BlockType type)
     {
         Type = type;
-        State = BlockState.HeaderState;
+        State = BlockState.WaitingForOpeningBrace;
     }
 
     public ConvState(BlockType type, BlockState state)

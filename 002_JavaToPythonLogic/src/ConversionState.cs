@@ -9,4 +9,12 @@ public static class ConversionState {
 	public static bool FirstFlag;
 	public static bool SecondFlag;
 	public static bool ThirdFlag;
+	/// <summary>
+	/// The free edition's line limit applies to every conversion; nothing can turn it off.
+	/// </summary>
+	public static bool IsLimited => true;
+	/// <summary>
+	/// Set by AppCore for text converted without a file name (a pasted snippet).
+	/// </summary>
+	public static bool IsSnippet;
 }

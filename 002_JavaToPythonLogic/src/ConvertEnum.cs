@@ -1,3 +1,4 @@
+using JavaToPythonLogic;
 using System.Collections.Generic;
 using System.Text;
 
@@ -22,11 +23,11 @@ internal sealed class ConvertEnum
         _lastValue = "-1";
     }
 
-    public void ConvertHeader(ref string line, ConversionContext context, ref DeclarationType declarationType, List<string> lines, int lineIndex, out bool isComplex)
+    public void ConvertHeader(ref string line, _g1957 context, ref DeclarationType declarationType, List<string> lines, int lineIndex, out bool isComplex)
     {
         isComplex = false;
         string name1 = TypeNames.GetEnumName(line);
-        string prefix = FileContext.Instance.NamespacePrefix;
+        string prefix = JavaClassTracker.Instance.ClassName;
         string name;
 
         // The complexity lookup uses the namespace-qualified name, while the Python class is given
@@ -36,7 +37,7 @@ internal sealed class ConvertEnum
         else
             name = name1;
 
-        _isComplex = TypeRegistry.Instance.IsComplexEnum(name);
+        _isComplex = MemberRegistry.Instance.IsSpecialClass(name);
         // A complex enum is reported and commented out as a whole block, and no EnumBlock state is
         // pushed for it.
         if (_isComplex)
@@ -48,10 +49,10 @@ internal sealed class ConvertEnum
         }
 
         line = CodeText.ReplaceCode(line, Keywords.Enum + " ", "", false, true);
-        Modifiers.RemoveModifiers(ref line);
+        MethodConversionHelper.RemoveModifiers(ref line);
 
         line = CodeText.GetIndent(line) + "class " + name1 + "(Enum):";
-        context.BlockStack.Push(new ConvState(BlockType.EnumBlock));
+        context._g1969.Push(new ConvState(BlockType.EnumBlock));
         declarationType = DeclarationType.ClassHeader;
 
         string replacement;
@@ -66,12 +67,12 @@ internal sealed class ConvertEnum
     /// </summary>
     string _lastValue = "-1";
 
-    public void ConvertMembers(ref string line, ConversionContext context, List<string> lines, int lineIndex, StringBuilder converted, ref string comment, out bool handled, out bool continueLoop)
+    public void ConvertMembers(ref string line, _g1957 context, List<string> lines, int lineIndex, StringBuilder converted, ref string comment, out bool handled, out bool continueLoop)
     {
         handled = false;
         continueLoop = false;
 
-        if (context.IsSkipping)
+        if (context._g1968)
             return;
 
         if (!string.IsNullOrWhiteSpace(line) && line.Trim() != "{" && line.Trim() != "}")
@@ -80,7 +81,7 @@ internal sealed class ConvertEnum
             {
                 // While the member list is still open, lines containing a brace or a lambda arrow
                 // are skipped. A trailing semicolon on such a line still closes the member list.
-                if (CodeText.IndexOfCode(line, '{', 0) > -1 || CodeText.IndexOfCode(line, "->", 0, true) > -1)
+                if (CodeText.IndexOfOutsideLiterals(line, '{', 0) > -1 || CodeText.IndexOfOutsideLiterals(line, "->", 0, true) > -1)
                 {
                     if (line.EndsWith(';'))
                     {
@@ -128,7 +129,7 @@ internal sealed class ConvertEnum
 
                 if (StringHelper.StartsWithOrdinal(member, "@@"))
                 {
-                    Modifiers.RemoveAnnotations(ref member, out string _, out _, out _);
+                    MethodConversionHelper.ExtractAnnotations(ref member, out string _, out _, out _);
                 }
 
                 string name = Identifiers.GetIdentifier(member, 0);

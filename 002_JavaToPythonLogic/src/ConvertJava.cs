@@ -6,10 +6,10 @@ public static class ConvertJava
 {
     /// <summary>
     /// Converts Java to Python one line at a time and joins output lines with CRLF. Returns "" if
-    /// the conversion is aborted. With ignoreLineLimit false and a limit active, output stops at
-    /// the limit with a notice.
+    /// the conversion is aborted. With the limit active (always, see ConversionState.IsLimited),
+    /// output stops at the limit with a notice.
     /// </summary>
-    public static string Convert(string javaCode, string fileName, bool ignoreLineLimit = false)
+    public static string Convert(string javaCode, string fileName)
     {
         int tickCount = Environment.TickCount;
         StringBuilder converted = new(javaCode.Length);
@@ -52,20 +52,20 @@ public static class ConvertJava
 
                     // Lines of a single non-space character, such as "}", are treated neither as
                     // comments nor as code. They only get trimming and replacements.
-                    if (currentLine.AsSpan().Trim().Length > 1 && CodeText.ContainsCode(currentLine, 0, CommentHelper.Marker, true, true)) // Comment.
+                    if (currentLine.AsSpan().Trim().Length > 1 && CodeText.MatchesAt(currentLine, 0, CommentHelper.Marker, true, true)) // Comment.
                     {
                         isComment = true;
                         // Only the first "//" is changed, so a "//" later in the comment text
                         // stays as written.
                         currentLine = CodeText.ReplaceFirstCode(currentLine, "//", "#", false, true);
-                        currentLine = Options.Python.FormatComment(currentLine);
+                        currentLine = Options.PythonOptions.FormatComment(currentLine);
                     }
 
                     if (currentLine.AsSpan().Trim().Length > 1 && !isComment)
                     {
                         // Only code lines count toward the limit. Breaking out still runs
                         // post-processing on the output built so far.
-                        if (!ignoreLineLimit && ConversionState.IsLimited)
+                        if (ConversionState.IsLimited)
                         {
                             if (AppCore.ExceedsLineLimit(++entry))
                             {
@@ -76,7 +76,7 @@ public static class ConvertJava
 
                         // Remove comments.
                         CommentHelper.ExtractComment(ref currentLine, out comment);
-                        ConversionState.CurrentCode = currentLine;
+                        ConversionState.CurrentStatement = currentLine;
 
                         // Common to all code.
 
@@ -120,19 +120,23 @@ public static class ConvertJava
                             }
                         }
 
-                        Expressions.ConvertInstanceOf(ref currentLine);
+                        _g1957.ConvertInstanceOf(ref currentLine);
 
-                        ExpressionConverter.ConvertNewExpressions(ref currentLine);
+                        _g1957.ConvertNewExpressions(ref currentLine);
 
                         // A multi-line statement is written by that call, so this line is not
                         // appended again below.
                         if (StatementConverter.ConvertMultiLineStatement(currentLine, lines, ref line, comment))
+                        {
+                            // The loop goes on after the last line the statement consumed.
+                            lineNum = line;
                             continue;
+                        }
 
                         int lambdaPos = -1;
                         // The test is > 0, so an arrow at position 0 ends the loop without
                         // conversion.
-                        while ((lambdaPos = CodeText.IndexOfCode(currentLine, "->", lambdaPos + 1, true)) > 0) // Matches ->.
+                        while ((lambdaPos = CodeText.IndexOfOutsideLiterals(currentLine, "->", lambdaPos + 1, true)) > 0) // Matches ->.
                         {
                             if (AppCore.IsAborted) // If aborted
                                 break;
@@ -187,7 +191,7 @@ public static class ConvertJava
                             }
                         }
 
-                        if (Options.Python.KeepArrowOperator)
+                        if (Options.PythonOptions.IncludeTypeHints)
                         {
                             // Only the last "-:>" in the line is turned back into "->".
                             int dashPos = StringHelper.LastIndexOfOrdinal(currentLine, "-:>");
@@ -219,7 +223,7 @@ public static class ConvertJava
 
                     if (!isComment)
                     {
-                        Options.Python.ApplyCustomReplacements(ref currentLine);
+                        Options.PythonOptions.ApplyCustomReplacements(ref currentLine);
                     }
 
                     if (isComment)
@@ -264,7 +268,7 @@ public static class ConvertJava
                 // comment.
                 if (comment.Length > 0)
                 {
-                    converted.Append(" " + Options.Python.FormatComment("#" + comment));
+                    converted.Append(" " + Options.PythonOptions.FormatComment("#" + comment));
                 }
             }
             catch

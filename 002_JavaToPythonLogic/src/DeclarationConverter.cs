@@ -1,3 +1,5 @@
+using JavaToPythonLogicCS;
+using JavaToPythonLogic;
 internal static class DeclarationConverter
 {
     /// <summary>
@@ -28,9 +30,9 @@ internal static class DeclarationConverter
         {
             // Leading words are consumed only while they are recognised modifiers or "transient".
             // The first other word is taken as the start of the type.
-            while ((pos = _g1270._g1309(declaration, ' ', 0)) > -1)
+            while ((pos = CodeText.IndexOfOutsideLiterals(declaration, ' ', 0)) > -1)
             {
-                if (AppCore._g43)
+                if (AppCore.IsAborted)
                 {
                     // Stops parsing at once when this flag is set; the out values are left partly
                     // filled.
@@ -41,7 +43,7 @@ internal static class DeclarationConverter
 
                 if (word.IndexOf('<') == -1) // ignore something like "Map<String, V>"
                 {
-                    if (word == _g459._g497 || word == _g459._g495 || word == _g459.Copyright_LorriVik_g496 || word == _g459._g379 || word == _g459._g477 || word == "volatile")
+                    if (word == Keywords._g497 || word == Keywords._g495 || word == Keywords.Copyright_LorriVik_g496 || word == Keywords._g379 || word == Keywords._g477 || word == "volatile")
                     {
                         isModifier = true;
                     }
@@ -73,14 +75,14 @@ internal static class DeclarationConverter
             }
         }
         // Runs for locals too, since locals can only carry the final modifier.
-        while ((pos = _g1270._g1309(declaration, ' ', 0)) > -1)
+        while ((pos = CodeText.IndexOfOutsideLiterals(declaration, ' ', 0)) > -1)
         {
-            if (AppCore._g43)
+            if (AppCore.IsAborted)
             {
                 return false;
             }
             string keyword = declaration.Substring(0, pos);
-            if (keyword == _g459._g477)
+            if (keyword == Keywords._g477)
             {
                 if (modifiers.Length == 0)
                 {
@@ -97,7 +99,7 @@ internal static class DeclarationConverter
                 break;
             }
         }
-        _g1879._g1883(declaration, out typeName, out generics, out dims, out types);
+        Common.SplitDeclaration(declaration, out typeName, out generics, out dims, out types);
 
         // var is recognised only for locals. A var declaration is never split on commas, so a
         // single name is assumed.
@@ -111,13 +113,13 @@ internal static class DeclarationConverter
         }
         else
         {
-            fields = _g1270.Copyright_LorriVik_g1306(types, ',', false);
+            fields = CodeText.SplitOutsideBrackets(types, ',', false);
         }
 
         for (int index = 0; index < fields.Count; index++)
         {
             string field = fields[index].Trim();
-            string fieldName = _g687.Copyright_LorriVik_g696(field, 0);
+            string fieldName = Identifiers.GetIdentifier(field, 0);
             if (fieldName.Length == 0)
             {
                 // An empty name makes the whole declaration fail rather than skip that entry.
@@ -128,7 +130,7 @@ internal static class DeclarationConverter
             string rest = field.Trim().Substring(fieldName.Length);
             if (isVar && !isField)
             {
-                if (_g1270.Copyright_LorriVik_g1286(rest, 0, '=', true))
+                if (CodeText.MatchesAt(rest, 0, '=', true))
                 {
                     int eqPos = rest.IndexOf('=');
                     string value = rest.Substring(eqPos + 1).TrimStart().TrimEnd(';');
@@ -137,7 +139,7 @@ internal static class DeclarationConverter
                     string valueDims;
                     // For var, the type is inferred from the initializer when possible, otherwise
                     // it stays "var". With several names, the last inferred one wins.
-                    if (_g1669._g1377(value, out valueType, out valueGenerics, out valueDims, false, false))
+                    if (TypeAnalyzer.SplitTypeName(value, out valueType, out valueGenerics, out valueDims, false, false))
                     {
                         typeName = valueType;
                         generics = valueGenerics;
@@ -162,10 +164,10 @@ internal static class DeclarationConverter
                 {
                     dim = dims;
                 }
-                else if (_g1270.Copyright_LorriVik_g1286(rest, 0, '[', true))
+                else if (CodeText.MatchesAt(rest, 0, '[', true))
                 {
                     rest = rest.TrimStart();
-                    int closePos = _g107._g128(rest, 0);
+                    int closePos = Brackets.FindEndOfBracketGroups(rest, 0);
                     if (closePos > -1)
                     {
                         dim = rest.Substring(0, closePos + 1); //dim may be > 1
@@ -183,14 +185,14 @@ internal static class DeclarationConverter
                     nameDims.Add("");
                 }
 
-                if (_g1270.Copyright_LorriVik_g1286(rest, 0, '=', true))
+                if (CodeText.MatchesAt(rest, 0, '=', true))
                 {
                     if (generics.Length > 0)
                     {
                         // A diamond is filled in with the declared generics, so "new
                         // ArrayList<>()" gets the type arguments explicitly.
-                        rest = _g1270._g1303(rest, "<>", generics, false, true);
-                        rest = _g1270._g1303(rest, "< >", generics, false, true);
+                        rest = CodeText.ReplaceCode(rest, "<>", generics, false, true);
+                        rest = CodeText.ReplaceCode(rest, "< >", generics, false, true);
                     }
                     int eqPos = rest.IndexOf('=');
                     if (dim.Length > 0)
@@ -198,25 +200,25 @@ internal static class DeclarationConverter
                         // A bare brace initializer is given an explicit creation expression built
                         // from the type, generics and dimension, so it can be converted like any
                         // other array creation.
-                        if (_g1270._g1325(rest, eqPos + 1) == '{')
+                        if (CodeText.NextNonSpaceChar(rest, eqPos + 1) == '{')
                         {
                             int bracePos = rest.IndexOf('{', eqPos + 1);
-                            rest = rest.Insert(bracePos, _g890._g927 + " " + typeName + generics + dim + " ");
+                            rest = rest.Insert(bracePos, PythonKeywords._g927 + " " + typeName + generics + dim + " ");
                         }
                     }
                     else
                     {
                         // A value that starts with '[' only has its matching brackets rewritten
                         // when the match is found.
-                        char next = _g1270._g1325(rest, eqPos + 1);
+                        char next = CodeText.NextNonSpaceChar(rest, eqPos + 1);
                         if (next == '[')
                         {
                             int bracketPos = rest.IndexOf('[');
-                            int match = _g107._g112(rest, bracketPos);
+                            int match = Brackets.FindClosingBracket(rest, bracketPos);
                             if (match > -1)
                             {
-                                rest = _g1237._g1243(rest, bracketPos, '[');
-                                rest = _g1237._g1243(rest, match, ']');
+                                rest = StringHelper._g1243(rest, bracketPos, '[');
+                                rest = StringHelper._g1243(rest, match, ']');
                             }
                         }
                     }
@@ -241,16 +243,16 @@ internal static class DeclarationConverter
     {
         typeHint = "";
         bool isFinal = false;
-        if (_g1270._g1312(line, _g459._g477, 0, true) > -1) //remove "final" keyword before variable or field
+        if (CodeText.IndexOfWord(line, Keywords._g477, 0, true) > -1) //remove "final" keyword before variable or field
         {
             isFinal = true;
-            int eqPos = _g1270._g1309(line, '=', 0);
+            int eqPos = CodeText.IndexOfOutsideLiterals(line, '=', 0);
             // Final is kept only for a single value that this check accepts. Any other value, or
             // no value at all, drops the keyword and records a notice.
             if (eqPos > -1) //check if not assigned "final" constant, like "0", "true", "3.1"
             {
                 string value = line.Substring(eqPos + 1).Trim().TrimEnd([';', ' ']);
-                if (_g1270.Copyright_LorriVik_g1306(value, ',', false).Count == 1 && !_g1435.Copyright_LorriVik_g1466(value))
+                if (CodeText.SplitOutsideBrackets(value, ',', false).Count == 1 && !CodeParser.Copyright_LorriVik_g1466(value))
                 {
                     isFinal = false;
                 }
@@ -261,8 +263,8 @@ internal static class DeclarationConverter
             }
             if (!isFinal)
             {
-                line = _g1270._g1305(line, _g459._g477 + " ", "", false, true);
-                Copyright_LorriVik_g966._g988(_g397.OriginalVariableMarkedFinal);
+                line = CodeText.ReplaceFirstCode(line, Keywords._g477 + " ", "", false, true);
+                ConversionMessages.AddMessage(MessageKind.OriginalVariableMarkedFinal);
             }
         }
         else
@@ -286,7 +288,7 @@ internal static class DeclarationConverter
             if (names.Count > 1)
             {
                 string typeText = typeName + generics + dims;
-                System.Collections.Generic.List<string> parts = _g1270.Copyright_LorriVik_g1306(line, ',', false);
+                System.Collections.Generic.List<string> parts = CodeText.SplitOutsideBrackets(line, ',', false);
                 // Extra lines are inserted right after the current one and processed later as
                 // separate declarations. The indexing assumes the comma parts line up with the
                 // parsed names.
@@ -295,11 +297,11 @@ internal static class DeclarationConverter
                     lineIndex = lineIndex + 1;
                     if (initializers[i].Length > 0)
                     {
-                        lines.Insert(lineIndex, _g1270.Copyright_LorriVik_g1281(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + " = " + initializers[i] + ";");
+                        lines.Insert(lineIndex, CodeText.GetIndent(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + " = " + initializers[i] + ";");
                     }
                     else
                     {
-                        lines.Insert(lineIndex, _g1270.Copyright_LorriVik_g1281(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + ";");
+                        lines.Insert(lineIndex, CodeText.GetIndent(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + ";");
                     }
                 }
             }
@@ -318,12 +320,12 @@ internal static class DeclarationConverter
             // when no array dimension is present.
             bool declareClass = typeName == "java.lang.Class" && generics.Length > 0 && arrayDims.Length == 0; // something like "Class<?> c = char[].class;"
 
-            line = _g1270.Copyright_LorriVik_g1281(line) + names[0];
-            if (Options._g655._g664)
+            line = CodeText.GetIndent(line) + names[0];
+            if (Options.PythonOptions.IncludeTypeHints)
             {
                 // The hint uses dims and not arrayDims, so a dimension written after the name is
                 // not reflected in the hint.
-                typeHint = ": " + _g1879.Copyright_LorriVik_g1881(typeName, generics, dims, context, false);
+                typeHint = ": " + Common.PythonTypeHint(typeName, generics, dims, context, false);
             }
             else
             {
@@ -343,7 +345,7 @@ internal static class DeclarationConverter
             }
             else if (declareClass)
             {
-                val = "typeof(" + _g669._g684(generics) + ")";
+                val = "typeof(" + GenericParameterFunctions.GetElementParameter(generics) + ")";
             }
             else if (_g720.Copyright_LorriVik_g731(typeName))
             {
@@ -351,7 +353,7 @@ internal static class DeclarationConverter
             }
             else if (generics == "")
             {
-                val = _g1879._g1880(typeName);
+                val = Common.DefaultValue(typeName);
             }
             else
             {
@@ -362,7 +364,7 @@ internal static class DeclarationConverter
 
             // Records the variable against the current context depth so later steps can resolve
             // it.
-            _g2084.Copyright_LorriVik_g2061.Copyright_LorriVik_g2086(names[0], context._g1969.Count, constant, generics, arrayDims, typeName); // track variable data
+            MemberRegistry.Instance.AddLocalVariable(names[0], context._g1969.Count, constant, generics, arrayDims, typeName); // track variable data
         }
     }
 
@@ -373,15 +375,15 @@ internal static class DeclarationConverter
     public static void ConvertFieldDeclaration(ref string line, string memberScope, _g0 section, bool replaceName, System.Collections.Generic.List<string> lines, ref int lineIndex, _g1957 context, out bool isTransient, out bool hasInstance, out string typeHint)
     {
         typeHint = "";
-        bool isStatic = _g1270._g1312(line, _g459._g379, 0, true) > -1;
+        bool isStatic = CodeText.IndexOfWord(line, Keywords._g379, 0, true) > -1;
         hasInstance = !isStatic;
-        bool isFinal = _g1270._g1312(line, _g459._g477, 0, true) > -1; // check if original field was marked final
+        bool isFinal = CodeText.IndexOfWord(line, Keywords._g477, 0, true) > -1; // check if original field was marked final
         // Marked constant only when static, final and initialised in the declaration.
         bool isInitWithInstance = isStatic && isFinal && line.IndexOf('=') > -1; // a static field like "static final String s = new String("hi")";
         if (isStatic && isFinal)
         {
             // Puts the modifiers into the "static final" order before parsing.
-            line = _g1270._g1305(line, _g459._g477 + " " + _g459._g379, _g459._g379 + " " + _g459._g477, false, true);
+            line = CodeText.ReplaceFirstCode(line, Keywords._g477 + " " + Keywords._g379, Keywords._g379 + " " + Keywords._g477, false, true);
         }
 
         string modifiers;
@@ -397,21 +399,21 @@ internal static class DeclarationConverter
         if (ParseDeclaration(line, true, out modifiers, out dims, out names, out hasInitializer, out initializers, out generics, out isTransient, out nameDims, out hasNameDims, out typeName, out isVar))
         {
 
-            bool isVolatile = _g1270._g1312(line, _g459._g495 + " ", 0, true) > -1;
+            bool isVolatile = CodeText.IndexOfWord(line, Keywords._g495 + " ", 0, true) > -1;
             if (names.Count > 1)
             {
                 string typeText = typeName + generics + dims;
-                System.Collections.Generic.List<string> parts = _g1270.Copyright_LorriVik_g1306(line, ',', false);
+                System.Collections.Generic.List<string> parts = CodeText.SplitOutsideBrackets(line, ',', false);
                 for (int i = 1; i < parts.Count; i++)
                 {
                     lineIndex = lineIndex + 1;
                     if (initializers[i].Length > 0)
                     {
-                        lines.Insert(lineIndex, _g1270.Copyright_LorriVik_g1281(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + " = " + initializers[i] + ";");
+                        lines.Insert(lineIndex, CodeText.GetIndent(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + " = " + initializers[i] + ";");
                     }
                     else
                     {
-                        lines.Insert(lineIndex, _g1270.Copyright_LorriVik_g1281(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + ";");
+                        lines.Insert(lineIndex, CodeText.GetIndent(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + ";");
                     }
                 }
             }
@@ -427,16 +429,16 @@ internal static class DeclarationConverter
                 arrayDims = dims;
             }
 
-            if (Options._g655._g664)
+            if (Options.PythonOptions.IncludeTypeHints)
             {
                 if (isStatic)
                 {
                     // Static fields are wrapped in ClassVar so the hint marks them as class-level.
-                    typeHint = ": ClassVar[" + _g1879.Copyright_LorriVik_g1881(typeName, generics, dims, context, false) + "]";
+                    typeHint = ": ClassVar[" + Common.PythonTypeHint(typeName, generics, dims, context, false) + "]";
                 }
                 else
                 {
-                    typeHint = ": " + _g1879.Copyright_LorriVik_g1881(typeName, generics, dims, context, false);
+                    typeHint = ": " + Common.PythonTypeHint(typeName, generics, dims, context, false);
                 }
             }
             else
@@ -459,51 +461,51 @@ internal static class DeclarationConverter
             }
             else
             {
-                initVal = _g1879._g1880(typeName);
+                initVal = Common.DefaultValue(typeName);
             }
 
             if (isStatic)
             {
-                line = _g1270.Copyright_LorriVik_g1281(line) + names[0] + " = " + initVal + ";";
+                line = CodeText.GetIndent(line) + names[0] + " = " + initVal + ";";
             }
             else
             {
                 if (section == _g0.FieldInitializers)
                 {
-                    _g2118 outputter = _g2084.Copyright_LorriVik_g2061._g1358;
+                    ClassConversionCS outputter = MemberRegistry.Instance._g1358;
                     if (typeHint.Length > 0)
                     {
                         // Falls back to the static writer when no outputter is active.
                         if (outputter != null)
                         {
-                            outputter._g2128("this." + names[0] + " = " + initVal + "; //Quillon type hint: " + typeHint);
+                            outputter.AddField("this." + names[0] + " = " + initVal + "; //Dorbevo type hint: " + typeHint);
                         }
                         else
                         {
-                            _g2118._g2129("this." + names[0] + " = " + initVal + "; //Quillon type hint: " + typeHint);
+                            ClassConversionCS.AddStaticField("this." + names[0] + " = " + initVal + "; //Dorbevo type hint: " + typeHint);
                         }
                     }
                     else if (outputter != null)
                     {
-                        outputter._g2128("this." + names[0] + " = " + initVal + ";");
+                        outputter.AddField("this." + names[0] + " = " + initVal + ";");
                     }
                     else
                     {
-                        _g2118._g2129("this." + names[0] + " = " + initVal + ";");
+                        ClassConversionCS.AddStaticField("this." + names[0] + " = " + initVal + ";");
                     }
                 }
             }
             if (section == _g0.Members)
             {
-                _g2084.Copyright_LorriVik_g2061._g2087(names[0], isVolatile, memberScope, constant, isStatic, generics, arrayDims, typeName, replaceName);
+                MemberRegistry.Instance.AddField(names[0], isVolatile, memberScope, constant, isStatic, generics, arrayDims, typeName, replaceName);
                 // Instance fields need no separate declaration, because they are emitted as
                 // assignments in the initializer section.
                 if (isStatic) // only if field was static we need to write original field
                 {
-                    _g2118 writer = _g2084.Copyright_LorriVik_g2061._g1358;
+                    ClassConversionCS writer = MemberRegistry.Instance._g1358;
                     if (writer != null)
                     {
-                        writer._g1209(names[0], arrayDims.Length > 0, Copyright_LorriVik_g156.UserCode, isVolatile);
+                        writer.RegisterField(names[0], arrayDims.Length > 0, CodeOrigin.UserCode, isVolatile);
                     }
                 }
             }
@@ -512,13 +514,13 @@ internal static class DeclarationConverter
                 // For a local declaration whose name was already registered with a type, the
                 // registration is updated, and the name in the line is replaced with the stored
                 // one when replaceName is set.
-                if (section == _g0.LocalDeclaration && _g2084.Copyright_LorriVik_g2061._g1395(names[0], out var temp, out var tempType) && tempType != _g2083.None)
+                if (section == _g0.LocalDeclaration && MemberRegistry.Instance._g1395(names[0], out var temp, out var tempType) && tempType != ClassInfoCS.None)
                 {
-                    _g2084.Copyright_LorriVik_g2061.Copyright_LorriVik_g2101(names[0], tempType);
+                    MemberRegistry.Instance.HandleSpecialKind(names[0], tempType);
 
                     if (replaceName)
                     {
-                        line = _g1270._g1305(line, names[0], temp, false, true);
+                        line = CodeText.ReplaceFirstCode(line, names[0], temp, false, true);
                     }
                 }
             }

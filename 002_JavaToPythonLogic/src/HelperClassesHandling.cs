@@ -1,3 +1,4 @@
+using JavaToPythonLogic;
 using System.Collections.Generic;
 
 /// <summary>
@@ -23,8 +24,8 @@ public static class HelperClassesHandling
     {
         _helperClasses.Clear();
 
-        _helperClasses.TryAdd(HelperClass.ArrayHelper, new(HelperClasses.ArrayHelperClassName, "dorbevo_arrays" + LanguageInfo.TargetFileExtension, HelperClasses.ArrayHelperClassText));
-        _helperClasses.TryAdd(HelperClass.CloseableInterface, new(HelperClasses.CloseableInterfaceFileName, "dorbevo_closeable" + LanguageInfo.TargetFileExtension, HelperClasses.CloseableInterfaceClassText));
+        _helperClasses.TryAdd(HelperClass.ArrayHelper, new(HelperClasses.ArrayHelperClassName, "dorbevo_arrays" + LanguageInfo.TargetFileExtension, HelperClasses.ArrayHelperClassText.Replace("\r", "\r\n")));
+        _helperClasses.TryAdd(HelperClass.CloseableInterface, new(HelperClasses.CloseableInterfaceFileName, "dorbevo_closeable" + LanguageInfo.TargetFileExtension, HelperClasses.CloseableInterfaceClassText.Replace("\r", "\r\n")));
         // The main function has no fixed text; its output comes from _mainFunction, set by
         // BuildMainFunction.
         _helperClasses.TryAdd(HelperClass.MainFunction, new("", "", ""));
@@ -133,7 +134,7 @@ public static class HelperClassesHandling
     internal static void BuildMainFunction()
     {
         _mainFunction = "";
-        _fileName = FileContext.Instance.GetFileName();
+        _fileName = JavaClassTracker.Instance.GetFileName();
 
         if (ConversionState.IsSnippet && _fileName.Length == 0)
             _fileName = "snippet";
@@ -141,7 +142,7 @@ public static class HelperClassesHandling
         Use(HelperClass.MainFunction);
         SetFileName(HelperClass.MainFunction, "dorbevo_" + _fileName.ToLower() + "_main" + LanguageInfo.TargetFileExtension);
 
-        string prefix = FileContext.Instance.NamespacePrefix;
+        string prefix = JavaClassTracker.Instance.ClassName;
 
         if (prefix.Length > 0)
             prefix += ".";

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using LorriVik_for_Java_To_Python_Logic;
 
 /// <summary>
 /// A collection of methods that translate Java code to Python
@@ -61,33 +62,33 @@ internal static class JavaToPythonMethodTranslator
     public static void TranslateObjectsMethods(ref string source)
     {
         int index = -1;
-        while ((index = SourceText.FindWord(source, "Objects.equals(", index + 1, true)) > -1)
+        while ((index = CodeText.IndexOfWord(source, "Objects.equals(", index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             int open_index = source.IndexOf('(', index);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string expression = Brackets.GetContents(source, open_index, close_index);
                 if (expression.Length > 0)
                 {
-                    List<string> arguments = SourceText.SplitArguments(expression, ',', false);
+                    List<string> arguments = CodeText.SplitOutsideBrackets(expression, ',', false);
                     if (arguments.Count == 2)
                     {
                         // A leading '!' is removed along with the call and becomes " != ". The
                         // range replaced starts at the '!'.
-                        if (index > 0 && SourceText.PreviousChar(source, index - 1) == '!')
+                        if (index > 0 && CodeText.PreviousNonSpaceChar(source, index - 1) == '!')
                         {
                             int not_index = source.LastIndexOf('!', index - 1);
                             // Java's Objects.equals compares by value and is null-safe; Python's
                             // "==" is used in its place.
-                            source = TextOps.ReplaceAt(source, not_index, close_index + 1 - not_index,
+                            source = StringHelper.ReplaceAt(source, not_index, close_index + 1 - not_index,
                                 arguments[0].Trim() + " != " + arguments[1].Trim());
                         }
                         else
-                            source = TextOps.ReplaceAt(source, index, close_index + 1 - index,
+                            source = StringHelper.ReplaceAt(source, index, close_index + 1 - index,
                                 arguments[0].Trim() + " == " + arguments[1].Trim());
                     }
                 }
@@ -95,57 +96,57 @@ internal static class JavaToPythonMethodTranslator
         }
 
         int isNull_index = -1;
-        while ((isNull_index = SourceText.FindWord(source, "Objects.isNull(",
+        while ((isNull_index = CodeText.IndexOfWord(source, "Objects.isNull(",
             isNull_index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             int open_index = source.IndexOf('(', isNull_index);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string argument = Brackets.GetContents(source, open_index, close_index);
-                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
                     // A negated isNull reverses into "is not". Like Objects.equals above, the
                     // replaced range starts at the '!'.
-                    if (isNull_index > 0 && SourceText.PreviousChar(source, isNull_index - 1) == '!')
+                    if (isNull_index > 0 && CodeText.PreviousNonSpaceChar(source, isNull_index - 1) == '!')
                     {
                         int not_index = source.LastIndexOf('!', isNull_index - 1);
-                        source = TextOps.ReplaceAt(source, not_index, close_index + 1 - not_index,
+                        source = StringHelper.ReplaceAt(source, not_index, close_index + 1 - not_index,
                             argument + " is not " + Keywords.NullValue);
                     }
                     else
-                        source = TextOps.ReplaceAt(source, isNull_index, close_index + 1 - isNull_index,
+                        source = StringHelper.ReplaceAt(source, isNull_index, close_index + 1 - isNull_index,
                             argument + " is " + Keywords.NullValue);
                 }
             }
         }
 
         int nonNull_index = -1;
-        while ((nonNull_index = SourceText.FindWord(source, "Objects.nonNull(",
+        while ((nonNull_index = CodeText.IndexOfWord(source, "Objects.nonNull(",
             nonNull_index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             int open_index = source.IndexOf('(', nonNull_index);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string argument = Brackets.GetContents(source, open_index, close_index);
-                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
-                    if (nonNull_index > 0 && SourceText.PreviousChar(source, nonNull_index - 1) == '!')
+                    if (nonNull_index > 0 && CodeText.PreviousNonSpaceChar(source, nonNull_index - 1) == '!')
                     {
                         int not_index = source.LastIndexOf('!', nonNull_index - 1);
                         // A negated nonNull reads as "is", the reverse of the plain case below.
-                        source = TextOps.ReplaceAt(source, not_index, close_index + 1 - not_index,
+                        source = StringHelper.ReplaceAt(source, not_index, close_index + 1 - not_index,
                             argument + " is " + Keywords.NullValue);
                     }
                     else
-                        source = TextOps.ReplaceAt(source, nonNull_index, close_index + 1 - nonNull_index,
+                        source = StringHelper.ReplaceAt(source, nonNull_index, close_index + 1 - nonNull_index,
                             argument + " is not " + Keywords.NullValue);
                 }
             }
@@ -159,17 +160,17 @@ internal static class JavaToPythonMethodTranslator
     {
         // Only a statement that starts with System.arraycopy is handled. It must copy the whole
         // source array from index 0 into index 0, and then it becomes a .copy() assignment.
-        if (TextOps.StartsWith(source.TrimStart(), "System.arraycopy("))
+        if (StringHelper.StartsWithOrdinal(source.TrimStart(), "System.arraycopy("))
         {
-            int source_index = TextOps.IndexOf(source, "System.arraycopy(");
+            int source_index = StringHelper.IndexOf(source, "System.arraycopy(");
             int source_open_index = source.IndexOf('(', source_index);
-            int source_close_index = Brackets.FindClose(source, source_open_index);
+            int source_close_index = Brackets.FindClosingBracket(source, source_open_index);
             if (source_close_index > -1)
             {
                 string expression = Brackets.GetContents(source, source_open_index, source_close_index);
                 if (expression.Length > 0)
                 {
-                    List<string> arguments = SourceText.SplitArguments(expression, ',', false);
+                    List<string> arguments = CodeText.SplitOutsideBrackets(expression, ',', false);
                     if (arguments.Count == 5 && arguments[1].Trim() == "0" && arguments[3].Trim() == "0")
                     {
                         string from_array = arguments[0].Trim();
@@ -178,7 +179,7 @@ internal static class JavaToPythonMethodTranslator
                         // len().
                         if (arguments[4].Trim() == from_array + ".length" ||
                             arguments[4].Trim() == "len(" + from_array + ")") // C# to Python conversion
-                            source = TextOps.ReplaceAt(source, source_index, source_close_index + 1 - source_index,
+                            source = StringHelper.ReplaceAt(source, source_index, source_close_index + 1 - source_index,
                                 to_array + " = " + from_array + ".copy()");
                     }
                 }
@@ -188,56 +189,56 @@ internal static class JavaToPythonMethodTranslator
         // A plain "Arrays" is qualified first when the import shows it means java.util.Arrays, so
         // the loops below only need to search for the full name.
         if (TypeAnalyzer.IsImported("Arrays", "java.util.Arrays"))
-            source = SourceText.ReplaceWord(source, "Arrays", "java.util.Arrays", true, true);
+            source = CodeText.ReplaceCode(source, "Arrays", "java.util.Arrays", true, true);
 
         int fill_index = -1;
-        while ((fill_index = SourceText.FindWord(source, "java.util.Arrays.fill(", fill_index + 1, true)) > -1)
+        while ((fill_index = CodeText.IndexOfWord(source, "java.util.Arrays.fill(", fill_index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             int open_index = source.IndexOf('(', fill_index);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string arguments = Brackets.GetContents(source, open_index, close_index);
                 if (arguments.Length > 0)
                 {
-                    List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                    List<string> argument_list = CodeText.SplitOutsideBrackets(arguments, ',', false);
                     // Two arguments fill the whole array and four fill a range; only the method
                     // name is replaced, so the arguments are passed on to the helper unchanged.
                     if (argument_list.Count == 2 || argument_list.Count == 4)
                     {
-                        source = TextOps.ReplaceAt(source, fill_index, "java.util.Arrays.fill".Length,
+                        source = StringHelper.ReplaceAt(source, fill_index, "java.util.Arrays.fill".Length,
                             HelperClasses.ArrayHelperClassName + ".fill");
 
-                        HelperClassTracker.Require(HelperClassKind.ArrayHelper);
+                        HelperClassesHandling.Use(HelperClass.ArrayHelper);
                     }
                 }
             }
         }
 
         int copyOf_index = -1;
-        while ((copyOf_index = SourceText.FindWord(source, "java.util.Arrays.copyOf(", copyOf_index + 1, true)) > -1)
+        while ((copyOf_index = CodeText.IndexOfWord(source, "java.util.Arrays.copyOf(", copyOf_index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             int open_index = source.IndexOf('(', copyOf_index);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string arguments = Brackets.GetContents(source, open_index, close_index);
                 if (arguments.Length > 0)
                 {
-                    List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                    List<string> argument_list = CodeText.SplitOutsideBrackets(arguments, ',', false);
                     if (argument_list.Count == 2)
                     {
                         string id = argument_list[0].Trim();
 
                         if (argument_list[1].Trim() == id + ".length" ||
                             argument_list[1].Trim() == "len(" + id + ")") // C# to Python conversion
-                            source = TextOps.ReplaceAt(source, copyOf_index, close_index + 1 - copyOf_index,
+                            source = StringHelper.ReplaceAt(source, copyOf_index, close_index + 1 - copyOf_index,
                                 id + ".copy()");
                         else
                         {
@@ -248,23 +249,23 @@ internal static class JavaToPythonMethodTranslator
                             if (TypeAnalyzer.SplitTypeName(argument_list[0], out type_name, out extra, out extra2, false, false) &&
                                 extra2 == "[]")
                             {
-                                TypeSpec type_spec = TypeAnalyzer.GetTypeSpec(type_name);
+                                BuiltInType type_spec = TypeAnalyzer.GetBuiltInType(type_name);
 
                                 string initialization_value;
                                 if (TypeAnalyzer.IsNumeric(type_spec) == true)
                                     initialization_value = "0";
-                                else if (type_spec == TypeSpec.Boolean)
+                                else if (type_spec == BuiltInType.Boolean)
                                     initialization_value = "False";
-                                else if (type_spec == TypeSpec.Char)
+                                else if (type_spec == BuiltInType.Char)
                                     initialization_value = @"'\0'";
                                 else
                                     initialization_value = "None";
 
-                                source = TextOps.ReplaceAt(source, copyOf_index, close_index + 1 - copyOf_index,
+                                source = StringHelper.ReplaceAt(source, copyOf_index, close_index + 1 - copyOf_index,
                                     HelperClasses.ArrayHelperClassName + "." + HelperClasses.ArrayHelperCopyOfMethodName + "(" +
                                     argument_list[0].Trim() + ", " + argument_list[1].Trim() + ", " + initialization_value + ")");
 
-                                HelperClassTracker.Require(HelperClassKind.ArrayHelper);
+                                HelperClassesHandling.Use(HelperClass.ArrayHelper);
                             }
                         }
                     }
@@ -273,20 +274,20 @@ internal static class JavaToPythonMethodTranslator
         }
 
         int copyOfRange_index = -1;
-        while ((copyOfRange_index = SourceText.FindWord(source, "java.util.Arrays.copyOfRange(",
+        while ((copyOfRange_index = CodeText.IndexOfWord(source, "java.util.Arrays.copyOfRange(",
             copyOfRange_index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             int open_index = source.IndexOf('(', copyOfRange_index);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string arguments = Brackets.GetContents(source, open_index, close_index);
                 if (arguments.Length > 0)
                 {
-                    List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                    List<string> argument_list = CodeText.SplitOutsideBrackets(arguments, ',', false);
                     if (argument_list.Count == 3)
                     {
                         string array = argument_list[0].Trim();
@@ -295,7 +296,7 @@ internal static class JavaToPythonMethodTranslator
 
                         // Java copyOfRange(a, from, to) excludes "to", and so does the Python
                         // slice a[from:to].
-                        source = TextOps.ReplaceAt(source, copyOfRange_index, close_index + 1 - copyOfRange_index,
+                        source = StringHelper.ReplaceAt(source, copyOfRange_index, close_index + 1 - copyOfRange_index,
                             array + "[" + arg2 + ":" + arg3 + "]");
                     }
                 }
@@ -303,22 +304,22 @@ internal static class JavaToPythonMethodTranslator
         }
 
         int sort_index = -1;
-        while ((sort_index = SourceText.FindWord(source, "java.util.Arrays.sort(", sort_index + 1, true)) > -1)
+        while ((sort_index = CodeText.IndexOfWord(source, "java.util.Arrays.sort(", sort_index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             int open_index = source.IndexOf('(', sort_index);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string arguments = Brackets.GetContents(source, open_index, close_index);
                 if (arguments.Length > 0)
                 {
-                    List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                    List<string> argument_list = CodeText.SplitOutsideBrackets(arguments, ',', false);
                     if (argument_list.Count == 1)
                     {
-                        source = TextOps.ReplaceAt(source, sort_index, close_index + 1 - sort_index,
+                        source = StringHelper.ReplaceAt(source, sort_index, close_index + 1 - sort_index,
                             argument_list[0].Trim() + ".sort()");
                     }
                 }
@@ -335,41 +336,41 @@ internal static class JavaToPythonMethodTranslator
         // below also match it.
         if (context.OutStaticImport == true || context.SystemStaticImport == true)
         {
-            source = SourceText.ReplaceWord(source, "out.print", "System.out.print", false, true);
-            source = SourceText.ReplaceWord(source, "out.println", "System.out.println", false, true);
+            source = ReplaceUnqualified(source, "out.print", "System.out.print", false);
+            source = ReplaceUnqualified(source, "out.println", "System.out.println", false);
         }
 
-        source = SourceText.ReplaceWord(source, "new java.util.Scanner(System.in).nextLine()",
+        source = CodeText.ReplaceCode(source, "new java.util.Scanner(System.in).nextLine()",
             "input()", true, true);
 
-        source = SourceText.ReplaceWord(source, "(new java.util.Scanner(System.in)).nextLine()",
+        source = CodeText.ReplaceCode(source, "(new java.util.Scanner(System.in)).nextLine()",
             "input()", true, true);
 
-        source = SourceText.ReplaceWord(source, "new Scanner(System.in).nextLine()",
+        source = CodeText.ReplaceCode(source, "new Scanner(System.in).nextLine()",
             "input()", true, true);
 
-        source = SourceText.ReplaceWord(source, "(new Scanner(System.in)).nextLine()",
+        source = CodeText.ReplaceCode(source, "(new Scanner(System.in)).nextLine()",
             "input()", true, true);
 
         // println must be replaced before print is handled; otherwise the print check below would
         // match a println prefix.
-        source = SourceText.ReplaceWord(source, "System.out.println",
+        source = CodeText.ReplaceCode(source, "System.out.println",
             "python_print", true, true);
 
-        if (TextOps.StartsWith(source.TrimStart(), "System.out.print("))
+        if (StringHelper.StartsWithOrdinal(source.TrimStart(), "System.out.print("))
         {
             // This takes the first '(' in the line, which is only the print call's '(' because the
             // line was checked to start with System.out.print(.
             int System_index = source.IndexOf('(');
-            int close_index = Brackets.FindClose(source, System_index);
+            int close_index = Brackets.FindClosingBracket(source, System_index);
             if (close_index > -1)
             {
                 string argument = Brackets.GetContents(source, System_index, close_index);
-                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
-                    int java_System_index = TextOps.IndexOf(source, "System");
+                    int java_System_index = StringHelper.IndexOf(source, "System");
 
-                    source = TextOps.ReplaceAt(source, java_System_index, close_index + 1 - java_System_index,
+                    source = StringHelper.ReplaceAt(source, java_System_index, close_index + 1 - java_System_index,
                         "python_print(" + argument + ", end = \"\")");
                 }
             }
@@ -384,32 +385,32 @@ internal static class JavaToPythonMethodTranslator
     private static bool TranslatePrintf(ref string source, TranslationContext context)
     {
         // format is renamed to printf first so that a single path handles both.
-        source = SourceText.ReplaceWord(source, "System.out.format", "System.out.printf", false, true);
+        source = CodeText.ReplaceCode(source, "System.out.format", "System.out.printf", false, true);
 
         if (context.OutStaticImport == true || context.SystemStaticImport == true)
         {
-            source = SourceText.ReplaceWord(source, "out.printf", "System.out.printf", false, true);
+            source = ReplaceUnqualified(source, "out.printf", "System.out.printf", false);
         }
 
-        int printf_index = SourceText.FindWord(source, "System.out.printf", 0, true);
+        int printf_index = CodeText.IndexOfWord(source, "System.out.printf", 0, true);
         if (printf_index > -1)
         {
-            bool isPrintf_index = SourceText.MatchesAt(source, 0, "System.out.printf", true, true);
+            bool isPrintf_index = CodeText.MatchesAt(source, 0, "System.out.printf", true, true);
 
             bool isFormatAssignedToString = false;
             // An assignment counts only when the left side is a plain identifier or a declaration.
             // The text before the call is then dropped, and the leading whitespace is kept.
-            if (!isPrintf_index && SourceText.PreviousChar(source, printf_index - 1) == '=')
+            if (!isPrintf_index && CodeText.PreviousNonSpaceChar(source, printf_index - 1) == '=')
             {
                 int assignment_index = source.LastIndexOf('=', printf_index);
-                if (Identifiers.IsIdentifier(source.Substring(0, assignment_index).Trim()) || Expressions.IsDeclaration(source))
+                if (Identifiers.IsIdentifier(source.Substring(0, assignment_index).Trim()) || CodeParser.IsDeclaration(source))
                     isFormatAssignedToString = true;
             }
 
-            if ((isPrintf_index || isFormatAssignedToString) && SourceText.NextChar(source, printf_index + "System.out.printf".Length) == '(')
+            if ((isPrintf_index || isFormatAssignedToString) && CodeText.NextNonSpaceChar(source, printf_index + "System.out.printf".Length) == '(')
             {
                 int open_index = source.IndexOf('(', printf_index);
-                int close_index = Brackets.FindClose(source, open_index);
+                int close_index = Brackets.FindClosingBracket(source, open_index);
 
                 if (close_index == -1) // malformed code
                     return false;
@@ -418,7 +419,7 @@ internal static class JavaToPythonMethodTranslator
                 if (arguments.Length == 0)
                     return false;
 
-                List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                List<string> argument_list = CodeText.SplitOutsideBrackets(arguments, ',', false);
 
                 if (argument_list.Count == 1)
                 {
@@ -426,10 +427,10 @@ internal static class JavaToPythonMethodTranslator
                     // printed as is, with no trailing newline.
                     source = source.Insert(close_index, ", end = \"\"");
 
-                    source = TextOps.ReplaceAt(source, printf_index, "System.out.printf".Length, "python_print");
+                    source = StringHelper.ReplaceAt(source, printf_index, "System.out.printf".Length, "python_print");
 
                     if (isFormatAssignedToString)
-                        source = SourceText.LeadingWhitespace(source) + source.Substring(printf_index);
+                        source = CodeText.GetIndent(source) + source.Substring(printf_index);
                 }
                 else
                 {
@@ -439,7 +440,7 @@ internal static class JavaToPythonMethodTranslator
 
                     // Only literal format strings can be rewritten, because ConvertFormatString
                     // works on the literal text.
-                    if (!TextOps.StartsWith(format_String, "\"")) // format string is not a literal
+                    if (!StringHelper.StartsWithOrdinal(format_String, "\"")) // format string is not a literal
                         return false;
 
                     format_String = ConvertFormatString(format_String);
@@ -453,10 +454,10 @@ internal static class JavaToPythonMethodTranslator
                     }
                     format += "), end = \"\")";
 
-                    source = TextOps.ReplaceAt(source, printf_index, close_index + 1 - printf_index, format);
+                    source = StringHelper.ReplaceAt(source, printf_index, close_index + 1 - printf_index, format);
 
                     if (isFormatAssignedToString)
-                        source = SourceText.LeadingWhitespace(source) + source.Substring(printf_index);
+                        source = CodeText.GetIndent(source) + source.Substring(printf_index);
                 }
 
                 return true;
@@ -473,88 +474,88 @@ internal static class JavaToPythonMethodTranslator
     /// </summary>
     public static void TranslateMathMethods(ref string source, TranslationContext context, ImportTracker imports)
     {
-        source = SourceText.ReplaceWord(source, "Math.abs", "abs", true, true);
-        source = SourceText.ReplaceWord(source, "Math.max", "max", true, true);
-        source = SourceText.ReplaceWord(source, "Math.min", "min", true, true);
-        source = SourceText.ReplaceWord(source, "Math.round", "round", true, true);
-        source = SourceText.ReplaceWord(source, "Math.rint", "round", true, true);
+        source = CodeText.ReplaceCode(source, "Math.abs", "abs", true, true);
+        source = CodeText.ReplaceCode(source, "Math.max", "max", true, true);
+        source = CodeText.ReplaceCode(source, "Math.min", "min", true, true);
+        source = CodeText.ReplaceCode(source, "Math.round", "round", true, true);
+        source = CodeText.ReplaceCode(source, "Math.rint", "round", true, true);
 
         if (context.MathStaticImport == true)
         {
             // Under a static import, bare names are rewritten as well. This runs after the
             // qualified forms so that "Math.rint" is not turned into "Math.round".
-            source = SourceText.ReplaceWord(source, "rint", "round", true, true);
+            source = ReplaceUnqualified(source, "rint", "round", true);
         }
 
         // Math.random needs the random module; the import is added before the call is rewritten.
-        if (SourceText.FindWord(source, "Math.random", 0, true) > -1)
+        if (CodeText.IndexOfWord(source, "Math.random", 0, true) > -1)
         {
             imports.AddRandomImport();
-            source = SourceText.ReplaceWord(source, "Math.random()", "random.random()", true, true);
+            source = CodeText.ReplaceCode(source, "Math.random()", "random.random()", true, true);
         }
-        else if (context.MathStaticImport == true && SourceText.FindWord(source, "random()", 0, true) > -1)
+        else if (context.MathStaticImport == true && CodeText.IndexOfWord(source, "random()", 0, true) > -1)
         {
             imports.AddRandomImport();
-            source = SourceText.ReplaceWord(source, "random()", "random.random()", true, true);
+            source = ReplaceUnqualified(source, "random()", "random.random()", true);
         }
 
-        source = SourceText.ReplaceWord(source, "Double.NaN", "math.nan", true, true);
-        source = SourceText.ReplaceWord(source, "Math.PI", "math.pi", true, true);
+        source = CodeText.ReplaceCode(source, "Double.NaN", "math.nan", true, true);
+        source = CodeText.ReplaceCode(source, "Math.PI", "math.pi", true, true);
 
         if (context.MathStaticImport == true)
         {
             // Under a static import, any separate word PI or E is rewritten, including an
             // unrelated identifier with that name.
-            source = SourceText.ReplaceWord(source, "PI", "math.pi", true, true);
+            source = ReplaceUnqualified(source, "PI", "math.pi", true);
         }
 
-        source = SourceText.ReplaceWord(source, "Math.E", "math.e", true, true);
+        source = CodeText.ReplaceCode(source, "Math.E", "math.e", true, true);
 
         if (context.MathStaticImport == true)
         {
-            source = SourceText.ReplaceWord(source, "E", "math.e", true, true);
+            source = ReplaceUnqualified(source, "E", "math.e", true);
         }
 
-        if (SourceText.FindWord(source, "Math.", 0, true) > -1 || context.MathStaticImport == true)
+        if (CodeText.IndexOfWord(source, "Math.", 0, true) > -1 || context.MathStaticImport == true)
         {
             // This runs only when "Math." is present or the static import is on, so most lines
             // skip the loop.
             foreach (string method in MathMethods.Keys)
             {
-                source = SourceText.ReplaceWord(source, "Math." + method, "math." + MathMethods[method], true, true);
+                source = CodeText.ReplaceCode(source, "Math." + method, "math." + MathMethods[method], true, true);
 
                 if (context.MathStaticImport == true)
                 {
-                    source = SourceText.ReplaceWord(source, method, "math." + MathMethods[method], true, true);
+                    source = ReplaceUnqualified(source, method, "math." + MathMethods[method], true);
                 }
             }
         }
 
         // pow is not in the table above and is rewritten separately with its '(' included.
-        source = SourceText.ReplaceWord(source, "Math.pow(", "math.pow(", true, true);
+        source = CodeText.ReplaceCode(source, "Math.pow(", "math.pow(", true, true);
 
         if (context.MathStaticImport == true)
         {
-            source = SourceText.ReplaceWord(source, "pow(", "math.pow(", true, true);
+            source = ReplaceUnqualified(source, "pow(", "math.pow(", true);
         }
 
         int signum_index = -1;
-        while ((signum_index = SourceText.FindWord(source, "Math.signum(",
+        while ((signum_index = CodeText.IndexOfWord(source, "Math.signum(",
             signum_index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             int open_index = source.IndexOf('(', signum_index);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string expression = Brackets.GetContents(source, open_index, close_index);
-                if (expression.Length > 0 && SourceText.SplitArguments(expression, ',', false).Count == 1)
+                if (expression.Length > 0 && CodeText.SplitOutsideBrackets(expression, ',', false).Count == 1)
                 {
                     // copysign(1, x) returns ±1.0 and never 0, so a zero argument does not give
                     // the 0 that signum gives.
-                    source = TextOps.ReplaceAt(source, signum_index, close_index + 1 - signum_index,
+                    source = StringHelper.ReplaceAt(source, signum_index, close_index + 1 - signum_index,
                         "math.copysign(1, " + expression + ")");
                 }
             }
@@ -566,7 +567,9 @@ internal static class JavaToPythonMethodTranslator
     /// </summary>
     public static void TranslateCharacterMethods(ref string source, TranslationContext context)
     {
-        if (SourceText.FindWord(source, "Character.", 0, true) > -1 || context.CharacterStaticImport == true)
+        TranslateCharCasts(ref source);
+
+        if (CodeText.IndexOfWord(source, "Character.", 0, true) > -1 || context.CharacterStaticImport == true)
         {
             foreach (string method in CharacterMethods.Keys)
             {
@@ -580,13 +583,13 @@ internal static class JavaToPythonMethodTranslator
 
             // isalpha and isalnum are not exact matches for the Java letter tests, so a note is
             // added when either one appears.
-            if (SourceText.FindWord(source, ".isalpha()", 0, true) > -1)
+            if (CodeText.IndexOfWord(source, ".isalpha()", 0, true) > -1)
             {
-                TranslationNotes.Add(NoteType.JavaIsLetterVsPythonIsAlpha);
+                ConversionMessages.AddMessage(MessageKind.JavaIsLetterVsPythonIsAlpha);
             }
-            if (SourceText.FindWord(source, ".isalnum()", 0, true) > -1)
+            if (CodeText.IndexOfWord(source, ".isalnum()", 0, true) > -1)
             {
-                TranslationNotes.Add(NoteType.JavaIsLetterOrDigitVsPythonIsAlnum);
+                ConversionMessages.AddMessage(MessageKind.JavaIsLetterOrDigitVsPythonIsAlnum);
             }
         }
     }
@@ -596,16 +599,16 @@ internal static class JavaToPythonMethodTranslator
     /// </summary>
     public static void TranslateBigInteger(ref string source)
     {
-        source = SourceText.ReplaceWord(source, Keywords.New + " java.math.BigInteger", Keywords.New + " BigInteger", true, true);
+        source = CodeText.ReplaceCode(source, Keywords.New + " java.math.BigInteger", Keywords.New + " BigInteger", true, true);
 
         int constructor_index = -1;
-        while ((constructor_index = SourceText.FindWord(source, Keywords.New + " BigInteger(", constructor_index + 1, true)) > -1)
+        while ((constructor_index = CodeText.IndexOfWord(source, Keywords.New + " BigInteger(", constructor_index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             int open_index = source.IndexOf('(', constructor_index);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index == -1) // malformed code
                 return;
 
@@ -613,7 +616,7 @@ internal static class JavaToPythonMethodTranslator
             if (arguments.Length == 0) // malformed code
                 return;
 
-            List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+            List<string> argument_list = CodeText.SplitOutsideBrackets(arguments, ',', false);
             // Only string-literal arguments are converted. Length greater than 2 excludes the
             // empty literal "", which is just its two quotes.
             if (TypeAnalyzer.IsStringLiteral(argument_list[0].Trim()) == true) //String literal
@@ -623,15 +626,15 @@ internal static class JavaToPythonMethodTranslator
                 if (StringLiteral.Length > 2)
                 {
                     if (argument_list.Count == 1)
-                        source = TextOps.ReplaceAt(source, constructor_index, close_index + 1 - constructor_index, "int(" + StringLiteral + ")");
+                        source = StringHelper.ReplaceAt(source, constructor_index, close_index + 1 - constructor_index, "int(" + StringLiteral + ")");
                     else if (argument_list.Count == 2)
                     {
                         // Only radix 10 and 16 are rewritten; any other radix leaves the
                         // constructor unchanged.
                         if (argument_list[1].Trim() == "10")
-                            source = TextOps.ReplaceAt(source, constructor_index, close_index + 1 - constructor_index, "int(" + StringLiteral + ")");
+                            source = StringHelper.ReplaceAt(source, constructor_index, close_index + 1 - constructor_index, "int(" + StringLiteral + ")");
                         else if (argument_list[1].Trim() == "16")
-                            source = TextOps.ReplaceAt(source, constructor_index, close_index + 1 - constructor_index, "int(" + StringLiteral + ", 16)");
+                            source = StringHelper.ReplaceAt(source, constructor_index, close_index + 1 - constructor_index, "int(" + StringLiteral + ", 16)");
                     }
                 }
             }
@@ -665,9 +668,9 @@ internal static class JavaToPythonMethodTranslator
         CallTranslator.RemoveCallWrapper(ref source, "Character.toString", 1, true);
 
         int valueOf_index = -1;
-        while ((valueOf_index = SourceText.FindText(source, ".valueOf(", valueOf_index + 1, true)) > -1)
+        while ((valueOf_index = CodeText.IndexOfOutsideLiterals(source, ".valueOf(", valueOf_index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             string WrapperClass_name = Qualifiers.GetQualifier(source, valueOf_index + 1);
@@ -689,27 +692,27 @@ internal static class JavaToPythonMethodTranslator
             }
 
             int open_index = source.IndexOf('(', valueOf_index);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string argument = Brackets.GetContents(source, open_index);
-                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
-                    int java_index = TextOps.LastIndexOf(source, WrapperClass_name, valueOf_index);
+                    int java_index = StringHelper.LastIndexOfOrdinal(source, WrapperClass_name, valueOf_index);
 
                     bool argument_conversion_done = false;
 
                     string simple_name, extra, extra2;
                     if (TypeAnalyzer.SplitTypeName(argument, out simple_name, out extra, out extra2, false, false) && extra2.Length == 0)
                     {
-                        TypeSpec argument_type = TypeAnalyzer.GetTypeSpec(simple_name);
-                        TypeSpec WrapperClass_type = TypeAnalyzer.GetTypeSpec(JavaTypes.ToPrimitiveName(WrapperClass_name));
+                        BuiltInType argument_type = TypeAnalyzer.GetBuiltInType(simple_name);
+                        BuiltInType WrapperClass_type = TypeAnalyzer.GetBuiltInType(JavaTypes.ToPrimitiveName(WrapperClass_name));
                         // When the argument already has the wrapper's primitive type, the call is
                         // removed and the bare argument is kept.
                         if (argument_type == WrapperClass_type)
                         {
                             argument_conversion_done = true;
-                            source = TextOps.ReplaceAt(source, java_index, close_index + 1 - java_index, argument);
+                            source = StringHelper.ReplaceAt(source, java_index, close_index + 1 - java_index, argument);
                         }
                     }
 
@@ -720,17 +723,17 @@ internal static class JavaToPythonMethodTranslator
                             case "Boolean":
                                 // Only the qualifier and method name are replaced, so
                                 // Boolean.valueOf(x) becomes bool(x) with its parentheses kept.
-                                source = TextOps.ReplaceAt(source, java_index, open_index - java_index, "bool");
+                                source = StringHelper.ReplaceAt(source, java_index, open_index - java_index, "bool");
                                 continue;
                             case "Float":
                             case "Double":
-                                source = TextOps.ReplaceAt(source, java_index, open_index - java_index, "float");
+                                source = StringHelper.ReplaceAt(source, java_index, open_index - java_index, "float");
                                 continue;
                             case "Integer":
                             case "Short":
                             case "Long":
                             case "Byte":
-                                source = TextOps.ReplaceAt(source, java_index, open_index - java_index, "int");
+                                source = StringHelper.ReplaceAt(source, java_index, open_index - java_index, "int");
                                 continue;
                             default:
                                 continue;
@@ -753,45 +756,45 @@ internal static class JavaToPythonMethodTranslator
         if (nameEndIndex == source.Length)
             return;
 
-        if (SourceText.MatchesAt(source, nameEndIndex, ".booleanValue()", false, true))
+        if (CodeText.MatchesAt(source, nameEndIndex, ".booleanValue()", false, true))
         {
             int close_index = source.IndexOf(')', nameEndIndex);
             // The replaced range runs to the first ')' after the name, which is the ')' of the
             // empty call.
-            source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+            source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
                 "bool(" + name + ")");
             // The name now starts after "bool(", so later checks run against the new position.
             nameIndex = nameIndex + "bool(".Length;
             nameEndIndex = nameIndex + name.Length;
         }
-        if (SourceText.MatchesAt(source, nameEndIndex, ".intValue()", false, true))
+        if (CodeText.MatchesAt(source, nameEndIndex, ".intValue()", false, true))
         {
             int close_index = source.IndexOf(')', nameEndIndex);
-            source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+            source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
                 "int(" + name + ")");
             nameIndex = nameIndex + "int(".Length;
             nameEndIndex = nameIndex + name.Length;
         }
-        if (SourceText.MatchesAt(source, nameEndIndex, ".longValue()", false, true))
+        if (CodeText.MatchesAt(source, nameEndIndex, ".longValue()", false, true))
         {
             int close_index = source.IndexOf(')', nameEndIndex);
-            source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+            source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
                 "int(" + name + ")");
             nameIndex = nameIndex + "int(".Length;
             nameEndIndex = nameIndex + name.Length;
         }
-        if (SourceText.MatchesAt(source, nameEndIndex, ".floatValue()", false, true))
+        if (CodeText.MatchesAt(source, nameEndIndex, ".floatValue()", false, true))
         {
             int close_index = source.IndexOf(')', nameEndIndex);
-            source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+            source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
                 "float(" + name + ")");
             nameIndex = nameIndex + "float(".Length;
             nameEndIndex = nameIndex + name.Length;
         }
-        if (SourceText.MatchesAt(source, nameEndIndex, ".doubleValue()", false, true))
+        if (CodeText.MatchesAt(source, nameEndIndex, ".doubleValue()", false, true))
         {
             int close_index = source.IndexOf(')', nameEndIndex);
-            source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+            source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
                 "float(" + name + ")");
             nameIndex = nameIndex + "float(".Length;
             nameEndIndex = nameIndex + name.Length;
@@ -807,9 +810,9 @@ internal static class JavaToPythonMethodTranslator
         int index;
 
         index = -1;
-        while ((index = SourceText.FindText(source, ".clone()", index + 1, true)) > -1)
+        while ((index = CodeText.IndexOfOutsideLiterals(source, ".clone()", index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             string id = Qualifiers.GetQualifier(source, index + 1);
@@ -819,16 +822,16 @@ internal static class JavaToPythonMethodTranslator
             {
                 imports.AddCopyImport();
 
-                int id_index = TextOps.LastIndexOf(source, id, index);
+                int id_index = StringHelper.LastIndexOfOrdinal(source, id, index);
                 int end = index + ".clone()".Length;
-                source = TextOps.ReplaceAt(source, id_index, end - id_index, "copy.copy(" + id + ")");
+                source = StringHelper.ReplaceAt(source, id_index, end - id_index, "copy.copy(" + id + ")");
             }
         }
 
         index = -1;
-        while ((index = SourceText.FindText(source, ".equals(", index + 1, true)) > -1)
+        while ((index = CodeText.IndexOfOutsideLiterals(source, ".equals(", index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             string left_operand = Qualifiers.GetQualifier(source, index + 1);
@@ -837,26 +840,26 @@ internal static class JavaToPythonMethodTranslator
                 if (TypeAnalyzer.IsStringLiteral(left_operand) == true) // string literal
                 {
                     int open_index = source.IndexOf('(', index);
-                    int close_index = Brackets.FindClose(source, open_index);
+                    int close_index = Brackets.FindClosingBracket(source, open_index);
                     if (close_index > -1)
                     {
                         string argument = Brackets.GetContents(source, open_index, close_index);
-                        if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                        if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                         {
-                            int left_operand_index = TextOps.LastIndexOf(source, left_operand, index);
+                            int left_operand_index = StringHelper.LastIndexOfOrdinal(source, left_operand, index);
                             // For a negated literal comparison, the '!' is removed after the
                             // replacement, and then the extra spaces are collapsed.
-                            if (left_operand_index > 0 && SourceText.EndsWithAt(source, left_operand_index - 1, '!', true))
+                            if (left_operand_index > 0 && CodeText.EndsWithAt(source, left_operand_index - 1, '!', true))
                             {
-                                source = TextOps.ReplaceAt(source, left_operand_index, close_index + 1 - left_operand_index,
+                                source = StringHelper.ReplaceAt(source, left_operand_index, close_index + 1 - left_operand_index,
                                     left_operand + " != " + argument);
                                 int not_index = source.LastIndexOf('!', left_operand_index);
                                 source = source.Remove(not_index, 1);
-                                SourceText.CollapseSpaces(ref source);
+                                CodeText.CollapseSpaces(ref source);
                             }
                             else
                             {
-                                source = TextOps.ReplaceAt(source, left_operand_index, close_index + 1 - left_operand_index,
+                                source = StringHelper.ReplaceAt(source, left_operand_index, close_index + 1 - left_operand_index,
                                     left_operand + " == " + argument);
                             }
                         }
@@ -865,13 +868,13 @@ internal static class JavaToPythonMethodTranslator
                 else if (SymbolTables.Current.Find(left_operand + ".equals", false) == null)
                 {
                     int open_index = source.IndexOf('(', index);
-                    int close_index = Brackets.FindClose(source, open_index);
+                    int close_index = Brackets.FindClosingBracket(source, open_index);
                     if (close_index > -1)
                     {
                         string argument = Brackets.GetContents(source, open_index, close_index);
-                        if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                        if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                         {
-                            int left_operand_index = TextOps.LastIndexOf(source, left_operand, index);
+                            int left_operand_index = StringHelper.LastIndexOfOrdinal(source, left_operand, index);
 
                             string name, extra, extra2;
                             if (TypeAnalyzer.SplitTypeName(left_operand, out name, out extra, out extra2, false, false))
@@ -880,39 +883,39 @@ internal static class JavaToPythonMethodTranslator
                                 // types are compared with "is", which tests identity.
                                 if (extra.Length == 0 && extra2.Length == 0 && JavaTypes.IsPrimitiveOrString(name) == true)
                                 {
-                                    if (left_operand_index > 0 && SourceText.EndsWithAt(source, left_operand_index - 1, '!', true))
+                                    if (left_operand_index > 0 && CodeText.EndsWithAt(source, left_operand_index - 1, '!', true))
                                     {
                                         int not_index = source.LastIndexOf('!', left_operand_index - 1);
-                                        source = TextOps.ReplaceAt(source, not_index, close_index + 1 - not_index,
+                                        source = StringHelper.ReplaceAt(source, not_index, close_index + 1 - not_index,
                                             left_operand + " != " + argument);
                                     }
                                     else
-                                        source = TextOps.ReplaceAt(source, left_operand_index, close_index + 1 - left_operand_index,
+                                        source = StringHelper.ReplaceAt(source, left_operand_index, close_index + 1 - left_operand_index,
                                             left_operand + " == " + argument);
                                 }
                                 else
                                 {
-                                    if (left_operand_index > 0 && SourceText.EndsWithAt(source, left_operand_index - 1, '!', true))
+                                    if (left_operand_index > 0 && CodeText.EndsWithAt(source, left_operand_index - 1, '!', true))
                                     {
                                         int not_index = source.LastIndexOf('!', left_operand_index - 1);
-                                        source = TextOps.ReplaceAt(source, not_index, close_index + 1 - not_index,
+                                        source = StringHelper.ReplaceAt(source, not_index, close_index + 1 - not_index,
                                             left_operand + " is not " + argument);
                                     }
                                     else
-                                        source = TextOps.ReplaceAt(source, left_operand_index, close_index + 1 - left_operand_index,
+                                        source = StringHelper.ReplaceAt(source, left_operand_index, close_index + 1 - left_operand_index,
                                             left_operand + " is " + argument);
                                 }
                             }
                             else
                             {
-                                if (left_operand_index > 0 && SourceText.EndsWithAt(source, left_operand_index - 1, '!', true))
+                                if (left_operand_index > 0 && CodeText.EndsWithAt(source, left_operand_index - 1, '!', true))
                                 {
                                     int not_index = source.LastIndexOf('!', left_operand_index - 1);
-                                    source = TextOps.ReplaceAt(source, not_index, close_index + 1 - not_index,
+                                    source = StringHelper.ReplaceAt(source, not_index, close_index + 1 - not_index,
                                         left_operand + " is not " + argument);
                                 }
                                 else
-                                    source = TextOps.ReplaceAt(source, left_operand_index, close_index + 1 - left_operand_index,
+                                    source = StringHelper.ReplaceAt(source, left_operand_index, close_index + 1 - left_operand_index,
                                         left_operand + " is " + argument);
                             }
                         }
@@ -922,47 +925,47 @@ internal static class JavaToPythonMethodTranslator
         }
 
         index = -1;
-        while ((index = SourceText.FindText(source, ".toString()", index + 1, true)) > -1)
+        while ((index = CodeText.IndexOfOutsideLiterals(source, ".toString()", index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             string id = Qualifiers.GetQualifier(source, index + 1);
             if (id.Length > 0 && SymbolTables.Current.Find(id + ".toString()", true) == null)
             {
-                int id_index = TextOps.LastIndexOf(source, id, index);
+                int id_index = StringHelper.LastIndexOfOrdinal(source, id, index);
                 int end = index + ".toString()".Length;
-                source = TextOps.ReplaceAt(source, id_index, end - id_index, "str(" + id + ")");
+                source = StringHelper.ReplaceAt(source, id_index, end - id_index, "str(" + id + ")");
             }
         }
 
         index = -1;
-        while ((index = SourceText.FindText(source, ".hashCode()", index + 1, true)) > -1)
+        while ((index = CodeText.IndexOfOutsideLiterals(source, ".hashCode()", index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             string id = Qualifiers.GetQualifier(source, index + 1);
             if (id.Length > 0 && SymbolTables.Current.Find(id + ".hashCode()", true) == null)
             {
-                int id_index = TextOps.LastIndexOf(source, id, index);
+                int id_index = StringHelper.LastIndexOfOrdinal(source, id, index);
                 int end = index + ".hashCode()".Length;
-                source = TextOps.ReplaceAt(source, id_index, end - id_index, "hash(" + id + ")");
+                source = StringHelper.ReplaceAt(source, id_index, end - id_index, "hash(" + id + ")");
             }
         }
 
         index = -1;
-        while ((index = SourceText.FindText(source, ".getClass()", index + 1, true)) > -1)
+        while ((index = CodeText.IndexOfOutsideLiterals(source, ".getClass()", index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             string id = Qualifiers.GetQualifier(source, index + 1);
             if (id.Length > 0)
             {
-                int id_index = TextOps.LastIndexOf(source, id, index);
+                int id_index = StringHelper.LastIndexOfOrdinal(source, id, index);
                 int end = index + ".getClass()".Length;
-                source = TextOps.ReplaceAt(source, id_index, end - id_index, "type(" + id + ")");
+                source = StringHelper.ReplaceAt(source, id_index, end - id_index, "type(" + id + ")");
             }
         }
     }
@@ -981,28 +984,28 @@ internal static class JavaToPythonMethodTranslator
         // A Date built from 0 becomes the DateTimeFromDate marker before the general constructor
         // loop runs, so the loop never sees it. The marker is rewritten later in
         // TranslateCustomDateTimeCalls.
-        source = SourceText.ReplaceWord(source, "new java.util.Date(0)", "new DateTimeFromDate()", true, true);
-        source = SourceText.ReplaceWord(source, "new Date(0)", "new DateTimeFromDate()", true, true);
+        source = CodeText.ReplaceCode(source, "new java.util.Date(0)", "new DateTimeFromDate()", true, true);
+        source = CodeText.ReplaceCode(source, "new Date(0)", "new DateTimeFromDate()", true, true);
 
         int index = -1;
-        while ((index = SourceText.FindWord(source, "new java.util.Date(", index + 1, true)) > -1)
+        while ((index = CodeText.IndexOfWord(source, "new java.util.Date(", index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             int parametersOpenIndex = source.IndexOf('(', index);
-            int parametersCloseIndex = Brackets.FindClose(source, parametersOpenIndex);
+            int parametersCloseIndex = Brackets.FindClosingBracket(source, parametersOpenIndex);
             if (parametersCloseIndex > -1)
             {
                 string arguments = Brackets.GetContents(source, parametersOpenIndex);
                 if (arguments.Length == 0)
                 {
-                    source = TextOps.ReplaceAt(source, index, parametersCloseIndex + 1 - index, "datetime.datetime.now()");
+                    source = StringHelper.ReplaceAt(source, index, parametersCloseIndex + 1 - index, "datetime.datetime.now()");
                     imports.AddDateTimeImport();
                 }
-                else if (SourceText.SplitArguments(arguments, ',', false).Count >= 3)
+                else if (CodeText.SplitOutsideBrackets(arguments, ',', false).Count >= 3)
                 {
-                    source = TextOps.ReplaceAt(source, index, parametersCloseIndex + 1 - index, "datetime.datetime(" + arguments + ")");
+                    source = StringHelper.ReplaceAt(source, index, parametersCloseIndex + 1 - index, "datetime.datetime(" + arguments + ")");
                     imports.AddDateTimeImport();
                 }
             }
@@ -1013,158 +1016,160 @@ internal static class JavaToPythonMethodTranslator
         if (source.IndexOf('.') == -1)
             return;
 
-        source = SourceText.ReplaceWord(source, "java.time.Instant.now().getEpochSecond()", "int(time.time())", true, true);
-        source = SourceText.ReplaceWord(source, "Instant.now().getEpochSecond()", "int(time.time())", true, true);
+        if (CodeText.IndexOfWord(source, "Instant.now().getEpochSecond()", 0, true) > -1)
+            imports.AddTimeImport();
+        source = CodeText.ReplaceCode(source, "java.time.Instant.now().getEpochSecond()", "int(time.time())", true, true);
+        source = CodeText.ReplaceCode(source, "Instant.now().getEpochSecond()", "int(time.time())", true, true);
 
-        if (SourceText.FindText(source, "LocalDateTime.MIN", 0, true) > -1)
+        if (CodeText.IndexOfOutsideLiterals(source, "LocalDateTime.MIN", 0, true) > -1)
         {
             imports.AddDateTimeImport();
 
-            source = SourceText.ReplaceWord(source, "java.time.LocalDateTime.MIN", "datetime.min", true, true);
-            source = SourceText.ReplaceWord(source, "LocalDateTime.MIN", "datetime.min", true, true);
+            source = CodeText.ReplaceCode(source, "java.time.LocalDateTime.MIN", "datetime.datetime.min", true, true);
+            source = CodeText.ReplaceCode(source, "LocalDateTime.MIN", "datetime.datetime.min", true, true);
         }
-        if (SourceText.FindText(source, "LocalDateTime.MAX", 0, true) > -1)
+        if (CodeText.IndexOfOutsideLiterals(source, "LocalDateTime.MAX", 0, true) > -1)
         {
             imports.AddDateTimeImport();
 
-            source = SourceText.ReplaceWord(source, "java.time.LocalDateTime.MAX", "datetime.max", true, true);
-            source = SourceText.ReplaceWord(source, "LocalDateTime.MAX", "datetime.max", true, true);
+            source = CodeText.ReplaceCode(source, "java.time.LocalDateTime.MAX", "datetime.datetime.max", true, true);
+            source = CodeText.ReplaceCode(source, "LocalDateTime.MAX", "datetime.datetime.max", true, true);
         }
 
-        source = SourceText.ReplaceWord(source, "java.time.LocalDateTime.of(", "LocalDateTime.of(", true, true);
+        source = CodeText.ReplaceCode(source, "java.time.LocalDateTime.of(", "LocalDateTime.of(", true, true);
 
         int index = -1;
-        while ((index = SourceText.FindWord(source, "LocalDateTime.of(", index + 1, true)) > -1)
+        while ((index = CodeText.IndexOfWord(source, "LocalDateTime.of(", index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             int parametersOpenIndex = source.IndexOf('(', index);
             // Only five- or six-argument calls are rewritten, because those are the forms whose
             // arguments can be passed straight through to datetime.datetime in the same order.
-            int parametersCloseIndex = Brackets.FindClose(source, parametersOpenIndex);
+            int parametersCloseIndex = Brackets.FindClosingBracket(source, parametersOpenIndex);
             if (parametersCloseIndex > -1)
             {
                 string arguments = Brackets.GetContents(source, parametersOpenIndex);
                 if (arguments.Length > 0)
                 {
-                    int ArgumentsCount = SourceText.SplitArguments(arguments, ',', false).Count;
+                    int ArgumentsCount = CodeText.SplitOutsideBrackets(arguments, ',', false).Count;
                     if (ArgumentsCount == 5 || ArgumentsCount == 6)
                     {
-                        source = TextOps.ReplaceAt(source, index, parametersCloseIndex + 1 - index, "datetime.datetime(" + arguments + ")");
+                        source = StringHelper.ReplaceAt(source, index, parametersCloseIndex + 1 - index, "datetime.datetime(" + arguments + ")");
                         imports.AddDateTimeImport();
                     }
                 }
             }
         }
 
-        source = SourceText.ReplaceWord(source, "java.time.LocalDateTime.now()", "LocalDateTime.now()", true, true);
+        source = CodeText.ReplaceCode(source, "java.time.LocalDateTime.now()", "LocalDateTime.now()", true, true);
 
-        if (SourceText.FindWord(source, "LocalDateTime.now()", 0, true) > -1)
+        if (CodeText.IndexOfWord(source, "LocalDateTime.now()", 0, true) > -1)
         {
             imports.AddDateTimeImport();
-            source = SourceText.ReplaceWord(source, "LocalDateTime.now()", "datetime.datetime.now()", true, true);
+            source = CodeText.ReplaceCode(source, "LocalDateTime.now()", "datetime.datetime.now()", true, true);
         }
 
         //Month enum
-        if (TextOps.IndexOf(source, "Month.") > -1)
+        if (StringHelper.IndexOf(source, "Month.") > -1)
         {
-            source = SourceText.ReplaceWord(source, "java.time.Month", "Month", true, true);
-            source = SourceText.ReplaceWord(source, "Month.JANUARY", "1", true, true);
-            source = SourceText.ReplaceWord(source, "Month.FEBRUARY", "2", true, true);
-            source = SourceText.ReplaceWord(source, "Month.MARCH", "3", true, true);
-            source = SourceText.ReplaceWord(source, "Month.APRIL", "4", true, true);
-            source = SourceText.ReplaceWord(source, "Month.MAY", "5", true, true);
-            source = SourceText.ReplaceWord(source, "Month.JUNE", "6", true, true);
-            source = SourceText.ReplaceWord(source, "Month.JULY", "7", true, true);
-            source = SourceText.ReplaceWord(source, "Month.AUGUST", "8", true, true);
-            source = SourceText.ReplaceWord(source, "Month.SEPTEMBER", "9", true, true);
-            source = SourceText.ReplaceWord(source, "Month.OCTOBER", "10", true, true);
-            source = SourceText.ReplaceWord(source, "Month.NOVEMBER", "11", true, true);
-            source = SourceText.ReplaceWord(source, "Month.DECEMBER", "12", true, true);
+            source = CodeText.ReplaceCode(source, "java.time.Month", "Month", true, true);
+            source = CodeText.ReplaceCode(source, "Month.JANUARY", "1", true, true);
+            source = CodeText.ReplaceCode(source, "Month.FEBRUARY", "2", true, true);
+            source = CodeText.ReplaceCode(source, "Month.MARCH", "3", true, true);
+            source = CodeText.ReplaceCode(source, "Month.APRIL", "4", true, true);
+            source = CodeText.ReplaceCode(source, "Month.MAY", "5", true, true);
+            source = CodeText.ReplaceCode(source, "Month.JUNE", "6", true, true);
+            source = CodeText.ReplaceCode(source, "Month.JULY", "7", true, true);
+            source = CodeText.ReplaceCode(source, "Month.AUGUST", "8", true, true);
+            source = CodeText.ReplaceCode(source, "Month.SEPTEMBER", "9", true, true);
+            source = CodeText.ReplaceCode(source, "Month.OCTOBER", "10", true, true);
+            source = CodeText.ReplaceCode(source, "Month.NOVEMBER", "11", true, true);
+            source = CodeText.ReplaceCode(source, "Month.DECEMBER", "12", true, true);
         }
 
         //DayOfWeek enum
-        if (TextOps.IndexOf(source, "DayOfWeek.") > -1)
+        if (StringHelper.IndexOf(source, "DayOfWeek.") > -1)
         {
-            source = SourceText.ReplaceWord(source, "java.time.DayOfWeek", "DayOfWeek", true, true);
+            source = CodeText.ReplaceCode(source, "java.time.DayOfWeek", "DayOfWeek", true, true);
             // Monday is 0, which matches Python's weekday() numbering rather than Java's DayOfWeek
             // values.
-            source = SourceText.ReplaceWord(source, "DayOfWeek.MONDAY", "0", true, true);
-            source = SourceText.ReplaceWord(source, "DayOfWeek.TUESDAY", "1", true, true);
-            source = SourceText.ReplaceWord(source, "DayOfWeek.WEDNESDAY", "2", true, true);
-            source = SourceText.ReplaceWord(source, "DayOfWeek.THURSDAY", "3", true, true);
-            source = SourceText.ReplaceWord(source, "DayOfWeek.FRIDAY", "4", true, true);
-            source = SourceText.ReplaceWord(source, "DayOfWeek.SATURDAY", "5", true, true);
-            source = SourceText.ReplaceWord(source, "DayOfWeek.SUNDAY", "6", true, true);
+            source = CodeText.ReplaceCode(source, "DayOfWeek.MONDAY", "0", true, true);
+            source = CodeText.ReplaceCode(source, "DayOfWeek.TUESDAY", "1", true, true);
+            source = CodeText.ReplaceCode(source, "DayOfWeek.WEDNESDAY", "2", true, true);
+            source = CodeText.ReplaceCode(source, "DayOfWeek.THURSDAY", "3", true, true);
+            source = CodeText.ReplaceCode(source, "DayOfWeek.FRIDAY", "4", true, true);
+            source = CodeText.ReplaceCode(source, "DayOfWeek.SATURDAY", "5", true, true);
+            source = CodeText.ReplaceCode(source, "DayOfWeek.SUNDAY", "6", true, true);
         }
 
         //Calendar enum constants
-        if (TextOps.IndexOf(source, "Calendar.") > -1)
+        if (StringHelper.IndexOf(source, "Calendar.") > -1)
         {
             // getInstance().getTime() must be replaced before the shorter getInstance(), or its
             // "getTime()" tail would be left behind.
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.getInstance().getTime()",
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.getInstance().getTime()",
                 Keywords.New + " DateTimeFromDate()", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.getInstance().getTime()",
+            source = CodeText.ReplaceCode(source, "Calendar.getInstance().getTime()",
                 Keywords.New + " DateTimeFromDate()", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.getInstance()",
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.getInstance()",
                 Keywords.New + " DateTimeFromCalendar()", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.getInstance()",
+            source = CodeText.ReplaceCode(source, "Calendar.getInstance()",
                 Keywords.New + " DateTimeFromCalendar()", true, true);
             // The qualified name must be replaced before the short one. Otherwise
             // "java.util.Calendar.JANUARY" would become "java.util.1".
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.JANUARY", "1", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.JANUARY", "1", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.FEBRUARY", "2", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.FEBRUARY", "2", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.MARCH", "3", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.MARCH", "3", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.APRIL", "4", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.APRIL", "4", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.MAY", "5", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.MAY", "5", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.JUNE", "6", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.JUNE", "6", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.JULY", "7", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.JULY", "7", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.AUGUST", "8", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.AUGUST", "8", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.SEPTEMBER", "9", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.SEPTEMBER", "9", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.OCTOBER", "10", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.OCTOBER", "10", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.NOVEMBER", "11", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.NOVEMBER", "11", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.DECEMBER", "12", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.DECEMBER", "12", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.JANUARY", "1", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.JANUARY", "1", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.FEBRUARY", "2", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.FEBRUARY", "2", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.MARCH", "3", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.MARCH", "3", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.APRIL", "4", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.APRIL", "4", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.MAY", "5", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.MAY", "5", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.JUNE", "6", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.JUNE", "6", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.JULY", "7", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.JULY", "7", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.AUGUST", "8", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.AUGUST", "8", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.SEPTEMBER", "9", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.SEPTEMBER", "9", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.OCTOBER", "10", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.OCTOBER", "10", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.NOVEMBER", "11", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.NOVEMBER", "11", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.DECEMBER", "12", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.DECEMBER", "12", true, true);
             // The day constants use the same Monday-based 0 to 6 numbering as DayOfWeek above.
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.MONDAY", "0", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.MONDAY", "0", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.TUESDAY", "1", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.TUESDAY", "1", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.WEDNESDAY", "2", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.WEDNESDAY", "2", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.THURSDAY", "3", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.THURSDAY", "3", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.FRIDAY", "4", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.FRIDAY", "4", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.SATURDAY", "5", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.SATURDAY", "5", true, true);
-            source = SourceText.ReplaceWord(source, "java.util.Calendar.SUNDAY", "6", true, true);
-            source = SourceText.ReplaceWord(source, "Calendar.SUNDAY", "6", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.MONDAY", "0", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.MONDAY", "0", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.TUESDAY", "1", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.TUESDAY", "1", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.WEDNESDAY", "2", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.WEDNESDAY", "2", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.THURSDAY", "3", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.THURSDAY", "3", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.FRIDAY", "4", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.FRIDAY", "4", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.SATURDAY", "5", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.SATURDAY", "5", true, true);
+            source = CodeText.ReplaceCode(source, "java.util.Calendar.SUNDAY", "6", true, true);
+            source = CodeText.ReplaceCode(source, "Calendar.SUNDAY", "6", true, true);
         }
     }
     private static void TranslateCustomDateTimeCalls(ref string source, ImportTracker imports)
     {
-        if (SourceText.FindWord(source, "DateTimeFromDate()", 0, true) > -1)
+        if (CodeText.IndexOfWord(source, "DateTimeFromDate()", 0, true) > -1)
         {
             imports.AddDateTimeImport();
 
             int index = -1;
-            while ((index = SourceText.FindWord(source, Keywords.New + " DateTimeFromDate()", index + 1, true)) > -1)
+            while ((index = CodeText.IndexOfWord(source, Keywords.New + " DateTimeFromDate()", index + 1, true)) > -1)
             {
-                if (AppCore.IsCancelled == true)
+                if (AppCore.IsAborted == true)
                     return;
 
                 // The index points just past "new ", at "DateTimeFromDate()". TranslateChainedCall
@@ -1176,16 +1181,16 @@ internal static class JavaToPythonMethodTranslator
 
             // Only the "new" forms are rewritten here. A "DateTimeFromDate()" without "new" in
             // front is left as it is.
-            source = SourceText.ReplaceWord(source, Keywords.New + " DateTimeFromDate()", "datetime.datetime()", true, true);
+            source = CodeText.ReplaceCode(source, Keywords.New + " DateTimeFromDate()", "datetime.datetime.now()", true, true);
         }
-        if (SourceText.FindWord(source, "DateTimeFromCalendar()", 0, true) > -1)
+        if (CodeText.IndexOfWord(source, "DateTimeFromCalendar()", 0, true) > -1)
         {
             imports.AddDateTimeImport();
 
             int index = -1;
-            while ((index = SourceText.FindWord(source, Keywords.New + " DateTimeFromCalendar()", index + 1, true)) > -1)
+            while ((index = CodeText.IndexOfWord(source, Keywords.New + " DateTimeFromCalendar()", index + 1, true)) > -1)
             {
-                if (AppCore.IsCancelled == true)
+                if (AppCore.IsAborted == true)
                     return;
 
                 int parametersOpenIndex = index + Keywords.New.Length + 1; //+1 for the space after the keyword
@@ -1193,7 +1198,7 @@ internal static class JavaToPythonMethodTranslator
                 TranslateChainedCall(ref source, "java.util.Calendar", ref index, ref parametersOpenIndex);
             }
 
-            source = SourceText.ReplaceWord(source, Keywords.New + " DateTimeFromCalendar()", "datetime.datetime()", true, true);
+            source = CodeText.ReplaceCode(source, Keywords.New + " DateTimeFromCalendar()", "datetime.datetime.now()", true, true);
         }
     }
     private static void TranslateChainedCall(ref string source, string typeName,
@@ -1203,7 +1208,7 @@ internal static class JavaToPythonMethodTranslator
         int parametersOpenIndex = source.IndexOf('(', nameEndIndex);
         if (parametersOpenIndex > -1)
         {
-            int parametersCloseIndex = Brackets.FindClose(source, parametersOpenIndex);
+            int parametersCloseIndex = Brackets.FindClosingBracket(source, parametersOpenIndex);
             if (parametersCloseIndex > -1)
             {
                 int checkIndex = parametersCloseIndex + 1;
@@ -1213,7 +1218,7 @@ internal static class JavaToPythonMethodTranslator
                     return; // variable initialized on another line
 
                 int previousIndex = nameIndex;
-                TypedExpression.TranslateMemberCall(new TypedExpression(typeName, "", ""), ref source, ref nameIndex, ref checkIndex);
+                VariablePrivateInfo.ConvertUsage(new VariablePrivateInfo(typeName, "", ""), ref source, ref nameIndex, ref checkIndex);
                 // TranslateMemberCall can move nameIndex, so the end index is shifted by the same
                 // amount to keep the span length unchanged.
                 nameEndIndex = nameEndIndex + (nameIndex - previousIndex);
@@ -1227,7 +1232,7 @@ internal static class JavaToPythonMethodTranslator
         int parametersOpenIndex = source.IndexOf('[', nameEndIndex);
         if (parametersOpenIndex > -1)
         {
-            int parametersCloseIndex = Brackets.FindClose(source, parametersOpenIndex);
+            int parametersCloseIndex = Brackets.FindClosingBracket(source, parametersOpenIndex);
             if (parametersCloseIndex > -1)
             {
                 int checkIndex = parametersCloseIndex + 1;
@@ -1235,7 +1240,7 @@ internal static class JavaToPythonMethodTranslator
                     return; // variable initialized on another line
 
                 int previousIndex = nameIndex;
-                TypedExpression.TranslateMemberCall(new TypedExpression(typeName, "", ""), ref source, ref nameIndex, ref checkIndex);
+                VariablePrivateInfo.ConvertUsage(new VariablePrivateInfo(typeName, "", ""), ref source, ref nameIndex, ref checkIndex);
                 nameEndIndex = nameEndIndex + (nameIndex - previousIndex);
             }
         }
@@ -1262,7 +1267,7 @@ internal static class JavaToPythonMethodTranslator
     }
 
     /// <summary>
-    /// Converts Java java.util.Date methods to Python's datetime.datetime.
+    /// Converts Java java.util.Calendar methods to Python's datetime.datetime.
     /// </summary>
     public static void TranslateCalendarMethods(ref string source, string name,
         ref int nameIndex, ref int nameEndIndex)
@@ -1270,51 +1275,51 @@ internal static class JavaToPythonMethodTranslator
         if (nameEndIndex == source.Length)
             return;
 
-        if (SourceText.MatchesAt(source, nameEndIndex, ".getTime()", false, true))
+        if (CodeText.MatchesAt(source, nameEndIndex, ".getTime()", false, true))
         {
             source = source.Remove(nameEndIndex, ".getTime()".Length);
             return;
         }
 
-        if (SourceText.MatchesAt(source, nameEndIndex, ".setTime(", false, true))
+        if (CodeText.MatchesAt(source, nameEndIndex, ".setTime(", false, true))
         {
             int open_index = source.IndexOf('(', nameEndIndex);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string arguments = Brackets.GetContents(source, open_index, close_index);
                 if (arguments.Length > 0)
                 {
-                    List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                    List<string> argument_list = CodeText.SplitOutsideBrackets(arguments, ',', false);
                     if (argument_list.Count == 1)
                     {
                         string a = argument_list[0].Trim();
-                        source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex, name + " = " + a);
+                        source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex, name + " = " + a);
                     }
                 }
             }
             return;
         }
 
-        if (SourceText.MatchesAt(source, nameEndIndex, ".setTimeInMillis(System.currentTimeMillis())", false, true))
+        if (CodeText.MatchesAt(source, nameEndIndex, ".setTimeInMillis(System.currentTimeMillis())", false, true))
         {
             // The end is found by searching for "())" after the name; adding 2 makes close_index
             // point at the last ')' of setTimeInMillis(System.currentTimeMillis()).
-            int close_index = TextOps.IndexOf(source, "())", nameEndIndex) + 2;
-            source = TextOps.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex, " = datetime.datetime.now()");
+            int close_index = StringHelper.IndexOf(source, "())", nameEndIndex) + 2;
+            source = StringHelper.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex, " = datetime.datetime.now()");
             return;
         }
 
-        if (SourceText.MatchesAt(source, 0, name + ".add(", true, true))
+        if (CodeText.MatchesAt(source, 0, name + ".add(", true, true))
         {
             int open_index = source.IndexOf('(', nameEndIndex);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string arguments = Brackets.GetContents(source, open_index, close_index);
                 if (arguments.Length > 0)
                 {
-                    List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                    List<string> argument_list = CodeText.SplitOutsideBrackets(arguments, ',', false);
                     if (argument_list.Count == 2)
                     {
                         string change = "";
@@ -1362,7 +1367,7 @@ internal static class JavaToPythonMethodTranslator
                             // Python datetime objects are immutable, so add() becomes a
                             // reassignment built from replace(). Adding past a field's range is
                             // not carried into the next field.
-                            source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                            source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
                                 name + " = " +
                                 name +
                                 ".replace(" + change + ")");
@@ -1373,14 +1378,14 @@ internal static class JavaToPythonMethodTranslator
             return;
         }
 
-        if (SourceText.MatchesAt(source, nameEndIndex, ".get(", false, true))
+        if (CodeText.MatchesAt(source, nameEndIndex, ".get(", false, true))
         {
             int open_index = source.IndexOf('(', nameEndIndex);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string argument = Brackets.GetContents(source, open_index, close_index);
-                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
                     string changed = "";
                     switch (argument)
@@ -1421,7 +1426,7 @@ internal static class JavaToPythonMethodTranslator
 
                     if (changed.Length > 0)
                     {
-                        source = TextOps.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex,
+                        source = StringHelper.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex,
                             "." + changed);
                     }
                 }
@@ -1429,16 +1434,16 @@ internal static class JavaToPythonMethodTranslator
             return;
         }
 
-        if (SourceText.MatchesAt(source, nameEndIndex, ".set(", false, true))
+        if (CodeText.MatchesAt(source, nameEndIndex, ".set(", false, true))
         {
             int open_index = source.IndexOf('(', nameEndIndex);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string arguments = Brackets.GetContents(source, open_index, close_index);
                 if (arguments.Length > 0)
                 {
-                    List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                    List<string> argument_list = CodeText.SplitOutsideBrackets(arguments, ',', false);
                     if (argument_list.Count == 3 ||
                         argument_list.Count == 5 ||
                         argument_list.Count == 6)
@@ -1446,8 +1451,8 @@ internal static class JavaToPythonMethodTranslator
                         // Three, five or six arguments are the counts that map onto the datetime
                         // constructor, whose arguments are year, month, day and then hour, minute,
                         // second.
-                        source = TextOps.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex,
-                            " = datetime(" + arguments + ")");
+                        source = StringHelper.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex,
+                            " = datetime.datetime(" + arguments + ")");
                     }
                 }
             }
@@ -1480,23 +1485,23 @@ internal static class JavaToPythonMethodTranslator
 
         foreach (string unit in TimeUnits)
         {
-            if (SourceText.MatchesAt(source, nameEndIndex, ".plus" + unit + "(",
+            if (CodeText.MatchesAt(source, nameEndIndex, ".plus" + unit + "(",
                 false, true))
             {
                 int open_index = source.IndexOf('(', nameEndIndex);
-                int close_index = Brackets.FindClose(source, open_index);
+                int close_index = Brackets.FindClosingBracket(source, open_index);
                 if (close_index > -1)
                 {
                     string arguments = Brackets.GetContents(source, open_index, close_index);
-                    if (arguments.Length > 0 && SourceText.SplitArguments(arguments, ',', false).Count == 1)
+                    if (arguments.Length > 0 && CodeText.SplitOutsideBrackets(arguments, ',', false).Count == 1)
                     {
                         // The plusYears and similar methods become replace() on the matching
                         // field. For example, d.plusDays(3) becomes d.replace(day = d.day + 3),
                         // which does not roll over into the next month.
-                        string change = unit.ToLower() + " = " +
-                            name + "." + unit.ToLower() + " + " + arguments;
+                        string change = unit.ToLower().TrimEnd('s') + " = " +
+                            name + "." + unit.ToLower().TrimEnd('s') + " + " + arguments;
 
-                        source = TextOps.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex,
+                        source = StringHelper.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex,
                             ".replace(" + change + ")");
 
                         TranslateChainedCall(ref source, "java.time.LocalDateTime", ref nameIndex, ref nameEndIndex);
@@ -1505,20 +1510,20 @@ internal static class JavaToPythonMethodTranslator
                 }
             }
 
-            if (SourceText.MatchesAt(source, nameEndIndex, ".minus" + unit + "(",
+            if (CodeText.MatchesAt(source, nameEndIndex, ".minus" + unit + "(",
                 false, true))
             {
                 int open_index = source.IndexOf('(', nameEndIndex);
-                int close_index = Brackets.FindClose(source, open_index);
+                int close_index = Brackets.FindClosingBracket(source, open_index);
                 if (close_index > -1)
                 {
                     string arguments = Brackets.GetContents(source, open_index, close_index);
-                    if (arguments.Length > 0 && SourceText.SplitArguments(arguments, ',', false).Count == 1)
+                    if (arguments.Length > 0 && CodeText.SplitOutsideBrackets(arguments, ',', false).Count == 1)
                     {
-                        string change = unit.ToLower() + " = " +
-                            name + "." + unit.ToLower() + " - " + arguments;
+                        string change = unit.ToLower().TrimEnd('s') + " = " +
+                            name + "." + unit.ToLower().TrimEnd('s') + " - " + arguments;
 
-                        source = TextOps.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex,
+                        source = StringHelper.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex,
                             ".replace(" + change + ")");
 
                         TranslateChainedCall(ref source, "java.time.LocalDateTime", ref nameIndex, ref nameEndIndex);
@@ -1528,45 +1533,45 @@ internal static class JavaToPythonMethodTranslator
             }
         }
 
-        if (SourceText.MatchesAt(source, nameEndIndex, ".compareTo(", false, true))
+        if (CodeText.MatchesAt(source, nameEndIndex, ".compareTo(", false, true))
         {
             int open_index = source.IndexOf('(', nameEndIndex);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1 && close_index + 1 < source.Length)
             {
                 string argument = Brackets.GetContents(source, open_index, close_index);
-                if (SourceText.SplitArguments(argument, ',', false).Count == 1)
+                if (CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
                     string overlay = source.Substring(close_index + 1).TrimStart();
 
                     string operatorString = "";
-                    char afterArg = SourceText.NextChar(source, close_index + 1);
+                    char afterArg = CodeText.NextNonSpaceChar(source, close_index + 1);
                     // Only a comparison against literal 0 is folded, so a.compareTo(b) < 0 becomes
                     // a < b. Other uses of compareTo are left unchanged.
                     if (afterArg == '<')
                     {
-                        if (TextOps.StartsWith(overlay, "<= 0") || TextOps.StartsWith(overlay, "<=0"))
+                        if (StringHelper.StartsWithOrdinal(overlay, "<= 0") || StringHelper.StartsWithOrdinal(overlay, "<=0"))
                             operatorString = "<=";
-                        else if (TextOps.StartsWith(overlay, "< 0") || TextOps.StartsWith(overlay, "<0"))
+                        else if (StringHelper.StartsWithOrdinal(overlay, "< 0") || StringHelper.StartsWithOrdinal(overlay, "<0"))
                             operatorString = "<";
                     }
                     else if (afterArg == '>')
                     {
-                        if (TextOps.StartsWith(overlay, ">= 0") || TextOps.StartsWith(overlay, ">=0"))
+                        if (StringHelper.StartsWithOrdinal(overlay, ">= 0") || StringHelper.StartsWithOrdinal(overlay, ">=0"))
                             operatorString = ">=";
-                        else if (TextOps.StartsWith(overlay, "> 0") || TextOps.StartsWith(overlay, ">0"))
+                        else if (StringHelper.StartsWithOrdinal(overlay, "> 0") || StringHelper.StartsWithOrdinal(overlay, ">0"))
                             operatorString = ">";
                     }
                     else if (afterArg == '=')
                     {
-                        if (TextOps.StartsWith(overlay, "== 0") || TextOps.StartsWith(overlay, "==0"))
+                        if (StringHelper.StartsWithOrdinal(overlay, "== 0") || StringHelper.StartsWithOrdinal(overlay, "==0"))
                             operatorString = "==";
                     }
 
                     if (operatorString.Length > 0)
                     {
                         int zeroIndex = source.IndexOf('0', close_index + 1);
-                        source = TextOps.ReplaceAt(source, nameIndex, zeroIndex + 1 - nameIndex,
+                        source = StringHelper.ReplaceAt(source, nameIndex, zeroIndex + 1 - nameIndex,
                             name + " " + operatorString + " " + argument);
                     }
                 }
@@ -1588,7 +1593,7 @@ internal static class JavaToPythonMethodTranslator
         {
             if (name == "super") //super.setProperty translation
             {
-                source = TextOps.ReplaceAt(source, nameIndex, "super".Length, "self");
+                source = StringHelper.ReplaceAt(source, nameIndex, "super".Length, "self");
                 nameEndIndex = nameEndIndex - ("super".Length - "self".Length);
             }
             return;
@@ -1597,77 +1602,77 @@ internal static class JavaToPythonMethodTranslator
         {
             if (name == "super") //super.setProperty translation
             {
-                source = TextOps.ReplaceAt(source, nameIndex, "super".Length, "self");
+                source = StringHelper.ReplaceAt(source, nameIndex, "super".Length, "self");
                 nameEndIndex = nameEndIndex - ("super".Length - "self".Length);
             }
             return;
         }
 
-        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".containsKey(", false, true))
+        if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".containsKey(", false, true))
         {
             int open_index = source.IndexOf('(', nameEndIndex);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string arguments = Brackets.GetContents(source, open_index, close_index);
-                if (arguments.Length > 0 && SourceText.SplitArguments(arguments, ',', false).Count == 1)
+                if (arguments.Length > 0 && CodeText.SplitOutsideBrackets(arguments, ',', false).Count == 1)
                 {
-                    if (nameIndex > 0 && SourceText.PreviousChar(source, nameIndex - 1) == '!')
+                    if (nameIndex > 0 && CodeText.PreviousNonSpaceChar(source, nameIndex - 1) == '!')
                     {
                         // The '!' is removed after the replacement. It lies before nameIndex, so
                         // removing it does not shift the rewritten text's start.
                         int not_index = source.LastIndexOf('!', nameIndex);
 
-                        source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                        source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
                             arguments + " not in " + name + ".keys()");
                         source = source.Remove(not_index, 1);
                     }
                     else
-                        source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                        source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
                             arguments + " in " + name + ".keys()");
 
                     // The name moves inside the rewritten expression, so its indexes are found
                     // again for later steps.
-                    nameIndex = TextOps.IndexOf(source, name + ".keys()", nameIndex);
+                    nameIndex = StringHelper.IndexOf(source, name + ".keys()", nameIndex);
                     nameEndIndex = nameIndex + name.Length;
                 }
             }
             return;
         }
 
-        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".containsValue(", false, true))
+        if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".containsValue(", false, true))
         {
             int open_index = source.IndexOf('(', nameEndIndex);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string argument = Brackets.GetContents(source, open_index, close_index);
-                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
-                    source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                    source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
                         argument + " in " + name + ".values()");
 
-                    nameIndex = TextOps.IndexOf(source, name + ".values()", nameIndex);
+                    nameIndex = StringHelper.IndexOf(source, name + ".values()", nameIndex);
                     nameEndIndex = nameIndex + name.Length;
                 }
             }
             return;
         }
 
-        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".contains(", false, true))
+        if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".contains(", false, true))
         {
             int open_index = source.IndexOf('(', nameEndIndex);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string argument = Brackets.GetContents(source, open_index, close_index);
-                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
                     // For a map, contains is treated like containsValue.
-                    source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                    source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
                         argument + " in " + name + ".values()");
 
-                    nameIndex = TextOps.IndexOf(source, name + ".values()", nameIndex);
+                    nameIndex = StringHelper.IndexOf(source, name + ".values()", nameIndex);
                     nameEndIndex = nameIndex + name.Length;
                 }
             }
@@ -1682,30 +1687,30 @@ internal static class JavaToPythonMethodTranslator
 
         //ArrayList and HashMap
 
-        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".size()", false, true))
+        if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".size()", false, true))
         {
-            source = TextOps.ReplaceAt(source, nameIndex, name.Length + ".size()".Length, "len(" + name + ")");
+            source = StringHelper.ReplaceAt(source, nameIndex, name.Length + ".size()".Length, "len(" + name + ")");
             nameIndex = nameIndex + "len(".Length;
             nameEndIndex = nameIndex + name.Length;
             return;
         }
-        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".isEmpty()", false, true))
+        if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".isEmpty()", false, true))
         {
-            if (nameIndex > 0 && SourceText.PreviousChar(source, nameIndex - 1) == '!')
+            if (nameIndex > 0 && CodeText.PreviousNonSpaceChar(source, nameIndex - 1) == '!')
             {
                 // A negated isEmpty() becomes "len(x) > 0", replacing the '!' together with the
                 // call.
                 int not_index = source.LastIndexOf('!', nameIndex);
-                source = TextOps.ReplaceAt(source, not_index, nameEndIndex + ".isEmpty()".Length - not_index, "len(" + name + ") > 0");
+                source = StringHelper.ReplaceAt(source, not_index, nameEndIndex + ".isEmpty()".Length - not_index, "len(" + name + ") > 0");
 
-                nameIndex = TextOps.IndexOf(source, name, nameIndex);
+                nameIndex = StringHelper.IndexOf(source, name, nameIndex);
                 nameEndIndex = nameIndex + name.Length;
             }
             else
             {
-                source = TextOps.ReplaceAt(source, nameIndex, nameEndIndex + ".isEmpty()".Length - nameIndex, "len(" + name + ") == 0");
+                source = StringHelper.ReplaceAt(source, nameIndex, nameEndIndex + ".isEmpty()".Length - nameIndex, "len(" + name + ") == 0");
 
-                nameIndex = TextOps.IndexOf(source, name, nameIndex);
+                nameIndex = StringHelper.IndexOf(source, name, nameIndex);
                 nameEndIndex = nameIndex + name.Length;
             }
             return;
@@ -1747,7 +1752,7 @@ internal static class JavaToPythonMethodTranslator
         {
             if (name == "super") //super.setProperty translation
             {
-                source = TextOps.ReplaceAt(source, nameIndex, "super".Length, "self");
+                source = StringHelper.ReplaceAt(source, nameIndex, "super".Length, "self");
                 nameEndIndex -= "super".Length - "self".Length;
             }
             return;
@@ -1757,7 +1762,7 @@ internal static class JavaToPythonMethodTranslator
         {
             if (name == "super") //super.setProperty translation
             {
-                source = TextOps.ReplaceAt(source, nameIndex, "super".Length, "self");
+                source = StringHelper.ReplaceAt(source, nameIndex, "super".Length, "self");
                 nameEndIndex -= "super".Length - "self".Length;
             }
         }
@@ -1780,7 +1785,7 @@ internal static class JavaToPythonMethodTranslator
         {
             if (name == "super") //super.setProperty translation
             {
-                source = TextOps.ReplaceAt(source, nameIndex, "super".Length, "self");
+                source = StringHelper.ReplaceAt(source, nameIndex, "super".Length, "self");
                 nameEndIndex = nameEndIndex - ("super".Length - "self".Length);
             }
             return;
@@ -1790,21 +1795,21 @@ internal static class JavaToPythonMethodTranslator
         {
             if (name == "super") //super.setProperty translation
             {
-                source = TextOps.ReplaceAt(source, nameIndex, "super".Length, "self");
+                source = StringHelper.ReplaceAt(source, nameIndex, "super".Length, "self");
                 nameEndIndex = nameEndIndex - ("super".Length - "self".Length);
             }
 
             // list.get(list.size()-1) was already turned into an index, and a last-element index
             // is rewritten as Python's [-1].
-            if (SourceText.NextChar(source, nameEndIndex) == '[')
+            if (CodeText.NextNonSpaceChar(source, nameEndIndex) == '[')
             {
                 int arrayOpenIndex = source.IndexOf('[', nameEndIndex);
-                int arrayCloseIndex = Brackets.FindClose(source, arrayOpenIndex);
+                int arrayCloseIndex = Brackets.FindClosingBracket(source, arrayOpenIndex);
                 if (arrayCloseIndex > -1 &&
-                    TextOps.RemoveWhitespace(Brackets.GetContents(source, arrayOpenIndex, arrayCloseIndex)) ==
+                    StringHelper.RemoveWhitespace(Brackets.GetContents(source, arrayOpenIndex, arrayCloseIndex)) ==
                     name + ".size()-1")
                 {
-                    source = TextOps.ReplaceAt(source, arrayOpenIndex + 1, arrayCloseIndex - arrayOpenIndex - 1, "-1");
+                    source = StringHelper.ReplaceAt(source, arrayOpenIndex + 1, arrayCloseIndex - arrayOpenIndex - 1, "-1");
                 }
             }
             return;
@@ -1816,18 +1821,18 @@ internal static class JavaToPythonMethodTranslator
         if (CallTranslator.RenameMethod(ref source, nameEndIndex, "clone", "copy", 0))
             return;
 
-        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".add(", false, true))
+        if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".add(", false, true))
         {
             int open_index = source.IndexOf('(', nameEndIndex);
             string arguments = Brackets.GetInnerText(source, open_index);
             if (arguments.Length > 0)
             {
-                List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                List<string> argument_list = CodeText.SplitOutsideBrackets(arguments, ',', false);
                 // One argument appends at the end; two arguments (index, element) insert.
                 if (argument_list.Count == 1)
-                    source = TextOps.ReplaceAt(source, nameEndIndex, ".add".Length, ".append");
+                    source = StringHelper.ReplaceAt(source, nameEndIndex, ".add".Length, ".append");
                 else if (argument_list.Count == 2)
-                    source = TextOps.ReplaceAt(source, nameEndIndex, ".add".Length, ".insert");
+                    source = StringHelper.ReplaceAt(source, nameEndIndex, ".add".Length, ".insert");
             }
             return;
         }
@@ -1840,44 +1845,44 @@ internal static class JavaToPythonMethodTranslator
         ref int nameIndex,
         ref int nameEndIndex)
     {
-        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".isEmpty()", false, true))
+        if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".isEmpty()", false, true))
         {
-            if (nameIndex > 0 && SourceText.PreviousChar(source, nameIndex - 1) == '!')
+            if (nameIndex > 0 && CodeText.PreviousNonSpaceChar(source, nameIndex - 1) == '!')
             {
                 int not_index = source.LastIndexOf('!', nameIndex);
-                source = TextOps.ReplaceAt(source, not_index, nameEndIndex + ".isEmpty()".Length - not_index, "len(" + name + ") > 0");
+                source = StringHelper.ReplaceAt(source, not_index, nameEndIndex + ".isEmpty()".Length - not_index, "len(" + name + ") > 0");
 
-                nameIndex = TextOps.IndexOf(source, name, nameIndex);
+                nameIndex = StringHelper.IndexOf(source, name, nameIndex);
                 nameEndIndex = nameIndex + name.Length;
             }
             else
             {
-                source = TextOps.ReplaceAt(source, nameIndex, nameEndIndex + ".isEmpty()".Length - nameIndex, "len(" + name + ") == 0");
+                source = StringHelper.ReplaceAt(source, nameIndex, nameEndIndex + ".isEmpty()".Length - nameIndex, "len(" + name + ") == 0");
 
-                nameIndex = TextOps.IndexOf(source, name, nameIndex);
+                nameIndex = StringHelper.IndexOf(source, name, nameIndex);
                 nameEndIndex = nameIndex + name.Length;
             }
             return true;
         }
-        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".size()", false, true))
+        if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".size()", false, true))
         {
-            source = TextOps.ReplaceAt(source, nameIndex,
+            source = StringHelper.ReplaceAt(source, nameIndex,
                 name.Length + ".size()".Length,
                 "len(" + name + ")");
             nameIndex = nameIndex + "len(".Length;
             nameEndIndex = nameIndex + name.Length;
             return true;
         }
-        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".contains(", false, true))
+        if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".contains(", false, true))
         {
             int open_index = source.IndexOf('(', nameEndIndex);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string argument = Brackets.GetContents(source, open_index, close_index);
-                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
-                    source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex, argument + " in " + name);
+                    source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex, argument + " in " + name);
                 }
             }
             return true;
@@ -1889,86 +1894,86 @@ internal static class JavaToPythonMethodTranslator
         ref int nameIndex,
         ref int nameEndIndex)
     {
-        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".indexOf(", false, true))
+        if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".indexOf(", false, true))
         {
             int open_index = source.IndexOf('(', nameEndIndex);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string argument = Brackets.GetContents(source, open_index, close_index);
-                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
                     // Python's index() raises an exception when the item is missing; the guard
                     // gives Java's -1 instead.
-                    source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
+                    source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
                         "(" + name + ".index(" + argument + ") if " + argument + " in " + name + " else -1)");
-                    nameIndex = TextOps.IndexOf(source, name + " else -1)", nameIndex);
+                    nameIndex = StringHelper.IndexOf(source, name + " else -1)", nameIndex);
                     nameEndIndex = nameIndex + name.Length;
                 }
             }
             return true;
         }
-        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".remove(", false, true))
+        if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".remove(", false, true))
         {
             int open_index = source.IndexOf('(', nameEndIndex);
             string arguments = Brackets.GetContents(source, open_index);
-            if (arguments.Length > 0 && SourceText.SplitArguments(arguments, ',', false).Count == 1)
+            if (arguments.Length > 0 && CodeText.SplitOutsideBrackets(arguments, ',', false).Count == 1)
             {
                 // An integer literal argument is read as a position, so it becomes pop; anything
                 // else is treated as a value to remove.
-                if (TypeAnalyzer.IsIntegerLiteral(arguments) == true)
-                    source = TextOps.ReplaceAt(source, nameEndIndex, ".remove".Length, ".pop");
+                if (TypeAnalyzer.IsIntegerExpression(arguments) == true)
+                    source = StringHelper.ReplaceAt(source, nameEndIndex, ".remove".Length, ".pop");
                 else
-                    source = TextOps.ReplaceAt(source, nameEndIndex, ".remove".Length, ".remove");
+                    source = StringHelper.ReplaceAt(source, nameEndIndex, ".remove".Length, ".remove");
                 return true;
             }
         }
         // This checks whether the name is the only argument of an enclosing Collections.reverse
         // call; if so the whole call becomes an in-place reverse().
-        if (nameIndex > 0 && SourceText.EndsWithAt(source, nameIndex - 1, "Collections.reverse(", false, true))
+        if (nameIndex > 0 && CodeText.EndsWithAt(source, nameIndex - 1, "Collections.reverse(", false, true))
         {
             int open_index = source.LastIndexOf('(', nameIndex);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string arguments = Brackets.GetContents(source, open_index, close_index);
                 if (arguments == name)
                 {
                     int Collections_index;
-                    if (SourceText.EndsWithAt(source, nameIndex - 1, "java.util.Collections.reverse(", false, true))
-                        Collections_index = TextOps.LastIndexOf(source, "java", nameIndex);
+                    if (CodeText.EndsWithAt(source, nameIndex - 1, "java.util.Collections.reverse(", false, true))
+                        Collections_index = StringHelper.LastIndexOfOrdinal(source, "java", nameIndex);
                     else
-                        Collections_index = TextOps.LastIndexOf(source, "Collections", nameIndex);
+                        Collections_index = StringHelper.LastIndexOfOrdinal(source, "Collections", nameIndex);
 
-                    source = TextOps.ReplaceAt(source, Collections_index, close_index + 1 - Collections_index, name + ".reverse()");
+                    source = StringHelper.ReplaceAt(source, Collections_index, close_index + 1 - Collections_index, name + ".reverse()");
 
-                    nameIndex = SourceText.FindWord(source, name, Collections_index, true);
+                    nameIndex = CodeText.IndexOfWord(source, name, Collections_index, true);
                     nameEndIndex = nameIndex + name.Length;
                     return true;
                 }
             }
         }
-        if (nameIndex > 0 && SourceText.EndsWithAt(source, nameIndex - 1, "Collections.sort(", false, true))
+        if (nameIndex > 0 && CodeText.EndsWithAt(source, nameIndex - 1, "Collections.sort(", false, true))
         {
             int open_index = source.LastIndexOf('(', nameIndex);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string arguments = Brackets.GetContents(source, open_index, close_index);
-                List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                List<string> argument_list = CodeText.SplitOutsideBrackets(arguments, ',', false);
                 if (argument_list.Count == 1)
                 {
                     if (argument_list[0].Trim() == name)
                     {
                         int Collections_index;
-                        if (SourceText.EndsWithAt(source, nameIndex - 1, "java.util.Collections.sort(", false, true))
-                            Collections_index = TextOps.LastIndexOf(source, "java", nameIndex);
+                        if (CodeText.EndsWithAt(source, nameIndex - 1, "java.util.Collections.sort(", false, true))
+                            Collections_index = StringHelper.LastIndexOfOrdinal(source, "java", nameIndex);
                         else
-                            Collections_index = TextOps.LastIndexOf(source, "Collections", nameIndex);
+                            Collections_index = StringHelper.LastIndexOfOrdinal(source, "Collections", nameIndex);
 
-                        source = TextOps.ReplaceAt(source, Collections_index, close_index + 1 - Collections_index, name + ".sort()");
+                        source = StringHelper.ReplaceAt(source, Collections_index, close_index + 1 - Collections_index, name + ".sort()");
 
-                        nameIndex = SourceText.FindWord(source, name, Collections_index, true);
+                        nameIndex = CodeText.IndexOfWord(source, name, Collections_index, true);
                         nameEndIndex = nameIndex + name.Length;
                         return true;
                     }
@@ -1987,13 +1992,13 @@ internal static class JavaToPythonMethodTranslator
 
 
         int index = -1;
-        while ((index = SourceText.FindWord(source, "String.format(", index + 1, true)) > -1)
+        while ((index = CodeText.IndexOfWord(source, "String.format(", index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
             int open_index = source.IndexOf('(', index);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index == -1) // malformed code
                 return;
 
@@ -2002,7 +2007,7 @@ internal static class JavaToPythonMethodTranslator
             if (arguments.Length == 0) // malformed code
                 continue;
 
-            List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+            List<string> argument_list = CodeText.SplitOutsideBrackets(arguments, ',', false);
 
             if (argument_list.Count == 1)
             {
@@ -2016,7 +2021,7 @@ internal static class JavaToPythonMethodTranslator
             {
                 string format_String = argument_list[0].Trim();
 
-                if (TextOps.StartsWith(format_String, "\"")) // format string is a literal
+                if (StringHelper.StartsWithOrdinal(format_String, "\"")) // format string is a literal
                 {
                     string format = ConvertFormatString(format_String) + ".format(";
                     for (int i = 1; i < argument_list.Count; i++)
@@ -2026,7 +2031,7 @@ internal static class JavaToPythonMethodTranslator
                         format += argument_list[i].Trim();
                     }
                     format += ")";
-                    source = TextOps.ReplaceAt(source, index, close_index + 1 - index, format);
+                    source = StringHelper.ReplaceAt(source, index, close_index + 1 - index, format);
                 }
             }
         }
@@ -2038,12 +2043,14 @@ internal static class JavaToPythonMethodTranslator
         // placeholders added below are not doubled. For example, "{%d}" becomes "{{{0:d}}}".
         result = result.Replace("{", "{{");
         result = result.Replace("}", "}}");
+        // "%n" is a line separator and takes no argument; an escaped "%%n" stays as it is.
+        result = System.Text.RegularExpressions.Regex.Replace(result, "(?<!%)((?:%%)*)%n", "$1\\n");
 
         int index = 1;
         int percentIndex = -1;
         while ((percentIndex = result.IndexOf('%', percentIndex + 1)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return "";
 
             if (percentIndex + 1 < result.Length)
@@ -2096,7 +2103,7 @@ internal static class JavaToPythonMethodTranslator
                             converted = specifier;
                             break;
                         default:
-                            TranslationNotes.Add(NoteType.JavaFormatSpecifierCannotBeConverted);
+                            ConversionMessages.AddMessage(MessageKind.JavaFormatSpecifierCannotBeConverted);
                             return originalResult;
                     }
 
@@ -2127,7 +2134,7 @@ internal static class JavaToPythonMethodTranslator
                             // A precision on %s limits the length of the string in Java; here it
                             // is dropped and a note is added instead.
                             if (stringSpecifier == true)
-                                TranslationNotes.Add(NoteType.SettingFormatSpecifierMaximumStringWidth);
+                                ConversionMessages.AddMessage(MessageKind.SettingFormatSpecifierMaximumStringWidth);
                             else
                                 substitution += "." + precision;
                         }
@@ -2137,7 +2144,7 @@ internal static class JavaToPythonMethodTranslator
                     }
                     substitution += "}";
 
-                    result = TextOps.ReplaceAt(result, percentIndex, lastCharacterIndex + 1 - percentIndex, substitution);
+                    result = StringHelper.ReplaceAt(result, percentIndex, lastCharacterIndex + 1 - percentIndex, substitution);
 
                     // The implicit argument counter advances only for real specifiers, not for
                     // "%%".
@@ -2161,18 +2168,18 @@ internal static class JavaToPythonMethodTranslator
         {
             // String == and != are rewritten as is / is not, so they stay identity comparisons, as
             // in Java.
-            if (SourceText.MatchesAt(source, nameEndIndex, "==", true, true))
+            if (CodeText.MatchesAt(source, nameEndIndex, "==", true, true))
             {
-                int not_index = TextOps.IndexOf(source, "==", nameEndIndex);
-                source = TextOps.ReplaceAt(source, not_index, "==".Length, " is ");
-                SourceText.CollapseSpaces(ref source);
+                int not_index = StringHelper.IndexOf(source, "==", nameEndIndex);
+                source = StringHelper.ReplaceAt(source, not_index, "==".Length, " is ");
+                CodeText.CollapseSpaces(ref source);
                 return;
             }
-            if (SourceText.MatchesAt(source, nameEndIndex, "!=", true, true))
+            if (CodeText.MatchesAt(source, nameEndIndex, "!=", true, true))
             {
-                int not_index = TextOps.IndexOf(source, "!=", nameEndIndex);
-                source = TextOps.ReplaceAt(source, not_index, "!=".Length, " is not ");
-                SourceText.CollapseSpaces(ref source);
+                int not_index = StringHelper.IndexOf(source, "!=", nameEndIndex);
+                source = StringHelper.ReplaceAt(source, not_index, "!=".Length, " is not ");
+                CodeText.CollapseSpaces(ref source);
                 return;
             }
         }
@@ -2212,35 +2219,35 @@ internal static class JavaToPythonMethodTranslator
         if (CallTranslator.RenameMethod(ref source, nameEndIndex, "lastIndexOf", "rfind", 2))
             return;
 
-        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".isEmpty()", false, true))
+        if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".isEmpty()", false, true))
         {
-            if (nameIndex > 0 && SourceText.PreviousChar(source, nameIndex - 1) == '!')
+            if (nameIndex > 0 && CodeText.PreviousNonSpaceChar(source, nameIndex - 1) == '!')
             {
                 int not_index = source.LastIndexOf('!', nameIndex);
-                source = TextOps.ReplaceAt(source, not_index, nameEndIndex + ".isEmpty()".Length - not_index, "len(" + name + ") > 0");
+                source = StringHelper.ReplaceAt(source, not_index, nameEndIndex + ".isEmpty()".Length - not_index, "len(" + name + ") > 0");
 
-                nameIndex = TextOps.IndexOf(source, name, nameIndex);
+                nameIndex = StringHelper.IndexOf(source, name, nameIndex);
                 nameEndIndex = nameIndex + name.Length;
             }
             else
             {
-                source = TextOps.ReplaceAt(source, nameIndex, nameEndIndex + ".isEmpty()".Length - nameIndex, "len(" + name + ") == 0");
+                source = StringHelper.ReplaceAt(source, nameIndex, nameEndIndex + ".isEmpty()".Length - nameIndex, "len(" + name + ") == 0");
 
-                nameIndex = TextOps.IndexOf(source, name, nameIndex);
+                nameIndex = StringHelper.IndexOf(source, name, nameIndex);
                 nameEndIndex = nameIndex + name.Length;
             }
             return;
         }
-        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".contains(", false, true))
+        if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".contains(", false, true))
         {
             int open_index = source.IndexOf('(', nameEndIndex);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string argument = Brackets.GetContents(source, open_index, close_index);
-                if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
-                    source = TextOps.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex, argument + " in " + name);
+                    source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex, argument + " in " + name);
                 }
             }
             return;
@@ -2255,29 +2262,29 @@ internal static class JavaToPythonMethodTranslator
             TranslateChainedCall(ref source, "String", ref nameIndex, ref nameEndIndex);
             return;
         }
-        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".length()", false, true))
+        if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".length()", false, true))
         {
-            source = TextOps.ReplaceAt(source, nameIndex,
+            source = StringHelper.ReplaceAt(source, nameIndex,
                 name.Length + ".length()".Length,
                 "len(" + name + ")");
             nameIndex = nameIndex + "len(".Length;
             nameEndIndex = nameIndex + name.Length;
             return;
         }
-        if (nameEndIndex < source.Length && SourceText.MatchesAt(source, nameEndIndex, ".substring(", false, true))
+        if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".substring(", false, true))
         {
             int open_index = source.IndexOf('(', nameEndIndex);
-            int close_index = Brackets.FindClose(source, open_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
                 string arguments = Brackets.GetContents(source, open_index);
                 if (arguments.Length > 0)
                 {
-                    List<string> argument_list = SourceText.SplitArguments(arguments, ',', false);
+                    List<string> argument_list = CodeText.SplitOutsideBrackets(arguments, ',', false);
                     if (argument_list.Count == 1)
-                        source = TextOps.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex, "[" + arguments + ":]");
+                        source = StringHelper.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex, "[" + arguments + ":]");
                     else if (argument_list.Count == 2)
-                        source = TextOps.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex, "[" + argument_list[0].Trim() + ":" + argument_list[1].Trim() + "]");
+                        source = StringHelper.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex, "[" + argument_list[0].Trim() + ":" + argument_list[1].Trim() + "]");
 
                     TranslateChainedIndexer(ref source, "String", ref nameIndex, ref nameEndIndex);
                 }
@@ -2287,46 +2294,46 @@ internal static class JavaToPythonMethodTranslator
 
         if (nameEndIndex < source.Length)
         {
-            bool isCompareToCalled = SourceText.MatchesAt(source, nameEndIndex, ".compareTo(", false, true);
-            bool isCompareToIgnoreCaseCalled = SourceText.MatchesAt(source, nameEndIndex, ".compareToIgnoreCase(", false, true);
+            bool isCompareToCalled = CodeText.MatchesAt(source, nameEndIndex, ".compareTo(", false, true);
+            bool isCompareToIgnoreCaseCalled = CodeText.MatchesAt(source, nameEndIndex, ".compareToIgnoreCase(", false, true);
 
             if (isCompareToCalled || isCompareToIgnoreCaseCalled)
             {
                 int open_index = source.IndexOf('(', nameEndIndex);
-                int close_index = Brackets.FindClose(source, open_index);
+                int close_index = Brackets.FindClosingBracket(source, open_index);
                 if (close_index > -1)
                 {
                     string argument = Brackets.GetContents(source, open_index);
-                    if (argument.Length > 0 && SourceText.SplitArguments(argument, ',', false).Count == 1)
+                    if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                     {
                         string operatorString;
-                        if (SourceText.MatchesAt(source, close_index + 1, "== 0", true, true) ||
-                            SourceText.MatchesAt(source, close_index + 1, "==0", true, true))
+                        if (CodeText.MatchesAt(source, close_index + 1, "== 0", true, true) ||
+                            CodeText.MatchesAt(source, close_index + 1, "==0", true, true))
                         {
                             operatorString = "==";
                         }
-                        else if (SourceText.MatchesAt(source, close_index + 1, "!= 0", true, true) ||
-                        SourceText.MatchesAt(source, close_index + 1, "!=0", true, true))
+                        else if (CodeText.MatchesAt(source, close_index + 1, "!= 0", true, true) ||
+                        CodeText.MatchesAt(source, close_index + 1, "!=0", true, true))
                         {
                             operatorString = "!=";
                         }
-                        else if (SourceText.MatchesAt(source, close_index + 1, "> 0", true, true) ||
-                        SourceText.MatchesAt(source, close_index + 1, ">0", true, true))
+                        else if (CodeText.MatchesAt(source, close_index + 1, "> 0", true, true) ||
+                        CodeText.MatchesAt(source, close_index + 1, ">0", true, true))
                         {
                             operatorString = ">";
                         }
-                        else if (SourceText.MatchesAt(source, close_index + 1, ">= 0", true, true) ||
-                        SourceText.MatchesAt(source, close_index + 1, ">=0", true, true))
+                        else if (CodeText.MatchesAt(source, close_index + 1, ">= 0", true, true) ||
+                        CodeText.MatchesAt(source, close_index + 1, ">=0", true, true))
                         {
                             operatorString = ">=";
                         }
-                        else if (SourceText.MatchesAt(source, close_index + 1, "< 0", true, true) ||
-                        SourceText.MatchesAt(source, close_index + 1, "<0", true, true))
+                        else if (CodeText.MatchesAt(source, close_index + 1, "< 0", true, true) ||
+                        CodeText.MatchesAt(source, close_index + 1, "<0", true, true))
                         {
                             operatorString = "<";
                         }
-                        else if (SourceText.MatchesAt(source, close_index + 1, "<= 0", true, true) ||
-                        SourceText.MatchesAt(source, close_index + 1, "<=0", true, true))
+                        else if (CodeText.MatchesAt(source, close_index + 1, "<= 0", true, true) ||
+                        CodeText.MatchesAt(source, close_index + 1, "<=0", true, true))
                         {
                             operatorString = "<=";
                         }
@@ -2335,10 +2342,10 @@ internal static class JavaToPythonMethodTranslator
 
                         int zeroIndex = source.IndexOf('0', close_index + 1);
                         if (isCompareToCalled)
-                            source = TextOps.ReplaceAt(source, nameIndex, zeroIndex + 1 - nameIndex,
+                            source = StringHelper.ReplaceAt(source, nameIndex, zeroIndex + 1 - nameIndex,
                                 name + " " + operatorString + " " + argument);
                         else if (isCompareToIgnoreCaseCalled)
-                            source = TextOps.ReplaceAt(source, nameIndex, zeroIndex + 1 - nameIndex,
+                            source = StringHelper.ReplaceAt(source, nameIndex, zeroIndex + 1 - nameIndex,
                                 name + ".upper() " + operatorString + " " + argument + ".upper()");
                     }
                 }
@@ -2355,14 +2362,14 @@ internal static class JavaToPythonMethodTranslator
         {
             // When a member call follows the name, it is not a concatenation operand and nothing
             // is wrapped.
-            rightChar = SourceText.NextChar(source, nameEndIndex);
+            rightChar = CodeText.NextNonSpaceChar(source, nameEndIndex);
             if (rightChar == '.')
                 return;
         }
         else
             rightChar = '\0';
 
-        if (nameIndex > 0 && SourceText.PreviousChar(source, nameIndex - 1) == '+')
+        if (nameIndex > 0 && CodeText.PreviousNonSpaceChar(source, nameIndex - 1) == '+')
         {
             char char_to_left = '+';
             int index = nameIndex - 1;
@@ -2371,64 +2378,64 @@ internal static class JavaToPythonMethodTranslator
             // that is not numeric.
             while (char_to_left == '+')
             {
-                if (AppCore.IsCancelled == true)
+                if (AppCore.IsAborted == true)
                     return;
 
                 int plusOperatorIndex = source.LastIndexOf('+', index);
                 if (plusOperatorIndex == 0)
                     break;
 
-                string operandToLeft = Expressions.LeftOperand(source, plusOperatorIndex, OperatorPrecedence.Multiplicative).Trim();
+                string operandToLeft = CodeParser.GetPrecedingOperand(source, plusOperatorIndex, ExpressionBoundary.Multiplicative).Trim();
                 // An operand that starts with '+' means the left side continues into an earlier
                 // part of the chain, so the walk stops there.
                 if (operandToLeft.Length == 0 || operandToLeft.StartsWith('+')) // for String + String + int
                     break;
 
-                int operandIndex = TextOps.LastIndexOf(source, operandToLeft, plusOperatorIndex);
-                if (!TypeAnalyzer.IsNumeric(TypeAnalyzer.InferTypeName(operandToLeft)))
+                int operandIndex = StringHelper.LastIndexOfOrdinal(source, operandToLeft, plusOperatorIndex);
+                if (!TypeAnalyzer.IsNumeric(TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(operandToLeft))))
                     break;
 
                 int operandToLeftLength = operandToLeft.Length;
-                operandToLeft = Expressions.RemoveOuterParentheses(operandToLeft);  //remove left-associative parentheses
-                source = TextOps.ReplaceAt(source, operandIndex, operandToLeftLength, "str(" + operandToLeft + ")");
+                operandToLeft = CodeParser.StripOuterParentheses(operandToLeft);  //remove left-associative parentheses
+                source = StringHelper.ReplaceAt(source, operandIndex, operandToLeftLength, "str(" + operandToLeft + ")");
                 // Wrapping shifts the text, so the name's position is found again after the
                 // inserted str(...).
-                nameIndex = TextOps.IndexOf(source, name, operandIndex + ("str(" + operandToLeft + ")").Length);
+                nameIndex = StringHelper.IndexOf(source, name, operandIndex + ("str(" + operandToLeft + ")").Length);
                 nameEndIndex = nameIndex + name.Length;
 
                 if (operandIndex == 0)
                     break;
 
                 index = operandIndex - 1;
-                char_to_left = SourceText.PreviousChar(source, index);
+                char_to_left = CodeText.PreviousNonSpaceChar(source, index);
             }
         }
 
         // The right-hand walk is skipped for "+=", which is an assignment rather than a
         // concatenation.
-        if (nameEndIndex < source.Length && !SourceText.MatchesAt(source, nameEndIndex, "+=", true, true))
+        if (nameEndIndex < source.Length && !CodeText.MatchesAt(source, nameEndIndex, "+=", true, true))
         {
             int plusOperatorIndex = nameEndIndex;
             while (rightChar == '+')
             {
-                if (AppCore.IsCancelled == true)
+                if (AppCore.IsAborted == true)
                     return;
 
                 int nextPlusIndex = source.IndexOf('+', plusOperatorIndex);
                 if (nextPlusIndex == source.Length - 1)
                     break;
 
-                string operandToRight = Expressions.RightOperand(source, nextPlusIndex, OperatorPrecedence.Multiplicative).Trim();
+                string operandToRight = CodeParser.GetFollowingOperand(source, nextPlusIndex, ExpressionBoundary.Multiplicative).Trim();
                 if (operandToRight.Length == 0)
                     break;
-                int operandToRightIndex = TextOps.IndexOf(source, operandToRight, plusOperatorIndex);
+                int operandToRightIndex = StringHelper.IndexOf(source, operandToRight, plusOperatorIndex);
                 int operandToRightEnd = operandToRightIndex + operandToRight.Length;
-                if (!TypeAnalyzer.IsNumeric(TypeAnalyzer.InferTypeName(operandToRight)))
+                if (!TypeAnalyzer.IsNumeric(TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(operandToRight))))
                     break;
 
                 int operandToRightLength = operandToRight.Length;
-                operandToRight = Expressions.RemoveOuterParentheses(operandToRight);  //remove left-associative parentheses
-                source = TextOps.ReplaceAt(source, operandToRightIndex, operandToRightLength, "str(" + operandToRight + ")");
+                operandToRight = CodeParser.StripOuterParentheses(operandToRight);  //remove left-associative parentheses
+                source = StringHelper.ReplaceAt(source, operandToRightIndex, operandToRightLength, "str(" + operandToRight + ")");
 
                 // The next operator is searched for after the operand, which has grown by the five
                 // characters of "str()".
@@ -2437,7 +2444,7 @@ internal static class JavaToPythonMethodTranslator
                 if (plusOperatorIndex == source.Length)
                     break;
 
-                rightChar = SourceText.NextChar(source, plusOperatorIndex);
+                rightChar = CodeText.NextNonSpaceChar(source, plusOperatorIndex);
             }
         }
     }
@@ -2455,23 +2462,23 @@ internal static class JavaToPythonMethodTranslator
         foreach (string method in StringCalls.StringReturningCalls)
         {
             index = -1;
-            while ((index = SourceText.FindWord(source, method, index + 1, true)) > -1)
+            while ((index = CodeText.IndexOfWord(source, method, index + 1, true)) > -1)
             {
-                if (AppCore.IsCancelled == true)
+                if (AppCore.IsAborted == true)
                     return;
 
                 int closeIndex = index + method.Length;
-                TypedExpression.TranslateMemberCall(new TypedExpression("String", "", ""), ref source, ref index, ref closeIndex);
+                VariablePrivateInfo.ConvertUsage(new VariablePrivateInfo("String", "", ""), ref source, ref index, ref closeIndex);
             }
         }
 
         index = -1;
-        while ((index = SourceText.FindText(source, "\"", index + 1, true)) > -1)
+        while ((index = CodeText.IndexOfOutsideLiterals(source, "\"", index + 1, true)) > -1)
         {
-            if (AppCore.IsCancelled == true)
+            if (AppCore.IsAborted == true)
                 return;
 
-            int end_index = SourceText.FindStringLiteralEnd(source, index);
+            int end_index = CodeText.FindStringLiteralEnd(source, index);
             if (end_index == -1) // non-terminating string literal
                 return;
 
@@ -2484,21 +2491,21 @@ internal static class JavaToPythonMethodTranslator
                     stringLiteral = source.Substring(index, end_index + 1 - index);
                     stringLiteralIndex = index;
                 }
-                else if (SourceText.NextChar(source, end_index + 1) == '+' || (index > 0 && SourceText.PreviousChar(source, index - 1) == '+'))
+                else if (CodeText.NextNonSpaceChar(source, end_index + 1) == '+' || (index > 0 && CodeText.PreviousNonSpaceChar(source, index - 1) == '+'))
                 {
                     // If the literal is inside parentheses that do not belong to a call, the whole
                     // parenthesized group is treated as the string expression.
-                    if (Brackets.IsEnclosed(source, index, BracketType.Round) == true)
+                    if (Brackets.IsInsideBrackets(source, index, BracketType.Round) == true)
                     {
                         int startIndex = Brackets.FindOpen(source, index, BracketType.Round);
-                        if (startIndex > 0 && Identifiers.IsIdentifierCharacter(SourceText.PreviousChar(source, startIndex - 1)))
+                        if (startIndex > 0 && Identifiers.IsIdentifierCharacter(CodeText.PreviousNonSpaceChar(source, startIndex - 1)))
                         {
                             stringLiteral = source.Substring(index, end_index + 1 - index);
                             stringLiteralIndex = index;
                         }
                         else
                         {
-                            int roundCloseIndex = Brackets.FindClose(source, startIndex);
+                            int roundCloseIndex = Brackets.FindClosingBracket(source, startIndex);
                             if (roundCloseIndex > -1 && roundCloseIndex + 1 < source.Length)
                             {
                                 stringLiteral = source.Substring(startIndex, roundCloseIndex + 1 - startIndex);
@@ -2518,15 +2525,68 @@ internal static class JavaToPythonMethodTranslator
             {
                 // The literal is swapped for a placeholder identifier so that the member-call
                 // translator can treat it as a named String, and then it is put back.
-                source = TextOps.ReplaceAt(source, stringLiteralIndex, stringLiteral.Length, "uniquetempvar");
+                source = StringHelper.ReplaceAt(source, stringLiteralIndex, stringLiteral.Length, "uniquetempvar");
                 int uniquetempvarCloseIndex = stringLiteralIndex + "uniquetempvar".Length;
-                TypedExpression.TranslateMemberCall(new TypedExpression("String", "", ""), ref source, ref stringLiteralIndex, ref uniquetempvarCloseIndex);
-                source = SourceText.ReplaceWord(source, "uniquetempvar", stringLiteral, true, true);
+                VariablePrivateInfo.ConvertUsage(new VariablePrivateInfo("String", "", ""), ref source, ref stringLiteralIndex, ref uniquetempvarCloseIndex);
+                source = CodeText.ReplaceCode(source, "uniquetempvar", stringLiteral, true, true);
             }
 
             // The scan continues from the end of this literal, so quotes inside it are not seen as
             // new literals.
             index = end_index;
+        }
+    }
+
+    /// <summary>
+    /// Replaces find (a name brought in by a static import) where it is not already a member of
+    /// something: an occurrence after '.' or inside a longer name is left alone, so that a name
+    /// is qualified once ("out.print" in "System.out.print" stays). With wholeWord, find must also
+    /// end at a word boundary.
+    /// </summary>
+    private static string ReplaceUnqualified(string source, string find, string replacement, bool wholeWord)
+    {
+        int index = -1;
+        while ((index = CodeText.IndexOfOutsideLiterals(source, find, index + 1, true)) > -1)
+        {
+            int after = index + find.Length;
+            if ((index > 0 && (Identifiers.IsIdentifierCharacter(source[index - 1]) || CodeText.PreviousNonSpaceChar(source, index - 1) == '.')) ||
+                (wholeWord && Identifiers.IsIdentifierCharacter(find[^1]) && after < source.Length && Identifiers.IsIdentifierCharacter(source[after])))
+                continue;
+
+            source = StringHelper.ReplaceAt(source, index, find.Length, replacement);
+            index += replacement.Length - 1;
+        }
+        return source;
+    }
+
+    /// <summary>
+    /// Rewrites the casts between char and the integer types that depend on the operand's type,
+    /// which only the main pass knows: an integer cast of a char becomes ord(c), and a char cast
+    /// of a char is dropped. The untyped final pass turns the remaining casts into int(...) and
+    /// chr(...).
+    /// </summary>
+    private static void TranslateCharCasts(ref string source)
+    {
+        foreach (string cast in new[] { "(int)", "(long)", "(short)", "(byte)", "(char)" })
+        {
+            int index = -1;
+            while ((index = CodeText.IndexOfOutsideLiterals(source, cast, index + 1, true)) > -1)
+            {
+                if (AppCore.IsAborted == true)
+                    return;
+
+                // After a name the text is a call's argument list, not a cast.
+                if (index > 0 && Identifiers.IsIdentifierCharacter(CodeText.PreviousNonSpaceChar(source, index - 1)))
+                    continue;
+
+                string operand = CodeParser.GetFollowingOperand(source, index + cast.Length - 1, ExpressionBoundary.None).Trim();
+                if (operand.Length == 0 || TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(operand)) != BuiltInType.Char)
+                    continue;
+
+                int operand_index = StringHelper.IndexOf(source, operand, index + cast.Length);
+                source = StringHelper.ReplaceAt(source, index, operand_index + operand.Length - index,
+                    cast == "(char)" ? operand : "ord(" + operand + ")");
+            }
         }
     }
 }

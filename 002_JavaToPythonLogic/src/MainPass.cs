@@ -1,3 +1,5 @@
+using JavaToPythonLogicCS;
+using JavaToPythonLogic;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -15,7 +17,7 @@ public static class MainPass
 		{
 			// Nested runs reuse the parent's processor state. The finally block clears it so a
 			// later top-level call never picks it up.
-			nestedProcessor = parent == null ? null : parent._g139;
+			nestedProcessor = parent == null ? null : parent.Clone;
 			return Execute(source, true, passFlag, initFlag, "");
 		}
 		finally
@@ -37,37 +39,37 @@ public static class MainPass
 			processor = new _g1957();
 			processor._g1973(initFlag);
 		}
-		List<string> lines = _g1270._g1285(source);
+		List<string> lines = CodeText.SplitLines(source);
 		bool profiling;
 		int lineIndex;
 		if (!isNested)
 		{
-			_g2060.Copyright_LorriVik_g2061.Copyright_LorriVik_g1191(false, fileName);
+			JavaClassTracker.Instance.Copyright_LorriVik_g1191(false, fileName);
 			_g133._g134();
 			_g133._g135();
 			_g133._g137();
-			if (_g5._g14 && _g2118.Copyright_LorriVik_g2131)
+			if (ConversionState.IsSnippet && ClassConversionCS.HasStaticLocalTypes)
 			{
 				processor._g1973(false);
 				int insertIndex = 0;
 				// Synthesized constructor lines go at the front, so they are processed before any
 				// source line.
-				lines.Insert(insertIndex, _g1808._g1823 + "public void __init__()");
+				lines.Insert(insertIndex, Indentation.Unit + "public void __init__()");
 				insertIndex++;
-				lines.Insert(insertIndex, _g1808._g1823 + "{");
-				_g2118._g2127(lines, ref insertIndex, _g1808._g1823 + _g1808._g1823);
+				lines.Insert(insertIndex, Indentation.Unit + "{");
+				ClassConversionCS.InsertStaticLocalFields(lines, ref insertIndex, Indentation.Unit + Indentation.Unit);
 				insertIndex++;
-				lines.Insert(insertIndex, _g1808._g1823 + "}");
+				lines.Insert(insertIndex, Indentation.Unit + "}");
 			}
 		}
-		profiling = _g517._g528;
+		profiling = Diagnostics.IsEnabled;
 		lineIndex = -1;
 		// lineIndex is passed by ref, so the processor may advance it to consume several lines at
 		// once.
 		while (lineIndex < lines.Count - 1)
 		{
 			// A set flag aborts the run and yields an empty result.
-			if (AppCore._g43)
+			if (AppCore.IsAborted)
 			{
 				return "";
 			}
@@ -77,7 +79,7 @@ public static class MainPass
 			{
 				if (profiling)
 				{
-					_g517._g532(line, "MainPass.Execute", fileName, isNested);
+					Diagnostics.LogLine(line, "MainPass.Execute", fileName, isNested);
 				}
 				processor._g1974(ref line, lines, ref lineIndex, isNested, passFlag, output, fileName);
 			}
@@ -89,11 +91,11 @@ public static class MainPass
 		}
 		if (!isNested)
 		{
-			_g5._g8 = "";
+			ConversionState.CurrentLine = "";
 		}
 		if (profiling)
 		{
-			_g517.Copyright_LorriVik_g531(fileName, global::System.Environment.TickCount - startTicks, "MP");
+			Diagnostics.LogTime(fileName, global::System.Environment.TickCount - startTicks, "MP");
 		}
 		return output.ToString();
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using LorriVik_for_Java_To_Python_Logic;
 using System.Linq;
 
 internal static class MethodConversionHelper
@@ -8,11 +9,11 @@ internal static class MethodConversionHelper
 	/// Converts each call argument using the matching parameter type; anyInstanceChanges is set
 	/// when any conversion alters an argument outside the varargs part.
 	/// </summary>
-	public static string ConvertCallArguments (string parameterString, _g374 method, IReadOnlyList<_g2055> cSharpParamItems, string returnTypeName, string returnTypeArgs, out bool anyInstanceChanges)
+	public static string ConvertCallArguments (string parameterString, MemberInfoCS method, IReadOnlyList<VariableDeclarationInfo> cSharpParamItems, string returnTypeName, string returnTypeArgs, out bool anyInstanceChanges)
 	{
 		anyInstanceChanges = false;
 		string convertedParams = "";
-		List<string> parameters = _g1270.Copyright_LorriVik_g1306(parameterString, ',', false);
+		List<string> parameters = CodeText.SplitOutsideBrackets(parameterString, ',', false);
 		for (int paramIndex = 0; paramIndex < parameters.Count; paramIndex++)
 		{
 			if (paramIndex > 0)
@@ -22,45 +23,45 @@ internal static class MethodConversionHelper
 
 			string param = parameters[paramIndex].Trim();
 
-			Copyright_LorriVik_g2041 paramDet;
+			VariableTypeConverter paramDet;
 			if (method._g383)
 			{
 				bool passedDirectly = false;
 				string before, between, after;
 				// A single argument at the varargs position that is the last one and passes this
 				// test is passed as it is, with no per-element conversion.
-				if (paramIndex == method._g382 && paramIndex == parameters.Count - 1 && _g1669._g1377(param, out before, out between, out after, false, false) && after.Length > 0)
+				if (paramIndex == method.TypeParameterCount && paramIndex == parameters.Count - 1 && TypeAnalyzer.SplitTypeName(param, out before, out between, out after, false, false) && after.Length > 0)
 				{
 					passedDirectly = true;
 				}
-				if (paramIndex >= method._g382)
+				if (paramIndex >= method.TypeParameterCount)
 				{
 					if (! passedDirectly)
 					{
 						// Every argument at or past the varargs position is converted with the
 						// type of the varargs parameter.
-						Copyright_LorriVik_g2041 varArgDet = new Copyright_LorriVik_g2041(cSharpParamItems[method._g382]._g367, cSharpParamItems[method._g382]._g2029, "");
-						varArgDet._g2048(ref param, false);
+						VariableTypeConverter varArgDet = new VariableTypeConverter(cSharpParamItems[method.TypeParameterCount].TypeName, cSharpParamItems[method.TypeParameterCount].GenericParameters, "");
+						varArgDet.TryConvertValue(ref param, false);
 					}
 					convertedParams += param;
 					continue;
 				}
 			}
 
-			string typeName = cSharpParamItems[paramIndex]._g367;
-			string typeArgs = cSharpParamItems[paramIndex]._g2029;
-			string typeSuffix = cSharpParamItems[paramIndex]._g389;
+			string typeName = cSharpParamItems[paramIndex].TypeName;
+			string typeArgs = cSharpParamItems[paramIndex].GenericParameters;
+			string typeSuffix = cSharpParamItems[paramIndex].ArrayBrackets;
 			// When the parameter type depends on the return type's type arguments, a specialised
 			// type is built; otherwise the parameter's own stored type is used.
-			if (_g669._g673(returnTypeArgs, cSharpParamItems[paramIndex]._g2027, returnTypeName, ref typeName, ref typeArgs, ref typeSuffix, false))
+			if (GenericParameterFunctions.ResolveGenerics(returnTypeArgs, cSharpParamItems[paramIndex].DeclaredType, returnTypeName, ref typeName, ref typeArgs, ref typeSuffix, false))
 			{
-				paramDet = new Copyright_LorriVik_g2041(typeName, typeArgs, typeSuffix);
+				paramDet = new VariableTypeConverter(typeName, typeArgs, typeSuffix);
 			}
 			else
 			{
-				paramDet = cSharpParamItems[paramIndex]._g2013;
+				paramDet = cSharpParamItems[paramIndex].TypeConverter;
 			}
-			if (paramDet != null && paramDet._g2048(ref param, false))
+			if (paramDet != null && paramDet.TryConvertValue(ref param, false))
 			{
 				anyInstanceChanges = true;
 			}
@@ -72,10 +73,10 @@ internal static class MethodConversionHelper
 
 	public static void RemoveModifiers (ref string VBnetMethod)
 	{
-		string modifiers = _g755._g785(VBnetMethod);
+		string modifiers = TypeNames._g785(VBnetMethod);
 		if (modifiers.Length > 0)
 		{
-			VBnetMethod = _g1270._g1305(VBnetMethod, modifiers + " ", "", false, true);
+			VBnetMethod = CodeText.ReplaceFirstCode(VBnetMethod, modifiers + " ", "", false, true);
 		}
 	}
 
@@ -90,9 +91,9 @@ internal static class MethodConversionHelper
 			return;
 		}
 
-		if (currentString == _g890._g929 || currentString == _g890._g930)
+		if (currentString == PythonKeywords.Self || currentString == PythonKeywords.Cls)
 		{
-			str = _g1237._g1242(str, currentStringIndex, currentString.Length, otherString);
+			str = StringHelper.ReplaceAt(str, currentStringIndex, currentString.Length, otherString);
 			int changeLength = otherString.Length - currentString.Length;
 			startLine += changeLength;
 			endLine += changeLength;
@@ -103,9 +104,9 @@ internal static class MethodConversionHelper
 			string before, between, after;
 			// Beyond the two special values, the swap happens only when otherString differs from
 			// the whole current string but matches the text in front of a split part.
-			if (! _g1669._g1772(currentString, otherString) && _g1669._g1377(currentString, out before, out between, out after, false, false) && _g1669._g1772(before, otherString))
+			if (! TypeAnalyzer.IsSameType(currentString, otherString) && TypeAnalyzer.SplitTypeName(currentString, out before, out between, out after, false, false) && TypeAnalyzer.IsSameType(before, otherString))
 			{
-				str = _g1237._g1242(str, currentStringIndex, currentString.Length, otherString);
+				str = StringHelper.ReplaceAt(str, currentStringIndex, currentString.Length, otherString);
 				int changeLength = otherString.Length - currentString.Length;
 				startLine += changeLength;
 				endLine += changeLength;
@@ -119,7 +120,7 @@ internal static class MethodConversionHelper
 	/// <summary>
 	/// Runs two passes over the lines. The first reshapes block comments and marks lines for
 	/// removal. The second hands each line comment to the configured handler. Either pass stops
-	/// early when AppCore._g43 is set.
+	/// early when AppCore.IsAborted is set.
 	/// </summary>
 	public static void ProcessComments (List<string> lines)
 	{
@@ -140,24 +141,24 @@ internal static class MethodConversionHelper
 		bool pyCmntStyle = false;
 		// The markers look like XML tags built from the configured names, for example <name> and
 		// </name>.
-		string pyDocMarker = "<" + Options._g807.Copyright_LorriVik_g821 + ">", pyDocMarkerEnd = "</" + Options._g807.Copyright_LorriVik_g821 + ">", pyCmntMarker = "<" + Options._g807._g819 + ">", pyCmntMarkerEnd = "</" + Options._g807._g819 + ">";
+		string pyDocMarker = "<" + Options.ImportOptions.Copyright_LorriVik_g821 + ">", pyDocMarkerEnd = "</" + Options.ImportOptions.Copyright_LorriVik_g821 + ">", pyCmntMarker = "<" + Options.ImportOptions._g819 + ">", pyCmntMarkerEnd = "</" + Options.ImportOptions._g819 + ">";
 
 		int i = -1;
 		while (i < lines.Count - 1)
 		{
-			if (AppCore._g43)
+			if (AppCore.IsAborted)
 			{
 				return;
 			}
 
-			Copyright_LorriVik_g966._g980();
+			ConversionMessages.ResetLine();
 			i++;
 			int lineNumber = i;
 			string commentStr = lines[i];
 
 			if (pyCmntStyle)
 			{
-				if (_g1270.Copyright_LorriVik_g1286(commentStr, 0, _g140.Copyright_LorriVik_g141, true, true) && _g1270._g1309(commentStr, pyCmntMarkerEnd, 0, true) > -1)
+				if (CodeText.MatchesAt(commentStr, 0, CommentHelper.Copyright_LorriVik_g141, true, true) && CodeText.IndexOfOutsideLiterals(commentStr, pyCmntMarkerEnd, 0, true) > -1)
 				{
 					pyCmntStyle = false;
 				}
@@ -167,32 +168,32 @@ internal static class MethodConversionHelper
 			}
 			else if (pyDocStyle)
 			{
-				if (_g1270.Copyright_LorriVik_g1286(commentStr, 0, _g140.Copyright_LorriVik_g141, true, true) && _g1270._g1309(commentStr, pyDocMarkerEnd, 0, true) > -1)
+				if (CodeText.MatchesAt(commentStr, 0, CommentHelper.Copyright_LorriVik_g141, true, true) && CodeText.IndexOfOutsideLiterals(commentStr, pyDocMarkerEnd, 0, true) > -1)
 				{
 					pyDocStyle = false;
 					lines[i] = "ignore";
 				}
 				else
 				{
-					lines[i] = _g140.Copyright_LorriVik_g151(commentStr);
+					lines[i] = CommentHelper.Copyright_LorriVik_g151(commentStr);
 				}
 			}
 			else
 			{
-				if (_g1270.Copyright_LorriVik_g1286(commentStr, 0, _g140.Copyright_LorriVik_g141, true, true))
+				if (CodeText.MatchesAt(commentStr, 0, CommentHelper.Copyright_LorriVik_g141, true, true))
 				{
 					// A marker with an empty configured name is never matched, so that style is
 					// turned off.
-					if (Options._g807._g819.Length > 0 && _g1270._g1309(commentStr, pyCmntMarker, 0, true) > -1)
+					if (Options.ImportOptions._g819.Length > 0 && CodeText.IndexOfOutsideLiterals(commentStr, pyCmntMarker, 0, true) > -1)
 					{
 						pyCmntStyle = true;
 						lines[i] = "ignore";
 						continue;
 					}
-					else if (Options._g807.Copyright_LorriVik_g821.Length > 0 && ! tempInsideCommentBlock && _g1270._g1309(commentStr, pyDocMarker, 0, true) > -1)
+					else if (Options.ImportOptions.Copyright_LorriVik_g821.Length > 0 && ! tempInsideCommentBlock && CodeText.IndexOfOutsideLiterals(commentStr, pyDocMarker, 0, true) > -1)
 					{
-						int commentDelimiterIndex = _g1237._g1248(commentStr, _g140.Copyright_LorriVik_g141);
-						if (_g1270.Copyright_LorriVik_g1286(commentStr, (commentDelimiterIndex + _g140.Copyright_LorriVik_g141.Length), pyDocMarker, true, true))
+						int commentDelimiterIndex = StringHelper.IndexOf(commentStr, CommentHelper.Copyright_LorriVik_g141);
+						if (CodeText.MatchesAt(commentStr, (commentDelimiterIndex + CommentHelper.Copyright_LorriVik_g141.Length), pyDocMarker, true, true))
 						{
 							pyDocStyle = true;
 							lines[i] = "ignore";
@@ -203,7 +204,7 @@ internal static class MethodConversionHelper
 
 				if (! tempInsideCommentBlock)
 				{
-					if (_g1270.Copyright_LorriVik_g1286(commentStr, 0, _g140.Copyright_LorriVik_g141, true, true))
+					if (CodeText.MatchesAt(commentStr, 0, CommentHelper.Copyright_LorriVik_g141, true, true))
 					{
 						continue;
 					}
@@ -215,7 +216,7 @@ internal static class MethodConversionHelper
 					}
 				}
 				ConvertBlockComment(ref commentStr, lines, ref lineNumber, ref tempInsideCommentBlock, ref doubleSlashesRemoved, out bool blankLineNeeded);
-				Copyright_LorriVik_g966._g984(lines, i, out int addLines);
+				ConversionMessages._g984(lines, i, out int addLines);
 				// Lines may have been inserted before i, so i is moved forward to keep commentStr
 				// written back to the line it came from.
 				i = i + addLines;
@@ -226,7 +227,7 @@ internal static class MethodConversionHelper
 		i = -1;
 		while (i < lines.Count - 1)
 		{
-			if (AppCore._g43)
+			if (AppCore.IsAborted)
 			{
 				return;
 			}
@@ -234,9 +235,9 @@ internal static class MethodConversionHelper
 			i++;
 			int lineNumber = i;
 			string commentStr = lines[i];
-			if (_g1270.Copyright_LorriVik_g1286(commentStr, 0, _g140.Copyright_LorriVik_g141, true, true))
+			if (CodeText.MatchesAt(commentStr, 0, CommentHelper.Copyright_LorriVik_g141, true, true))
 			{
-				Options._g807._g830(commentStr, lines, i, ref lineNumber, ref addblankline);
+				Options.ImportOptions._g830(commentStr, lines, i, ref lineNumber, ref addblankline);
 			}
 
 		}
@@ -248,7 +249,7 @@ internal static class MethodConversionHelper
 
 		if (insideCommentBlock)
 		{
-			int endComment = _g1237._g1248(commentStr, "*/");
+			int endComment = StringHelper.IndexOf(commentStr, "*/");
 			if (endComment > -1)
 			{
 				commentStr = commentStr.Remove(endComment, 2);
@@ -263,14 +264,14 @@ internal static class MethodConversionHelper
 				blankLineneeded = true;
 			}
 		}
-		else if (_g1270._g1309(commentStr, "/*", 0, true) > -1)
+		else if (CodeText.IndexOfOutsideLiterals(commentStr, "/*", 0, true) > -1)
 		{
-			int singleLineIndex = _g140._g147(commentStr);
+			int singleLineIndex = CommentHelper._g147(commentStr);
 
 			int startComment = -1;
-			while ((startComment = _g1270._g1309(commentStr, "/*", startComment + 1, true)) > -1)
+			while ((startComment = CodeText.IndexOfOutsideLiterals(commentStr, "/*", startComment + 1, true)) > -1)
 			{
-				if (AppCore._g43)
+				if (AppCore.IsAborted)
 				{
 					return;
 				}
@@ -280,7 +281,7 @@ internal static class MethodConversionHelper
 				}
 
 				bool atStart;
-				if (_g1237._g1244(commentStr.TrimStart(), "/*"))
+				if (StringHelper.StartsWithOrdinal(commentStr.TrimStart(), "/*"))
 				{
 					atStart = true;
 				}
@@ -293,12 +294,12 @@ internal static class MethodConversionHelper
 					atStart = false;
 				}
 
-				int endComment = _g1237._g1248(commentStr, "*/", startComment + 2);
+				int endComment = StringHelper.IndexOf(commentStr, "*/", startComment + 2);
 				// When one block comment is followed right away by another, the end of the second
 				// is used as the end.
-				if (endComment > -1 && endComment + 2 < commentStr.Length && _g1237._g1244(commentStr.Substring(endComment + 2), "/*"))
+				if (endComment > -1 && endComment + 2 < commentStr.Length && StringHelper.StartsWithOrdinal(commentStr.Substring(endComment + 2), "/*"))
 				{
-					endComment = _g1237._g1248(commentStr, "*/", endComment + 2);
+					endComment = StringHelper.IndexOf(commentStr, "*/", endComment + 2);
 				}
 				if (endComment == - 1)
 				{
@@ -321,31 +322,31 @@ internal static class MethodConversionHelper
 						// An opening brace just before an unclosed comment is moved onto its own
 						// inserted line, with the comment on the line after it, and both lines
 						// keep the original indentation.
-						if (_g1270._g1327(commentStr, startComment - 1) == '{')
+						if (CodeText.PreviousNonSpaceChar(commentStr, startComment - 1) == '{')
 						{
 							int bracketStart = commentStr.LastIndexOf('{', startComment);
 							string tempComment = commentStr.Substring(startComment);
 							currentIndex = currentIndex + 1;
-							lines.Insert(currentIndex, _g1270.Copyright_LorriVik_g1281(commentStr) + "{");
+							lines.Insert(currentIndex, CodeText.GetIndent(commentStr) + "{");
 							currentIndex = currentIndex + 1;
-							lines.Insert(currentIndex, _g1270.Copyright_LorriVik_g1281(commentStr) + tempComment);
+							lines.Insert(currentIndex, CodeText.GetIndent(commentStr) + tempComment);
 							commentStr = commentStr.Substring(0, bracketStart).TrimEnd();
 							insideCommentBlock = false;
 							return;
 						}
-						commentStr = _g1237._g1242(commentStr, startComment, 2, "//");
+						commentStr = StringHelper.ReplaceAt(commentStr, startComment, 2, "//");
 					}
 				}
 				else if (commentStr.Length > endComment + 2 && ! string.IsNullOrWhiteSpace(commentStr.Substring(endComment + 2)))
 				{
 					if (atStart)
 					{
-						commentStr = _g1270.Copyright_LorriVik_g1281(commentStr) + commentStr.Substring(endComment + 2).Trim();
+						commentStr = CodeText.GetIndent(commentStr) + commentStr.Substring(endComment + 2).Trim();
 					}
 					else
 					{
 						commentStr = commentStr.Substring(0, startComment) + commentStr.Substring(endComment + 2);
-						_g1270._g1313(ref commentStr);
+						CodeText.CollapseSpaces(ref commentStr);
 					}
 				}
 				else
@@ -353,13 +354,13 @@ internal static class MethodConversionHelper
 					if (atStart)
 					{
 						commentStr = commentStr.Remove(endComment, 2);
-						commentStr = _g1237._g1242(commentStr, startComment, 2, "//");
+						commentStr = StringHelper.ReplaceAt(commentStr, startComment, 2, "//");
 						blankLineneeded = true;
 					}
 					else
 					{
 						commentStr = commentStr.Remove(endComment, 2);
-						commentStr = _g1237._g1242(commentStr, startComment, 2, "//");
+						commentStr = StringHelper.ReplaceAt(commentStr, startComment, 2, "//");
 					}
 				}
 			}
@@ -380,25 +381,25 @@ internal static class MethodConversionHelper
 
 		int atIndex;
 		int currentIndex = 0;
-		while (currentIndex < VBnetMethod.Length && (atIndex = _g1237._g1248(VBnetMethod, "@@", currentIndex)) > -1)
+		while (currentIndex < VBnetMethod.Length && (atIndex = StringHelper.IndexOf(VBnetMethod, "@@", currentIndex)) > -1)
 		{
-			if (AppCore._g43)
+			if (AppCore.IsAborted)
 			{
 				return;
 			}
 			// The scan stops at a marker inside round brackets, so annotations on parameters are
 			// not removed from the method text.
-			if (_g107._g119(VBnetMethod, atIndex, _g105.Round))
+			if (Brackets.IsInsideBrackets(VBnetMethod, atIndex, BracketType.Round))
 			{
 				break;
 			}
 
-			string annotation = _g687._g697(VBnetMethod, atIndex + "@@".Length);
-			int startAnnotationText = _g1237._g1248(VBnetMethod, annotation, atIndex);
-			if (_g1270._g1325(VBnetMethod, startAnnotationText + annotation.Length) == '(')
+			string annotation = Identifiers.GetQualifiedIdentifier(VBnetMethod, atIndex + "@@".Length);
+			int startAnnotationText = StringHelper.IndexOf(VBnetMethod, annotation, atIndex);
+			if (CodeText.NextNonSpaceChar(VBnetMethod, startAnnotationText + annotation.Length) == '(')
 			{
-				int startParen = _g1270._g1309(VBnetMethod, '(', startAnnotationText);
-				int endParen = _g107._g112(VBnetMethod, startParen);
+				int startParen = CodeText.IndexOfOutsideLiterals(VBnetMethod, '(', startAnnotationText);
+				int endParen = Brackets.FindClosingBracket(VBnetMethod, startParen);
 				annotationsExists = true;
 				currentIndex = endParen + 1;
 			}
@@ -422,10 +423,10 @@ internal static class MethodConversionHelper
 		}
 
 		// The text before currentIndex is dropped but its leading indentation is kept.
-		VBnetMethod = _g1270.Copyright_LorriVik_g1281(VBnetMethod) + VBnetMethod.Substring(currentIndex).TrimStart();
+		VBnetMethod = CodeText.GetIndent(VBnetMethod) + VBnetMethod.Substring(currentIndex).TrimStart();
 		if (annotationsExists)
 		{
-			Copyright_LorriVik_g966._g988(_g397.Annotations);
+			ConversionMessages.AddMessage(MessageKind.Annotations);
 		}
 		_ = annotations.Length;
 	}

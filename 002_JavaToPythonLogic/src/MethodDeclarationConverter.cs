@@ -1,3 +1,5 @@
+using JavaToPythonLogicCS;
+using JavaToPythonLogic;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,26 +13,26 @@ internal static class MethodDeclarationConverter
 {
 	public static void ConvertMethodDeclaration (ref string VBnetMethod, string originalReturnType, bool keepModifiers, out bool isSynchronized, out string methodReturnType, out _g388 methodReturnTypeObj, bool convertTypes, _g1957 item, out int anonymousClassParamCount, bool isConstructor)
 	{
-		methodReturnType = _g755._g792(VBnetMethod);
+		methodReturnType = TypeNames._g792(VBnetMethod);
 		methodReturnTypeObj = null;
 		anonymousClassParamCount = 0;
 
 		// Constructors skip the strictfp and synchronized checks, so these features are reported
 		// only for ordinary methods.
-		if (! isConstructor && _g1270._g1312(VBnetMethod, "strictfp ", 0, true) > -1)
+		if (! isConstructor && CodeText.IndexOfWord(VBnetMethod, "strictfp ", 0, true) > -1)
 		{
-			VBnetMethod = _g1270._g1305(VBnetMethod, "strictfp ", "", false, true);
-			Copyright_LorriVik_g966._g988(_g397.Strictfp);
+			VBnetMethod = CodeText.ReplaceFirstCode(VBnetMethod, "strictfp ", "", false, true);
+			ConversionMessages.AddMessage(MessageKind.Strictfp);
 		}
 
 		// The search looks for "synchronized" with no trailing space but removes "synchronized "
 		// with one, so a keyword directly followed by another character is flagged without being
 		// stripped.
-		if (! isConstructor && _g1270._g1312(VBnetMethod, "synchronized", 0, true) > -1)
+		if (! isConstructor && CodeText.IndexOfWord(VBnetMethod, "synchronized", 0, true) > -1)
 		{
-			VBnetMethod = _g1270._g1305(VBnetMethod, "synchronized ", "", false, true);
+			VBnetMethod = CodeText.ReplaceFirstCode(VBnetMethod, "synchronized ", "", false, true);
 			isSynchronized = true;
-			Copyright_LorriVik_g966._g988(_g397.SynchronizedMethod);
+			ConversionMessages.AddMessage(MessageKind.SynchronizedMethod);
 		}
 		else
 		{
@@ -39,27 +41,27 @@ internal static class MethodDeclarationConverter
 
 		// Everything from the throws keyword onward is cut off, so this has to run before the
 		// parameter list and return type are parsed.
-		int throwsIndex = _g1270._g1309(VBnetMethod, _g459._g508, 0, true);
+		int throwsIndex = CodeText.IndexOfOutsideLiterals(VBnetMethod, Keywords._g508, 0, true);
 		if (throwsIndex > -1)
 		{
 			//remove the throws clause
 			VBnetMethod = VBnetMethod.Substring(0, throwsIndex).TrimEnd();
-			Copyright_LorriVik_g966._g988(_g397.MethodThrowsClause);
+			ConversionMessages.AddMessage(MessageKind.MethodThrowsClause);
 		}
 
 		//remove the modifiers
-		string modifiers = _g755._g765(VBnetMethod);
+		string modifiers = TypeNames._g765(VBnetMethod);
 		if (modifiers.Length > 0)
 		{
 			// When the modifiers sit between spaces they collapse to one space, which keeps the
 			// neighbouring tokens apart; otherwise they are removed outright.
-			if (_g1270._g1309(VBnetMethod, " " + modifiers + " ", 0, true) > -1)
+			if (CodeText.IndexOfOutsideLiterals(VBnetMethod, " " + modifiers + " ", 0, true) > -1)
 			{
-				VBnetMethod = _g1270._g1303(VBnetMethod, " " + modifiers + " ", " ", false, true);
+				VBnetMethod = CodeText.ReplaceCode(VBnetMethod, " " + modifiers + " ", " ", false, true);
 			}
 			else
 			{
-				VBnetMethod = _g1270._g1303(VBnetMethod, modifiers, "", false, true);
+				VBnetMethod = CodeText.ReplaceCode(VBnetMethod, modifiers, "", false, true);
 			}
 		}
 
@@ -68,16 +70,16 @@ internal static class MethodDeclarationConverter
 		if (startParen > -1)
 		{
 			//convert the parameter list
-			endParen = _g107._g112(VBnetMethod, startParen);
+			endParen = Brackets.FindClosingBracket(VBnetMethod, startParen);
 			if (endParen > -1)
 			{
-				string convertedParams = MethodDeclarationConverter.ConvertParameters(_g107._g108(VBnetMethod, startParen, endParen), convertTypes, false, -1, item);
+				string convertedParams = MethodDeclarationConverter.ConvertParameters(Brackets.GetInnerText(VBnetMethod, startParen, endParen), convertTypes, false, -1, item);
 				if (convertedParams.Length > 0)
 				{
-					VBnetMethod = _g1237._g1242(VBnetMethod, startParen + 1, endParen - startParen - 1, convertedParams);
+					VBnetMethod = StringHelper.ReplaceAt(VBnetMethod, startParen + 1, endParen - startParen - 1, convertedParams);
 					// The count comes from the rewritten list, so a declaration with no parameters
 					// leaves it at zero.
-					anonymousClassParamCount = _g1270.Copyright_LorriVik_g1306(convertedParams, ',', false).Count;
+					anonymousClassParamCount = CodeText.SplitOutsideBrackets(convertedParams, ',', false).Count;
 				}
 			}
 		}
@@ -88,8 +90,8 @@ internal static class MethodDeclarationConverter
 		// inside the parameters belongs to a parameter type.
 		if (lessThanIndex > -1 && lessThanIndex < startParen)
 		{
-			int tempGreaterIndex = _g107._g130(VBnetMethod, lessThanIndex);
-			if (tempGreaterIndex > -1 && _g755._g794(VBnetMethod.Substring(0, lessThanIndex).Trim()))
+			int tempGreaterIndex = Brackets.FindClosingAngle(VBnetMethod, lessThanIndex);
+			if (tempGreaterIndex > -1 && TypeNames._g794(VBnetMethod.Substring(0, lessThanIndex).Trim()))
 			{
 				if (VBnetMethod[tempGreaterIndex + 1] == ' ')
 				{
@@ -119,7 +121,7 @@ internal static class MethodDeclarationConverter
 					VBnetMethod = VBnetMethod.Insert(lessThanIndex, " ");
 				}
 
-				_g1270._g1313(ref VBnetMethod);
+				CodeText.CollapseSpaces(ref VBnetMethod);
 
 				// The move shifts the parenthesis, so its position is found again.
 				startParen = VBnetMethod.IndexOf('(');
@@ -128,7 +130,7 @@ internal static class MethodDeclarationConverter
 
 		if (isConstructor && originalReturnType.Length == 0)
 		{
-			Copyright_LorriVik_g966._g988(_g397.ConstructorOutsideOfClass);
+			ConversionMessages.AddMessage(MessageKind.ConstructorOutsideOfClass);
 		}
 
 		if (! keepModifiers)
@@ -139,31 +141,31 @@ internal static class MethodDeclarationConverter
 		if (! isConstructor)
 		{
 			//get the return type
-			string returnType = _g755.Copyright_LorriVik_g766(VBnetMethod);
+			string returnType = TypeNames.Copyright_LorriVik_g766(VBnetMethod);
 			if (returnType.Length == 0)
 			{
-				if (Options._g655._g664)
+				if (Options.PythonOptions.IncludeTypeHints)
 				{
 					// With an empty return type the annotation is always "None", and a leftover
 					// "void " is removed.
 					VBnetMethod = VBnetMethod + " -:> None";
 				}
-				VBnetMethod = _g1270._g1305(VBnetMethod, "void ", "", false, true);
+				VBnetMethod = CodeText.ReplaceFirstCode(VBnetMethod, "void ", "", false, true);
 			}
 			else
 			{
-				_g1435._g1479(returnType, out string typeName, out string typeArgs, out string arrayBrackets);
+				CodeParser.SplitDeclaredType(returnType, out string typeName, out string typeArgs, out string arrayBrackets);
 				methodReturnTypeObj = new _g388(typeName, typeArgs, arrayBrackets);
-				if (Options._g655._g664)
+				if (Options.PythonOptions.IncludeTypeHints)
 				{
-					string gtrThan = " -:> " + _g1879.Copyright_LorriVik_g1881(typeName, typeArgs, arrayBrackets, item, false);
+					string gtrThan = " -:> " + Common.PythonTypeHint(typeName, typeArgs, arrayBrackets, item, false);
 					VBnetMethod = VBnetMethod + gtrThan;
 				}
 				// The return type is removed only after its annotation has been built from the
 				// parsed name, arguments and brackets.
-				VBnetMethod = _g1270._g1305(VBnetMethod, returnType + " ", "", false, true);
+				VBnetMethod = CodeText.ReplaceFirstCode(VBnetMethod, returnType + " ", "", false, true);
 			}
-			_g1270._g1313(ref VBnetMethod);
+			CodeText.CollapseSpaces(ref VBnetMethod);
 		}
 	}
 
@@ -175,7 +177,7 @@ internal static class MethodDeclarationConverter
 	{
 		if (_params.Length > 0)
 		{
-			List<string> paramList = _g1270.Copyright_LorriVik_g1306(_params, ',', false);
+			List<string> paramList = CodeText.SplitOutsideBrackets(_params, ',', false);
 			string temp = "";
 			for (int i = 0; i < paramList.Count; i++)
 			{
@@ -188,9 +190,9 @@ internal static class MethodDeclarationConverter
 				bool isVarArg, isFinal;
 				if (SeparateType(ref paramTemp, out paramName, out paramArrayBrackets, out paramTypeArgs, out paramType, out isVarArg, out isFinal))
 				{
-					if (isFinal && ! _g2060.Copyright_LorriVik_g2061._g1140)
+					if (isFinal && ! JavaClassTracker.Instance.Copyright_LorriVik_g1140)
 					{
-						Copyright_LorriVik_g966._g988(_g397.FinalParameter);
+						ConversionMessages.AddMessage(MessageKind.FinalParameter);
 					}
 
 					// Type arguments are dropped from a plain java.lang.Class parameter but kept
@@ -202,10 +204,10 @@ internal static class MethodDeclarationConverter
 
 					if (convertTypes)
 					{
-						_g2132 dtType = _g2084.Copyright_LorriVik_g2061.Copyright_LorriVik_g2086(paramName, useMatchParamCount ? matchParamCount : 0, false, paramTypeArgs, paramArrayBrackets, paramType);
-						if (dtType != null && dtType._g2109.Length > 0)
+						MemberDataCS dtType = MemberRegistry.Instance.AddLocalVariable(paramName, useMatchParamCount ? matchParamCount : 0, false, paramTypeArgs, paramArrayBrackets, paramType);
+						if (dtType != null && dtType.ReplacementName.Length > 0)
 						{
-							paramName = dtType._g2109;
+							paramName = dtType.ReplacementName;
 						}
 					}
 				}
@@ -225,9 +227,9 @@ internal static class MethodDeclarationConverter
 					temp = temp + paramName.Trim();
 				}
 
-				if (Options._g655._g664)
+				if (Options.PythonOptions.IncludeTypeHints)
 				{
-					string ptrType = ": " + _g1879.Copyright_LorriVik_g1881(paramType, paramTypeArgs, paramArrayBrackets, item, false);
+					string ptrType = ": " + Common.PythonTypeHint(paramType, paramTypeArgs, paramArrayBrackets, item, false);
 					temp = temp + ptrType;
 				}
 			}
@@ -249,17 +251,17 @@ internal static class MethodDeclarationConverter
 
 		MethodConversionHelper.ExtractAnnotations(ref _param, out string annotations, out bool overrideExists, out bool functionalInterfaceExists);
 
-		if (_g1270._g1312(_param, _g459._g477, 0, true) > -1)
+		if (CodeText.IndexOfWord(_param, Keywords._g477, 0, true) > -1)
 		{
 			isFinal = true;
-			_param = _g1270._g1305(_param, _g459._g477, "", false, true);
+			_param = CodeText.ReplaceFirstCode(_param, Keywords._g477, "", false, true);
 		}
 
 		_param = _param.Trim();
 
 		if (_param.Contains("..."))
 		{
-			int varArgsIndex = _g1237._g1248(_param, "...");
+			int varArgsIndex = StringHelper.IndexOf(_param, "...");
 			string temp = _param.Substring(0, varArgsIndex).Trim();
 			pName = _param.Substring(varArgsIndex + "...".Length).Trim();
 			isParamArray = true;
@@ -267,7 +269,7 @@ internal static class MethodDeclarationConverter
 			string tempParam;
 			if (temp.EndsWith(']'))
 			{
-				int startBracket = _g107._g118(temp, temp.Length - 1);
+				int startBracket = Brackets._g118(temp, temp.Length - 1);
 				string tempArrayBrackets = temp.Substring(startBracket);
 
 				tempParam = temp.Substring(0, startBracket).TrimEnd();
@@ -287,7 +289,7 @@ internal static class MethodDeclarationConverter
 			{
 				pType = temp.Substring(0, lessThanIndex).TrimEnd();
 
-				int tempGreaterIndex = _g107._g130(temp, lessThanIndex);
+				int tempGreaterIndex = Brackets.FindClosingAngle(temp, lessThanIndex);
 				if (tempGreaterIndex > -1)
 				{
 					pTypeArgs = temp.Substring(lessThanIndex, 1 + tempGreaterIndex - lessThanIndex);
@@ -301,11 +303,11 @@ internal static class MethodDeclarationConverter
 			return true;
 		}
 
-		_g1879._g1883(_param, out pType, out pTypeArgs, out pArrayBrackets, out string remainderString);
+		Common.SplitDeclaration(_param, out pType, out pTypeArgs, out pArrayBrackets, out string remainderString);
 
 		remainderString = remainderString.Trim();
 
-		pName = _g687.Copyright_LorriVik_g696(remainderString, 0);
+		pName = Identifiers.GetIdentifier(remainderString, 0);
 		if (pName.Length == 0)
 		{
 			return false;
@@ -313,10 +315,10 @@ internal static class MethodDeclarationConverter
 		// Whatever follows the name is checked for C-style brackets such as "int x[]", and these
 		// become the array brackets.
 		string remainderString2 = remainderString.Trim().Substring(pName.Length);
-		if (_g1270.Copyright_LorriVik_g1286(remainderString2, 0, '[', true))
+		if (CodeText.MatchesAt(remainderString2, 0, '[', true))
 		{
 			remainderString2 = remainderString2.TrimStart();
-			int endBracket = _g107._g128(remainderString2, 0);
+			int endBracket = Brackets.FindEndOfBracketGroups(remainderString2, 0);
 			if (endBracket > -1)
 			{
 				pArrayBrackets = remainderString2.Substring(0, endBracket + 1);

@@ -5,23 +5,23 @@ internal static class TypeHeaderConverter
         baseClass = "";
         int pos = 0;
         isSerializable = false;
-        isStatic = _g1270._g1312(header, _g459._g379, pos, true) > -1;
+        isStatic = CodeText.IndexOfWord(header, Keywords._g379, pos, true) > -1;
 
-        header = _g1270._g1305(header, "strictfp ", "", false, true);
-        header = _g1270._g1305(header, "abstract ", "", false, true);
-        header = _g1270._g1305(header, "final ", "", false, true);
+        header = CodeText.ReplaceFirstCode(header, "strictfp ", "", false, true);
+        header = CodeText.ReplaceFirstCode(header, "abstract ", "", false, true);
+        header = CodeText.ReplaceFirstCode(header, "final ", "", false, true);
         if (isStatic)
         {
-            header = _g1270._g1305(header, _g459._g379 + " ", "", false, true);
+            header = CodeText.ReplaceFirstCode(header, Keywords._g379 + " ", "", false, true);
         }
 
-        pos = _g1270._g1312(header, _g459._g484, pos, true);
+        pos = CodeText.IndexOfWord(header, Keywords._g484, pos, true);
         // A match inside angle brackets belongs to a bound in a type parameter, not to the class
         // header, so it is skipped.
-        if (pos > -1 && !_g107._g119(header, pos, _g105.Angle))
+        if (pos > -1 && !Brackets.IsInsideBrackets(header, pos, BracketType.Angle))
         {
-            string s = header.Substring(pos + _g459._g484.Length).Trim();
-            System.Collections.Generic.List<string> implemented = _g1270.Copyright_LorriVik_g1306(s, ',', false);
+            string s = header.Substring(pos + Keywords._g484.Length).Trim();
+            System.Collections.Generic.List<string> implemented = CodeText.SplitOutsideBrackets(s, ',', false);
             for (int n = 0; n < implemented.Count; n++)
             {
                 // Serializable adds no base class; only the flag is set, so a class implementing
@@ -36,7 +36,7 @@ internal static class TypeHeaderConverter
                     interfaces.Add("Closeable");
                     // Closeable is normalised to its short name, and the interface is reported so
                     // later stages know it is needed.
-                    _g1902._g1914(Copyright_LorriVik_g1901.CloseableInterface);
+                    HelperClassesHandling.Use(HelperClass.CloseableInterface);
                 }
                 else
                 {
@@ -50,20 +50,20 @@ internal static class TypeHeaderConverter
 
         // Searched after the implements clause is cut off, so superType holds only the extended
         // type and not the interface list that followed it.
-        pos = _g1270._g1312(header, _g459._g474, 0, true);
-        if (pos > -1 && !_g107._g119(header, pos, _g105.Angle))
+        pos = CodeText.IndexOfWord(header, Keywords._g474, 0, true);
+        if (pos > -1 && !Brackets.IsInsideBrackets(header, pos, BracketType.Angle))
         {
-            string superType = header.Substring(pos + _g459._g474.Length).Trim();
-            baseClass = _g1435.Copyright_LorriVik_g1501(superType, -1, _g1433.None);
+            string superType = header.Substring(pos + Keywords._g474.Length).Trim();
+            baseClass = CodeParser.GetFollowingOperand(superType, -1, ExpressionBoundary.None);
             header = header.Substring(0, pos).TrimEnd();
         }
         // Done only after both clauses are removed, so the trailing type parameter list is now the
         // last thing in the header.
         header = StripGenericParameters(header);
 
-        isFinal = _g1270._g1312(header, _g459._g477, 0, true) > -1;
+        isFinal = CodeText.IndexOfWord(header, Keywords._g477, 0, true) > -1;
 
-        _g2005._g2007(ref header);
+        MethodConversionHelper.RemoveModifiers(ref header);
 
         string bases;
         if (baseClass.Length > 0)
@@ -97,7 +97,7 @@ internal static class TypeHeaderConverter
         }
         // Generic[...] is appended last, after the superclass and interfaces, so it is always the
         // final entry in the base list.
-        if (Options._g655._g664 && typeParameters != null && typeParameters.Count > 0)
+        if (Options.PythonOptions.IncludeTypeHints && typeParameters != null && typeParameters.Count > 0)
         {
             if (bases.Length > 0)
             {
@@ -120,32 +120,32 @@ internal static class TypeHeaderConverter
         // own line runs.
         if (bases.Length > 0)
         {
-            bases = _g1270._g1305(bases, "ArrayList", "list", false, true);
-            bases = _g1270._g1305(bases, "java.util.ArrayList", "list", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "ArrayList", "list", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "java.util.ArrayList", "list", false, true);
 
-            bases = _g1270._g1305(bases, "List", "list", false, true);
-            bases = _g1270._g1305(bases, "java.util.List", "list", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "List", "list", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "java.util.List", "list", false, true);
 
-            bases = _g1270._g1305(bases, "Vector", "list", false, true);
-            bases = _g1270._g1305(bases, "java.util.Vector", "list", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "Vector", "list", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "java.util.Vector", "list", false, true);
 
-            bases = _g1270._g1305(bases, "HashMap", "dict", false, true);
-            bases = _g1270._g1305(bases, "java.util.HashMap", "dict", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "HashMap", "dict", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "java.util.HashMap", "dict", false, true);
 
-            bases = _g1270._g1305(bases, "Hashtable", "dict", false, true);
-            bases = _g1270._g1305(bases, "java.util.Hashtable", "dict", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "Hashtable", "dict", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "java.util.Hashtable", "dict", false, true);
 
-            bases = _g1270._g1305(bases, "Map", "dict", false, true);
-            bases = _g1270._g1305(bases, "java.util.Map", "dict", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "Map", "dict", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "java.util.Map", "dict", false, true);
 
-            bases = _g1270._g1305(bases, "ConcurrentHashMap", "dict", false, true);
-            bases = _g1270._g1305(bases, "java.util.concurrent.ConcurrentHashMap", "dict", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "ConcurrentHashMap", "dict", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "java.util.concurrent.ConcurrentHashMap", "dict", false, true);
 
-            bases = _g1270._g1305(bases, "TreeMap", "dict", false, true);
-            bases = _g1270._g1305(bases, "java.util.TreeMap", "dict", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "TreeMap", "dict", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "java.util.TreeMap", "dict", false, true);
 
-            bases = _g1270._g1305(bases, "SortedMap", "dict", false, true);
-            bases = _g1270._g1305(bases, "java.util.SortedMap", "dict", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "SortedMap", "dict", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "java.util.SortedMap", "dict", false, true);
 
             // With bases present, the colon is not added to header; the caller has to join header,
             // baseList and the colon itself.
@@ -164,25 +164,25 @@ internal static class TypeHeaderConverter
     /// </summary>
     public static void ConvertInterfaceHeader(ref string header, System.Collections.Generic.List<string> typeParameters, _g1957 context, ref string baseList)
     {
-        header = _g1270._g1305(header, "interface", "class", false, true);
-        _g2005._g2007(ref header);
-        header = _g1270._g1305(header, _g459._g477 + " ", "", false, true);
-        header = _g1270._g1305(header, _g459._g379 + " ", "", false, true);
+        header = CodeText.ReplaceFirstCode(header, "interface", "class", false, true);
+        MethodConversionHelper.RemoveModifiers(ref header);
+        header = CodeText.ReplaceFirstCode(header, Keywords._g477 + " ", "", false, true);
+        header = CodeText.ReplaceFirstCode(header, Keywords._g379 + " ", "", false, true);
 
         string bases = "";
         int pos = 0;
-        pos = _g1270._g1312(header, _g459._g474, pos, true);
+        pos = CodeText.IndexOfWord(header, Keywords._g474, pos, true);
         // When extends sits inside angle brackets, header is left as it is, and its generic
         // parameters are not stripped either.
         if (pos > -1)
         {
-            if (!_g107._g119(header, pos, _g105.Angle))
+            if (!Brackets.IsInsideBrackets(header, pos, BracketType.Angle))
             {
-                string s = header.Substring(pos + _g459._g474.Length).Trim();
+                string s = header.Substring(pos + Keywords._g474.Length).Trim();
                 header = header.Substring(0, pos).TrimEnd();
                 header = StripGenericParameters(header);
 
-                System.Collections.Generic.List<string> superTypes = _g1270.Copyright_LorriVik_g1306(s, ',', false);
+                System.Collections.Generic.List<string> superTypes = CodeText.SplitOutsideBrackets(s, ',', false);
                 for (int n = 0; n < superTypes.Count; n++)
                 {
                     if (bases.Length > 0)
@@ -199,7 +199,7 @@ internal static class TypeHeaderConverter
             header = StripGenericParameters(header);
         }
 
-        if (Options._g655._g664 && typeParameters != null && typeParameters.Count > 0)
+        if (Options.PythonOptions.IncludeTypeHints && typeParameters != null && typeParameters.Count > 0)
         {
             if (bases.Length > 0)
             {
@@ -219,12 +219,12 @@ internal static class TypeHeaderConverter
         }
         if (bases.Length > 0)
         {
-            bases = _g1270._g1305(bases, "List", "list", false, true);
-            bases = _g1270._g1305(bases, "java.util.List", "list", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "List", "list", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "java.util.List", "list", false, true);
 
-            // Interfaces map Map to "dictionary", whereas class headers map it to "dict".
-            bases = _g1270._g1305(bases, "Map", "dictionary", false, true);
-            bases = _g1270._g1305(bases, "java.util.Map", "dictionary", false, true);
+            // Interfaces map Map to "dict", as class headers do.
+            bases = CodeText.ReplaceFirstCode(bases, "Map", "dict", false, true);
+            bases = CodeText.ReplaceFirstCode(bases, "java.util.Map", "dict", false, true);
 
             baseList = "(" + bases + ")";
         }
@@ -243,7 +243,7 @@ internal static class TypeHeaderConverter
     {
         if (text.EndsWith('>'))
         {
-            int pos = _g107.Copyright_LorriVik_g131(text, text.Length - 1);
+            int pos = Brackets.Copyright_LorriVik_g131(text, text.Length - 1);
             if (pos > -1)
             {
                 return text.Substring(0, pos).TrimEnd();

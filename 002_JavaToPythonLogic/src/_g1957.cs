@@ -1,24 +1,27 @@
+using JavaToPythonLogicCS;
 using System;
 using System.Collections.Generic;
+using LorriVik_for_Java_To_Python_Logic;
 using System.Linq;
 using System.Text;
+using JavaToPythonLogic;
 
 internal sealed class _g1957
 {
     private Dictionary<string, string> _importedTypeNames = [];
     private Dictionary<string, string> _importedMemberNames = [];
-    private bool _isStaticMethod;
-    private _g1893 _enumConverter = new _g1893();
-    private Copyright_LorriVik_g2041 _currentMethod;
+    internal bool _isStaticMethod;
+    private ConvertEnum _enumConverter = new ConvertEnum();
+    private VariableTypeConverter _currentMethod;
     private int _doWhileDepth;
     private bool _isInConstructor;
     private bool _isInEnum;
     private bool _hasStaticInitializer;
-    private _g602 _staticImports = new _g602();
+    private TranslationContext _staticImports = new TranslationContext();
     public bool _g1968 { get; private set; }
-    public Stack<_g1885> _g1969 { get; private set; } = new Stack<_g1885>();
+    public Stack<ConvState> _g1969 { get; private set; } = new Stack<ConvState>();
     public Stack<_g638> _g1970 { get; private set; } = new Stack<_g638>();
-    public _g612 Copyright_LorriVik_g1971 { get; private set; } = new _g612();
+    public ImportTracker Copyright_LorriVik_g1971 { get; private set; } = new ImportTracker();
     public HashSet<string> _g1972 { get; private set; } = [];
 
     public void _g1973(bool value)
@@ -32,20 +35,20 @@ internal sealed class _g1957
     /// not reach these collections in the original. Other fields are copied as they are by
     /// MemberwiseClone.
     /// </summary>
-    public _g1957 _g139
+    public _g1957 Clone
     {
         get
         {
             _g1957 clone = (_g1957)MemberwiseClone();
 
-            // The stacks are copied with each element's own _g139, so blocks and switches in the
+            // The stacks are copied with each element's own Clone, so blocks and switches in the
             // copy can change without changing this instance's.
-            clone._g1969 = _g138._g139(_g1969, static (_g1885 c) => c._g139);
-            clone._importedTypeNames = _g138._g139(_importedTypeNames);
-            clone._importedMemberNames = _g138._g139(_importedMemberNames);
-            clone._enumConverter = _enumConverter._g139;
-            clone._g1972 = _g138._g139<string>(_g1972, null);
-            clone._g1970 = _g138._g139(_g1970, static (_g638 s) => s._g139);
+            clone._g1969 = CloneObjs.Clone(_g1969, static (ConvState c) => c.Clone);
+            clone._importedTypeNames = CloneObjs.Clone(_importedTypeNames);
+            clone._importedMemberNames = CloneObjs.Clone(_importedMemberNames);
+            clone._enumConverter = _enumConverter.Clone;
+            clone._g1972 = CloneObjs.Clone<string>(_g1972, null);
+            clone._g1970 = CloneObjs.Clone(_g1970, static (_g638 s) => s.Clone);
             return clone;
         }
     }
@@ -64,22 +67,22 @@ internal sealed class _g1957
 
         if (!isNestedConversion)
         {
-            Copyright_LorriVik_g966._g980();
-            _g5._g7 = line;
-            _g5._g8 = line;
+            ConversionMessages.ResetLine();
+            ConversionState.CurrentStatement = line;
+            ConversionState.CurrentLine = line;
         }
 
         // Indentation is recorded before any rewriting, so later steps can indent inserted Python
         // lines to match the original line.
         if (!isNestedConversion || updateIndentation)
-            _g1270._g1284 = _g1270.Copyright_LorriVik_g1281(line);
+            CodeText._g1284 = CodeText.GetIndent(line);
 
         string? singleLineComment = "";
         string? allocatedFieldInitialization = "";
         bool isFieldDeclaration = false;
         bool isVariableDeclaration = false;
         bool convertedDoWhile = false;
-        _g752 declarationType = _g752.MethodLogic;
+        DeclarationType declarationType = DeclarationType.MethodLogic;
         bool isDoWhileConditional = false;
         string convertedDoWhileConditional = "";
         string typeHintWording = "";
@@ -95,25 +98,25 @@ internal sealed class _g1957
 
                 // Top-level lines that do not pass the _g975 check get a recomputed prefix from
                 // _g833._g842 in front of their trimmed text.
-                if (!isNestedConversion && !Copyright_LorriVik_g966._g975(line))
+                if (!isNestedConversion && !ConversionMessages._g975(line))
                     line = _g833._g842(line, this) + line.TrimStart();
 
                 // A line already reduced to "pass", or one starting with the comment marker, needs
                 // no further conversion.
-                if (line.TrimStart() == "pass" || _g1270.Copyright_LorriVik_g1286(line, 0, _g140._g142, true, true))
+                if (line.TrimStart() == "pass" || CodeText.MatchesAt(line, 0, CommentHelper.Marker, true, true))
                     break;
 
                 _g133.Copyright_LorriVik_g136();
 
                 // The trailing comment is split off first, so later rewrites cannot touch it. It
                 // is appended back after the converted code at the end.
-                _g140._g149(ref line, out singleLineComment);
+                CommentHelper.ExtractComment(ref line, out singleLineComment);
                 if (singleLineComment?.Length > 0)
                 {
                     // A comment starting with "Dorbevo type hint: " is used as a type annotation,
                     // not a comment, when the option is on. Its text is put after the variable
                     // name further down.
-                    if (Options._g655._g664 && _g1237._g1244(singleLineComment, "Dorbevo type hint: "))
+                    if (Options.PythonOptions.IncludeTypeHints && StringHelper.StartsWithOrdinal(singleLineComment, "Dorbevo type hint: "))
                     {
                         typeHintWording = singleLineComment.Substring("Dorbevo type hint: ".Length);
                         singleLineComment = "";
@@ -122,19 +125,19 @@ internal sealed class _g1957
 
                 // Names imported by import statements are rewritten first, so every later step
                 // sees the names as they will appear in the output.
-                _g2084.Copyright_LorriVik_g2061._g878(ref line, _importedTypeNames);
-                _g2084.Copyright_LorriVik_g2061._g878(ref line, _importedMemberNames);
+                MemberRegistry.Instance._g878(ref line, _importedTypeNames);
+                MemberRegistry.Instance._g878(ref line, _importedMemberNames);
 
                 if (!isNestedConversion)
-                    _g5._g7 = line;
+                    ConversionState.CurrentStatement = line;
 
                 // Import lines skip these three rewrites so the imported path reaches
                 // ConvertImport unchanged.
-                if (!_g1270.Copyright_LorriVik_g1286(line, 0, "import ", true, true))
+                if (!CodeText.MatchesAt(line, 0, "import ", true, true))
                 {
                     Copyright_LorriVik_g191.Copyright_LorriVik_g201(ref line, lines, lineIndex);
                     Copyright_LorriVik_g191._g200(ref line);
-                    _g1787._g1795(ref line);
+                    FunctionalInterfaces._g1795(ref line);
                 }
 
                 _g738._g742(ref line, lines, lineIndex);
@@ -145,12 +148,12 @@ internal sealed class _g1957
                 _g738.Copyright_LorriVik_g746(ref line, isNestedConversion, _isInEnum, out _, out _, out bool isAnnotationInterface, out _);
 
                 // Annotation interfaces cannot be converted. The header is commented out,
-                // _g443._g447 is called on the following lines, and a note is recorded.
+                // Unconverted._g447 is called on the following lines, and a note is recorded.
                 if (isAnnotationInterface)
                 {
-                    Copyright_LorriVik_g966._g988(_g397.AnnotationInterface);
-                    line = _g140.Copyright_LorriVik_g151(line);
-                    _g443._g447(lines, lineIndex);
+                    ConversionMessages.AddMessage(MessageKind.AnnotationInterface);
+                    line = CommentHelper.Copyright_LorriVik_g151(line);
+                    Unconverted._g447(lines, lineIndex);
                     break;
                 }
 
@@ -174,7 +177,7 @@ internal sealed class _g1957
                 if (endsWithSemicolon && line.Trim() == ";")
                 {
                     if (_g1968)
-                        line = _g1270.Copyright_LorriVik_g1281(line) + "pass";
+                        line = CodeText.GetIndent(line) + "pass";
                     else
                         line = "";
 
@@ -186,8 +189,8 @@ internal sealed class _g1957
                 if (_g573._g578(line, lines, lineIndex, out string anonTypeName, out string anonClassBody, out int anonOpenBraceIndex, out int anonCloseBraceIndex, out int anonClassStartIndex)
                     && !_g573.Copyright_LorriVik_g581(ref line, _g1968, _isStaticMethod, anonTypeName, anonClassBody, lines, lineIndex, anonOpenBraceIndex, anonClassStartIndex))
                 {
-                    _g443.Copyright_LorriVik_g446(ref line, lines, lineIndex);
-                    Copyright_LorriVik_g966._g988(_g397.AnonymousInnerClassCouldNotBeConverted);
+                    Unconverted.CommentOutBlock(ref line, lines, lineIndex);
+                    ConversionMessages.AddMessage(MessageKind.AnonymousInnerClassCouldNotBeConverted);
                     break;
                 }
 
@@ -197,14 +200,14 @@ internal sealed class _g1957
                 // consume the line completely or finish it itself.
                 if (_isInEnum)
                 {
-                    _enumConverter._g1899(ref line, this, lines, lineIndex, output, ref singleLineComment, out bool enumLineConsumed, out bool enumLineComplete);
+                    _enumConverter.ConvertMembers(ref line, this, lines, lineIndex, output, ref singleLineComment, out bool enumLineConsumed, out bool enumLineComplete);
                     if (enumLineConsumed)
                         return;
 
                     if (enumLineComplete)
                         break;
                 }
-                else if (_g2060.Copyright_LorriVik_g2061._g1163 == _g160.InterfaceType && !_g1968)
+                else if (JavaClassTracker.Instance._g1163 == ClassKind.InterfaceType && !_g1968)
                 {
                     ConvertInterfaceMember(ref line, lines, lineIndex, out handledAsInterfaceMember);
                 }
@@ -212,7 +215,7 @@ internal sealed class _g1957
                 if (!handledAsInterfaceMember)
                 {
                     if (_g1969.Count > 0 && (!isNestedConversion || updateIndentation))
-                        _ = _g1969.Peek()._g1887;
+                        _ = _g1969.Peek().State;
 
                     if (string.IsNullOrWhiteSpace(line))
                         break;
@@ -231,32 +234,32 @@ internal sealed class _g1957
 
                     // The semicolon stripped earlier is added back, so _g448 can tell a statement
                     // from a header whose brace follows.
-                    bool nextLineBeginsBlock = _g443._g448(line + (endsWithSemicolon ? ";" : ""), lines, lineIndex);
+                    bool nextLineBeginsBlock = Unconverted._g448(line + (endsWithSemicolon ? ";" : ""), lines, lineIndex);
 
                     // Once inside a method body every line is method logic, so declaration
                     // detection runs only at type level.
                     if (_g1968)
                     {
-                        declarationType = _g752.MethodLogic;
+                        declarationType = DeclarationType.MethodLogic;
                     }
                     else
                     {
-                        declarationType = _g755._g770(line, nextLineBeginsBlock, _g2060.Copyright_LorriVik_g2061._g1170());
+                        declarationType = TypeNames._g770(line, nextLineBeginsBlock, JavaClassTracker.Instance.GetFullClassName());
 
                         bool lineFinished = false;
 
                         switch (declarationType)
                         {
-                            case _g752.APIDeclaration:
+                            case DeclarationType.APIDeclaration:
                                 // Lines classified as APIDeclaration cannot be converted and are
                                 // commented out with a note.
-                                Copyright_LorriVik_g966._g988(_g397.NativeInterface);
-                                line = _g140.Copyright_LorriVik_g151(line);
+                                ConversionMessages.AddMessage(MessageKind.NativeInterface);
+                                line = CommentHelper.Copyright_LorriVik_g151(line);
                                 lineFinished = true;
                                 break;
 
-                            case _g752.StandardMethodHeader:
-                                if (_g755._g775(line))
+                            case DeclarationType.StandardMethodHeader:
+                                if (TypeNames._g775(line))
                                 {
                                     // Methods classified by _g775 have no body. The abstract
                                     // converter writes a stub body instead.
@@ -268,32 +271,32 @@ internal sealed class _g1957
                                 }
                                 break;
 
-                            case _g752.ConstructorMethodHeader:
+                            case DeclarationType.ConstructorMethodHeader:
                                 ConvertConstructorHeader(ref line, lines, lineIndex);
                                 break;
 
-                            case _g752.ClassHeader:
+                            case DeclarationType.ClassHeader:
                                 ConvertClassHeader(ref line, lines, lineIndex, ref allocatedFieldInitialization);
                                 break;
 
-                            case _g752.InterfaceHeader:
+                            case DeclarationType.InterfaceHeader:
                                 ConvertInterfaceHeader(ref line, lines, lineIndex, ref allocatedFieldInitialization);
                                 lineFinished = true;
                                 break;
 
-                            case _g752.RecordHeader:
+                            case DeclarationType.RecordHeader:
                                 // Records are not converted. The whole record is commented out
                                 // with a note.
-                                Copyright_LorriVik_g966._g988(_g397.RecordsNotConverted);
-                                _g443.Copyright_LorriVik_g446(ref line, lines, lineIndex);
+                                ConversionMessages.AddMessage(MessageKind.RecordsNotConverted);
+                                Unconverted.CommentOutBlock(ref line, lines, lineIndex);
                                 lineFinished = true;
                                 break;
 
-                            case _g752.EnumHeader:
+                            case DeclarationType.EnumHeader:
                                 // The enum converter may finish the header itself, as for a
                                 // one-line enum. Otherwise the following lines are enum members
                                 // until the closing brace.
-                                _enumConverter._g1898(ref line, this, ref declarationType, lines, lineIndex, out bool enumHeaderFinished);
+                                _enumConverter.ConvertHeader(ref line, this, ref declarationType, lines, lineIndex, out bool enumHeaderFinished);
                                 if (enumHeaderFinished)
                                 {
                                     lineFinished = true;
@@ -304,14 +307,14 @@ internal sealed class _g1957
                                 Copyright_LorriVik_g1971._g629();
                                 break;
 
-                            case _g752.FieldDeclaration:
+                            case DeclarationType.FieldDeclaration:
                                 // A field declaration may take up several lines. When the helper
                                 // consumes them, nothing else is written here.
-                                _g2142._g2145(ref line, _g2060.Copyright_LorriVik_g2061._g1170(), _g0.None, false, lines, ref startIndex, this, out _, out bool fieldLineConsumed, out typeHintWording);
+                                DeclarationConverter.ConvertFieldDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), _g0.None, false, lines, ref startIndex, this, out _, out bool fieldLineConsumed, out typeHintWording);
                                 if (fieldLineConsumed)
                                     return;
 
-                                if (Options._g655._g664)
+                                if (Options.PythonOptions.IncludeTypeHints)
                                     Copyright_LorriVik_g1971._g625();
 
                                 isFieldDeclaration = true;
@@ -319,7 +322,7 @@ internal sealed class _g1957
 
                                 break;
 
-                            case _g752.ImportStatement:
+                            case DeclarationType.ImportStatement:
                                 // Skipped imports produce no output. If the import sat between two
                                 // blank lines, the following blank line is marked "ignore", so two
                                 // blank lines do not collapse into a double gap.
@@ -335,14 +338,14 @@ internal sealed class _g1957
                                 }
                                 break;
 
-                            case _g752.PackageStatement:
-                                if (_g5._g14)
+                            case DeclarationType.PackageStatement:
+                                if (ConversionState.IsSnippet)
                                     Copyright_LorriVik_g586._g134();
 
                                 // The package name only sets the namespace context. Nothing is
                                 // written for it.
-                                string packageName = _g755.Copyright_LorriVik_g791(line);
-                                _g2060.Copyright_LorriVik_g2061._g1167(packageName);
+                                string packageName = TypeNames.Copyright_LorriVik_g791(line);
+                                JavaClassTracker.Instance._g1167(packageName);
                                 return;
                         }
 
@@ -352,49 +355,49 @@ internal sealed class _g1957
 
                     // Reaching method logic marks the converter as inside a method body. This
                     // changes how all later lines are classified.
-                    if (declarationType == _g752.MethodLogic)
+                    if (declarationType == DeclarationType.MethodLogic)
                     {
                         _g1968 = true;
 
                         // Local classes declared inside a method body cannot be converted. The
                         // whole class is commented out.
-                        if (_g1270.Copyright_LorriVik_g1286(line, 0, _g459.Copyright_LorriVik_g466, true, true))
+                        if (CodeText.MatchesAt(line, 0, Keywords.Copyright_LorriVik_g466, true, true))
                         {
-                            Copyright_LorriVik_g966._g988(_g397.LocalClass);
-                            _g443.Copyright_LorriVik_g446(ref line, lines, lineIndex);
+                            ConversionMessages.AddMessage(MessageKind.LocalClass);
+                            Unconverted.CommentOutBlock(ref line, lines, lineIndex);
                             break;
                         }
 
                         // A Java assert with a message ("assert cond : msg") becomes Python
                         // "assert cond, msg".
-                        if (_g1270.Copyright_LorriVik_g1286(line, 0, "assert", true, true))
+                        if (CodeText.MatchesAt(line, 0, "assert", true, true))
                         {
                             ConvertAssert(ref line);
                         }
                         else if (_g405._g420(line))
                         {
-                            // The loop and if handlers call _g443._g458 before the header is
+                            // The loop and if handlers call Unconverted._g458 before the header is
                             // rewritten, while the original brace layout can still be inspected.
-                            _g443._g458(lines, lineIndex);
+                            Unconverted._g458(lines, lineIndex);
 
                             _g833.Copyright_LorriVik_g861(ref line);
                             line += ":";
                             _g833._g863(lines, lineIndex);
-                            _g1969.Push(new _g1885(_g1884.IfBlock));
+                            _g1969.Push(new ConvState(BlockType.IfBlock));
                         }
                         else if (_g405.Copyright_LorriVik_g421(line))
                         {
                             // "else if" becomes "elif". The stack keeps ElseIfBlock so its closing
                             // brace is matched.
-                            line = _g1270._g1303(line, "else if", "elif", false, true);
+                            line = CodeText.ReplaceCode(line, "else if", "elif", false, true);
                             _g833.Copyright_LorriVik_g861(ref line);
                             line += ":";
                             _g833._g863(lines, lineIndex);
-                            _g1969.Push(new _g1885(_g1884.ElseIfBlock));
+                            _g1969.Push(new ConvState(BlockType.ElseIfBlock));
                         }
                         else if (_g405._g422(line))
                         {
-                            _g443._g458(lines, lineIndex);
+                            Unconverted._g458(lines, lineIndex);
 
                             // A C-style for loop becomes range() or enumerate() when possible.
                             // Otherwise it becomes a while loop, and its step expression is stored
@@ -402,14 +405,14 @@ internal sealed class _g1957
                             ConvertForLoop(ref line, lines, lineIndex, out bool isWhileConversion);
                             if (isWhileConversion)
                             {
-                                _g1885 forBlock = new _g1885(_g1884.WhileBlock);
+                                ConvState forBlock = new ConvState(BlockType.WhileBlock);
 
                                 // For a while conversion the step expression is held by the block,
                                 // so a later continue can emit it before jumping, as the Continue
                                 // branch of ConvertBlockLine does.
                                 _g833._g869(ref line, output, _g1969.Count, out string forLoopStepExpression);
 
-                                forBlock._g1889(forLoopStepExpression);
+                                forBlock.SetExitText(forLoopStepExpression);
 
                                 // _g863 is only called here when the for loop has no step
                                 // expression.
@@ -421,7 +424,7 @@ internal sealed class _g1957
                             else
                             {
                                 _g833._g863(lines, lineIndex);
-                                _g1969.Push(new _g1885(_g1884.ForBlock));
+                                _g1969.Push(new ConvState(BlockType.ForBlock));
                             }
                         }
                         else if (_g405._g423(line, out bool isWhileStart, out isDoWhileConditional))
@@ -429,29 +432,29 @@ internal sealed class _g1957
                             if (isWhileStart)
                             {
                                 // "while (cond);" has an empty body. A body line built from
-                                // _g1808._g1823 and ";" is inserted after it, so the loop still
+                                // Indentation.Unit and ";" is inserted after it, so the loop still
                                 // gets a Python body.
                                 if (line.EndsWith(';'))
                                 {
-                                    lines.Insert(lineIndex + 1, _g1270.Copyright_LorriVik_g1281(line) + _g1808._g1823 + ";");
+                                    lines.Insert(lineIndex + 1, CodeText.GetIndent(line) + Indentation.Unit + ";");
                                     line = line.TrimEnd(';');
                                 }
 
-                                _g443._g458(lines, lineIndex);
-                                _g1969.Push(new _g1885(_g1884.WhileBlock));
+                                Unconverted._g458(lines, lineIndex);
+                                _g1969.Push(new ConvState(BlockType.WhileBlock));
 
                                 _g833.Copyright_LorriVik_g861(ref line);
                                 line += ":";
                                 _g833._g863(lines, lineIndex);
                             }
-                            else if (isDoWhileConditional && _g1969.Count > 0 && _g1969.Peek().Copyright_LorriVik_g1886 == _g1884.DoWhileBlock)
+                            else if (isDoWhileConditional && _g1969.Count > 0 && _g1969.Peek().Type == BlockType.DoWhileBlock)
                             {
                                 convertedDoWhile = true;
 
                                 int conditionStart = line.IndexOf('(');
                                 if (conditionStart > -1)
                                 {
-                                    string condition = _g107._g109(line, conditionStart);
+                                    string condition = Brackets.GetContents(line, conditionStart);
 
                                     if (condition.Length > 0)
                                     {
@@ -465,9 +468,9 @@ internal sealed class _g1957
                                             break;
                                         }
                                         else if (_doWhileDepth > 1)
-                                            line = _g1270.Copyright_LorriVik_g1281(line) + "loop_condition" + _doWhileDepth + " = " + condition;
+                                            line = CodeText.GetIndent(line) + "loop_condition" + _doWhileDepth + " = " + condition;
                                         else
-                                            line = _g1270.Copyright_LorriVik_g1281(line) + "loop_condition = " + condition;
+                                            line = CodeText.GetIndent(line) + "loop_condition = " + condition;
                                     }
                                 }
 
@@ -476,48 +479,48 @@ internal sealed class _g1957
                                 _doWhileDepth--;
                             }
                         }
-                        else if (_g1270.Copyright_LorriVik_g1286(line, 0, _g459._g500, true, true))
+                        else if (CodeText.MatchesAt(line, 0, Keywords._g500, true, true))
                         {
                             if (_currentMethod is not null)
                             {
-                                int continueIndex = _g1237._g1248(line, _g459._g500);
+                                int continueIndex = StringHelper.IndexOf(line, Keywords._g500);
                                 if (continueIndex > -1)
                                 {
                                     // Takes the text after the keyword, without spaces or the
                                     // semicolon, as the label. Example: "continue outer;" gives
                                     // "outer".
-                                    string label = line[(continueIndex + _g459._g500.Length)..].TrimStart().TrimEnd([';', ' ']);
+                                    string label = line[(continueIndex + Keywords._g500.Length)..].TrimStart().TrimEnd([';', ' ']);
 
                                     // The line is only rebuilt when the current method reports
                                     // that the label was handled.
-                                    if (_currentMethod._g2048(ref label, false))
-                                        line = _g1270.Copyright_LorriVik_g1281(line) + _g459._g500 + " " + label + ";";
+                                    if (_currentMethod.TryConvertValue(ref label, false))
+                                        line = CodeText.GetIndent(line) + Keywords._g500 + " " + label + ";";
                                 }
                             }
                         }
-                        else if (_g1270.Copyright_LorriVik_g1286(line, 0, _g459._g465, true, true))
+                        else if (CodeText.MatchesAt(line, 0, Keywords._g465, true, true))
                         {
                             ConvertCatch(ref line, lines, lineIndex);
                         }
-                        else if (!_g1270.Copyright_LorriVik_g1286(line, 0, _g459._g507, true, true))
+                        else if (!CodeText.MatchesAt(line, 0, Keywords._g507, true, true))
                         {
                             // A switch header only starts a switch block when its body brace
                             // follows. When _g1968 is not set, nothing is written for the header.
                             // _g1968 here is the same flag that marks being inside a method body.
-                            if (nextLineBeginsBlock && _g1270.Copyright_LorriVik_g1286(line, 0, _g459._g505, true, true))
+                            if (nextLineBeginsBlock && CodeText.MatchesAt(line, 0, Keywords._g505, true, true))
                             {
-                                _g1885 switchBlock = new _g1885(_g1884.SwitchBlock);
+                                ConvState switchBlock = new ConvState(BlockType.SwitchBlock);
                                 _g1969.Push(switchBlock);
 
                                 _g638 switchStatement = new _g638(line, lines, lineIndex);
                                 _g1970.Push(switchStatement);
 
-                                if (Options._g655._g662 && switchStatement.Copyright_LorriVik_g646)
+                                if (Options.PythonOptions.ConvertSwitchToMatchCase && switchStatement.Copyright_LorriVik_g646)
                                     _g833.Copyright_LorriVik_g841(ref line);
                                 else
                                     return;
                             }
-                            else if (_g1270.Copyright_LorriVik_g1286(line, 0, _g459._g464, true, true))
+                            else if (CodeText.MatchesAt(line, 0, Keywords._g464, true, true))
                             {
                                 CheckCasePattern(ref line);
 
@@ -533,7 +536,7 @@ internal sealed class _g1957
                             else
                             {
                                 // "default:" outside any switch is left as it is.
-                                if (_g1237.Copyright_LorriVik_g1241(line) == _g459._g469 + ":")
+                                if (StringHelper.RemoveWhitespace(line) == Keywords._g469 + ":")
                                 {
                                     if (_g1970.Count <= 0)
                                         break;
@@ -548,41 +551,41 @@ internal sealed class _g1957
                                 // A bare identifier followed by ":" is a label. Labels and the two
                                 // keywords checked below cannot be expressed in Python, so they
                                 // are commented out.
-                                if (line.EndsWith(':') && _g687._g692(line.TrimEnd(':').Trim()))
+                                if (line.EndsWith(':') && Identifiers.IsIdentifier(line.TrimEnd(':').Trim()))
                                 {
-                                    Copyright_LorriVik_g966._g988(_g397.LabelsOrGotos);
-                                    line = _g140.Copyright_LorriVik_g151(line);
+                                    ConversionMessages.AddMessage(MessageKind.LabelsOrGotos);
+                                    line = CommentHelper.Copyright_LorriVik_g151(line);
                                     break;
                                 }
 
-                                if (_g1270.Copyright_LorriVik_g1286(line, 0, _g459._g463, true, true))
+                                if (CodeText.MatchesAt(line, 0, Keywords._g463, true, true))
                                 {
-                                    Copyright_LorriVik_g966._g988(_g397.LabelsOrGotos);
-                                    line = _g140.Copyright_LorriVik_g151(line);
+                                    ConversionMessages.AddMessage(MessageKind.LabelsOrGotos);
+                                    line = CommentHelper.Copyright_LorriVik_g151(line);
                                     break;
                                 }
 
-                                if (_g1270.Copyright_LorriVik_g1286(line, 0, _g459._g468, true, true))
+                                if (CodeText.MatchesAt(line, 0, Keywords._g468, true, true))
                                 {
-                                    Copyright_LorriVik_g966._g988(_g397.LabelsOrGotos);
-                                    line = _g140.Copyright_LorriVik_g151(line);
+                                    ConversionMessages.AddMessage(MessageKind.LabelsOrGotos);
+                                    line = CommentHelper.Copyright_LorriVik_g151(line);
                                     break;
                                 }
 
                                 // synchronized has no Python equivalent. The block is kept as a
                                 // plain block with a note.
-                                if (_g1270.Copyright_LorriVik_g1286(line, 0, "synchronized", true, true))
+                                if (CodeText.MatchesAt(line, 0, "synchronized", true, true))
                                 {
-                                    Copyright_LorriVik_g966._g988(_g397.SynchronizedBlock);
+                                    ConversionMessages.AddMessage(MessageKind.SynchronizedBlock);
                                     _g833._g863(lines, lineIndex);
-                                    _g1969.Push(new _g1885(_g1884.SynchronizedBlock));
+                                    _g1969.Push(new ConvState(BlockType.SynchronizedBlock));
                                 }
                                 else
                                 {
                                     // try-with-resources becomes a "with" statement. When it has
                                     // to be restructured, the new lines are read again from an
                                     // earlier index, so nothing is written now.
-                                    if (nextLineBeginsBlock && _g1270.Copyright_LorriVik_g1286(line, 0, _g459._g510, true, true))
+                                    if (nextLineBeginsBlock && CodeText.MatchesAt(line, 0, Keywords._g510, true, true))
                                     {
                                         ConvertTryWithResources(ref line, lines, ref lineIndex, out bool tryRestructured);
 
@@ -595,9 +598,9 @@ internal sealed class _g1957
                                     // Any other line that looks like a variable declaration is
                                     // converted as one. The flag changes how later rewrites treat
                                     // its initializer.
-                                    if (_g1435._g1507(line))
+                                    if (CodeParser.IsDeclaration(line))
                                     {
-                                        _g2142._g2144(ref line, lines, ref startIndex, this, out typeHintWording);
+                                        DeclarationConverter.ConvertLocalDeclaration(ref line, lines, ref startIndex, this, out typeHintWording);
                                         isVariableDeclaration = true;
                                     }
                                 }
@@ -610,7 +613,7 @@ internal sealed class _g1957
 
                         // When the context has a condition variable name, it is substituted into
                         // the line.
-                        string conditionVariable = _g2060.Copyright_LorriVik_g2061._g1195;
+                        string conditionVariable = JavaClassTracker.Instance.Copyright_LorriVik_g1195;
 
                         if (conditionVariable.Length > 0)
                             Copyright_LorriVik_g556._g557(ref line, conditionVariable);
@@ -622,69 +625,69 @@ internal sealed class _g1957
                     // Type and member name rewrites apply only to code, fields and method or
                     // constructor headers. Class and interface headers are handled by their own
                     // converters.
-                    if (declarationType is _g752.MethodLogic or _g752.FieldDeclaration
-                        or _g752.StandardMethodHeader or _g752.ConstructorMethodHeader)
+                    if (declarationType is DeclarationType.MethodLogic or DeclarationType.FieldDeclaration
+                        or DeclarationType.StandardMethodHeader or DeclarationType.ConstructorMethodHeader)
                     {
                         Copyright_LorriVik_g586._g554(ref line, isVariableDeclaration || isFieldDeclaration);
                     }
 
-                    if (declarationType == _g752.MethodLogic || declarationType == _g752.FieldDeclaration)
+                    if (declarationType == DeclarationType.MethodLogic || declarationType == DeclarationType.FieldDeclaration)
                     {
                         CheckUnsignedRightShift(ref line);
 
-                        ConvertInstanceOf(ref line, output, lines, lineIndex);
+                        ConvertInstanceOf(ref line, output, lines, lineIndex, this);
 
                         // The Java ".class.getName()" becomes ".__name__".
-                        line = _g1270._g1303(line, ".class.getName()", ".__name__", true, true);
+                        line = CodeText.ReplaceCode(line, ".class.getName()", ".__name__", true, true);
                         _g833._g845(ref line, isFieldDeclaration || isVariableDeclaration);
 
-                        _g2084.Copyright_LorriVik_g2061.Copyright_LorriVik_g881(ref line, false);
-                        _g2084.Copyright_LorriVik_g2061._g880(ref line, false);
+                        MemberRegistry.Instance.Copyright_LorriVik_g881(ref line, false);
+                        MemberRegistry.Instance._g880(ref line, false);
                         _g738._g749(ref line);
 
-                        string localMethodName = _g2060.Copyright_LorriVik_g2061._g1170();
+                        string localMethodName = JavaClassTracker.Instance.GetFullClassName();
 
-                        _g2084.Copyright_LorriVik_g2061._g2092(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
-                        _g2084.Copyright_LorriVik_g2061._g2094(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
-                        _g2084.Copyright_LorriVik_g2061.Copyright_LorriVik_g2096(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
+                        MemberRegistry.Instance.ConvertFieldReferences(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
+                        MemberRegistry.Instance.ConvertOuterClassFieldReferences(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
+                        MemberRegistry.Instance.ConvertQualifiedFieldReferences(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
 
                         // _g2095 only runs for method logic, never for field initializers.
-                        if (declarationType == _g752.MethodLogic)
-                            _g2084.Copyright_LorriVik_g2061._g2095(ref line, localMethodName, isVariableDeclaration, this);
+                        if (declarationType == DeclarationType.MethodLogic)
+                            MemberRegistry.Instance.ConvertLocalVariableReferences(ref line, localMethodName, isVariableDeclaration, this);
 
-                        _g2084.Copyright_LorriVik_g2061._g2097(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
-                        _g2084.Copyright_LorriVik_g2061._g2098(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
-                        _g2084.Copyright_LorriVik_g2061._g2099(ref line, isVariableDeclaration || isFieldDeclaration, this);
-                        _g2084.Copyright_LorriVik_g2061._g2100(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
+                        MemberRegistry.Instance.ConvertMethodCalls(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
+                        MemberRegistry.Instance.ConvertOuterClassMethodCalls(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
+                        MemberRegistry.Instance.ConvertConstructorCalls(ref line, isVariableDeclaration || isFieldDeclaration, this);
+                        MemberRegistry.Instance.ConvertQualifiedMethodCalls(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
 
-                        Copyright_LorriVik_g1921._g1925(ref line);
+                        JavaToPythonMethodTranslator.TranslateArraysMethods(ref line);
 
                         _g833._g862(ref line);
                     }
                 }
 
-                if (declarationType == _g752.MethodLogic)
+                if (declarationType == DeclarationType.MethodLogic)
                 {
                     if (!isNestedConversion)
-                        _g2084.Copyright_LorriVik_g2061.Copyright_LorriVik_g2091();
+                        MemberRegistry.Instance.RemoveUnusedLocals();
 
                     _g833._g852(ref line);
                     _g833._g854(ref line);
                     _g720._g729(ref line, isVariableDeclaration);
-                    Copyright_LorriVik_g1921._g1949(ref line);
-                    Copyright_LorriVik_g1921.Copyright_LorriVik_g1931(ref line);
+                    JavaToPythonMethodTranslator.TranslateStringFormat(ref line);
+                    JavaToPythonMethodTranslator.TranslateWrapperClassMethods(ref line);
 
-                    Copyright_LorriVik_g1921._g1924(ref line);
-                    Copyright_LorriVik_g1921._g1933(ref line, Copyright_LorriVik_g1971);
+                    JavaToPythonMethodTranslator.TranslateObjectsMethods(ref line);
+                    JavaToPythonMethodTranslator.TranslateObjectMethods(ref line, Copyright_LorriVik_g1971);
                     ConvertEnumValueCalls(ref line);
-                    Copyright_LorriVik_g1921._g1928(ref line, _staticImports, Copyright_LorriVik_g1971);
+                    JavaToPythonMethodTranslator.TranslateMathMethods(ref line, _staticImports, Copyright_LorriVik_g1971);
 
                     // Any "math." use other than math.pow is recorded once in _g1971 by _g632.
                     // math.pow alone does not trigger it.
                     int mathIndex = -1;
-                    while ((mathIndex = _g1270._g1312(line, "math.", mathIndex + 1, true)) > -1)
+                    while ((mathIndex = CodeText.IndexOfWord(line, "math.", mathIndex + 1, true)) > -1)
                     {
-                        if (!_g1270.Copyright_LorriVik_g1286(line, mathIndex, "math.pow(", false, true))
+                        if (!CodeText.MatchesAt(line, mathIndex, "math.pow(", false, true))
                         {
                             Copyright_LorriVik_g1971._g632();
                             break;
@@ -692,16 +695,16 @@ internal sealed class _g1957
                     }
 
                     RemoveUnboxingCalls(ref line);
-                    Copyright_LorriVik_g1921._g1929(ref line, _staticImports);
-                    Copyright_LorriVik_g1921.Copyright_LorriVik_g1926(ref line, _staticImports);
-                    Copyright_LorriVik_g1921._g1953(ref line);
-                    Copyright_LorriVik_g1921._g1930(ref line);
-                    Copyright_LorriVik_g1921._g1934(ref line, Copyright_LorriVik_g1971);
+                    JavaToPythonMethodTranslator.TranslateCharacterMethods(ref line, _staticImports);
+                    JavaToPythonMethodTranslator.TranslateSystemMethods(ref line, _staticImports);
+                    JavaToPythonMethodTranslator.TranslateStringLiteralMethods(ref line);
+                    JavaToPythonMethodTranslator.TranslateBigInteger(ref line);
+                    JavaToPythonMethodTranslator.TranslateDateTime(ref line, Copyright_LorriVik_g1971);
                 }
 
-                _g207._g264(ref line);
+                ReservedWords._g264(ref line);
 
-                if (declarationType is _g752.MethodLogic or _g752.FieldDeclaration)
+                if (declarationType is DeclarationType.MethodLogic or DeclarationType.FieldDeclaration)
                 {
                     _g833._g847(ref line);
 
@@ -724,13 +727,13 @@ internal sealed class _g1957
             }
 
             if (!isNestedConversion)
-                Copyright_LorriVik_g966.Copyright_LorriVik_g981(output);
+                ConversionMessages.InsertMessages(output);
 
             // Field initializers gathered from a class header are joined to the header before its
             // trailing ":", and the ":" is put back afterwards.
             if (allocatedFieldInitialization?.Length > 0)
             {
-                _g207._g264(ref allocatedFieldInitialization);
+                ReservedWords._g264(ref allocatedFieldInitialization);
                 line = line.TrimEnd(':') + allocatedFieldInitialization + ":";
 
                 allocatedFieldInitialization = "";
@@ -744,13 +747,13 @@ internal sealed class _g1957
                 _ = output.Append("\r\n" + line.TrimEnd(';'));
 
             if (singleLineComment?.Length > 0)
-                _ = output.Append(" " + _g140._g142 + singleLineComment);
+                _ = output.Append(" " + CommentHelper.Marker + singleLineComment);
 
             // The converted do-while condition is written as an extra line at the same
             // indentation, after the converted line.
             if (isDoWhileConditional && convertedDoWhileConditional?.Length > 0)
             {
-                string nextLine = _g1270.Copyright_LorriVik_g1281(line) + _g1954.Copyright_LorriVik_g1956(convertedDoWhileConditional, true, null, false).TrimStart();
+                string nextLine = CodeText.GetIndent(line) + MainPass.ExecuteNested(convertedDoWhileConditional, true, null, false).TrimStart();
                 _ = output.Append("\r\n" + nextLine);
             }
 
@@ -759,17 +762,17 @@ internal sealed class _g1957
             {
                 PopBlock(false, out _, out _, out _, out _);
 
-                _g2084.Copyright_LorriVik_g2061._g444(_g1969.Count + 1);
+                MemberRegistry.Instance.TrimLocals(_g1969.Count + 1);
             }
 
             // A method ends here, without a closing brace, when no non-empty line follows it in
             // the file.
-            if (_g1968 && !isNestedConversion && _g5._g14 && _g1435._g1490(lines, lineIndex + 1) == -1)
+            if (_g1968 && !isNestedConversion && ConversionState.IsSnippet && CodeParser._g1490(lines, lineIndex + 1) == -1)
                 FinishMethod(line, lines, ref startIndex, output);
         }
         catch (Exception ex)
         {
-            Copyright_LorriVik_g966._g997(output, isNestedConversion, ex);
+            ConversionMessages.AddConversionError(output, isNestedConversion, ex);
         }
     }
 
@@ -779,7 +782,7 @@ internal sealed class _g1957
     /// </summary>
     private void FinishMethod(string line, List<string> lines, ref int lineIndex, StringBuilder output)
     {
-        _g2060.Copyright_LorriVik_g2061._g1147();
+        JavaClassTracker.Instance._g1147();
         _g1968 = false;
         _isInConstructor = false;
         _isStaticMethod = false;
@@ -788,8 +791,8 @@ internal sealed class _g1957
         if (_hasStaticInitializer)
         {
             // The call is written at class level. Its indentation is the method's indentation with
-            // the length of _g1808._g1823 removed.
-            _ = output.Append("\r\n\r\n" + _g1270._g1337(_g1270.Copyright_LorriVik_g1281(line), _g1808._g1823.Length) + "_static_initializer()");
+            // the length of Indentation.Unit removed.
+            _ = output.Append("\r\n\r\n" + CodeText._g1337(CodeText.GetIndent(line), Indentation.Unit.Length) + "_static_initializer()");
             _hasStaticInitializer = false;
         }
 
@@ -800,53 +803,53 @@ internal sealed class _g1957
     private void ConvertMethodHeader(ref string line, List<string> lines, int lineIndex, StringBuilder output)
     {
         _g1968 = true;
-        // A method is static when its header contains the static keyword from _g459._g379.
-        _isStaticMethod = _g1270._g1312(line, _g459._g379, 0, true) > -1;
+        // A method is static when its header contains the static keyword from Keywords._g379.
+        _isStaticMethod = CodeText.IndexOfWord(line, Keywords._g379, 0, true) > -1;
 
         _isInConstructor = false;
-        _g2060.Copyright_LorriVik_g2061._g1183(_g1270._g1297(lines, lineIndex));
+        JavaClassTracker.Instance._g1183(CodeText._g1297(lines, lineIndex));
         _g833._g838(_g1972);
 
-        Copyright_LorriVik_g2001._g2002(ref line, _g2060.Copyright_LorriVik_g2061._g1170(), false, out _, out string methodName, out _g388 methodInfo, true, this, out int namedArguments, false);
+        MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string methodName, out _g388 methodInfo, true, this, out int namedArguments, false);
 
         // Overloads are flagged, because Python keeps only the last definition with a given name.
-        if (methodName.Length > 0 && _g2084.Copyright_LorriVik_g2061._g1397(methodName) > 1)
-            Copyright_LorriVik_g966._g988(_g397.MethodOverloads);
+        if (methodName.Length > 0 && MemberRegistry.Instance._g1397(methodName) > 1)
+            ConversionMessages.AddMessage(MessageKind.MethodOverloads);
 
         if (methodName == "_static_initializer")
             _hasStaticInitializer = true;
 
         if (methodInfo is not null)
-            _currentMethod = new Copyright_LorriVik_g2041(methodInfo._g367, methodInfo._g368, methodInfo._g389);
+            _currentMethod = new VariableTypeConverter(methodInfo.TypeName, methodInfo._g368, methodInfo.ArrayBrackets);
         else
             _currentMethod = null;
 
-        line = _g1270._g1305(line, _g459._g477 + " ", "", false, true);
+        line = CodeText.ReplaceFirstCode(line, Keywords._g477 + " ", "", false, true);
 
         bool mainMethodDetected = false;
         // "static main" with a single parameter is treated as the program entry point. Such a
         // method is never renamed.
-        if (_isStaticMethod && methodName == "main" && _g1270.Copyright_LorriVik_g1286(line, 0, "static main(", true, true))
+        if (_isStaticMethod && methodName == "main" && CodeText.MatchesAt(line, 0, "static main(", true, true))
         {
             int index = line.IndexOf('(');
-            if (_g107._g112(line, index) > -1)
+            if (Brackets.FindClosingBracket(line, index) > -1)
             {
-                string arg = _g107._g109(line, index);
-                if (arg.Length > 0 && _g1270.Copyright_LorriVik_g1306(arg, ',', false).Count == 1)
+                string arg = Brackets.GetContents(line, index);
+                if (arg.Length > 0 && CodeText.SplitOutsideBrackets(arg, ',', false).Count == 1)
                 {
                     mainMethodDetected = true;
-                    if (Options._g2052._g2054)
-                        _g1902._g1920();
+                    if (Options.MainFunctionOptions.GeneratePythonMainFunction)
+                        HelperClassesHandling.BuildMainFunction();
                 }
             }
         }
 
-        if (!mainMethodDetected && _g2084.Copyright_LorriVik_g2061._g1394(out string converted, out _g2083 adjustNamedArgsType))
+        if (!mainMethodDetected && MemberRegistry.Instance._g1394(out string converted, out ClassInfoCS adjustNamedArgsType))
         {
-            if (adjustNamedArgsType != _g2083.None)
-                _g2084.Copyright_LorriVik_g2061.Copyright_LorriVik_g2101(methodName, adjustNamedArgsType);
+            if (adjustNamedArgsType != ClassInfoCS.None)
+                MemberRegistry.Instance.HandleSpecialKind(methodName, adjustNamedArgsType);
 
-            line = _g1270._g1305(line, methodName, converted, false, true);
+            line = CodeText.ReplaceFirstCode(line, methodName, converted, false, true);
             methodName = converted;
         }
 
@@ -854,24 +857,24 @@ internal sealed class _g1957
         // "self" added as the first parameter.
         if (_isStaticMethod)
         {
-            output.Append("\r\n" + _g1270.Copyright_LorriVik_g1281(line) + "@staticmethod");
-            line = _g1270._g1305(line, "static ", "", false, true);
+            output.Append("\r\n" + CodeText.GetIndent(line) + "@staticmethod");
+            line = CodeText.ReplaceFirstCode(line, "static ", "", false, true);
         }
         else
         {
-            _g1787._g1802(ref line, ref methodName, namedArguments, !_isStaticMethod);
+            FunctionalInterfaces._g1802(ref line, ref methodName, namedArguments, !_isStaticMethod);
 
             int startingParenthesisIndex = line.IndexOf('(');
             // "self" is added on its own when the parameter list is empty. Otherwise it is added
             // as "self, ".
             if (startingParenthesisIndex > -1)
-                line = line.Insert(startingParenthesisIndex + 1, _g1270._g1325(line, startingParenthesisIndex + 1) == ')' ? "self" : "self, ");
+                line = line.Insert(startingParenthesisIndex + 1, CodeText.NextNonSpaceChar(line, startingParenthesisIndex + 1) == ')' ? "self" : "self, ");
         }
 
-        line = _g1270.Copyright_LorriVik_g1281(line) + "def " + line.TrimStart() + ":";
+        line = CodeText.GetIndent(line) + "def " + line.TrimStart() + ":";
 
         _g833._g863(lines, lineIndex);
-        _g1969.Push(new _g1885(_g1884.MethodBlock));
+        _g1969.Push(new ConvState(BlockType.MethodBlock));
     }
 
     /// <summary>
@@ -882,38 +885,38 @@ internal sealed class _g1957
     private void ConvertConstructorHeader(ref string line, List<string> lines, int lineIndex)
     {
         _g1968 = true;
-        _isStaticMethod = _g1270._g1312(line, _g459._g379, 0, true) > -1;
+        _isStaticMethod = CodeText.IndexOfWord(line, Keywords._g379, 0, true) > -1;
 
         _isInConstructor = true;
         _currentMethod = null;
-        _g2060.Copyright_LorriVik_g2061._g1183(_g1270._g1297(lines, lineIndex));
+        JavaClassTracker.Instance._g1183(CodeText._g1297(lines, lineIndex));
         _g833._g838(_g1972);
 
-        Copyright_LorriVik_g2001._g2002(ref line, _g2060.Copyright_LorriVik_g2061._g1170(), false, out _, out string methodName, out _g388 _, true, this, out _, true);
+        MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string methodName, out _g388 _, true, this, out _, true);
 
         // The following constructor lines are only rewritten when the next non-empty line is the
         // opening brace.
-        int openBraceLine = _g1435._g1490(lines, lineIndex + 1);
+        int openBraceLine = CodeParser._g1490(lines, lineIndex + 1);
 
-        if (openBraceLine > -1 && _g1270.Copyright_LorriVik_g1286(lines[openBraceLine], 0, '{', true))
+        if (openBraceLine > -1 && CodeText.MatchesAt(lines[openBraceLine], 0, '{', true))
         {
             // Non-static constructors, outside an enum, get an outer instance parameter when the
             // context's _g2073 flag is set.
-            bool innerClassScope = !_isStaticMethod && !_isInEnum && _g2060.Copyright_LorriVik_g2061._g2073;
+            bool innerClassScope = !_isStaticMethod && !_isInEnum && JavaClassTracker.Instance.IsInnerInstanceClass;
 
-            int firstBodyLine = _g1435._g1490(lines, openBraceLine + 1);
+            int firstBodyLine = CodeParser._g1490(lines, openBraceLine + 1);
 
-            int endBraceIndex = _g443._g449(lines, openBraceLine);
+            int endBraceIndex = Unconverted._g449(lines, openBraceLine);
             if (endBraceIndex > -1)
             {
                 // A this( or super( call after the first body line is flagged, because it cannot
                 // be converted as written.
                 for (int i = firstBodyLine + 1; i < endBraceIndex; i++)
                 {
-                    if (_g1270.Copyright_LorriVik_g1286(lines[i], 0, "this(", true, true)
-                        || _g1270.Copyright_LorriVik_g1286(lines[i], 0, "super(", true, true))
+                    if (CodeText.MatchesAt(lines[i], 0, "this(", true, true)
+                        || CodeText.MatchesAt(lines[i], 0, "super(", true, true))
                     {
-                        Copyright_LorriVik_g966._g990(lines, i, _g397.FlexibleConstructorBody);
+                        ConversionMessages._g990(lines, i, MessageKind.FlexibleConstructorBody);
                         break;
                     }
                 }
@@ -921,13 +924,13 @@ internal sealed class _g1957
 
             string bodyFirstLine = lines[firstBodyLine];
 
-            string startOfLine = _g1270.Copyright_LorriVik_g1281(line);
+            string startOfLine = CodeText.GetIndent(line);
             // When _g1166 is above zero, inserted lines are indented one level less.
-            if (_g2060.Copyright_LorriVik_g2061.Copyright_LorriVik_g1166 > 0 && startOfLine.Length > _g1808._g1823.Length)
-                startOfLine = startOfLine[_g1808._g1823.Length..];
+            if (JavaClassTracker.Instance.Copyright_LorriVik_g1166 > 0 && startOfLine.Length > Indentation.Unit.Length)
+                startOfLine = startOfLine[Indentation.Unit.Length..];
 
-            bool chainedThisCall = _g1270.Copyright_LorriVik_g1286(bodyFirstLine, 0, "this(", true, true);
-            bool chainedSuperCall = !chainedThisCall && _g1270.Copyright_LorriVik_g1286(bodyFirstLine, 0, "super(", true, true);
+            bool chainedThisCall = CodeText.MatchesAt(bodyFirstLine, 0, "this(", true, true);
+            bool chainedSuperCall = !chainedThisCall && CodeText.MatchesAt(bodyFirstLine, 0, "super(", true, true);
 
             int insertIndex = openBraceLine;
 
@@ -940,7 +943,7 @@ internal sealed class _g1957
                     if (chainedThisCall)
                     {
                         int paramListStart = bodyFirstLine.IndexOf('(');
-                        string args = _g107._g108(bodyFirstLine, paramListStart);
+                        string args = Brackets.GetInnerText(bodyFirstLine, paramListStart);
                         // Chained this(...) calls pass the outer instance on as the first
                         // argument.
                         bodyFirstLine = bodyFirstLine.Insert(paramListStart + 1, args.Length == 0 ? "outerInstance" : "outerInstance, ");
@@ -948,22 +951,22 @@ internal sealed class _g1957
                     }
                     else if (chainedSuperCall)
                     {
-                        _g390 outerType = _g2084.Copyright_LorriVik_g2061._g1373(_g2060.Copyright_LorriVik_g2061._g1179, _g2060.Copyright_LorriVik_g2061.Copyright_LorriVik_g1161);
+                        TypeReference outerType = MemberRegistry.Instance.GetBaseType(JavaClassTracker.Instance.ClassName, JavaClassTracker.Instance.Copyright_LorriVik_g1161);
                         if (outerType is not null)
                         {
                             int paramListStart = bodyFirstLine.IndexOf('(');
                             string args = bodyFirstLine[paramListStart..];
-                            if (!_g1270.Copyright_LorriVik_g1286(args, 1, "outerInstance", true, true))
+                            if (!CodeText.MatchesAt(args, 1, "outerInstance", true, true))
                             {
                                 // A dummy "new" expression is built so the reference rewriter can
                                 // infer the outer type's constructor arguments. Only the text from
                                 // its "(" on is kept.
-                                string forInference = "x = new " + outerType._g393 + outerType._g394 + args;
-                                _g2084.Copyright_LorriVik_g2061.Copyright_LorriVik_g881(ref forInference, false);
+                                string forInference = "x = new " + outerType.Name + outerType._g394 + args;
+                                MemberRegistry.Instance.Copyright_LorriVik_g881(ref forInference, false);
                                 int index = forInference.IndexOf('(');
                                 if (index > -1)
                                 {
-                                    bodyFirstLine = _g1270.Copyright_LorriVik_g1281(bodyFirstLine) + _g459._g504 + forInference[index..];
+                                    bodyFirstLine = CodeText.GetIndent(bodyFirstLine) + Keywords.Super + forInference[index..];
                                     lines[firstBodyLine] = bodyFirstLine;
                                 }
                             }
@@ -973,30 +976,30 @@ internal sealed class _g1957
             }
             else if (innerClassScope)
             {
-                _g390 outerType = _g2084.Copyright_LorriVik_g2061._g1373(_g2060.Copyright_LorriVik_g2061._g1179, _g2060.Copyright_LorriVik_g2061.Copyright_LorriVik_g1161);
+                TypeReference outerType = MemberRegistry.Instance.GetBaseType(JavaClassTracker.Instance.ClassName, JavaClassTracker.Instance.Copyright_LorriVik_g1161);
                 if (outerType is not null)
                 {
-                    _g2118 outerTypeState = _g2084.Copyright_LorriVik_g2061.Copyright_LorriVik_g1361(outerType._g393);
-                    if (outerTypeState is not null && outerTypeState._g1215)
+                    ClassConversionCS outerTypeState = MemberRegistry.Instance.Copyright_LorriVik_g1361(outerType.Name);
+                    if (outerTypeState is not null && outerTypeState.TakesOuterInstance)
                     {
-                        string typeArgs = _g738._g743(outerType.Copyright_LorriVik_g391, _g2060.Copyright_LorriVik_g2061._g1173);
+                        string typeArgs = _g738._g743(outerType.Copyright_LorriVik_g391, JavaClassTracker.Instance._g1173);
                         insertIndex = firstBodyLine;
                         // A constructor with no explicit chain still calls the outer type's base
                         // constructor, when that state's _g1215 flag is set.
-                        lines.Insert(insertIndex, _g459._g504 + "(" + typeArgs + ");");
+                        lines.Insert(insertIndex, Keywords.Super + "(" + typeArgs + ");");
                     }
                 }
             }
 
-            _g2118 methodState = _g2084.Copyright_LorriVik_g2061._g1358;
+            ClassConversionCS methodState = MemberRegistry.Instance._g1358;
 
             if (innerClassScope)
             {
                 int parenthesisLocation = line.IndexOf('(');
-                string parameters = _g107._g109(line, parenthesisLocation);
-                if (_g1237._g1248(parameters, "outerInstance") == -1)
+                string parameters = Brackets.GetContents(line, parenthesisLocation);
+                if (StringHelper.IndexOf(parameters, "outerInstance") == -1)
                 {
-                    string owningClass = _g2060.Copyright_LorriVik_g2061._g1199;
+                    string owningClass = JavaClassTracker.Instance._g1199;
                     if (parameters.Length == 0)
                         line = line.Insert(parenthesisLocation + 1, "outerInstance");
                     else
@@ -1005,10 +1008,10 @@ internal sealed class _g1957
                     // The outer instance assignment goes after any chained call, so it runs once
                     // the base part has been built.
                     insertIndex++;
-                    lines.Insert(insertIndex, startOfLine + _g1808._g1823 + "this.outerInstance = outerInstance;");
-                    _g2084.Copyright_LorriVik_g2061.Copyright_LorriVik_g2086("outerInstance", 0, false, owningClass, "", _g2060.Copyright_LorriVik_g2061._g1173);
+                    lines.Insert(insertIndex, startOfLine + Indentation.Unit + "this.outerInstance = outerInstance;");
+                    MemberRegistry.Instance.AddLocalVariable("outerInstance", 0, false, owningClass, "", JavaClassTracker.Instance._g1173);
 
-                    if (methodState is not null && methodState._g2130)
+                    if (methodState is not null && methodState.HasLocalTypes)
                     {
                         insertIndex++;
                         lines.Insert(insertIndex, "");
@@ -1016,22 +1019,22 @@ internal sealed class _g1957
                 }
             }
 
-            if (!_isStaticMethod && methodState is not null && methodState._g2130)
+            if (!_isStaticMethod && methodState is not null && methodState.HasLocalTypes)
             {
-                // With one field setup from _g2130, the setup is written inline. With several, a
+                // With one field setup from HasLocalTypes, the setup is written inline. With several, a
                 // call to the shared setup method is inserted, unless the body starts with this(,
                 // whose target already runs the setup.
-                if (methodState._g2122 == 1)
+                if (methodState.ReplacementCount == 1)
                 {
-                    methodState.Copyright_LorriVik_g2126(lines, ref openBraceLine, startOfLine);
+                    methodState.InsertLocalFields(lines, ref openBraceLine, startOfLine);
                 }
-                else if (methodState._g2122 > 1)
+                else if (methodState.ReplacementCount > 1)
                 {
-                    int nextNonEmptyLine = _g1435._g1490(lines, openBraceLine + 1);
-                    if (nextNonEmptyLine > -1 && !_g1237._g1244(lines[nextNonEmptyLine].TrimStart(), "this("))
+                    int nextNonEmptyLine = CodeParser._g1490(lines, openBraceLine + 1);
+                    if (nextNonEmptyLine > -1 && !StringHelper.StartsWithOrdinal(lines[nextNonEmptyLine].TrimStart(), "this("))
                     {
                         openBraceLine++;
-                        lines.Insert(openBraceLine, startOfLine + "this." + _g1808._g1828 + "();");
+                        lines.Insert(openBraceLine, startOfLine + "this." + Indentation._g1828 + "();");
                         openBraceLine++;
                         lines.Insert(openBraceLine, "");
                     }
@@ -1041,38 +1044,38 @@ internal sealed class _g1957
 
         if (_isStaticMethod)
         {
-            line = _g1270._g1305(line, "static ", "", false, true);
+            line = CodeText.ReplaceFirstCode(line, "static ", "", false, true);
         }
         else
         {
-            string localClassName = _g2060.Copyright_LorriVik_g2061._g1170();
+            string localClassName = JavaClassTracker.Instance.GetFullClassName();
 
             if (localClassName.Length > 0)
             {
-                _g2118 constructorState = _g2084.Copyright_LorriVik_g2061._g1358;
+                ClassConversionCS constructorState = MemberRegistry.Instance._g1358;
                 // Several constructors for one class are flagged, because Python allows only one
                 // __init__.
-                if (constructorState is not null && constructorState._g2122 > 1)
-                    Copyright_LorriVik_g966._g988(_g397.MultipleConstructors);
+                if (constructorState is not null && constructorState.ReplacementCount > 1)
+                    ConversionMessages.AddMessage(MessageKind.MultipleConstructors);
 
-                line = _g1270._g1305(line, localClassName, "__init__", false, true);
+                line = CodeText.ReplaceFirstCode(line, localClassName, "__init__", false, true);
             }
             else
             {
-                line = _g1270._g1305(line, methodName, "__init__", false, true);
+                line = CodeText.ReplaceFirstCode(line, methodName, "__init__", false, true);
             }
 
             int selfInsertLocation = line.IndexOf('(');
             if (selfInsertLocation > -1)
             {
-                line = line.Insert(selfInsertLocation + 1, _g1270._g1325(line, selfInsertLocation + 1) == ')' ? "self" : "self, ");
+                line = line.Insert(selfInsertLocation + 1, CodeText.NextNonSpaceChar(line, selfInsertLocation + 1) == ')' ? "self" : "self, ");
             }
         }
 
-        line = _g1270.Copyright_LorriVik_g1281(line) + "def " + line.TrimStart() + ":";
+        line = CodeText.GetIndent(line) + "def " + line.TrimStart() + ":";
 
         _g833._g863(lines, lineIndex);
-        _g1969.Push(new _g1885(_g1884.ConstructorBlock));
+        _g1969.Push(new ConvState(BlockType.ConstructorBlock));
     }
 
     /// <summary>
@@ -1087,7 +1090,7 @@ internal sealed class _g1957
 
         // A ";" inside the parentheses means a classic three-part for. Otherwise the header is an
         // enhanced for.
-        if (_g1270._g1309(_g107._g108(line, index), ';', 0) > -1)
+        if (CodeText.IndexOfOutsideLiterals(Brackets.GetInnerText(line, index), ';', 0) > -1)
         {
             _g405._g415(line, out string prefix, out string middle, out string suffix);
 
@@ -1098,19 +1101,19 @@ internal sealed class _g1957
 
             if (declaration.Length > 0)
             {
-                _g1435._g1479(declaration, out string typeName, out string firstVar, out string secondVar);
-                _g2084.Copyright_LorriVik_g2061.Copyright_LorriVik_g2086(loopVariable, _g1969.Count + 1, false, firstVar, secondVar, typeName);
+                CodeParser.SplitDeclaredType(declaration, out string typeName, out string firstVar, out string secondVar);
+                MemberRegistry.Instance.AddLocalVariable(loopVariable, _g1969.Count + 1, false, firstVar, secondVar, typeName);
             }
 
             // Example: "for (int i = 0; i < list.size(); i++)" gives "for i, _ in
             // enumerate(list):".
-            if (collection.Length > 0 && step == "+1" && rangeFrom == "0" && _g1237.Copyright_LorriVik_g1246(rangeTo, ".size()"))
+            if (collection.Length > 0 && step == "+1" && rangeFrom == "0" && StringHelper.EndsWithOrdinal(rangeTo, ".size()"))
             {
-                line = _g1270.Copyright_LorriVik_g1281(line) + "for " + loopVariable + ", _ in enumerate(" + collection + "):";
+                line = CodeText.GetIndent(line) + "for " + loopVariable + ", _ in enumerate(" + collection + "):";
                 return;
             }
 
-            line = _g1270.Copyright_LorriVik_g1281(line) + "for " + loopVariable + " in range(" + rangeFrom + ", " + rangeTo;
+            line = CodeText.GetIndent(line) + "for " + loopVariable + " in range(" + rangeFrom + ", " + rangeTo;
 
             // A step of +1 is left out, since it is range's default. Example: step "+2" gives
             // "range(0, n, 2)".
@@ -1123,7 +1126,7 @@ internal sealed class _g1957
         }
 
         // enhanced for statement
-        int indexOfFirstColon = _g1270._g1312(line, ":", 0, true);
+        int indexOfFirstColon = CodeText.IndexOfWord(line, ":", 0, true);
         int declarationStart = index + 1;
         string which = line.Substring(declarationStart, indexOfFirstColon - declarationStart).Trim();
         string iterated = line[(indexOfFirstColon + 1)..].TrimStart();
@@ -1134,12 +1137,12 @@ internal sealed class _g1957
         // written as it is, with a note.
         if (which.EndsWith(')'))
         {
-            Copyright_LorriVik_g966._g988(_g397.ForLoopPatternVariable);
-            line = _g1270.Copyright_LorriVik_g1281(line) + "for " + which + " in " + iterated + ":";
+            ConversionMessages.AddMessage(MessageKind.ForLoopPatternVariable);
+            line = CodeText.GetIndent(line) + "for " + which + " in " + iterated + ":";
             return;
         }
 
-        if (!_g2142._g2143(which, false, out _, out string secondTypeArg, out List<string> variableNames, out _, out _, out string firstTypeArg, out _, out _, out _, out string? elementTypeName, out bool inferFromCollection))
+        if (!DeclarationConverter.ParseDeclaration(which, false, out _, out string secondTypeArg, out List<string> variableNames, out _, out _, out string firstTypeArg, out _, out _, out _, out string? elementTypeName, out bool inferFromCollection))
             return;
 
         string variableName = variableNames[0];
@@ -1154,34 +1157,34 @@ internal sealed class _g1957
             // parenthesis, is removed.
             string collectionSource = collectionExpression[..^1];
 
-            if (_g1237.Copyright_LorriVik_g1246(collectionSource, ".keySet()"))
+            if (StringHelper.EndsWithOrdinal(collectionSource, ".keySet()"))
             {
-                if (_g1669._g1377(collectionSource[..^".keySet()".Length], out _, out string keyMapTypeArgs, out _, false, false))
-                    elementTypeName = _g669._g675(keyMapTypeArgs, 0);
+                if (TypeAnalyzer.SplitTypeName(collectionSource[..^".keySet()".Length], out _, out string keyMapTypeArgs, out _, false, false))
+                    elementTypeName = GenericParameterFunctions.GetParameterAt(keyMapTypeArgs, 0);
             }
-            else if (_g1237.Copyright_LorriVik_g1246(collectionSource, ".values()"))
+            else if (StringHelper.EndsWithOrdinal(collectionSource, ".values()"))
             {
-                if (_g1669._g1377(collectionSource[..^".values()".Length], out _, out string valueMapTypeArgs, out _, false, false))
-                    elementTypeName = _g669._g675(valueMapTypeArgs, 1);
+                if (TypeAnalyzer.SplitTypeName(collectionSource[..^".values()".Length], out _, out string valueMapTypeArgs, out _, false, false))
+                    elementTypeName = GenericParameterFunctions.GetParameterAt(valueMapTypeArgs, 1);
             }
-            else if (_g1237.Copyright_LorriVik_g1246(collectionSource, ".entrySet()"))
+            else if (StringHelper.EndsWithOrdinal(collectionSource, ".entrySet()"))
             {
-                if (_g1669._g1377(collectionSource[..^".entrySet()".Length], out _, out string entryMapTypeArgs, out _, false, false))
+                if (TypeAnalyzer.SplitTypeName(collectionSource[..^".entrySet()".Length], out _, out string entryMapTypeArgs, out _, false, false))
                 {
                     elementTypeName = "java.util.Map.Entry";
                     firstTypeArg = entryMapTypeArgs;
                 }
             }
-            else if (_g1669._g1377(collectionSource, out string assumedCollectionType, out string explicitTypeArgs, out _, false, false))
+            else if (TypeAnalyzer.SplitTypeName(collectionSource, out string assumedCollectionType, out string explicitTypeArgs, out _, false, false))
             {
                 if (explicitTypeArgs.Length > 0 && (assumedCollectionType == "Iterable" || assumedCollectionType == "java.lang.Iterable"))
                 {
-                    _g1435._g1479(_g669._g684(explicitTypeArgs), out string innerType, out string firstParam, out string secondParam);
+                    CodeParser.SplitDeclaredType(GenericParameterFunctions.GetElementParameter(explicitTypeArgs), out string innerType, out string firstParam, out string secondParam);
                     elementTypeName = innerType;
                     firstTypeArg = firstParam;
                     secondTypeArg = secondParam;
                 }
-                else if (_g1669._g1377(collectionSource + "[0]", out string innerType2, out string firstParam2, out string secondParam2, false, false))
+                else if (TypeAnalyzer.SplitTypeName(collectionSource + "[0]", out string innerType2, out string firstParam2, out string secondParam2, false, false))
                 {
                     elementTypeName = innerType2;
                     firstTypeArg = firstParam2;
@@ -1192,9 +1195,9 @@ internal sealed class _g1957
 
         // The loop variable is registered one block deeper than the current depth, because the
         // loop block itself has not been pushed yet.
-        _g2084.Copyright_LorriVik_g2061.Copyright_LorriVik_g2086(variableName, _g1969.Count + 1, false, firstTypeArg, secondTypeArg, elementTypeName);
+        MemberRegistry.Instance.AddLocalVariable(variableName, _g1969.Count + 1, false, firstTypeArg, secondTypeArg, elementTypeName);
 
-        line = _g1270.Copyright_LorriVik_g1281(line) + "for " + variableName + " in " + iterated + ":";
+        line = CodeText.GetIndent(line) + "for " + variableName + " in " + iterated + ":";
     }
 
     /// <summary>
@@ -1206,7 +1209,7 @@ internal sealed class _g1957
         shouldIgnore = false;
 
         // static imports
-        if (_g1270._g1312(line, _g459._g379, 0, true) > -1)
+        if (CodeText.IndexOfWord(line, Keywords._g379, 0, true) > -1)
         {
             if (_staticImports.Copyright_LorriVik_g611(line))
             {
@@ -1214,20 +1217,20 @@ internal sealed class _g1957
                 return;
             }
 
-            if (Options._g807._g829(line))
+            if (Options.ImportOptions._g829(line))
             {
                 shouldIgnore = true;
                 return;
             }
 
-            if (Copyright_LorriVik_g586._g595(_g687._g694(line.TrimEnd(';', '.', '*'), -1), out string? namespaceInImport) && namespaceInImport.Length > 0
+            if (Copyright_LorriVik_g586._g595(Identifiers.GetIdentifierBefore(line.TrimEnd(';', '.', '*'), -1), out string? namespaceInImport) && namespaceInImport.Length > 0
                 && !Copyright_LorriVik_g586._g599(namespaceInImport))
             {
                 Copyright_LorriVik_g586.Copyright_LorriVik_g596(namespaceInImport);
             }
 
-            Copyright_LorriVik_g966._g988(_g397.JavaImportStaticCouldNotBeConverted);
-            line = _g140.Copyright_LorriVik_g151(line);
+            ConversionMessages.AddMessage(MessageKind.JavaImportStaticCouldNotBeConverted);
+            line = CommentHelper.Copyright_LorriVik_g151(line);
 
             return;
         }
@@ -1236,8 +1239,8 @@ internal sealed class _g1957
         // dropped.
         if (line.Contains(".*"))
         {
-            line = _g1270._g1303(line, ".*", "", false, true);
-            string namespaceOfImport = _g687._g694(line.TrimEnd(';'), -1);
+            line = CodeText.ReplaceCode(line, ".*", "", false, true);
+            string namespaceOfImport = Identifiers.GetIdentifierBefore(line.TrimEnd(';'), -1);
 
             if (Copyright_LorriVik_g586._g599(namespaceOfImport))
             {
@@ -1250,23 +1253,23 @@ internal sealed class _g1957
         }
         else if (line.IndexOf('.') > -1)
         {
-            _g755._g798(line, _importedTypeNames, _importedMemberNames, out bool ignoreImport);
+            TypeNames._g798(line, _importedTypeNames, _importedMemberNames, out bool ignoreImport);
             if (ignoreImport)
             {
                 shouldIgnore = true;
                 return;
             }
 
-            string importTarget = _g687._g694(line.TrimEnd(';', ' '), -1);
+            string importTarget = Identifiers.GetIdentifierBefore(line.TrimEnd(';', ' '), -1);
             int index2 = importTarget.LastIndexOf('.');
 
-            if (_g2084.Copyright_LorriVik_g2061._g884(importTarget) && index2 > -1)
+            if (MemberRegistry.Instance.IsDefinedClass(importTarget) && index2 > -1)
             {
                 string namespaceName = importTarget[..index2];
 
-                line = _g1270.Copyright_LorriVik_g1281(line) + "import " + namespaceName + ";";
+                line = CodeText.GetIndent(line) + "import " + namespaceName + ";";
             }
-            else if (_g1669._g1772(_g687._g693(line.TrimEnd(';', ' '), -1), importTarget))
+            else if (TypeAnalyzer.IsSameType(Identifiers.GetLastWord(line.TrimEnd(';', ' '), -1), importTarget))
             {
                 shouldIgnore = true;
                 return;
@@ -1303,7 +1306,7 @@ internal sealed class _g1957
                     }
                     else
                     {
-                        line = _g140.Copyright_LorriVik_g151(line);
+                        line = CommentHelper.Copyright_LorriVik_g151(line);
                         return;
                     }
                 }
@@ -1315,7 +1318,7 @@ internal sealed class _g1957
 
         // The final check of _g807._g829 runs on the converted text, so some imports may only be
         // dropped after rewriting.
-        if (Options._g807._g829(line))
+        if (Options.ImportOptions._g829(line))
             shouldIgnore = true;
     }
 
@@ -1327,9 +1330,9 @@ internal sealed class _g1957
     {
         skipRestOfLine = false;
 
-        _g754 lineContents = _g755.Copyright_LorriVik_g761(line, _isInEnum);
+        TypesOfControlLine lineContents = TypeNames.Copyright_LorriVik_g761(line, _isInEnum);
 
-        if (lineContents == _g754.Other)
+        if (lineContents == TypesOfControlLine.None)
         {
             isBlockLine = false;
             return;
@@ -1337,22 +1340,22 @@ internal sealed class _g1957
 
         isBlockLine = true;
 
-        if (lineContents == _g754.OpeningBrace)
+        if (lineContents == TypesOfControlLine.OpeningBrace)
         {
-            _g1885? currentBlock;
+            ConvState? currentBlock;
             if (_g1969.Count > 0)
                 currentBlock = _g1969.Peek();
             else
-                currentBlock = new _g1885(_g1884.UnknownBlock);
+                currentBlock = new ConvState(BlockType.UnknownBlock);
 
             // A brace that no header is waiting for either gets merged away by _g738, which then
             // rereads the line before it, or opens an unnamed block. Both kinds must be popped by
             // a matching closing brace.
-            if (_g1969.Count == 0 || currentBlock._g1887 != _g404.WaitingForOpeningBrace)
+            if (_g1969.Count == 0 || currentBlock.State != BlockState.WaitingForOpeningBrace)
             {
-                if (_g755._g780(lines, lineIndex, _g1968 || _g2060.Copyright_LorriVik_g2061._g1163 == _g160.InterfaceType || _isInEnum))
+                if (TypeNames._g780(lines, lineIndex, _g1968 || JavaClassTracker.Instance._g1163 == ClassKind.InterfaceType || _isInEnum))
                 {
-                    if (_g2060.Copyright_LorriVik_g2061._g2072)
+                    if (JavaClassTracker.Instance.IsCurrentClassEnum)
                         _g738._g748(lines, lineIndex);
                     else
                     {
@@ -1366,27 +1369,27 @@ internal sealed class _g1957
                 }
                 else
                 {
-                    _g1969.Push(new _g1885(_g1884.UnknownBlock, _g404.WaitingForClosingBrace));
+                    _g1969.Push(new ConvState(BlockType.UnknownBlock, BlockState.WaitingForClosingBrace));
                 }
             }
-            else if (currentBlock._g1887 == _g404.WaitingForOpeningBrace)
+            else if (currentBlock.State == BlockState.WaitingForOpeningBrace)
             {
-                currentBlock._g1890();
+                currentBlock.WaitForClosingBrace();
             }
 
             skipRestOfLine = true;
             return;
         }
 
-        if (lineContents == _g754.ClosingBrace)
+        if (lineContents == TypesOfControlLine.ClosingBrace)
         {
             if (_g1969.Count > 0)
             {
                 // The switch stack is popped together with its block, so both stacks stay in step.
-                if (_g1969.Peek().Copyright_LorriVik_g1886 == _g1884.SwitchBlock && _g1970.Count > 0)
+                if (_g1969.Peek().Type == BlockType.SwitchBlock && _g1970.Count > 0)
                     _g1970.Pop();
 
-                _g1885? blockEnded = PopBlock(true, out bool classEnded, out bool methodEnded, out bool interfaceEnded, out bool enumEnded);
+                ConvState? blockEnded = PopBlock(true, out bool classEnded, out bool methodEnded, out bool interfaceEnded, out bool enumEnded);
 
                 if (methodEnded)
                     FinishMethod(line, lines, ref startIndex, output);
@@ -1395,26 +1398,26 @@ internal sealed class _g1957
                 {
                     _g133._g135();
 
-                    if (_g1237._g1248(_g2060.Copyright_LorriVik_g2061._g1170(), "AnonymousInnerClass") == -1)
+                    if (StringHelper.IndexOf(JavaClassTracker.Instance.GetFullClassName(), "AnonymousInnerClass") == -1)
                         _g573._g577();
                 }
 
                 if (classEnded || interfaceEnded)
-                    _g2060.Copyright_LorriVik_g2061._g1165();
+                    JavaClassTracker.Instance._g1165();
 
                 if (!isNestedConversion)
-                    Copyright_LorriVik_g966.Copyright_LorriVik_g981(output);
+                    ConversionMessages.InsertMessages(output);
 
                 if (blockEnded is not null)
-                    blockEnded._g1892(line, output, ref singleLineComment, _g1968);
+                    blockEnded.AppendClosingLine(line, output, ref singleLineComment, _g1968);
 
                 // Variables declared deeper than the remaining block depth go out of scope here.
-                _g2084.Copyright_LorriVik_g2061._g444(_g1969.Count + 1);
+                MemberRegistry.Instance.TrimLocals(_g1969.Count + 1);
 
                 if (enumEnded)
                 {
                     _isInEnum = false;
-                    _enumConverter._g1897();
+                    _enumConverter.Reset();
                 }
 
                 skipRestOfLine = true;
@@ -1422,67 +1425,67 @@ internal sealed class _g1957
             }
             else
             {
-                _g2084.Copyright_LorriVik_g2061._g444(_g1969.Count + 1);
+                MemberRegistry.Instance.TrimLocals(_g1969.Count + 1);
                 return;
             }
         }
 
         if (_g1969.Count > 0)
-            _ = _g1969.Peek()._g1887;
+            _ = _g1969.Peek().State;
 
-        if (lineContents == _g754.Else)
+        if (lineContents == TypesOfControlLine.Else)
         {
             line += ":";
             _g833._g863(lines, lineIndex);
-            _g1969.Push(new _g1885(_g1884.ElseBlock));
+            _g1969.Push(new ConvState(BlockType.ElseBlock));
             return;
         }
 
-        if (lineContents == _g754.Break)
+        if (lineContents == TypesOfControlLine.Break)
         {
-            _g1885[] blocks = _g1969.ToArray();
+            ConvState[] blocks = _g1969.ToArray();
 
             // A break that ends a switch case, or one inside a block nested in a case, is dropped,
             // because Python match cases do not fall through.
-            if ((blocks.Length >= 1 && blocks[0].Copyright_LorriVik_g1886 == _g1884.SwitchBlock)
-                  || (blocks.Length >= 2 && blocks[1].Copyright_LorriVik_g1886 == _g1884.SwitchBlock && blocks[0].Copyright_LorriVik_g1886 == _g1884.UnknownBlock))
+            if ((blocks.Length >= 1 && blocks[0].Type == BlockType.SwitchBlock)
+                  || (blocks.Length >= 2 && blocks[1].Type == BlockType.SwitchBlock && blocks[0].Type == BlockType.UnknownBlock))
             {
                 skipRestOfLine = true;
                 return;
             }
         }
-        else if (lineContents == _g754.Continue)
+        else if (lineContents == TypesOfControlLine.Continue)
         {
-            _g1885? loopBlock = FindEnclosingLoop();
+            ConvState? loopBlock = FindEnclosingLoop();
             // In a while loop made from a for loop, continue must run the step expression first,
             // or the loop would never advance.
-            if (loopBlock is not null && loopBlock._g1888.Length > 0)
+            if (loopBlock is not null && loopBlock.ExitText.Length > 0)
             {
-                _ = output.Append("\r\n" + _g1270.Copyright_LorriVik_g1281(line) + loopBlock._g1888.TrimStart());
+                _ = output.Append("\r\n" + CodeText.GetIndent(line) + loopBlock.ExitText.TrimStart());
                 return;
             }
         }
-        else if (lineContents == _g754.Try)
+        else if (lineContents == TypesOfControlLine.Try)
         {
             _g1968 = true;
             line = line + ":";
             _g833._g863(lines, lineIndex);
-            _g1969.Push(new _g1885(_g1884.TryBlock));
+            _g1969.Push(new ConvState(BlockType.TryBlock));
         }
-        else if (lineContents == _g754.Finally)
+        else if (lineContents == TypesOfControlLine.Finally)
         {
             line = line + ":";
             _g833._g863(lines, lineIndex);
-            _g1969.Push(new _g1885(_g1884.FinallyBlock));
+            _g1969.Push(new ConvState(BlockType.FinallyBlock));
         }
-        else if (lineContents == _g754.Do)
+        else if (lineContents == TypesOfControlLine.Do)
         {
             // do { } becomes "loop_condition = True" followed by "while loop_condition:". The
             // closing condition line then updates the flag.
             _g1968 = true;
-            _g443._g458(lines, lineIndex);
+            Unconverted._g458(lines, lineIndex);
             _doWhileDepth++;
-            string? tabs = _g1270.Copyright_LorriVik_g1281(line);
+            string? tabs = CodeText.GetIndent(line);
             if (_doWhileDepth > 1)
             {
                 _ = output.Append("\r\n" + tabs + "loop_condition" + _doWhileDepth + " = True");
@@ -1494,7 +1497,7 @@ internal sealed class _g1957
                 line = tabs + "while loop_condition:";
             }
             _g833._g863(lines, lineIndex, true);
-            _g1969.Push(new _g1885(_g1884.DoWhileBlock));
+            _g1969.Push(new ConvState(BlockType.DoWhileBlock));
         }
     }
 
@@ -1506,25 +1509,25 @@ internal sealed class _g1957
     {
         int index = -1;
         // The search starts at index 1, since an arrow at position 0 has nothing before it.
-        while ((index = _g1270._g1309(line, "->", index + 1, true)) > 0)
+        while ((index = CodeText.IndexOfOutsideLiterals(line, "->", index + 1, true)) > 0)
         {
-            if (AppCore._g43)
+            if (AppCore.IsAborted)
                 return;
 
-            if (_g1270._g1327(line, index - 1) == ')')
+            if (CodeText.PreviousNonSpaceChar(line, index - 1) == ')')
             {
                 int endParenthIndex = line.LastIndexOf(')', index - 1);
 
-                int startParenthIndex = _g107._g113(line, endParenthIndex);
+                int startParenthIndex = Brackets.FindOpeningParen(line, endParenthIndex);
                 if (startParenthIndex > -1)
                 {
-                    string inner = _g107._g109(line, startParenthIndex, endParenthIndex);
+                    string inner = Brackets.GetContents(line, startParenthIndex, endParenthIndex);
 
-                    if (inner.Length > 0 && !_g1237.Copyright_LorriVik_g1246(line, "->"))
+                    if (inner.Length > 0 && !StringHelper.EndsWithOrdinal(line, "->"))
                     {
-                        string convertedInner = Copyright_LorriVik_g2001._g2003(inner, true, true, -1, this);
+                        string convertedInner = MethodDeclarationConverter.ConvertParameters(inner, true, true, -1, this);
 
-                        line = _g1237._g1242(line, startParenthIndex + 1, endParenthIndex - startParenthIndex - 1, convertedInner);
+                        line = StringHelper.ReplaceAt(line, startParenthIndex + 1, endParenthIndex - startParenthIndex - 1, convertedInner);
                     }
                 }
             }
@@ -1537,14 +1540,14 @@ internal sealed class _g1957
 
         if (index > -1)
         {
-            string exception = _g107._g109(line, index);
+            string exception = Brackets.GetContents(line, index);
 
             // A multi-catch "A | B e" becomes "except (A, B as e):". The variable is attached to
             // the item that named it.
             if (exception.IndexOf('|') > -1)
             {
-                List<string> exceptions = _g1270.Copyright_LorriVik_g1306(exception, '|', false);
-                line = _g1270.Copyright_LorriVik_g1281(line) + "except (";
+                List<string> exceptions = CodeText.SplitOutsideBrackets(exception, '|', false);
+                line = CodeText.GetIndent(line) + "except (";
 
                 for (int i = 0; i < exceptions.Count; i++)
                 {
@@ -1571,39 +1574,39 @@ internal sealed class _g1957
             else
             {
                 // A "final" catch parameter has its modifier removed and is flagged.
-                if (_g1237._g1244(exception, _g459._g477 + " "))
+                if (StringHelper.StartsWithOrdinal(exception, Keywords._g477 + " "))
                 {
-                    exception = exception[(_g459._g478.Length + 1)..];
-                    line = _g1270._g1303(line, "(final ", "(", false, true);
-                    Copyright_LorriVik_g966._g988(_g397.FinalCatchParameter);
+                    exception = exception[(Keywords._g477.Length + 1)..];
+                    line = CodeText.ReplaceCode(line, "(final ", "(", false, true);
+                    ConversionMessages.AddMessage(MessageKind.FinalCatchParameter);
                 }
 
                 if (exception.Contains(' '))
                 {
-                    string variable = _g687._g693(exception, -1);
+                    string variable = Identifiers.GetLastWord(exception, -1);
                     string exceptionWithType = exception[..exception.LastIndexOf(' ')].TrimEnd();
 
-                    _g1435._g1479(exceptionWithType, out string typeName, out string firstVar, out string secondVar);
+                    CodeParser.SplitDeclaredType(exceptionWithType, out string typeName, out string firstVar, out string secondVar);
 
                     // The exception variable is only registered when it is used later in the file.
-                    if (_g443._g450(lines, variable, lineIndex + 1, false, false, out _))
-                        _g2084.Copyright_LorriVik_g2061.Copyright_LorriVik_g2086(variable, _g1969.Count, false, firstVar, secondVar, typeName);
+                    if (Unconverted._g450(lines, variable, lineIndex + 1, false, false, out _))
+                        MemberRegistry.Instance.AddLocalVariable(variable, _g1969.Count, false, firstVar, secondVar, typeName);
 
-                    line = _g1270.Copyright_LorriVik_g1281(line) + "except " + typeName + " as " + variable + ":";
+                    line = CodeText.GetIndent(line) + "except " + typeName + " as " + variable + ":";
                 }
                 else
                 {
-                    line = _g1270.Copyright_LorriVik_g1281(line) + "except " + exception + ":";
+                    line = CodeText.GetIndent(line) + "except " + exception + ":";
                 }
             }
         }
         else
         {
-            line = _g1270.Copyright_LorriVik_g1281(line) + "except:";
+            line = CodeText.GetIndent(line) + "except:";
         }
 
         _g833._g863(lines, lineIndex);
-        _g1969.Push(new _g1885(_g1884.CatchBlock));
+        _g1969.Push(new ConvState(BlockType.CatchBlock));
     }
 
     /// <summary>
@@ -1612,35 +1615,35 @@ internal sealed class _g1957
     /// </summary>
     private void ConvertAbstractMethodHeader(ref string line, List<string> lines, int lineIndex)
     {
-        _g2060.Copyright_LorriVik_g2061._g1183(_g1270._g1297(lines, lineIndex));
+        JavaClassTracker.Instance._g1183(CodeText._g1297(lines, lineIndex));
         _g833._g838(_g1972);
 
-        line = _g1270._g1305(line, "abstract ", "", false, true);
-        Copyright_LorriVik_g2001._g2002(ref line, _g2060.Copyright_LorriVik_g2061._g1170(), false, out _, out string newMethodName, out _g388 _, false, this, out _, false);
-        line = _g1270._g1305(line, _g459._g477 + " ", "", false, true);
+        line = CodeText.ReplaceFirstCode(line, "abstract ", "", false, true);
+        MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string newMethodName, out _g388 _, false, this, out _, false);
+        line = CodeText.ReplaceFirstCode(line, Keywords._g477 + " ", "", false, true);
 
         _g1968 = true;
 
-        line = _g1270.Copyright_LorriVik_g1281(line) + "def " + line.TrimStart().TrimEnd(';');
+        line = CodeText.GetIndent(line) + "def " + line.TrimStart().TrimEnd(';');
 
         // The lines are inserted in reverse at one index, which puts them in the order "{",
         // "pass", "}".
-        lines.Insert(lineIndex + 1, _g1270.Copyright_LorriVik_g1281(line) + "}");
-        lines.Insert(lineIndex + 1, _g1270.Copyright_LorriVik_g1281(line) + _g1808._g1823 + "pass");
-        lines.Insert(lineIndex + 1, _g1270.Copyright_LorriVik_g1281(line) + "{");
+        lines.Insert(lineIndex + 1, CodeText.GetIndent(line) + "}");
+        lines.Insert(lineIndex + 1, CodeText.GetIndent(line) + Indentation.Unit + "pass");
+        lines.Insert(lineIndex + 1, CodeText.GetIndent(line) + "{");
 
-        _g2060.Copyright_LorriVik_g2061._g1147();
+        JavaClassTracker.Instance._g1147();
 
         int parenthIndex = line.IndexOf('(');
         if (parenthIndex > -1)
-            line = line.Insert(parenthIndex + 1, _g1270._g1325(line, parenthIndex + 1) == ')' ? "self" : "self, ");
+            line = line.Insert(parenthIndex + 1, CodeText.NextNonSpaceChar(line, parenthIndex + 1) == ')' ? "self" : "self, ");
 
         line = line + ":";
 
-        if (_g2084.Copyright_LorriVik_g2061._g1394(out string methodNameInReferences))
-            line = _g1270._g1305(line, newMethodName + "(", methodNameInReferences + "(", false, true);
+        if (MemberRegistry.Instance._g1394(out string methodNameInReferences))
+            line = CodeText.ReplaceFirstCode(line, newMethodName + "(", methodNameInReferences + "(", false, true);
 
-        _g1969.Push(new _g1885(_g1884.MethodBlock));
+        _g1969.Push(new ConvState(BlockType.MethodBlock));
     }
 
     private void ConvertClassHeader(ref string line, List<string> lines, int lineIndex, ref string? allocatedFieldInitialization)
@@ -1649,29 +1652,29 @@ internal sealed class _g1957
         // instance state are set up first.
         _g133._g135();
 
-        int index = _g1270._g1312(line, "non-sealed ", 0, true);
+        int index = CodeText.IndexOfWord(line, "non-sealed ", 0, true);
         if (index > -1)
         {
-            Copyright_LorriVik_g966._g988(_g397.NonSealedClass);
+            ConversionMessages.AddMessage(MessageKind.NonSealedClass);
             line = line.Remove(index, "non-sealed ".Length);
         }
 
-        _g755._g805(lines[lineIndex], out var typesUsedInInheritance, out var typeParametersDictionary);
+        TypeNames._g805(lines[lineIndex], out var typesUsedInInheritance, out var typeParametersDictionary);
 
         _g833._g839(_g1972, typesUsedInInheritance);
 
-        string className = _g755.Copyright_LorriVik_g781(line);
+        string className = TypeNames.Copyright_LorriVik_g781(line);
 
-        if (_g207._g247(className, out string translated))
-            line = _g1270._g1305(line, className, translated, false, true);
+        if (ReservedWords.TryGetReplacement(className, out string translated))
+            line = CodeText.ReplaceFirstCode(line, className, translated, false, true);
 
         List<string> classesExtendedAndInherited = new List<string>();
 
-        _g2138._g2139(className, ref line, classesExtendedAndInherited, this, out string conversion, out _, out bool isStaticType, out bool isStandalone, ref allocatedFieldInitialization, typesUsedInInheritance);
+        TypeHeaderConverter.ConvertClassHeader(className, ref line, classesExtendedAndInherited, this, out string conversion, out _, out bool isStaticType, out bool isStandalone, ref allocatedFieldInitialization, typesUsedInInheritance);
 
-        _g1969.Push(new _g1885(_g1884.ClassBlock));
+        _g1969.Push(new ConvState(BlockType.ClassBlock));
 
-        HashSet<_g390> requirements = new HashSet<_g390>();
+        HashSet<TypeReference> requirements = new HashSet<TypeReference>();
         // Generated anonymous classes take their requirements from the types they extend. Named
         // classes look them up by their qualified name.
         if (className.Contains("AnonymousInnerClass"))
@@ -1680,40 +1683,40 @@ internal sealed class _g1957
             {
                 foreach (string item in classesExtendedAndInherited)
                 {
-                    _g1435._g1478(item, out string itemTypeName, out string itemTypeArgs);
-                    requirements.Add(new _g390(_g1435.Copyright_LorriVik_g1486(itemTypeName), itemTypeName, itemTypeName, itemTypeArgs));
+                    CodeParser._g1478(item, out string itemTypeName, out string itemTypeArgs);
+                    requirements.Add(new TypeReference(CodeParser.Copyright_LorriVik_g1486(itemTypeName), itemTypeName, itemTypeName, itemTypeArgs));
                 }
             }
         }
         else
         {
-            string assumedNamespace = _g2060.Copyright_LorriVik_g2061._g1179;
+            string assumedNamespace = JavaClassTracker.Instance.ClassName;
             string assumedOuterClass = assumedNamespace.Length == 0 ? className : assumedNamespace + "." + className;
 
             int assumedGenericArity = typesUsedInInheritance?.Count ?? 0;
 
-            _g2084.Copyright_LorriVik_g2061._g1368(assumedOuterClass, assumedGenericArity, requirements);
+            MemberRegistry.Instance.CollectAllInterfaces(assumedOuterClass, assumedGenericArity, requirements);
         }
 
-        _g1435._g1478(conversion, out string baseTypeName, out string baseTypeArgs);
+        CodeParser._g1478(conversion, out string baseTypeName, out string baseTypeArgs);
 
-        _g2060.Copyright_LorriVik_g2061._g2070(className, typesUsedInInheritance, typeParametersDictionary, _g160.ClassType, isStaticType, isStandalone, className.Contains("AnonymousInnerClass"), requirements);
-        _g2060.Copyright_LorriVik_g2061._g1192(baseTypeName, baseTypeArgs);
-        _g2060.Copyright_LorriVik_g2061._g1202(baseTypeName, _g669._g678(baseTypeArgs));
-        _g2060.Copyright_LorriVik_g2061._g1200(classesExtendedAndInherited);
+        JavaClassTracker.Instance.EnterClass(className, typesUsedInInheritance, typeParametersDictionary, ClassKind.ClassType, isStaticType, isStandalone, className.Contains("AnonymousInnerClass"), requirements);
+        JavaClassTracker.Instance.Copyright_LorriVik_g1192(baseTypeName, baseTypeArgs);
+        JavaClassTracker.Instance._g1202(baseTypeName, GenericParameterFunctions.CountParameters(baseTypeArgs));
+        JavaClassTracker.Instance._g1200(classesExtendedAndInherited);
 
-        _g1787._g1799(className, _g669._g670(typesUsedInInheritance));
+        FunctionalInterfaces._g1799(className, GenericParameterFunctions.FormatParameters(typesUsedInInheritance));
 
         if (conversion.Length > 0)
-            _g1787._g1799(baseTypeName, baseTypeArgs);
+            FunctionalInterfaces._g1799(baseTypeName, baseTypeArgs);
 
         if (classesExtendedAndInherited is not null)
-            _g1787.Copyright_LorriVik_g1801(classesExtendedAndInherited);
+            FunctionalInterfaces.Copyright_LorriVik_g1801(classesExtendedAndInherited);
 
         bool hasOuterInstance;
         // Classes that are neither top-level (depth 1) nor standalone get an outer instance field
         // and constructor inserted.
-        if (_g2060.Copyright_LorriVik_g2061._g1162 != 1 && !isStandalone)
+        if (JavaClassTracker.Instance.ClassLevel != 1 && !isStandalone)
         {
             InsertOuterInstanceMembers(line, className, lines, lineIndex, conversion);
             hasOuterInstance = true;
@@ -1723,49 +1726,49 @@ internal sealed class _g1957
             hasOuterInstance = false;
         }
 
-        _g2118 directState = _g2084.Copyright_LorriVik_g2061._g1358;
+        ClassConversionCS directState = MemberRegistry.Instance._g1358;
 
-        if (directState is not null && directState._g2130)
+        if (directState is not null && directState.HasLocalTypes)
         {
-            int nextLine = _g1435._g1490(lines, lineIndex + 1);
-            if (nextLine > -1 && _g1270.Copyright_LorriVik_g1286(lines[nextLine], 0, '{', true))
+            int nextLine = CodeParser._g1490(lines, lineIndex + 1);
+            if (nextLine > -1 && CodeText.MatchesAt(lines[nextLine], 0, '{', true))
             {
-                string startOfLine = _g1270.Copyright_LorriVik_g1281(line) + _g1808._g1823;
-                if (_g2060.Copyright_LorriVik_g2061.Copyright_LorriVik_g1166 > 0 && startOfLine.Length > _g1808._g1823.Length)
-                    startOfLine = startOfLine[_g1808._g1823.Length..];
+                string startOfLine = CodeText.GetIndent(line) + Indentation.Unit;
+                if (JavaClassTracker.Instance.Copyright_LorriVik_g1166 > 0 && startOfLine.Length > Indentation.Unit.Length)
+                    startOfLine = startOfLine[Indentation.Unit.Length..];
 
                 // If the class has no constructor of its own, a default constructor is generated
                 // that contains the field setup. If it has several, a shared setup method is
                 // generated for the constructors to call.
-                if (!hasOuterInstance && !directState._g1219)
+                if (!hasOuterInstance && !directState.HasConstructor)
                 {
                     nextLine++;
                     lines.Insert(nextLine, "");
 
                     nextLine++;
-                    lines.Insert(nextLine, startOfLine + "public " + _g2060.Copyright_LorriVik_g2061._g1170() + "()");
+                    lines.Insert(nextLine, startOfLine + "public " + JavaClassTracker.Instance.GetFullClassName() + "()");
 
                     nextLine++;
                     lines.Insert(nextLine, startOfLine + "{");
 
-                    directState.Copyright_LorriVik_g2126(lines, ref nextLine, startOfLine);
+                    directState.InsertLocalFields(lines, ref nextLine, startOfLine);
 
                     nextLine++;
                     lines.Insert(nextLine, startOfLine + "}");
 
                 }
-                else if (directState._g2122 > 1)
+                else if (directState.ReplacementCount > 1)
                 {
                     nextLine++;
                     lines.Insert(nextLine, "");
 
                     nextLine++;
-                    lines.Insert(nextLine, startOfLine + "public void " + _g1808._g1828 + "()");
+                    lines.Insert(nextLine, startOfLine + "public void " + Indentation._g1828 + "()");
 
                     nextLine++;
                     lines.Insert(nextLine, startOfLine + "{");
 
-                    directState.Copyright_LorriVik_g2126(lines, ref nextLine, startOfLine);
+                    directState.InsertLocalFields(lines, ref nextLine, startOfLine);
 
                     nextLine++;
                     lines.Insert(nextLine, startOfLine + "}");
@@ -1780,31 +1783,31 @@ internal sealed class _g1957
     {
         // "sealed" and its "permits" list cannot be expressed in Python, so both are removed with
         // a note.
-        int index = _g1270._g1312(line, "sealed interface", 0, true);
+        int index = CodeText.IndexOfWord(line, "sealed interface", 0, true);
         if (index > -1)
         {
-            Copyright_LorriVik_g966._g988(_g397.SealedInterface);
+            ConversionMessages.AddMessage(MessageKind.SealedInterface);
             line = line.Remove(index, "sealed ".Length);
 
-            int permitsIndex = _g1270._g1312(line, "permits", 0, true);
+            int permitsIndex = CodeText.IndexOfWord(line, "permits", 0, true);
             if (permitsIndex > -1)
                 line = line[..permitsIndex].TrimEnd();
         }
 
-        _g755._g805(lines[lineIndex], out var typesUsedInInheritance, out var typeParametersDictionary);
+        TypeNames._g805(lines[lineIndex], out var typesUsedInInheritance, out var typeParametersDictionary);
 
         _g833._g839(_g1972, typesUsedInInheritance);
 
-        string interfaceName = _g755._g783(line);
+        string interfaceName = TypeNames._g783(line);
 
-        if (_g207._g247(interfaceName, out string newInterfaceName))
-            line = _g1270._g1305(line, interfaceName, newInterfaceName, false, true);
+        if (ReservedWords.TryGetReplacement(interfaceName, out string newInterfaceName))
+            line = CodeText.ReplaceFirstCode(line, interfaceName, newInterfaceName, false, true);
 
-        _g2138._g2140(ref line, typesUsedInInheritance, this, ref allocatedFieldInitialization);
+        TypeHeaderConverter.ConvertInterfaceHeader(ref line, typesUsedInInheritance, this, ref allocatedFieldInitialization);
 
-        _g2060.Copyright_LorriVik_g2061._g2070(interfaceName, typesUsedInInheritance, typeParametersDictionary, _g160.InterfaceType, true, false, false, new HashSet<_g390>());
+        JavaClassTracker.Instance.EnterClass(interfaceName, typesUsedInInheritance, typeParametersDictionary, ClassKind.InterfaceType, true, false, false, new HashSet<TypeReference>());
 
-        _g1969.Push(new _g1885(_g1884.InterfaceBlock));
+        _g1969.Push(new ConvState(BlockType.InterfaceBlock));
 
         _g833._g863(lines, lineIndex);
     }
@@ -1818,79 +1821,79 @@ internal sealed class _g1957
     {
         handled = false;
 
-        _g752 type = _g755._g770(line, _g443._g448(line, lines, lineIndex), "");
+        DeclarationType type = TypeNames._g770(line, Unconverted._g448(line, lines, lineIndex), "");
 
-        if (_g755._g800(type))
+        if (TypeNames._g800(type))
             return;
 
-        if (type == _g752.StandardMethodHeader)
+        if (type == DeclarationType.StandardMethodHeader)
         {
-            // A member with no access modifier gets the one from _g459._g497 added.
-            if (_g755._g785(line).Length == 0)
-                line = _g1270.Copyright_LorriVik_g1281(line) + _g459._g497 + " " + line.TrimStart();
+            // A member with no access modifier gets the one from Keywords._g497 added.
+            if (TypeNames._g785(line).Length == 0)
+                line = CodeText.GetIndent(line) + Keywords._g497 + " " + line.TrimStart();
 
             // A member with a default body loses its "default" keyword and is converted like a
             // normal method.
-            if (_g755._g767(line, lines, lineIndex))
+            if (TypeNames._g767(line, lines, lineIndex))
             {
-                line = _g1270._g1305(line, _g459._g469 + " ", "", false, true);
+                line = CodeText.ReplaceFirstCode(line, Keywords._g469 + " ", "", false, true);
                 return;
             }
         }
-        else if (type == _g752.FieldDeclaration)
+        else if (type == DeclarationType.FieldDeclaration)
         {
-            line = _g1270._g1305(line, "final ", "", false, true);
+            line = CodeText.ReplaceFirstCode(line, "final ", "", false, true);
 
-            if (_g1270._g1312(line, "static", 0, true) == -1)
+            if (CodeText.IndexOfWord(line, "static", 0, true) == -1)
             {
-                string modifier = _g755._g785(line);
+                string modifier = TypeNames._g785(line);
                 if (modifier.Length > 0)
                 {
-                    int index = _g1270._g1312(line, modifier, 0, true);
-                    line = _g1237._g1242(line, index, modifier.Length, modifier + " static");
+                    int index = CodeText.IndexOfWord(line, modifier, 0, true);
+                    line = StringHelper.ReplaceAt(line, index, modifier.Length, modifier + " static");
                     return;
                 }
 
-                line = _g1270.Copyright_LorriVik_g1281(line) + "static " + line.TrimStart();
+                line = CodeText.GetIndent(line) + "static " + line.TrimStart();
                 return;
             }
         }
-        else if (type == _g752.MethodLogic)
+        else if (type == DeclarationType.MethodLogic)
         {
             handled = true;
 
-            if (line.Contains(_g459._g497))
-                line = _g1270._g1305(line, _g459._g497 + " ", "", false, true);
+            if (line.Contains(Keywords._g497))
+                line = CodeText.ReplaceFirstCode(line, Keywords._g497 + " ", "", false, true);
 
-            if (line.Contains(_g459._g460))
-                line = _g1270._g1305(line, _g459._g460 + " ", "", false, true);
+            if (line.Contains(Keywords._g460))
+                line = CodeText.ReplaceFirstCode(line, Keywords._g460 + " ", "", false, true);
 
-            _g2060.Copyright_LorriVik_g2061._g1183(_g1270._g1297(lines, lineIndex));
+            JavaClassTracker.Instance._g1183(CodeText._g1297(lines, lineIndex));
             _g833._g838(_g1972);
 
-            Copyright_LorriVik_g2001._g2002(ref line, "", true, out _, out string methodName, out _g388 _, false, this, out _, false);
+            MethodDeclarationConverter.ConvertMethodDeclaration(ref line, "", true, out _, out string methodName, out _g388 _, false, this, out _, false);
 
             _g1968 = true;
 
-            line = _g1270.Copyright_LorriVik_g1281(line) + "def " + line.TrimStart().TrimEnd(';');
+            line = CodeText.GetIndent(line) + "def " + line.TrimStart().TrimEnd(';');
 
-            lines.Insert(lineIndex + 1, _g1270.Copyright_LorriVik_g1281(line) + "}");
-            lines.Insert(lineIndex + 1, _g1270.Copyright_LorriVik_g1281(line) + _g1808._g1823 + "pass");
-            lines.Insert(lineIndex + 1, _g1270.Copyright_LorriVik_g1281(line) + "{");
+            lines.Insert(lineIndex + 1, CodeText.GetIndent(line) + "}");
+            lines.Insert(lineIndex + 1, CodeText.GetIndent(line) + Indentation.Unit + "pass");
+            lines.Insert(lineIndex + 1, CodeText.GetIndent(line) + "{");
 
-            _g2060.Copyright_LorriVik_g2061._g1147();
+            JavaClassTracker.Instance._g1147();
 
             int parenthIndex = line.IndexOf('(');
 
             if (parenthIndex > -1)
-                line = line.Insert(parenthIndex + 1, _g1270._g1325(line, parenthIndex + 1) == ')' ? "self" : "self, ");
+                line = line.Insert(parenthIndex + 1, CodeText.NextNonSpaceChar(line, parenthIndex + 1) == ')' ? "self" : "self, ");
 
             line = line + ":";
 
-            if (_g2084.Copyright_LorriVik_g2061._g1394(out string methodNameInReferences))
-                line = _g1270._g1305(line, methodName + "(", methodNameInReferences + "(", false, true);
+            if (MemberRegistry.Instance._g1394(out string methodNameInReferences))
+                line = CodeText.ReplaceFirstCode(line, methodName + "(", methodNameInReferences + "(", false, true);
 
-            _g1969.Push(new _g1885(_g1884.MethodBlock));
+            _g1969.Push(new ConvState(BlockType.MethodBlock));
         }
     }
 
@@ -1904,9 +1907,9 @@ internal sealed class _g1957
         restructured = false;
         _g833._g863(lines, lineIndex);
 
-        if (_g443._g448(line, lines, lineIndex, out _))
+        if (Unconverted._g448(line, lines, lineIndex, out _))
         {
-            _g755._g795(lines, lineIndex, out _, out int finallyFoundLine, out _, out bool hasOtherLinesInBetween, out bool hasCodeAfterBlock);
+            TypeNames._g795(lines, lineIndex, out _, out int finallyFoundLine, out _, out bool hasOtherLinesInBetween, out bool hasCodeAfterBlock);
             restructured = hasOtherLinesInBetween || hasCodeAfterBlock;
 
             if (restructured)
@@ -1916,10 +1919,10 @@ internal sealed class _g1957
                 for (int i = lineIndex; i <= finallyFoundLine; i++)
                 {
                     if (lines[i].Length > 0)
-                        lines[i] = _g1808._g1823 + lines[i];
+                        lines[i] = Indentation.Unit + lines[i];
                 }
 
-                string startOfLine = _g1270.Copyright_LorriVik_g1281(line);
+                string startOfLine = CodeText.GetIndent(line);
 
                 lines.Insert(finallyFoundLine + 1, startOfLine + "}");
                 lines.Insert(lineIndex, startOfLine + "{");
@@ -1929,10 +1932,10 @@ internal sealed class _g1957
                 return;
             }
 
-            _g1969.Push(new _g1885(_g1884.TryWithResourceManagementBlock));
+            _g1969.Push(new ConvState(BlockType.TryWithResourceManagementBlock));
 
             int index = line.IndexOf('(');
-            List<string> resources = _g1270.Copyright_LorriVik_g1306(_g107._g109(line, index), ';', false);
+            List<string> resources = CodeText.SplitOutsideBrackets(Brackets.GetContents(line, index), ';', false);
 
             string resourcesAsList = "";
 
@@ -1942,7 +1945,7 @@ internal sealed class _g1957
                     resourcesAsList += ", ";
 
                 string resource = resources[i].Trim();
-                string firstToken = _g687._g697(resource, 0);
+                string firstToken = Identifiers.GetQualifiedIdentifier(resource, 0);
 
                 if (resource == firstToken)
                 {
@@ -1954,9 +1957,9 @@ internal sealed class _g1957
 
                     // An "=" inside parentheses is not a resource assignment. Example: "Res r =
                     // open(x)" gives "open(x) as r".
-                    if (eqSign > -1 && !_g107._g119(resource, eqSign, _g105.Round))
+                    if (eqSign > -1 && !Brackets.IsInsideBrackets(resource, eqSign, BracketType.Round))
                     {
-                        string resourceName = _g687._g694(resource, eqSign - 1);
+                        string resourceName = Identifiers.GetIdentifierBefore(resource, eqSign - 1);
                         string value = resource[(eqSign + 1)..].TrimStart();
                         resourcesAsList = resourcesAsList + value + " as " + resourceName;
                     }
@@ -1967,7 +1970,7 @@ internal sealed class _g1957
                 }
             }
 
-            line = _g1270.Copyright_LorriVik_g1281(line) + "with " + resourcesAsList + ":";
+            line = CodeText.GetIndent(line) + "with " + resourcesAsList + ":";
 
             ConvertNewExpressions(ref line);
         }
@@ -1975,17 +1978,17 @@ internal sealed class _g1957
 
     private void ConvertAssert(ref string line)
     {
-        int index = _g1270._g1309(line, ':', 0);
+        int index = CodeText.IndexOfOutsideLiterals(line, ':', 0);
 
         if (index == -1)
             return;
 
-        int startParamsIndex = _g1237._g1248(line, "assert") + "assert".Length;
+        int startParamsIndex = StringHelper.IndexOf(line, "assert") + "assert".Length;
 
         string condition = line[startParamsIndex..index].Trim();
         string explanation = line[(index + 1)..].Trim().TrimEnd(';');
 
-        line = _g1270.Copyright_LorriVik_g1281(line) + "assert " + condition + ", " + explanation;
+        line = CodeText.GetIndent(line) + "assert " + condition + ", " + explanation;
     }
 
     /// <summary>
@@ -1994,27 +1997,27 @@ internal sealed class _g1957
     /// </summary>
     private void CheckCasePattern(ref string line)
     {
-        int index = _g1237._g1248(line, _g459._g464, 0);
+        int index = StringHelper.IndexOf(line, Keywords._g464, 0);
 
-        string rest = line[(index + _g459._g464.Length)..].TrimStart().TrimEnd([':', ' ']);
+        string rest = line[(index + Keywords._g464.Length)..].TrimStart().TrimEnd([':', ' ']);
 
         if (rest.IndexOf(' ') > -1)
         {
-            string possibleDeclaration = _g1435.Copyright_LorriVik_g1501(rest, -1, _g1433.None).Trim();
+            string possibleDeclaration = CodeParser.GetFollowingOperand(rest, -1, ExpressionBoundary.None).Trim();
 
             if (possibleDeclaration.EndsWith(')'))
             {
-                Copyright_LorriVik_g966._g988(_g397.CasePatternVariable);
+                ConversionMessages.AddMessage(MessageKind.CasePatternVariable);
                 return;
             }
-            else if (_g1270._g1312(line, "when", 0, true) > -1)
+            else if (CodeText.IndexOfWord(line, "when", 0, true) > -1)
             {
-                Copyright_LorriVik_g966._g988(_g397.CasePatternVariable);
+                ConversionMessages.AddMessage(MessageKind.CasePatternVariable);
                 return;
             }
-            else if (_g1435._g1507(rest + ";") && possibleDeclaration.Length > 0 && rest[possibleDeclaration.Length..].TrimStart().Length > 0)
+            else if (CodeParser.IsDeclaration(rest + ";") && possibleDeclaration.Length > 0 && rest[possibleDeclaration.Length..].TrimStart().Length > 0)
             {
-                Copyright_LorriVik_g966._g988(_g397.CasePatternVariable);
+                ConversionMessages.AddMessage(MessageKind.CasePatternVariable);
             }
         }
     }
@@ -2025,14 +2028,14 @@ internal sealed class _g1957
     private void CheckUnsignedRightShift(ref string line)
     {
         int index = -1;
-        while ((index = _g1270._g1309(line, ">>>", index + 1, true)) > -1)
+        while ((index = CodeText.IndexOfOutsideLiterals(line, ">>>", index + 1, true)) > -1)
         {
-            if (AppCore._g43)
+            if (AppCore.IsAborted)
                 return;
 
-            if (_g107.Copyright_LorriVik_g131(line, index + 2) <= -1)
+            if (Brackets.Copyright_LorriVik_g131(line, index + 2) <= -1)
             {
-                Copyright_LorriVik_g966._g988(_g397.UnsignedRightShift);
+                ConversionMessages.AddMessage(MessageKind.UnsignedRightShift);
                 break;
             }
         }
@@ -2044,29 +2047,29 @@ internal sealed class _g1957
     /// </summary>
     private void RemoveUnboxingCalls(ref string line)
     {
-        foreach (string key in _g755.Copyright_LorriVik_g756.Keys)
+        foreach (string key in TypeNames.Copyright_LorriVik_g756.Keys)
         {
             int index = -1;
-            while ((index = _g1270._g1309(line, "." + key, index + 1, true)) > -1)
+            while ((index = CodeText.IndexOfOutsideLiterals(line, "." + key, index + 1, true)) > -1)
             {
-                if (AppCore._g43)
+                if (AppCore.IsAborted)
                     return;
 
-                string value = _g934._g944(line, index + 1);
+                string value = Qualifiers.GetQualifier(line, index + 1);
 
-                if (value.Length > 0 && _g1669._g1377(value, out string? typeName, out _, out _, false, false))
+                if (value.Length > 0 && TypeAnalyzer.SplitTypeName(value, out string? typeName, out _, out _, false, false))
                 {
-                    _g159 cilType = _g755.Copyright_LorriVik_g756[key];
+                    BuiltInType cilType = TypeNames.Copyright_LorriVik_g756[key];
 
-                    if (_g1669._g1732(typeName) == cilType ||
-                        ((typeName == "BigInteger" || typeName == "java.math.BigInteger") && (cilType == _g159.Int || cilType == _g159.Long)))
+                    if (TypeAnalyzer.GetBuiltInType(typeName) == cilType ||
+                        ((typeName == "BigInteger" || typeName == "java.math.BigInteger") && (cilType == BuiltInType.Int || cilType == BuiltInType.Long)))
                     {
                         line = line.Remove(index, ("." + key).Length);
 
-                        if (value.StartsWith('(') && _g107._g112(value, 0) == value.Length - 1)
+                        if (value.StartsWith('(') && Brackets.FindClosingBracket(value, 0) == value.Length - 1)
                         {
-                            int startIndex = _g1237._g1253(line, value, index);
-                            line = _g1237._g1242(line, startIndex, value.Length, value[1..^1]);
+                            int startIndex = StringHelper.LastIndexOfOrdinal(line, value, index);
+                            line = StringHelper.ReplaceAt(line, startIndex, value.Length, value[1..^1]);
                         }
                     }
                 }
@@ -2076,24 +2079,26 @@ internal sealed class _g1957
 
     /// <summary>
     /// Rewrites "x instanceof T" as "isinstance(x, T)". Works from the end of the line backwards,
-    /// so earlier indexes stay valid after each change.
+    /// so earlier indexes stay valid after each change. Static so that the final pass
+    /// (ConvertJava) shares it: called there without lines or context, a pattern variable only
+    /// gets its message.
     /// </summary>
-    private void ConvertInstanceOf(ref string line, StringBuilder output, List<string> lines, int lineIndex)
+    internal static void ConvertInstanceOf(ref string line, StringBuilder output = null, List<string> lines = null, int lineIndex = -1, _g1957 context = null)
     {
         int index = line.Length;
-        while (index > 0 && (index = _g1270._g1314(line, "instanceof", index - 1, true)) > -1)
+        while (index > 0 && (index = CodeText._g1314(line, "instanceof", index - 1, true)) > -1)
         {
-            if (AppCore._g43)
+            if (AppCore.IsAborted)
                 return;
 
             int token1Index = index + "instanceof".Length;
-            string next = _g1435.Copyright_LorriVik_g1501(line, token1Index, _g1433.None);
+            string next = CodeParser.GetFollowingOperand(line, token1Index, ExpressionBoundary.None);
 
             if (next.Length == 0)
                 continue;
 
-            int token2Index = _g1237._g1248(line, next, token1Index);
-            string instance = _g1435._g1500(line, index, _g1433.None);
+            int token2Index = StringHelper.IndexOf(line, next, token1Index);
+            string instance = CodeParser.GetPrecedingOperand(line, index, ExpressionBoundary.None);
 
             bool patternVariable = false;
             int endIndex = token2Index + next.Length;
@@ -2102,28 +2107,28 @@ internal sealed class _g1957
             {
                 if (next.EndsWith(')'))
                 {
-                    Copyright_LorriVik_g966._g988(_g397.InstanceOfOperatorPatternVariable);
+                    ConversionMessages.AddMessage(MessageKind.InstanceOfOperatorPatternVariable);
                 }
                 else
                 {
-                    string patternVar = _g687._g697(line, endIndex);
+                    string patternVar = Identifiers.GetQualifiedIdentifier(line, endIndex);
 
-                    if (patternVar.Length > 0 && !_g890._g920(patternVar))
+                    if (patternVar.Length > 0 && !PythonKeywords._g920(patternVar))
                     {
                         // A pattern variable ("x instanceof T t") is split into a boolean backup
                         // variable and a conditional assignment of t, both inserted before the
                         // line.
-                        if (lines is not null && lineIndex > -1)
+                        if (lines is not null && lineIndex > -1 && context is not null)
                         {
-                            string expression = _g1435._g1500(line, index, _g1433.None).Trim();
+                            string expression = CodeParser.GetPrecedingOperand(line, index, ExpressionBoundary.None).Trim();
 
-                            if (expression.Length > 0 && !_g1270.Copyright_LorriVik_g1286(line, 0, _g459.Copyright_LorriVik_g516, true, true))
+                            if (expression.Length > 0 && !CodeText.MatchesAt(line, 0, Keywords.Copyright_LorriVik_g516, true, true))
                             {
-                                _g1434 ifLoc = _g1435._g1519(line);
-                                string backupVarname = _g1808.Copyright_LorriVik_g1836;
+                                _g1434 ifLoc = CodeParser._g1519(line);
+                                string backupVarname = Indentation.Copyright_LorriVik_g1836;
 
-                                string extraConversion_backup = _g1954.Copyright_LorriVik_g1956("boolean " + backupVarname + " = " + instance.Trim() + " instanceof " + next + ";", true, null, false);
-                                _g1435._g1520(ref line, ifLoc, output, extraConversion_backup, lines, lineIndex, out bool insertedLine, this, "", "");
+                                string extraConversion_backup = MainPass.ExecuteNested("boolean " + backupVarname + " = " + instance.Trim() + " instanceof " + next + ";", true, null, false);
+                                CodeParser._g1520(ref line, ifLoc, output, extraConversion_backup, lines, lineIndex, out bool insertedLine, context, "", "");
 
                                 // Once the first insertion has made an if block, the second one
                                 // goes into that block as well.
@@ -2131,31 +2136,45 @@ internal sealed class _g1957
                                     ifLoc = _g1434.IfBlock;
 
                                 string extraConversion_patternVar = next + " " + patternVar + " = " + backupVarname + " ? (" + next.Trim() + ")" + expression + " : null;";
-                                extraConversion_patternVar = _g1954.Copyright_LorriVik_g1956(extraConversion_patternVar, true, null, false);
-                                _g1435._g1520(ref line, ifLoc, output, extraConversion_patternVar, lines, lineIndex, out insertedLine, this, "", "");
+                                extraConversion_patternVar = MainPass.ExecuteNested(extraConversion_patternVar, true, null, false);
+                                CodeParser._g1520(ref line, ifLoc, output, extraConversion_patternVar, lines, lineIndex, out insertedLine, context, "", "");
 
-                                int objExprIndex = _g1237._g1253(line, instance.Trim(), index);
-                                int splitIndex = _g1237._g1248(line, patternVar, endIndex) + patternVar.Length;
+                                int objExprIndex = StringHelper.LastIndexOfOrdinal(line, instance.Trim(), index);
+                                int splitIndex = StringHelper.IndexOf(line, patternVar, endIndex) + patternVar.Length;
 
-                                line = _g1237._g1242(line, objExprIndex, splitIndex - objExprIndex, backupVarname);
+                                line = StringHelper.ReplaceAt(line, objExprIndex, splitIndex - objExprIndex, backupVarname);
 
-                                _g1435._g1479(next, out string patternTypeName, out string typeNameInstanceId, out string typeArgs);
-                                _g2084.Copyright_LorriVik_g2061.Copyright_LorriVik_g2086(patternVar, _g1969.Count, false, typeNameInstanceId, typeArgs, patternTypeName);
+                                CodeParser.SplitDeclaredType(next, out string patternTypeName, out string typeNameInstanceId, out string typeArgs);
+                                MemberRegistry.Instance.AddLocalVariable(patternVar, context._g1969.Count, false, typeNameInstanceId, typeArgs, patternTypeName);
 
                                 patternVariable = true;
                             }
                         }
 
                         if (!patternVariable)
-                            Copyright_LorriVik_g966._g988(_g397.InstanceOfOperatorPatternVariable);
+                            ConversionMessages.AddMessage(MessageKind.InstanceOfOperatorPatternVariable);
                     }
                 }
             }
 
             if (!patternVariable)
             {
-                int instanceIndex = _g1237._g1253(line, instance, index);
-                line = _g1237._g1242(line, instanceIndex, endIndex - instanceIndex, "isinstance(" + instance.Trim() + ", " + next + ")");
+                int instanceIndex = StringHelper.LastIndexOfOrdinal(line, instance, index);
+                // Java's built-in value and collection types are Python's built-in classes.
+                string pythonType = next.Trim() switch
+                {
+                    "String" or "Character" or "CharSequence" => "str",
+                    "Integer" or "Long" or "Short" or "Byte" or "BigInteger" => "int",
+                    "Double" or "Float" => "float",
+                    "Number" => "(int, float)",
+                    "Boolean" => "bool",
+                    "Object" => "object",
+                    "List" or "ArrayList" or "LinkedList" => "list",
+                    "Map" or "HashMap" or "TreeMap" or "LinkedHashMap" => "dict",
+                    "Set" or "HashSet" or "TreeSet" or "LinkedHashSet" => "set",
+                    _ => next
+                };
+                line = StringHelper.ReplaceAt(line, instanceIndex, endIndex - instanceIndex, "isinstance(" + instance.Trim() + ", " + pythonType + ")");
             }
         }
     }
@@ -2168,46 +2187,46 @@ internal sealed class _g1957
     {
         int index = -1;
 
-        while ((index = _g1270._g1309(line, ".valueOf(", index + 1, true)) > -1)
+        while ((index = CodeText.IndexOfOutsideLiterals(line, ".valueOf(", index + 1, true)) > -1)
         {
-            if (AppCore._g43)
+            if (AppCore.IsAborted)
                 return;
 
-            string value = _g934._g944(line, index + 1);
+            string value = Qualifiers.GetQualifier(line, index + 1);
 
-            if (value.Length > 0 && _g2084.Copyright_LorriVik_g2061._g1374(value))
+            if (value.Length > 0 && MemberRegistry.Instance._g1374(value))
             {
                 int indexOfOpenParenthesis = line.IndexOf('(', index);
-                int indexOfClosingParenth = _g107._g112(line, indexOfOpenParenthesis);
+                int indexOfClosingParenth = Brackets.FindClosingBracket(line, indexOfOpenParenthesis);
 
                 if (indexOfClosingParenth > -1)
                 {
-                    string innerOfParentheses = _g107._g109(line, indexOfOpenParenthesis, indexOfClosingParenth);
-                    line = _g1237._g1242(line, index, 1 + indexOfClosingParenth - index, "[" + innerOfParentheses + "]");
+                    string innerOfParentheses = Brackets.GetContents(line, indexOfOpenParenthesis, indexOfClosingParenth);
+                    line = StringHelper.ReplaceAt(line, index, 1 + indexOfClosingParenth - index, "[" + innerOfParentheses + "]");
                 }
             }
         }
 
         int index2 = -1;
-        while ((index2 = _g1270._g1309(line, ".values()", index2 + 1, true)) > -1)
+        while ((index2 = CodeText.IndexOfOutsideLiterals(line, ".values()", index2 + 1, true)) > -1)
         {
-            if (AppCore._g43)
+            if (AppCore.IsAborted)
                 return;
 
-            string value = _g934._g944(line, index2 + 1);
+            string value = Qualifiers.GetQualifier(line, index2 + 1);
 
-            if (value.Length > 0 && _g2084.Copyright_LorriVik_g2061._g1374(value))
+            if (value.Length > 0 && MemberRegistry.Instance._g1374(value))
             {
-                int startOfTypeNameIndex = _g1237._g1253(line, value, index2);
+                int startOfTypeNameIndex = StringHelper.LastIndexOfOrdinal(line, value, index2);
                 int startOfLenCallIndex = index2 + ".values()".Length;
                 int newCallIndex;
 
-                if (startOfLenCallIndex < line.Length && _g1270.Copyright_LorriVik_g1286(line, startOfLenCallIndex, ".length", false, true))
+                if (startOfLenCallIndex < line.Length && CodeText.MatchesAt(line, startOfLenCallIndex, ".length", false, true))
                 {
                     int fullLenIndex = startOfLenCallIndex + ".length".Length;
                     string collection = line[startOfTypeNameIndex..startOfLenCallIndex];
 
-                    line = _g1237._g1242(line, startOfTypeNameIndex, fullLenIndex - startOfTypeNameIndex, "len(" + collection + ")");
+                    line = StringHelper.ReplaceAt(line, startOfTypeNameIndex, fullLenIndex - startOfTypeNameIndex, "len(" + collection + ")");
 
                     // Both indexes are moved right by the length of "len(", so they still point at
                     // the same text after the insertion.
@@ -2217,7 +2236,7 @@ internal sealed class _g1957
 
                 newCallIndex = line.IndexOf(')', index2);
 
-                line = _g1237._g1242(line, startOfTypeNameIndex, 1 + newCallIndex - startOfTypeNameIndex, "[e.name for e in " + value + "]");
+                line = StringHelper.ReplaceAt(line, startOfTypeNameIndex, 1 + newCallIndex - startOfTypeNameIndex, "[e.name for e in " + value + "]");
             }
         }
     }
@@ -2227,21 +2246,21 @@ internal sealed class _g1957
     /// list literals. Empty collections become [] or {}. String becomes str. Otherwise "new " is
     /// simply removed.
     /// </summary>
-    private void ConvertNewExpressions(ref string line)
+    internal static void ConvertNewExpressions(ref string line)
     {
         int index = -1;
-        while ((index = _g1270._g1312(line, "new ", index + 1, true)) > -1)
+        while ((index = CodeText.IndexOfWord(line, "new ", index + 1, true)) > -1)
         {
-            if (AppCore._g43)
+            if (AppCore.IsAborted)
                 return;
 
             string initialization = line[(index + "new ".Length)..];
-            string firstTokenAfterNew = _g687._g697(initialization, 0);
+            string firstTokenAfterNew = Identifiers.GetQualifiedIdentifier(initialization, 0);
 
             if (initialization.StartsWith(firstTokenAfterNew + "<") || initialization.StartsWith(firstTokenAfterNew + " <"))
             {
-                int startOfGenArgs = _g1270._g1309(line, '<', index);
-                int endOfGenArgs = _g107._g130(line, startOfGenArgs);
+                int startOfGenArgs = CodeText.IndexOfOutsideLiterals(line, '<', index);
+                int endOfGenArgs = Brackets.FindClosingAngle(line, startOfGenArgs);
 
                 if (endOfGenArgs > -1)
                 {
@@ -2253,44 +2272,44 @@ internal sealed class _g1957
             if (initialization.StartsWith(firstTokenAfterNew + "[") || initialization.StartsWith(firstTokenAfterNew + " ["))
             {
                 int firstOpenBracketIndex = line.IndexOf('[', index);
-                int firstCloseBracketIndex = _g107._g128(line, firstOpenBracketIndex);
+                int firstCloseBracketIndex = Brackets.FindEndOfBracketGroups(line, firstOpenBracketIndex);
 
                 // An array with an initializer drops its dimensions. Nested braces become nested
                 // brackets. Example: "new int[]{1, 2}" gives "[1, 2]".
-                if (_g1270._g1325(line, firstCloseBracketIndex + 1) == '{')
+                if (CodeText.NextNonSpaceChar(line, firstCloseBracketIndex + 1) == '{')
                 {
-                    int openBraceIndex = _g1270._g1309(line, '{', firstCloseBracketIndex + 1);
-                    int closeBraceIndex = _g107._g112(line, openBraceIndex);
+                    int openBraceIndex = CodeText.IndexOfOutsideLiterals(line, '{', firstCloseBracketIndex + 1);
+                    int closeBraceIndex = Brackets.FindClosingBracket(line, openBraceIndex);
 
                     if (closeBraceIndex > -1)
                     {
-                        string collectionInterior = _g107._g109(line, openBraceIndex, closeBraceIndex);
+                        string collectionInterior = Brackets.GetContents(line, openBraceIndex, closeBraceIndex);
 
                         if (!string.IsNullOrWhiteSpace(collectionInterior))
                         {
-                            collectionInterior = _g1270._g1303(collectionInterior, "{", "[", true, true);
-                            collectionInterior = _g1270._g1303(collectionInterior, "}", "]", true, true);
-                            line = _g1237._g1242(line, openBraceIndex, 1 + closeBraceIndex - openBraceIndex, "[" + collectionInterior.Trim() + "]");
+                            collectionInterior = CodeText.ReplaceCode(collectionInterior, "{", "[", true, true);
+                            collectionInterior = CodeText.ReplaceCode(collectionInterior, "}", "]", true, true);
+                            line = StringHelper.ReplaceAt(line, openBraceIndex, 1 + closeBraceIndex - openBraceIndex, "[" + collectionInterior.Trim() + "]");
                         }
                         else
                         {
-                            line = _g1237._g1242(line, openBraceIndex, 1 + closeBraceIndex - openBraceIndex, "[]");
+                            line = StringHelper.ReplaceAt(line, openBraceIndex, 1 + closeBraceIndex - openBraceIndex, "[]");
                         }
                     }
 
                     line = line.Remove(index, openBraceIndex - index);
-                    _g1270._g1313(ref line);
+                    CodeText.CollapseSpaces(ref line);
 
-                    line = _g1270._g1303(line, "=[", "= [", true, true);
-                    line = _g1270._g1303(line, "( [", "([", true, true);
+                    line = CodeText.ReplaceCode(line, "=[", "= [", true, true);
+                    line = CodeText.ReplaceCode(line, "( [", "([", true, true);
                 }
                 else
                 {
                     // Arrays sized without initializer values get their dimensions from _g864.
                     // Empty brackets give "[]".
-                    string collectionDimensions = _g107._g109(line, firstOpenBracketIndex).Trim().Length > 0 ? _g833._g864(line.Substring(firstOpenBracketIndex, 1 + firstCloseBracketIndex - firstOpenBracketIndex), _g1879._g1880(firstTokenAfterNew)) : "[]";
+                    string collectionDimensions = Brackets.GetContents(line, firstOpenBracketIndex).Trim().Length > 0 ? _g833._g864(line.Substring(firstOpenBracketIndex, 1 + firstCloseBracketIndex - firstOpenBracketIndex), Common.DefaultValue(firstTokenAfterNew)) : "[]";
 
-                    line = _g1237._g1242(line, index, 1 + firstCloseBracketIndex - index, collectionDimensions);
+                    line = StringHelper.ReplaceAt(line, index, 1 + firstCloseBracketIndex - index, collectionDimensions);
                 }
             }
             else
@@ -2298,61 +2317,61 @@ internal sealed class _g1957
                 int objectOrCollectionIndex = index + "new".Length;
                 string objOrCollObj;
 
-                string singleStr = _g1435.Copyright_LorriVik_g1501(line, objectOrCollectionIndex, _g1433.None);
+                string singleStr = CodeParser.GetFollowingOperand(line, objectOrCollectionIndex, ExpressionBoundary.None);
                 bool fullyConverted = false;
 
                 if (singleStr.EndsWith(')'))
                 {
-                    int startOfCollectionPostfix = _g107._g113(singleStr, singleStr.Length - 1);
+                    int startOfCollectionPostfix = Brackets.FindOpeningParen(singleStr, singleStr.Length - 1);
                     if (startOfCollectionPostfix > -1)
                     {
                         objOrCollObj = singleStr[..startOfCollectionPostfix].TrimEnd();
-                        int firstParenthIndex = _g107._g112(singleStr, startOfCollectionPostfix);
+                        int firstParenthIndex = Brackets.FindClosingBracket(singleStr, startOfCollectionPostfix);
                         if (firstParenthIndex > -1)
                         {
-                            int newTypeIndex = _g1237._g1248(line, singleStr, objectOrCollectionIndex);
+                            int newTypeIndex = StringHelper.IndexOf(line, singleStr, objectOrCollectionIndex);
                             int endIndex = newTypeIndex + singleStr.Length;
 
                             // For types matched by _g720._g734, only the constructor argument is
                             // kept, and scanning goes on.
                             if (_g720._g734(objOrCollObj))
                             {
-                                string parenthInterior = _g107._g109(singleStr, startOfCollectionPostfix, firstParenthIndex);
+                                string parenthInterior = Brackets.GetContents(singleStr, startOfCollectionPostfix, firstParenthIndex);
                                 int posOfOpen = line.IndexOf('(', index);
 
-                                int posOfClose = _g107._g112(line, posOfOpen);
+                                int posOfClose = Brackets.FindClosingBracket(line, posOfOpen);
                                 if (posOfClose > -1)
                                 {
-                                    line = _g1237._g1242(line, index, 1 + posOfClose - index, parenthInterior);
+                                    line = StringHelper.ReplaceAt(line, index, 1 + posOfClose - index, parenthInterior);
                                     continue;
                                 }
                             }
                             else if (objOrCollObj == "String")
                             {
-                                line = _g1237._g1242(line, newTypeIndex, objOrCollObj.Length, "str");
+                                line = StringHelper.ReplaceAt(line, newTypeIndex, objOrCollObj.Length, "str");
                             }
-                            else if (_g755._g804(objOrCollObj))
+                            else if (TypeNames.IsListType(objOrCollObj))
                             {
                                 if (singleStr == objOrCollObj + "()")
                                 {
                                     fullyConverted = true;
-                                    line = _g1237._g1242(line, index, endIndex - index, "[]");
+                                    line = StringHelper.ReplaceAt(line, index, endIndex - index, "[]");
                                 }
                                 else
                                 {
-                                    line = _g1237._g1242(line, newTypeIndex, objOrCollObj.Length, "list");
+                                    line = StringHelper.ReplaceAt(line, newTypeIndex, objOrCollObj.Length, "list");
                                 }
                             }
-                            else if (_g1879._g1882(objOrCollObj))
+                            else if (Common.IsMapType(objOrCollObj))
                             {
                                 if (singleStr == objOrCollObj + "()")
                                 {
                                     fullyConverted = true;
-                                    line = _g1237._g1242(line, index, endIndex - index, "{}");
+                                    line = StringHelper.ReplaceAt(line, index, endIndex - index, "{}");
                                 }
                                 else
                                 {
-                                    line = _g1237._g1242(line, newTypeIndex, objOrCollObj.Length, "dict");
+                                    line = StringHelper.ReplaceAt(line, newTypeIndex, objOrCollObj.Length, "dict");
                                 }
                             }
                         }
@@ -2374,7 +2393,7 @@ internal sealed class _g1957
                         int possibleGenericIndex = line.IndexOf('<', objectOrCollectionIndex);
                         if (possibleGenericIndex > -1)
                         {
-                            int endOfGenericIndex = _g107._g130(line, possibleGenericIndex);
+                            int endOfGenericIndex = Brackets.FindClosingAngle(line, possibleGenericIndex);
                             if (endOfGenericIndex > -1)
                                 line = line.Remove(possibleGenericIndex, 1 + endOfGenericIndex - possibleGenericIndex);
                         }
@@ -2388,7 +2407,7 @@ internal sealed class _g1957
 
     /// <summary>
     /// Rewrites static calls made through an instance or a type argument (after the marker
-    /// _g890._g927) into a direct call on the type.
+    /// PythonKeywords._g927) into a direct call on the type.
     /// </summary>
     private void ConvertStaticAccessThroughInstance(ref string line)
     {
@@ -2396,24 +2415,24 @@ internal sealed class _g1957
             return;
 
         int index6 = -1;
-        while ((index6 = _g1270._g1312(line, _g890._g927, index6 + 1, true)) > -1)
+        while ((index6 = CodeText.IndexOfWord(line, PythonKeywords._g927, index6 + 1, true)) > -1)
         {
-            if (AppCore._g43)
+            if (AppCore.IsAborted)
                 return;
 
-            int endOfCalledStatic = index6 + _g890._g927.Length;
+            int endOfCalledStatic = index6 + PythonKeywords._g927.Length;
 
             if (endOfCalledStatic == line.Length)
                 continue;
 
-            char c = _g1270._g1325(line, endOfCalledStatic);
+            char c = CodeText.NextNonSpaceChar(line, endOfCalledStatic);
 
             // A marker followed by "(" or "=" is a call or an assignment, not static access
             // through an instance.
             if (c is '(' or '=')
                 continue;
 
-            string callObject = _g687._g697(line, endOfCalledStatic + 1);
+            string callObject = Identifiers.GetQualifiedIdentifier(line, endOfCalledStatic + 1);
 
             if (callObject.Length == 0)
                 continue;
@@ -2426,15 +2445,15 @@ internal sealed class _g1957
             string generics;
             int startIndex;
 
-            int possibleGenericStartIndex = _g1237._g1248(line, callObject, endOfCalledStatic + 1) + callObject.Length;
-            char delimiter = _g1270._g1325(line, possibleGenericStartIndex);
+            int possibleGenericStartIndex = StringHelper.IndexOf(line, callObject, endOfCalledStatic + 1) + callObject.Length;
+            char delimiter = CodeText.NextNonSpaceChar(line, possibleGenericStartIndex);
 
             if (delimiter == '<')
             {
                 int startOfGenerics = line.IndexOf('<', possibleGenericStartIndex);
-                int endGenIndex = _g107._g130(line, startOfGenerics);
+                int endGenIndex = Brackets.FindClosingAngle(line, startOfGenerics);
 
-                if (_g1270._g1325(line, endGenIndex + 1) != '(')
+                if (CodeText.NextNonSpaceChar(line, endGenIndex + 1) != '(')
                     continue;
 
                 startIndex = line.IndexOf('(', endGenIndex + 1);
@@ -2448,12 +2467,12 @@ internal sealed class _g1957
             else
                 continue;
 
-            if (_g1435._g1495(ref line, ref index6, ref startIndex, out int closeParenthIndex, out int endParenthIndex))
+            if (CodeParser._g1495(ref line, ref index6, ref startIndex, out int closeParenthIndex, out int endParenthIndex))
             {
-                _g2012 conversion = new _g2012(callObject, generics, "");
+                VariablePrivateInfo conversion = new VariablePrivateInfo(callObject, generics, "");
                 int endIndexOfCall = endParenthIndex + 1;
 
-                _g2012._g2040(conversion, ref line, ref closeParenthIndex, ref endIndexOfCall);
+                VariablePrivateInfo.ConvertUsage(conversion, ref line, ref closeParenthIndex, ref endIndexOfCall);
             }
         }
     }
@@ -2468,12 +2487,12 @@ internal sealed class _g1957
             return;
 
         int index7 = -1;
-        while ((index7 = _g1270._g1309(line, "((", index7 + 1, true)) > -1)
+        while ((index7 = CodeText.IndexOfOutsideLiterals(line, "((", index7 + 1, true)) > -1)
         {
-            if (AppCore._g43)
+            if (AppCore.IsAborted)
                 return;
 
-            int endIndex = _g107._g112(line, index7);
+            int endIndex = Brackets.FindClosingBracket(line, index7);
 
             if (endIndex == -1)
                 break;
@@ -2482,11 +2501,11 @@ internal sealed class _g1957
             {
                 int endIndexOfCall = endIndex + 1;
 
-                _g1435._g1479(arg, out string typeName, out string firstVar, out string secondVar);
-                if (typeName.Length > 0 && _g687._g692(typeName))
+                CodeParser.SplitDeclaredType(arg, out string typeName, out string firstVar, out string secondVar);
+                if (typeName.Length > 0 && Identifiers.IsIdentifier(typeName))
                 {
-                    _g2012 cast = new _g2012(typeName, firstVar, secondVar);
-                    _g2012._g2040(cast, ref line, ref index7, ref endIndexOfCall);
+                    VariablePrivateInfo cast = new VariablePrivateInfo(typeName, firstVar, secondVar);
+                    VariablePrivateInfo.ConvertUsage(cast, ref line, ref index7, ref endIndexOfCall);
                 }
             }
         }
@@ -2499,49 +2518,49 @@ internal sealed class _g1957
     /// </summary>
     private void InsertOuterInstanceMembers(string line, string className, List<string> lines, int lineIndex, string baseType)
     {
-        if (_g443._g450(lines, "{", lineIndex, true, false, out int openBraceLine))
+        if (Unconverted._g450(lines, "{", lineIndex, true, false, out int openBraceLine))
         {
-            string startOfLine = _g1270.Copyright_LorriVik_g1281(line);
+            string startOfLine = CodeText.GetIndent(line);
 
-            if (_g2060.Copyright_LorriVik_g2061.Copyright_LorriVik_g1166 > 0 && startOfLine.Length > _g1808._g1823.Length)
-                startOfLine = startOfLine[_g1808._g1823.Length..];
+            if (JavaClassTracker.Instance.Copyright_LorriVik_g1166 > 0 && startOfLine.Length > Indentation.Unit.Length)
+                startOfLine = startOfLine[Indentation.Unit.Length..];
 
-            string outerNative = _g2060.Copyright_LorriVik_g2061._g1173;
-            string owningClass = _g2060.Copyright_LorriVik_g2061._g1199;
+            string outerNative = JavaClassTracker.Instance._g1173;
+            string owningClass = JavaClassTracker.Instance._g1199;
 
             int position = openBraceLine + 1;
 
-            lines.Insert(position, startOfLine + _g1808._g1823 + "private final " + outerNative + owningClass + " outerInstance;");
+            lines.Insert(position, startOfLine + Indentation.Unit + "private final " + outerNative + owningClass + " outerInstance;");
 
             position++;
             lines.Insert(position, "");
 
-            _g2118 directState = _g2084.Copyright_LorriVik_g2061._g1358;
+            ClassConversionCS directState = MemberRegistry.Instance._g1358;
 
-            if (directState is null || !directState._g1219)
+            if (directState is null || !directState.HasConstructor)
             {
                 if (directState is not null)
-                    directState._g2124();
+                    directState.FoundAnonymousClass();
 
                 position++;
-                lines.Insert(position, startOfLine + _g1808._g1823 + "public " + className + "()");
+                lines.Insert(position, startOfLine + Indentation.Unit + "public " + className + "()");
 
                 position++;
-                lines.Insert(position, startOfLine + _g1808._g1823 + "{");
+                lines.Insert(position, startOfLine + Indentation.Unit + "{");
 
                 if (baseType.Length > 0)
                 {
-                    _g2118 parentState = _g2084.Copyright_LorriVik_g2061._g1360(baseType);
-                    if (parentState is not null && parentState._g1215)
+                    ClassConversionCS parentState = MemberRegistry.Instance.Copyright_LorriVik_g1360(baseType);
+                    if (parentState is not null && parentState.TakesOuterInstance)
                     {
                         string argsType = _g738._g743(baseType, outerNative);
                         position++;
-                        lines.Insert(position, startOfLine + _g1808._g1823 + _g1808._g1823 + "super(" + argsType + ");");
+                        lines.Insert(position, startOfLine + Indentation.Unit + Indentation.Unit + "super(" + argsType + ");");
                     }
                 }
 
                 position++;
-                lines.Insert(position, startOfLine + _g1808._g1823 + "}");
+                lines.Insert(position, startOfLine + Indentation.Unit + "}");
 
                 position++;
                 lines.Insert(position, "");
@@ -2557,9 +2576,9 @@ internal sealed class _g1957
     private void SimplifyGenericArguments(ref string line)
     {
         int index = -1;
-        while ((index = _g1270._g1309(line, '<', index + 1)) > -1)
+        while ((index = CodeText.IndexOfOutsideLiterals(line, '<', index + 1)) > -1)
         {
-            if (AppCore._g43)
+            if (AppCore.IsAborted)
                 return;
 
             // "<<" is a shift, not a generic list, so both characters are skipped.
@@ -2570,56 +2589,56 @@ internal sealed class _g1957
             }
 
             int endIndex;
-            if ((endIndex = _g107._g130(line, index)) > -1)
+            if ((endIndex = Brackets.FindClosingAngle(line, index)) > -1)
             {
-                string arguments = _g107._g108(line, index);
+                string arguments = Brackets.GetInnerText(line, index);
 
                 string simplifiedArguments = "";
                 if (!string.IsNullOrWhiteSpace(arguments))
                 {
                     bool notSimplifiable = false;
 
-                    endIndex = _g107._g130(line, index);
-                    List<string> genericsArgList = _g1270.Copyright_LorriVik_g1306(arguments, ',', false);
+                    endIndex = Brackets.FindClosingAngle(line, index);
+                    List<string> genericsArgList = CodeText.SplitOutsideBrackets(arguments, ',', false);
 
                     for (int i = 0; i < genericsArgList.Count; i++)
                     {
                         if (genericsArgList[i].Trim() == "?")
                             continue;
 
-                        if (_g1237._g1244(genericsArgList[i].TrimStart(), "? extends "))
+                        if (StringHelper.StartsWithOrdinal(genericsArgList[i].TrimStart(), "? extends "))
                             genericsArgList[i] = genericsArgList[i].TrimStart()["? extends ".Length..];
 
                         if (simplifiedArguments.Length > 0)
                             simplifiedArguments += ", ";
 
-                        string firstGenericsArgToken = _g687._g697(genericsArgList[i], 0);
+                        string firstGenericsArgToken = Identifiers.GetQualifiedIdentifier(genericsArgList[i], 0);
 
                         // A "super" bound is dropped with a note. Only the argument's first token
                         // is kept.
-                        if (_g1237._g1248(genericsArgList[i], " " + _g459._g504) > -1)
+                        if (StringHelper.IndexOf(genericsArgList[i], " " + Keywords.Super) > -1)
                         {
-                            Copyright_LorriVik_g966._g988(_g397.GenericSuperConstraint);
+                            ConversionMessages.AddMessage(MessageKind.GenericSuperConstraint);
                             genericsArgList[i] = firstGenericsArgToken;
                         }
 
                         if (firstGenericsArgToken != genericsArgList[i].Trim())
                         {
-                            if (_g1237._g1244(_g1237.Copyright_LorriVik_g1241(genericsArgList[i]), firstGenericsArgToken + "["))
+                            if (StringHelper.StartsWithOrdinal(StringHelper.RemoveWhitespace(genericsArgList[i]), firstGenericsArgToken + "["))
                             {
                                 int postf = genericsArgList[i].IndexOf('[');
-                                if (_g107._g128(genericsArgList[i], postf) != genericsArgList[i].TrimEnd().Length - 1)
+                                if (Brackets.FindEndOfBracketGroups(genericsArgList[i], postf) != genericsArgList[i].TrimEnd().Length - 1)
                                 {
                                     notSimplifiable = true;
                                     break;
                                 }
                             }
-                            else if (_g1270.Copyright_LorriVik_g1286(genericsArgList[i], 0, firstGenericsArgToken + " " + _g459._g474, true, true))
+                            else if (CodeText.MatchesAt(genericsArgList[i], 0, firstGenericsArgToken + " " + Keywords._g474, true, true))
                             {
-                                int extendsIndex = _g1270._g1312(genericsArgList[i], _g459._g474, 0, true);
+                                int extendsIndex = CodeText.IndexOfWord(genericsArgList[i], Keywords._g474, 0, true);
                                 genericsArgList[i] = genericsArgList[i][..extendsIndex].Trim();
                             }
-                            else if (!_g1237._g1244(_g1237.Copyright_LorriVik_g1241(genericsArgList[i]), firstGenericsArgToken + "<"))
+                            else if (!StringHelper.StartsWithOrdinal(StringHelper.RemoveWhitespace(genericsArgList[i]), firstGenericsArgToken + "<"))
                             {
                                 notSimplifiable = true;
                                 break;
@@ -2634,7 +2653,7 @@ internal sealed class _g1957
                 }
 
                 if (simplifiedArguments.Length > 0)
-                    line = _g1237._g1242(line, index, 1 + endIndex - index, "<" + simplifiedArguments + ">");
+                    line = StringHelper.ReplaceAt(line, index, 1 + endIndex - index, "<" + simplifiedArguments + ">");
             }
         }
     }
@@ -2643,7 +2662,7 @@ internal sealed class _g1957
     /// Pops the top block and reports which kind of scope it ended. With requireOpenedBlock, a
     /// block whose body brace was never seen is still popped, but null is returned.
     /// </summary>
-    private _g1885? PopBlock(bool requireOpenedBlock, out bool classEnded, out bool methodEnded, out bool interfaceEnded, out bool enumEnded)
+    private ConvState? PopBlock(bool requireOpenedBlock, out bool classEnded, out bool methodEnded, out bool interfaceEnded, out bool enumEnded)
     {
         classEnded = false;
         methodEnded = false;
@@ -2653,27 +2672,27 @@ internal sealed class _g1957
         if (_g1969.Count == 0)
             return null;
 
-        _g1885 popped = _g1969.Pop();
+        ConvState popped = _g1969.Pop();
 
-        if (requireOpenedBlock && popped._g1887 != _g404.WaitingForClosingBrace)
+        if (requireOpenedBlock && popped.State != BlockState.WaitingForClosingBrace)
             return null;
 
-        switch (popped.Copyright_LorriVik_g1886)
+        switch (popped.Type)
         {
-            case _g1884.MethodBlock:
-            case _g1884.ConstructorBlock:
+            case BlockType.MethodBlock:
+            case BlockType.ConstructorBlock:
                 methodEnded = true;
                 break;
 
-            case _g1884.EnumBlock:
+            case BlockType.EnumBlock:
                 enumEnded = true;
                 break;
 
-            case _g1884.InterfaceBlock:
+            case BlockType.InterfaceBlock:
                 interfaceEnded = true;
                 break;
 
-            case _g1884.ClassBlock:
+            case BlockType.ClassBlock:
                 classEnded = true;
                 break;
         }
@@ -2685,14 +2704,14 @@ internal sealed class _g1957
     /// Returns the innermost for, while or do-while block. Stack.ToArray lists elements from top to
     /// bottom, so the first match is the nearest loop.
     /// </summary>
-    private _g1885? FindEnclosingLoop()
+    private ConvState? FindEnclosingLoop()
     {
         if (_g1969 is not null && _g1969.Count > 0)
         {
-            _g1885[] array = _g1969.ToArray();
+            ConvState[] array = _g1969.ToArray();
 
             for (int i = 0; i < array.Length; ++i)
-                if (array[i].Copyright_LorriVik_g1886 is _g1884.ForBlock or _g1884.WhileBlock or _g1884.DoWhileBlock)
+                if (array[i].Type is BlockType.ForBlock or BlockType.WhileBlock or BlockType.DoWhileBlock)
                     return array[i];
         }
 

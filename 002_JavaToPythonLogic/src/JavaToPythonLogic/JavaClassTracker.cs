@@ -1,3 +1,4 @@
+using JavaToPythonLogicCS;
 using System.Collections.Generic;
 
 namespace JavaToPythonLogic
@@ -20,9 +21,9 @@ namespace JavaToPythonLogic
 
 			public IReadOnlyList<Copyright_LorriVik_g601> TypeParameters {get; private set;}
 
-			public IReadOnlyList<Copyright_LorriVik_g2103> Methods {get; private set;}
+			public IReadOnlyList<CustomMemberDataCS> Methods {get; private set;}
 
-			public IReadOnlyList<Copyright_LorriVik_g2132> Fields {get; private set;}
+			public IReadOnlyList<MemberDataCS> Fields {get; private set;}
 
 			public List<Copyright_LorriVik_g162> AddedItems {get; private set;} = new List<Copyright_LorriVik_g162>();
 
@@ -30,15 +31,15 @@ namespace JavaToPythonLogic
 			/// Type parameters are copied into a list in set enumeration order, so their order is
 			/// not guaranteed to match the declaration.
 			/// </summary>
-			public ClassState(string className, IReadOnlyList<string> baseTypes, Copyright_LorriVik_g160 kind, bool isInterface, bool isStatic, bool isEnum, HashSet<Copyright_LorriVik_g390> typeParameters, IReadOnlyDictionary<string, List<string>> typeParameterBounds) : base(className, baseTypes, kind, typeParameterBounds)
+			public ClassState(string className, IReadOnlyList<string> baseTypes, ClassKind kind, bool isInterface, bool isStatic, bool isEnum, HashSet<TypeReference> typeParameters, IReadOnlyDictionary<string, List<string>> typeParameterBounds) : base(className, baseTypes, kind, typeParameterBounds)
 			{
 				IsInterface = isInterface;
 				IsStatic = isStatic;
 				IsEnum = isEnum;
 				List<Copyright_LorriVik_g601> parameterList = new List<Copyright_LorriVik_g601>();
-				foreach (Copyright_LorriVik_g390 typeParameter in typeParameters)
+				foreach (TypeReference typeParameter in typeParameters)
 				{
-					parameterList.Add(new Copyright_LorriVik_g601(typeParameter.Copyright_LorriVik_g393, typeParameter.Copyright_LorriVik_g395));
+					parameterList.Add(new Copyright_LorriVik_g601(typeParameter.Name, typeParameter.GenericParameterCount));
 				}
 				TypeParameters = parameterList;
 			}
@@ -47,10 +48,10 @@ namespace JavaToPythonLogic
 			{
 				// An empty class name skips the lookup, so Fields and Methods stay as they were,
 				// null before the first refresh.
-				if (Copyright_LorriVik_g393.Length > 0)
+				if (Name.Length > 0)
 				{
-					Fields = MemberRegistry.Instance.Copyright_LorriVik_g874(Copyright_LorriVik_g393);
-					Methods = MemberRegistry.Instance.Copyright_LorriVik_g873(Copyright_LorriVik_g393);
+					Fields = MemberRegistry.Instance.Copyright_LorriVik_g874(Name);
+					Methods = MemberRegistry.Instance.Copyright_LorriVik_g873(Name);
 				}
 			}
 
@@ -77,11 +78,11 @@ namespace JavaToPythonLogic
 			((ClassState)Copyright_LorriVik_g1138.Peek()).AddedItems.AddRange(items);
 		}
 
-		public void EnterClass(string className, IReadOnlyList<string> baseTypes, IReadOnlyDictionary<string, List<string>> typeParameterBounds, Copyright_LorriVik_g160 kind, bool isInterface, bool isStatic, bool isEnum, HashSet<Copyright_LorriVik_g390> typeParameters)
+		public void EnterClass(string className, IReadOnlyList<string> baseTypes, IReadOnlyDictionary<string, List<string>> typeParameterBounds, ClassKind kind, bool isInterface, bool isStatic, bool isEnum, HashSet<TypeReference> typeParameters)
 		{
 			// Entering the class already on top is ignored, so a repeated call for the same class
 			// does not push a duplicate level.
-			if (Copyright_LorriVik_g1138.Count > 0 && Copyright_LorriVik_g1138.Peek().Copyright_LorriVik_g547 == className)
+			if (Copyright_LorriVik_g1138.Count > 0 && Copyright_LorriVik_g1138.Peek()._g547 == className)
 			{
 				return;
 			}

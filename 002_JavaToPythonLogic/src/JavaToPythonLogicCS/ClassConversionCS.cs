@@ -21,7 +21,7 @@ namespace JavaToPythonLogicCS
         {
             _staticLocalTypes.Clear();
         }
-        public ClassConversionCS(string type, string member, VariableTypeCS variableType, IReadOnlyList<string> paramListTypes, bool isAnonymous, bool isTestStart, bool hasUnknownReplacement) : base(type, member, variableType, paramListTypes, isAnonymous, isTestStart)
+        public ClassConversionCS(string type, string member, ClassKind variableType, IReadOnlyList<string> paramListTypes, bool isAnonymous, bool isTestStart, bool hasUnknownReplacement) : base(type, member, variableType, paramListTypes, isAnonymous, isTestStart)
         {
             HasUnknownReplacement = hasUnknownReplacement;
         }
@@ -30,7 +30,7 @@ namespace JavaToPythonLogicCS
         {
             get
             {
-                return VariableType == VariableTypeCS.EnumType && !HasUnknownReplacement;
+                return VariableType == ClassKind.EnumType && !HasUnknownReplacement;
             }
         }
 

@@ -1,5 +1,7 @@
+using JavaToPythonLogic;
 using System;
 using System.Collections.Generic;
+using LorriVik_for_Java_To_Python_Logic;
 
 namespace JavaToPythonLogicCS
 {
@@ -14,9 +16,9 @@ namespace JavaToPythonLogicCS
         public string Prefix { get; }
         public bool IsPublic { get; }
         public MemberInfoCS Member { get; }
-        public IReadOnlyList<MethodParam> Params { get; private set; }
+        public IReadOnlyList<VariableDeclarationInfo> Params { get; private set; }
         public bool FoundReturnStatement { get; private set; }
-        public FileNodeCS? FileNode { get; private set; }
+        public VariablePrivateInfo? FileNode { get; private set; }
         public string FullClassName { get; private set; }
         public string ClassName { get; private set; }
         public int ClassLevel { get; private set; }
@@ -29,13 +31,13 @@ namespace JavaToPythonLogicCS
         /// in, so the object must be built while that context is on the owning class. A FileNode is
         /// created only for generic members, so non-generic members skip all generic handling.
         /// </summary>
-        public CustomMemberDataCS(string name, string fullClassName, string className, bool isPublic, string genericConstraints, string genericArguments, bool isStatic, bool isGeneric, int parameterCount, int typeParameterCount, IReadOnlyList<MethodParam> methodParams, bool isVarArgs, string genericDeclaration, ClassInfoCS ownerClass, string replacementName, bool isInterfaceMember, bool isDefaultMember, bool isExcluded)
+        public CustomMemberDataCS(string name, string fullClassName, string className, bool isPublic, string genericConstraints, string genericArguments, bool isStatic, bool isGeneric, int parameterCount, int typeParameterCount, IReadOnlyList<VariableDeclarationInfo> methodParams, bool isVarArgs, string genericDeclaration, ClassInfoCS ownerClass, string replacementName, bool isInterfaceMember, bool isDefaultMember, bool isExcluded)
         {
             Params = methodParams;
             Member = new MemberInfoCS(name, isStatic, false, false, parameterCount, typeParameterCount, isVarArgs, isGeneric, isExcluded);
             Prefix = GlobalSettings.MemberPrefix.Trim();
             IsPublic = isPublic;
-            ClassLevel = ConversionContextCS.Instance.ClassLevel;
+            ClassLevel = JavaClassTracker.Instance.ClassLevel;
             FullClassName = fullClassName;
             ClassName = className;
             OwnerClass = ownerClass;
@@ -44,7 +46,7 @@ namespace JavaToPythonLogicCS
             IsDefaultMember = isDefaultMember;
             if (Member.IsGeneric)
             {
-                FileNode = new FileNodeCS(genericDeclaration, genericConstraints, genericArguments);
+                FileNode = new VariablePrivateInfo(genericDeclaration, genericConstraints, genericArguments);
             }
         }
 
@@ -57,7 +59,7 @@ namespace JavaToPythonLogicCS
             get
             {
                 CustomMemberDataCS obj = (CustomMemberDataCS)MemberwiseClone();
-                obj.Params = CloneObjs.Clone<MethodParam>(Params, param => param.Clone);
+                obj.Params = CloneObjs.Clone<VariableDeclarationInfo>(Params, param => param.Clone);
                 obj.EnclosingClassNames = CloneObjs.Clone<string>(EnclosingClassNames, null);
                 return obj;
             }
@@ -92,15 +94,15 @@ namespace JavaToPythonLogicCS
 
         public void UpdateClassNames()
         {
-            FullClassName = ConversionContextCS.Instance.GetFullClassName();
-            ClassName = ConversionContextCS.Instance.ClassName;
+            FullClassName = JavaClassTracker.Instance.GetFullClassName();
+            ClassName = JavaClassTracker.Instance.ClassName;
         }
 
         /// <summary>
         /// Rewrites the single reference at position. It reports false when the member is excluded,
         /// has no class name, does not match, or its argument list cannot be found.
         /// </summary>
-        public bool ReplaceGlobalReference(ref string line, string callerName, ref int position, bool isStaticCall, MethodContextCS context)
+        public bool ReplaceGlobalReference(ref string line, string callerName, ref int position, bool isStaticCall, _g1957 context)
         {
             if (Member.IsExcluded)
             {
@@ -116,14 +118,14 @@ namespace JavaToPythonLogicCS
             return false;
         }
 
-        public void ReplaceClassLevelReferences(ref string line, string callerName, bool isStaticCall, MethodContextCS context)
+        public void ReplaceClassLevelReferences(ref string line, string callerName, bool isStaticCall, _g1957 context)
         {
             if (Member.IsExcluded)
             {
                 return;
             }
 
-            if (StringParser.IndexOfMember(line, Member.Name, 0, true) > -1)
+            if (CodeText.IndexOfWord(line, Member.Name, 0, true) > -1)
             {
                 ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, false, 0, context);
             }
@@ -134,32 +136,32 @@ namespace JavaToPythonLogicCS
         /// passes: public ones are first matched as member accesses under the global caller, then
         /// bare identifiers are matched at class level with outer-instance qualification.
         /// </summary>
-        public void ReplaceReferences(ref string line, string globalCallerName, string callerName, int outerLevel, bool isStaticCall, MethodContextCS context)
+        public void ReplaceReferences(ref string line, string globalCallerName, string callerName, int outerLevel, bool isStaticCall, _g1957 context)
         {
             if (Member.IsExcluded)
             {
                 return;
             }
 
-            if (ConverterState.Instance.IsIgnoredMethod(Member.Name))
+            if (MemberRegistry.Instance.IsIgnoredMethod(Member.Name))
             {
                 return;
             }
 
             if (Member.IsStatic)
             {
-                if (StringParser.IndexOfMember(line, Member.Name, 0, true) > -1)
+                if (CodeText.IndexOfWord(line, Member.Name, 0, true) > -1)
                 {
                     ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, false, outerLevel, context);
                 }
             }
             else
             {
-                if (IsPublic && StringParser.IndexOfMember(line, Member.Name, 0, true) > -1)
+                if (IsPublic && CodeText.IndexOfWord(line, Member.Name, 0, true) > -1)
                 {
                     ReplaceAll(ref line, ReferenceScope.Global, globalCallerName, isStaticCall, false, 0, context);
                 }
-                if (StringParser.IndexOfIdentifier(line, Member.Name, 0, true) > -1)
+                if (CodeText.IndexOfWord(line, Member.Name, 0, true) > -1)
                 {
                     ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, true, outerLevel, context);
                 }
@@ -170,12 +172,12 @@ namespace JavaToPythonLogicCS
         /// The search restarts at position + 1, where AdjustReference has moved position past
         /// anything it inserted, so an added prefix is not matched again.
         /// </summary>
-        private void ReplaceAll(ref string line, ReferenceScope scope, string callerName, bool isStaticCall, bool useOuterInstance, int outerLevel, MethodContextCS context)
+        private void ReplaceAll(ref string line, ReferenceScope scope, string callerName, bool isStaticCall, bool useOuterInstance, int outerLevel, _g1957 context)
         {
             int position = -1;
-            while ((position = StringParser.IndexOfMember(line, Member.Name, position + 1, true)) > -1)
+            while ((position = CodeText.IndexOfWord(line, Member.Name, position + 1, true)) > -1)
             {
-                if (AppCore.CancelRequested)
+                if (AppCore.IsAborted)
                 {
                     return;
                 }
@@ -185,9 +187,9 @@ namespace JavaToPythonLogicCS
                     AdjustReference(ref line, Member.Name, ref qualifier, typeArguments, useOuterInstance, outerLevel, ref start, ref position, ref end, context);
                     // A reference left unqualified that still starts with the member name is
                     // handed on so it can be qualified as an inherited member.
-                    if (qualifier.Length == 0 && scope == ReferenceScope.ClassLevel && position < line.Length && StringParser.IsWordAt(line, position, Member.Name, false, true))
+                    if (qualifier.Length == 0 && scope == ReferenceScope.ClassLevel && position < line.Length && CodeText.MatchesAt(line, position, Member.Name, false, true))
                     {
-                        ConverterState.Instance.QualifyInheritedMember(ref line, position, callerName, isStaticCall, context);
+                        MemberRegistry.Instance.ConvertThisFieldReference(ref line, position, callerName, isStaticCall, context);
                     }
                 }
             }
@@ -199,11 +201,11 @@ namespace JavaToPythonLogicCS
         /// position and end by the inserted length, so later steps still point at the name. For
         /// example, inserting "Foo." moves position forward by 4.
         /// </summary>
-        private bool AdjustReference(ref string line, string name, ref string qualifier, string typeArguments, bool useOuterInstance, int outerLevel, ref int start, ref int position, ref int end, MethodContextCS context)
+        private bool AdjustReference(ref string line, string name, ref string qualifier, string typeArguments, bool useOuterInstance, int outerLevel, ref int start, ref int position, ref int end, _g1957 context)
         {
             // In a static context, an unqualified static member gets the class name prepared. For
             // example, "bar()" in class Foo becomes "Foo.bar()".
-            if (qualifier.Length == 0 && context != null && context.IsStatic && Member.IsStatic && ClassName.Length > 0)
+            if (qualifier.Length == 0 && context != null && (context._isStaticMethod || context._g1968) && Member.IsStatic && ClassName.Length > 0)
             {
                 qualifier = ClassName;
                 string classPrefix = ClassName + ".";
@@ -216,13 +218,13 @@ namespace JavaToPythonLogicCS
             // length.
             if (typeArguments.Length > 0)
             {
-                line = StringParser.ReplaceWord(line, name + typeArguments, name, false, true);
+                line = CodeText.ReplaceCode(line, name + typeArguments, name, false, true);
                 end = end - typeArguments.Length;
             }
 
             if (Member.IsStatic && qualifier.Length > 0)
             {
-                ReferenceAdjuster.AdjustStaticQualifier(ref line, ClassName, ref qualifier, ref start, ref position, ref end);
+                MethodConversionHelper.UpdateCurrentString(ref line, ClassName, ref qualifier, ref start, ref position, ref end);
             }
 
             if (FileNode != null)
@@ -231,16 +233,16 @@ namespace JavaToPythonLogicCS
                 // from the call so the generics can be resolved.
                 if (Member.IsGeneric && typeArguments.Length == 0 && Member.TypeParameterCount > 0)
                 {
-                    typeArguments = GenericResolver.InferTypeArguments(line, position, end, Params);
+                    typeArguments = GenericParameterFunctions.InferTypeArguments(line, position, end, Params);
                 }
 
-                string declaration = FileNode.Declaration;
-                string constraints = FileNode.Constraints;
-                string arguments = FileNode.Arguments;
-                FileNodeCS resolvedNode;
-                if (GenericResolver.ResolveGenerics(typeArguments, FileNode.Origin, qualifier, ref declaration, ref constraints, ref arguments, false))
+                string declaration = FileNode.TypeName;
+                string constraints = FileNode.GenericParameters;
+                string arguments = FileNode.ArrayBrackets;
+                VariablePrivateInfo resolvedNode;
+                if (GenericParameterFunctions.ResolveGenerics(typeArguments, FileNode.DeclaredType, qualifier, ref declaration, ref constraints, ref arguments, false))
                 {
-                    resolvedNode = new FileNodeCS(declaration, constraints, arguments);
+                    resolvedNode = new VariablePrivateInfo(declaration, constraints, arguments);
                 }
                 else
                 {
@@ -249,20 +251,24 @@ namespace JavaToPythonLogicCS
 
                 // Applying the node may add or remove text before the name, so position shifts by
                 // the same amount start moved.
+                // The returned value is the whole call, so the node is applied to the text through
+                // the closing parenthesis of the argument list.
                 int previousStart = start;
-                FileNodeCS.Apply(resolvedNode, ref line, ref start, ref end);
+                int callEnd = GetCallEnd(line, end);
+                VariablePrivateInfo.ConvertUsage(resolvedNode, ref line, ref start, ref callEnd);
                 position = position + (start - previousStart);
+                end = end + (start - previousStart);
             }
 
             // This and later steps act only if the name still sits at position. An earlier step
             // may have rewritten it.
-            if (position < line.Length && StringParser.IsWordAt(line, position, name, false, true))
+            if (position < line.Length && CodeText.MatchesAt(line, position, name, false, true))
             {
                 // Outer-instance chains are not added twice. outerLevel copies are inserted, so
                 // level 2 gives "outerInstance.outerInstance.".
                 if (useOuterInstance && qualifier != "outerInstance")
                 {
-                    string outerPrefix = StringParser.Repeat(outerLevel, "outerInstance.");
+                    string outerPrefix = PythonKeywords.Self + "." + CodeText.Repeat(outerLevel, "outerInstance.");
                     line = line.Insert(position, outerPrefix);
                     position = position + outerPrefix.Length;
                     end = end + outerPrefix.Length;
@@ -270,9 +276,9 @@ namespace JavaToPythonLogicCS
                 }
             }
 
-            if (Params != null && position < line.Length && StringParser.IsWordAt(line, position, name, false, true))
+            if (Params != null && position < line.Length && CodeText.MatchesAt(line, position, name, false, true))
             {
-                int argumentStart = SignatureParser.FindArgumentListStart(line, position, name, out typeArguments);
+                int argumentStart = CodeParser.FindArgumentListStart(line, position, name, out typeArguments);
                 if (argumentStart == -1)
                 {
                     // With parameters known but no argument list found, this is not treated as a
@@ -280,22 +286,22 @@ namespace JavaToPythonLogicCS
                     return false;
                 }
 
-                string argumentText = Brackets.GetParenthesizedText(line, argumentStart);
+                string argumentText = Brackets.GetContents(line, argumentStart);
                 if (argumentText.Length > 0)
                 {
-                    string convertedArguments = ReferenceAdjuster.ConvertArguments(argumentText, Member, Params, qualifier, typeArguments, out bool changed);
+                    string convertedArguments = MethodConversionHelper.ConvertCallArguments(argumentText, Member, Params, qualifier, typeArguments, out bool changed);
                     if (changed)
                     {
-                        int argumentEnd = Brackets.FindClosingParen(line, argumentStart);
+                        int argumentEnd = Brackets.FindClosingBracket(line, argumentStart);
                         if (argumentEnd > -1)
                         {
-                            line = TextUtils.ReplaceAt(line, argumentStart + 1, argumentEnd - argumentStart - 1, convertedArguments);
+                            line = StringHelper.ReplaceAt(line, argumentStart + 1, argumentEnd - argumentStart - 1, convertedArguments);
                         }
                     }
                 }
             }
 
-            if (position < line.Length && StringParser.IsWordAt(line, position, name, false, true))
+            if (position < line.Length && CodeText.MatchesAt(line, position, name, false, true))
             {
                 // Only unqualified instance members get "self.". Renaming happens whether or not a
                 // qualifier is present.
@@ -306,7 +312,7 @@ namespace JavaToPythonLogicCS
                     {
                         selfPrefix = PythonKeywords.Self;
                     }
-                    line = TextUtils.ReplaceAt(line, position, name.Length, ReplacementName);
+                    line = StringHelper.ReplaceAt(line, position, name.Length, ReplacementName);
                 }
                 else if (qualifier.Length == 0 && !Member.IsStatic)
                 {
@@ -324,7 +330,7 @@ namespace JavaToPythonLogicCS
             // the converted text.
             if (typeArguments.Length > 0)
             {
-                int typeArgumentsIndex = TextUtils.IndexOf(line, typeArguments, start);
+                int typeArgumentsIndex = StringHelper.IndexOf(line, typeArguments, start);
                 if (typeArgumentsIndex > -1 && typeArgumentsIndex < end)
                 {
                     line = line.Remove(typeArgumentsIndex, typeArguments.Length);
@@ -332,6 +338,36 @@ namespace JavaToPythonLogicCS
                 }
             }
             return true;
+        }
+
+        /// <summary>
+        /// The index just past the argument list that follows the name ending at end (explicit type
+        /// arguments and spaces skipped), or end when no complete argument list follows.
+        /// </summary>
+        private static int GetCallEnd(string line, int end)
+        {
+            int open = end;
+            if (open < line.Length && line[open] == '<')
+            {
+                open = line.IndexOf('>', open) + 1;
+                if (open == 0)
+                {
+                    return end;
+                }
+            }
+
+            while (open < line.Length && line[open] == ' ')
+            {
+                open++;
+            }
+
+            if (open >= line.Length || line[open] != '(')
+            {
+                return end;
+            }
+
+            int close = MethodCallConverter.FindClosingParenthesis(line, open);
+            return close == -1 ? end : close + 1;
         }
 
         public void ResetParams()
@@ -343,7 +379,7 @@ namespace JavaToPythonLogicCS
 
             for (int i = 0; i < Params.Count; i++)
             {
-                Params[i].Reset();
+                Params[i].ResolveAlias();
             }
         }
 
@@ -353,13 +389,13 @@ namespace JavaToPythonLogicCS
         /// </summary>
         public void UpdateFileNode()
         {
-            if (FileNode.Origin.Id > -1)
+            if (FileNode != null && FileNode.DeclaredType != null && FileNode.DeclaredType.AliasIndex > -1)
             {
-                string declarationText = ConversionContextCS.Instance.GetGenericDeclaration(FileNode.Origin.Id);
+                string declarationText = TypeAliasRegistry.Instance.GetAliasTargetAt(FileNode.DeclaredType.AliasIndex);
                 if (declarationText.Length > 0)
                 {
-                    SignatureParser.SplitGenericDeclaration(declarationText, out string declaration, out string constraints, out string arguments);
-                    FileNode = new FileNodeCS(declaration, constraints, arguments);
+                    CodeParser.SplitDeclaredType(declarationText, out string declaration, out string constraints, out string arguments);
+                    FileNode = new VariablePrivateInfo(declaration, constraints, arguments);
                 }
             }
         }

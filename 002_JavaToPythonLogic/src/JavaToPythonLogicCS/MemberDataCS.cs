@@ -1,5 +1,7 @@
+using JavaToPythonLogic;
 using System;
 using System.Collections.Generic;
+using LorriVik_for_Java_To_Python_Logic;
 
 namespace JavaToPythonLogicCS
 {
@@ -14,7 +16,7 @@ namespace JavaToPythonLogicCS
         public bool IsStatic { get; }
         public bool IsShadowed { get; }
         public int DeclarationLevel { get; }
-        public FileNodeCS FileNode { get; private set; }
+        public VariablePrivateInfo FileNode { get; private set; }
         public string FullClassName { get; private set; }
         public string ClassName { get; private set; }
         public int ClassLevel { get; private set; }
@@ -34,12 +36,12 @@ namespace JavaToPythonLogicCS
             DeclarationLevel = declarationLevel;
             IsClassMember = isClassMember;
             IsPublic = isPublic;
-            ClassLevel = ConversionContextCS.Instance.ClassLevel;
+            ClassLevel = JavaClassTracker.Instance.ClassLevel;
             FullClassName = fullClassName;
             ClassName = className;
             OwnerClass = ownerClass;
             ReplacementName = replacementName;
-            FileNode = new FileNodeCS(genericDeclaration, genericConstraints, genericArguments);
+            FileNode = new VariablePrivateInfo(genericDeclaration, genericConstraints, genericArguments);
         }
 
         /// <summary>
@@ -66,7 +68,7 @@ namespace JavaToPythonLogicCS
             return clone;
         }
 
-        public bool ReplaceGlobalReference(ref string line, string callerName, ref int position, bool isStaticCall, MethodContextCS context)
+        public bool ReplaceGlobalReference(ref string line, string callerName, ref int position, bool isStaticCall, _g1957 context)
         {
             if (FullClassName.Length > 0 && MemberMatcher.IsFieldReference(line, Name, position, ReferenceScope.Global, IsStatic, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, true, callerName, isStaticCall, CodeOrigin.UserCode, false))
             {
@@ -76,9 +78,9 @@ namespace JavaToPythonLogicCS
             return false;
         }
 
-        public void ReplaceClassLevelReferences(ref string line, string callerName, bool isStaticCall, MethodContextCS context)
+        public void ReplaceClassLevelReferences(ref string line, string callerName, bool isStaticCall, _g1957 context)
         {
-            if (StringParser.IndexOfMember(line, Name, 0, true) > -1)
+            if (CodeText.IndexOfWord(line, Name, 0, true) > -1)
             {
                 ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, false, 0, context);
             }
@@ -90,56 +92,56 @@ namespace JavaToPythonLogicCS
         /// class-level identifier pass, which is skipped for names equal to the Python self and cls
         /// keywords.
         /// </summary>
-        public void ReplaceReferences(ref string line, string globalCallerName, string callerName, int outerLevel, bool isStaticCall, MethodContextCS context)
+        public void ReplaceReferences(ref string line, string globalCallerName, string callerName, int outerLevel, bool isStaticCall, _g1957 context)
         {
-            if (ConverterState.Instance.IsIgnoredField(Name))
+            if (MemberRegistry.Instance.IsIgnoredField(Name))
             {
                 return;
             }
 
-            if (ConverterState.Instance.IsEnumConstant(Name))
+            if (MemberRegistry.Instance.IsEnumConstant(Name))
             {
                 return;
             }
 
             if (IsStatic)
             {
-                if (StringParser.IndexOfMember(line, Name, 0, true) > -1)
+                if (CodeText.IndexOfWord(line, Name, 0, true) > -1)
                 {
                     ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, false, outerLevel, context);
                 }
             }
             else
             {
-                if (IsPublic && StringParser.IndexOfMember(line, Name, 0, true) > -1)
+                if (IsPublic && CodeText.IndexOfWord(line, Name, 0, true) > -1)
                 {
                     ReplaceAll(ref line, ReferenceScope.Global, globalCallerName, isStaticCall, false, 0, context);
                 }
-                if (Name != PythonKeywords.Self && Name != PythonKeywords.Cls && StringParser.IndexOfIdentifier(line, Name, 0, true) > -1)
+                if (Name != PythonKeywords.Self && Name != PythonKeywords.Cls && CodeText.IndexOfWord(line, Name, 0, true) > -1)
                 {
                     ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, true, outerLevel, context);
                 }
             }
         }
 
-        public void ReplaceLocalReferences(ref string line, string callerName, bool isStaticCall, MethodContextCS context)
+        public void ReplaceLocalReferences(ref string line, string callerName, bool isStaticCall, _g1957 context)
         {
-            if (StringParser.IndexOfIdentifier(line, Name, 0, true) > -1)
+            if (CodeText.IndexOfWord(line, Name, 0, true) > -1)
             {
                 ReplaceAll(ref line, ReferenceScope.Local, callerName, isStaticCall, false, 0, context);
             }
         }
 
-        private void ReplaceAll(ref string line, ReferenceScope scope, string callerName, bool isStaticCall, bool useOuterInstance, int outerLevel, MethodContextCS context)
+        private void ReplaceAll(ref string line, ReferenceScope scope, string callerName, bool isStaticCall, bool useOuterInstance, int outerLevel, _g1957 context)
         {
             int position = -1;
             // Local scope matches plain identifiers with no qualifier, so it uses an empty
             // qualifier and its own search loop.
             if (scope == ReferenceScope.Local)
             {
-                while ((position = StringParser.IndexOfIdentifier(line, Name, position + 1, true)) > -1)
+                while ((position = CodeText.IndexOfWord(line, Name, position + 1, true)) > -1)
                 {
-                    if (AppCore.CancelRequested)
+                    if (AppCore.IsAborted)
                     {
                         return;
                     }
@@ -155,9 +157,9 @@ namespace JavaToPythonLogicCS
                 return;
             }
 
-            while ((position = StringParser.IndexOfMember(line, Name, position + 1, true)) > -1)
+            while ((position = CodeText.IndexOfWord(line, Name, position + 1, true)) > -1)
             {
-                if (AppCore.CancelRequested)
+                if (AppCore.IsAborted)
                 {
                     return;
                 }
@@ -166,9 +168,9 @@ namespace JavaToPythonLogicCS
                 {
                     AdjustReference(ref line, ref qualifier, useOuterInstance, outerLevel, ref start, ref position, ref end, context, isStaticCall);
                     // this and super are never handed on for inherited-member qualification.
-                    if (qualifier.Length == 0 && scope == ReferenceScope.ClassLevel && Name != "this" && Name != "super" && position < line.Length && StringParser.IsWordAt(line, position, Name, false, true))
+                    if (qualifier.Length == 0 && scope == ReferenceScope.ClassLevel && Name != "this" && Name != "super" && position < line.Length && CodeText.MatchesAt(line, position, Name, false, true))
                     {
-                        ConverterState.Instance.QualifyInheritedMember(ref line, position, callerName, isStaticCall, context);
+                        MemberRegistry.Instance.ConvertThisFieldReference(ref line, position, callerName, isStaticCall, context);
                     }
                 }
             }
@@ -178,9 +180,9 @@ namespace JavaToPythonLogicCS
         /// Same step order as the method version, but generics are always resolved with no type
         /// arguments, and the static qualifier is changed only while the name is still at position.
         /// </summary>
-        private void AdjustReference(ref string line, ref string qualifier, bool useOuterInstance, int outerLevel, ref int start, ref int position, ref int end, MethodContextCS context, bool isStaticCall)
+        private void AdjustReference(ref string line, ref string qualifier, bool useOuterInstance, int outerLevel, ref int start, ref int position, ref int end, _g1957 context, bool isStaticCall)
         {
-            if (qualifier.Length == 0 && context != null && context.IsStatic && IsStatic && ClassName.Length > 0)
+            if (qualifier.Length == 0 && context != null && (context._isStaticMethod || context._g1968) && IsStatic && ClassName.Length > 0)
             {
                 qualifier = ClassName;
                 string classPrefix = ClassName + ".";
@@ -189,13 +191,13 @@ namespace JavaToPythonLogicCS
                 end = end + classPrefix.Length;
             }
 
-            string declaration = FileNode.Declaration;
-            string constraints = FileNode.Constraints;
-            string arguments = FileNode.Arguments;
-            FileNodeCS resolvedNode;
-            if (GenericResolver.ResolveGenerics("", FileNode.Origin, qualifier, ref declaration, ref constraints, ref arguments, false))
+            string declaration = FileNode.TypeName;
+            string constraints = FileNode.GenericParameters;
+            string arguments = FileNode.ArrayBrackets;
+            VariablePrivateInfo resolvedNode;
+            if (GenericParameterFunctions.ResolveGenerics("", FileNode.DeclaredType, qualifier, ref declaration, ref constraints, ref arguments, false))
             {
-                resolvedNode = new FileNodeCS(declaration, constraints, arguments);
+                resolvedNode = new VariablePrivateInfo(declaration, constraints, arguments);
             }
             else
             {
@@ -203,20 +205,20 @@ namespace JavaToPythonLogicCS
             }
 
             int previousStart = start;
-            FileNodeCS.Apply(resolvedNode, ref line, ref start, ref end);
+            VariablePrivateInfo.ConvertUsage(resolvedNode, ref line, ref start, ref end);
             position = position + (start - previousStart);
 
-            if (IsStatic && qualifier.Length > 0 && position < line.Length && StringParser.IsWordAt(line, position, Name, false, true))
+            if (IsStatic && qualifier.Length > 0 && position < line.Length && CodeText.MatchesAt(line, position, Name, false, true))
             {
-                ReferenceAdjuster.AdjustStaticQualifier(ref line, ClassName, ref qualifier, ref start, ref position, ref end);
+                MethodConversionHelper.UpdateCurrentString(ref line, ClassName, ref qualifier, ref start, ref position, ref end);
             }
 
             // Fields named outerInstance are never given an outer-instance prefix.
-            if (position < line.Length && StringParser.IsWordAt(line, position, Name, false, true))
+            if (position < line.Length && CodeText.MatchesAt(line, position, Name, false, true))
             {
                 if (useOuterInstance && Name != "outerInstance" && qualifier != "outerInstance")
                 {
-                    string outerPrefix = StringParser.Repeat(outerLevel, "outerInstance.");
+                    string outerPrefix = PythonKeywords.Self + "." + CodeText.Repeat(outerLevel, "outerInstance.");
                     line = line.Insert(position, outerPrefix);
                     position = position + outerPrefix.Length;
                     end = end + outerPrefix.Length;
@@ -226,7 +228,7 @@ namespace JavaToPythonLogicCS
 
             // Shadowed fields, non-class members and qualified or static names get no "self.". A
             // rename still applies to them.
-            if (Name != "this" && Name != "super" && position < line.Length && StringParser.IsWordAt(line, position, Name, false, true))
+            if (Name != "this" && Name != "super" && position < line.Length && CodeText.MatchesAt(line, position, Name, false, true))
             {
                 string selfPrefix = "";
                 if (ReplacementName.Length > 0)
@@ -235,7 +237,7 @@ namespace JavaToPythonLogicCS
                     {
                         selfPrefix = PythonKeywords.Self;
                     }
-                    line = TextUtils.ReplaceAt(line, position, Name.Length, ReplacementName);
+                    line = StringHelper.ReplaceAt(line, position, Name.Length, ReplacementName);
                 }
                 else if (IsClassMember && qualifier.Length == 0 && !IsStatic && !IsShadowed)
                 {
@@ -252,13 +254,13 @@ namespace JavaToPythonLogicCS
 
         public void UpdateFileNode()
         {
-            if (FileNode.Origin.Id > -1)
+            if (FileNode.DeclaredType != null && FileNode.DeclaredType.AliasIndex > -1)
             {
-                string declarationText = ConversionContextCS.Instance.GetGenericDeclaration(FileNode.Origin.Id);
+                string declarationText = TypeAliasRegistry.Instance.GetAliasTargetAt(FileNode.DeclaredType.AliasIndex);
                 if (declarationText.Length > 0)
                 {
-                    SignatureParser.SplitGenericDeclaration(declarationText, out string declaration, out string constraints, out string arguments);
-                    FileNode = new FileNodeCS(declaration, constraints, arguments);
+                    CodeParser.SplitDeclaredType(declarationText, out string declaration, out string constraints, out string arguments);
+                    FileNode = new VariablePrivateInfo(declaration, constraints, arguments);
                 }
             }
         }

@@ -1,3 +1,5 @@
+using JavaToPythonLogicCS;
+using JavaToPythonLogic;
 using System.Collections.Generic;
 
 #nullable disable
@@ -32,9 +34,9 @@ internal sealed class VariableDeclarationInfo
         int genericParameterCount = genericParameters.Length > 0
             ? GenericParameterFunctions.CountParameters(genericParameters)
             : 0;
-        ClassDefinition classDefinition;
+        ClassConversionCS classDefinition;
 
-        if (ClassRegistry.Instance.TryGetClass(typeName, genericParameterCount, out classDefinition))
+        if (MemberRegistry.Instance.TryGetClass(typeName, genericParameterCount, out classDefinition))
             TypeName = classDefinition.FullName;
         else
             TypeName = typeName;
@@ -60,7 +62,7 @@ internal sealed class VariableDeclarationInfo
             VariableDeclarationInfo copy = (VariableDeclarationInfo)MemberwiseClone();
 
             if (AssignedTypes != null)
-                copy.AssignedTypes = CollectionCopier.Clone<BuiltInType>(AssignedTypes, null);
+                copy.AssignedTypes = CloneObjs.Clone<BuiltInType>(AssignedTypes, null);
 
             if (DeclaredType != null)
                 copy.DeclaredType = DeclaredType.Clone;

@@ -1,3 +1,5 @@
+using JavaToPythonLogicCS;
+using JavaToPythonLogic;
 using System;
 using System.Collections.Generic;
 
@@ -81,7 +83,7 @@ internal sealed class VariablePrivateInfo
     {
         // An empty type name leaves every member at its default, so DeclaredType, TypeConverter
         // and MethodConversions stay null and TypeName stays empty.
-        if (typeName.Length == 0)
+        if (typeName == null || typeName.Length == 0)
             return;
 
         // DeclaredType keeps the name and generic parameters as written, before any defaulting or
@@ -90,7 +92,7 @@ internal sealed class VariablePrivateInfo
 
         // A list-like type declared without generic parameters is treated as holding Object, so it
         // still gets element handling.
-        if (genericParameters.Length == 0 && CandidacyMap.IsDataStructPtr(typeName))
+        if (genericParameters.Length == 0 && TypeNames.IsListType(typeName))
             genericParameters = "<Object>";
 
         string outputType, outputGenericParameters;    // the outputs
@@ -121,11 +123,11 @@ internal sealed class VariablePrivateInfo
         if (arrayBrackets.Length > 0)
         {
             // The dimension count is the number of '[' characters, so "[][]" gives 2.
-            TypeArrayDimensions = LanguagePrimitives.CountOccurrences(arrayBrackets, '[');
+            TypeArrayDimensions = CodeText.CountOccurrences(arrayBrackets, '[');
             ArrayBrackets = arrayBrackets;
         }
 
-        ClassDefinition classDefinition = null;
+        ClassConversionCS classDefinition = null;
 
         // Class and alias resolution is skipped for conflicting types, which leaves
         // classDefinition null and baseType null.
@@ -151,11 +153,11 @@ internal sealed class VariablePrivateInfo
             else if (GenericParameters.Length > 0)
                 builtInType = BuiltInType.None;
             else
-                builtInType = BuiltInTypes.GetBuiltInType(TypeName);
+                builtInType = TypeAnalyzer.GetBuiltInType(TypeName);
 
             MethodConversions = MethodConversionMap.GetConversions(TypeName, GenericParameters, baseType);
 
-            if (classDefinition != null && classDefinition.Kind == ClassKind.EnumType)
+            if (classDefinition != null && classDefinition.VariableType == ClassKind.EnumType)
                 IsEnum = true;
 
             // Only non-generic built-in types can be boxed primitives.
@@ -168,7 +170,7 @@ internal sealed class VariablePrivateInfo
                 IsString = true;
             else if (BoxedTypes.IsBoxedType(TypeName))
                 UsesObjectMethods = true;
-            else if (!BuiltInTypes.IsPrimitive(builtInType) && !ClassRegistry.Instance.IsDefinedClass(TypeName))
+            else if (!TypeAnalyzer.IsPrimitive(builtInType) && !MemberRegistry.Instance.IsDefinedClass(TypeName))
                 UsesObjectMethods = true;
 
             // use "Date" & "Calendar" in type name so it works with both qualified & unqualified names
@@ -184,7 +186,7 @@ internal sealed class VariablePrivateInfo
                 // and interfaces can add more collection flags.
                 SetCollectionFlags(TypeName);
 
-                if (!StringFunctions.StartsWithFast(TypeName, "java."))
+                if (!StringHelper.StartsWithOrdinal(TypeName, "java."))
                     AddInheritedCollectionFlags(baseType, TypeName, GenericParameterCount, classDefinition != null);
 
                 // The element info is only built for non-array, non-built-in, non-date types, so
@@ -219,11 +221,11 @@ internal sealed class VariablePrivateInfo
     /// <summary>
     /// Looks up the user's class of @this type, or else follows a type alias.
     /// </summary>
-    private void ResolveClass(out ClassDefinition classDefinition)
+    private void ResolveClass(out ClassConversionCS classDefinition)
     {
         // A match replaces the name with the class's full name, and the alias is then not looked
         // at.
-        if (ClassRegistry.Instance.TryGetClass(TypeName, GenericParameterCount, out classDefinition))
+        if (MemberRegistry.Instance.TryGetClass(TypeName, GenericParameterCount, out classDefinition))
         {
             TypeName = classDefinition.FullName;
             return;
@@ -279,21 +281,21 @@ internal sealed class VariablePrivateInfo
         {
             SetCollectionFlags(baseType.Name);
 
-            ClassDefinition baseClass;
+            ClassConversionCS baseClass;
 
             // Recursion stops at java. base types and at bases not found in the registry.
-            if (!StringFunctions.StartsWithFast(baseType.Name, "java.") &&
-                ClassRegistry.Instance.TryGetClass(baseType.Name, baseType.GenericParameterCount, out baseClass))
+            if (!StringHelper.StartsWithOrdinal(baseType.Name, "java.") &&
+                MemberRegistry.Instance.TryGetClass(baseType.Name, baseType.GenericParameterCount, out baseClass))
             {
                 HashSet<TypeReference> baseInterfaces = new HashSet<TypeReference>();
-                ClassRegistry.Instance.CollectAllInterfaces(baseClass.FullName, baseClass.GenericParameterCount,
+                MemberRegistry.Instance.CollectAllInterfaces(baseClass.FullName, baseClass.GenericParameterCount,
                     baseInterfaces);
 
                 foreach (TypeReference baseInterface in baseInterfaces)
                     SetCollectionFlags(baseInterface.Name);
 
                 // Cancellation is checked once per level, before going one base class further up.
-                if (AppCore.IsCancelled)
+                if (AppCore.IsAborted)
                     return;
 
                 AddInheritedCollectionFlags(baseClass.BaseType, baseClass.FullName, baseClass.GenericParameterCount, true);
@@ -305,7 +307,7 @@ internal sealed class VariablePrivateInfo
         if (isDefinedClass)
         {
             HashSet<TypeReference> interfaces = new HashSet<TypeReference>();
-            ClassRegistry.Instance.CollectImplementedInterfaces(typeName, genericParameterCount, interfaces);
+            MemberRegistry.Instance.CollectImplementedInterfaces(typeName, genericParameterCount, interfaces);
 
             foreach (TypeReference implementedInterface in interfaces)
                 SetCollectionFlags(implementedInterface.Name);
@@ -320,13 +322,13 @@ internal sealed class VariablePrivateInfo
     private void SetCollectionFlags(string typeName)
     {
         // The checks are ordered and each returns, so a type gets at most one flag from one call.
-        if (CandidacyMap.IsDataStructPtr(typeName))
+        if (TypeNames.IsListType(typeName))
         {
             IsList = true;
             return;
         }
 
-        if (MapTypeFunctions.IsFullyQualifiedMap(typeName))
+        if (Common.IsMapType(typeName))
         {
             IsMap = true;
             return;
@@ -401,15 +403,15 @@ internal sealed class VariablePrivateInfo
         {
             // Brackets that open empty, with a comma or with another bracket are declarations or
             // creations, not index accesses.
-            if (end < code.Length && LanguagePrimitives.CharAtSkippingSpaces(code, end) == '[')
+            if (end < code.Length && CodeText.NextNonSpaceChar(code, end) == '[')
             {
                 int openBracket = code.IndexOf('[', end);
-                char nextChar = LanguagePrimitives.CharAtSkippingSpaces(code, openBracket + 1);
+                char nextChar = CodeText.NextNonSpaceChar(code, openBracket + 1);
 
                 if (nextChar != ']' && nextChar != ',' && nextChar != '[')
                 {
                     int indexersEnd, indexerCount;
-                    indexersEnd = BracketFunctions.FindEndOfIndexers(code, openBracket, TypeArrayDimensions,
+                    indexersEnd = Brackets.FindEndOfIndexers(code, openBracket, TypeArrayDimensions,
                         out indexerCount);
 
                     if (indexersEnd > -1)
@@ -417,7 +419,7 @@ internal sealed class VariablePrivateInfo
                         end = indexersEnd + 1;
 
                         // Only a full index down to the element type returns the element info; a
-                        // partial index renames length to Length and returns null.
+                        // partial index turns length into __len__() and returns null.
                         if (indexerCount == TypeArrayDimensions)
                         {
                             // accessText grows with each index, so the caller's variable text
@@ -433,7 +435,7 @@ internal sealed class VariablePrivateInfo
                             return null;
                         }
 
-                        MemberRenamer.RenameProperty(ref code, end, "length", "Length");
+                        CallTranslator.ReplaceGetter(ref code, end, "length", "__len__()");
                         return null;
                     }
                 }
@@ -446,10 +448,10 @@ internal sealed class VariablePrivateInfo
 
             if (end < code.Length)
             {
-                if (LanguagePrimitives.CharAtSkippingSpaces(code, end) == '[')
+                if (CodeText.NextNonSpaceChar(code, end) == '[')
                 {
                     int openBracket = code.IndexOf('[', end);
-                    int closeBracket = BracketFunctions.FindClosingBracket(code, openBracket);
+                    int closeBracket = Brackets.FindClosingBracket(code, openBracket);
 
                     if (closeBracket > -1)
                     {
@@ -461,10 +463,10 @@ internal sealed class VariablePrivateInfo
                         return ElementInfo;
                     }
                 }
-                else if (LanguagePrimitives.IsTextAt(code, end, ".get(", true, true))
+                else if (CodeText.MatchesAt(code, end, ".get(", true, true))
                 {
                     int openParenthesis = code.IndexOf('(', end);
-                    int closeParenthesis = BracketFunctions.FindClosingBracket(code, openParenthesis);
+                    int closeParenthesis = Brackets.FindClosingBracket(code, openParenthesis);
 
                     if (closeParenthesis > -1)
                     {
@@ -488,6 +490,10 @@ internal sealed class VariablePrivateInfo
     /// </summary>
     public static void ConvertUsage(VariablePrivateInfo info, ref string code, ref int start, ref int end)
     {
+        // A variable of unknown type (built from an empty type name) has no converter.
+        if (info == null || info.TypeConverter == null)
+            return;
+
         // A parenthesized usage is widened by one character each side for the work, and narrowed
         // again in finally, even after an early return.
         bool isParenthesized = CodeParser.IsEnclosedInParentheses(code, start, end);
@@ -502,7 +508,7 @@ internal sealed class VariablePrivateInfo
         {
             string variableText = code.Substring(start, end - start);
 
-            if (AppCore.IsCancelled)
+            if (AppCore.IsAborted)
                 return;
 
             int innerStart, innerEnd;
@@ -514,7 +520,7 @@ internal sealed class VariablePrivateInfo
             {
                 int innerEndExclusive = innerEnd + 1;
                 ConvertUsage(info, ref code, ref innerStart, ref innerEndExclusive);
-                int newStart = LanguagePrimitives.FindNearest(code, variableText, start, true);
+                int newStart = CodeText.FindNearest(code, variableText, start, true);
 
                 if (newStart != start)
                 {
@@ -557,16 +563,16 @@ internal sealed class VariablePrivateInfo
 
                     // For example, `arr.length` becomes `len(arr)`, and start moves past `len(` so
                     // it still marks the variable.
-                    if (LanguagePrimitives.IsTextAt(code, end, ".length", false, true))
+                    if (CodeText.MatchesAt(code, end, ".length", false, true))
                     {
-                        code = StringFunctions.ReplaceAt(code, start, variableText.Length + ".length".Length,
+                        code = StringHelper.ReplaceAt(code, start, variableText.Length + ".length".Length,
                             "len(" + variableText + ")");
                         start = start + "len(".Length;
                         end = start + variableText.Length;
                         return;
                     }
 
-                    if (MemberRenamer.RenameMethod(ref code, end, "clone", "copy", 0))
+                    if (CallTranslator.RenameMethod(ref code, end, "clone", "copy", 0))
                         return;
 
                     // A multi-dimensional array may have `arr[i].length`; it is only rewritten
@@ -574,15 +580,15 @@ internal sealed class VariablePrivateInfo
                     if (info.TypeArrayDimensions <= 1 || !code.Contains(".length"))
                         continue;
 
-                    if (!code.Contains("].length") || LanguagePrimitives.CharAtSkippingSpaces(code, end) != '[')
+                    if (!code.Contains("].length") || CodeText.NextNonSpaceChar(code, end) != '[')
                         continue;
 
                     int openBracket = code.IndexOf('[', end);
-                    int bracketsEnd = BracketFunctions.FindEndOfBracketGroups(code, openBracket);
+                    int bracketsEnd = Brackets.FindEndOfBracketGroups(code, openBracket);
 
                     if (bracketsEnd <= -1 || bracketsEnd + 1 >= code.Length ||
-                        !LanguagePrimitives.IsTextAt(code, bracketsEnd + 1, ".length", false, true) ||
-                        BracketFunctions.CountBracketGroups(code.Substring(openBracket, 1 + bracketsEnd - openBracket),
+                        !CodeText.MatchesAt(code, bracketsEnd + 1, ".length", false, true) ||
+                        Brackets.CountBracketGroups(code.Substring(openBracket, 1 + bracketsEnd - openBracket),
                             BracketType.Square) >= info.TypeArrayDimensions)
                     {
                         continue;
@@ -590,9 +596,9 @@ internal sealed class VariablePrivateInfo
 
                     // For example, `grid[i].length` on a two-dimensional array becomes
                     // `len(grid[i])`.
-                    code = StringFunctions.ReplaceAt(code, start, 1 + bracketsEnd + ".length".Length - start,
+                    code = StringHelper.ReplaceAt(code, start, 1 + bracketsEnd + ".length".Length - start,
                         "len(" + code.Substring(start, 1 + bracketsEnd - start) + ")");
-                    start = StringFunctions.IndexOfFast(code, variableText, start);
+                    start = StringHelper.IndexOf(code, variableText, start);
                     end = start + variableText.Length;
                     return;
                 }
@@ -611,17 +617,17 @@ internal sealed class VariablePrivateInfo
 
                 if (info.IsString)
                 {
-                    MemberCallConverter.ConvertStringCall(ref code, variableText, ref start, ref end);
+                    JavaToPythonMethodTranslator.TranslateStringMethods(ref code, variableText, ref start, ref end);
 
-                    if (end < code.Length && LanguagePrimitives.IsTextAt(code, end, '[', true))
+                    if (end < code.Length && CodeText.MatchesAt(code, end, '[', true))
                     {
-                        int openBracket = end;
+                        int openBracket = code.IndexOf('[', end);
 
                         // An index that starts with a double quote is not converted as a character
                         // index.
-                        if (code[openBracket + 1] != '"')
+                        if (openBracket + 1 < code.Length && code[openBracket + 1] != '"')
                         {
-                            int closeBracket = BracketFunctions.FindClosingBracket(code, openBracket);
+                            int closeBracket = Brackets.FindClosingBracket(code, openBracket);
 
                             if (closeBracket > -1)
                             {
@@ -639,25 +645,25 @@ internal sealed class VariablePrivateInfo
                     }
                 }
                 else if (info.IsBoxedPrimitive)
-                    MemberCallConverter.ConvertBoxedCall(ref code, variableText, ref start, ref end);
+                    JavaToPythonMethodTranslator.TranslateWrapperValueMethods(ref code, variableText, ref start, ref end);
 
                 if (info.IsList)
                 {
-                    MemberCallConverter.ConvertListCall(ref code, variableText, ref start, ref end);
+                    JavaToPythonMethodTranslator.TranslateListMethods(ref code, variableText, ref start, ref end);
 
                     // The single argument of append is converted to the element type, for example
                     // a numeric or char value.
-                    if (end < code.Length && LanguagePrimitives.IsTextAt(code, end, ".append(", false, true))
+                    if (end < code.Length && CodeText.MatchesAt(code, end, ".append(", false, true))
                     {
                         int openParenthesis = code.IndexOf('(', end);
-                        int closeParenthesis = BracketFunctions.FindClosingBracket(code, openParenthesis);
+                        int closeParenthesis = Brackets.FindClosingBracket(code, openParenthesis);
 
                         if (closeParenthesis > -1)
                         {
-                            string argument = BracketFunctions.GetBracketContents(code, openParenthesis, closeParenthesis);
+                            string argument = Brackets.GetContents(code, openParenthesis, closeParenthesis);
 
                             if (argument.Length > 0 &&
-                                LanguagePrimitives.SplitOutsideBrackets(argument, ',', false).Count == 1 &&
+                                CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1 &&
                                 info.ElementInfo != null)
                             {
                                 string convertedArgument = argument;
@@ -665,24 +671,24 @@ internal sealed class VariablePrivateInfo
                                 if (convertedArgument.Length > 0 &&
                                     info.ElementInfo.TypeConverter.TryConvertValue(ref convertedArgument, false))
                                 {
-                                    code = StringFunctions.ReplaceAt(code, openParenthesis + 1,
+                                    code = StringHelper.ReplaceAt(code, openParenthesis + 1,
                                         closeParenthesis - openParenthesis - 1, convertedArgument);
                                 }
                             }
                         }
                     }
-                    else if (end < code.Length && LanguagePrimitives.IsTextAt(code, end, ".insert(", false, true))
+                    else if (end < code.Length && CodeText.MatchesAt(code, end, ".insert(", false, true))
                     {
                         int openParenthesis = code.IndexOf('(', end);
-                        int closeParenthesis = BracketFunctions.FindClosingBracket(code, openParenthesis);
+                        int closeParenthesis = Brackets.FindClosingBracket(code, openParenthesis);
 
                         if (closeParenthesis > -1)
                         {
-                            string arguments = BracketFunctions.GetBracketContents(code, openParenthesis, closeParenthesis);
+                            string arguments = Brackets.GetContents(code, openParenthesis, closeParenthesis);
 
                             if (arguments.Length > 0)
                             {
-                                List<string> argumentList = LanguagePrimitives.SplitOutsideBrackets(arguments, ',', false);
+                                List<string> argumentList = CodeText.SplitOutsideBrackets(arguments, ',', false);
 
                                 // insert needs exactly an index and a value, and only the value is
                                 // converted to the element type.
@@ -693,7 +699,7 @@ internal sealed class VariablePrivateInfo
                                     if (convertedArgument.Length > 0 &&
                                         info.ElementInfo.TypeConverter.TryConvertValue(ref convertedArgument, false))
                                     {
-                                        code = StringFunctions.ReplaceAt(code, openParenthesis + 1,
+                                        code = StringHelper.ReplaceAt(code, openParenthesis + 1,
                                             closeParenthesis - openParenthesis - 1,
                                             argumentList[0].Trim() + ", " + convertedArgument);
                                     }
@@ -703,17 +709,17 @@ internal sealed class VariablePrivateInfo
                     }
                 }
                 else if (info.IsMap)
-                    MemberCallConverter.ConvertMapCall(ref code, variableText, ref start, ref end);
+                    JavaToPythonMethodTranslator.TranslateMapMethods(ref code, variableText, ref start, ref end);
                 else if (info.IsCollection)
-                    MemberCallConverter.ConvertCollectionCall(ref code, variableText, ref start, ref end);
+                    JavaToPythonMethodTranslator.TranslateCommonCollectionMethods(ref code, variableText, ref start, ref end);
                 else if (info.IsAbstractList)
-                    MemberCallConverter.ConvertAbstractListCall(ref code, variableText, start, end);
+                    JavaToPythonMethodTranslator.TranslateCollectionMethods(ref code, variableText, start, end);
                 else if (info.IsDateObject)
-                    MemberCallConverter.ConvertDateCall(ref code, variableText, ref start, ref end);
+                    JavaToPythonMethodTranslator.TranslateDateGetters(ref code, variableText, ref start, ref end);
                 else if (info.IsCalendarObject)
-                    MemberCallConverter.ConvertCalendarCall(ref code, variableText, ref start, ref end);
+                    JavaToPythonMethodTranslator.TranslateCalendarMethods(ref code, variableText, ref start, ref end);
                 else if (info.IsLocalDateTimeObject)
-                    MemberCallConverter.ConvertLocalDateTimeCall(ref code, variableText, ref start, ref end);
+                    JavaToPythonMethodTranslator.TranslateLocalDateTimeMethods(ref code, variableText, ref start, ref end);
             }
         }
         finally

@@ -1,3 +1,4 @@
+using JavaToPythonLogic;
 using System.Collections.Generic;
 
 #nullable disable
@@ -32,7 +33,7 @@ internal sealed class VariableTypeConverter
         if (ArrayBrackets.Length > 0 || GenericParameters.Length > 0 || TypeName.EndsWith('>') || TypeName.EndsWith(']'))
             BuiltInKind = BuiltInType.None;
         else
-            BuiltInKind = BuiltInTypes.GetBuiltInType(TypeName);
+            BuiltInKind = TypeAnalyzer.GetBuiltInType(TypeName);
 
         if (ArrayBrackets.Length == 0 && BuiltInKind == BuiltInType.None && GenericParameters.Length > 0)
             IsOptional = TypeName == "java.util.Optional";
@@ -42,7 +43,7 @@ internal sealed class VariableTypeConverter
         if (IsOptional)
         {
             string optionalType = GenericParameterFunctions.GetElementParameter(GenericParameters);
-            BuiltInKind = BuiltInTypes.GetBuiltInType(optionalType);
+            BuiltInKind = TypeAnalyzer.GetBuiltInType(optionalType);
 
             if (BuiltInKind != BuiltInType.None)
             {
@@ -75,7 +76,7 @@ internal sealed class VariableTypeConverter
                 }
             }
             else
-                IsNumeric = BuiltInTypes.IsNumeric(BuiltInKind);
+                IsNumeric = TypeAnalyzer.IsNumeric(BuiltInKind);
         }
     }
 
@@ -94,7 +95,7 @@ internal sealed class VariableTypeConverter
             if (ConvertNumericOperands(ref value, BuiltInKind))
                 return true;
         }
-        else if (BuiltInKind == BuiltInType.Char && BuiltInTypes.IsIntegerExpression(value))
+        else if (BuiltInKind == BuiltInType.Char && TypeAnalyzer.IsIntegerExpression(value))
         {
             // An integer expression assigned to a char becomes chr(...), for example 65 becomes
             // chr(65).
@@ -105,13 +106,13 @@ internal sealed class VariableTypeConverter
         if (GenericParameters.Length > 0 && value.IndexOf('<') > -1)
         {
             // "Type <>" is joined to "Type<>" first, so the diamond search below finds it.
-            value = LanguagePrimitives.ReplaceAll(value, TypeName + " <>", TypeName + "<>", true, true);
-            int diamondIndex = LanguagePrimitives.IndexOfOutsideLiterals(value, "<>", 0, true);
+            value = CodeText.ReplaceCode(value, TypeName + " <>", TypeName + "<>", true, true);
+            int diamondIndex = CodeText.IndexOfOutsideLiterals(value, "<>", 0, true);
 
             // A diamond outside round brackets is removed and the types in the value are replaced.
-            if (diamondIndex > -1 && !BracketFunctions.IsInsideBrackets(value, diamondIndex, BracketType.Round))
+            if (diamondIndex > -1 && !Brackets.IsInsideBrackets(value, diamondIndex, BracketType.Round))
             {
-                value = LanguagePrimitives.ReplaceAll(value, "<>", "", true, true);
+                value = CodeText.ReplaceCode(value, "<>", "", true, true);
                 IdentifierTypeGroups.ReplaceTypes(ref value);
                 return true;
             }
@@ -144,7 +145,7 @@ internal sealed class VariableTypeConverter
             // split on it.
             if (expression.IndexOf(operatorChar) > 0)
             {
-                List<string> operands = LanguagePrimitives.SplitOutsideBrackets(expression, operatorChar, false);
+                List<string> operands = CodeText.SplitOutsideBrackets(expression, operatorChar, false);
 
                 if (operands.Count > 1)
                 {
@@ -152,23 +153,86 @@ internal sealed class VariableTypeConverter
                     {
                         string operand = operands[i].Trim();
 
-                        if (AppCore.IsCancelled)
+                        if (AppCore.IsAborted)
                             return false;
 
                         if (ConvertNumericOperands(ref operand, targetType))
                         {
                             // Only the first occurrence of the operand is replaced, so equal
                             // operands elsewhere may be left as they were.
-                            value = LanguagePrimitives.ReplaceFirst(value, operands[i].Trim(), operand, true, true);
+                            value = CodeText.ReplaceFirstCode(value, operands[i].Trim(), operand, true, true);
                             isConverted = true;
                         }
                     }
+
+                    // The operands were handled at this operator, so a later operator must not
+                    // convert them a second time.
+                    break;
                 }
             }
         }
 
-        // With no arithmetic operator, the result is false and the value is left as it was.
+        // A single char operand takes its code, e.g. 'a' becomes ord('a'), so that char arithmetic
+        // gives a number as it does in Java. Any other operand is left as it was.
+        if (!isConverted && IsCharOperand(expression))
+        {
+            value = "ord(" + value.Trim() + ")";
+            return true;
+        }
+
         return isConverted;
+    }
+
+    /// <summary>
+    /// The text from start up to the ';', ',' or "//" that ends the expression, or the bracket
+    /// that closes around it, outside string and char literals.
+    /// </summary>
+    private static string GetAssignedValue(string code, int start)
+    {
+        int depth = 0;
+        char quote = '\0';
+        for (int i = start; i < code.Length; i++)
+        {
+            char c = code[i];
+            if (quote != '\0')
+            {
+                if (c == '\\')
+                    i++;
+                else if (c == quote)
+                    quote = '\0';
+            }
+            else if (c == '"' || c == '\'')
+                quote = c;
+            else if (c == '(' || c == '[' || c == '{')
+                depth++;
+            else if (c == ')' || c == ']' || c == '}')
+            {
+                if (depth == 0)
+                    return code.Substring(start, i - start);
+                depth--;
+            }
+            else if ((c == ';' || c == ',' || c == '/' && i + 1 < code.Length && code[i + 1] == '/') && depth == 0)
+                return code.Substring(start, i - start);
+        }
+
+        return code.Substring(start);
+    }
+
+    /// <summary>
+    /// True for a char literal, or a single operand (no operator) whose static type is char.
+    /// </summary>
+    private static bool IsCharOperand(string operand)
+    {
+        if (operand.Length >= 3 && operand[0] == '\'' && operand[operand.Length - 1] == '\'' &&
+            (operand.Length == 3 || operand[1] == '\\'))
+            return true;
+
+        if (operand.Length == 0 || operand.IndexOfAny(new[] { ' ', '+', '-', '*', '/', '%', '?', ':', '<', '>', '=', '&', '|', '!', '\'', '"' }) > -1)
+            return false;
+
+        string typeName, genericParameters, arrayBrackets;
+        return TypeAnalyzer.SplitTypeName(operand, out typeName, out genericParameters, out arrayBrackets, false, false) &&
+               arrayBrackets.Length == 0 && (typeName == "char" || typeName == "Character" || typeName == "java.lang.Character");
     }
 
     /// <summary>
@@ -190,27 +254,27 @@ internal sealed class VariableTypeConverter
             // Only object creations without casts, generics or arrays are compared for a shared
             // base class.
             if (BuiltInKind == BuiltInType.None && !trueValue.StartsWith('(') && !falseValue.StartsWith('(') &&
-                BuiltInTypes.TryParseObjectCreation(trueValue, out trueClass, out trueGenerics, out trueArrayBrackets,
+                TypeAnalyzer.SplitTypeName(trueValue, out trueClass, out trueGenerics, out trueArrayBrackets,
                     false, false) &&
                 trueArrayBrackets.Length == 0 && trueGenerics.Length == 0)
             {
-                TypeReference trueBaseType = ClassRegistry.Instance.GetBaseType(trueClass,
+                TypeReference trueBaseType = MemberRegistry.Instance.GetBaseType(trueClass,
                     GenericParameterFunctions.CountParameters(trueGenerics));
                 string falseClass, falseGenerics, falseArrayBrackets;
 
                 if (trueBaseType != null &&
-                    BuiltInTypes.TryParseObjectCreation(falseValue, out falseClass, out falseGenerics,
+                    TypeAnalyzer.SplitTypeName(falseValue, out falseClass, out falseGenerics,
                         out falseArrayBrackets, false, false) &&
                     falseArrayBrackets.Length == 0 && falseGenerics.Length == 0 && trueClass != falseClass)
                 {
-                    TypeReference falseBaseType = ClassRegistry.Instance.GetBaseType(falseClass,
+                    TypeReference falseBaseType = MemberRegistry.Instance.GetBaseType(falseClass,
                         GenericParameterFunctions.CountParameters(falseGenerics));
 
                     // Both classes need the same named base; only the true branch gets the cast,
                     // and the false branch is left as it was.
                     if (falseBaseType != null && trueBaseType.Name == falseBaseType.Name)
                     {
-                        value = StringFunctions.ReplaceAt(value, trueStart, trueValue.Length,
+                        value = StringHelper.ReplaceAt(value, trueStart, trueValue.Length,
                             "(" + trueBaseType.Name + ")" + trueValue);
                         return true;
                     }
@@ -229,7 +293,7 @@ internal sealed class VariableTypeConverter
                 if (TryConvertValue(ref falseValue, false))
                 {
                     isFalseConverted = true;
-                    value = StringFunctions.ReplaceAt(value, falseStart, originalLength, falseValue);
+                    value = StringHelper.ReplaceAt(value, falseStart, originalLength, falseValue);
                 }
             }
 
@@ -242,7 +306,7 @@ internal sealed class VariableTypeConverter
                 if (TryConvertValue(ref trueValue, false))
                 {
                     isTrueConverted = true;
-                    value = StringFunctions.ReplaceAt(value, trueStart, originalLength, trueValue);
+                    value = StringHelper.ReplaceAt(value, trueStart, originalLength, trueValue);
                 }
             }
 
@@ -261,7 +325,7 @@ internal sealed class VariableTypeConverter
     public void ConvertAdjacentOperand(ref string code, ref int start, ref int end)
     {
         // A usage just after a closing parenthesis, such as a cast, is left alone.
-        if (start > 0 && LanguagePrimitives.CharBeforeSkippingSpaces(code, start - 1) == ')')
+        if (start > 0 && CodeText.PreviousNonSpaceChar(code, start - 1) == ')')
             return;
 
         if (end < code.Length)
@@ -274,17 +338,19 @@ internal sealed class VariableTypeConverter
             {
                 // The operand is searched for after the operator, and only its first match after
                 // operandStart is replaced.
-                int operandStart = StringFunctions.IndexOfFast(code, followingOperator, end) + followingOperator.Length;
-                string operand = CodeParser.GetFollowingOperand(code, operandStart - 1, ExpressionBoundary.None).Trim();
+                int operandStart = StringHelper.IndexOf(code, followingOperator, end) + followingOperator.Length;
+                // An assigned value is the whole rest of the expression, so that its operands and
+                // conditional branches are converted together; a compared value is one operand.
+                string operand = (isAssignment ? GetAssignedValue(code, operandStart) : CodeParser.GetFollowingOperand(code, operandStart - 1, ExpressionBoundary.None)).Trim();
                 int operandLength = operand.Length;
 
                 if (operandLength == 0)
                     return;
 
-                int operandIndex = StringFunctions.IndexOfFast(code, operand, operandStart);
+                int operandIndex = StringHelper.IndexOf(code, operand, operandStart);
 
                 if (TryConvertValue(ref operand, isAssignment))
-                    code = StringFunctions.ReplaceAt(code, operandIndex, operandLength, operand);
+                    code = StringHelper.ReplaceAt(code, operandIndex, operandLength, operand);
 
                 return;
             }
@@ -294,25 +360,25 @@ internal sealed class VariableTypeConverter
         {
             // A member access such as x.y is not treated as the right side of a preceding
             // operator.
-            if (end < code.Length && LanguagePrimitives.CharAtSkippingSpaces(code, end) == '.')
+            if (end < code.Length && CodeText.NextNonSpaceChar(code, end) == '.')
                 return;
 
             string precedingOperator = CodeParser.GetPrecedingOperator(code, start);
 
             if (precedingOperator.Length > 0)
             {
-                int operatorIndex = StringFunctions.LastIndexOfFast(code, precedingOperator, start - 1);
+                int operatorIndex = StringHelper.LastIndexOfOrdinal(code, precedingOperator, start - 1);
                 string operand = CodeParser.GetPrecedingOperand(code, operatorIndex, ExpressionBoundary.None).Trim();
                 int operandLength = operand.Length;
 
                 if (operandLength == 0)
                     return;
 
-                int operandIndex = StringFunctions.LastIndexOfFast(code, operand, operatorIndex);
+                int operandIndex = StringHelper.LastIndexOfOrdinal(code, operand, operatorIndex);
 
                 if (TryConvertValue(ref operand, true))
                 {
-                    code = StringFunctions.ReplaceAt(code, operandIndex, operandLength, operand);
+                    code = StringHelper.ReplaceAt(code, operandIndex, operandLength, operand);
                     // Replacing text before the usage shifts it, so start and end move by the
                     // change in length.
                     start = start + (operand.Length - operandLength);

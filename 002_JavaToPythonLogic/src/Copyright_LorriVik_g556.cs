@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using JavaToPythonLogic;
+using JavaToPythonLogicCS;
+
+/// <summary>
+/// Makes references to members the current class inherits from its (user-declared) base class
+/// explicit, as Java code would write them: a bare inherited instance member "count" or "run()"
+/// becomes "this.count" / "this.run()", a static one "Base.count". The later member rewrites
+/// then treat them like any explicit reference (this becomes self).
+/// </summary>
+internal static class Copyright_LorriVik_g556
+{
+    public static void _g557(ref string line, string baseClassName)
+    {
+        if (string.IsNullOrEmpty(baseClassName) || string.IsNullOrWhiteSpace(line))
+            return;
+
+        MemberRegistry registry = MemberRegistry.Instance;
+        string currentKey = CurrentClassKey();
+        HashSet<string> ownNames = OwnMemberNames(registry, currentKey);
+
+        Dictionary<string, bool> inheritedFields = new Dictionary<string, bool>(StringComparer.Ordinal);
+        foreach (MemberDataCS field in registry.Copyright_LorriVik_g874(baseClassName))
+        {
+            // IsPublic holds "is private" (MemberRegistry passes it that way); private fields are not inherited.
+            if (!field.IsPublic && !ownNames.Contains(field.Name))
+                inheritedFields[field.Name] = field.IsStatic;
+        }
+
+        Dictionary<string, bool> inheritedMethods = new Dictionary<string, bool>(StringComparer.Ordinal);
+        foreach (CustomMemberDataCS method in registry.Copyright_LorriVik_g873(baseClassName))
+        {
+            string name = method.Member?.Name ?? "";
+            if (name.Length > 0 && !method.Member.IsConstructor && !ownNames.Contains(name))
+                inheritedMethods[name] = method.Member.IsStatic;
+        }
+
+        if (inheritedFields.Count == 0 && inheritedMethods.Count == 0)
+            return;
+
+        string simpleBase = baseClassName.Substring(baseClassName.LastIndexOf('.') + 1);
+        int i = 0;
+        while (i < line.Length)
+        {
+            char c = line[i];
+            if (c == '"' || c == '\'')
+            {
+                i = LiteralEnd(line, i) + 1;
+                continue;
+            }
+
+            if (c == '/' && i + 1 < line.Length && line[i + 1] == '/')
+                break;
+
+            if (!(char.IsLetter(c) || c == '_' || c == '$') || i > 0 && (IsNameChar(line[i - 1]) || PreviousNonSpace(line, i) == '.'))
+            {
+                i++;
+                continue;
+            }
+
+            int end = i;
+            while (end < line.Length && IsNameChar(line[end]))
+                end++;
+
+            string word = line.Substring(i, end - i);
+            int next = end;
+            while (next < line.Length && line[next] == ' ')
+                next++;
+
+            bool isCall = next < line.Length && line[next] == '(';
+            bool isStatic;
+            bool inherited = isCall
+                ? inheritedMethods.TryGetValue(word, out isStatic)
+                : inheritedFields.TryGetValue(word, out isStatic) && !IsLocal(registry, word);
+
+            if (inherited)
+            {
+                string prefix = isStatic ? simpleBase + "." : "this.";
+                line = line.Insert(i, prefix);
+                end += prefix.Length;
+            }
+
+            i = end;
+        }
+    }
+
+    private static string CurrentClassKey() => JavaClassTracker.Instance.ClassName;
+
+    /// <summary>The fields and methods the current class declares itself (they hide inherited ones).</summary>
+    private static HashSet<string> OwnMemberNames(MemberRegistry registry, string currentKey)
+    {
+        HashSet<string> names = new HashSet<string>(StringComparer.Ordinal);
+        if (string.IsNullOrEmpty(currentKey))
+            return names;
+
+        if (registry.Copyright_LorriVik_g1343.TryGetValue(currentKey, out List<MemberDataCS> fields))
+        {
+            foreach (MemberDataCS field in fields)
+                names.Add(field.Name);
+        }
+
+        if (registry.Copyright_LorriVik_g1344.TryGetValue(currentKey, out List<CustomMemberDataCS> methods))
+        {
+            foreach (CustomMemberDataCS method in methods)
+                names.Add(method.Member?.Name ?? "");
+        }
+
+        return names;
+    }
+
+    private static bool IsLocal(MemberRegistry registry, string name) => registry.Copyright_LorriVik_g1341.Exists(local => local.Name == name);
+
+    private static char PreviousNonSpace(string text, int index)
+    {
+        for (int i = index - 1; i >= 0; i--)
+        {
+            if (text[i] != ' ')
+                return text[i];
+        }
+
+        return '\0';
+    }
+
+    private static bool IsNameChar(char c) => char.IsLetterOrDigit(c) || c == '_' || c == '$';
+
+    private static int LiteralEnd(string text, int start)
+    {
+        char quote = text[start];
+        for (int i = start + 1; i < text.Length; i++)
+        {
+            if (text[i] == '\\')
+                i++;
+            else if (text[i] == quote)
+                return i;
+        }
+
+        return text.Length - 1;
+    }
+}

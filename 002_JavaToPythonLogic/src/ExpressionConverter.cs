@@ -1,0 +1,410 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+/// <summary>
+/// Expression rewrites of the final pass (ConvertJava). The main pass has already translated the
+/// method logic whose types it knew; what is left here is untyped, so each rewrite touches only
+/// Java forms that mean nothing in Python, and text the main pass already converted passes through
+/// unchanged. Field initializers are the main thing these rewrites still meet.
+/// </summary>
+internal static class ExpressionConverter
+{
+    /// <summary>String-only Java methods whose Python form is a plain rename.</summary>
+    static readonly (string Java, string Python)[] StringMethodRenames =
+    {
+        (".toUpperCase()", ".upper()"),
+        (".toLowerCase()", ".lower()"),
+        (".trim()", ".strip()"),
+        (".startsWith(", ".startswith("),
+        (".endsWith(", ".endswith("),
+    };
+
+    static readonly string[] WrapperClasses = { "Integer.", "Long.", "Short.", "Byte.", "Double.", "Float.", "Boolean.", "Character." };
+
+    /// <summary>
+    /// String.valueOf/format and the wrapper parse and toString calls (shared with the main pass's
+    /// translator), then the String-only methods: s.length() -> len(s), s.charAt(i) -> s[i],
+    /// s.substring(a, b) -> s[a:b], s.equals("x") -> s == "x", s.equalsIgnoreCase(t) ->
+    /// s.lower() == t.lower(), and renames
+    /// such as toUpperCase() -> upper().
+    /// </summary>
+    public static void ConvertStringMethods(ref string line)
+    {
+        if (line.IndexOf('.') == -1)
+            return;
+
+        if (line.Contains("String.format(", StringComparison.Ordinal) || line.Contains("String.valueOf(", StringComparison.Ordinal))
+            JavaToPythonMethodTranslator.TranslateStringFormat(ref line);
+
+        foreach (string wrapper in WrapperClasses)
+        {
+            if (CodeText.IndexOfWord(line, wrapper, 0, true) > -1)
+            {
+                JavaToPythonMethodTranslator.TranslateWrapperClassMethods(ref line);
+                break;
+            }
+        }
+
+        foreach ((string java, string python) in StringMethodRenames)
+            line = CodeText.ReplaceCode(line, java, python, false, true);
+
+        RewriteReceiverCalls(ref line, ".length()", (receiver, args) => "len(" + receiver + ")");
+        RewriteReceiverCalls(ref line, ".charAt(", (receiver, args) => args.Count == 1 ? receiver + "[" + args[0] + "]" : null);
+        RewriteReceiverCalls(ref line, ".substring(", (receiver, args) => args.Count switch
+        {
+            1 => receiver + "[" + args[0] + ":]",
+            2 => receiver + "[" + args[0] + ":" + args[1] + "]",
+            _ => null
+        });
+        // Only a comparison with a string literal is surely String.equals; a class of the
+        // source may define its own equals.
+        RewriteReceiverCalls(ref line, ".equals(", (receiver, args) => args.Count == 1 && (IsStringLiteral(receiver) || IsStringLiteral(args[0]))
+            ? receiver + " == " + Operand(args[0]) : null);
+        RewriteReceiverCalls(ref line, ".equalsIgnoreCase(", (receiver, args) => args.Count == 1 ? receiver + ".lower() == " + Operand(args[0]) + ".lower()" : null);
+    }
+
+    /// <summary>
+    /// Collection and array forms that need no type: Arrays.asList(a, b) and List.of(a, b) ->
+    /// [a, b], Set.of(a) -> {a} (set() when empty), Map.of(k, v) -> {k: v}, and an array's length field
+    /// a.length -> len(a). A field reached through self or cls is a field of the converted class,
+    /// so self.length stays.
+    /// </summary>
+    public static void ConvertCollectionMethods(ref string line)
+    {
+        if (line.IndexOf('.') == -1)
+            return;
+
+        RewriteCalls(ref line, "Arrays.asList(", args => "[" + string.Join(", ", args) + "]");
+        RewriteCalls(ref line, "List.of(", args => "[" + string.Join(", ", args) + "]");
+        RewriteCalls(ref line, "Set.of(", args => args.Count == 0 ? "set()" : "{" + string.Join(", ", args) + "}");
+        RewriteCalls(ref line, "Map.of(", args => args.Count % 2 == 0 ? "{" + string.Join(", ", Pairs(args)) + "}" : null);
+
+        int index = -1;
+        while ((index = CodeText.IndexOfWord(line, ".length", index + 1, true)) > -1)
+        {
+            if (AppCore.IsAborted)
+                return;
+
+            if (CodeText.NextNonSpaceChar(line, index + ".length".Length) == '(')
+                continue;
+
+            bool[] code = CodeMask(line);
+            int start = ReceiverStart(line, code, index);
+            string receiver = line[start..index];
+            if (receiver.Length == 0 || receiver == "self" || receiver == "cls")
+                continue;
+
+            line = StringHelper.ReplaceAt(line, start, index + ".length".Length - start, "len(" + receiver + ")");
+            index = start;
+        }
+    }
+
+    /// <summary>
+    /// Java operators that Python spells otherwise: &amp;&amp; -> and, || -> or, !x -> not x (!= stays),
+    /// &gt;&gt;&gt; -> &gt;&gt;, and numeric literals: the suffixes of 10L, 1.5f and 2d are dropped, and an
+    /// octal 017 becomes 0o17.
+    /// </summary>
+    public static void ConvertOperators(ref string line)
+    {
+        ReplaceOperator(ref line, "&&", "and");
+        ReplaceOperator(ref line, "||", "or");
+
+        int index = -1;
+        while ((index = CodeText.IndexOfOutsideLiterals(line, '!', index + 1)) > -1)
+        {
+            if (AppCore.IsAborted)
+                return;
+
+            if (index + 1 < line.Length && line[index + 1] == '=')
+                continue;
+
+            int end = index + 1;
+            while (end < line.Length && line[end] == ' ')
+                end++;
+
+            // "a=!b" needs no space before "not", but "return!b" would run together.
+            string prefix = index > 0 && (CodeText.IsWordChar(line[index - 1]) || line[index - 1] == ')') ? " " : "";
+            line = StringHelper.ReplaceAt(line, index, end - index, prefix + "not ");
+        }
+
+        line = CodeText.ReplaceCode(line, ">>>=", ">>=", false, true);
+        line = CodeText.ReplaceCode(line, ">>>", ">>", false, true);
+
+        ConvertNumericLiterals(ref line);
+    }
+
+    /// <summary>
+    /// The limits of the numeric types (Integer.MAX_VALUE -> 2147483647), then Math calls and
+    /// constants (Math.abs -> abs, Math.sqrt -> math.sqrt, Math.PI -> math.pi, Math.random() ->
+    /// random.random(), ...) by the main pass's own rules. The final pass has no
+    /// static-import state and no import list: the imports these need are added by
+    /// PostProcessing.Finish, which sees the whole output.
+    /// </summary>
+    public static void ConvertMathMethods(ref string line)
+    {
+        if (line.IndexOf('.') == -1)
+            return;
+
+        if (line.Contains("_VALUE", StringComparison.Ordinal) || line.Contains("_INFINITY", StringComparison.Ordinal))
+        {
+            foreach ((string java, string python) in NumericLimits)
+                line = CodeText.ReplaceCode(line, java, python, true, true);
+        }
+
+        if (CodeText.IndexOfWord(line, "Math.", 0, true) == -1 && CodeText.IndexOfWord(line, "Double.NaN", 0, true) == -1)
+            return;
+
+        JavaToPythonMethodTranslator.TranslateMathMethods(ref line, new TranslationContext(), new ImportTracker());
+    }
+
+    /// <summary>The limits of Java's numeric types, as Python literals (math.inf for the infinities).</summary>
+    static readonly (string Java, string Python)[] NumericLimits =
+    {
+        ("Integer.MAX_VALUE", "2147483647"), ("Integer.MIN_VALUE", "-2147483648"),
+        ("Long.MAX_VALUE", "9223372036854775807"), ("Long.MIN_VALUE", "-9223372036854775808"),
+        ("Short.MAX_VALUE", "32767"), ("Short.MIN_VALUE", "-32768"),
+        ("Byte.MAX_VALUE", "127"), ("Byte.MIN_VALUE", "-128"),
+        ("Character.MAX_VALUE", "'\\uffff'"), ("Character.MIN_VALUE", "'\\u0000'"),
+        ("Double.MAX_VALUE", "1.7976931348623157e308"), ("Double.MIN_VALUE", "5e-324"),
+        ("Float.MAX_VALUE", "3.4028234663852886e38"), ("Float.MIN_VALUE", "1.401298464324817e-45"),
+        ("Double.POSITIVE_INFINITY", "math.inf"), ("Double.NEGATIVE_INFINITY", "-math.inf"),
+        ("Float.POSITIVE_INFINITY", "math.inf"), ("Float.NEGATIVE_INFINITY", "-math.inf"),
+    };
+
+    /// <summary>
+    /// Marks which characters are code: false inside string and char literals, quotes included
+    /// (CodeText.LiteralMask leaves the opening quote unmarked). Shared by the final-pass scanners
+    /// (ternaries, casts, increments).
+    /// </summary>
+    internal static bool[] CodeMask(string text)
+    {
+        bool[] literal = CodeText.LiteralMask(text);
+        bool[] code = new bool[text.Length];
+        for (int i = 0; i < text.Length; i++)
+            code[i] = !literal[i] && !(text[i] is '"' or '\'' && i + 1 < text.Length && literal[i + 1]);
+
+        return code;
+    }
+
+    /// <summary>The expression as one operand: parenthesised unless it is a postfix chain.</summary>
+    internal static string Operand(string expression)
+    {
+        expression = expression.Trim();
+        return ReceiverStart(expression, CodeMask(expression), expression.Length) == 0 ? expression : "(" + expression + ")";
+    }
+
+    /// <summary>
+    /// Start of the postfix expression that ends just before <paramref name="end"/>: a dotted
+    /// chain of names, calls, indexers, parenthesised groups and literals ("a.b(c)[0]",
+    /// "\"text\""). Returns <paramref name="end"/> when there is none.
+    /// </summary>
+    internal static int ReceiverStart(string line, bool[] code, int end)
+    {
+        int i = end - 1;
+        while (i >= 0)
+        {
+            char c = line[i];
+            if (!code[i])
+            {
+                while (i >= 0 && !code[i])
+                    i--;
+            }
+            else if (c is ')' or ']')
+            {
+                int depth = 0;
+                for (; i >= 0; i--)
+                {
+                    if (!code[i])
+                        continue;
+                    if (line[i] is ')' or ']' or '}')
+                        depth++;
+                    else if (line[i] is '(' or '[' or '{' && --depth == 0)
+                        break;
+                }
+
+                if (i < 0)
+                    return end;
+                i--;
+            }
+            else if (CodeText.IsWordChar(c) || c == '.')
+            {
+                i--;
+            }
+            else
+            {
+                break;
+            }
+        }
+
+        int start = i + 1;
+        while (start < end && line[start] == ' ')
+            start++;
+        return start;
+    }
+
+    /// <summary>
+    /// Rewrites every "receiver.method(args)" whose method text (with its '(' or "()") is
+    /// <paramref name="find"/>. The builder gets the receiver and the trimmed arguments and
+    /// returns the replacement, or null to leave the call as it is.
+    /// </summary>
+    static void RewriteReceiverCalls(ref string line, string find, Func<string, List<string>, string> build)
+    {
+        int index = -1;
+        while ((index = CodeText.IndexOfOutsideLiterals(line, find, index + 1, true)) > -1)
+        {
+            if (AppCore.IsAborted)
+                return;
+
+            bool[] code = CodeMask(line);
+            int start = ReceiverStart(line, code, index);
+            string receiver = line[start..index];
+            if (receiver.Length == 0 || receiver == "self" || receiver == "super()")
+                continue;
+
+            if (!TryReadArguments(line, index + find.IndexOf('('), out int close, out List<string> args))
+                continue;
+
+            string replacement = build(receiver, args);
+            if (replacement is null)
+                continue;
+
+            line = StringHelper.ReplaceAt(line, start, close + 1 - start, replacement);
+            index = start;
+        }
+    }
+
+    /// <summary>Rewrites every call "name(args)" of a static method, such as "List.of(".</summary>
+    static void RewriteCalls(ref string line, string find, Func<List<string>, string> build)
+    {
+        int index = -1;
+        while ((index = CodeText.IndexOfWord(line, find, index + 1, true)) > -1)
+        {
+            if (AppCore.IsAborted)
+                return;
+
+            // "java.util.List.of(" keeps its qualifier in the match.
+            int start = index;
+            while (start > 0 && (CodeText.IsWordChar(line[start - 1]) || line[start - 1] == '.'))
+                start--;
+            if (start < index && !line[start..index].StartsWith("java.util.", StringComparison.Ordinal))
+                continue;
+
+            if (!TryReadArguments(line, index + find.Length - 1, out int close, out List<string> args))
+                continue;
+
+            string replacement = build(args);
+            if (replacement is null)
+                continue;
+
+            line = StringHelper.ReplaceAt(line, start, close + 1 - start, replacement);
+            index = start;
+        }
+    }
+
+    static IEnumerable<string> Pairs(List<string> args)
+    {
+        for (int i = 0; i + 1 < args.Count; i += 2)
+            yield return args[i] + ": " + args[i + 1];
+    }
+
+    static bool IsStringLiteral(string text) => text.Length >= 2 && text[0] == '"' && text[^1] == '"';
+
+    /// <summary>Reads the arguments of the call whose '(' is at <paramref name="open"/>.</summary>
+    static bool TryReadArguments(string line, int open, out int close, out List<string> args)
+    {
+        args = new List<string>();
+        close = -1;
+        if (open < 0 || open >= line.Length || line[open] != '(')
+            return false;
+
+        close = Brackets.FindClosingBracket(line, open);
+        if (close == -1)
+            return false;
+
+        string inner = Brackets.GetContents(line, open, close);
+        if (inner.Trim().Length > 0)
+        {
+            foreach (string arg in CodeText.SplitOutsideBrackets(inner, ',', false))
+                args.Add(arg.Trim());
+        }
+
+        return true;
+    }
+
+    /// <summary>Replaces a binary operator with a Python word, one space on each side.</summary>
+    static void ReplaceOperator(ref string line, string op, string word)
+    {
+        int index = -1;
+        while ((index = CodeText.IndexOfOutsideLiterals(line, op, index + 1, true)) > -1)
+        {
+            int start = index;
+            while (start > 0 && line[start - 1] == ' ')
+                start--;
+            int end = index + op.Length;
+            while (end < line.Length && line[end] == ' ')
+                end++;
+
+            // An operator that starts a continuation line keeps the line's indentation.
+            string replacement = line[..start].Trim().Length == 0 ? line[..start] + word + " " : " " + word + " ";
+            line = StringHelper.ReplaceAt(line, start, end - start, replacement);
+            index = start;
+        }
+    }
+
+    /// <summary>
+    /// Drops the L, F and D suffixes of numeric literals (not the hex digits of 0xFF) and writes
+    /// a Java octal literal 017 as 0o17, since both are syntax errors in Python 3.
+    /// </summary>
+    static void ConvertNumericLiterals(ref string line)
+    {
+        bool[] code = CodeMask(line);
+        StringBuilder result = null;
+        int copied = 0;
+        for (int i = 0; i < line.Length; i++)
+        {
+            if (!code[i] || !char.IsDigit(line[i]) || (i > 0 && (CodeText.IsWordChar(line[i - 1]) || line[i - 1] == '.')))
+                continue;
+
+            int end = i;
+            while (end < line.Length && (CodeText.IsWordChar(line[end]) || line[end] == '.'
+                || (line[end] is '+' or '-' && (line[end - 1] is 'e' or 'E') && !line[i..end].StartsWith("0x", StringComparison.OrdinalIgnoreCase))))
+                end++;
+
+            string literal = line[i..end];
+            string converted = literal;
+            bool isHex = literal.StartsWith("0x", StringComparison.OrdinalIgnoreCase);
+            bool isBinary = literal.StartsWith("0b", StringComparison.OrdinalIgnoreCase);
+            if (literal.Length > 1 && "lL".Contains(literal[^1]))
+                converted = literal[..^1];
+            else if (!isHex && !isBinary && literal.Length > 1 && "fFdD".Contains(literal[^1]))
+                converted = literal[..^1];
+
+            if (!isHex && !isBinary && converted.Length > 1 && converted[0] == '0' && IsAllOctalDigits(converted[1..]))
+                converted = "0o" + converted[1..];
+
+            if (converted != literal)
+            {
+                result ??= new StringBuilder(line.Length);
+                result.Append(line, copied, i - copied).Append(converted);
+                copied = end;
+            }
+
+            i = end - 1;
+        }
+
+        if (result is not null)
+            line = result.Append(line, copied, line.Length - copied).ToString();
+    }
+
+    static bool IsAllOctalDigits(string text)
+    {
+        foreach (char c in text)
+        {
+            if (c is < '0' or > '7' && c != '_')
+                return false;
+        }
+
+        return text.Length > 0;
+    }
+}

@@ -1,0 +1,223 @@
+using System.Collections.Generic;
+using System.Text;
+
+/// <summary>
+/// Applies MethodConversion rules to the call that follows a typed variable's usage.
+/// </summary>
+internal static class MethodCallConverter
+{
+    /// <summary>
+    /// If code continues after end with ".name(args)" and one of the rules has that name and
+    /// argument count, the variable and the call are replaced by the rule's template. start and
+    /// end are moved to the variable's text inside the result, and the applied rule is returned.
+    /// Otherwise the code is left as it was and the result is false.
+    /// </summary>
+    public static bool TryConvert(ref string code, IReadOnlyList<MethodConversion> conversions, string variableText, ref int start, ref int end, out MethodConversion applied)
+    {
+        applied = null;
+        if (conversions == null || conversions.Count == 0 || end < 0 || end >= code.Length)
+        {
+            return false;
+        }
+
+        if (!FindCall(code, end, out string methodName, out int openParenthesis, out int closeParenthesis))
+        {
+            return false;
+        }
+
+        List<string> arguments = SplitArguments(code.Substring(openParenthesis + 1, closeParenthesis - openParenthesis - 1));
+        foreach (MethodConversion conversion in conversions)
+        {
+            if (conversion.Name == methodName && conversion.ArgumentCount == arguments.Count)
+            {
+                string replacement = Expand(conversion.Template, variableText, arguments, out int variableOffset);
+                code = code.Substring(0, start) + replacement + code.Substring(closeParenthesis + 1);
+                if (variableOffset > -1)
+                {
+                    start = start + variableOffset;
+                }
+                end = start + variableText.Length;
+                applied = conversion;
+                return true;
+            }
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// Reads ".name(" at index (spaces allowed around the dot) and finds the matching ")".
+    /// </summary>
+    internal static bool FindCall(string code, int index, out string methodName, out int openParenthesis, out int closeParenthesis)
+    {
+        methodName = "";
+        openParenthesis = -1;
+        closeParenthesis = -1;
+
+        int i = SkipSpaces(code, index);
+        if (i >= code.Length || code[i] != '.')
+        {
+            return false;
+        }
+
+        i = SkipSpaces(code, i + 1);
+        int nameStart = i;
+        while (i < code.Length && (char.IsLetterOrDigit(code[i]) || code[i] == '_' || code[i] == '$'))
+        {
+            i++;
+        }
+
+        if (i == nameStart)
+        {
+            return false;
+        }
+
+        methodName = code.Substring(nameStart, i - nameStart);
+        i = SkipSpaces(code, i);
+        if (i >= code.Length || code[i] != '(')
+        {
+            return false;
+        }
+
+        openParenthesis = i;
+        closeParenthesis = FindClosingParenthesis(code, openParenthesis);
+        return closeParenthesis > -1;
+    }
+
+    /// <summary>
+    /// The index of the ")" that closes the "(" at openIndex, skipping string and char literals;
+    /// -1 if there is none.
+    /// </summary>
+    internal static int FindClosingParenthesis(string text, int openIndex)
+    {
+        int depth = 0;
+        char quote = '\0';
+        for (int i = openIndex; i < text.Length; i++)
+        {
+            char c = text[i];
+            if (quote != '\0')
+            {
+                if (c == '\\')
+                {
+                    i++;
+                }
+                else if (c == quote)
+                {
+                    quote = '\0';
+                }
+            }
+            else if (c == '"' || c == '\'')
+            {
+                quote = c;
+            }
+            else if (c == '(')
+            {
+                depth++;
+            }
+            else if (c == ')')
+            {
+                depth--;
+                if (depth == 0)
+                {
+                    return i;
+                }
+            }
+        }
+        return -1;
+    }
+
+    /// <summary>
+    /// The trimmed arguments of an argument list, split at top-level commas outside literals; an
+    /// empty list for "".
+    /// </summary>
+    internal static List<string> SplitArguments(string argumentText)
+    {
+        List<string> arguments = new List<string>();
+        if (argumentText.Trim().Length == 0)
+        {
+            return arguments;
+        }
+
+        int depth = 0;
+        int partStart = 0;
+        char quote = '\0';
+        for (int i = 0; i < argumentText.Length; i++)
+        {
+            char c = argumentText[i];
+            if (quote != '\0')
+            {
+                if (c == '\\')
+                {
+                    i++;
+                }
+                else if (c == quote)
+                {
+                    quote = '\0';
+                }
+            }
+            else if (c == '"' || c == '\'')
+            {
+                quote = c;
+            }
+            else if (c == '(' || c == '[' || c == '{' || c == '<')
+            {
+                depth++;
+            }
+            else if (c == ')' || c == ']' || c == '}' || c == '>')
+            {
+                depth--;
+            }
+            else if (c == ',' && depth == 0)
+            {
+                arguments.Add(argumentText.Substring(partStart, i - partStart).Trim());
+                partStart = i + 1;
+            }
+        }
+
+        arguments.Add(argumentText.Substring(partStart).Trim());
+        return arguments;
+    }
+
+    private static int SkipSpaces(string code, int index)
+    {
+        while (index < code.Length && char.IsWhiteSpace(code[index]))
+        {
+            index++;
+        }
+        return index;
+    }
+
+    /// <summary>
+    /// Fills the template; variableOffset is where the first {0} landed (-1 if none).
+    /// </summary>
+    private static string Expand(string template, string variableText, List<string> arguments, out int variableOffset)
+    {
+        variableOffset = -1;
+        StringBuilder result = new StringBuilder();
+        for (int i = 0; i < template.Length; i++)
+        {
+            if (template[i] == '{' && i + 2 < template.Length && char.IsDigit(template[i + 1]) && template[i + 2] == '}')
+            {
+                int number = template[i + 1] - '0';
+                if (number == 0)
+                {
+                    if (variableOffset == -1)
+                    {
+                        variableOffset = result.Length;
+                    }
+                    result.Append(variableText);
+                }
+                else if (number - 1 < arguments.Count)
+                {
+                    result.Append(arguments[number - 1]);
+                }
+                i += 2;
+            }
+            else
+            {
+                result.Append(template[i]);
+            }
+        }
+        return result.ToString();
+    }
+}

@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Brace tracker for one SourceInfoPass scan: one counter of open braces per open type. With no
+/// type open (snippet braces outside any type) the depth reads -1, so no type's end is seen.
+/// </summary>
+internal sealed class _g433
+{
+    readonly Stack<int> _openBraces = new();
+
+    /// <summary>
+    /// At a class or interface header.
+    /// </summary>
+    public void _g437()
+    {
+        _openBraces.Push(0);
+    }
+
+    /// <summary>
+    /// Pops the counter of the type that just closed.
+    /// </summary>
+    public void _g438()
+    {
+        if (_openBraces.Count > 0)
+            _openBraces.Pop();
+    }
+
+    /// <summary>
+    /// On an opening brace inside the current type.
+    /// </summary>
+    public void _g439()
+    {
+        if (_openBraces.Count > 0)
+            _openBraces.Push(_openBraces.Pop() + 1);
+    }
+
+    /// <summary>
+    /// On a closing brace inside the current type.
+    /// </summary>
+    public void _g440()
+    {
+        if (_openBraces.Count > 0)
+            _openBraces.Push(_openBraces.Pop() - 1);
+    }
+
+    /// <summary>
+    /// The open braces of the innermost type; 0 once its closing brace is reached.
+    /// </summary>
+    public int _g442
+    {
+        get { return _openBraces.Count > 0 ? _openBraces.Peek() : -1; }
+    }
+}

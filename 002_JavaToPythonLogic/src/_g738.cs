@@ -1,0 +1,351 @@
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+
+/// <summary>
+/// Class-structure steps of the main pass: annotations, initializer blocks, outer-instance
+/// arguments and statements that span several lines.
+/// </summary>
+internal static class _g738
+{
+    /// <summary>
+    /// The early line step: a declaration whose header goes on over the next lines ("extends",
+    /// "implements", "throws" or "permits" on a line of its own, or a parameter list still open at
+    /// the end of the line) is joined into one line, so the header converters see all of it. The
+    /// joined lines are marked "ignore".
+    /// </summary>
+    public static void _g742(ref string line, List<string> lines, int lineIndex)
+    {
+        if (lines is null || lineIndex < 0 || lineIndex >= lines.Count || line.Trim().Length == 0)
+            return;
+
+        bool joined = false;
+        int next = NextCodeLine(lines, lineIndex + 1);
+        while (next > -1)
+        {
+            string nextText = lines[next].Trim();
+            if (nextText is "{" or "}" || nextText.StartsWith("} ", System.StringComparison.Ordinal))
+                break;
+
+            bool isClause = Regex.IsMatch(nextText, @"^(extends|implements|throws|permits)\b");
+            bool isOpen = OpenBracketCount(line, '(', ')') > 0;
+            if (!isClause && !isOpen)
+                break;
+
+            CommentHelper.ExtractComment(ref nextText, out _);
+            line = line.TrimEnd() + " " + nextText.Trim();
+            lines[next] = "ignore";
+            joined = true;
+            next = NextCodeLine(lines, next + 1);
+        }
+
+        if (joined)
+            lines[lineIndex] = line;
+    }
+
+    /// <summary>
+    /// The argument that a generated constructor passes to super(...) when the base class is an
+    /// inner class that needs an outer instance: the outer instance this class holds.
+    /// </summary>
+    public static string _g743(string baseType, string outerPrefix)
+    {
+        return "outerInstance";
+    }
+
+    /// <summary>
+    /// Strips the leading annotations ("@@Name" or "@@Name(...)", as the layout step marks them)
+    /// and those after modifiers or on parameters, and reports them; Override alone is not
+    /// reported. An annotation type declaration ("@@interface") is left as it is and reported
+    /// through isAnnotationInterface.
+    /// </summary>
+    public static void Copyright_LorriVik_g746(ref string line, bool isNestedConversion, bool isInEnum, out string annotations, out bool hasOverride, out bool isAnnotationInterface, out bool isFunctionalInterface)
+    {
+        annotations = "";
+        hasOverride = false;
+        isAnnotationInterface = false;
+        isFunctionalInterface = false;
+
+        if (line.IndexOf("@@", System.StringComparison.Ordinal) == -1)
+            return;
+
+        if (CodeText.IndexOfWord(line, "@@interface", 0, true) > -1)
+        {
+            isAnnotationInterface = true;
+            return;
+        }
+
+        if (StringHelper.StartsWithOrdinal(line.TrimStart(), "@@"))
+            MethodConversionHelper.ExtractAnnotations(ref line, out annotations, out hasOverride, out isFunctionalInterface);
+
+        // Annotations that follow modifiers or mark parameters ("public @@Deprecated void f()",
+        // "f(@@NonNull String s)").
+        bool reported = false;
+        int index;
+        while ((index = CodeText.IndexOfOutsideLiterals(line, "@@", 0, true)) > -1)
+        {
+            string name = Identifiers.GetQualifiedIdentifier(line, index + 2);
+            int end = index + 2 + name.Length;
+            if (CodeText.NextNonSpaceChar(line, end) == '(')
+            {
+                int open = line.IndexOf('(', end);
+                int close = Brackets.FindClosingBracket(line, open);
+                end = close == -1 ? line.Length : close + 1;
+            }
+
+            if (name is "Override" or "java.lang.Override")
+                hasOverride = true;
+            else if (name is "FunctionalInterface" or "java.lang.FunctionalInterface")
+                isFunctionalInterface = true;
+            else if (!reported && !isInEnum)
+                reported = true;
+
+            annotations += (annotations.Length > 0 ? " " : "") + line[index..end].Trim();
+            while (end < line.Length && line[end] == ' ')
+                end++;
+
+            line = line.Remove(index, end - index);
+        }
+
+        if (reported)
+            ConversionMessages.AddMessage(MessageKind.Annotations);
+    }
+
+    /// <summary>
+    /// A block without a header at type level (TypeNames._g780 only reports those): an instance
+    /// initializer. The source-info pass has already given its statements to the constructors
+    /// (ClassConversionCS.FoundLocalType), so the whole block is removed here; its lines go to
+    /// removedLines and are marked "ignore".
+    /// </summary>
+    public static void _g747(List<string> lines, int braceLine, List<string> removedLines)
+    {
+        int closeLine = FindClosingBraceLine(lines, braceLine);
+        if (closeLine == -1)
+            return;
+
+        for (int i = braceLine; i <= closeLine; i++)
+        {
+            removedLines?.Add(lines[i]);
+            lines[i] = "ignore";
+        }
+    }
+
+    /// <summary>
+    /// The same for the current anonymous class: its header-less block is a double-brace
+    /// initializer ("new ArrayList&lt;&gt;() {{ add(1); }}"), so it becomes the generated class's
+    /// constructor. A constructor header is inserted before the brace.
+    /// </summary>
+    public static void _g748(List<string> lines, int braceLine)
+    {
+        string className = JavaToPythonLogic.JavaClassTracker.Instance.GetFullClassName();
+        lines.Insert(braceLine, CodeText.GetIndent(lines[braceLine]) + "public " + className + "()");
+    }
+
+    /// <summary>
+    /// A qualified "this": "Outer.this" means the current object when Outer is the current class,
+    /// and the outer instance the inner class keeps otherwise ("Outer.this.x" gives
+    /// "this.outerInstance.x").
+    /// </summary>
+    public static void _g749(ref string line)
+    {
+        int index = -1;
+        while ((index = CodeText.IndexOfOutsideLiterals(line, ".this", index + 1, true)) > -1)
+        {
+            int after = index + ".this".Length;
+            if (after < line.Length && (char.IsLetterOrDigit(line[after]) || line[after] == '_'))
+                continue;
+
+            string qualifier = Identifiers.GetIdentifierBefore(line, index - 1);
+            string simpleName = qualifier[(qualifier.LastIndexOf('.') + 1)..];
+            if (simpleName.Length == 0 || !char.IsUpper(simpleName[0]))
+                continue;
+
+            int start = StringHelper.LastIndexOfOrdinal(line, qualifier, index);
+            if (start == -1)
+                continue;
+
+            string replacement = simpleName == JavaToPythonLogic.JavaClassTracker.Instance.GetFullClassName() ? "this" : "this.outerInstance";
+            line = StringHelper.ReplaceAt(line, start, after - start, replacement);
+            index = start + replacement.Length - 1;
+        }
+    }
+
+    /// <summary>
+    /// The multi-line statement step. A statement that goes on over the next lines (brackets or
+    /// an array initializer still open, a line ending in an operator, or a next line starting with
+    /// one, such as ".map(...)" or "+ x") is joined into this line; the joined lines are marked
+    /// "ignore". A lambda whose block body holds one statement gets that statement as its
+    /// expression ("x -&gt; { return x * 2; }" gives "x -&gt; x * 2"). Returns true when the line
+    /// was rewritten and must be read again (lineIndex is moved back).
+    /// </summary>
+    public static bool _g750(ref string line, List<string> lines, ref int lineIndex, out bool endOfStatement)
+    {
+        endOfStatement = false;
+
+        if (lines is null || lineIndex < 0 || lineIndex >= lines.Count)
+            return false;
+
+        string code = line.TrimEnd();
+        if (code.Length == 0)
+            return false;
+
+        bool joined = false;
+        int next = NextCodeLine(lines, lineIndex + 1);
+        while (next > -1)
+        {
+            string nextText = lines[next].Trim();
+            CommentHelper.ExtractComment(ref nextText, out _);
+            nextText = nextText.Trim();
+
+            int openRound = OpenBracketCount(code, '(', ')');
+            int openSquare = OpenBracketCount(code, '[', ']');
+            int openCurly = OpenBracketCount(code, '{', '}');
+
+            bool bracketsOpen = openRound > 0 || openSquare > 0 || openCurly > 0;
+            bool isComplete = code.EndsWith(';') && !bracketsOpen;
+            bool continues = bracketsOpen
+                || Regex.IsMatch(nextText, @"^[;)\]]")
+                || (!isComplete && EndsWithOperator(code))
+                || (!isComplete && Regex.IsMatch(nextText, @"^(\.(?!\.)|\+(?!\+)|-(?!-)|\*|/(?!/)|%|&&|\|\||\?|:(?!:)|==|!=|<|>|\^)"));
+
+            if (!continues || nextText.Length == 0)
+                break;
+
+            // A block brace on its own line ends the statement, except after an open lambda
+            // ("x -> {"), whose block body is joined up to its closing brace.
+            if (nextText == "{" && code.EndsWith("->", System.StringComparison.Ordinal))
+            {
+                int close = FindClosingBraceLine(lines, next);
+                if (close == -1)
+                    break;
+
+                List<string> body = new List<string>();
+                for (int i = next + 1; i < close; i++)
+                {
+                    string bodyLine = lines[i].Trim();
+                    CommentHelper.ExtractComment(ref bodyLine, out _);
+                    if (bodyLine.Trim().Length > 0 && bodyLine != "ignore")
+                        body.Add(bodyLine.Trim());
+                }
+
+                if (body.Count != 1)
+                    break;
+
+                string statement = body[0].TrimEnd(';').Trim();
+                if (StringHelper.StartsWithOrdinal(statement, "return "))
+                    statement = statement["return ".Length..].Trim();
+
+                code = code + " " + statement;
+                for (int i = next; i < close; i++)
+                    lines[i] = "ignore";
+
+                // The closing brace line may carry the rest of the statement ("});").
+                string rest = lines[close].Trim()[1..].Trim();
+                lines[close] = "ignore";
+                if (rest.Length > 0)
+                    code = code + rest;
+
+                joined = true;
+                next = NextCodeLine(lines, close + 1);
+                continue;
+            }
+
+            if (nextText is "{" or "}")
+                break;
+
+            string separator = code.EndsWith('(') || code.EndsWith('[') || code.EndsWith('{') || nextText.StartsWith('.') || nextText.StartsWith(')') || nextText.StartsWith(']') || nextText.StartsWith('}') ? "" : " ";
+            code = code + separator + nextText;
+            lines[next] = "ignore";
+            joined = true;
+            next = NextCodeLine(lines, next + 1);
+        }
+
+        if (!joined)
+            return false;
+
+        // The joined statement is read again from the start of the line step, so every earlier
+        // rewrite sees all of it.
+        lines[lineIndex] = CodeText.GetIndent(line) + code.TrimStart();
+        lineIndex--;
+        return true;
+    }
+
+    private static bool EndsWithOperator(string code)
+    {
+        if (code.EndsWith("++", System.StringComparison.Ordinal) || code.EndsWith("--", System.StringComparison.Ordinal))
+            return false;
+
+        // Enum constants ("RED,", "GREEN(2),") end in a comma but are lines of their own.
+        if (Regex.IsMatch(code.Trim(), @"^[A-Z_$][A-Z0-9_$]*\s*(\(.*\))?\s*,$"))
+            return false;
+
+        return Regex.IsMatch(code, @"(\+|-|\*|/|%|&&|\|\||=|\?|:|,|\.|&|\||\^|->)$") && !code.EndsWith("//", System.StringComparison.Ordinal)
+            && !Regex.IsMatch(code.Trim(), @"^(case\b.*|default\s*|[A-Za-z_$][\w$]*\s*):$");
+    }
+
+    /// <summary>
+    /// How many of the open brackets are still unclosed at the end of the text (string and char
+    /// literals are skipped).
+    /// </summary>
+    private static int OpenBracketCount(string text, char open, char close)
+    {
+        int count = 0;
+        for (int i = 0; i < text.Length; i++)
+        {
+            char c = text[i];
+            if (c == '"' || c == '\'')
+            {
+                int end = i + 1;
+                while (end < text.Length && text[end] != c)
+                    end += text[end] == '\\' ? 2 : 1;
+                i = end;
+                continue;
+            }
+
+            if (c == open)
+                count++;
+            else if (c == close)
+                count--;
+        }
+
+        return count;
+    }
+
+    private static int NextCodeLine(List<string> lines, int start)
+    {
+        for (int i = start; i < lines.Count; i++)
+        {
+            string trimmed = lines[i].Trim();
+            if (trimmed.Length == 0 || trimmed == "ignore" || StringHelper.StartsWithOrdinal(trimmed, CommentHelper.Marker))
+                continue;
+
+            return i;
+        }
+
+        return -1;
+    }
+
+    /// <summary>
+    /// The line of the brace that closes the block opened by the lone "{" at openLine, or -1.
+    /// </summary>
+    private static int FindClosingBraceLine(List<string> lines, int openLine)
+    {
+        int depth = 0;
+        for (int i = openLine; i < lines.Count; i++)
+        {
+            if (lines[i] == "ignore")
+                continue;
+
+            depth += OpenBracketCount(StripComment(lines[i]), '{', '}');
+            if (depth <= 0)
+                return i;
+        }
+
+        return -1;
+    }
+
+    private static string StripComment(string line)
+    {
+        string code = line;
+        CommentHelper.ExtractComment(ref code, out _);
+        return code;
+    }
+}
