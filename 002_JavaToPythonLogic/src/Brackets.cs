@@ -149,7 +149,7 @@ internal static class Brackets
     /// <summary>The text between open and close (exclusive), untrimmed; "" when the range is invalid.</summary>
     public static string GetContents(string text, int open, int close)
     {
-        if (text is null || open < 0 || close <= open || close > text.Length)
+        if (text is null || open < 0 || close <= open || close >= text.Length)
             return "";
         return text.Substring(open + 1, close - open - 1);
     }

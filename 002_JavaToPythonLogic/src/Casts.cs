@@ -54,15 +54,15 @@ internal static class Casts
             if (!OpensExpression(line, open, isPrimitive))
                 continue;
 
-            int operandStart = close + 1;
-            while (operandStart < line.Length && line[operandStart] == ' ')
-                operandStart++;
-
-            int operandEnd = OperandEnd(line, code, operandStart, isPrimitive);
-            if (operandEnd <= operandStart)
+            // The unary operand: a literal, name or parenthesised group with its .member, calls
+            // and indexers. Only a numeric cast takes a sign: "(A) - b" is a subtraction.
+            string operandText = CodeParser.GetFollowingOperand(line, close, ExpressionBoundary.None);
+            string operand = operandText.Trim();
+            if (operand.Length == 0 || (operand[0] is '-' or '+' or '~' or '!' && !isPrimitive)
+                || (CodeText.IsWordChar(operand[0]) && FollowingKeywords.Contains(Identifiers.GetIdentifier(operand, 0))))
                 continue;
 
-            string operand = line[operandStart..operandEnd];
+            int operandEnd = close + 1 + operandText.Length;
             line = StringHelper.ReplaceAt(line, open, operandEnd - open, Convert(type, operand));
             code = ExpressionConverter.CodeMask(line);
         }
@@ -145,7 +145,17 @@ internal static class Casts
     static bool OpensExpression(string line, int open, bool isPrimitive)
     {
         char before = CodeText.PreviousNonSpaceChar(line, open - 1);
-        if (before is ')' or ']' or '.')
+        if (before == ')')
+        {
+            // Only a cast before a cast, "(int) (double) x": the argument list of a call's
+            // result otherwise.
+            int close = line.LastIndexOf(')', open - 1);
+            int opening = Brackets.FindOpeningParen(line, close);
+            string inner = opening > -1 ? line[(opening + 1)..close].Trim() : "";
+            return PrimitiveTypes.Contains(inner) || IsReferenceType(inner);
+        }
+
+        if (before is ']' or '.')
             return false;
 
         if (CodeText.IsWordChar(before))
@@ -160,76 +170,5 @@ internal static class Casts
         }
 
         return true;
-    }
-
-    /// <summary>
-    /// End (exclusive) of the unary operand that starts at <paramref name="start"/>: an optional
-    /// sign (numeric casts only), then a literal, name or parenthesised group, then any .member,
-    /// call and indexer. Returns <paramref name="start"/> when no operand starts there.
-    /// </summary>
-    static int OperandEnd(string line, bool[] code, int start, bool isPrimitive)
-    {
-        int i = start;
-        if (i >= line.Length)
-            return start;
-
-        if (isPrimitive && line[i] is '-' or '+' or '~')
-        {
-            i++;
-            while (i < line.Length && line[i] == ' ')
-                i++;
-        }
-
-        if (i >= line.Length)
-            return start;
-
-        if (!code[i])
-        {
-            while (i < line.Length && !code[i])
-                i++;
-        }
-        else if (line[i] == '(')
-        {
-            int close = Brackets.FindClosingBracket(line, i);
-            if (close == -1)
-                return start;
-            i = close + 1;
-        }
-        else if (CodeText.IsWordChar(line[i]))
-        {
-            string word = Identifiers.GetIdentifier(line, i);
-            if (FollowingKeywords.Contains(word))
-                return start;
-
-            while (i < line.Length && (CodeText.IsWordChar(line[i]) || (line[i] == '.' && char.IsDigit(line[i - 1]))))
-                i++;
-        }
-        else
-        {
-            return start;
-        }
-
-        while (i < line.Length)
-        {
-            if (line[i] == '.' && i + 1 < line.Length && CodeText.IsWordChar(line[i + 1]))
-            {
-                i++;
-                while (i < line.Length && CodeText.IsWordChar(line[i]))
-                    i++;
-            }
-            else if (line[i] is '(' or '[' && code[i])
-            {
-                int close = Brackets.FindClosingBracket(line, i);
-                if (close == -1)
-                    break;
-                i = close + 1;
-            }
-            else
-            {
-                break;
-            }
-        }
-
-        return i;
     }
 }

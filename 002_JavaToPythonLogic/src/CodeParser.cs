@@ -32,7 +32,9 @@ internal static class CodeParser
         "List", "ArrayList", "LinkedList", "Vector", "Stack", "CopyOnWriteArrayList", "Collection",
         "Iterable", "Iterator", "ListIterator", "Set", "HashSet", "LinkedHashSet", "TreeSet",
         "SortedSet", "NavigableSet", "EnumSet", "Queue", "Deque", "ArrayDeque", "PriorityQueue",
-        "BlockingQueue", "LinkedBlockingQueue", "ArrayBlockingQueue", "ConcurrentLinkedQueue"
+        "BlockingQueue", "LinkedBlockingQueue", "ArrayBlockingQueue", "ConcurrentLinkedQueue",
+        "Map", "HashMap", "TreeMap", "SortedMap", "NavigableMap", "LinkedHashMap", "Hashtable",
+        "ConcurrentHashMap"
     };
 
     private static bool IsOperatorChar(char c) => "=+-*/%&|^<>!?:~".IndexOf(c) > -1;
@@ -168,7 +170,10 @@ internal static class CodeParser
     /// <summary>True when the trimmed value is "null".</summary>
     public static bool IsNullLiteral(string value) => (value ?? "").Trim() == "null";
 
-    /// <summary>True for collection types whose element type is their (first) type argument.</summary>
+    /// <summary>
+    /// True for collection types whose element is given by their type arguments: lists, sets,
+    /// queues, and maps (whose element is the value type, as m.get(k) reads it).
+    /// </summary>
     public static bool IsElementContainer(string typeName)
     {
         return ElementContainers.Contains(Copyright_LorriVik_g1486(typeName));
@@ -714,9 +719,9 @@ internal static class CodeParser
 
     /// <summary>
     /// Writes an extra converted statement to the output before the current line, at the line's
-    /// indentation, so it runs before the line's condition. An else-if header cannot take a
-    /// statement before it in Python; the statement still goes before the line and the
-    /// conversion gets the pattern-variable message from the caller's check.
+    /// indentation, so it runs before the line's condition. Python cannot run a statement between
+    /// an if block and its elif, so for an else-if header the statement is written commented out
+    /// and the line gets the pattern-variable message.
     /// </summary>
     public static void _g1520(ref string line, _g1434 location, StringBuilder output, string statement, List<string> lines, int lineIndex, out bool insertedLine, _g1957 context, string prefix, string suffix)
     {
@@ -724,11 +729,17 @@ internal static class CodeParser
         if (output is null || string.IsNullOrWhiteSpace(statement))
             return;
         string indent = CodeText.GetIndent(line);
+        if (location == _g1434.ElseIfHeader)
+        {
+            ConversionMessages.AddMessage(MessageKind.InstanceOfOperatorPatternVariable);
+            indent += CommentHelper.Marker;
+        }
         foreach (string part in CodeText.SplitLines(statement.TrimEnd('\r', '\n')))
         {
             if (part.Trim().Length == 0)
                 continue;
-            output.Append(indent + (prefix ?? "") + part.Trim() + (suffix ?? "") + "\r\n");
+            // Output lines are joined with a leading CRLF, as the main pass writes its lines.
+            output.Append((output.Length == 0 ? "" : "\r\n") + indent + (prefix ?? "") + part.Trim() + (suffix ?? ""));
         }
     }
 }

@@ -292,9 +292,11 @@ internal static class CodeText
 
     /// <summary>
     /// Splits the text at the delimiter where it is not inside (), [], {}, a generic &lt;&gt; or a
-    /// literal. The pieces are not trimmed; empty text gives one empty piece.
+    /// literal. The pieces are not trimmed; empty text gives one empty piece. A '&lt;' only nests
+    /// when it opens type arguments, and the '&gt;' of "-&gt;" closes nothing. The last argument
+    /// is false at every call site and changes nothing.
     /// </summary>
-    public static List<string> SplitOutsideBrackets(string text, char delimiter, bool keepEmpty)
+    public static List<string> SplitOutsideBrackets(string text, char delimiter, bool unused)
     {
         List<string> parts = new List<string>();
         if (string.IsNullOrEmpty(text))

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Library calls that build a list or a map, rewritten to Python literals when their value is
-/// assigned to (or compared with) a list or map variable.
+/// Library calls that build a list, a map or an Optional, rewritten to Python literals when their
+/// value is assigned to (or compared with) a variable of that type.
 /// </summary>
 internal static class CollectionInitializers
 {
@@ -77,6 +77,38 @@ internal static class CollectionInitializers
                 entries.Add(arguments[i] + ": " + arguments[i + 1]);
             }
             value = "{" + string.Join(", ", entries) + "}";
+            return true;
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// An Optional is held as its value or None: "Optional.empty()" becomes "None",
+    /// "Optional.of(x)" and "Optional.ofNullable(x)" become "x". Returns true when the value was
+    /// rewritten.
+    /// </summary>
+    public static bool ConvertOptional(ref string value)
+    {
+        if (!SplitFactoryCall(value, out string factory, out List<string> arguments))
+        {
+            return false;
+        }
+
+        if (factory.StartsWith("java.util."))
+        {
+            factory = factory.Substring("java.util.".Length);
+        }
+
+        if (factory == "Optional.empty" && arguments.Count == 0)
+        {
+            value = "None";
+            return true;
+        }
+
+        if ((factory == "Optional.of" || factory == "Optional.ofNullable") && arguments.Count == 1)
+        {
+            value = arguments[0];
             return true;
         }
 

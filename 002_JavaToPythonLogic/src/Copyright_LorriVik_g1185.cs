@@ -232,6 +232,11 @@ internal abstract class Copyright_LorriVik_g1185
     }
 
     /// <summary>
+    /// True between _g1183 and _g1147: in the main pass, while the body of a method is converted.
+    /// </summary>
+    public bool IsInMethod { get; private set; }
+
+    /// <summary>
     /// The current class's own name, "" outside any class.
     /// </summary>
     public string GetFullClassName()
@@ -257,6 +262,7 @@ internal abstract class Copyright_LorriVik_g1185
         Copyright_LorriVik_g1176 = "";
         methodHeader = "";
         _g1154 = false;
+        IsInMethod = false;
         fileName = System.IO.Path.GetFileNameWithoutExtension(sourceName ?? "") ?? "";
         Copyright_LorriVik_g1174();
         Copyright_LorriVik_g1181();
@@ -350,6 +356,7 @@ internal abstract class Copyright_LorriVik_g1185
     {
         methodHeader = header ?? "";
         _g1154 = methodHeader.IndexOf('(') == -1;
+        IsInMethod = true;
     }
 
     /// <summary>
@@ -358,6 +365,7 @@ internal abstract class Copyright_LorriVik_g1185
     public void _g1147()
     {
         _g1154 = false;
+        IsInMethod = false;
     }
 
     /// <summary>

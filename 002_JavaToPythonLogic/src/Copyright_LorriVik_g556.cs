@@ -4,42 +4,70 @@ using JavaToPythonLogic;
 using JavaToPythonLogicCS;
 
 /// <summary>
-/// Makes references to members the current class inherits from its (user-declared) base class
-/// explicit, as Java code would write them: a bare inherited instance member "count" or "run()"
-/// becomes "this.count" / "this.run()", a static one "Base.count". The later member rewrites
-/// then treat them like any explicit reference (this becomes self).
+/// Makes references to members the current class inherits explicit, as Java code would write
+/// them: a bare instance member of its (user-declared) base class "count" or "run()" becomes
+/// "this.count" / "this.run()", a static one "Base.count", and a constant of an implemented
+/// interface "Config.MAX". The later member rewrites then treat them like any explicit
+/// reference (this becomes self).
 /// </summary>
 internal static class Copyright_LorriVik_g556
 {
+    /// <param name="baseClassName">The registry key of the base class; "" when there is none.</param>
     public static void _g557(ref string line, string baseClassName)
     {
-        if (string.IsNullOrEmpty(baseClassName) || string.IsNullOrWhiteSpace(line))
+        if (string.IsNullOrWhiteSpace(line))
             return;
 
+        baseClassName ??= "";
         MemberRegistry registry = MemberRegistry.Instance;
         string currentKey = CurrentClassKey();
         HashSet<string> ownNames = OwnMemberNames(registry, currentKey);
 
-        Dictionary<string, bool> inheritedFields = new Dictionary<string, bool>(StringComparer.Ordinal);
-        foreach (MemberDataCS field in registry.Copyright_LorriVik_g874(baseClassName))
+        // Field name -> the qualifier a static one needs ("" for an instance field: "this.").
+        Dictionary<string, string> inheritedFields = new Dictionary<string, string>(StringComparer.Ordinal);
+        Dictionary<string, string> inheritedMethods = new Dictionary<string, string>(StringComparer.Ordinal);
+        string simpleBase = baseClassName.Substring(baseClassName.LastIndexOf('.') + 1);
+
+        if (baseClassName.Length > 0)
         {
-            // IsPublic holds "is private" (MemberRegistry passes it that way); private fields are not inherited.
-            if (!field.IsPublic && !ownNames.Contains(field.Name))
-                inheritedFields[field.Name] = field.IsStatic;
+            foreach (MemberDataCS field in registry.Copyright_LorriVik_g874(baseClassName))
+            {
+                // IsPublic holds "is private" (MemberRegistry passes it that way); private fields are not inherited.
+                if (!field.IsPublic && !ownNames.Contains(field.Name))
+                    inheritedFields[field.Name] = field.IsStatic ? simpleBase : "";
+            }
+
+            foreach (CustomMemberDataCS method in registry.Copyright_LorriVik_g873(baseClassName))
+            {
+                string name = method.Member?.Name ?? "";
+                if (name.Length > 0 && !method.Member.IsConstructor && !ownNames.Contains(name))
+                    inheritedMethods[name] = method.Member.IsStatic ? simpleBase : "";
+            }
         }
 
-        Dictionary<string, bool> inheritedMethods = new Dictionary<string, bool>(StringComparer.Ordinal);
-        foreach (CustomMemberDataCS method in registry.Copyright_LorriVik_g873(baseClassName))
+        // Constants of the interfaces the class implements (directly or through its bases).
+        if (currentKey.Length > 0)
         {
-            string name = method.Member?.Name ?? "";
-            if (name.Length > 0 && !method.Member.IsConstructor && !ownNames.Contains(name))
-                inheritedMethods[name] = method.Member.IsStatic;
+            HashSet<TypeReference> interfaces = new HashSet<TypeReference>();
+            registry.CollectAllInterfaces(currentKey, JavaClassTracker.Instance.Copyright_LorriVik_g1161, interfaces);
+            foreach (TypeReference implemented in interfaces)
+            {
+                ClassConversionCS info = registry.Copyright_LorriVik_g1360(implemented.Name, implemented.GenericParameterCount);
+                if (info is null)
+                    continue;
+
+                foreach (Copyright_LorriVik_g162 member in info.Members)
+                {
+                    string name = member.Member?.Name ?? "";
+                    if (member.IsField && name.Length > 0 && !ownNames.Contains(name) && !inheritedFields.ContainsKey(name))
+                        inheritedFields[name] = info.Name;
+                }
+            }
         }
 
         if (inheritedFields.Count == 0 && inheritedMethods.Count == 0)
             return;
 
-        string simpleBase = baseClassName.Substring(baseClassName.LastIndexOf('.') + 1);
         int i = 0;
         while (i < line.Length)
         {
@@ -69,14 +97,14 @@ internal static class Copyright_LorriVik_g556
                 next++;
 
             bool isCall = next < line.Length && line[next] == '(';
-            bool isStatic;
+            string qualifier;
             bool inherited = isCall
-                ? inheritedMethods.TryGetValue(word, out isStatic)
-                : inheritedFields.TryGetValue(word, out isStatic) && !IsLocal(registry, word);
+                ? inheritedMethods.TryGetValue(word, out qualifier)
+                : inheritedFields.TryGetValue(word, out qualifier) && !IsLocal(registry, word);
 
             if (inherited)
             {
-                string prefix = isStatic ? simpleBase + "." : "this.";
+                string prefix = qualifier.Length > 0 ? qualifier + "." : "this.";
                 line = line.Insert(i, prefix);
                 end += prefix.Length;
             }

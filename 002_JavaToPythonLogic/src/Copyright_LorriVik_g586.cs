@@ -124,14 +124,15 @@ internal static class Copyright_LorriVik_g586
 
     /// <summary>
     /// True if an import of the package needs no Python import: java.lang, a package the import
-    /// options ignore, or a package of the converted source itself.
+    /// options ignore, or the package of the file being converted (its types are in the same
+    /// module folder). Other packages of the converted source keep their import.
     /// </summary>
     public static bool _g599(string packageName)
     {
         if (string.IsNullOrEmpty(packageName))
             return false;
 
-        return packageName == ImplicitPackage || DeclaredTypes.ContainsKey(packageName)
+        return packageName == ImplicitPackage || packageName == JavaToPythonLogic.JavaClassTracker.Instance.Copyright_LorriVik_g1176
             || Options.ImportOptions._g829("import " + packageName + ";");
     }
 

@@ -535,7 +535,7 @@ internal abstract class Copyright_LorriVik_g870
         MemberDataCS found = null;
         foreach (MemberDataCS local in Copyright_LorriVik_g1341)
         {
-            if (local.Name == name && (found == null || local.DeclarationLevel >= found.DeclarationLevel))
+            if (IsNamed(local, name) && (found == null || local.DeclarationLevel >= found.DeclarationLevel))
             {
                 found = local;
             }
@@ -548,13 +548,22 @@ internal abstract class Copyright_LorriVik_g870
         {
             foreach (MemberDataCS field in Copyright_LorriVik_g874(key))
             {
-                if (field.Name == name)
+                if (IsNamed(field, name))
                 {
                     return field;
                 }
             }
         }
         return null;
+    }
+
+    /// <summary>
+    /// A variable is found by its Java name and, once renamed, by its Python name too (the
+    /// later steps see the renamed text).
+    /// </summary>
+    private static bool IsNamed(MemberDataCS variable, string name)
+    {
+        return variable.Name == name || (variable.ReplacementName.Length > 0 && variable.ReplacementName == name);
     }
 
     /// <summary>
@@ -589,21 +598,64 @@ internal abstract class Copyright_LorriVik_g870
     // ----- line rewrites -----
 
     /// <summary>
-    /// Replaces, as whole words outside literals, each name of the map by the name it maps to.
+    /// Writes the names that imports bring in with what they stand for: a nested class imported
+    /// by its short name ("Inner" for "a.b.Outer.Inner" gives "Outer.Inner"), a statically
+    /// imported member ("max" gives "Math.max"). Only references are rewritten: not a name after a
+    /// '.', not the name a declaration introduces, not a local or field of that name (unless it is
+    /// called), and nothing inside literals or a trailing comment.
     /// </summary>
     public void _g878(ref string line, Dictionary<string, string> nameMap)
     {
-        if (nameMap == null || nameMap.Count == 0)
+        if (nameMap == null || nameMap.Count == 0 || string.IsNullOrEmpty(line))
         {
             return;
         }
-        foreach (KeyValuePair<string, string> entry in nameMap)
+        int index = 0;
+        while (index < line.Length)
         {
-            if (entry.Key.Length > 0 && entry.Key != entry.Value && CodeText.IndexOfWord(line, entry.Key, 0, true) > -1)
+            char c = line[index];
+            if (c == '"' || c == '\'')
             {
-                line = CodeText.ReplaceCode(line, entry.Key, entry.Value, true, true);
+                int close = CodeText.FindStringLiteralEnd(line, index);
+                index = close < 0 ? line.Length : close + 1;
+                continue;
             }
+            if (c == '/' && index + 1 < line.Length && line[index + 1] == '/')
+            {
+                return;
+            }
+            if (!Identifiers.IsIdentifierCharacter(c) || (index > 0 && Identifiers.IsIdentifierCharacter(line[index - 1])))
+            {
+                index++;
+                continue;
+            }
+            int end = index;
+            while (end < line.Length && Identifiers.IsIdentifierCharacter(line[end]))
+            {
+                end++;
+            }
+            string word = line.Substring(index, end - index);
+            if (nameMap.TryGetValue(word, out string mapped) && mapped.Length > 0 && mapped != word && IsImportedNameReference(line, index, end, word))
+            {
+                line = line.Substring(0, index) + mapped + line.Substring(end);
+                end = index + mapped.Length;
+            }
+            index = end;
         }
+    }
+
+    private bool IsImportedNameReference(string line, int start, int end, string word)
+    {
+        if (start > 0 && CodeText.PreviousNonSpaceChar(line, start - 1) == '.')
+        {
+            return false;
+        }
+        if (MemberMatcher.IsDeclaredName(line, start))
+        {
+            return false;
+        }
+        bool isCall = CodeText.NextNonSpaceChar(line, end) == '(';
+        return isCall || FindVariable(word) == null;
     }
 
     /// <summary>
@@ -660,9 +712,65 @@ internal abstract class Copyright_LorriVik_g870
 
     /// <summary>
     /// Rewrites a qualified creation of a nested class, `outer.new Inner(a)`, into
-    /// `new Inner(outer, a)`.
+    /// `new Outer.Inner(outer, a)`, and, inside a method, writes a nested class used as a
+    /// qualifier with its outer classes (`Color.RED` gives `Game.Color.RED`), since Python finds
+    /// a nested class only through its outer class.
     /// </summary>
     public void _g880(ref string line, bool unused)
+    {
+        RewriteQualifiedCreations(ref line);
+        if (JavaClassTracker.Instance.IsInMethod)
+        {
+            QualifyNestedTypeReferences(ref line);
+        }
+    }
+
+    private void QualifyNestedTypeReferences(ref string line)
+    {
+        int index = 0;
+        while (index < line.Length)
+        {
+            char c = line[index];
+            if (c == '"' || c == '\'')
+            {
+                int close = CodeText.FindStringLiteralEnd(line, index);
+                index = close < 0 ? line.Length : close + 1;
+                continue;
+            }
+            if (c == '/' && index + 1 < line.Length && line[index + 1] == '/')
+            {
+                return;
+            }
+            if (!char.IsUpper(c) || (index > 0 && (Identifiers.IsIdentifierCharacter(line[index - 1]) || CodeText.PreviousNonSpaceChar(line, index - 1) == '.')))
+            {
+                index++;
+                continue;
+            }
+            int end = index;
+            while (end < line.Length && Identifiers.IsIdentifierCharacter(line[end]))
+            {
+                end++;
+            }
+            string word = line.Substring(index, end - index);
+            int next = end;
+            while (next < line.Length && line[next] == ' ')
+            {
+                next++;
+            }
+            if (next < line.Length && line[next] == '.' && classesBySimpleName.ContainsKey(word) && FindVariable(word) == null)
+            {
+                ClassConversionCS classInfo = Copyright_LorriVik_g1360(word);
+                if (classInfo != null && classInfo.FullName.IndexOf('.') > -1 && classInfo.FullName != word)
+                {
+                    line = line.Substring(0, index) + classInfo.FullName + line.Substring(end);
+                    end = index + classInfo.FullName.Length;
+                }
+            }
+            index = end;
+        }
+    }
+
+    private void RewriteQualifiedCreations(ref string line)
     {
         int position = -1;
         while ((position = CodeText.IndexOfWord(line, "new", position + 1, true)) > -1)
@@ -735,12 +843,13 @@ internal abstract class Copyright_LorriVik_g870
     }
 
     /// <summary>
-    /// A nested class is an attribute of its outer class in Python, so the created type is
-    /// written with its outer classes ("new Inner(" gives "new Outer.Inner(").
+    /// A nested class is an attribute of its outer class in Python, so inside a method the
+    /// created type is written with its outer classes ("new Inner(" gives "new Outer.Inner(").
     /// </summary>
     private static void QualifyNestedClassName(ref string line, int nameStart, string typeText, ClassConversionCS classInfo)
     {
-        if (classInfo.FullName.IndexOf('.') == -1 || typeText == classInfo.FullName)
+        // A class body line runs while the outer class is not yet defined in Python.
+        if (!JavaClassTracker.Instance.IsInMethod || classInfo.FullName.IndexOf('.') == -1 || typeText == classInfo.FullName)
         {
             return;
         }

@@ -7,9 +7,10 @@ using System;
 internal static class Diagnostics
 {
     /// <summary>
-    /// Read once at the start of each pass, so changing it affects the next pass.
+    /// Read once at the start of each pass, so changing it affects the next pass. Starts on
+    /// when the environment variable DORBEVO_TRACE is "1".
     /// </summary>
-    public static bool IsEnabled;
+    public static bool IsEnabled = Environment.GetEnvironmentVariable("DORBEVO_TRACE") == "1";
 
     /// <summary>
     /// where names the pass: "FinalPass.Execute", "MainPass.Execute" or "AcquireSourceInfoPass(...)".

@@ -26,8 +26,7 @@ internal static class ExpressionConverter
     /// String.valueOf/format and the wrapper parse and toString calls (shared with the main pass's
     /// translator), then the String-only methods: s.length() -> len(s), s.charAt(i) -> s[i],
     /// s.substring(a, b) -> s[a:b], s.equals("x") -> s == "x", s.equalsIgnoreCase(t) ->
-    /// s.lower() == t.lower(), and renames
-    /// such as toUpperCase() -> upper().
+    /// s.lower() == t.lower(), and renames such as toUpperCase() -> upper().
     /// </summary>
     public static void ConvertStringMethods(ref string line)
     {
@@ -65,10 +64,9 @@ internal static class ExpressionConverter
     }
 
     /// <summary>
-    /// Collection and array forms that need no type: Arrays.asList(a, b) and List.of(a, b) ->
-    /// [a, b], Set.of(a) -> {a} (set() when empty), Map.of(k, v) -> {k: v}, and an array's length field
-    /// a.length -> len(a). A field reached through self or cls is a field of the converted class,
-    /// so self.length stays.
+    /// Collection factories that need no type: Arrays.asList(a, b) and List.of(a, b) -> [a, b],
+    /// Set.of(a) -> {a} (set() when empty), Map.of(k, v) -> {k: v}. (An array's a.length is the
+    /// main pass's, _g833._g862.)
     /// </summary>
     public static void ConvertCollectionMethods(ref string line)
     {
@@ -79,25 +77,6 @@ internal static class ExpressionConverter
         RewriteCalls(ref line, "List.of(", args => "[" + string.Join(", ", args) + "]");
         RewriteCalls(ref line, "Set.of(", args => args.Count == 0 ? "set()" : "{" + string.Join(", ", args) + "}");
         RewriteCalls(ref line, "Map.of(", args => args.Count % 2 == 0 ? "{" + string.Join(", ", Pairs(args)) + "}" : null);
-
-        int index = -1;
-        while ((index = CodeText.IndexOfWord(line, ".length", index + 1, true)) > -1)
-        {
-            if (AppCore.IsAborted)
-                return;
-
-            if (CodeText.NextNonSpaceChar(line, index + ".length".Length) == '(')
-                continue;
-
-            bool[] code = CodeMask(line);
-            int start = ReceiverStart(line, code, index);
-            string receiver = line[start..index];
-            if (receiver.Length == 0 || receiver == "self" || receiver == "cls")
-                continue;
-
-            line = StringHelper.ReplaceAt(line, start, index + ".length".Length - start, "len(" + receiver + ")");
-            index = start;
-        }
     }
 
     /// <summary>
@@ -135,7 +114,7 @@ internal static class ExpressionConverter
     }
 
     /// <summary>
-    /// The limits of the numeric types (Integer.MAX_VALUE -> 2147483647), then Math calls and
+    /// The wrapper constants (Integer.MAX_VALUE -> 2147483647), then Math calls and
     /// constants (Math.abs -> abs, Math.sqrt -> math.sqrt, Math.PI -> math.pi, Math.random() ->
     /// random.random(), ...) by the main pass's own rules. The final pass has no
     /// static-import state and no import list: the imports these need are added by
@@ -146,31 +125,17 @@ internal static class ExpressionConverter
         if (line.IndexOf('.') == -1)
             return;
 
-        if (line.Contains("_VALUE", StringComparison.Ordinal) || line.Contains("_INFINITY", StringComparison.Ordinal))
-        {
-            foreach ((string java, string python) in NumericLimits)
-                line = CodeText.ReplaceCode(line, java, python, true, true);
-        }
+        // The wrapper constants by the main pass's own table (it gives Java's true and false,
+        // which the final pass has already turned into Python's before this point).
+        _g720._g729(ref line, false);
+        line = CodeText.ReplaceCode(line, "true", "True", true, true);
+        line = CodeText.ReplaceCode(line, "false", "False", true, true);
 
-        if (CodeText.IndexOfWord(line, "Math.", 0, true) == -1 && CodeText.IndexOfWord(line, "Double.NaN", 0, true) == -1)
+        if (CodeText.IndexOfWord(line, "Math.", 0, true) == -1)
             return;
 
         JavaToPythonMethodTranslator.TranslateMathMethods(ref line, new TranslationContext(), new ImportTracker());
     }
-
-    /// <summary>The limits of Java's numeric types, as Python literals (math.inf for the infinities).</summary>
-    static readonly (string Java, string Python)[] NumericLimits =
-    {
-        ("Integer.MAX_VALUE", "2147483647"), ("Integer.MIN_VALUE", "-2147483648"),
-        ("Long.MAX_VALUE", "9223372036854775807"), ("Long.MIN_VALUE", "-9223372036854775808"),
-        ("Short.MAX_VALUE", "32767"), ("Short.MIN_VALUE", "-32768"),
-        ("Byte.MAX_VALUE", "127"), ("Byte.MIN_VALUE", "-128"),
-        ("Character.MAX_VALUE", "'\\uffff'"), ("Character.MIN_VALUE", "'\\u0000'"),
-        ("Double.MAX_VALUE", "1.7976931348623157e308"), ("Double.MIN_VALUE", "5e-324"),
-        ("Float.MAX_VALUE", "3.4028234663852886e38"), ("Float.MIN_VALUE", "1.401298464324817e-45"),
-        ("Double.POSITIVE_INFINITY", "math.inf"), ("Double.NEGATIVE_INFINITY", "-math.inf"),
-        ("Float.POSITIVE_INFINITY", "math.inf"), ("Float.NEGATIVE_INFINITY", "-math.inf"),
-    };
 
     /// <summary>
     /// Marks which characters are code: false inside string and char literals, quotes included
@@ -191,54 +156,18 @@ internal static class ExpressionConverter
     internal static string Operand(string expression)
     {
         expression = expression.Trim();
-        return ReceiverStart(expression, CodeMask(expression), expression.Length) == 0 ? expression : "(" + expression + ")";
+        return ReceiverStart(expression, expression.Length) == 0 ? expression : "(" + expression + ")";
     }
 
     /// <summary>
-    /// Start of the postfix expression that ends just before <paramref name="end"/>: a dotted
-    /// chain of names, calls, indexers, parenthesised groups and literals ("a.b(c)[0]",
-    /// "\"text\""). Returns <paramref name="end"/> when there is none.
+    /// Start of the receiver that ends just before <paramref name="end"/>: the operand there (a
+    /// dotted chain of names, calls, indexers, parenthesised groups and literals, "a.b(c)[0]",
+    /// "\"text\"") without a prefix '!'. Returns <paramref name="end"/> when there is none.
     /// </summary>
-    internal static int ReceiverStart(string line, bool[] code, int end)
+    internal static int ReceiverStart(string line, int end)
     {
-        int i = end - 1;
-        while (i >= 0)
-        {
-            char c = line[i];
-            if (!code[i])
-            {
-                while (i >= 0 && !code[i])
-                    i--;
-            }
-            else if (c is ')' or ']')
-            {
-                int depth = 0;
-                for (; i >= 0; i--)
-                {
-                    if (!code[i])
-                        continue;
-                    if (line[i] is ')' or ']' or '}')
-                        depth++;
-                    else if (line[i] is '(' or '[' or '{' && --depth == 0)
-                        break;
-                }
-
-                if (i < 0)
-                    return end;
-                i--;
-            }
-            else if (CodeText.IsWordChar(c) || c == '.')
-            {
-                i--;
-            }
-            else
-            {
-                break;
-            }
-        }
-
-        int start = i + 1;
-        while (start < end && line[start] == ' ')
+        int start = end - CodeParser.GetPrecedingOperand(line, end, ExpressionBoundary.None).Length;
+        while (start < end && (line[start] == ' ' || line[start] == '!'))
             start++;
         return start;
     }
@@ -256,8 +185,7 @@ internal static class ExpressionConverter
             if (AppCore.IsAborted)
                 return;
 
-            bool[] code = CodeMask(line);
-            int start = ReceiverStart(line, code, index);
+            int start = ReceiverStart(line, index);
             string receiver = line[start..index];
             if (receiver.Length == 0 || receiver == "self" || receiver == "super()")
                 continue;

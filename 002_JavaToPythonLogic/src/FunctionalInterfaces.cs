@@ -157,6 +157,15 @@ internal static class FunctionalInterfaces
         }
     }
 
+    /// <summary>
+    /// Records that the class of the source named className implements typeName, for a class whose
+    /// header does not name it (a generated class whose library base is left out).
+    /// </summary>
+    public static void RegisterImplementation(string className, string typeName)
+    {
+        AddImplemented(className, typeName);
+    }
+
     private static void AddImplemented(string className, string typeName)
     {
         if (!IsFunctionalInterface(typeName))

@@ -304,18 +304,23 @@ internal static class GenericParameterFunctions
     }
 
     /// <summary>
-    /// A type-parameter name: one capital letter, optionally followed by digits or capitals ("T",
-    /// "K", "T2", "ID"), or a name the alias registry knows as a type parameter in scope.
+    /// A type-parameter name: not a user class, and one capital letter optionally followed by a
+    /// digit or capital ("T", "K", "T2"), or a name the alias registry knows as a bounded type
+    /// parameter in scope.
     /// </summary>
     private static bool IsTypeParameterName(string name)
     {
-        if (name == null || name.Length == 0 || name.Length > 2 || !char.IsUpper(name[0]))
+        if (string.IsNullOrEmpty(name) || MemberRegistry.Instance.IsDefinedClass(name))
         {
-            return name != null && name.Length > 0 && TypeAliasRegistry.Instance.GetAliasTarget(name).Length > 0
-                && MemberRegistry.Instance.Copyright_LorriVik_g1360(name, 0) == null;
+            return false;
         }
 
-        return name.Length == 1 || char.IsUpper(name[1]) || char.IsDigit(name[1]);
+        if (name.Length <= 2 && char.IsUpper(name[0]) && (name.Length == 1 || char.IsUpper(name[1]) || char.IsDigit(name[1])))
+        {
+            return true;
+        }
+
+        return TypeAliasRegistry.Instance.GetAliasTarget(name).Length > 0;
     }
 
     private static string SubstituteWords(string text, Dictionary<string, string> values)

@@ -58,7 +58,7 @@ public static class HelperClassesHandling
     }
 
     /// <summary>
-    /// Appends each used helper after a header comment, then clears its used flag. A second call
+    /// Adds each used helper after a header comment, then clears its used flag. A second call
     /// therefore appends nothing until Use is called again. The order follows dictionary
     /// enumeration.
     /// </summary>
@@ -75,11 +75,38 @@ public static class HelperClassesHandling
                 else
                     _helperClasses[hc].Output += "\r\n\r\n" + _helperClasses[hc].Text;
 
-                code += _helperClasses[hc].Output;
+                // A helper class may be the base of a converted class, so it goes in front of the
+                // code (after its leading comments and imports); the main function comes last.
+                if (hc == HelperClass.MainFunction)
+                    code += _helperClasses[hc].Output;
+                else
+                    code = InsertBeforeCode(code, _helperClasses[hc].Output.Trim('\r', '\n'));
 
                 _helperClasses[hc].IsUsed = false;
             }
         }
+    }
+
+    /// <summary>
+    /// Inserts the text, set off by blank lines, before the first line of code that is not a
+    /// comment or an import.
+    /// </summary>
+    private static string InsertBeforeCode(string code, string text)
+    {
+        List<string> lines = new(code.Split("\r\n"));
+
+        int index = 0;
+        while (index < lines.Count && (lines[index].Trim().Length == 0 || lines[index].StartsWith('#')
+            || lines[index].StartsWith("import ", System.StringComparison.Ordinal) || lines[index].StartsWith("from ", System.StringComparison.Ordinal)))
+            index++;
+
+        if (index > 0 && lines[index - 1].Trim().Length > 0)
+            text = "\r\n" + text;
+        if (index < lines.Count)
+            text += "\r\n";
+
+        lines.Insert(index, text);
+        return string.Join("\r\n", lines);
     }
 
     /// <summary>

@@ -5,8 +5,9 @@ using System.Text;
 /// <summary>
 /// Brings Java source into the layout the passes expect: block comments reshaped by
 /// MethodConversionHelper.ProcessComments, every block brace on a line of its own (except the
-/// "} while (...);" that ends a do-while), one statement per line, leading tabs expanded, and
-/// annotations marked "@@". Braces of array initializers stay where they are.
+/// "} while (...);" that ends a do-while), one statement per line, a header spread over lines
+/// joined, leading tabs expanded, trailing blanks removed, and annotations marked "@@".
+/// Braces of array initializers stay where they are.
 /// </summary>
 internal static class JavaSourceLayout
 {
@@ -16,11 +17,85 @@ internal static class JavaSourceLayout
     {
         List<string> lines = new();
         foreach (string line in javaSource.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n'))
-            lines.Add(ExpandLeadingTabs(line));
+            lines.Add(ExpandLeadingTabs(line).TrimEnd());
 
         MethodConversionHelper.ProcessComments(lines);
 
-        return string.Join("\r\n", new LayoutScanner().Reshape(lines));
+        return string.Join("\r\n", new LayoutScanner().Reshape(JoinOpenParentheses(lines)));
+    }
+
+    /// <summary>
+    /// Joins a header or statement whose parentheses are still open at the line end with the
+    /// lines that follow, up to the line that closes them ("void f(int a," + "int b)"), and a
+    /// method header with the "throws" clause on the next line, so the scan passes see it whole. A line ending in "{" or ";" is not continued (a lambda or
+    /// anonymous class body inside a call keeps its lines). Trailing comments of the joined
+    /// lines go to the end.
+    /// </summary>
+    static List<string> JoinOpenParentheses(List<string> lines)
+    {
+        List<string> joined = new();
+
+        for (int i = 0; i < lines.Count; i++)
+        {
+            string code = lines[i];
+            string comments = "";
+
+            ScanParentheses(code, out int openCount, out char lastCodeChar, out int commentIndex);
+            while (i + 1 < lines.Count && lastCodeChar != '{' && lastCodeChar != ';'
+                && (openCount > 0 || (lastCodeChar == ')' && lines[i + 1].TrimStart().StartsWith("throws ", StringComparison.Ordinal)))
+                && lines[i + 1] != "ignore" && lines[i + 1].Trim().Length > 0 && !code.Contains("\"\"\"") && !lines[i + 1].Contains("\"\"\""))
+            {
+                if (commentIndex > -1)
+                {
+                    comments += " " + code.Substring(commentIndex).Trim();
+                    code = code.Substring(0, commentIndex);
+                }
+
+                i++;
+                code = code.TrimEnd() + " " + lines[i].Trim();
+                ScanParentheses(code, out openCount, out lastCodeChar, out commentIndex);
+            }
+
+            joined.Add(code + comments);
+        }
+
+        return joined;
+    }
+
+    /// <summary>
+    /// Counts the parentheses a line leaves open, outside literals and comments, and finds its
+    /// last code character and the start of its trailing "//" comment (-1 if none).
+    /// </summary>
+    static void ScanParentheses(string line, out int openCount, out char lastCodeChar, out int commentIndex)
+    {
+        openCount = 0;
+        lastCodeChar = '\0';
+        commentIndex = -1;
+
+        for (int i = 0; i < line.Length; i++)
+        {
+            char c = line[i];
+
+            if (c == '/' && i + 1 < line.Length && line[i + 1] == '/')
+            {
+                commentIndex = i;
+                return;
+            }
+
+            if (c == '"' || c == '\'')
+            {
+                i++;
+                while (i < line.Length && line[i] != c)
+                    i += line[i] == '\\' ? 2 : 1;
+            }
+            else if (c == '(')
+                openCount++;
+            else if (c == ')')
+                openCount--;
+
+            if (!char.IsWhiteSpace(c))
+                lastCodeChar = c;
+        }
     }
 
     /// <summary>

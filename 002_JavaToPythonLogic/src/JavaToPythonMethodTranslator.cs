@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using LorriVik_for_Java_To_Python_Logic;
+using JavaToPythonLogic;
 
 /// <summary>
 /// A collection of methods that translate Java code to Python
@@ -474,6 +475,8 @@ internal static class JavaToPythonMethodTranslator
     /// </summary>
     public static void TranslateMathMethods(ref string source, TranslationContext context, ImportTracker imports)
     {
+        TranslateIntegerDivision(ref source);
+
         source = CodeText.ReplaceCode(source, "Math.abs", "abs", true, true);
         source = CodeText.ReplaceCode(source, "Math.max", "max", true, true);
         source = CodeText.ReplaceCode(source, "Math.min", "min", true, true);
@@ -567,6 +570,7 @@ internal static class JavaToPythonMethodTranslator
     /// </summary>
     public static void TranslateCharacterMethods(ref string source, TranslationContext context)
     {
+        TranslateCharArithmetic(ref source);
         TranslateCharCasts(ref source);
 
         if (CodeText.IndexOfWord(source, "Character.", 0, true) > -1 || context.CharacterStaticImport == true)
@@ -807,6 +811,12 @@ internal static class JavaToPythonMethodTranslator
     /// </summary>
     public static void TranslateObjectMethods(ref string source, ImportTracker imports)
     {
+        TranslateExceptions(ref source);
+
+        TranslateEnumMethods(ref source);
+
+        TranslateStringBuilders(ref source);
+
         int index;
 
         index = -1;
@@ -1624,12 +1634,12 @@ internal static class JavaToPythonMethodTranslator
                         int not_index = source.LastIndexOf('!', nameIndex);
 
                         source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
-                            arguments + " not in " + name + ".keys()");
+                            Membership(source, nameIndex, close_index + 1, arguments + " not in " + name + ".keys()"));
                         source = source.Remove(not_index, 1);
                     }
                     else
                         source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
-                            arguments + " in " + name + ".keys()");
+                            Membership(source, nameIndex, close_index + 1, arguments + " in " + name + ".keys()"));
 
                     // The name moves inside the rewritten expression, so its indexes are found
                     // again for later steps.
@@ -1650,7 +1660,7 @@ internal static class JavaToPythonMethodTranslator
                 if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
                     source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
-                        argument + " in " + name + ".values()");
+                        Membership(source, nameIndex, close_index + 1, argument + " in " + name + ".values()"));
 
                     nameIndex = StringHelper.IndexOf(source, name + ".values()", nameIndex);
                     nameEndIndex = nameIndex + name.Length;
@@ -1670,7 +1680,7 @@ internal static class JavaToPythonMethodTranslator
                 {
                     // For a map, contains is treated like containsValue.
                     source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
-                        argument + " in " + name + ".values()");
+                        Membership(source, nameIndex, close_index + 1, argument + " in " + name + ".values()"));
 
                     nameIndex = StringHelper.IndexOf(source, name + ".values()", nameIndex);
                     nameEndIndex = nameIndex + name.Length;
@@ -1882,7 +1892,7 @@ internal static class JavaToPythonMethodTranslator
                 string argument = Brackets.GetContents(source, open_index, close_index);
                 if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
-                    source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex, argument + " in " + name);
+                    source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex, Membership(source, nameIndex, close_index + 1, argument + " in " + name));
                 }
             }
             return true;
@@ -1988,6 +1998,8 @@ internal static class JavaToPythonMethodTranslator
     /// </summary>
     public static void TranslateStringFormat(ref string source)
     {
+        TranslateStringJoin(ref source);
+
         CallTranslator.ReplaceWithFunctionCall(ref source, "String.valueOf", "str", 1);
 
 
@@ -2247,7 +2259,7 @@ internal static class JavaToPythonMethodTranslator
                 string argument = Brackets.GetContents(source, open_index, close_index);
                 if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
-                    source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex, argument + " in " + name);
+                    source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex, Membership(source, nameIndex, close_index + 1, argument + " in " + name));
                 }
             }
             return;
@@ -2392,7 +2404,9 @@ internal static class JavaToPythonMethodTranslator
                     break;
 
                 int operandIndex = StringHelper.LastIndexOfOrdinal(source, operandToLeft, plusOperatorIndex);
-                if (!TypeAnalyzer.IsNumeric(TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(operandToLeft))))
+                // Booleans need str() as well; numbers and booleans are the operands Python will not add to a str.
+                BuiltInType operandToLeftType = TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(operandToLeft));
+                if (!TypeAnalyzer.IsNumeric(operandToLeftType) && operandToLeftType != BuiltInType.Boolean)
                     break;
 
                 int operandToLeftLength = operandToLeft.Length;
@@ -2430,7 +2444,9 @@ internal static class JavaToPythonMethodTranslator
                     break;
                 int operandToRightIndex = StringHelper.IndexOf(source, operandToRight, plusOperatorIndex);
                 int operandToRightEnd = operandToRightIndex + operandToRight.Length;
-                if (!TypeAnalyzer.IsNumeric(TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(operandToRight))))
+                // Booleans need str() as well; numbers and booleans are the operands Python will not add to a str.
+                BuiltInType operandToRightType = TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(operandToRight));
+                if (!TypeAnalyzer.IsNumeric(operandToRightType) && operandToRightType != BuiltInType.Boolean)
                     break;
 
                 int operandToRightLength = operandToRight.Length;
@@ -2588,5 +2604,432 @@ internal static class JavaToPythonMethodTranslator
                     cast == "(char)" ? operand : "ord(" + operand + ")");
             }
         }
+    }
+
+    /// <summary>
+    /// Returns the membership test that replaces source[start..end), in parentheses when an
+    /// arithmetic or comparison operator is next to it: Python's "in" binds more loosely than
+    /// those, and "x in s == y" would chain the comparisons.
+    /// </summary>
+    private static string Membership(string source, int start, int end, string membership)
+    {
+        char before = start > 0 ? CodeText.PreviousNonSpaceChar(source, start - 1) : '\0';
+        if (before == '=')
+        {
+            int equals_index = source.LastIndexOf('=', start - 1);
+            before = equals_index > 0 ? source[equals_index - 1] : '\0';
+        }
+        char after = end < source.Length ? CodeText.NextNonSpaceChar(source, end) : '\0';
+        if ("+-*/%<>=!".IndexOf(before) > -1 && before != '\0' && before != '!' || "+-*/%<>=!".IndexOf(after) > -1 && after != '\0')
+            return "(" + membership + ")";
+        return membership;
+    }
+
+    /// <summary>
+    /// Java divides two integers with truncation, while Python's "/" always gives a float. Where
+    /// both operands of "/" are integral by their static types, the division becomes
+    /// int(a / b), which truncates toward zero as Java does ("//" would floor negative results).
+    /// </summary>
+    private static void TranslateIntegerDivision(ref string source)
+    {
+        int index = -1;
+        while ((index = CodeText.IndexOfOutsideLiterals(source, "/", index + 1, true)) > -1)
+        {
+            if (AppCore.IsAborted == true)
+                return;
+
+            if (index + 1 < source.Length && (source[index + 1] == '/' || source[index + 1] == '*'))
+                return; // a comment
+            if (index + 1 < source.Length && source[index + 1] == '=')
+                continue; // "/=" is an assignment
+
+            string left = CodeParser.GetPrecedingOperand(source, index, ExpressionBoundary.Multiplicative);
+            string right = CodeParser.GetFollowingOperand(source, index, ExpressionBoundary.None);
+            if (!IsIntegralOperand(left) || !IsIntegralOperand(right))
+                continue;
+
+            int left_index = index - left.Length + (left.Length - left.TrimStart().Length);
+            int right_end = index + 1 + right.TrimEnd().Length;
+
+            // A cast binds tighter than "/": in "(double) a / b" the left operand is the cast.
+            if (IsAfterCast(source, left_index))
+                continue;
+            source = StringHelper.ReplaceAt(source, left_index, right_end - left_index,
+                "int(" + source.Substring(left_index, right_end - left_index) + ")");
+            index += "int(".Length;
+        }
+    }
+
+    /// <summary>
+    /// True when the text just before index is a cast such as "(double) ", a parenthesized type
+    /// name that is not the argument list of a call.
+    /// </summary>
+    private static bool IsAfterCast(string source, int index)
+    {
+        int close_index = index - 1;
+        while (close_index >= 0 && source[close_index] == ' ')
+            close_index--;
+        if (close_index < 0 || source[close_index] != ')')
+            return false;
+
+        int open_index = source.LastIndexOf('(', close_index);
+        if (open_index == -1 || (open_index > 0 && Identifiers.IsIdentifierCharacter(CodeText.PreviousNonSpaceChar(source, open_index - 1))))
+            return false;
+
+        string type_name = source.Substring(open_index + 1, close_index - open_index - 1).Trim();
+        return type_name.Length > 0 && (TypeAnalyzer.GetBuiltInType(type_name) != BuiltInType.None || char.IsUpper(type_name[0])) &&
+               Identifiers.IsIdentifier(type_name.Replace(".", "").Replace("[]", ""));
+    }
+
+    private static bool IsIntegralOperand(string operand)
+    {
+        string type_name = TypeAnalyzer.InferTypeName(operand.Trim());
+        return type_name == "int" || type_name == "long" || type_name == "short" || type_name == "byte";
+    }
+
+    /// <summary>
+    /// Java library exceptions become the Python exceptions that stand for them where they are
+    /// created ("throw new IllegalArgumentException(m)" raises ValueError(m)), and a caught
+    /// exception's getMessage() becomes str(e).
+    /// </summary>
+    private static void TranslateExceptions(ref string source)
+    {
+        int index = -1;
+        while ((index = CodeText.IndexOfWord(source, Keywords.New, index + 1, true)) > -1)
+        {
+            if (AppCore.IsAborted == true)
+                return;
+
+            int name_index = index + Keywords.New.Length;
+            while (name_index < source.Length && source[name_index] == ' ')
+                name_index++;
+            int name_end = name_index;
+            while (name_end < source.Length && (Identifiers.IsIdentifierCharacter(source[name_end]) || source[name_end] == '.'))
+                name_end++;
+
+            string java_name = source.Substring(name_index, name_end - name_index);
+            string python_name = JavaTypes.ToPythonExceptionName(java_name);
+            if (python_name != java_name && !MemberRegistry.Instance.IsDefinedClass(java_name))
+                source = StringHelper.ReplaceAt(source, name_index, java_name.Length, python_name);
+        }
+
+        index = -1;
+        while ((index = CodeText.IndexOfOutsideLiterals(source, ".getMessage()", index + 1, true)) > -1)
+        {
+            if (AppCore.IsAborted == true)
+                return;
+
+            string id = Qualifiers.GetQualifier(source, index + 1);
+            string type_name = id.Length > 0 ? TypeAnalyzer.InferTypeName(id) : "";
+            if (type_name.EndsWith("Exception") || type_name.EndsWith("Error") || type_name == "Throwable")
+            {
+                int id_index = StringHelper.LastIndexOfOrdinal(source, id, index);
+                source = StringHelper.ReplaceAt(source, id_index, index + ".getMessage()".Length - id_index, "str(" + id + ")");
+            }
+        }
+    }
+
+    /// <summary>
+    /// String.join(sep, a, b, ...) becomes sep.join([a, b, ...]); with one iterable argument,
+    /// sep.join(items).
+    /// </summary>
+    private static void TranslateStringJoin(ref string source)
+    {
+        int index = -1;
+        while ((index = CodeText.IndexOfWord(source, "String.join(", index + 1, true)) > -1)
+        {
+            if (AppCore.IsAborted == true)
+                return;
+
+            int open_index = source.IndexOf('(', index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
+            if (close_index == -1)
+                return;
+
+            List<string> arguments = CodeText.SplitOutsideBrackets(Brackets.GetContents(source, open_index, close_index), ',', false);
+            if (arguments.Count < 2)
+                continue;
+
+            string separator = arguments[0].Trim();
+            if (!TypeAnalyzer.IsStringLiteral(separator))
+                separator = "(" + separator + ")";
+
+            List<string> items = arguments.GetRange(1, arguments.Count - 1).ConvertAll(a => a.Trim());
+            string joined = items.Count == 1 && TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(items[0])) != BuiltInType.String
+                ? items[0] : "[" + string.Join(", ", items) + "]";
+            source = StringHelper.ReplaceAt(source, index, close_index + 1 - index, separator + ".join(" + joined + ")");
+        }
+    }
+
+    /// <summary>
+    /// The members of a converted enum are Python Enum members numbered from 0, so ordinal()
+    /// becomes .value (only enums have ordinal() in Java), and name() on a value of a user enum
+    /// becomes .name.
+    /// </summary>
+    private static void TranslateEnumMethods(ref string source)
+    {
+        int index = -1;
+        while ((index = CodeText.IndexOfOutsideLiterals(source, ".ordinal()", index + 1, true)) > -1)
+        {
+            string id = Qualifiers.GetQualifier(source, index + 1);
+            if (id.Length > 0 && SymbolTables.Current.Find(id + ".ordinal()", true) == null)
+                source = StringHelper.ReplaceAt(source, index, ".ordinal()".Length, ".value");
+        }
+
+        index = -1;
+        while ((index = CodeText.IndexOfOutsideLiterals(source, ".name()", index + 1, true)) > -1)
+        {
+            string id = Qualifiers.GetQualifier(source, index + 1);
+            if (id.Length > 0 && MemberRegistry.Instance._g1374(TypeAnalyzer.InferTypeName(id)) &&
+                SymbolTables.Current.Find(id + ".name()", true) == null)
+                source = StringHelper.ReplaceAt(source, index, ".name()".Length, ".name");
+        }
+    }
+
+    /// <summary>
+    /// A StringBuilder (or StringBuffer) becomes a Python str: creating one gives "" (or the
+    /// initial text), an append statement, also a chain of appends, becomes "sb += str(x)", and
+    /// the other common members become string operations. Python strings cannot change, so the
+    /// changing members are only rewritten as whole statements, which assign the new text back.
+    /// </summary>
+    private static void TranslateStringBuilders(ref string source)
+    {
+        foreach (string builder in new[] { "java.lang.StringBuilder(", "java.lang.StringBuffer(", "StringBuilder(", "StringBuffer(" })
+        {
+            int index = -1;
+            while ((index = CodeText.IndexOfWord(source, Keywords.New + " " + builder, index + 1, true)) > -1)
+            {
+                int open_index = source.IndexOf('(', index);
+                int close_index = Brackets.FindClosingBracket(source, open_index);
+                if (close_index == -1)
+                    return;
+
+                string argument = Brackets.GetContents(source, open_index, close_index).Trim();
+                string type_name = TypeAnalyzer.InferTypeName(argument);
+                string initial = argument.Length == 0 || IsIntegralOperand(argument) ? "\"\"" :
+                    TypeAnalyzer.GetBuiltInType(type_name) == BuiltInType.String ? argument : "str(" + argument + ")";
+                source = StringHelper.ReplaceAt(source, index, close_index + 1 - index, initial);
+            }
+        }
+
+        if (source.IndexOf('.') == -1)
+            return;
+
+        string indent = CodeText.GetIndent(source);
+        string statement = source.Trim();
+        bool has_semicolon = statement.EndsWith(';');
+        if (has_semicolon)
+            statement = statement.Substring(0, statement.Length - 1).TrimEnd();
+
+        int dot_index = statement.IndexOf('.');
+        string target = dot_index > 0 ? statement.Substring(0, dot_index) : "";
+        if (target.Length > 0 && Identifiers.IsIdentifier(target) && IsStringBuilder(target))
+        {
+            string rest = statement.Substring(dot_index);
+            List<string> appended = new List<string>();
+            while (rest.StartsWith(".append(", System.StringComparison.Ordinal))
+            {
+                int close_index = Brackets.FindClosingBracket(rest, ".append".Length);
+                if (close_index == -1)
+                    break;
+                string argument = rest.Substring(".append(".Length, close_index - ".append(".Length).Trim();
+                appended.Add(TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(argument)) == BuiltInType.String ||
+                    TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(argument)) == BuiltInType.Char ? argument : "str(" + argument + ")");
+                rest = rest.Substring(close_index + 1).TrimStart();
+            }
+
+            string replacement = null;
+            if (appended.Count > 0 && rest.Length == 0)
+                replacement = target + " += " + string.Join(" + ", appended);
+            else if (appended.Count == 0 && rest == ".reverse()")
+                replacement = target + " = " + target + "[::-1]";
+            else if (appended.Count == 0 && rest == ".setLength(0)")
+                replacement = target + " = \"\"";
+            else if (appended.Count == 0 && rest.StartsWith(".deleteCharAt(", System.StringComparison.Ordinal) && rest.EndsWith(')'))
+            {
+                string position = rest.Substring(".deleteCharAt(".Length, rest.Length - ".deleteCharAt(".Length - 1).Trim();
+                replacement = target + " = " + target + "[:" + position + "] + " + target + "[" + position + " + 1:]";
+            }
+            else if (appended.Count == 0 && rest.StartsWith(".insert(", System.StringComparison.Ordinal) && rest.EndsWith(')'))
+            {
+                List<string> arguments = CodeText.SplitOutsideBrackets(rest.Substring(".insert(".Length, rest.Length - ".insert(".Length - 1), ',', false);
+                if (arguments.Count == 2)
+                {
+                    string position = arguments[0].Trim();
+                    string text = arguments[1].Trim();
+                    BuiltInType text_type = TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(text));
+                    if (text_type != BuiltInType.String && text_type != BuiltInType.Char)
+                        text = "str(" + text + ")";
+                    replacement = target + " = " + target + "[:" + position + "] + " + text + " + " + target + "[" + position + ":]";
+                }
+            }
+
+            if (replacement != null)
+            {
+                source = indent + replacement + (has_semicolon ? ";" : "");
+                return;
+            }
+        }
+
+        // Reading members inside expressions.
+        foreach (string member in new[] { ".length()", ".reverse()", ".charAt(", ".indexOf(" })
+        {
+            int index = -1;
+            while ((index = CodeText.IndexOfOutsideLiterals(source, member, index + 1, true)) > -1)
+            {
+                string id = Qualifiers.GetQualifier(source, index + 1);
+                if (id.Length == 0 || !IsStringBuilder(id))
+                    continue;
+
+                int id_index = StringHelper.LastIndexOfOrdinal(source, id, index);
+                if (member == ".length()")
+                    source = StringHelper.ReplaceAt(source, id_index, index + member.Length - id_index, "len(" + id + ")");
+                else if (member == ".reverse()")
+                    source = StringHelper.ReplaceAt(source, index, member.Length, "[::-1]");
+                else if (member == ".indexOf(")
+                    source = StringHelper.ReplaceAt(source, index, member.Length, ".find(");
+                else
+                {
+                    int close_index = Brackets.FindClosingBracket(source, index + member.Length - 1);
+                    if (close_index > -1)
+                        source = StringHelper.ReplaceAt(source, index, close_index + 1 - index,
+                            "[" + source.Substring(index + member.Length, close_index - index - member.Length).Trim() + "]");
+                }
+            }
+        }
+    }
+
+    private static bool IsStringBuilder(string expression)
+    {
+        string type_name = TypeAnalyzer.InferTypeName(expression);
+        return type_name == "StringBuilder" || type_name == "StringBuffer" ||
+               type_name == "java.lang.StringBuilder" || type_name == "java.lang.StringBuffer";
+    }
+
+    /// <summary>
+    /// A Java char is a number in arithmetic but a one-character str in Python. In a chain of
+    /// "+" and "-" that adds numbers (not strings), each char operand becomes ord(c), so
+    /// c - '0' becomes ord(c) - ord('0'); and c++, c--, c += n on a char variable become
+    /// c = chr(ord(c) + n).
+    /// </summary>
+    private static void TranslateCharArithmetic(ref string source)
+    {
+        string indent = CodeText.GetIndent(source);
+        string statement = source.Trim().TrimEnd(';').Trim();
+        string variable = null, change = null;
+        if (statement.EndsWith("++") || statement.EndsWith("--"))
+        {
+            variable = statement.Substring(0, statement.Length - 2).Trim();
+            change = statement.EndsWith("++") ? " + 1" : " - 1";
+        }
+        else if (statement.StartsWith("++") || statement.StartsWith("--"))
+        {
+            variable = statement.Substring(2).Trim();
+            change = statement.StartsWith("++") ? " + 1" : " - 1";
+        }
+        else
+        {
+            int assign_index = statement.IndexOf("= ");
+            if (assign_index > 1 && (statement[assign_index - 1] == '+' || statement[assign_index - 1] == '-'))
+            {
+                variable = statement.Substring(0, assign_index - 1).Trim();
+                string amount = statement.Substring(assign_index + 1).Trim();
+                // The value may already have been made a char (chr(2)) for the char variable.
+                if (amount.StartsWith("chr(") && Brackets.FindClosingBracket(amount, 3) == amount.Length - 1)
+                    amount = amount.Substring(4, amount.Length - 5);
+                change = " " + statement[assign_index - 1] + " " + amount;
+            }
+        }
+        if (variable != null && Identifiers.IsIdentifier(variable) &&
+            TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(variable)) == BuiltInType.Char &&
+            TypeAnalyzer.IsNumeric(TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(change.Substring(3)))))
+        {
+            source = indent + variable + " = chr(ord(" + variable + ")" + change + ")" + (source.TrimEnd().EndsWith(';') ? ";" : "");
+            return;
+        }
+
+        int index = -1;
+        while ((index = NextAdditiveOperator(source, index + 1)) > -1)
+        {
+            if (AppCore.IsAborted == true)
+                return;
+
+            string left = CodeParser.GetPrecedingOperand(source, index, ExpressionBoundary.Multiplicative);
+            int left_index = index - left.Length + (left.Length - left.TrimStart().Length);
+            char before = left_index > 0 ? CodeText.PreviousNonSpaceChar(source, left_index - 1) : '\0';
+            if ((before == '+' || before == '-') && left.Trim().Length > 0)
+                continue; // not the start of the chain; the chain was handled from its start
+
+            // The operands of the chain, each with its start index.
+            List<int> starts = new List<int> { left_index };
+            List<string> operands = new List<string> { left.Trim() };
+            int operator_index = index;
+            while (operator_index > -1)
+            {
+                string right = CodeParser.GetFollowingOperand(source, operator_index, ExpressionBoundary.Multiplicative);
+                if (right.Trim().Length == 0)
+                    break;
+                int right_index = operator_index + 1 + (right.Length - right.TrimStart().Length);
+                starts.Add(right_index);
+                operands.Add(right.Trim());
+                int after = right_index + right.Trim().Length;
+                int next = NextAdditiveOperator(source, after);
+                operator_index = next > -1 && source.Substring(after, next - after).Trim().Length == 0 ? next : -1;
+            }
+
+            // Left to right: a String operand makes the rest concatenation.
+            HashSet<int> wrapped = new HashSet<int>();
+            BuiltInType sum = TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(operands[0]));
+            for (int i = 1; i < operands.Count; i++)
+            {
+                BuiltInType operand = TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(operands[i]));
+                bool sum_is_number = sum == BuiltInType.Char || TypeAnalyzer.IsNumeric(sum);
+                bool operand_is_number = operand == BuiltInType.Char || TypeAnalyzer.IsNumeric(operand);
+                if (!sum_is_number || !operand_is_number)
+                    break;
+                if (sum == BuiltInType.Char && i == 1)
+                    wrapped.Add(0);
+                if (operand == BuiltInType.Char)
+                    wrapped.Add(i);
+                sum = BuiltInType.Int;
+            }
+
+            for (int i = operands.Count - 1; i >= 0; i--)
+            {
+                if (wrapped.Contains(i))
+                    source = StringHelper.ReplaceAt(source, starts[i], operands[i].Length, "ord(" + operands[i] + ")");
+            }
+            index = starts[starts.Count - 1] + 4 * wrapped.Count;
+        }
+    }
+
+    /// <summary>
+    /// The index of the next binary "+" or "-" at or after start, outside literals; -1 if none.
+    /// </summary>
+    private static int NextAdditiveOperator(string source, int start)
+    {
+        for (int i = start; i < source.Length; i++)
+        {
+            char c = source[i];
+            if (c == '"' || c == '\'')
+            {
+                int end = CodeText.FindStringLiteralEnd(source, i);
+                if (end == -1)
+                    return -1;
+                i = end;
+                continue;
+            }
+            if (c != '+' && c != '-')
+                continue;
+            char next = i + 1 < source.Length ? source[i + 1] : '\0';
+            char previous = i > 0 ? source[i - 1] : '\0';
+            if (next == c || next == '=' || next == '>' || previous == c)
+                continue; // ++, --, +=, -=, ->
+            char before = i > 0 ? CodeText.PreviousNonSpaceChar(source, i - 1) : '\0';
+            if (before == '\0' || "=(,?:+-*/%<>!&|^[{".IndexOf(before) > -1 || (i >= 6 && source.Substring(0, i).TrimEnd().EndsWith("return")))
+                continue; // a sign
+            return i;
+        }
+        return -1;
     }
 }

@@ -110,4 +110,62 @@ internal static class JavaTypes
         lastCharacterIndex = i;
         specifier = format[i];
     }
+
+    /// <summary>
+    /// The Python exception class that stands for a Java library exception class (simple or
+    /// java.lang/java.util/java.io qualified name), e.g. IllegalArgumentException gives
+    /// ValueError; any other name comes back unchanged.
+    /// </summary>
+    public static string ToPythonExceptionName(string javaName)
+    {
+        string simpleName = javaName.Trim();
+        foreach (string package in new[] { "java.lang.", "java.util.", "java.io." })
+        {
+            if (simpleName.StartsWith(package, System.StringComparison.Ordinal))
+                simpleName = simpleName.Substring(package.Length);
+        }
+
+        switch (simpleName)
+        {
+            case "Throwable":
+                return "BaseException";
+            case "Exception":
+                return "Exception";
+            case "RuntimeException":
+            case "IllegalStateException":
+            case "ConcurrentModificationException":
+            case "Error":
+                return "RuntimeError";
+            case "IllegalArgumentException":
+            case "NumberFormatException":
+                return "ValueError";
+            case "ArithmeticException":
+                return "ZeroDivisionError";
+            case "IndexOutOfBoundsException":
+            case "ArrayIndexOutOfBoundsException":
+            case "StringIndexOutOfBoundsException":
+                return "IndexError";
+            case "NullPointerException":
+                return "AttributeError";
+            case "ClassCastException":
+                return "TypeError";
+            case "UnsupportedOperationException":
+                return "NotImplementedError";
+            case "NoSuchElementException":
+                return "StopIteration";
+            case "IOException":
+            case "UncheckedIOException":
+                return "OSError";
+            case "FileNotFoundException":
+                return "FileNotFoundError";
+            case "InterruptedException":
+                return "InterruptedError";
+            case "StackOverflowError":
+                return "RecursionError";
+            case "OutOfMemoryError":
+                return "MemoryError";
+            default:
+                return javaName;
+        }
+    }
 }

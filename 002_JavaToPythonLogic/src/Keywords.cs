@@ -12,7 +12,6 @@ internal static class Keywords
     public const string Enum = "enum";
     public const string _g474 = "extends";
     public const string _g477 = "final";
-    public const string _g478 = "finally";
     public const string _g484 = "implements";
     public const string New = "new";
     public const string _g495 = "private";

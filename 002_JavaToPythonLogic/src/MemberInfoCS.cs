@@ -52,9 +52,7 @@ internal sealed class MemberInfoCS
     /// </summary>
     public bool AcceptsArgumentCount(int argumentCount)
     {
-        // ConstructorHeader never sets the varargs flag, but its minimum count is below the
-        // parameter count exactly when the last parameter is a varargs one.
-        if (_g383 || TypeParameterCount < ParameterCount)
+        if (_g383)
         {
             return argumentCount >= TypeParameterCount;
         }

@@ -10,9 +10,14 @@ using LorriVik_for_Java_To_Python_Logic;
 /// </summary>
 internal static class MemberMatcher
 {
+    /// <summary>
+    /// Java keywords, and Python ones an earlier step may already have written, after which a
+    /// bare name is an expression and not the name of a declaration.
+    /// </summary>
     private static readonly HashSet<string> KeywordsBeforeExpression = new HashSet<string>
     {
-        "return", "throw", "case", "else", "new", "yield", "assert", "instanceof", "do", "default", "in", "not", "and", "or", "is", "if", "while", "elif", "lambda", "await"
+        "return", "throw", "case", "else", "new", "yield", "assert", "instanceof", "do", "default", "synchronized",
+        "in", "not", "and", "or", "is", "if", "while", "elif", "lambda", "await", "del", "raise", "with", "as", "except", "global", "nonlocal", "from", "import"
     };
 
     public static bool IsFieldReference(string line, string name, int position, ReferenceScope scope, bool isStatic, string className, int classLevel, List<string> enclosingClassNames, out string qualifier, out int start, out int end, bool isKnownQualified, string callerName, bool isDeclarationLine, CodeOrigin origin, bool unused)
@@ -185,7 +190,7 @@ internal static class MemberMatcher
     /// True when the word at position is the name a declaration introduces ("int x", "Foo x",
     /// "List<T> x", "int[] x", "void run(").
     /// </summary>
-    private static bool IsDeclaredName(string line, int position)
+    internal static bool IsDeclaredName(string line, int position)
     {
         int before = position - 1;
         while (before >= 0 && line[before] == ' ')
@@ -212,7 +217,7 @@ internal static class MemberMatcher
         {
             return false;
         }
-        string previousWord = Identifiers.GetIdentifierBefore(line, before + 1);
+        string previousWord = Identifiers.GetLastWord(line, before);
         if (previousWord.Length == 0 || KeywordsBeforeExpression.Contains(previousWord))
         {
             return false;
@@ -257,13 +262,13 @@ internal static class MemberMatcher
                 {
                     if (qualifier.Length == 0)
                     {
-                        return isField ? !MemberRegistry.Instance.IsIgnoredField(name) : !MemberRegistry.Instance.IsIgnoredMethod(name);
+                        return isField ? !MemberRegistry.Instance.IsIgnoredField(name) : !MemberRegistry.Instance.IsIgnoredMethod(name) && !IsCallableLocal(name);
                     }
                     return qualifier == "outerInstance";
                 }
                 if (qualifier.Length == 0)
                 {
-                    return !isField || !IsLocalName(name);
+                    return isField ? !IsLocalName(name) : !IsCallableLocal(name);
                 }
                 if (qualifier == "this" || qualifier == "super" || qualifier == "self")
                 {
@@ -282,6 +287,22 @@ internal static class MemberMatcher
         foreach (MemberDataCS local in MemberRegistry.Instance.Copyright_LorriVik_g1341)
         {
             if (local.Name == name)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// True for a local of a functional interface type: a call of its name ("add(1, 2)", written
+    /// from "add.apply(1, 2)") calls the local, not a method of that name.
+    /// </summary>
+    private static bool IsCallableLocal(string name)
+    {
+        foreach (MemberDataCS local in MemberRegistry.Instance.Copyright_LorriVik_g1341)
+        {
+            if (local.Name == name && local.FileNode != null && FunctionalInterfaces.IsFunctionalInterface(local.FileNode.TypeName ?? ""))
             {
                 return true;
             }

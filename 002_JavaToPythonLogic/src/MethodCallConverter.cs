@@ -31,6 +31,14 @@ internal static class MethodCallConverter
             if (conversion.Name == methodName && conversion.ArgumentCount == arguments.Count)
             {
                 string replacement = Expand(conversion.Template, variableText, arguments, out int variableOffset);
+                if (IsOperatorForm(conversion.Template) && NeedsGrouping(code, start, closeParenthesis + 1))
+                {
+                    // Python's "in", "is" and comparisons bind looser than arithmetic, and chain
+                    // with other comparisons, so such a result is grouped next to those operators.
+                    replacement = "(" + replacement + ")";
+                    variableOffset = variableOffset > -1 ? variableOffset + 1 : -1;
+                }
+
                 code = code.Substring(0, start) + replacement + code.Substring(closeParenthesis + 1);
                 if (variableOffset > -1)
                 {
@@ -176,6 +184,57 @@ internal static class MethodCallConverter
 
         arguments.Add(argumentText.Substring(partStart).Trim());
         return arguments;
+    }
+
+    /// <summary>
+    /// True for a template whose result is an operator expression ("{1} in {0}", "len({0}) == 0"):
+    /// it has a space outside any parentheses.
+    /// </summary>
+    private static bool IsOperatorForm(string template)
+    {
+        int depth = 0;
+        foreach (char c in template)
+        {
+            if (c == '(' || c == '[')
+            {
+                depth++;
+            }
+            else if (c == ')' || c == ']')
+            {
+                depth--;
+            }
+            else if (c == ' ' && depth == 0)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// True when an arithmetic or comparison operator stands right before start or right after
+    /// end (an assignment "=" before does not count, nor a "!" before).
+    /// </summary>
+    private static bool NeedsGrouping(string code, int start, int end)
+    {
+        const string operators = "+-*/%<>=!";
+        int before = start - 1;
+        while (before >= 0 && char.IsWhiteSpace(code[before]))
+        {
+            before--;
+        }
+
+        char beforeChar = before >= 0 ? code[before] : '\0';
+        if (beforeChar == '=')
+        {
+            // "x = a" is an assignment; "==", "!=", "<=" and ">=" are comparisons.
+            beforeChar = before > 0 ? code[before - 1] : '\0';
+        }
+
+        int after = SkipSpaces(code, end);
+        char afterChar = after < code.Length ? code[after] : '\0';
+        return beforeChar != '\0' && beforeChar != '!' && operators.IndexOf(beforeChar) > -1
+            || afterChar != '\0' && operators.IndexOf(afterChar) > -1;
     }
 
     private static int SkipSpaces(string code, int index)

@@ -14,7 +14,7 @@ internal static class StatementConverter
     /// <summary>Words after which an operand, and so a ternary's condition, starts.</summary>
     static readonly HashSet<string> ConditionStartWords = new(StringComparer.Ordinal)
     {
-        "return", "raise", "yield", "if", "elif", "while", "else", "assert", "in", "print", "case"
+        "return", "raise", "yield", "if", "elif", "while", "else", "assert", "print", "case"
     };
 
     /// <summary>
@@ -261,9 +261,14 @@ internal static class StatementConverter
             }
             else if (CodeText.IsWordChar(c) && (i == 0 || !CodeText.IsWordChar(line[i - 1])))
             {
-                if (ConditionStartWords.Contains(Identifiers.GetIdentifier(line, i)))
+                string word = Identifiers.GetIdentifier(line, i);
+
+                // "in" is part of a condition ("x in s", from s.contains(x)) except the "in" of a
+                // for header: "for v in c ? a : b:".
+                if (ConditionStartWords.Contains(word)
+                    || (word == "in" && line.TrimStart().StartsWith("for ", StringComparison.Ordinal) && CodeText.IndexOfWord(line, "in", 0, true) == i))
                 {
-                    i += Identifiers.GetIdentifier(line, i).Length - 1;
+                    i += word.Length - 1;
                     break;
                 }
             }

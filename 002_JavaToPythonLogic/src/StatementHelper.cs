@@ -29,7 +29,7 @@ internal static class StatementHelper
             target = code[2..].TrimStart();
         }
 
-        if (target.Length > 0 && ExpressionConverter.ReceiverStart(target, ExpressionConverter.CodeMask(target), target.Length) == 0)
+        if (target.Length > 0 && ExpressionConverter.ReceiverStart(target, target.Length) == 0)
         {
             line = CodeText.GetIndent(line) + target + (op == "++" ? " += 1" : " -= 1");
             return;
@@ -51,7 +51,7 @@ internal static class StatementHelper
             if (CodeText.IsWordChar(before) || before is ')' or ']')
             {
                 // Postfix: the expression's value is the old one.
-                int start = ExpressionConverter.ReceiverStart(line, ExpressionConverter.CodeMask(line), index);
+                int start = ExpressionConverter.ReceiverStart(line, index);
                 string name = line[start..index].Trim();
                 if (!Identifiers.IsIdentifier(name))
                     continue;

@@ -4,9 +4,9 @@ using JavaToPythonLogic;
 
 /// <summary>
 /// Type names that stand for another type in the current scope: the type parameters of the open
-/// classes, whose target is their first bound ("T extends Number" makes T stand for Number). Each
-/// type parameter seen in a declaration gets a slot, so a declaration made before its bound was
-/// known can look the target up again by index.
+/// classes and of the current method, whose target is their first bound ("T extends Number" makes
+/// T stand for Number). Each type parameter seen in a declaration gets a slot that keeps the
+/// target of the scope it was declared in, so it can be looked up again by index later.
 /// </summary>
 internal sealed class TypeAliasRegistry
 {
@@ -14,40 +14,18 @@ internal sealed class TypeAliasRegistry
 
     private readonly List<string> _slotNames = new List<string>();
     private readonly List<string> _slotTargets = new List<string>();
-    private readonly Dictionary<string, string> _declaredBounds = new Dictionary<string, string>();
 
     private TypeAliasRegistry()
     {
     }
 
     /// <summary>
-    /// Forgets every slot and bound; called when a new conversion starts.
+    /// Forgets every slot; called when a new conversion starts.
     /// </summary>
     public void Clear()
     {
         _slotNames.Clear();
         _slotTargets.Clear();
-        _declaredBounds.Clear();
-    }
-
-    /// <summary>
-    /// Records the bound of a type parameter declared in a method or class header ("" = none).
-    /// </summary>
-    public void DeclareTypeParameter(string name, string bound)
-    {
-        if (name == null || name.Length == 0)
-        {
-            return;
-        }
-
-        _declaredBounds[name] = bound ?? "";
-        for (int i = 0; i < _slotNames.Count; i++)
-        {
-            if (_slotNames[i] == name && _slotTargets[i].Length == 0)
-            {
-                _slotTargets[i] = bound ?? "";
-            }
-        }
     }
 
     /// <summary>
@@ -61,13 +39,7 @@ internal sealed class TypeAliasRegistry
             return "";
         }
 
-        string bound = FindBound(typeName, out bool isTypeParameter);
-        if (isTypeParameter)
-        {
-            return bound;
-        }
-
-        return _declaredBounds.TryGetValue(typeName, out string declared) ? declared : "";
+        return FindBound(typeName, out _);
     }
 
     /// <summary>
@@ -83,10 +55,7 @@ internal sealed class TypeAliasRegistry
         string bound = FindBound(typeName, out bool isTypeParameter);
         if (!isTypeParameter)
         {
-            if (!_declaredBounds.TryGetValue(typeName, out bound))
-            {
-                return -1;
-            }
+            return -1;
         }
 
         _slotNames.Add(typeName);
@@ -95,22 +64,13 @@ internal sealed class TypeAliasRegistry
     }
 
     /// <summary>
-    /// The target stored in the slot, "" while nothing is stored (the caller tries again later).
+    /// The target stored in the slot; "" for an unbounded type parameter or an unknown slot.
     /// </summary>
     public string GetAliasTargetAt(int index)
     {
         if (index < 0 || index >= _slotTargets.Count)
         {
             return "";
-        }
-
-        if (_slotTargets[index].Length == 0)
-        {
-            string bound = GetAliasTarget(_slotNames[index]);
-            if (bound.Length > 0)
-            {
-                _slotTargets[index] = bound;
-            }
         }
 
         return _slotTargets[index];

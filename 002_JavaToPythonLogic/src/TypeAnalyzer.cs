@@ -237,6 +237,15 @@ internal static class TypeAnalyzer
                 return inner;
         }
 
+        // Python forms the translator may already have written: "a if c else b" has the type of
+        // a, and "x in y", "not x", "x and y", "x or y" are boolean.
+        int ifIndex = FindTopLevelWord(expression, "if");
+        if (ifIndex > 0 && FindTopLevelWord(expression, "else") > ifIndex)
+            return Infer(expression.Substring(0, ifIndex).Trim(), fieldsOnly, false, depth + 1);
+        if (FindTopLevelWord(expression, "in") > 0 || FindTopLevelWord(expression, "and") > 0 ||
+            FindTopLevelWord(expression, "or") > 0 || StartsWithWord(expression, "not"))
+            return "boolean";
+
         // Operators, from the loosest binding.
         int operatorIndex = FindTopLevelOperator(expression, out string op, out int level);
         if (operatorIndex > -1)
@@ -420,6 +429,12 @@ internal static class TypeAnalyzer
         }
         else if (arguments != null)
             type = FunctionType(name, arguments, fieldsOnly, depth);
+        else if ((name == "math" || name == "random") && parts.Count == 2 && VariableType(name, fieldsOnly) == null)
+        {
+            // The Python math and random modules the translator writes: their functions and
+            // constants are floating-point.
+            return "double";
+        }
         else
         {
             type = VariableType(name, fieldsOnly);
@@ -439,6 +454,15 @@ internal static class TypeAnalyzer
                 }
                 if (!char.IsUpper(typeNameText[typeNameText.LastIndexOf('.') + 1]))
                     return null;
+
+                // A nested type of a user class: Outer.Inner.
+                while (next < parts.Count && IsPlainName(parts[next]) && char.IsUpper(parts[next][0]) &&
+                       (MemberRegistry.Instance.IsDefinedClass(typeNameText + "." + parts[next]) ||
+                        MemberRegistry.Instance._g1374(typeNameText + "." + parts[next])))
+                {
+                    typeNameText += "." + parts[next];
+                    next++;
+                }
                 type = typeNameText;
                 isStatic = true;
                 if (next == parts.Count)
@@ -523,6 +547,16 @@ internal static class TypeAnalyzer
                 return "char";
             case "abs":
                 return Infer(arguments, fieldsOnly, false, depth + 1);
+            case "round":
+                return "long";
+            case "max":
+            case "min":
+            {
+                List<string> argumentList = CodeText.SplitOutsideBrackets(arguments, ',', false);
+                return argumentList.Count == 2
+                    ? Promote(Infer(argumentList[0].Trim(), fieldsOnly, false, depth + 1), Infer(argumentList[1].Trim(), fieldsOnly, false, depth + 1))
+                    : null;
+            }
         }
         return MethodType("", name);
     }
@@ -586,6 +620,8 @@ internal static class TypeAnalyzer
                 case "compareTo":
                 case "compareToIgnoreCase":
                 case "codePointAt":
+                case "find":
+                case "rfind":
                     return "int";
                 case "charAt":
                     return "char";
@@ -596,6 +632,14 @@ internal static class TypeAnalyzer
                 case "isEmpty":
                 case "isBlank":
                 case "matches":
+                case "startswith":
+                case "endswith":
+                case "isalpha":
+                case "isdigit":
+                case "isalnum":
+                case "isspace":
+                case "isupper":
+                case "islower":
                     return "boolean";
                 case "split":
                     return "String[]";
@@ -617,6 +661,11 @@ internal static class TypeAnalyzer
                 case "repeat":
                 case "intern":
                 case "formatted":
+                case "upper":
+                case "lower":
+                case "casefold":
+                case "lstrip":
+                case "rstrip":
                     return "String";
             }
             return null;
@@ -644,6 +693,13 @@ internal static class TypeAnalyzer
                     return "char";
                 case "compareTo":
                     return "int";
+                case "isalpha":
+                case "isdigit":
+                case "isalnum":
+                case "isspace":
+                case "isupper":
+                case "islower":
+                    return "boolean";
             }
             return null;
         }
@@ -656,6 +712,7 @@ internal static class TypeAnalyzer
                 {
                     case "length":
                     case "indexOf":
+                    case "find":
                         return "int";
                     case "charAt":
                         return "char";
@@ -749,6 +806,7 @@ internal static class TypeAnalyzer
                 case "size":
                 case "indexOf":
                 case "lastIndexOf":
+                case "index":
                     return "int";
                 case "contains":
                 case "containsAll":
@@ -806,7 +864,8 @@ internal static class TypeAnalyzer
                 case "Character.MIN_VALUE":
                     return "char";
             }
-            return null;
+            // A constant of a user enum has the enum's type.
+            return MemberRegistry.Instance._g1374(owner) ? owner : null;
         }
 
         switch (owner)
@@ -1247,6 +1306,35 @@ internal static class TypeAnalyzer
                 return false;
         }
         return false;
+    }
+
+    /// <summary>
+    /// The index of the first top-level occurrence of word with spaces on both sides, or -1.
+    /// </summary>
+    private static int FindTopLevelWord(string text, string word)
+    {
+        for (int i = 0; i < text.Length; i++)
+        {
+            char c = text[i];
+            if (c == '"' || c == '\'')
+            {
+                int end = LiteralEnd(text, i);
+                if (end == -1)
+                    return -1;
+                i = end;
+            }
+            else if (c == '(' || c == '[' || c == '{')
+            {
+                int close = Brackets.FindClosingBracket(text, i);
+                if (close == -1)
+                    return -1;
+                i = close;
+            }
+            else if (c == ' ' && string.CompareOrdinal(text, i + 1, word, 0, word.Length) == 0 &&
+                     i + 1 + word.Length < text.Length && text[i + 1 + word.Length] == ' ')
+                return i + 1;
+        }
+        return -1;
     }
 
     private static int FindTopLevelChar(string text, char wanted)

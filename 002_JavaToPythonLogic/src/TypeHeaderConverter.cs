@@ -68,7 +68,7 @@ internal static class TypeHeaderConverter
         string bases;
         if (baseClass.Length > 0)
         {
-            bases = StripGenericParameters(baseClass);
+            bases = JavaTypes.ToPythonExceptionName(StripGenericParameters(baseClass));
         }
         else
         {
@@ -120,6 +120,9 @@ internal static class TypeHeaderConverter
         // own line runs.
         if (bases.Length > 0)
         {
+            // The package goes first, so the short-name replacements below cover qualified names too.
+            bases = CodeText.ReplaceCode(bases, "java.util.concurrent.", "", false, true);
+            bases = CodeText.ReplaceCode(bases, "java.util.", "", false, true);
             bases = CodeText.ReplaceFirstCode(bases, "ArrayList", "list", false, true);
             bases = CodeText.ReplaceFirstCode(bases, "java.util.ArrayList", "list", false, true);
 
@@ -219,6 +222,7 @@ internal static class TypeHeaderConverter
         }
         if (bases.Length > 0)
         {
+            bases = CodeText.ReplaceCode(bases, "java.util.", "", false, true);
             bases = CodeText.ReplaceFirstCode(bases, "List", "list", false, true);
             bases = CodeText.ReplaceFirstCode(bases, "java.util.List", "list", false, true);
 

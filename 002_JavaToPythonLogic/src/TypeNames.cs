@@ -141,8 +141,8 @@ internal static class TypeNames
     /// <summary>
     /// Classifies a comment-free statement at type level. A method-shaped line is a header only
     /// when a block follows it, or when it is abstract or native; without a body it is a
-    /// statement (an interface method, or a call in a snippet). A constructor has no return type or
-    /// bears the current class's name.
+    /// statement (an interface method, or a call in a snippet). A constructor has no return type;
+    /// currentClassName is not needed for that.
     /// </summary>
     public static DeclarationType _g770(string statement, bool nextLineBeginsBlock, string currentClassName)
     {
@@ -187,12 +187,8 @@ internal static class TypeNames
             if (hasModifier("native"))
                 return DeclarationType.APIDeclaration;
 
-            string simpleClassName = currentClassName ?? "";
-            int dot = simpleClassName.LastIndexOf('.');
-            if (dot > -1)
-                simpleClassName = simpleClassName.Substring(dot + 1);
-
-            if (returnType.Length == 0 || (simpleClassName.Length > 0 && name == simpleClassName && returnType.Length == 0))
+            // Only a constructor has no return type (a method may even bear the class's name).
+            if (returnType.Length == 0)
                 return DeclarationType.ConstructorMethodHeader;
 
             return DeclarationType.StandardMethodHeader;
@@ -256,7 +252,8 @@ internal static class TypeNames
             return false;
 
         string firstWord = ReadWord(text, 0);
-        if (firstWord is "if" or "for" or "while" or "do" or "switch" or "return" or "throw" or "try" or "break" or "continue" or "assert")
+        if (firstWord is "if" or "for" or "while" or "do" or "switch" or "return" or "throw" or "try" or "break" or "continue" or "assert"
+            or "synchronized" or "new")
             return true;
 
         if (text.StartsWith("++", StringComparison.Ordinal) || text.StartsWith("--", StringComparison.Ordinal))
@@ -780,8 +777,13 @@ internal static class TypeNames
             i = SkipSpaces(text, close + 1);
         }
 
-        while (i + 1 < text.Length && text[i] == '[' && text[SkipSpaces(text, i + 1)] == ']')
-            i = SkipSpaces(text, SkipSpaces(text, i + 1) + 1);
+        while (i < text.Length && text[i] == '[')
+        {
+            int close = SkipSpaces(text, i + 1);
+            if (close >= text.Length || text[close] != ']')
+                break;
+            i = SkipSpaces(text, close + 1);
+        }
 
         if (i < text.Length && text.Substring(i).StartsWith("...", StringComparison.Ordinal))
             return false;

@@ -181,7 +181,7 @@ internal static class Unconverted
             return;
 
         // "while (c);" has an empty body; the caller has already put a body line after it.
-        if (headerCode.EndsWith(';') && !(StartsWithWord(headerCode, "while") || StartsWithWord(headerCode, "for") || StartsWithWord(headerCode, "if")))
+        if (headerCode.EndsWith(';') && !StartsWithWord(headerCode, "while"))
             return;
 
         int bodyStart = NextCodeLine(lines, lineIndex + 1);

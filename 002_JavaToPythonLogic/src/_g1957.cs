@@ -611,12 +611,11 @@ internal sealed class _g1957
 
                         _g833.Copyright_LorriVik_g866(ref line, lines, lineIndex, output, isDoWhileConditional, out convertedDoWhileConditional, this, "");
 
-                        // When the context has a condition variable name, it is substituted into
-                        // the line.
+                        // References to members inherited from the base class (this variable, the
+                        // base's registry key) or to constants of implemented interfaces are made explicit.
                         string conditionVariable = JavaClassTracker.Instance.Copyright_LorriVik_g1195;
 
-                        if (conditionVariable.Length > 0)
-                            Copyright_LorriVik_g556._g557(ref line, conditionVariable);
+                        Copyright_LorriVik_g556._g557(ref line, conditionVariable);
 
                         ConvertStaticAccessThroughInstance(ref line);
                         ConvertCastArguments(ref line);
@@ -1542,12 +1541,13 @@ internal sealed class _g1957
         {
             string exception = Brackets.GetContents(line, index);
 
-            // A multi-catch "A | B e" becomes "except (A, B as e):". The variable is attached to
-            // the item that named it.
+            // A multi-catch "A | B e" becomes "except (A, B) as e:". The variable named by the
+            // last item belongs to the whole tuple.
             if (exception.IndexOf('|') > -1)
             {
                 List<string> exceptions = CodeText.SplitOutsideBrackets(exception, '|', false);
                 line = CodeText.GetIndent(line) + "except (";
+                string tupleVariable = "";
 
                 for (int i = 0; i < exceptions.Count; i++)
                 {
@@ -1559,17 +1559,18 @@ internal sealed class _g1957
                     int nameIndex = exceptionName.IndexOf(' ');
                     if (nameIndex == -1)
                     {
-                        line = line + exceptionName;
+                        line = line + JavaTypes.ToPythonExceptionName(exceptionName);
                     }
                     else
                     {
                         string exceptionType = exceptionName[..nameIndex];
                         string exceptionVarName = exceptionName[nameIndex..].Trim();
-                        line = line + exceptionType + " as " + exceptionVarName;
+                        line = line + JavaTypes.ToPythonExceptionName(exceptionType);
+                        tupleVariable = exceptionVarName;
                     }
                 }
 
-                line = line + "):";
+                line = line + ")" + (tupleVariable.Length > 0 ? " as " + tupleVariable : "") + ":";
             }
             else
             {
@@ -1592,11 +1593,11 @@ internal sealed class _g1957
                     if (Unconverted._g450(lines, variable, lineIndex + 1, false, false, out _))
                         MemberRegistry.Instance.AddLocalVariable(variable, _g1969.Count, false, firstVar, secondVar, typeName);
 
-                    line = CodeText.GetIndent(line) + "except " + typeName + " as " + variable + ":";
+                    line = CodeText.GetIndent(line) + "except " + JavaTypes.ToPythonExceptionName(typeName) + " as " + variable + ":";
                 }
                 else
                 {
-                    line = CodeText.GetIndent(line) + "except " + exception + ":";
+                    line = CodeText.GetIndent(line) + "except " + JavaTypes.ToPythonExceptionName(exception) + ":";
                 }
             }
         }

@@ -10,9 +10,9 @@ using JavaToPythonLogicCS;
 internal static class _g405
 {
     /// <summary>
-    /// First step of ProcessComments: inside block comments, drops the "*" that decorates the
-    /// start of each continuation line (" * text" becomes " text"), so the converted comment
-    /// lines carry only their text.
+    /// First step of ProcessComments: drops the "*" decoration of block comments - the second "*"
+    /// of an opening "/**" and the "*" at the start of each continuation line (" * text" becomes
+    /// " text") - so the converted comment lines carry only their text.
     /// </summary>
     public static void _g409(List<string> lines)
     {
@@ -37,7 +37,17 @@ internal static class _g405
             }
 
             int open = IndexOfCommentOpen(line);
-            if (open > -1 && line.IndexOf("*/", open + 2, StringComparison.Ordinal) == -1)
+            if (open == -1)
+                continue;
+
+            // "/**" opens a doc comment; its second "*" is decoration as well ("/**/" is empty).
+            if (string.CompareOrdinal(line, open, "/**", 0, 3) == 0 && string.CompareOrdinal(line, open, "/**/", 0, 4) != 0)
+            {
+                line = line.Remove(open + 2, 1);
+                lines[i] = line;
+            }
+
+            if (line.IndexOf("*/", open + 2, StringComparison.Ordinal) == -1)
                 insideBlockComment = true;
         }
     }

@@ -119,9 +119,10 @@ internal static class _g573
     }
 
     /// <summary>
-    /// Source-info pass: takes the next generated name for the anonymous class, so the numbering
-    /// matches the main pass. False when the class is not converted (its body is empty or not
-    /// closed), so the caller skips its lines.
+    /// Source-info pass (Members): takes the next generated name for the anonymous class, so the
+    /// numbering matches the main pass, and gives an instance field that holds it to the
+    /// constructors. False when the class is not converted (no body), so the caller skips its
+    /// lines.
     /// </summary>
     public static bool _g580(string line, bool insideMemberBody, bool priorMethodIsStandard, Dictionary<string, string> importedTypes, Dictionary<string, string> staticImportedTypes, string baseTypeName, List<string> lines, int lineIndex, int lastLine)
     {
@@ -129,6 +130,24 @@ internal static class _g573
             return false;
 
         _classCount++;
+
+        string code = line.TrimEnd().TrimEnd('{').TrimEnd();
+        bool isStatic = insideMemberBody ? priorMethodIsStandard : CodeText.IndexOfWord(code, Keywords._g379, 0, true) > -1;
+        int openLine = code.Length < line.TrimEnd().Length ? lineIndex : NextCodeLine(lines, lineIndex + 1);
+        Register(GeneratedClassName + _classCount, isStatic, lines, openLine, openLine > -1 ? FindClosingBraceLine(lines, openLine, openLine == lineIndex) : -1);
+
+        // An instance field holding the class is set up in the constructors like any other
+        // instance field; the scan passes skip the class's lines, so it is added here with the
+        // name the main pass will give the class.
+        int equals = code.IndexOf('=');
+        if (!insideMemberBody && equals > 0 && !isStatic
+            && FindCreationAtEnd(code, out _, out _, out string arguments))
+        {
+            string fieldName = Identifiers.GetLastWord(code[..equals], -1);
+            if (fieldName.Length > 0)
+                JavaToPythonLogic.MemberRegistry.Instance._g1358?.AddField("this." + fieldName + " = " + Keywords.New + " " + GeneratedClassName + _classCount + "(" + arguments + ");");
+        }
+
         return true;
     }
 
@@ -156,10 +175,7 @@ internal static class _g573
         _classCount++;
         string className = GeneratedClassName + _classCount;
 
-        // Registered like a class the source declares, so that the creation gets its outer
-        // instance and its qualifier from the registry's reference rewrites later on this line.
-        string enclosingKey = JavaToPythonLogic.JavaClassTracker.Instance.ClassName;
-        JavaToPythonLogic.MemberRegistry.Instance._g1359(className, new JavaToPythonLogicCS.ClassConversionCS(className, (enclosingKey.Length > 0 ? enclosingKey + "." : "") + className, ClassKind.ClassType, null, isStaticMethod, false, false));
+        Register(className, isStaticMethod, lines, openBraceLine, closeBraceLine);
 
         // The rest of the statement after the body: "}" + ");" gives ");".
         StringBuilder rest = new StringBuilder(lines[closeBraceLine].Trim()[1..].Trim());
@@ -174,7 +190,14 @@ internal static class _g573
 
         string indent = CodeText.GetIndent(lines[lineIndex]);
         bool isInterface = arguments.Trim().Length == 0 && IsInterface(baseType);
-        string header = indent + (isStaticMethod ? Keywords._g379 + " " : "") + "class " + className + " " + (isInterface ? Keywords._g484 : Keywords._g474) + " " + baseType;
+        string header = indent + (isStaticMethod ? Keywords._g379 + " " : "") + "class " + className;
+
+        // A library base (Runnable, Thread, ...) has no Python definition, so it is left out of
+        // the header; a functional one is still recorded, so its method becomes "__call__".
+        if (IsSourceType(baseType))
+            header += " " + (isInterface ? Keywords._g484 : Keywords._g474) + " " + baseType;
+        else
+            FunctionalInterfaces.RegisterImplementation(className, baseType);
 
         List<string> generated = new List<string> { "", header, indent + "{" };
         for (int i = openBraceLine + 1; i < closeBraceLine; i++)
@@ -208,6 +231,37 @@ internal static class _g573
         lines.InsertRange(insertAt, _queuedClassLines);
         lineIndex = insertAt + _queuedClassLines.Count - 1;
         _queuedClassLines.Clear();
+    }
+
+    /// <summary>
+    /// Registers the generated class like a class the source declares, so that its creation gets
+    /// its outer instance and qualifier from the registry's reference rewrites. A body that starts
+    /// with a block ("new ArrayList&lt;&gt;() {{ add(1); }}") gets that block as its constructor
+    /// (_g738._g748), so it counts as having one and no default constructor is generated.
+    /// </summary>
+    private static void Register(string className, bool isStatic, List<string> lines, int openBraceLine, int closeBraceLine)
+    {
+        string enclosingKey = JavaToPythonLogic.JavaClassTracker.Instance.ClassName;
+        JavaToPythonLogicCS.ClassConversionCS classInfo = new JavaToPythonLogicCS.ClassConversionCS(className, (enclosingKey.Length > 0 ? enclosingKey + "." : "") + className, ClassKind.ClassType, null, isStatic, false, false);
+        JavaToPythonLogic.MemberRegistry.Instance._g1359(className, classInfo);
+
+        if (openBraceLine < 0 || closeBraceLine < 0)
+            return;
+
+        int firstBodyLine = NextCodeLine(lines, openBraceLine + 1);
+        if (firstBodyLine > -1 && firstBodyLine < closeBraceLine && lines[firstBodyLine].Trim() == "{")
+            classInfo.FoundAnonymousClass();
+    }
+
+    /// <summary>
+    /// True for a type the source declares (the registry knows it) and for Closeable, which has a
+    /// helper class.
+    /// </summary>
+    private static bool IsSourceType(string baseType)
+    {
+        string name = Regex.Replace(baseType, @"<.*$", "").Trim();
+        string simpleName = name[(name.LastIndexOf('.') + 1)..];
+        return simpleName == "Closeable" || JavaToPythonLogic.MemberRegistry.Instance.Copyright_LorriVik_g1360(simpleName) is not null;
     }
 
     private static bool IsInterface(string baseType)

@@ -28,9 +28,13 @@ internal sealed class _g638
         _expression = open > -1 && close > open ? headerLine.Substring(open + 1, close - open - 1).Trim() : "";
 
         _enumTypeName = EnumTypeOf(_expression);
-        Copyright_LorriVik_g646 = _expression.Length > 0;
+        ConvertArrowLabels(lines, lineIndex);
+        List<string> labels = ReadLabels(lines, lineIndex);
+
+        // "match" needs at least one case.
+        Copyright_LorriVik_g646 = _expression.Length > 0 && labels.Count > 0;
         bool defaultSeen = false;
-        foreach (string label in ReadLabels(lines, lineIndex))
+        foreach (string label in labels)
         {
             if (label.StartsWith("default", StringComparison.Ordinal))
             {
@@ -69,6 +73,9 @@ internal sealed class _g638
 
     private bool IsMatch => Options.PythonOptions.ConvertSwitchToMatchCase && Copyright_LorriVik_g646;
 
+    /// <summary>The variable that holds the switch value of an if/elif chain when the expression has side effects.</summary>
+    private const string TemporaryName = "switch_value";
+
     /// <summary>
     /// "case A:" becomes "case A:" (match) or "if x == A:" / "elif x == A:". A case with no
     /// statements of its own falls through into the next label: it writes nothing (handled) and
@@ -106,7 +113,15 @@ internal sealed class _g638
             // A String switch compares with equals(); with the literal on the left the later
             // rewrites keep "==" instead of turning a String comparison into "is".
             foreach (string value in values)
-                tests.Add(value.StartsWith('"') ? value + " == " + _expression : _expression + " == " + value);
+            {
+                // An expression with side effects (a call, ++, an assignment) is evaluated once,
+                // in the first test, and its value kept in a variable for the later ones.
+                string subject = _expression;
+                if (NeedsTemporary(_expression))
+                    subject = _branchCount == 0 && tests.Count == 0 ? "(" + TemporaryName + " := " + _expression + ")" : TemporaryName;
+
+                tests.Add(value.StartsWith('"') ? value + " == " + subject : subject + " == " + value);
+            }
 
             line = indent + (_branchCount == 0 ? "if " : "elif ") + string.Join(" or ", tests) + ":";
         }
@@ -150,8 +165,70 @@ internal sealed class _g638
     // ---- private helpers ----
 
     /// <summary>
-    /// The enum type of the switch expression when it is a variable of a user enum ("" else):
-    /// Java labels name the constants bare, Python needs them qualified.
+    /// Rewrites the arrow labels of the switch body ("case A, B -> stmt;", "default -> {" … "}")
+    /// into the colon form with an explicit "break;" after the statement or block, since an arrow
+    /// label never falls through. The body lines have not been converted yet.
+    /// </summary>
+    private static void ConvertArrowLabels(List<string> lines, int headerIndex)
+    {
+        if (lines is null)
+            return;
+
+        int depth = 0;
+        bool opened = false;
+        for (int i = headerIndex; i < lines.Count; i++)
+        {
+            string text = lines[i].Trim();
+            if (text == "ignore" || text.StartsWith("//", StringComparison.Ordinal))
+                continue;
+
+            if (opened && depth == 1 && IsLabel(text))
+            {
+                int arrow = StripLiterals(text).IndexOf("->", StringComparison.Ordinal);
+                if (arrow > -1)
+                {
+                    string indent = CodeText.GetIndent(lines[i]);
+                    string bodyIndent = indent + Indentation.Unit;
+                    string label = text.Substring(0, arrow).TrimEnd();
+                    string rest = text.Substring(arrow + 2).Trim();
+                    lines[i] = indent + label + ":";
+
+                    if (rest.Length > 0)
+                    {
+                        lines.Insert(i + 1, bodyIndent + rest);
+                        lines.Insert(i + 2, bodyIndent + "break;");
+                        i += 2;
+                        continue;
+                    }
+
+                    // The arm is a block on the following lines.
+                    int blockEnd = Unconverted._g449(lines, i + 1);
+                    if (blockEnd > -1)
+                        lines.Insert(blockEnd + 1, bodyIndent + "break;");
+                    continue;
+                }
+            }
+
+            foreach (char c in StripLiterals(text))
+            {
+                if (c == '{')
+                {
+                    depth++;
+                    opened = true;
+                }
+                else if (c == '}')
+                    depth--;
+            }
+
+            if (opened && depth <= 0)
+                break;
+        }
+    }
+
+    /// <summary>
+    /// The enum type of the switch expression when it is a variable of an enum type ("" else): a
+    /// user enum, or a library type that is no primitive, box or String (Java switches on nothing
+    /// else). Java labels name the constants bare, Python needs them qualified.
     /// </summary>
     private static string EnumTypeOf(string expression)
     {
@@ -163,8 +240,17 @@ internal sealed class _g638
             return "";
 
         JavaToPythonLogicCS.ClassConversionCS type = JavaToPythonLogic.MemberRegistry.Instance.Copyright_LorriVik_g1360(typeName);
-        return type is not null && type.VariableType == ClassKind.EnumType ? typeName : "";
+        if (type is not null)
+            return type.VariableType == ClassKind.EnumType ? typeName : "";
+
+        // A library type: Java switches only on primitives, their boxes, String and enums.
+        bool isSwitchableValue = typeName is "int" or "short" or "byte" or "char" or "Integer" or "Short" or "Byte" or "Character"
+            or "String" or "java.lang.String" or "var" or "long" or "Long" or "Object";
+        return isSwitchableValue ? "" : typeName;
     }
+
+    private static bool NeedsTemporary(string expression) =>
+        expression.Contains('(') || expression.Contains("++") || expression.Contains("--") || expression.Replace("==", "").Contains('=');
 
     /// <summary>A bare constant of the switch's enum type gets the type in front of it.</summary>
     private string Qualify(string value) => _enumTypeName.Length > 0 && IsSimpleName(value) ? _enumTypeName + "." + value : value;

@@ -10,14 +10,7 @@ internal static class _g699
 {
     public static void _g707(string line, List<string> lines, int lineIndex)
     {
-        int index = CodeText.IndexOfWord(line, Keywords._g505, 0, true);
-        if (index <= 0 || CodeText.NextNonSpaceChar(line, index + Keywords._g505.Length) != '(')
-            return;
-
-        // A switch statement starts the line; anything before the keyword ("x =", "return",
-        // "foo(") makes it an expression.
-        string before = line[..index].Trim();
-        if (before.Length == 0 || !Regex.IsMatch(before, @"(=|\(|,|return|->|\?|:|yield)$"))
+        if (!IsSwitchExpression(line))
             return;
 
         ConversionMessages.AddMessage(MessageKind.SwitchExpressionNotConverted);
@@ -53,5 +46,20 @@ internal static class _g699
 
             break;
         }
+    }
+
+    /// <summary>
+    /// True when the line holds a switch expression: a switch statement starts the line, and
+    /// anything before the keyword ("x =", "return", "foo(") makes it an expression. The
+    /// multi-line step (_g738._g750) comments such a line out.
+    /// </summary>
+    public static bool IsSwitchExpression(string line)
+    {
+        int index = CodeText.IndexOfWord(line, Keywords._g505, 0, true);
+        if (index <= 0 || CodeText.NextNonSpaceChar(line, index + Keywords._g505.Length) != '(')
+            return false;
+
+        string before = line[..index].Trim();
+        return before.Length > 0 && Regex.IsMatch(before, @"(=|\(|,|return|->|\?|:|yield)$");
     }
 }

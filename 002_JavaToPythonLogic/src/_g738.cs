@@ -107,6 +107,10 @@ internal static class _g738
 
         if (reported)
             ConversionMessages.AddMessage(MessageKind.Annotations);
+
+        // A line that held only annotations is left empty, without its indentation.
+        if (line.Trim().Length == 0)
+            line = "";
     }
 
     /// <summary>
@@ -187,6 +191,15 @@ internal static class _g738
         if (code.Length == 0)
             return false;
 
+        // A switch expression was reported by _g699._g707, which also commented out its arms; its
+        // first line is commented out here and written as it is.
+        if (_g699.IsSwitchExpression(code))
+        {
+            line = CommentHelper.Copyright_LorriVik_g151(line);
+            endOfStatement = true;
+            return false;
+        }
+
         bool joined = false;
         int next = NextCodeLine(lines, lineIndex + 1);
         while (next > -1)
@@ -217,17 +230,35 @@ internal static class _g738
                 if (close == -1)
                     break;
 
+                // The layout step leaves the statements of a body inside parentheses on one line,
+                // so they are counted at their semicolons.
                 List<string> body = new List<string>();
+                bool hasNestedBlock = false;
                 for (int i = next + 1; i < close; i++)
                 {
                     string bodyLine = lines[i].Trim();
                     CommentHelper.ExtractComment(ref bodyLine, out _);
-                    if (bodyLine.Trim().Length > 0 && bodyLine != "ignore")
-                        body.Add(bodyLine.Trim());
+                    if (bodyLine.Trim().Length == 0 || bodyLine == "ignore")
+                        continue;
+
+                    hasNestedBlock |= bodyLine.Trim() is "{" or "}";
+                    foreach (string piece in CodeText.SplitOutsideBrackets(bodyLine, ';', false))
+                    {
+                        if (piece.Trim().Length > 0)
+                            body.Add(piece.Trim() + ";");
+                    }
                 }
 
-                if (body.Count != 1)
+                if (body.Count != 1 || hasNestedBlock)
+                {
+                    if (TryWriteForEachLoop(code, lines, lineIndex, next, close))
+                    {
+                        lineIndex--;
+                        return true;
+                    }
+
                     break;
+                }
 
                 string statement = body[0].TrimEnd(';').Trim();
                 if (StringHelper.StartsWithOrdinal(statement, "return "))
@@ -265,6 +296,60 @@ internal static class _g738
         // rewrite sees all of it.
         lines[lineIndex] = CodeText.GetIndent(line) + code.TrimStart();
         lineIndex--;
+        return true;
+    }
+
+    /// <summary>
+    /// "items.forEach(v -&gt;" with a block body of several statements, ended by ");", becomes the
+    /// enhanced for loop "for (var v : items)" over the same block, whose statements are put on
+    /// lines of their own. The loop is then converted like any other.
+    /// </summary>
+    private static bool TryWriteForEachLoop(string code, List<string> lines, int lineIndex, int openLine, int closeLine)
+    {
+        Match forEach = Regex.Match(code.Trim(), @"^(?<target>.+)\.forEach\(\s*\(?\s*(?<name>[A-Za-z_$][\w$]*)\s*\)?\s*->$");
+        if (!forEach.Success)
+            return false;
+
+        // What follows the body must only close the call.
+        string rest = lines[closeLine].Trim()[1..].Trim();
+        int restLine = closeLine;
+        if (rest.Length == 0)
+        {
+            restLine = NextCodeLine(lines, closeLine + 1);
+            rest = restLine == -1 ? "" : lines[restLine].Trim();
+        }
+
+        if (rest.Replace(" ", "") != ");")
+            return false;
+
+        string indent = CodeText.GetIndent(lines[lineIndex]);
+        if (restLine != closeLine)
+            lines[restLine] = "ignore";
+
+        lines[closeLine] = CodeText.GetIndent(lines[openLine]) + "}";
+
+        for (int i = closeLine - 1; i > openLine; i--)
+        {
+            string bodyLine = lines[i];
+            if (bodyLine == "ignore" || bodyLine.Trim().Length == 0)
+                continue;
+
+            string text = bodyLine;
+            CommentHelper.ExtractComment(ref text, out _);
+            List<string> statements = CodeText.SplitOutsideBrackets(text, ';', false);
+            if (statements.Count <= 2)
+                continue;
+
+            string bodyIndent = CodeText.GetIndent(bodyLine);
+            lines.RemoveAt(i);
+            for (int s = statements.Count - 1; s >= 0; s--)
+            {
+                if (statements[s].Trim().Length > 0)
+                    lines.Insert(i, bodyIndent + statements[s].Trim() + ";");
+            }
+        }
+
+        lines[lineIndex] = indent + "for (var " + forEach.Groups["name"].Value + " : " + forEach.Groups["target"].Value.Trim() + ")";
         return true;
     }
 

@@ -140,10 +140,33 @@ internal static class _g833
 
     /// <summary>
     /// After the "new" conversion: collections created with only a capacity ("list(10)",
-    /// "dict(16)") become empty literals, and the Java set classes become Python sets.
+    /// "dict(16)") become empty literals, the Java set classes become Python sets and the queue
+    /// classes Python lists ("ArrayDeque()" gives "[]").
     /// </summary>
     public static void _g843(ref string line)
     {
+        // The queue classes are used as Python lists (offer gives append, poll gives pop(0)).
+        foreach (string queueType in new[] { "ArrayDeque", "ConcurrentLinkedQueue", "ConcurrentLinkedDeque", "LinkedBlockingQueue", "LinkedBlockingDeque" })
+        {
+            foreach (string name in new[] { "java.util.concurrent." + queueType, "java.util." + queueType, queueType })
+            {
+                int index = -1;
+                while ((index = CodeText.IndexOfWord(line, name + "(", index + 1, true)) > -1)
+                {
+                    if (index > 0 && line[index - 1] == '.')
+                        continue;
+
+                    int close = Brackets.FindClosingBracket(line, index + name.Length);
+                    if (close == -1)
+                        continue;
+
+                    string argument = line.Substring(index + name.Length + 1, close - index - name.Length - 1).Trim();
+                    string replacement = argument.Length == 0 || IsIntegerLiteral(argument) ? "[]" : "list(" + argument + ")";
+                    line = StringHelper.ReplaceAt(line, index, close + 1 - index, replacement);
+                }
+            }
+        }
+
         foreach (string setType in new[] { "HashSet", "LinkedHashSet", "TreeSet", "java.util.HashSet", "java.util.LinkedHashSet", "java.util.TreeSet" })
         {
             int index = -1;
@@ -345,11 +368,49 @@ internal static class _g833
     }
 
     /// <summary>
-    /// Left as it is: the call sits with _g852 among the first method-logic rewrites, but nothing
-    /// before or after it shows a construct that still needs a change at this point.
+    /// A forEach statement becomes a one-line for loop, since Python lists and dicts have no
+    /// forEach: "items.forEach(v -&gt; f(v));" gives "for v in items: f(v)", a map's
+    /// "m.forEach((k, v) -&gt; f(k, v));" gives "for k, v in m.items(): f(k, v)", and a function
+    /// ("items.forEach(print);") is called for each element. Runs after _g852, so method
+    /// references are already plain functions; the body is converted by the steps after it.
     /// </summary>
     public static void _g854(ref string line)
     {
+        string indent = CodeText.GetIndent(line);
+        string code = line.Trim();
+        Match m = Regex.Match(code, @"^(?<target>.+?)\.forEach\((?<argument>.*)\)\s*;?$");
+        if (!m.Success)
+            return;
+
+        string target = m.Groups["target"].Value.Trim();
+        int open = code.Length - code.TrimEnd(';', ' ').Length;
+        int argumentStart = m.Groups["argument"].Index - 1;
+        if (Brackets.FindClosingBracket(code, argumentStart) != code.TrimEnd(';', ' ').Length - 1 || open < 0)
+            return;
+
+        string argument = m.Groups["argument"].Value.Trim();
+        int arrow = CodeText.IndexOfOutsideLiterals(argument, "->", 0, true);
+        if (arrow > -1)
+        {
+            string parameters = argument[..arrow].Trim().TrimStart('(').TrimEnd(')').Trim();
+            string body = argument[(arrow + 2)..].Trim();
+            if (body.StartsWith('{'))
+                return;
+
+            List<string> names = new List<string>();
+            foreach (string parameter in CodeText.SplitOutsideBrackets(parameters, ',', false))
+                names.Add(Identifiers.GetLastWord(parameter.Trim(), -1));
+
+            if (names.Count == 1 && names[0].Length > 0)
+                line = indent + "for " + names[0] + " in " + target + ": " + body;
+            else if (names.Count == 2 && names[0].Length > 0 && names[1].Length > 0)
+                line = indent + "for " + names[0] + ", " + names[1] + " in " + target + ".items(): " + body;
+
+            return;
+        }
+
+        if (Identifiers.GetQualifiedIdentifier(argument, 0) == argument && argument.Length > 0)
+            line = indent + "for item in " + target + ": " + argument + "(item)";
     }
 
     /// <summary>
@@ -488,7 +549,8 @@ internal static class _g833
     private static string _pendingBody = "";
 
     /// <summary>
-    /// Array lengths: "a.length" (the field, not a call) gives "len(a)".
+    /// Array lengths: "a.length" (the field, not a call) gives "len(a)". A receiver whose type is
+    /// known and not an array, "this", and an assigned "x.length = ..." keep their field.
     /// </summary>
     public static void _g862(ref string line)
     {
@@ -506,7 +568,12 @@ internal static class _g833
                 continue;
 
             string receiver = Qualifiers.GetQualifier(line, index + 1);
-            if (receiver.Length == 0)
+            if (receiver.Length == 0 || receiver is "this" or "self" || IsAssignmentAt(line, after))
+                continue;
+
+            // A field named length of a class of the source is not an array length.
+            if (TypeAnalyzer.SplitTypeName(receiver, out string receiverType, out _, out string brackets, false, false)
+                && receiverType.Length > 0 && brackets.Length == 0)
                 continue;
 
             int start = StringHelper.LastIndexOfOrdinal(line, receiver, index);
@@ -617,46 +684,60 @@ internal static class _g833
         if (Regex.IsMatch(trimmed, @"^(\+\+|--)?\s*[\w.$\[\]]+\s*(\+\+|--)?$"))
             return;
 
+        // Increments that come after the value is used need a place after the statement: none
+        // exists in a header, a return or a throw. Those that come before it can go in front of
+        // a return, a throw or an if header (evaluated once), but not of a loop or elif header.
         bool isHeader = trimmed.EndsWith(':');
-        if (isHeader && !isDoWhileCondition)
+        bool isExit = StringHelper.StartsWithOrdinal(trimmed, "return ") || StringHelper.StartsWithOrdinal(trimmed, "throw ");
+        bool allowAfter = isDoWhileCondition || (!isHeader && !isExit);
+        bool allowBefore = isDoWhileCondition || !isHeader || StringHelper.StartsWithOrdinal(trimmed, "if ");
+        if (!allowBefore || StringHelper.StartsWithOrdinal(trimmed, "case ") || StringHelper.StartsWithOrdinal(trimmed, "assert "))
             return;
-
-        string[] keywords = { "return ", "throw ", "case ", "assert " };
-        foreach (string keyword in keywords)
-            if (StringHelper.StartsWithOrdinal(trimmed, keyword) && !isDoWhileCondition)
-                return;
 
         List<string> before = new List<string>();
         List<string> after = new List<string>();
 
-        Regex increment = new Regex(@"(?<pre>\+\+|--)\s*(?<preVar>[A-Za-z_$][\w$]*(?:\.[A-Za-z_$][\w$]*)*)|(?<postVar>[A-Za-z_$][\w$]*(?:\.[A-Za-z_$][\w$]*)*(?:\[[^\[\]]*\])?)\s*(?<post>\+\+|--)");
+        // Each "++" or "--" is postfix when it follows an operand (not a keyword such as
+        // "return"), and prefix otherwise.
+        Regex operandBefore = new Regex(@"(?<operand>[A-Za-z_$][\w$]*(?:\.[A-Za-z_$][\w$]*)*(?:\[[^\[\]]*\])?)\s*$");
+        Regex operandAfter = new Regex(@"^\s*(?<operand>[A-Za-z_$][\w$]*(?:\.[A-Za-z_$][\w$]*)*(?:\[[^\[\]]*\])?)");
         string code = line;
         int position = 0;
-        while (position < code.Length)
+        while ((position = NextIncrement(code, position)) > -1)
         {
-            Match m = increment.Match(code, position);
-            if (!m.Success)
-                break;
+            string op = code.Substring(position, 2);
+            Match previous = operandBefore.Match(code[..position]);
+            bool isPostfix = previous.Success && !IsKeyword(previous.Groups["operand"].Value);
 
-            if (IsInsideLiteral(code, m.Index))
+            if (isPostfix && !allowAfter)
             {
-                position = m.Index + m.Length;
-                continue;
+                // No place after the statement: the increment goes before it, and the operand
+                // reads the old value back ("return n++;" gives "n++" then "return (n - 1)").
+                string variable = previous.Groups["operand"].Value;
+                before.Add(variable + op);
+                string oldValue = "(" + variable + (op == "++" ? " - 1" : " + 1") + ")";
+                int operandStart = previous.Groups["operand"].Index;
+                code = code.Remove(operandStart, position + 2 - operandStart).Insert(operandStart, oldValue);
+                position = operandStart + oldValue.Length;
             }
-
-            if (m.Groups["pre"].Success)
+            else if (isPostfix)
             {
-                string variable = m.Groups["preVar"].Value;
-                before.Add(variable + m.Groups["pre"].Value);
-                code = code.Remove(m.Index, m.Length).Insert(m.Index, variable);
-                position = m.Index + variable.Length;
+                string variable = previous.Groups["operand"].Value;
+                after.Add(variable + op);
+                code = code.Remove(position, 2);
             }
             else
             {
-                string variable = m.Groups["postVar"].Value;
-                after.Add(RemoveSideEffectFreeIndex(variable) + m.Groups["post"].Value);
-                code = code.Remove(m.Index, m.Length).Insert(m.Index, variable);
-                position = m.Index + variable.Length;
+                Match next = operandAfter.Match(code[(position + 2)..]);
+                if (!next.Success)
+                {
+                    position += 2;
+                    continue;
+                }
+
+                string variable = next.Groups["operand"].Value;
+                before.Add(variable + op);
+                code = code.Remove(position, 2);
             }
         }
 
@@ -665,8 +746,10 @@ internal static class _g833
 
         line = code;
 
+        // Written straight to the output, so each goes through its own nested conversion (with
+        // this converter's scope) to get the member rewrites the line itself gets later.
         foreach (string statement in before)
-            AppendLine(output, indent + statement);
+            AppendLine(output, indent + ConvertStatement(statement + ";", context));
 
         if (after.Count == 0)
             return;
@@ -776,12 +859,12 @@ internal static class _g833
     /// Converts one Java statement through a nested main pass; the statement itself is kept when
     /// the nested conversion gives nothing.
     /// </summary>
-    private static string ConvertStatement(string statement)
+    private static string ConvertStatement(string statement, _g1957? context = null)
     {
         string converted = "";
         try
         {
-            converted = MainPass.ExecuteNested(statement, true, null, false).Trim();
+            converted = MainPass.ExecuteNested(statement, true, context, false).Trim();
         }
         catch (System.Exception)
         {
@@ -844,9 +927,23 @@ internal static class _g833
         }
     }
 
-    private static string RemoveSideEffectFreeIndex(string variable)
+    /// <summary>
+    /// The index of the next "++" or "--" outside string and char literals from start, or -1.
+    /// </summary>
+    private static int NextIncrement(string code, int start)
     {
-        return variable;
+        for (int i = start; i + 1 < code.Length; i++)
+        {
+            if ((code[i] == '+' || code[i] == '-') && code[i + 1] == code[i] && !IsInsideLiteral(code, i))
+                return i;
+        }
+
+        return -1;
+    }
+
+    private static bool IsKeyword(string word)
+    {
+        return word is "return" or "throw" or "case" or "yield" or "else" or "new" or "assert" or "if" or "elif" or "while" or "in" or "not" or "and" or "or" or "is";
     }
 
     private static bool IsInsideLiteral(string code, int position)
@@ -961,7 +1058,12 @@ internal static class _g833
 
     private static bool IsIntegralTypeName(string typeName)
     {
-        return typeName is "int" or "long" or "short" or "byte" or "char" or "Integer" or "Long" or "Short" or "Byte";
+        return typeName is "int" or "long" or "short" or "byte" or "Integer" or "Long" or "Short" or "Byte";
+    }
+
+    private static bool IsAssignmentAt(string line, int index)
+    {
+        return Regex.IsMatch(line[index..], @"^\s*(=(?!=)|\+=|-=|\*=|/=)");
     }
 
     private static bool IsIntegerLiteral(string text)

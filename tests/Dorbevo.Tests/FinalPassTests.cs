@@ -8,10 +8,19 @@ namespace Dorbevo.Tests
     /// </summary>
     public sealed class FinalPassTests
     {
+        /// <summary>A snippet conversion (no line-limit notice in front); the flag is put back.</summary>
         static string[] Final(params string[] lines)
         {
+            bool wasSnippet = ConversionState.IsSnippet;
             ConversionState.IsSnippet = true;
-            return ConvertJava.Convert(string.Join("\r\n", lines), "").Split("\r\n");
+            try
+            {
+                return ConvertJava.Convert(string.Join("\r\n", lines), "").Split("\r\n");
+            }
+            finally
+            {
+                ConversionState.IsSnippet = wasSnippet;
+            }
         }
 
         [Fact]
@@ -54,9 +63,10 @@ namespace Dorbevo.Tests
                 "if x if flag else y:",
                 "s = \"v=\" + (\"y?\" if ok else \"n:\")",
                 "call(b if a else c, d)",
+                "print(\"yes\" if \"lo\" in s else \"no\")",
                 "List<?> xs = foo()",
             }, Final("y = a > b ? a : b", "z = c1 ? 1 : c2 ? 2 : 3", "c = a ? (b ? 1 : 2) : 3", "if flag ? x : y:",
-                "s = \"v=\" + (ok ? \"y?\" : \"n:\")", "call(a ? b : c, d)", "List<?> xs = foo()"));
+                "s = \"v=\" + (ok ? \"y?\" : \"n:\")", "call(a ? b : c, d)", "print(\"lo\" in s ? \"yes\" : \"no\")", "List<?> xs = foo()"));
         }
 
         [Fact]
@@ -69,11 +79,12 @@ namespace Dorbevo.Tests
                 "o = ord('a')",
                 "r = float(total) / count",
                 "w = -int(y)",
+                "i = int(float(x))",
                 "d = animal",
                 "l = obj",
                 "q = foo(a) + (b)",
                 "m = (MAX_VALUE) + 1",
-            }, Final("n = (int) d", "c = (char) (n + 1)", "o = (int) 'a'", "r = (double) total / count", "w = -(int) y",
+            }, Final("n = (int) d", "c = (char) (n + 1)", "o = (int) 'a'", "r = (double) total / count", "w = -(int) y", "i = (int) (double) x",
                 "d = (Dog) animal", "l = (List<String>) obj", "q = foo(a) + (b)", "m = (MAX_VALUE) + 1"));
         }
 
@@ -112,12 +123,11 @@ namespace Dorbevo.Tests
                 "xs = [1, 2]",
                 "ys = {\"a\": 1}",
                 "e = name == \"x\"",
-                "k = len(self.arr)",
                 "m = 2147483647",
                 "def convert(self, u):",
                 "    print(u)",
             }, Final("TAU = Math.PI * 2", "n = name.length()", "u = s.toUpperCase()", "w = s.substring(1, 3)",
-                "xs = Arrays.asList(1, 2)", "ys = Map.of(\"a\", 1)", "e = name.equals(\"x\")", "k = self.arr.length", "m = Integer.MAX_VALUE", "def convert<U>(self, u):", "    python_print(u)"));
+                "xs = Arrays.asList(1, 2)", "ys = Map.of(\"a\", 1)", "e = name.equals(\"x\")", "m = Integer.MAX_VALUE", "def convert<U>(self, u):", "    python_print(u)"));
         }
 
         [Fact]

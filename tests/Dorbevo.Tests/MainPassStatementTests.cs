@@ -62,11 +62,13 @@ namespace Dorbevo.Tests
         public void SideEffectsInConditionsAndIndexesAreMovedOut()
         {
             string py = Convert("int i = 0;\na[i++] = 7;\nwhile ((line = reader.readLine()) != null) {\n    count++;\n}\n"
-                + "do {\n    x = 1;\n} while (i-- > 0);\n");
+                + "do {\n    x = 1;\n} while (i-- > 0);\nreturn n++;\n");
 
             Assert.Contains("a[i] = 7\ni += 1", py);
             Assert.Contains("while (line := reader.readLine()) is not None:", py);
             Assert.Contains("loop_condition = i > 0\n    i -= 1", py);
+            // A return has no place after it: the increment goes first, the old value is read.
+            Assert.Contains("n += 1\nreturn (n - 1)", py);
         }
 
         [Fact]
@@ -92,14 +94,16 @@ namespace Dorbevo.Tests
         [Fact]
         public void AnonymousClassBecomesGeneratedCallableClass()
         {
-            string py = Convert("public class Demo {\n    public static void sort() {\n"
+            string py = Convert("public class Demo {\n    public void sort() {\n"
                 + "        Comparator<String> c = new Comparator<String>() {\n            @Override\n"
                 + "            public int compare(String x, String y) {\n                return x.length() - y.length();\n            }\n        };\n"
                 + "        int r = c.compare(\"a\", \"bb\");\n    }\n}\n");
 
-            Assert.Contains("c = AnonymousInnerClass1()", py);
+            // An instance method's anonymous class is an inner class: it gets the outer instance.
+            Assert.Contains("c = Demo.AnonymousInnerClass1(self)", py);
             Assert.Contains("r = c(\"a\", \"bb\")", py);
-            Assert.Contains("class AnonymousInnerClass1(Comparator):", py);
+            // A library interface has no Python definition, so the class has no base.
+            Assert.Contains("class AnonymousInnerClass1:", py);
             Assert.Contains("def __call__(self, x, y):", py);
         }
 
@@ -111,7 +115,7 @@ namespace Dorbevo.Tests
 
             Assert.Contains("twice = lambda x : x * 2", py);
             Assert.Contains("y = twice(3)", py);
-            Assert.Contains("items.forEach(lambda v : ", py);
+            Assert.Contains("for v in items: ", py);
             Assert.Contains("f = list", py);
         }
 
@@ -161,7 +165,7 @@ namespace Dorbevo.Tests
             Assert.Contains("Outer.__name__ + type(self).__name__", py);
             Assert.Contains("o = self", py);
             Assert.Contains("total = items.stream().mapToInt(lambda v : v).sum()", py);
-            Assert.Contains("'switch expression' cannot be converted", py);
+            Assert.Contains("'switch expression' cannot be converted by Dorbevo:\n        #String day = switch (n)", py);
         }
     }
 }

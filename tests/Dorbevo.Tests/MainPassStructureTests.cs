@@ -86,13 +86,22 @@ namespace Dorbevo.Tests
         public void SwitchBecomesIfElifElseByDefault()
         {
             string python = Convert(InMethod(SwitchOnInt +
-                "        switch (s) {\n            default:\n                x = 0;\n                break;\n            case \"a\":\n                x = 1;\n                break;\n        }\n"));
+                "        switch (s) {\n            default:\n                x = 0;\n                break;\n            case \"a\":\n                x = 1;\n                break;\n        }\n" +
+                "        switch (s.indexOf(\"b\")) {\n            case 0:\n                x = 5;\n                break;\n            case 1:\n                x = 6;\n                break;\n        }\n" +
+                "        switch (x) {\n            case 7 -> x = 70;\n            default -> x = 0;\n        }\n"));
 
             // Empty cases fall through into the next label; a label without statements gets "pass".
             Assert.Contains("        if x == 1:\n            x = 10\n        elif x == 2 or x == 3:\n            x = 20\n        else:\n            pass", python);
 
             // A String switch compares with the literal first; a default before other labels moves last.
             Assert.Contains("        if \"a\" == s:\n            x = 1\n        else:\n            x = 0", python);
+
+            // An expression with side effects is evaluated once and its value kept for the later tests.
+            Assert.Contains("        if (switch_value := ", python);
+            Assert.Contains(") == 0:\n            x = 5\n        elif switch_value == 1:\n            x = 6", python);
+
+            // Arrow labels never fall through.
+            Assert.Contains("        if x == 7:\n            x = 70\n        else:\n            x = 0", python);
         }
 
         [Fact]
@@ -166,6 +175,17 @@ namespace Dorbevo.Tests
             {
                 Options.PythonOptions.IncludeTypeHints = saved;
             }
+        }
+
+        [Fact]
+        public void InheritedMembersAndInterfaceConstantsAreReachedExplicitly()
+        {
+            string python = Convert(
+                "interface Config {\n    int MAX = 5;\n}\n" +
+                "public class Base {\n    protected int total;\n    public static int made;\n    public void reset() {\n        total = 0;\n    }\n}\n" +
+                "class Derived extends Base implements Config {\n    public int bump() {\n        total++;\n        made++;\n        reset();\n        return MAX;\n    }\n}\n");
+
+            Assert.Contains("        self.total += 1\n        Base.made += 1\n        self.reset()\n        return Config.MAX", python);
         }
 
         [Fact]

@@ -113,7 +113,8 @@ public class Shadow {
         {
             string[] lines = Convert(@"
 public class Gate {
-    private int pass = 1;
+    int pass = 1;
+    static int lambda = 2;
 
     int is(int in) {
         return in + pass;
@@ -123,11 +124,37 @@ public class Gate {
         return other.pass + other.is(3);
     }
 }
+
+class User {
+    int use(Gate g) {
+        return g.pass + g.is(2) + Gate.lambda;
+    }
+}
 ", "Gate.java");
             AssertLine(lines, "self.pass_ = 1");
             AssertLine(lines, "def is_(self, in_):");
             AssertLine(lines, "return in_ + self.pass_");
             AssertLine(lines, "return other.pass_ + other.is_(3)");
+            AssertLine(lines, "return g.pass_ + g.is_(2) + Gate.lambda_");
+        }
+
+        [Fact]
+        public void LocalFunctionHidesAMethodOfItsNameButAPlainLocalDoesNot()
+        {
+            string[] lines = Convert(@"
+import java.util.function.*;
+public class Calc {
+    int add(int a, int b) { return a + b; }
+    int size() { return 3; }
+    void run() {
+        BiFunction<Integer, Integer, Integer> add = (a, b) -> a * b;
+        int r = add.apply(2, 3);
+        int size = size();
+    }
+}
+", "Calc.java");
+            AssertLine(lines, "r = add(2, 3)");
+            AssertLine(lines, "size = self.size()");
         }
 
         // ----- scopes of nested classes -----
@@ -209,6 +236,34 @@ public class Outer {
             string[] lines = Convert(Nested, "Outer.java");
             AssertLine(lines, "b = Outer.Box(4)");
             AssertLine(lines, "def __init__(self, size):");
+        }
+
+        [Fact]
+        public void NestedTypesAreReachedThroughTheirOuterClassInsideMethodsOnly()
+        {
+            string[] lines = Convert(@"
+public class Game {
+    enum Color { RED, GREEN }
+    static class Helper {
+        static int twice(int x) { return x * 2; }
+    }
+    static Color start = Color.GREEN;
+    static Helper shared = new Helper();
+
+    int limit() {
+        return Helper.twice(2);
+    }
+
+    Color pick() {
+        Color c = Color.RED;
+        return c;
+    }
+}
+", "Game.java");
+            AssertLine(lines, "return Game.Helper.twice(2)");
+            AssertLine(lines, "c = Game.Color.RED");
+            AssertLine(lines, "start = Color.GREEN");
+            AssertLine(lines, "shared = Helper()");
         }
 
         [Fact]
@@ -308,10 +363,12 @@ public class Calc {
         }
 
         [Fact]
-        public void VarargsCallsMatchTheirStaticMethod()
+        public void VarargsCallsMatchTheirMethodAndConstructor()
         {
             string[] lines = Convert(@"
 public class Sum {
+    Sum(int... xs) { }
+
     static int sum(int... values) {
         int total = 0;
         for (int v : values) {
@@ -322,15 +379,17 @@ public class Sum {
 
     public static void main(String[] args) {
         int s = sum(1, 2, 3);
+        Sum t = new Sum(7, 8);
     }
 }
 ", "Sum.java");
             AssertLine(lines, "def sum(*values):");
             AssertLine(lines, "s = Sum.sum(1, 2, 3)");
+            AssertLine(lines, "t = Sum(7, 8)");
         }
 
         [Fact]
-        public void ChainedConstructorCallIsMatchedAndFieldsAreSetThroughSelf()
+        public void ChainedConstructorCallIsMatchedAndItsParameterHidesTheFieldOnlyInside()
         {
             string[] lines = Convert(@"
 public class Point {
@@ -340,13 +399,18 @@ public class Point {
         this(5);
     }
 
-    Point(int start) {
-        x = start;
+    Point(int x) {
+        this.x = x;
+    }
+
+    int get() {
+        return x;
     }
 }
 ", "Point.java");
             AssertLine(lines, "self.__init__(5)");
-            AssertLine(lines, "self.x = start");
+            AssertLine(lines, "self.x = x");
+            AssertLine(lines, "return self.x");
         }
     }
 }

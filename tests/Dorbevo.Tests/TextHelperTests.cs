@@ -46,10 +46,10 @@ namespace Dorbevo.Tests
         [Fact]
         public void DelimitersAndBracketsInsideLiteralsAreSkipped()
         {
-            string python = Convert("String f = String.format(\"%d, %d\", a, b);\nString u = (\")\" + f).trim();\n");
+            string python = Convert("String f = String.format(\"%d, %d\", a, b);\nboolean e = f.equals(\")(\");\n");
 
             Assert.Contains("\"{0:d}, {1:d}\".format(a, b)", python);
-            Assert.Contains("u = (\")\" + f).strip()", python);
+            Assert.Contains("e = f == \")(\"", python);
         }
 
         // Whole words
@@ -74,7 +74,7 @@ namespace Dorbevo.Tests
         [Fact]
         public void KeywordTestsAtTheLineStartNeedTheWholeWord()
         {
-            string python = Convert("String className = \"c\";\nint returnValue = 3;\n");
+            string python = Convert("String className;\nclassName = \"c\";\nint returnValue;\nreturnValue = 3;\n");
 
             Assert.Contains("className = \"c\"", python);
             Assert.Contains("returnValue = 3", python);

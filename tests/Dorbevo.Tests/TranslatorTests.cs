@@ -207,11 +207,56 @@ namespace Dorbevo.Tests
             string python = Convert(
                 "boolean ok = Character.isDigit('5') && Character.isLetter('x');\n" +
                 "char c = 'a';\n" +
-                "int code = (int) c;\n");
+                "int code = (int) c;\n" +
+                "int digit = c - '0';\n" +
+                "c++;\n");
 
             Assert.Contains("ok = '5'.isdigit() and 'x'.isalpha()", python);
             Assert.Contains("code = ord(c)", python);
+            Assert.Contains("digit = ord(c) - ord('0')", python);
+            Assert.Contains("c = chr(ord(c) + 1)", python);
             Assert.Contains("'isLetter' is not identical to Python 'isalpha'", python);
+        }
+    
+
+        [Fact]
+        public void DivisionOfIntegersTruncatesAsInJava()
+        {
+            string python = Convert("int total = 7;\nint half = total / 2;\ndouble avg = total / 2.0;\n");
+
+            Assert.Contains("half = int(total / 2)", python);
+            Assert.Contains("avg = total / 2.0", python);
+        }
+
+        [Fact]
+        public void StringBuildersBecomeStringsThatAreAssignedBack()
+        {
+            string python = Convert(
+                "StringBuilder sb = new StringBuilder();\n" +
+                "sb.append(1).append(\",\");\n" +
+                "sb.reverse();\n" +
+                "String s = sb.toString() + \"!\" + sb.length();\n" +
+                "String j = String.join(\"-\", \"a\", \"b\");\n");
+
+            Assert.Contains("sb = \"\"", python);
+            Assert.Contains("sb += str(1) + \",\"", python);
+            Assert.Contains("sb = sb[::-1]", python);
+            Assert.Contains("s = str(sb) + \"!\" + str(len(sb))", python);
+            Assert.Contains("j = \"-\".join([\"a\", \"b\"])", python);
+        }
+
+        [Fact]
+        public void LibraryExceptionsBecomePythonExceptions()
+        {
+            string python = Convert(ClassWith(
+                "        try {\n" +
+                "            throw new IllegalArgumentException(\"m\");\n" +
+                "        } catch (RuntimeException e) {\n" +
+                "            System.out.println(e.getMessage());\n" +
+                "        }"), "Main.java");
+
+            Assert.Contains("raise ValueError(\"m\")", python);
+            Assert.Contains("print(str(e))", python);
         }
     }
 }

@@ -86,6 +86,13 @@ namespace Dorbevo.Tests
             Assert.Contains("q.pop(0)", python);
         }
 
+        [Fact]
+        public void MembershipResult_GroupedNextToAComparison()
+        {
+            string python = ConvertMethodBody("        Set<String> seen = new HashSet<>();\n        boolean z = seen.contains(\"y\") == false;");
+            Assert.Contains("(\"y\" in seen) ==", python);
+        }
+
         // ---- values converted to the variable's type ----
 
         [Fact]
@@ -93,6 +100,13 @@ namespace Dorbevo.Tests
         {
             string python = ConvertMethodBody("        char c = '7';\n        int d = c - '0';");
             Assert.Contains("ord(c) - ord('0')", python);
+        }
+
+        [Fact]
+        public void StringVariable_CompoundAddOfANumberTakesStr()
+        {
+            string python = ConvertMethodBody("        String acc = \"\";\n        int i = 3;\n        acc += i;");
+            Assert.Contains("acc += str(i)", python);
         }
 
         [Fact]
@@ -108,6 +122,15 @@ namespace Dorbevo.Tests
         {
             string python = ConvertMethodBody("        Map<String, Integer> m = Map.of(\"a\", 1, \"b\", 2);");
             Assert.Contains("{\"a\": 1, \"b\": 2}", python);
+        }
+
+        [Fact]
+        public void OptionalVariable_HeldAsValueOrNone()
+        {
+            string python = ConvertMethodBody("        Optional<String> o = Optional.empty();\n        o = Optional.of(\"v\");\n        boolean b = o.isPresent();");
+            Assert.Contains("o = None", python);
+            Assert.Contains("o = \"v\"", python);
+            Assert.Contains("b = o is not None", python);
         }
 
         // ---- types resolved from type parameters ----

@@ -20,7 +20,7 @@ namespace JavaToPythonLogic
 		public ConstructorHeader(string name, string ownerClassName, bool isPrivate, int parameterCount, int minimumArgumentCount, IReadOnlyList<VariableDeclarationInfo> parameters)
 		{
 			Parameters = parameters;
-			Header = new MemberInfoCS(name, false, true, false, parameterCount, minimumArgumentCount, false, false, false);
+			Header = new MemberInfoCS(name, false, true, false, parameterCount, minimumArgumentCount, minimumArgumentCount < parameterCount, false, false);
 			IsPrivate = isPrivate;
 			this.ownerClassName = ownerClassName;
 		}

@@ -215,8 +215,8 @@ namespace JavaToPythonLogicCS
             }
 
             // Explicit type arguments are removed from the name here, and end shrinks by their
-            // length.
-            if (typeArguments.Length > 0)
+            // length. Java writes them before the name ("X.<T>name("); those are removed below.
+            if (typeArguments.Length > 0 && line.IndexOf(name + typeArguments, StringComparison.Ordinal) > -1)
             {
                 line = CodeText.ReplaceCode(line, name + typeArguments, name, false, true);
                 end = end - typeArguments.Length;

@@ -36,7 +36,7 @@ internal sealed class VariableTypeConverter
             BuiltInKind = TypeAnalyzer.GetBuiltInType(TypeName);
 
         if (ArrayBrackets.Length == 0 && BuiltInKind == BuiltInType.None && GenericParameters.Length > 0)
-            IsOptional = TypeName == "java.util.Optional";
+            IsOptional = TypeName == "java.util.Optional" || TypeName == "Optional";
 
         // An Optional of a built-in type takes on that type, so its values convert like the inner
         // type.
@@ -88,6 +88,10 @@ internal sealed class VariableTypeConverter
         // A conditional expression is tried first, so each branch gets the full conversion on its
         // own.
         if (TryConvertConditional(ref value))
+            return true;
+
+        // An Optional is held as its value or None.
+        if (IsOptional && CollectionInitializers.ConvertOptional(ref value))
             return true;
 
         if (IsNumeric)
@@ -149,20 +153,26 @@ internal sealed class VariableTypeConverter
 
                 if (operands.Count > 1)
                 {
+                    // Operands are found left to right, each after the previous one, so equal
+                    // operands are each replaced once, in their own place.
+                    int searchFrom = 0;
+
                     for (int i = 0; i < operands.Count; i++)
                     {
                         string operand = operands[i].Trim();
+                        int operandIndex = value.IndexOf(operand, searchFrom, System.StringComparison.Ordinal);
 
                         if (AppCore.IsAborted)
                             return false;
 
-                        if (ConvertNumericOperands(ref operand, targetType))
+                        if (ConvertNumericOperands(ref operand, targetType) && operandIndex > -1)
                         {
-                            // Only the first occurrence of the operand is replaced, so equal
-                            // operands elsewhere may be left as they were.
-                            value = CodeText.ReplaceFirstCode(value, operands[i].Trim(), operand, true, true);
+                            value = StringHelper.ReplaceAt(value, operandIndex, operands[i].Trim().Length, operand);
                             isConverted = true;
                         }
+
+                        if (operandIndex > -1)
+                            searchFrom = operandIndex + operand.Length;
                     }
 
                     // The operands were handled at this operator, so a later operator must not
@@ -181,6 +191,19 @@ internal sealed class VariableTypeConverter
         }
 
         return isConverted;
+    }
+
+    /// <summary>
+    /// A char takes the value on the other side of "=" or a comparison; with arithmetic ("c + 1")
+    /// the other operand stays a number. Other types take it with any operator.
+    /// </summary>
+    private bool IsValueOperator(string operatorText)
+    {
+        if (BuiltInKind != BuiltInType.Char)
+            return true;
+
+        return operatorText == "=" || operatorText == "==" || operatorText == "!=" || operatorText == "<" ||
+               operatorText == ">" || operatorText == "<=" || operatorText == ">=";
     }
 
     /// <summary>
@@ -219,7 +242,18 @@ internal sealed class VariableTypeConverter
     }
 
     /// <summary>
-    /// True for a char literal, or a single operand (no operator) whose static type is char.
+    /// True when the static type of the expression is a number (primitive or wrapper).
+    /// </summary>
+    private static bool IsNumericOperand(string operand)
+    {
+        string typeName, genericParameters, arrayBrackets;
+        return TypeAnalyzer.SplitTypeName(operand, out typeName, out genericParameters, out arrayBrackets, false, false) &&
+               genericParameters.Length == 0 && arrayBrackets.Length == 0 &&
+               TypeAnalyzer.IsNumeric(TypeAnalyzer.GetBuiltInType(typeName));
+    }
+
+    /// <summary>
+    /// True for a char literal, or an operand whose static type is char.
     /// </summary>
     private static bool IsCharOperand(string operand)
     {
@@ -227,7 +261,7 @@ internal sealed class VariableTypeConverter
             (operand.Length == 3 || operand[1] == '\\'))
             return true;
 
-        if (operand.Length == 0 || operand.IndexOfAny(new[] { ' ', '+', '-', '*', '/', '%', '?', ':', '<', '>', '=', '&', '|', '!', '\'', '"' }) > -1)
+        if (operand.Length == 0 || operand.StartsWith("ord(", System.StringComparison.Ordinal))
             return false;
 
         string typeName, genericParameters, arrayBrackets;
@@ -336,6 +370,9 @@ internal sealed class VariableTypeConverter
 
             if (followingOperator.Length > 0)
             {
+                if (!IsValueOperator(followingOperator))
+                    return;
+
                 // The operand is searched for after the operator, and only its first match after
                 // operandStart is replaced.
                 int operandStart = StringHelper.IndexOf(code, followingOperator, end) + followingOperator.Length;
@@ -348,6 +385,13 @@ internal sealed class VariableTypeConverter
                     return;
 
                 int operandIndex = StringHelper.IndexOf(code, operand, operandStart);
+
+                // Java appends a number to a String with +=, Python needs it as text first.
+                if (followingOperator == "+=" && BuiltInKind == BuiltInType.String && IsNumericOperand(operand))
+                {
+                    code = StringHelper.ReplaceAt(code, operandIndex, operandLength, "str(" + operand + ")");
+                    return;
+                }
 
                 if (TryConvertValue(ref operand, isAssignment))
                     code = StringHelper.ReplaceAt(code, operandIndex, operandLength, operand);
@@ -365,7 +409,11 @@ internal sealed class VariableTypeConverter
 
             string precedingOperator = CodeParser.GetPrecedingOperator(code, start);
 
-            if (precedingOperator.Length > 0)
+            // The operand before an assignment ("code = c") is its target, not a value.
+            bool isAssignmentTarget = precedingOperator.EndsWith('=') && precedingOperator != "==" &&
+                                      precedingOperator != "!=" && precedingOperator != "<=" && precedingOperator != ">=";
+
+            if (precedingOperator.Length > 0 && !isAssignmentTarget && IsValueOperator(precedingOperator))
             {
                 int operatorIndex = StringHelper.LastIndexOfOrdinal(code, precedingOperator, start - 1);
                 string operand = CodeParser.GetPrecedingOperand(code, operatorIndex, ExpressionBoundary.None).Trim();
