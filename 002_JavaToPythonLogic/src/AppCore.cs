@@ -281,6 +281,7 @@ public static class AppCore
         JavaToPythonLogic.MemberRegistry.Instance.Clear();
         JavaToPythonLogic.JavaClassTracker.Instance.Clear();
         ReservedWords.Reset();
+        Copyright_LorriVik_g586.Clear();
         TypeAliasRegistry.Instance.Clear();
         JavaToPythonLogicCS.ClassConversionCS.ClearLocalTypes();
     }

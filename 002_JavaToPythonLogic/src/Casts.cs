@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using LorriVik_for_Java_To_Python_Logic;
 
 /// <summary>
 /// Java casts in the final pass (ConvertJava). A numeric cast becomes a conversion call: (int) x
@@ -73,6 +74,10 @@ internal static class Casts
         bool enclosed = operand.StartsWith('(') && Brackets.FindClosingBracket(operand, 0) == operand.Length - 1;
         string argument = enclosed ? operand[1..^1].Trim() : operand;
         bool isCharLiteral = operand.Length >= 3 && operand[0] == '\'' && operand[^1] == '\'';
+
+        // Char arithmetic computes on the codes: (char) ('a' + 2) gives chr(ord('a') + 2).
+        if (enclosed && PrimitiveTypes.Contains(type) && type != "boolean" && argument.Contains('\''))
+            VariableTypeConverter.ConvertNumericOperands(ref argument, BuiltInType.Int);
 
         switch (type)
         {

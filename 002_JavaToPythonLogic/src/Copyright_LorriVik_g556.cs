@@ -81,14 +81,14 @@ internal static class Copyright_LorriVik_g556
             if (c == '/' && i + 1 < line.Length && line[i + 1] == '/')
                 break;
 
-            if (!(char.IsLetter(c) || c == '_' || c == '$') || i > 0 && (IsNameChar(line[i - 1]) || PreviousNonSpace(line, i) == '.'))
+            if (!(char.IsLetter(c) || c == '_' || c == '$') || i > 0 && (CodeText.IsWordChar(line[i - 1]) || PreviousNonSpace(line, i) == '.'))
             {
                 i++;
                 continue;
             }
 
             int end = i;
-            while (end < line.Length && IsNameChar(line[end]))
+            while (end < line.Length && CodeText.IsWordChar(line[end]))
                 end++;
 
             string word = line.Substring(i, end - i);
@@ -150,19 +150,10 @@ internal static class Copyright_LorriVik_g556
         return '\0';
     }
 
-    private static bool IsNameChar(char c) => char.IsLetterOrDigit(c) || c == '_' || c == '$';
-
+    /// <summary>The quote that closes the literal opened at start (the last char when unclosed).</summary>
     private static int LiteralEnd(string text, int start)
     {
-        char quote = text[start];
-        for (int i = start + 1; i < text.Length; i++)
-        {
-            if (text[i] == '\\')
-                i++;
-            else if (text[i] == quote)
-                return i;
-        }
-
-        return text.Length - 1;
+        int end = CodeText.FindStringLiteralEnd(text, start);
+        return end == -1 ? text.Length - 1 : end;
     }
 }

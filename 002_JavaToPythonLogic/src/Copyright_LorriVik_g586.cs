@@ -12,15 +12,47 @@ internal static class Copyright_LorriVik_g586
     /// <summary>java.lang is imported implicitly in Java, so it is always known.</summary>
     private const string ImplicitPackage = "java.lang";
 
-    private static readonly HashSet<string> Packages = new HashSet<string>(StringComparer.Ordinal) { ImplicitPackage };
+    /// <summary>Packages named by the imports of the file being scanned or converted.</summary>
+    private static readonly HashSet<string> ImportedPackages = new HashSet<string>(StringComparer.Ordinal);
+
+    /// <summary>Qualified names of the single-type imports of the file ("import a.b.C;").</summary>
+    private static readonly HashSet<string> ImportedTypes = new HashSet<string>(StringComparer.Ordinal);
+
+    /// <summary>Package -> types the converted source declares in it (kept for all files of a conversion).</summary>
     private static readonly Dictionary<string, HashSet<string>> DeclaredTypes = new Dictionary<string, HashSet<string>>(StringComparer.Ordinal);
 
-    /// <summary>Forgets every package and declared type (a new conversion or a new snippet).</summary>
+    /// <summary>
+    /// Forgets the imported packages: every scan pass over a file, and a snippet's package
+    /// statement, start with the imports of one file. The declared types stay.
+    /// </summary>
     public static void _g134()
     {
-        Packages.Clear();
-        Packages.Add(ImplicitPackage);
+        ImportedPackages.Clear();
+        ImportedTypes.Clear();
+    }
+
+    /// <summary>Forgets everything, declared types included (the start of a conversion).</summary>
+    public static void Clear()
+    {
+        ImportedPackages.Clear();
+        ImportedTypes.Clear();
         DeclaredTypes.Clear();
+    }
+
+    /// <summary>Every known package: java.lang, the imported ones and those the source declares types in.</summary>
+    private static IEnumerable<string> Packages
+    {
+        get
+        {
+            yield return ImplicitPackage;
+            foreach (string package in ImportedPackages)
+                yield return package;
+            foreach (string package in DeclaredTypes.Keys)
+            {
+                if (package.Length > 0 && !ImportedPackages.Contains(package))
+                    yield return package;
+            }
+        }
     }
 
     /// <summary>
@@ -61,7 +93,7 @@ internal static class Copyright_LorriVik_g586
 
                 int after = i + package.Length;
                 if (string.CompareOrdinal(line, i, package, 0, package.Length) == 0
-                    && (i == 0 || !IsNameChar(line[i - 1]) && line[i - 1] != '.')
+                    && (i == 0 || !CodeText.IsWordChar(line[i - 1]) && line[i - 1] != '.')
                     && after + 1 < line.Length && line[after] == '.' && (char.IsLetter(line[after + 1]) || line[after + 1] == '_')
                     && StartsWithTypeName(line, after + 1, package))
                 {
@@ -101,17 +133,24 @@ internal static class Copyright_LorriVik_g586
     {
         added = false;
         string name = (packageName ?? "").Trim().TrimEnd('.', ';');
-        if (name.Length > 0)
-            added = Packages.Add(name);
+        if (name.Length > 0 && name != ImplicitPackage)
+            added = ImportedPackages.Add(name);
     }
+
+    /// <summary>Records a single-type import ("a.b.C" of "import a.b.C;").</summary>
+    public static void AddImportedType(string qualifiedName)
+    {
+        if (!string.IsNullOrEmpty(qualifiedName))
+            ImportedTypes.Add(qualifiedName);
+    }
+
+    /// <summary>True when the file has the single-type import "import qualifiedName;".</summary>
+    public static bool IsImportedType(string qualifiedName) => !string.IsNullOrEmpty(qualifiedName) && ImportedTypes.Contains(qualifiedName);
 
     /// <summary>Records a type declared in the source under its package ("" for none).</summary>
     public static void _g598(string packageName, string typeName)
     {
         string package = packageName ?? "";
-        if (package.Length > 0)
-            Packages.Add(package);
-
         if (!DeclaredTypes.TryGetValue(package, out HashSet<string> types))
         {
             types = new HashSet<string>(StringComparer.Ordinal);
@@ -143,7 +182,7 @@ internal static class Copyright_LorriVik_g586
     private static bool StartsWithTypeName(string line, int start, string package)
     {
         int end = start;
-        while (end < line.Length && IsNameChar(line[end]))
+        while (end < line.Length && CodeText.IsWordChar(line[end]))
             end++;
 
         string name = line.Substring(start, end - start);
@@ -153,19 +192,10 @@ internal static class Copyright_LorriVik_g586
         return char.IsUpper(name[0]) || DeclaredTypes.TryGetValue(package, out HashSet<string> types) && types.Contains(name);
     }
 
-    private static bool IsNameChar(char c) => char.IsLetterOrDigit(c) || c == '_' || c == '$';
-
+    /// <summary>The quote that closes the literal opened at start (the last char when unclosed).</summary>
     private static int LiteralEnd(string text, int start)
     {
-        char quote = text[start];
-        for (int i = start + 1; i < text.Length; i++)
-        {
-            if (text[i] == '\\')
-                i++;
-            else if (text[i] == quote)
-                return i;
-        }
-
-        return text.Length - 1;
+        int end = CodeText.FindStringLiteralEnd(text, start);
+        return end == -1 ? text.Length - 1 : end;
     }
 }

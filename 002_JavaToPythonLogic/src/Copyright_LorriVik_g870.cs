@@ -20,10 +20,19 @@ internal abstract class Copyright_LorriVik_g870
     /// </summary>
     public List<MemberDataCS> Copyright_LorriVik_g1341 { get; } = new List<MemberDataCS>();
 
+    /// <summary>
+    /// Fields by the registry key of their class.
+    /// </summary>
     public Dictionary<string, List<MemberDataCS>> Copyright_LorriVik_g1343 { get; } = new Dictionary<string, List<MemberDataCS>>();
 
+    /// <summary>
+    /// Methods by the registry key of their class.
+    /// </summary>
     public Dictionary<string, List<CustomMemberDataCS>> Copyright_LorriVik_g1344 { get; } = new Dictionary<string, List<CustomMemberDataCS>>();
 
+    /// <summary>
+    /// Constructors by the registry key of their class, in the order the classes were met.
+    /// </summary>
     public Dictionary<string, List<ConstructorHeader>> Copyright_LorriVik_g1345 { get; } = new Dictionary<string, List<ConstructorHeader>>();
 
     /// <summary>
@@ -567,6 +576,27 @@ internal abstract class Copyright_LorriVik_g870
     }
 
     /// <summary>
+    /// A field of this (Java or Python) name declared or inherited by the user class the type
+    /// name means; null if none.
+    /// </summary>
+    public MemberDataCS FindField(string className, string fieldName)
+    {
+        ClassConversionCS classInfo = Copyright_LorriVik_g1360(className ?? "");
+        if (classInfo == null)
+        {
+            return null;
+        }
+        foreach (MemberDataCS field in Copyright_LorriVik_g874(classInfo.FullName))
+        {
+            if (IsNamed(field, fieldName))
+            {
+                return field;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
     /// A method of this name declared or inherited by the class ("" = the current class, then its
     /// enclosing classes); null if none.
     /// </summary>
@@ -718,10 +748,43 @@ internal abstract class Copyright_LorriVik_g870
     /// </summary>
     public void _g880(ref string line, bool unused)
     {
+        RemoveExplicitTypeArguments(ref line);
         RewriteQualifiedCreations(ref line);
         if (JavaClassTracker.Instance.IsInMethod)
         {
             QualifyNestedTypeReferences(ref line);
+        }
+    }
+
+    /// <summary>
+    /// Drops the explicit type arguments of a generic method call, which Java writes between the
+    /// '.' and the name (`Pair.<String>of(x)` gives `Pair.of(x)`); Python has no place for them.
+    /// </summary>
+    private static void RemoveExplicitTypeArguments(ref string line)
+    {
+        int index = -1;
+        while ((index = CodeText.IndexOfOutsideLiterals(line, '.', index + 1)) > -1)
+        {
+            int open = index + 1;
+            while (open < line.Length && line[open] == ' ')
+            {
+                open++;
+            }
+            if (open >= line.Length || line[open] != '<')
+            {
+                continue;
+            }
+            int close = Brackets.FindClosingAngle(line, open);
+            if (close == -1)
+            {
+                continue;
+            }
+            string name = Identifiers.GetIdentifier(line, close + 1);
+            if (name.Length == 0 || CodeText.NextNonSpaceChar(line, line.IndexOf(name, close + 1, System.StringComparison.Ordinal) + name.Length) != '(')
+            {
+                continue;
+            }
+            line = line.Substring(0, index + 1) + line.Substring(close + 1).TrimStart();
         }
     }
 

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using JavaToPythonLogic;
+using JavaToPythonLogicCS;
 
 /// <summary>
 /// Expression rewrites of the final pass (ConvertJava). The main pass has already translated the
@@ -26,7 +28,8 @@ internal static class ExpressionConverter
     /// String.valueOf/format and the wrapper parse and toString calls (shared with the main pass's
     /// translator), then the String-only methods: s.length() -> len(s), s.charAt(i) -> s[i],
     /// s.substring(a, b) -> s[a:b], s.equals("x") -> s == "x", s.equalsIgnoreCase(t) ->
-    /// s.lower() == t.lower(), and renames such as toUpperCase() -> upper().
+    /// s.lower() == t.lower(), and renames such as toUpperCase() -> upper(). A method name that a
+    /// class of the source declares is left alone.
     /// </summary>
     public static void ConvertStringMethods(ref string line)
     {
@@ -46,7 +49,10 @@ internal static class ExpressionConverter
         }
 
         foreach ((string java, string python) in StringMethodRenames)
-            line = CodeText.ReplaceCode(line, java, python, false, true);
+        {
+            if (!IsDeclaredInSource(java.Trim('.', '(', ')')))
+                line = CodeText.ReplaceCode(line, java, python, false, true);
+        }
 
         RewriteReceiverCalls(ref line, ".length()", (receiver, args) => "len(" + receiver + ")");
         RewriteReceiverCalls(ref line, ".charAt(", (receiver, args) => args.Count == 1 ? receiver + "[" + args[0] + "]" : null);
@@ -81,8 +87,8 @@ internal static class ExpressionConverter
 
     /// <summary>
     /// Java operators that Python spells otherwise: &amp;&amp; -> and, || -> or, !x -> not x (!= stays),
-    /// &gt;&gt;&gt; -> &gt;&gt;, and numeric literals: the suffixes of 10L, 1.5f and 2d are dropped, and an
-    /// octal 017 becomes 0o17.
+    /// &gt;&gt;&gt; -> &gt;&gt;, the integer division of two integer literals, and numeric literals: the
+    /// suffixes of 10L, 1.5f and 2d are dropped, and an octal 017 becomes 0o17.
     /// </summary>
     public static void ConvertOperators(ref string line)
     {
@@ -110,7 +116,72 @@ internal static class ExpressionConverter
         line = CodeText.ReplaceCode(line, ">>>=", ">>=", false, true);
         line = CodeText.ReplaceCode(line, ">>>", ">>", false, true);
 
+        ConvertIntegerLiteralDivisions(ref line);
         ConvertNumericLiterals(ref line);
+    }
+
+    /// <summary>
+    /// A division of two integer literals (or int(...) and len(...) results) is an integer
+    /// division in Java: "7 / 2" gives "int(7 / 2)" (3, truncated toward zero like Java; "//"
+    /// would floor "-7 / 2"). Other divisions need the operands' types, which only the main pass
+    /// has.
+    /// </summary>
+    static void ConvertIntegerLiteralDivisions(ref string line)
+    {
+        int index = -1;
+        while ((index = CodeText.IndexOfOutsideLiterals(line, '/', index + 1)) > -1)
+        {
+            if (AppCore.IsAborted)
+                return;
+
+            if (index + 1 < line.Length && line[index + 1] is '/' or '=' || index > 0 && line[index - 1] == '/')
+                continue;
+
+            string left = CodeParser.GetPrecedingOperand(line, index, ExpressionBoundary.None);
+            string right = CodeParser.GetFollowingOperand(line, index, ExpressionBoundary.None);
+            if (!IsIntegral(left.Trim()) || !IsIntegral(right.Trim()))
+                continue;
+
+            int start = index - left.Length;
+            while (line[start] == ' ')
+                start++;
+            int end = index + 1 + right.Length;
+
+            // The main pass may have written it already.
+            if (start >= 4 && line[(start - 4)..start] == "int(" && end < line.Length && line[end] == ')')
+                continue;
+
+            string division = line[start..end];
+            line = StringHelper.ReplaceAt(line, start, end - start, "int(" + division + ")");
+            index = start + "int(".Length + division.Length;
+        }
+    }
+
+    /// <summary>An integer literal, or an int(...) or len(...) call: a Java int either way.</summary>
+    static bool IsIntegral(string text)
+    {
+        if ((text.StartsWith("int(", StringComparison.Ordinal) || text.StartsWith("len(", StringComparison.Ordinal))
+            && Brackets.FindClosingBracket(text, 3) == text.Length - 1)
+            return true;
+
+        return IsIntegerLiteral(text);
+    }
+
+    static bool IsIntegerLiteral(string text)
+    {
+        if (text.EndsWith('L') || text.EndsWith('l'))
+            text = text[..^1];
+
+        if (text.Length == 0)
+            return false;
+
+        foreach (char c in text)
+        {
+            if (!char.IsDigit(c) && c != '_')
+                return false;
+        }
+
+        return true;
     }
 
     /// <summary>
@@ -179,6 +250,9 @@ internal static class ExpressionConverter
     /// </summary>
     static void RewriteReceiverCalls(ref string line, string find, Func<string, List<string>, string> build)
     {
+        if (IsDeclaredInSource(find.Trim('.', '(', ')')))
+            return;
+
         int index = -1;
         while ((index = CodeText.IndexOfOutsideLiterals(line, find, index + 1, true)) > -1)
         {
@@ -228,6 +302,22 @@ internal static class ExpressionConverter
             line = StringHelper.ReplaceAt(line, start, close + 1 - start, replacement);
             index = start;
         }
+    }
+
+    /// <summary>
+    /// True when a class of the source declares a method of this name. The main pass knew the
+    /// receivers' types, so a call of that name it left may be the user's own: the untyped
+    /// rewrites leave it alone.
+    /// </summary>
+    static bool IsDeclaredInSource(string methodName)
+    {
+        foreach (List<CustomMemberDataCS> methods in MemberRegistry.Instance.Copyright_LorriVik_g1344.Values)
+        {
+            if (methods.Exists(method => method.Member.Name == methodName))
+                return true;
+        }
+
+        return false;
     }
 
     static IEnumerable<string> Pairs(List<string> args)

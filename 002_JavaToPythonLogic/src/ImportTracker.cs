@@ -8,7 +8,7 @@ using System.Text;
 internal sealed class ImportTracker
 {
     bool _list, _dict, _optional, _callable, _classVar, _generic;
-    bool _random, _copy, _dateTime, _time, _enum, _math;
+    bool _random, _copy, _dateTime, _time, _functools, _enum, _math;
 
     public void AddList() { _list = true; }
     public void AddDict() { _dict = true; }
@@ -18,6 +18,7 @@ internal sealed class ImportTracker
     public void AddCopyImport() { _copy = true; }
     public void AddDateTimeImport() { _dateTime = true; }
     public void AddTimeImport() { _time = true; }
+    public void AddFunctoolsImport() { _functools = true; }
 
     /// <summary>
     /// typing.ClassVar, for a static field written with a type hint.
@@ -50,6 +51,8 @@ internal sealed class ImportTracker
             lines.Add("import copy");
         if (_dateTime)
             lines.Add("import datetime");
+        if (_functools)
+            lines.Add("import functools");
         if (_math)
             lines.Add("import math");
         if (_random)

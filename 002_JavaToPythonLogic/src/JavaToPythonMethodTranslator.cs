@@ -425,7 +425,15 @@ internal static class JavaToPythonMethodTranslator
                 if (argument_list.Count == 1)
                 {
                     // With only a format string there are no arguments to apply, so the call is
-                    // printed as is, with no trailing newline.
+                    // printed as is, with no trailing newline. A literal still has its "%n" line
+                    // separators and "%%" escapes to resolve.
+                    string format_literal = argument_list[0].Trim();
+                    if (TypeAnalyzer.IsStringLiteral(format_literal))
+                    {
+                        string resolved = System.Text.RegularExpressions.Regex.Replace(format_literal, "%(%|n)", m => m.Value == "%%" ? "%" : "\\n");
+                        source = StringHelper.ReplaceAt(source, open_index + 1, close_index - open_index - 1, resolved);
+                        close_index = open_index + 1 + resolved.Length;
+                    }
                     source = source.Insert(close_index, ", end = \"\"");
 
                     source = StringHelper.ReplaceAt(source, printf_index, "System.out.printf".Length, "python_print");
@@ -814,6 +822,10 @@ internal static class JavaToPythonMethodTranslator
         TranslateExceptions(ref source);
 
         TranslateEnumMethods(ref source);
+
+        TranslateEntryMethods(ref source);
+
+        TranslateComparatorSorts(ref source, imports);
 
         TranslateStringBuilders(ref source);
 
@@ -1695,6 +1707,15 @@ internal static class JavaToPythonMethodTranslator
         if (CallTranslator.RenameMethod(ref source, nameEndIndex, "clone", "copy", 0))
             return;
 
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "getOrDefault", "get", 2))
+            return;
+
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "putIfAbsent", "setdefault", 2))
+            return;
+
+        if (CallTranslator.RenameMethod(ref source, nameEndIndex, "entrySet", "items", 0))
+            return;
+
         //ArrayList and HashMap
 
         if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".size()", false, true))
@@ -2274,6 +2295,13 @@ internal static class JavaToPythonMethodTranslator
             TranslateChainedCall(ref source, "String", ref nameIndex, ref nameEndIndex);
             return;
         }
+        if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".toCharArray()", false, true))
+        {
+            source = StringHelper.ReplaceAt(source, nameIndex, name.Length + ".toCharArray()".Length, "list(" + name + ")");
+            nameIndex = nameIndex + "list(".Length;
+            nameEndIndex = nameIndex + name.Length;
+            return;
+        }
         if (nameEndIndex < source.Length && CodeText.MatchesAt(source, nameEndIndex, ".length()", false, true))
         {
             source = StringHelper.ReplaceAt(source, nameIndex,
@@ -2446,6 +2474,15 @@ internal static class JavaToPythonMethodTranslator
                 int operandToRightEnd = operandToRightIndex + operandToRight.Length;
                 // Booleans need str() as well; numbers and booleans are the operands Python will not add to a str.
                 BuiltInType operandToRightType = TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(operandToRight));
+                if (operandToRightType == BuiltInType.Char || operandToRightType == BuiltInType.String)
+                {
+                    // Already text in Python: the walk goes on past it.
+                    plusOperatorIndex = operandToRightEnd;
+                    if (plusOperatorIndex == source.Length)
+                        break;
+                    rightChar = CodeText.NextNonSpaceChar(source, plusOperatorIndex);
+                    continue;
+                }
                 if (!TypeAnalyzer.IsNumeric(operandToRightType) && operandToRightType != BuiltInType.Boolean)
                     break;
 
@@ -2652,8 +2689,13 @@ internal static class JavaToPythonMethodTranslator
             int right_end = index + 1 + right.TrimEnd().Length;
 
             // A cast binds tighter than "/": in "(double) a / b" the left operand is the cast.
-            if (IsAfterCast(source, left_index))
-                continue;
+            string cast_type = CastBefore(source, left_index, out int cast_index);
+            if (cast_type.Length > 0)
+            {
+                if (cast_type != "int" && cast_type != "long" && cast_type != "short" && cast_type != "byte")
+                    continue;
+                left_index = cast_index;
+            }
             source = StringHelper.ReplaceAt(source, left_index, right_end - left_index,
                 "int(" + source.Substring(left_index, right_end - left_index) + ")");
             index += "int(".Length;
@@ -2661,24 +2703,30 @@ internal static class JavaToPythonMethodTranslator
     }
 
     /// <summary>
-    /// True when the text just before index is a cast such as "(double) ", a parenthesized type
-    /// name that is not the argument list of a call.
+    /// The type of the cast just before index, such as "(double) " (cast_index is its '('), or ""
+    /// when the text there is not a cast (a parenthesized type name that is not a call's
+    /// argument list).
     /// </summary>
-    private static bool IsAfterCast(string source, int index)
+    private static string CastBefore(string source, int index, out int cast_index)
     {
+        cast_index = -1;
         int close_index = index - 1;
         while (close_index >= 0 && source[close_index] == ' ')
             close_index--;
         if (close_index < 0 || source[close_index] != ')')
-            return false;
+            return "";
 
         int open_index = source.LastIndexOf('(', close_index);
         if (open_index == -1 || (open_index > 0 && Identifiers.IsIdentifierCharacter(CodeText.PreviousNonSpaceChar(source, open_index - 1))))
-            return false;
+            return "";
 
         string type_name = source.Substring(open_index + 1, close_index - open_index - 1).Trim();
-        return type_name.Length > 0 && (TypeAnalyzer.GetBuiltInType(type_name) != BuiltInType.None || char.IsUpper(type_name[0])) &&
-               Identifiers.IsIdentifier(type_name.Replace(".", "").Replace("[]", ""));
+        if (type_name.Length == 0 || !(TypeAnalyzer.GetBuiltInType(type_name) != BuiltInType.None || char.IsUpper(type_name[0])) ||
+            !Identifiers.IsIdentifier(type_name.Replace(".", "").Replace("[]", "")))
+            return "";
+
+        cast_index = open_index;
+        return type_name;
     }
 
     private static bool IsIntegralOperand(string operand)
@@ -2999,7 +3047,8 @@ internal static class JavaToPythonMethodTranslator
                 if (wrapped.Contains(i))
                     source = StringHelper.ReplaceAt(source, starts[i], operands[i].Length, "ord(" + operands[i] + ")");
             }
-            index = starts[starts.Count - 1] + 4 * wrapped.Count;
+            // The scan goes on after the chain ("ord(" adds 4 characters per wrapped operand).
+            index = System.Math.Max(index, starts[starts.Count - 1] + 4 * wrapped.Count);
         }
     }
 
@@ -3031,5 +3080,96 @@ internal static class JavaToPythonMethodTranslator
             return i;
         }
         return -1;
+    }
+
+    /// <summary>
+    /// A map entry is a (key, value) tuple in Python (from dict.items()), so getKey() and
+    /// getValue() on a Map.Entry become [0] and [1].
+    /// </summary>
+    private static void TranslateEntryMethods(ref string source)
+    {
+        foreach (string member in new[] { ".getKey()", ".getValue()" })
+        {
+            int index = -1;
+            while ((index = CodeText.IndexOfOutsideLiterals(source, member, index + 1, true)) > -1)
+            {
+                string id = Qualifiers.GetQualifier(source, index + 1);
+                if (id.Length == 0 || !TypeAnalyzer.SplitTypeName(id, out string type_name, out _, out string array_brackets, false, false) ||
+                    array_brackets.Length > 0 || TypeAnalyzer.GetSimpleName(type_name, 0) != "Entry" ||
+                    SymbolTables.Current.Find(id + member, true) != null)
+                    continue;
+
+                source = StringHelper.ReplaceAt(source, index, member.Length, member == ".getKey()" ? "[0]" : "[1]");
+            }
+        }
+    }
+
+    /// <summary>
+    /// A sort with a comparator: list.sort(cmp), Collections.sort(list, cmp) and
+    /// Arrays.sort(array, cmp) become list.sort(key=functools.cmp_to_key(cmp)); a reverse-order
+    /// comparator becomes reverse=True, and a null or natural-order one a plain sort().
+    /// </summary>
+    private static void TranslateComparatorSorts(ref string source, ImportTracker imports)
+    {
+        foreach (string call in new[] { "java.util.Collections.sort(", "Collections.sort(", "java.util.Arrays.sort(", "Arrays.sort(" })
+        {
+            int index = -1;
+            while ((index = CodeText.IndexOfWord(source, call, index + 1, true)) > -1)
+            {
+                if (index > 0 && CodeText.PreviousNonSpaceChar(source, index - 1) == '.')
+                    continue;
+                int open_index = index + call.Length - 1;
+                int close_index = Brackets.FindClosingBracket(source, open_index);
+                if (close_index == -1)
+                    return;
+
+                List<string> arguments = CodeText.SplitOutsideBrackets(Brackets.GetContents(source, open_index, close_index), ',', false);
+                if (arguments.Count != 2)
+                    continue;
+
+                source = StringHelper.ReplaceAt(source, index, close_index + 1 - index,
+                    arguments[0].Trim() + ".sort(" + SortArguments(arguments[1].Trim(), imports) + ")");
+            }
+        }
+
+        int sort_index = -1;
+        while ((sort_index = CodeText.IndexOfOutsideLiterals(source, ".sort(", sort_index + 1, true)) > -1)
+        {
+            int open_index = sort_index + ".sort".Length;
+            int close_index = Brackets.FindClosingBracket(source, open_index);
+            if (close_index == -1)
+                return;
+
+            string argument = Brackets.GetContents(source, open_index, close_index).Trim();
+            if (argument.Length == 0 || argument.StartsWith("key=") || argument.StartsWith("reverse=") ||
+                CodeText.SplitOutsideBrackets(argument, ',', false).Count != 1)
+                continue;
+
+            string id = Qualifiers.GetQualifier(source, sort_index + 1);
+            if (id.Length == 0 || !TypeAnalyzer.SplitTypeName(id, out string type_name, out _, out string array_brackets, false, false) ||
+                array_brackets.Length > 0 || SymbolTables.Current.Find(id + ".sort", false) != null)
+                continue;
+            string simple_name = TypeAnalyzer.GetSimpleName(type_name, 0);
+            if (simple_name != "List" && simple_name != "ArrayList" && simple_name != "LinkedList" && simple_name != "Vector")
+                continue;
+
+            source = StringHelper.ReplaceAt(source, open_index + 1, close_index - open_index - 1, SortArguments(argument, imports));
+        }
+    }
+
+    private static string SortArguments(string comparator, ImportTracker imports)
+    {
+        switch (comparator.Replace(" ", ""))
+        {
+            case "null":
+            case "None":
+            case "Comparator.naturalOrder()":
+                return "";
+            case "Comparator.reverseOrder()":
+            case "Collections.reverseOrder()":
+                return "reverse=True";
+        }
+        imports.AddFunctoolsImport();
+        return "key=functools.cmp_to_key(" + comparator + ")";
     }
 }

@@ -16,7 +16,7 @@ internal static class MemberMatcher
     /// </summary>
     private static readonly HashSet<string> KeywordsBeforeExpression = new HashSet<string>
     {
-        "return", "throw", "case", "else", "new", "yield", "assert", "instanceof", "do", "default", "synchronized",
+        "return", "throw", "case", "else", "new", "yield", "assert", "instanceof", "do", "default", "synchronized", "switch", "match",
         "in", "not", "and", "or", "is", "if", "while", "elif", "lambda", "await", "del", "raise", "with", "as", "except", "global", "nonlocal", "from", "import"
     };
 

@@ -34,6 +34,9 @@ internal static class MethodConversionHelper
 				{
 					passedDirectly = true;
 				}
+				// An array variable passed alone there is spread into the Python *args.
+				bool spreadArray = paramIndex == method.TypeParameterCount && paramIndex == parameters.Count - 1
+					&& (passedDirectly || Identifiers.IsIdentifier(param) && (JavaToPythonLogic.MemberRegistry.Instance.FindVariable(param)?.FileNode?.ArrayBrackets?.Length ?? 0) > 0);
 				if (paramIndex >= method.TypeParameterCount)
 				{
 					if (! passedDirectly)
@@ -42,6 +45,11 @@ internal static class MethodConversionHelper
 						// type of the varargs parameter.
 						VariableTypeConverter varArgDet = new VariableTypeConverter(cSharpParamItems[method.TypeParameterCount].TypeName, cSharpParamItems[method.TypeParameterCount].GenericParameters, "");
 						varArgDet.TryConvertValue(ref param, false);
+					}
+					if (spreadArray)
+					{
+						param = "*" + param;
+						anyInstanceChanges = true;
 					}
 					convertedParams += param;
 					continue;

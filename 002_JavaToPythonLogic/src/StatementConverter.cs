@@ -353,6 +353,10 @@ internal static class StatementConverter
         if (!mask[^1])
             return false;
 
+        // "x = 1." is a number, not a member access going on.
+        if (code.EndsWith('.') && code.Length > 1 && char.IsDigit(code[^2]))
+            return false;
+
         foreach (string op in ContinuationOperators)
         {
             if (code.EndsWith(op, StringComparison.Ordinal))

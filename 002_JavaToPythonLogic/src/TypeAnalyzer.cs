@@ -114,12 +114,21 @@ internal static class TypeAnalyzer
     }
 
     /// <summary>
-    /// True when the simple name means the qualified name without a single-type import (those
-    /// are already expanded in the line): java.lang types, a package the file imports on demand
-    /// or declares, and java.util in a snippet while the option that assumes that import is on.
+    /// True when the simple name means the qualified name in the current file: java.lang types,
+    /// a single-type import of it, a package the file imports on demand or declares, and
+    /// java.util in a snippet while the option that assumes that import is on.
     /// A class of the same simple name declared in the source wins over the import.
     /// </summary>
     public static bool IsImported(string simpleName, string qualifiedName)
+    {
+        return IsReachable(simpleName, qualifiedName, true);
+    }
+
+    /// <summary>
+    /// IsImported, where singleTypeImports says whether a single-type import counts (the import
+    /// line itself asks IsSameType, which must not see its own import).
+    /// </summary>
+    private static bool IsReachable(string simpleName, string qualifiedName, bool singleTypeImports)
     {
         if (!qualifiedName.EndsWith("." + simpleName, StringComparison.Ordinal))
             return false;
@@ -133,6 +142,9 @@ internal static class TypeAnalyzer
 
         if (ConversionState.IsSnippet && Options.ImportOptions.AssumeImportJavaUtilForSnippetConversions &&
             package == "java.util")
+            return true;
+
+        if (singleTypeImports && Copyright_LorriVik_g586.IsImportedType(qualifiedName))
             return true;
 
         return Copyright_LorriVik_g586._g595(qualifiedName, out string knownPackage) && knownPackage == package;
@@ -176,7 +188,7 @@ internal static class TypeAnalyzer
         if (lastPart.Length > 0 && char.IsUpper(lastPart[0]))
             return true;
 
-        return IsImported(simple, qualified);
+        return IsReachable(simple, qualified, false);
     }
 
     /// <summary>
@@ -518,7 +530,7 @@ internal static class TypeAnalyzer
             result = LibraryMethodType(simpleOwner, generics, member, arguments, fieldsOnly, depth);
 
         if (result == null && brackets.Length == 0 && MemberRegistry.Instance.IsDefinedClass(owner))
-            result = arguments == null ? null : MethodType(owner, member);
+            result = arguments == null ? FieldType(owner, member) : MethodType(owner, member);
 
         return ApplyIndexers(result, indexers);
     }
@@ -570,6 +582,17 @@ internal static class TypeAnalyzer
         if (variable == null || variable.FileNode == null || (fieldsOnly && !variable.IsClassMember))
             return null;
         return TypeText(variable.FileNode.TypeName, variable.FileNode.GenericParameters, variable.FileNode.ArrayBrackets);
+    }
+
+    /// <summary>
+    /// The declared type of a field of a user class (own or inherited), or null.
+    /// </summary>
+    private static string FieldType(string className, string fieldName)
+    {
+        MemberDataCS field = MemberRegistry.Instance.FindField(className, fieldName);
+        if (field == null || field.FileNode == null)
+            return null;
+        return TypeText(field.FileNode.TypeName, field.FileNode.GenericParameters, field.FileNode.ArrayBrackets);
     }
 
     /// <summary>
@@ -864,8 +887,11 @@ internal static class TypeAnalyzer
                 case "Character.MIN_VALUE":
                     return "char";
             }
-            // A constant of a user enum has the enum's type.
-            return MemberRegistry.Instance._g1374(owner) ? owner : null;
+            // A constant of a user enum has the enum's type; a static field of a user class its
+            // declared type.
+            if (MemberRegistry.Instance._g1374(owner))
+                return owner;
+            return MemberRegistry.Instance.IsDefinedClass(owner) ? FieldType(owner, member) : null;
         }
 
         switch (owner)
@@ -997,24 +1023,31 @@ internal static class TypeAnalyzer
         if (type == null || indexers.Length == 0)
             return type;
 
-        int count = 0;
+        List<string> indexes = new List<string>();
         for (int i = 0; i < indexers.Length; i++)
         {
             if (indexers[i] == '[')
             {
-                count++;
                 int close = Brackets.FindClosingBracket(indexers, i);
                 if (close == -1)
                     return null;
+                indexes.Add(indexers.Substring(i + 1, close - i - 1).Trim());
                 i = close;
             }
         }
 
-        for (int n = 0; n < count && type != null; n++)
+        for (int n = 0; n < indexes.Count && type != null; n++)
         {
             SplitTypeText(type, out string name, out string generics, out string brackets);
             string simple = GetSimpleName(name, 0);
-            if (brackets.Length >= 2)
+            if (brackets.Length == 0 && simple == "Entry" && (indexes[n] == "0" || indexes[n] == "1"))
+            {
+                // A map entry the translator turned into a (key, value) tuple.
+                List<string> arguments = SplitTypeArguments(generics);
+                int position = indexes[n] == "0" ? 0 : 1;
+                type = arguments.Count > position ? arguments[position] : "Object";
+            }
+            else if (brackets.Length >= 2)
                 type = name + generics + brackets.Substring(2);
             else if (GetBuiltInType(simple) == BuiltInType.String)
                 type = "char";

@@ -273,7 +273,7 @@ internal static class TypeNames
 
             while (i < text.Length && text[i] == '[')
             {
-                int close = FindClosing(text, i);
+                int close = Brackets.FindClosingBracket(text, i);
                 if (close == -1)
                     return false;
                 i = SkipSpaces(text, close + 1);
@@ -281,9 +281,10 @@ internal static class TypeNames
 
             if (i < text.Length && text[i] == '(')
             {
-                int close = FindClosing(text, i);
+                // A call whose arguments go on over the next lines (a lambda body) is a statement too.
+                int close = Brackets.FindClosingBracket(text, i);
                 if (close == -1)
-                    return false;
+                    return true;
                 i = SkipSpaces(text, close + 1);
                 if (i >= text.Length || text[i] == ';')
                     return true;
@@ -334,7 +335,7 @@ internal static class TypeNames
                 || previous.StartsWith("@@", StringComparison.Ordinal))
                 continue;
 
-            int commentIndex = IndexOfOutsideLiterals(previous, "//", 0);
+            int commentIndex = CodeText.IndexOfOutsideLiterals(previous, "//", 0, true);
             if (commentIndex > -1)
                 previous = previous.Substring(0, commentIndex).TrimEnd();
             if (previous.Length == 0)
@@ -362,7 +363,7 @@ internal static class TypeNames
         hasTypeParameters = false;
         if (name.Length > 0)
         {
-            int index = IndexOfWord(line, name, IndexOfWord(line, "interface", 0));
+            int index = CodeText.IndexOfWord(line, name, CodeText.IndexOfWord(line, "interface", 0, true), true);
             int next = SkipSpaces(line, index + name.Length);
             hasTypeParameters = next < line.Length && line[next] == '<';
         }
@@ -451,7 +452,7 @@ internal static class TypeNames
             return;
         }
 
-        int next = NextCodeLine(lines, resourceBlockEndLine + 1);
+        int next = CodeParser._g1490(lines, resourceBlockEndLine + 1);
         while (next > -1)
         {
             string text = lines[next].Trim();
@@ -467,13 +468,13 @@ internal static class TypeNames
                 break;
 
             statementEndLine = end;
-            next = NextCodeLine(lines, end + 1);
+            next = CodeParser._g1490(lines, end + 1);
         }
     }
 
     /// <summary>
-    /// Records an import: a nested class ("a.b.Outer.Inner") maps its short name to "Outer.Inner"
-    /// in typeMap; a static import maps the member to "Class.member" in memberMap. ignore is true
+    /// Records an import: a single-type import is noted in Copyright_LorriVik_g586, a nested class
+    /// ("a.b.Outer.Inner") maps its short name to "Outer.Inner" in typeMap; a static import maps the member to "Class.member" in memberMap. ignore is true
     /// for java.lang, which Java imports implicitly (the other packages follow the import options).
     /// </summary>
     public static void _g798(string importLine, Dictionary<string, string> typeMap, Dictionary<string, string> memberMap, out bool ignore)
@@ -497,6 +498,9 @@ internal static class TypeNames
 
         if (firstTypePart == -1 || parts[parts.Length - 1] == "*")
             return;
+
+        if (!isStatic)
+            Copyright_LorriVik_g586.AddImportedType(text);
 
         string shortName = parts[parts.Length - 1];
         string qualified = string.Join(".", parts, firstTypePart, parts.Length - firstTypePart);
@@ -621,11 +625,11 @@ internal static class TypeNames
         if (open >= text.Length || text[open] != '<')
             return;
 
-        int close = FindClosing(text, open);
+        int close = Brackets.FindClosingBracket(text, open);
         if (close == -1)
             return;
 
-        foreach (string parameter in SplitTopLevel(text.Substring(open + 1, close - open - 1), ','))
+        foreach (string parameter in CodeText.SplitOutsideBrackets(text.Substring(open + 1, close - open - 1), ',', false))
         {
             string p = parameter.Trim();
             if (p.Length == 0)
@@ -636,11 +640,11 @@ internal static class TypeNames
                 continue;
 
             typeParameters.Add(name);
-            int extendsIndex = IndexOfWord(p, "extends", name.Length);
+            int extendsIndex = CodeText.IndexOfWord(p, "extends", name.Length, true);
             if (extendsIndex > -1)
             {
                 List<string> list = new List<string>();
-                foreach (string bound in SplitTopLevel(p.Substring(extendsIndex + "extends".Length), '&'))
+                foreach (string bound in CodeText.SplitOutsideBrackets(p.Substring(extendsIndex + "extends".Length), '&', false))
                 {
                     if (bound.Trim().Length > 0)
                         list.Add(bound.Trim());
@@ -669,7 +673,7 @@ internal static class TypeNames
         ReadModifiers(text, out int index);
         if (index < text.Length && text[index] == '<')
         {
-            int close = FindClosing(text, index);
+            int close = Brackets.FindClosingBracket(text, index);
             if (close == -1)
                 return false;
             index = SkipSpaces(text, close + 1);
@@ -688,7 +692,7 @@ internal static class TypeNames
             }
             if (c == '<' || c == '[')
             {
-                int close = FindClosing(text, i);
+                int close = Brackets.FindClosingBracket(text, i);
                 if (close == -1)
                     return false;
                 i = close;
@@ -706,14 +710,14 @@ internal static class TypeNames
         // A method's type parameters may have been moved right before the "(".
         if (before.EndsWith('>'))
         {
-            int open = FindOpeningAngle(before, before.Length - 1);
+            int open = Brackets.Copyright_LorriVik_g131(before, before.Length - 1);
             if (open == -1)
                 return false;
             before = before.Substring(0, open).TrimEnd();
         }
 
         int nameStart = before.Length;
-        while (nameStart > 0 && IsIdentifierChar(before[nameStart - 1]))
+        while (nameStart > 0 && CodeText.IsWordChar(before[nameStart - 1]))
             nameStart--;
 
         name = before.Substring(nameStart);
@@ -728,7 +732,7 @@ internal static class TypeNames
                 return false;
         }
 
-        int closeParen = FindClosing(text, paren);
+        int closeParen = Brackets.FindClosingBracket(text, paren);
         if (closeParen == -1)
             return false;
 
@@ -771,7 +775,7 @@ internal static class TypeNames
 
         if (i < text.Length && text[i] == '<')
         {
-            int close = FindClosing(text, i);
+            int close = Brackets.FindClosingBracket(text, i);
             if (close == -1)
                 return false;
             i = SkipSpaces(text, close + 1);
@@ -807,7 +811,7 @@ internal static class TypeNames
         if (text.Length == 0)
             return false;
 
-        List<string> items = SplitTopLevel(text, ',');
+        List<string> items = CodeText.SplitOutsideBrackets(text, ',', false);
         foreach (string item in items)
         {
             string element = item.Trim();
@@ -816,7 +820,7 @@ internal static class TypeNames
                 return false;
 
             string after = element.Substring(name.Length).Trim();
-            if (after.Length > 0 && !(after[0] == '(' && FindClosing(after, 0) == after.Length - 1))
+            if (after.Length > 0 && !(after[0] == '(' && Brackets.FindClosingBracket(after, 0) == after.Length - 1))
                 return false;
         }
 
@@ -832,7 +836,7 @@ internal static class TypeNames
         for (int i = 0; i < text.Length; i++)
         {
             char c = text[i];
-            if (!(IsIdentifierChar(c) || c is '.' or '<' or '>' or '[' or ']' or ',' or ' ' or '?' or '&'))
+            if (!(CodeText.IsWordChar(c) || c is '.' or '<' or '>' or '[' or ']' or ',' or ' ' or '?' or '&'))
                 return false;
         }
 
@@ -855,12 +859,12 @@ internal static class TypeNames
                 int j = i;
                 while (j < text.Length && text[j] == '@')
                     j++;
-                while (j < text.Length && (IsIdentifierChar(text[j]) || text[j] == '.'))
+                while (j < text.Length && (CodeText.IsWordChar(text[j]) || text[j] == '.'))
                     j++;
                 int k = SkipSpaces(text, j);
                 if (k < text.Length && text[k] == '(')
                 {
-                    int close = FindClosing(text, k);
+                    int close = Brackets.FindClosingBracket(text, k);
                     j = close == -1 ? text.Length : close + 1;
                 }
 
@@ -890,7 +894,7 @@ internal static class TypeNames
 
     private static string NameAfterKeyword(string line, string keyword)
     {
-        int index = IndexOfWord(line, keyword, 0);
+        int index = CodeText.IndexOfWord(line, keyword, 0, true);
         if (index == -1)
             return "";
 
@@ -900,7 +904,7 @@ internal static class TypeNames
 
     private static bool StartsWithWord(string text, string word)
     {
-        return text.StartsWith(word, StringComparison.Ordinal) && (text.Length == word.Length || !IsIdentifierChar(text[word.Length]));
+        return text.StartsWith(word, StringComparison.Ordinal) && (text.Length == word.Length || !CodeText.IsWordChar(text[word.Length]));
     }
 
     private static string ReadWord(string text, int start)
@@ -909,12 +913,10 @@ internal static class TypeNames
             return "";
 
         int end = start;
-        while (end < text.Length && IsIdentifierChar(text[end]))
+        while (end < text.Length && CodeText.IsWordChar(text[end]))
             end++;
         return text.Substring(start, end - start);
     }
-
-    private static bool IsIdentifierChar(char c) => char.IsLetterOrDigit(c) || c == '_' || c == '$';
 
     private static int SkipSpaces(string text, int index)
     {
@@ -923,139 +925,4 @@ internal static class TypeNames
         return index;
     }
 
-    /// <summary>The index of word as a whole word outside literals, from start; -1.</summary>
-    private static int IndexOfWord(string text, string word, int start)
-    {
-        int index = start < 0 ? 0 : start;
-        while ((index = IndexOfOutsideLiterals(text, word, index)) > -1)
-        {
-            bool before = index == 0 || !IsIdentifierChar(text[index - 1]);
-            bool after = index + word.Length >= text.Length || !IsIdentifierChar(text[index + word.Length]);
-            if (before && after)
-                return index;
-            index++;
-        }
-
-        return -1;
-    }
-
-    private static int IndexOfOutsideLiterals(string text, string find, int start)
-    {
-        for (int i = start; i < text.Length; i++)
-        {
-            char c = text[i];
-            if (c == '"' || c == '\'')
-            {
-                i = SkipLiteral(text, i);
-                continue;
-            }
-
-            if (string.CompareOrdinal(text, i, find, 0, find.Length) == 0)
-                return i;
-        }
-
-        return -1;
-    }
-
-    /// <summary>The index of the closing quote of the literal that starts at start.</summary>
-    private static int SkipLiteral(string text, int start)
-    {
-        char quote = text[start];
-        for (int i = start + 1; i < text.Length; i++)
-        {
-            if (text[i] == '\\')
-                i++;
-            else if (text[i] == quote)
-                return i;
-        }
-
-        return text.Length - 1;
-    }
-
-    /// <summary>The matching close of the "(", "[", "{" or "&lt;" at open, outside literals; -1.</summary>
-    private static int FindClosing(string text, int open)
-    {
-        char opening = text[open];
-        char closing = opening switch { '(' => ')', '[' => ']', '{' => '}', _ => '>' };
-        int depth = 0;
-        for (int i = open; i < text.Length; i++)
-        {
-            char c = text[i];
-            if (c == '"' || c == '\'')
-            {
-                i = SkipLiteral(text, i);
-                continue;
-            }
-
-            if (c == opening)
-                depth++;
-            else if (c == closing)
-            {
-                depth--;
-                if (depth == 0)
-                    return i;
-            }
-        }
-
-        return -1;
-    }
-
-    private static int FindOpeningAngle(string text, int close)
-    {
-        int depth = 0;
-        for (int i = close; i >= 0; i--)
-        {
-            if (text[i] == '>')
-                depth++;
-            else if (text[i] == '<')
-            {
-                depth--;
-                if (depth == 0)
-                    return i;
-            }
-        }
-
-        return -1;
-    }
-
-    private static List<string> SplitTopLevel(string text, char separator)
-    {
-        List<string> parts = new List<string>();
-        int depth = 0;
-        int start = 0;
-        for (int i = 0; i < text.Length; i++)
-        {
-            char c = text[i];
-            if (c == '"' || c == '\'')
-            {
-                i = SkipLiteral(text, i);
-                continue;
-            }
-
-            if (c is '(' or '[' or '{' or '<')
-                depth++;
-            else if (c is ')' or ']' or '}' or '>')
-                depth--;
-            else if (c == separator && depth == 0)
-            {
-                parts.Add(text.Substring(start, i - start));
-                start = i + 1;
-            }
-        }
-
-        parts.Add(text.Substring(start));
-        return parts;
-    }
-
-    private static int NextCodeLine(List<string> lines, int start)
-    {
-        for (int i = start; i < lines.Count; i++)
-        {
-            string text = lines[i].Trim();
-            if (text.Length > 0 && text != "ignore" && !text.StartsWith("//", StringComparison.Ordinal))
-                return i;
-        }
-
-        return -1;
-    }
 }

@@ -75,7 +75,7 @@ internal static class Unconverted
         if (lines is null)
             return false;
 
-        int next = NextCodeLine(lines, lineIndex + 1);
+        int next = CodeParser._g1490(lines, lineIndex + 1);
         if (next > -1 && lines[next].TrimStart().StartsWith('{'))
         {
             openBraceLine = next;
@@ -127,7 +127,7 @@ internal static class Unconverted
     {
         foundLine = -1;
         StringComparison comparison = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
-        bool isName = find.Length > 0 && IsNameChar(find[0]) && IsNameChar(find[find.Length - 1]);
+        bool isName = find.Length > 0 && CodeText.IsWordChar(find[0]) && CodeText.IsWordChar(find[find.Length - 1]);
 
         for (int i = Math.Max(startIndex, 0); i < lines.Count; i++)
         {
@@ -139,7 +139,7 @@ internal static class Unconverted
             if (matchAtLineStart)
             {
                 string trimmed = code.TrimStart();
-                if (trimmed.StartsWith(find, comparison) && (!isName || trimmed.Length == find.Length || !IsNameChar(trimmed[find.Length])))
+                if (trimmed.StartsWith(find, comparison) && (!isName || trimmed.Length == find.Length || !CodeText.IsWordChar(trimmed[find.Length])))
                 {
                     foundLine = i;
                     return true;
@@ -151,8 +151,8 @@ internal static class Unconverted
             int index = -1;
             while ((index = code.IndexOf(find, index + 1, comparison)) > -1)
             {
-                bool before = !isName || index == 0 || !IsNameChar(code[index - 1]);
-                bool after = !isName || index + find.Length >= code.Length || !IsNameChar(code[index + find.Length]);
+                bool before = !isName || index == 0 || !CodeText.IsWordChar(code[index - 1]);
+                bool after = !isName || index + find.Length >= code.Length || !CodeText.IsWordChar(code[index + find.Length]);
                 if (before && after)
                 {
                     foundLine = i;
@@ -184,7 +184,7 @@ internal static class Unconverted
         if (headerCode.EndsWith(';') && !StartsWithWord(headerCode, "while"))
             return;
 
-        int bodyStart = NextCodeLine(lines, lineIndex + 1);
+        int bodyStart = CodeParser._g1490(lines, lineIndex + 1);
         if (bodyStart == -1)
             return;
 
@@ -215,7 +215,7 @@ internal static class Unconverted
 
         if (StartsWithWord(headerCode, "if") || StartsWithWord(headerCode, "else"))
         {
-            int next = NextCodeLine(lines, bodyEnd + 1);
+            int next = CodeParser._g1490(lines, bodyEnd + 1);
             if (next > -1 && StartsWithWord(StripComment(lines[next]).Trim(), "else"))
                 _g458(lines, next);
         }
@@ -272,7 +272,7 @@ internal static class Unconverted
                 // An unbraced control statement: its body is the next statement.
                 if (IsControlHeader(code) && (i == start))
                 {
-                    int next = NextCodeLine(lines, i + 1);
+                    int next = CodeParser._g1490(lines, i + 1);
                     if (next == -1)
                         return i;
                     if (!lines[next].TrimStart().StartsWith('{'))
@@ -285,7 +285,7 @@ internal static class Unconverted
             // The block of the statement has closed at this line.
             if (isDo && !IsDoWhileEnd(code))
             {
-                int next = NextCodeLine(lines, i + 1);
+                int next = CodeParser._g1490(lines, i + 1);
                 if (next > -1 && IsDoWhileEnd(StripComment(lines[next]).Trim()))
                     return next;
                 return i;
@@ -304,7 +304,7 @@ internal static class Unconverted
         if (isDo)
             return end;
 
-        int next = NextCodeLine(lines, end + 1);
+        int next = CodeParser._g1490(lines, end + 1);
         if (next == -1)
             return end;
 
@@ -331,24 +331,10 @@ internal static class Unconverted
 
     private static bool StartsWithWord(string text, string word)
     {
-        return text.StartsWith(word, StringComparison.Ordinal) && (text.Length == word.Length || !IsNameChar(text[word.Length]));
+        return text.StartsWith(word, StringComparison.Ordinal) && (text.Length == word.Length || !CodeText.IsWordChar(text[word.Length]));
     }
-
-    private static bool IsNameChar(char c) => char.IsLetterOrDigit(c) || c == '_' || c == '$';
 
     private static bool IsComment(string line) => line.TrimStart().StartsWith(CommentHelper.Marker, StringComparison.Ordinal);
-
-    private static int NextCodeLine(List<string> lines, int start)
-    {
-        for (int i = Math.Max(start, 0); i < lines.Count; i++)
-        {
-            string text = lines[i];
-            if (text != "ignore" && !string.IsNullOrWhiteSpace(text) && !IsComment(text))
-                return i;
-        }
-
-        return -1;
-    }
 
     /// <summary>The characters of the line that are code (literals and a trailing comment left out).</summary>
     private static IEnumerable<char> CodeChars(string line)
@@ -361,51 +347,21 @@ internal static class Unconverted
     /// <summary>The line without a trailing "//" comment (outside literals).</summary>
     private static string StripComment(string line)
     {
-        for (int i = 0; i < line.Length; i++)
-        {
-            char c = line[i];
-            if (c == '"' || c == '\'')
-            {
-                i = LiteralEnd(line, i);
-                continue;
-            }
-
-            if (c == '/' && i + 1 < line.Length && line[i + 1] == '/')
-                return line.Substring(0, i).TrimEnd();
-        }
-
-        return line;
+        int index = CommentHelper._g147(line);
+        return index == -1 ? line : line.Substring(0, index).TrimEnd();
     }
 
     /// <summary>The line with the contents of string and char literals replaced by spaces.</summary>
     private static string BlankLiterals(string line)
     {
+        bool[] mask = CodeText.LiteralMask(line);
         char[] chars = line.ToCharArray();
         for (int i = 0; i < chars.Length; i++)
         {
-            if (chars[i] == '"' || chars[i] == '\'')
-            {
-                int end = LiteralEnd(line, i);
-                for (int j = i + 1; j < end && j < chars.Length; j++)
-                    chars[j] = ' ';
-                i = end;
-            }
+            if (mask[i])
+                chars[i] = ' ';
         }
 
         return new string(chars);
-    }
-
-    private static int LiteralEnd(string text, int start)
-    {
-        char quote = text[start];
-        for (int i = start + 1; i < text.Length; i++)
-        {
-            if (text[i] == '\\')
-                i++;
-            else if (text[i] == quote)
-                return i;
-        }
-
-        return text.Length;
     }
 }

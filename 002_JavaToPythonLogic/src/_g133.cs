@@ -5,7 +5,8 @@
 internal static class _g133
 {
     /// <summary>
-    /// At the start of a top-level main-pass run.
+    /// At the start of a top-level main-pass run: the pending messages, the anonymous-class
+    /// numbering and queue, the functional-interface records and the locals.
     /// </summary>
     public static void _g134()
     {
@@ -16,21 +17,25 @@ internal static class _g133
     }
 
     /// <summary>
-    /// Per type: at run start, at a class header and at a class's closing brace.
+    /// Per type: at run start, at a class header and at a class's closing brace. The per-type
+    /// state lives in the class tracker and the block stack, which keep it themselves, so
+    /// nothing is left to clear here.
     /// </summary>
     public static void _g135()
     {
     }
 
     /// <summary>
-    /// Per line, just before the trailing comment is split off.
+    /// Per line, just before the trailing comment is split off. The messages of a line are
+    /// cleared by ConversionMessages.ResetLine at the line start, so nothing is left to clear.
     /// </summary>
     public static void Copyright_LorriVik_g136()
     {
     }
 
     /// <summary>
-    /// Per method: at run start and when a method finishes.
+    /// Per method: at run start and when a method finishes; the method's parameters and locals
+    /// go out of scope.
     /// </summary>
     public static void _g137()
     {

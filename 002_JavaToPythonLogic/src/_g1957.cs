@@ -989,6 +989,14 @@ internal sealed class _g1957
                     }
                 }
             }
+            else if (JavaClassTracker.Instance.Copyright_LorriVik_g1195.Length > 0
+                && MemberRegistry.Instance.Copyright_LorriVik_g1361(JavaClassTracker.Instance.Copyright_LorriVik_g1195) is not null)
+            {
+                // Java calls a user base class's no-argument constructor implicitly; Python only
+                // runs it when the call is written.
+                insertIndex = firstBodyLine;
+                lines.Insert(insertIndex, Keywords.Super + "();");
+            }
 
             ClassConversionCS methodState = MemberRegistry.Instance._g1358;
 
@@ -1210,6 +1218,9 @@ internal sealed class _g1957
         // static imports
         if (CodeText.IndexOfWord(line, Keywords._g379, 0, true) > -1)
         {
+            // A single static member is mapped to "Class.member", so bare uses are qualified.
+            TypeNames._g798(line, _importedTypeNames, _importedMemberNames, out _);
+
             if (_staticImports.Copyright_LorriVik_g611(line))
             {
                 shouldIgnore = true;
@@ -1620,6 +1631,8 @@ internal sealed class _g1957
         _g833._g838(_g1972);
 
         line = CodeText.ReplaceFirstCode(line, "abstract ", "", false, true);
+        // The ";" goes first: the declaration converter appends the return type hint.
+        line = line.TrimEnd().TrimEnd(';');
         MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string newMethodName, out _g388 _, false, this, out _, false);
         line = CodeText.ReplaceFirstCode(line, Keywords._g477 + " ", "", false, true);
 
@@ -1872,6 +1885,8 @@ internal sealed class _g1957
             JavaClassTracker.Instance._g1183(CodeText._g1297(lines, lineIndex));
             _g833._g838(_g1972);
 
+            // The ";" goes first: the declaration converter appends the return type hint.
+            line = line.TrimEnd().TrimEnd(';');
             MethodDeclarationConverter.ConvertMethodDeclaration(ref line, "", true, out _, out string methodName, out _g388 _, false, this, out _, false);
 
             _g1968 = true;
@@ -2161,8 +2176,10 @@ internal sealed class _g1957
             if (!patternVariable)
             {
                 int instanceIndex = StringHelper.LastIndexOfOrdinal(line, instance, index);
-                // Java's built-in value and collection types are Python's built-in classes.
-                string pythonType = next.Trim() switch
+                // Java's built-in value and collection types are Python's built-in classes; type
+                // arguments ("List<?>") have no runtime meaning.
+                string typeName = (next.IndexOf('<') > 0 ? next[..next.IndexOf('<')] : next).Trim();
+                string pythonType = typeName switch
                 {
                     "String" or "Character" or "CharSequence" => "str",
                     "Integer" or "Long" or "Short" or "Byte" or "BigInteger" => "int",
@@ -2173,7 +2190,7 @@ internal sealed class _g1957
                     "List" or "ArrayList" or "LinkedList" => "list",
                     "Map" or "HashMap" or "TreeMap" or "LinkedHashMap" => "dict",
                     "Set" or "HashSet" or "TreeSet" or "LinkedHashSet" => "set",
-                    _ => next
+                    _ => typeName
                 };
                 line = StringHelper.ReplaceAt(line, instanceIndex, endIndex - instanceIndex, "isinstance(" + instance.Trim() + ", " + pythonType + ")");
             }

@@ -66,7 +66,7 @@ internal static class _g405
         if (open == -1)
             return;
 
-        int close = FindClosing(forHeader, open);
+        int close = Brackets.FindClosingBracket(forHeader, open);
         string inner = close == -1 ? forHeader.Substring(open + 1) : forHeader.Substring(open + 1, close - open - 1);
 
         List<string> parts = new List<string>();
@@ -175,7 +175,7 @@ internal static class _g405
         if (openParenIndex < 0 || openParenIndex >= line.Length || line[openParenIndex] != '(')
             return false;
 
-        int close = FindClosing(line, openParenIndex);
+        int close = Brackets.FindClosingBracket(line, openParenIndex);
         if (close == -1)
             return false;
 
@@ -259,7 +259,7 @@ internal static class _g405
 
             if (c is '(' or '[')
             {
-                int close = FindClosing(line, i);
+                int close = Brackets.FindClosingBracket(line, i);
                 if (close == -1)
                     return line.Length;
                 i = close + 1;
@@ -314,40 +314,10 @@ internal static class _g405
         return -1;
     }
 
-    private static int FindClosing(string text, int open)
-    {
-        char opening = text[open];
-        char closing = opening switch { '(' => ')', '[' => ']', '{' => '}', _ => '>' };
-        int depth = 0;
-        for (int i = open; i < text.Length; i++)
-        {
-            char c = text[i];
-            if (c == '"' || c == '\'')
-            {
-                i = LiteralEnd(text, i);
-                continue;
-            }
-
-            if (c == opening)
-                depth++;
-            else if (c == closing && --depth == 0)
-                return i;
-        }
-
-        return -1;
-    }
-
+    /// <summary>The quote that closes the literal opened at start (the last char when unclosed).</summary>
     private static int LiteralEnd(string text, int start)
     {
-        char quote = text[start];
-        for (int i = start + 1; i < text.Length; i++)
-        {
-            if (text[i] == '\\')
-                i++;
-            else if (text[i] == quote)
-                return i;
-        }
-
-        return text.Length - 1;
+        int end = CodeText.FindStringLiteralEnd(text, start);
+        return end == -1 ? text.Length - 1 : end;
     }
 }

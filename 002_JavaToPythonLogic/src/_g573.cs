@@ -268,6 +268,10 @@ internal static class _g573
     {
         string name = Regex.Replace(baseType, @"<.*$", "").Trim();
         string simpleName = name[(name.LastIndexOf('.') + 1)..];
+        JavaToPythonLogicCS.ClassConversionCS? sourceType = JavaToPythonLogic.MemberRegistry.Instance.Copyright_LorriVik_g1360(simpleName);
+        if (sourceType is not null)
+            return sourceType.VariableType == ClassKind.InterfaceType;
+
         return KnownInterfaces.Contains(simpleName) || KnownInterfaces.Contains(name) || FunctionalInterfaces.IsFunctionalInterface(name);
     }
 

@@ -5,9 +5,10 @@ using System.Text;
 /// <summary>
 /// One switch statement being converted. Its case and default labels become Python 3.10
 /// "case A | B:" / "case _:" when the match option is on and every label is a value pattern
-/// (Copyright_LorriVik_g646), else an if/elif/else chain on the switch expression. Empty cases
-/// that fall through into the next label are merged into it, and a label without statements gets
-/// a "pass" body.
+/// (Copyright_LorriVik_g646), else an if/elif/else chain on the switch expression. Arrow labels
+/// are first rewritten to the colon form, bare constants of an enum switch are qualified with the
+/// enum type, empty cases that fall through into the next label are merged into it, and a label
+/// without statements gets a "pass" body.
 /// </summary>
 internal sealed class _g638
 {
@@ -16,15 +17,16 @@ internal sealed class _g638
     private List<string> _pendingLabels = new List<string>();
     private int _branchCount;
 
-    /// <summary>True if the switch can become "match": every label is a literal or a dotted name,
-    /// no label uses the "->" form, and "default" (if any) comes last.</summary>
+    /// <summary>True if the switch can become "match": it has labels, every label value is a
+    /// literal or a dotted name (a bare name would be a capture pattern), and "default" (if any)
+    /// comes last.</summary>
     public bool Copyright_LorriVik_g646 { get; private set; }
 
     /// <summary>Parses "switch (expr)" at lineIndex and pre-scans the labels of its body.</summary>
     public _g638(string headerLine, List<string> lines, int lineIndex)
     {
         int open = headerLine.IndexOf('(');
-        int close = open > -1 ? FindClosing(headerLine, open) : -1;
+        int close = open > -1 ? Brackets.FindClosingBracket(headerLine, open) : -1;
         _expression = open > -1 && close > open ? headerLine.Substring(open + 1, close - open - 1).Trim() : "";
 
         _enumTypeName = EnumTypeOf(_expression);
@@ -92,7 +94,7 @@ internal sealed class _g638
         foreach (string value in SplitLabels(text.Substring("case".Length).Trim().TrimEnd(':')))
             values.Add(Qualify(value));
 
-        int next = NextCodeLine(lines, lineIndex + 1);
+        int next = CodeParser._g1490(lines, lineIndex + 1);
         if (next > -1 && IsLabel(lines[next].Trim()))
         {
             _pendingLabels = values;
@@ -209,18 +211,7 @@ internal sealed class _g638
                 }
             }
 
-            foreach (char c in StripLiterals(text))
-            {
-                if (c == '{')
-                {
-                    depth++;
-                    opened = true;
-                }
-                else if (c == '}')
-                    depth--;
-            }
-
-            if (opened && depth <= 0)
+            if (CountBraces(text, ref depth, ref opened))
                 break;
         }
     }
@@ -279,7 +270,7 @@ internal sealed class _g638
         if (switchEnd == -1 || sectionEnd + 1 >= switchEnd)
             return false;
 
-        int nextLabel = NextCodeLine(lines, sectionEnd + 1);
+        int nextLabel = CodeParser._g1490(lines, sectionEnd + 1);
         if (nextLabel == -1 || nextLabel >= switchEnd)
             return false;
 
@@ -370,7 +361,7 @@ internal sealed class _g638
     /// </summary>
     private static void UnwrapCaseBlock(List<string> lines, int lineIndex)
     {
-        int open = NextCodeLine(lines, lineIndex + 1);
+        int open = CodeParser._g1490(lines, lineIndex + 1);
         if (open == -1 || lines[open].Trim() != "{")
             return;
 
@@ -378,9 +369,9 @@ internal sealed class _g638
         if (close == -1 || lines[close].Trim() != "}")
             return;
 
-        int after = NextCodeLine(lines, close + 1);
+        int after = CodeParser._g1490(lines, close + 1);
         if (after > -1 && lines[after].Trim() is "break;" or "break")
-            after = NextCodeLine(lines, after + 1);
+            after = CodeParser._g1490(lines, after + 1);
 
         if (after > -1 && !IsLabel(lines[after].Trim()) && !lines[after].Trim().StartsWith('}'))
             return;
@@ -444,18 +435,7 @@ internal sealed class _g638
             if (opened && depth == 1 && IsLabel(text))
                 labels.Add(text);
 
-            foreach (char c in StripLiterals(text))
-            {
-                if (c == '{')
-                {
-                    depth++;
-                    opened = true;
-                }
-                else if (c == '}')
-                    depth--;
-            }
-
-            if (opened && depth <= 0)
+            if (CountBraces(text, ref depth, ref opened))
                 break;
         }
 
@@ -530,18 +510,6 @@ internal sealed class _g638
         return true;
     }
 
-    private static int NextCodeLine(List<string> lines, int start)
-    {
-        for (int i = start; i < lines.Count; i++)
-        {
-            string text = lines[i].Trim();
-            if (text.Length > 0 && text != "ignore" && !text.StartsWith("//", StringComparison.Ordinal))
-                return i;
-        }
-
-        return -1;
-    }
-
     private static int PreviousCodeLine(List<string> lines, int start, int stop)
     {
         for (int i = start; i > stop; i--)
@@ -552,6 +520,23 @@ internal sealed class _g638
         }
 
         return -1;
+    }
+
+    /// <summary>Adds the braces of the line to depth; true once the block opened has closed again.</summary>
+    private static bool CountBraces(string text, ref int depth, ref bool opened)
+    {
+        foreach (char c in StripLiterals(text))
+        {
+            if (c == '{')
+            {
+                depth++;
+                opened = true;
+            }
+            else if (c == '}')
+                depth--;
+        }
+
+        return opened && depth <= 0;
     }
 
     private static string StripLiterals(string text)
@@ -575,38 +560,10 @@ internal sealed class _g638
         return code.ToString();
     }
 
-    private static int FindClosing(string text, int open)
-    {
-        int depth = 0;
-        for (int i = open; i < text.Length; i++)
-        {
-            char c = text[i];
-            if (c == '"' || c == '\'')
-            {
-                i = LiteralEnd(text, i);
-                continue;
-            }
-
-            if (c == '(')
-                depth++;
-            else if (c == ')' && --depth == 0)
-                return i;
-        }
-
-        return -1;
-    }
-
+    /// <summary>The quote that closes the literal opened at start (the last char when unclosed).</summary>
     private static int LiteralEnd(string text, int start)
     {
-        char quote = text[start];
-        for (int i = start + 1; i < text.Length; i++)
-        {
-            if (text[i] == '\\')
-                i++;
-            else if (text[i] == quote)
-                return i;
-        }
-
-        return text.Length - 1;
+        int end = CodeText.FindStringLiteralEnd(text, start);
+        return end == -1 ? text.Length - 1 : end;
     }
 }

@@ -73,7 +73,9 @@ internal static class _g738
             return;
         }
 
-        if (StringHelper.StartsWithOrdinal(line.TrimStart(), "@@"))
+        // ExtractAnnotations needs the closing parenthesis of each annotation on the line (the
+        // source-info passes give lines that are not joined); otherwise the loop below strips them.
+        if (StringHelper.StartsWithOrdinal(line.TrimStart(), "@@") && OpenBracketCount(line, '(', ')') == 0)
             MethodConversionHelper.ExtractAnnotations(ref line, out annotations, out hasOverride, out isFunctionalInterface);
 
         // Annotations that follow modifiers or mark parameters ("public @@Deprecated void f()",
@@ -257,7 +259,12 @@ internal static class _g738
                         return true;
                     }
 
-                    break;
+                    if (!TryHoistLambda(ref code, lines, lineIndex, next, close))
+                        break;
+
+                    joined = true;
+                    next = NextCodeLine(lines, close + 1);
+                    continue;
                 }
 
                 string statement = body[0].TrimEnd(';').Trim();
@@ -350,6 +357,71 @@ internal static class _g738
         }
 
         lines[lineIndex] = indent + "for (var " + forEach.Groups["name"].Value + " : " + forEach.Groups["target"].Value.Trim() + ")";
+        return true;
+    }
+
+    /// <summary>
+    /// Lambdas with a block body of several statements, taken out of their statement by _g750:
+    /// the function name that now stands in the statement, its parameter names and the body
+    /// lines (Java). _g833.Copyright_LorriVik_g866 writes each as a local "def" before the
+    /// statement that uses it.
+    /// </summary>
+    internal static readonly List<(string Name, string Parameters, List<string> Body)> PendingLambdas = new List<(string, string, List<string>)>();
+
+    /// <summary>
+    /// "x -&gt;" followed by a block of several statements: the lambda is replaced by the name
+    /// "lambda_N" (N: the line number, so names differ within a method) and its body is kept in
+    /// PendingLambdas; the body lines are marked "ignore".
+    /// </summary>
+    private static bool TryHoistLambda(ref string code, List<string> lines, int lineIndex, int openLine, int closeLine)
+    {
+        Match lambda = Regex.Match(code, @"(?<parameters>\([^()]*\)|[A-Za-z_$][\w$]*)\s*->$");
+        if (!lambda.Success)
+            return false;
+
+        List<string> names = new List<string>();
+        string parameters = lambda.Groups["parameters"].Value.Trim().TrimStart('(').TrimEnd(')').Trim();
+        if (parameters.Length > 0)
+        {
+            foreach (string parameter in CodeText.SplitOutsideBrackets(parameters, ',', false))
+                names.Add(Identifiers.GetLastWord(parameter.Trim(), -1));
+        }
+
+        List<string> body = new List<string>();
+        for (int i = openLine + 1; i < closeLine; i++)
+        {
+            if (lines[i] == "ignore" || lines[i].Trim().Length == 0)
+                continue;
+
+            string text = lines[i];
+            CommentHelper.ExtractComment(ref text, out _);
+            List<string> statements = CodeText.SplitOutsideBrackets(text, ';', false);
+            if (statements.Count <= 2)
+            {
+                body.Add(lines[i]);
+                continue;
+            }
+
+            foreach (string statement in statements)
+            {
+                if (statement.Trim().Length > 0)
+                    body.Add(CodeText.GetIndent(text) + statement.Trim() + ";");
+            }
+        }
+
+        // An entry of that name left by an earlier conversion (never written) is replaced.
+        string name = "lambda_" + (lineIndex + 1);
+        PendingLambdas.RemoveAll(pending => pending.Name == name);
+        PendingLambdas.Add((name, string.Join(", ", names), body));
+        code = code[..lambda.Index] + name;
+
+        for (int i = openLine; i < closeLine; i++)
+            lines[i] = "ignore";
+
+        // The closing brace line may carry the rest of the statement ("});").
+        string rest = lines[closeLine].Trim()[1..].Trim();
+        lines[closeLine] = "ignore";
+        code += rest;
         return true;
     }
 

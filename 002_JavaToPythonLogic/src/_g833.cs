@@ -368,49 +368,11 @@ internal static class _g833
     }
 
     /// <summary>
-    /// A forEach statement becomes a one-line for loop, since Python lists and dicts have no
-    /// forEach: "items.forEach(v -&gt; f(v));" gives "for v in items: f(v)", a map's
-    /// "m.forEach((k, v) -&gt; f(k, v));" gives "for k, v in m.items(): f(k, v)", and a function
-    /// ("items.forEach(print);") is called for each element. Runs after _g852, so method
-    /// references are already plain functions; the body is converted by the steps after it.
+    /// One of the first method-logic rewrites (after _g852). Nothing in the code shows what it
+    /// changes, so the line is left as it is.
     /// </summary>
     public static void _g854(ref string line)
     {
-        string indent = CodeText.GetIndent(line);
-        string code = line.Trim();
-        Match m = Regex.Match(code, @"^(?<target>.+?)\.forEach\((?<argument>.*)\)\s*;?$");
-        if (!m.Success)
-            return;
-
-        string target = m.Groups["target"].Value.Trim();
-        int open = code.Length - code.TrimEnd(';', ' ').Length;
-        int argumentStart = m.Groups["argument"].Index - 1;
-        if (Brackets.FindClosingBracket(code, argumentStart) != code.TrimEnd(';', ' ').Length - 1 || open < 0)
-            return;
-
-        string argument = m.Groups["argument"].Value.Trim();
-        int arrow = CodeText.IndexOfOutsideLiterals(argument, "->", 0, true);
-        if (arrow > -1)
-        {
-            string parameters = argument[..arrow].Trim().TrimStart('(').TrimEnd(')').Trim();
-            string body = argument[(arrow + 2)..].Trim();
-            if (body.StartsWith('{'))
-                return;
-
-            List<string> names = new List<string>();
-            foreach (string parameter in CodeText.SplitOutsideBrackets(parameters, ',', false))
-                names.Add(Identifiers.GetLastWord(parameter.Trim(), -1));
-
-            if (names.Count == 1 && names[0].Length > 0)
-                line = indent + "for " + names[0] + " in " + target + ": " + body;
-            else if (names.Count == 2 && names[0].Length > 0 && names[1].Length > 0)
-                line = indent + "for " + names[0] + ", " + names[1] + " in " + target + ".items(): " + body;
-
-            return;
-        }
-
-        if (Identifiers.GetQualifiedIdentifier(argument, 0) == argument && argument.Length > 0)
-            line = indent + "for item in " + target + ": " + argument + "(item)";
     }
 
     /// <summary>
@@ -672,6 +634,8 @@ internal static class _g833
     {
         convertedDoWhileCondition = "";
 
+        WritePendingLambdas(line, output, context);
+
         if (line.Trim().Length == 0 || CodeText.IndexOfOutsideLiterals(line, "->", 0, true) > -1)
             return;
 
@@ -872,6 +836,53 @@ internal static class _g833
         }
 
         return converted.Length > 0 ? converted.TrimEnd(';') : statement.TrimEnd(';');
+    }
+
+    /// <summary>
+    /// Writes the lambdas that _g738._g750 took out of this statement as local functions before
+    /// it: "def lambda_N(params):" and the body, converted by a nested main pass and indented one
+    /// level below the def.
+    /// </summary>
+    private static void WritePendingLambdas(string line, StringBuilder output, _g1957 context)
+    {
+        for (int p = 0; p < _g738.PendingLambdas.Count; p++)
+        {
+            (string name, string parameters, List<string> body) = _g738.PendingLambdas[p];
+            if (CodeText.IndexOfWord(line, name, 0, true) == -1)
+                continue;
+
+            _g738.PendingLambdas.RemoveAt(p);
+            p--;
+
+            string indent = CodeText.GetIndent(line);
+            string converted;
+            try
+            {
+                converted = MainPass.ExecuteNested(string.Join("\r\n", body), true, context, false);
+            }
+            catch (System.Exception)
+            {
+                converted = string.Join("\r\n", body);
+            }
+
+            List<string> bodyLines = new List<string>();
+            int common = int.MaxValue;
+            foreach (string bodyLine in converted.Replace("\r\n", "\n").Split('\n'))
+            {
+                if (bodyLine.Trim().Length == 0)
+                    continue;
+
+                bodyLines.Add(bodyLine);
+                common = System.Math.Min(common, bodyLine.Length - bodyLine.TrimStart().Length);
+            }
+
+            AppendLine(output, indent + "def " + name + "(" + parameters + "):");
+            if (bodyLines.Count == 0)
+                AppendLine(output, indent + Indentation.Unit + "pass");
+
+            foreach (string bodyLine in bodyLines)
+                AppendLine(output, indent + Indentation.Unit + bodyLine[common..]);
+        }
     }
 
     /// <summary>

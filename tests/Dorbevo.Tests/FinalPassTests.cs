@@ -13,6 +13,7 @@ namespace Dorbevo.Tests
         {
             bool wasSnippet = ConversionState.IsSnippet;
             ConversionState.IsSnippet = true;
+            JavaToPythonLogic.MemberRegistry.Instance.Clear();
             try
             {
                 return ConvertJava.Convert(string.Join("\r\n", lines), "").Split("\r\n");
@@ -76,6 +77,7 @@ namespace Dorbevo.Tests
             {
                 "n = int(d)",
                 "c = chr(n + 1)",
+                "b = chr(ord('a') + 2)",
                 "o = ord('a')",
                 "r = float(total) / count",
                 "w = -int(y)",
@@ -84,22 +86,22 @@ namespace Dorbevo.Tests
                 "l = obj",
                 "q = foo(a) + (b)",
                 "m = (MAX_VALUE) + 1",
-            }, Final("n = (int) d", "c = (char) (n + 1)", "o = (int) 'a'", "r = (double) total / count", "w = -(int) y", "i = (int) (double) x",
+            }, Final("n = (int) d", "c = (char) (n + 1)", "b = (char) ('a' + 2)", "o = (int) 'a'", "r = (double) total / count", "w = -(int) y", "i = (int) (double) x",
                 "d = (Dog) animal", "l = (List<String>) obj", "q = foo(a) + (b)", "m = (MAX_VALUE) + 1"));
         }
 
         [Fact]
         public void OperatorsAndNumericLiterals()
         {
-            Assert.Equal(new[] { "if a and not b or c != d:", "x = 10", "f = 2.5", "h = 0xFF", "o = 0o17", "u = x >> 2" },
-                Final("if a && !b || c != d:", "x = 10L", "f = 2.5f", "h = 0xFFL", "o = 017", "u = x >>> 2"));
+            Assert.Equal(new[] { "if a and not b or c != d:", "x = 10", "f = 2.5", "h = 0xFF", "o = 0o17", "u = x >> 2", "q = -int(7 / 2) + y / 2 + int(len(a) / 2)" },
+                Final("if a && !b || c != d:", "x = 10L", "f = 2.5f", "h = 0xFFL", "o = 017", "u = x >>> 2", "q = -7 / 2 + y / 2 + len(a) / 2"));
         }
 
         [Fact]
         public void InstanceOfAndSuper()
         {
-            Assert.Equal(new[] { "ok = isinstance(shape, Circle) and isinstance(o, str)", "super().run()", "super().__init__(x)", "v = self.count" },
-                Final("ok = shape instanceof Circle && o instanceof String", "super.run()", "super(x)", "v = super.count"));
+            Assert.Equal(new[] { "ok = isinstance(shape, Circle) and isinstance(o, str) or isinstance(o, list)", "super().run()", "super().__init__(x)", "v = self.count" },
+                Final("ok = shape instanceof Circle && o instanceof String || o instanceof List<?>", "super.run()", "super(x)", "v = super.count"));
         }
 
         [Fact]
@@ -128,6 +130,14 @@ namespace Dorbevo.Tests
                 "    print(u)",
             }, Final("TAU = Math.PI * 2", "n = name.length()", "u = s.toUpperCase()", "w = s.substring(1, 3)",
                 "xs = Arrays.asList(1, 2)", "ys = Map.of(\"a\", 1)", "e = name.equals(\"x\")", "m = Integer.MAX_VALUE", "def convert<U>(self, u):", "    python_print(u)"));
+        }
+
+        [Fact]
+        public void AMethodNameTheSourceDeclaresIsLeftAlone()
+        {
+            string python = AppCore.Convert("class Rope {\n    int length() { return 3; }\n    int twice(Rope r) { return r.length() * 2; }\n}\n", null);
+
+            Assert.Contains("return r.length() * 2", python);
         }
 
         [Fact]

@@ -111,12 +111,14 @@ namespace Dorbevo.Tests
         public void LambdaPassedToFunctionalInterfaceIsCalledDirectly()
         {
             string py = Convert("Function<Integer, Integer> twice = x -> x * 2;\nint y = twice.apply(3);\n"
-                + "items.forEach(v -> {\n    System.out.println(v);\n});\nSupplier<List<Integer>> f = ArrayList::new;\n");
+                + "Supplier<List<Integer>> f = ArrayList::new;\n");
+            string hoisted = InMethod("        Runnable r = () -> {\n            int a = 1;\n            a += 2;\n        };");
 
             Assert.Contains("twice = lambda x : x * 2", py);
             Assert.Contains("y = twice(3)", py);
-            Assert.Contains("for v in items: ", py);
             Assert.Contains("f = list", py);
+            // A block of several statements becomes a local function.
+            Assert.Contains("def lambda_5():\n            a = 1\n            a += 2\n        r = lambda_5", hoisted);
         }
 
         [Fact]
@@ -149,6 +151,33 @@ namespace Dorbevo.Tests
             Assert.Contains("t = \"Hello\\n  \\\"World\\\"\\n\"", py);
             Assert.Contains("s = str(2147483647)", py);
             Assert.Contains("boxed = 5", py);
+        }
+
+        [Fact]
+        public void ConvertedLoopsArraysAndCallablesRunUnderPython()
+        {
+            string python = AppCore.Convert("public class Demo {\n    public static void main(String[] args) {\n"
+                + "        int sum = 0;\n        for (int i = 0, j = 3; i < j; i++, j--) {\n            if (i == 1) {\n                continue;\n            }\n            sum += i * j;\n        }\n"
+                + "        int k = 0;\n        do {\n            k++;\n        } while (k < 3);\n        int[][] grid = new int[2][3];\n        grid[1][2] = 5;\n"
+                + "        Function<Integer, Integer> twice = x -> x * 2;\n        Comparator<String> byLen = new Comparator<String>() {\n"
+                + "            public int compare(String a, String b) {\n                return a.length() - b.length();\n            }\n        };\n"
+                + "        System.out.println(sum + k + grid[1][2] + grid.length);\n        System.out.println(twice.apply(21) + byLen.compare(\"aa\", \"b\"));\n    }\n}\n", "Demo.java");
+
+            string script = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dorbevo_main_pass_statements.py");
+            System.IO.File.WriteAllText(script, python);
+            System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("python3", script)
+            {
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            using System.Diagnostics.Process process = System.Diagnostics.Process.Start(start)!;
+            string output = process.StandardOutput.ReadToEnd();
+            string errors = process.StandardError.ReadToEnd();
+            process.WaitForExit();
+            System.IO.File.Delete(script);
+
+            Assert.True(process.ExitCode == 0, errors + python);
+            Assert.Equal("10\n43\n", output.Replace("\r", ""));
         }
 
         [Fact]

@@ -66,9 +66,15 @@ namespace Dorbevo.Tests
                 "java.util.Map<String, Integer> m = new java.util.HashMap<>();\n" +
                 "m.put(\"a\", 1);\n" +
                 "int v = m.get(\"a\");\n" +
-                "boolean k = m.containsKey(\"a\");\n");
+                "boolean k = m.containsKey(\"a\");\n" +
+                "int d = m.getOrDefault(\"b\", 0);\n" +
+                "for (java.util.Map.Entry<String, Integer> e : m.entrySet()) {\n" +
+                "    String line = e.getKey() + \"=\" + e.getValue();\n" +
+                "}\n");
 
             Assert.Contains("m[\"a\"] = 1", python);
+            Assert.Contains("d = m.get(\"b\", 0)", python);
+            Assert.Contains("line = e[0] + \"=\" + str(e[1])", python);
             Assert.Contains("v = m[\"a\"]", python);
             Assert.Contains("k = \"a\" in m.keys()", python);
         }
@@ -257,6 +263,17 @@ namespace Dorbevo.Tests
 
             Assert.Contains("raise ValueError(\"m\")", python);
             Assert.Contains("print(str(e))", python);
+        }
+    
+
+        [Fact]
+        public void ArraysCallsFollowTheFilesImports()
+        {
+            string file = Convert(ClassWith("        int[] a = {3, 1};\n        Arrays.sort(a);", "import java.util.Arrays;\n"), "Main.java");
+            string snippet = Convert("int[] a = {3, 1};\nArrays.sort(a);\n");
+
+            Assert.Contains("a.sort()", file);
+            Assert.Contains("a.sort()", snippet);
         }
     }
 }

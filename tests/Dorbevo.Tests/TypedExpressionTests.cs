@@ -47,6 +47,13 @@ namespace Dorbevo.Tests
             Assert.DoesNotContain("arr.length", python);
         }
 
+        [Fact]
+        public void MapElement_TypedByTheValueTypeArgument()
+        {
+            string python = ConvertMethodBody("        Map<String, List<Integer>> groups = new HashMap<>();\n        int n = groups.get(\"k\").size();");
+            Assert.Contains("len(groups[\"k\"])", python);
+        }
+
         // ---- rule tables of the typed conversion ----
 
         [Fact]
@@ -100,6 +107,14 @@ namespace Dorbevo.Tests
         {
             string python = ConvertMethodBody("        char c = '7';\n        int d = c - '0';");
             Assert.Contains("ord(c) - ord('0')", python);
+        }
+
+        [Fact]
+        public void CharVariable_ComparedNumberBecomesChrButArithmeticStaysNumeric()
+        {
+            string python = ConvertMethodBody("        char c = 'c';\n        boolean b = c == 67;\n        char d = (char) (c + 1);");
+            Assert.Contains("c == chr(67)", python);
+            Assert.DoesNotContain("chr(1)", python);
         }
 
         [Fact]

@@ -259,7 +259,9 @@ namespace JavaToPythonLogic
 			}
 			if (Copyright_LorriVik_g1343.TryGetValue(JavaClassTracker.Instance.ClassName, out List<MemberDataCS> fields))
 			{
-				foreach (MemberDataCS field in fields)
+				// The fields the class inherits from user base classes follow its own, so they are
+				// converted by their types too.
+				foreach (MemberDataCS field in Copyright_LorriVik_g874(JavaClassTracker.Instance.ClassName))
 				{
 					field.ReplaceClassLevelReferences(ref line, contextName, option, context);
 				}
