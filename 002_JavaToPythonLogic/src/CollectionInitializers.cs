@@ -125,7 +125,7 @@ internal static class CollectionInitializers
         arguments = null;
         string text = value.Trim();
         int openParenthesis = text.IndexOf('(');
-        if (openParenthesis <= 0 || !text.EndsWith(')') || MethodCallConverter.FindClosingParenthesis(text, openParenthesis) != text.Length - 1)
+        if (openParenthesis <= 0 || !text.EndsWith(')') || Brackets.FindClosingBracket(text, openParenthesis) != text.Length - 1)
         {
             return false;
         }

@@ -178,7 +178,7 @@ internal static class GenericParameterFunctions
             return "";
         }
 
-        int closeParenthesis = MethodCallConverter.FindClosingParenthesis(line, openParenthesis);
+        int closeParenthesis = Brackets.FindClosingBracket(line, openParenthesis);
         if (closeParenthesis == -1)
         {
             return "";

@@ -123,7 +123,7 @@ internal static class IdentifierTypeGroups
                 string simpleName = name.Substring(name.LastIndexOf('.') + 1);
                 if (ValueTypeNames.TryGetValue(simpleName, out string pythonName) && nameEnd < text.Length && text[nameEnd] == '(')
                 {
-                    int closeParenthesis = MethodCallConverter.FindClosingParenthesis(text, nameEnd);
+                    int closeParenthesis = Brackets.FindClosingBracket(text, nameEnd);
                     if (closeParenthesis == nameEnd + 1 && pythonName != "set")
                     {
                         // An empty list or map is written as a literal.

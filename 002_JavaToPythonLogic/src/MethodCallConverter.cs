@@ -88,50 +88,8 @@ internal static class MethodCallConverter
         }
 
         openParenthesis = i;
-        closeParenthesis = FindClosingParenthesis(code, openParenthesis);
+        closeParenthesis = Brackets.FindClosingBracket(code, openParenthesis);
         return closeParenthesis > -1;
-    }
-
-    /// <summary>
-    /// The index of the ")" that closes the "(" at openIndex, skipping string and char literals;
-    /// -1 if there is none.
-    /// </summary>
-    internal static int FindClosingParenthesis(string text, int openIndex)
-    {
-        int depth = 0;
-        char quote = '\0';
-        for (int i = openIndex; i < text.Length; i++)
-        {
-            char c = text[i];
-            if (quote != '\0')
-            {
-                if (c == '\\')
-                {
-                    i++;
-                }
-                else if (c == quote)
-                {
-                    quote = '\0';
-                }
-            }
-            else if (c == '"' || c == '\'')
-            {
-                quote = c;
-            }
-            else if (c == '(')
-            {
-                depth++;
-            }
-            else if (c == ')')
-            {
-                depth--;
-                if (depth == 0)
-                {
-                    return i;
-                }
-            }
-        }
-        return -1;
     }
 
     /// <summary>

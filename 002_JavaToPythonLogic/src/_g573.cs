@@ -78,7 +78,7 @@ internal static class _g573
         }
         else
         {
-            int next = NextCodeLine(lines, lineIndex + 1);
+            int next = CodeParser._g1490(lines, lineIndex + 1);
             if (next == -1 || lines[next].Trim() != "{")
                 return false;
 
@@ -104,14 +104,14 @@ internal static class _g573
         if (lines[closeBraceLine].Trim() == "}")
         {
             // The layout step puts the rest of the statement ("});" or "};") on the next lines.
-            int next = NextCodeLine(lines, closeBraceLine + 1);
+            int next = CodeParser._g1490(lines, closeBraceLine + 1);
             while (next > -1 && Regex.IsMatch(lines[next].Trim(), @"^[);,.\]]"))
             {
                 lastLine = next;
                 if (lines[next].Trim().EndsWith(';'))
                     break;
 
-                next = NextCodeLine(lines, next + 1);
+                next = CodeParser._g1490(lines, next + 1);
             }
         }
 
@@ -133,7 +133,7 @@ internal static class _g573
 
         string code = line.TrimEnd().TrimEnd('{').TrimEnd();
         bool isStatic = insideMemberBody ? priorMethodIsStandard : CodeText.IndexOfWord(code, Keywords._g379, 0, true) > -1;
-        int openLine = code.Length < line.TrimEnd().Length ? lineIndex : NextCodeLine(lines, lineIndex + 1);
+        int openLine = code.Length < line.TrimEnd().Length ? lineIndex : CodeParser._g1490(lines, lineIndex + 1);
         Register(GeneratedClassName + _classCount, isStatic, lines, openLine, openLine > -1 ? FindClosingBraceLine(lines, openLine, openLine == lineIndex) : -1);
 
         // An instance field holding the class is set up in the constructors like any other
@@ -248,7 +248,7 @@ internal static class _g573
         if (openBraceLine < 0 || closeBraceLine < 0)
             return;
 
-        int firstBodyLine = NextCodeLine(lines, openBraceLine + 1);
+        int firstBodyLine = CodeParser._g1490(lines, openBraceLine + 1);
         if (firstBodyLine > -1 && firstBodyLine < closeBraceLine && lines[firstBodyLine].Trim() == "{")
             classInfo.FoundAnonymousClass();
     }
@@ -300,20 +300,6 @@ internal static class _g573
         typeName = m.Groups["type"].Value.Trim();
         arguments = code.Substring(open + 1, code.Length - open - 2);
         return true;
-    }
-
-    private static int NextCodeLine(List<string> lines, int start)
-    {
-        for (int i = start; i < lines.Count; i++)
-        {
-            string trimmed = lines[i].Trim();
-            if (trimmed.Length == 0 || trimmed == "ignore" || StringHelper.StartsWithOrdinal(trimmed, CommentHelper.Marker))
-                continue;
-
-            return i;
-        }
-
-        return -1;
     }
 
     /// <summary>

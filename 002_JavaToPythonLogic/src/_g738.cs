@@ -19,7 +19,7 @@ internal static class _g738
             return;
 
         bool joined = false;
-        int next = NextCodeLine(lines, lineIndex + 1);
+        int next = CodeParser._g1490(lines, lineIndex + 1);
         while (next > -1)
         {
             string nextText = lines[next].Trim();
@@ -35,7 +35,7 @@ internal static class _g738
             line = line.TrimEnd() + " " + nextText.Trim();
             lines[next] = "ignore";
             joined = true;
-            next = NextCodeLine(lines, next + 1);
+            next = CodeParser._g1490(lines, next + 1);
         }
 
         if (joined)
@@ -203,7 +203,7 @@ internal static class _g738
         }
 
         bool joined = false;
-        int next = NextCodeLine(lines, lineIndex + 1);
+        int next = CodeParser._g1490(lines, lineIndex + 1);
         while (next > -1)
         {
             string nextText = lines[next].Trim();
@@ -263,7 +263,7 @@ internal static class _g738
                         break;
 
                     joined = true;
-                    next = NextCodeLine(lines, close + 1);
+                    next = CodeParser._g1490(lines, close + 1);
                     continue;
                 }
 
@@ -282,7 +282,7 @@ internal static class _g738
                     code = code + rest;
 
                 joined = true;
-                next = NextCodeLine(lines, close + 1);
+                next = CodeParser._g1490(lines, close + 1);
                 continue;
             }
 
@@ -293,7 +293,7 @@ internal static class _g738
             code = code + separator + nextText;
             lines[next] = "ignore";
             joined = true;
-            next = NextCodeLine(lines, next + 1);
+            next = CodeParser._g1490(lines, next + 1);
         }
 
         if (!joined)
@@ -322,7 +322,7 @@ internal static class _g738
         int restLine = closeLine;
         if (rest.Length == 0)
         {
-            restLine = NextCodeLine(lines, closeLine + 1);
+            restLine = CodeParser._g1490(lines, closeLine + 1);
             rest = restLine == -1 ? "" : lines[restLine].Trim();
         }
 
@@ -464,20 +464,6 @@ internal static class _g738
         }
 
         return count;
-    }
-
-    private static int NextCodeLine(List<string> lines, int start)
-    {
-        for (int i = start; i < lines.Count; i++)
-        {
-            string trimmed = lines[i].Trim();
-            if (trimmed.Length == 0 || trimmed == "ignore" || StringHelper.StartsWithOrdinal(trimmed, CommentHelper.Marker))
-                continue;
-
-            return i;
-        }
-
-        return -1;
     }
 
     /// <summary>

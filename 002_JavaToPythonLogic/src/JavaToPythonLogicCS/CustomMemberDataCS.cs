@@ -366,7 +366,7 @@ namespace JavaToPythonLogicCS
                 return end;
             }
 
-            int close = MethodCallConverter.FindClosingParenthesis(line, open);
+            int close = Brackets.FindClosingBracket(line, open);
             return close == -1 ? end : close + 1;
         }
 
