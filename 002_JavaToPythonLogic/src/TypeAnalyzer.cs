@@ -86,7 +86,7 @@ internal static class TypeAnalyzer
     public static bool IsStringLiteral(string text)
     {
         text = text.Trim();
-        return text.Length >= 2 && text[0] == '"' && LiteralEnd(text, 0) == text.Length - 1;
+        return text.Length >= 2 && text[0] == '"' && CodeText.FindStringLiteralEnd(text, 0) == text.Length - 1;
     }
 
     /// <summary>
@@ -1079,7 +1079,7 @@ internal static class TypeAnalyzer
             char c = expression[i];
             if (c == '"' || c == '\'')
             {
-                int end = LiteralEnd(expression, i);
+                int end = CodeText.FindStringLiteralEnd(expression, i);
                 if (end == -1)
                     return null;
                 i = end;
@@ -1183,7 +1183,7 @@ internal static class TypeAnalyzer
             char c = expression[i];
             if (c == '"' || c == '\'')
             {
-                int end = LiteralEnd(expression, i);
+                int end = CodeText.FindStringLiteralEnd(expression, i);
                 if (end == -1)
                     return -1;
                 i = end;
@@ -1351,7 +1351,7 @@ internal static class TypeAnalyzer
             char c = text[i];
             if (c == '"' || c == '\'')
             {
-                int end = LiteralEnd(text, i);
+                int end = CodeText.FindStringLiteralEnd(text, i);
                 if (end == -1)
                     return -1;
                 i = end;
@@ -1378,7 +1378,7 @@ internal static class TypeAnalyzer
             char c = text[i];
             if (c == '"' || c == '\'')
             {
-                int end = LiteralEnd(text, i);
+                int end = CodeText.FindStringLiteralEnd(text, i);
                 if (end == -1)
                     return -1;
                 i = end;
@@ -1408,9 +1408,9 @@ internal static class TypeAnalyzer
     private static string LiteralType(string text)
     {
         if (text[0] == '"')
-            return LiteralEnd(text, 0) == text.Length - 1 ? "String" : null;
+            return CodeText.FindStringLiteralEnd(text, 0) == text.Length - 1 ? "String" : null;
         if (text[0] == '\'')
-            return LiteralEnd(text, 0) == text.Length - 1 ? "char" : null;
+            return CodeText.FindStringLiteralEnd(text, 0) == text.Length - 1 ? "char" : null;
         if (text == "true" || text == "false" || text == "True" || text == "False")
             return "boolean";
         if (text == "null" || text == "None")
@@ -1450,22 +1450,6 @@ internal static class TypeAnalyzer
                 return false;
         }
         return text.Length > 0 && (char.IsDigit(text[0]) || text[0] == '.');
-    }
-
-    /// <summary>
-    /// The index of the quote that closes the string or char literal opening at start, or -1.
-    /// </summary>
-    private static int LiteralEnd(string text, int start)
-    {
-        char quote = text[start];
-        for (int i = start + 1; i < text.Length; i++)
-        {
-            if (text[i] == '\\')
-                i++;
-            else if (text[i] == quote)
-                return i;
-        }
-        return -1;
     }
 
     /// <summary>
