@@ -313,12 +313,9 @@ public class Shapes {
         }
 
         /// <summary>
-        /// Switch converted without the match option.
+        /// One switch, converted both without and with the match option.
         /// </summary>
-        [Fact]
-        public void SwitchWithoutMatchCase()
-        {
-            AssertFileRuns(@"public class Switch1 {
+        private const string SwitchProgram = @"public class Switch1 {
     static String describe(int day) {
         String result;
         switch (day) {
@@ -341,7 +338,15 @@ public class Shapes {
         }
     }
 }
-", "Switch1.java",
+";
+
+        /// <summary>
+        /// Switch converted without the match option.
+        /// </summary>
+        [Fact]
+        public void SwitchWithoutMatchCase()
+        {
+            AssertFileRuns(SwitchProgram, "Switch1.java",
                 "Monday\nTuesday\nOther\n");
         }
 
@@ -354,30 +359,7 @@ public class Shapes {
             Options.PythonOptions.ConvertSwitchToMatchCase = true;
             try
             {
-                string python = AppCore.Convert(@"public class Switch1 {
-    static String describe(int day) {
-        String result;
-        switch (day) {
-            case 1:
-                result = ""Monday"";
-                break;
-            case 2:
-                result = ""Tuesday"";
-                break;
-            default:
-                result = ""Other"";
-                break;
-        }
-        return result;
-    }
-
-    public static void main(String[] args) {
-        for (int d = 1; d <= 3; d++) {
-            System.out.println(describe(d));
-        }
-    }
-}
-", "Switch1.java");
+                string python = AppCore.Convert(SwitchProgram, "Switch1.java");
 
                 Assert.Contains("match day:", python);
                 Assert.Equal("Monday\nTuesday\nOther\n", RunPython(new Dictionary<string, string> { ["Switch1.py"] = python }, "Switch1.py"));
