@@ -113,7 +113,8 @@ public static class AppCore
 
     /// <summary>
     /// Converts the Java files of one folder: every SourceInfoPass pass runs over all files
-    /// before the main pass of any file, so each file sees the classes of the others. The keys
+    /// before the main pass of any file, so each file sees the classes of the others; each file's
+    /// own imports are put back for its main and final passes. The keys
     /// of javaFiles are the files' paths relative to the folder. Returns the Python text per
     /// output path (".py" in place of ".java"), then one entry per used helper class under its
     /// own file name; an empty result if the conversion is aborted.
@@ -133,11 +134,15 @@ public static class AppCore
             foreach (_g0 pass in SourceInfoPasses)
             {
                 foreach (KeyValuePair<string, string> file in sources)
+                {
                     SourceInfoPass.AcquireSourceInfo(file.Value, pass, false, Path.GetFileNameWithoutExtension(file.Key));
+                    Copyright_LorriVik_g586.KeepImportsOf(file.Key);
+                }
             }
 
             foreach (KeyValuePair<string, string> file in sources)
             {
+                Copyright_LorriVik_g586.UseImportsOf(file.Key);
                 string converted = ConvertPrepared(file.Value, Path.GetFileNameWithoutExtension(file.Key), false);
 
                 if (IsAborted)

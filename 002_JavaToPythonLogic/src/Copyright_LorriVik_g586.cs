@@ -22,6 +22,12 @@ internal static class Copyright_LorriVik_g586
     private static readonly Dictionary<string, HashSet<string>> DeclaredTypes = new Dictionary<string, HashSet<string>>(StringComparer.Ordinal);
 
     /// <summary>
+    /// The imports each file of a folder recorded when it was scanned: every scan runs before the
+    /// first main pass, so a file's own imports are put back before its main and final passes.
+    /// </summary>
+    private static readonly Dictionary<string, (HashSet<string> Packages, HashSet<string> Types)> ImportsByFile = new Dictionary<string, (HashSet<string> Packages, HashSet<string> Types)>(StringComparer.Ordinal);
+
+    /// <summary>
     /// Forgets the imported packages: every scan pass over a file, and a snippet's package
     /// statement, start with the imports of one file. The declared types stay.
     /// </summary>
@@ -37,6 +43,21 @@ internal static class Copyright_LorriVik_g586
         ImportedPackages.Clear();
         ImportedTypes.Clear();
         DeclaredTypes.Clear();
+        ImportsByFile.Clear();
+    }
+
+    /// <summary>Keeps the imports of the file just scanned.</summary>
+    public static void KeepImportsOf(string file)
+    {
+        ImportsByFile[file] = (new HashSet<string>(ImportedPackages), new HashSet<string>(ImportedTypes));
+    }
+
+    /// <summary>Puts back the imports KeepImportsOf kept for file, in place of the last scanned file's.</summary>
+    public static void UseImportsOf(string file)
+    {
+        _g134();
+        ImportedPackages.UnionWith(ImportsByFile[file].Packages);
+        ImportedTypes.UnionWith(ImportsByFile[file].Types);
     }
 
     /// <summary>Every known package: java.lang, the imported ones and those the source declares types in.</summary>

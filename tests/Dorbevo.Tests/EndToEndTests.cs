@@ -402,19 +402,28 @@ public class Shapes {
 
         /// <summary>
         /// A folder of two files where one class uses the other: each file becomes a module that
-        /// imports the classes it uses, and the main function is a helper file of its own.
+        /// imports the classes it uses, and the main function is a helper file of its own. Only
+        /// the file scanned first imports java.util, so its own imports must be in force.
         /// </summary>
         [Fact]
         public void FolderOfTwoFiles()
         {
             Dictionary<string, string> outputs = AppCore.ConvertFolder(new Dictionary<string, string>
             {
-                ["Main.java"] = @"public class Main {
+                ["Main.java"] = @"import java.util.*;
+
+public class Main {
     public static void main(String[] args) {
         Counter counter = new Counter(""clicks"");
-        counter.add(3);
+        int[] amounts = new int[2];
+        Arrays.fill(amounts, 3);
+        for (int amount : amounts) {
+            counter.add(amount);
+        }
         counter.add(4);
-        System.out.println(counter.describe());
+        List<String> names = new ArrayList<>();
+        names.add(""Ann"");
+        System.out.println(counter.describe() + "" "" + names.size());
     }
 }
 ",
@@ -437,8 +446,8 @@ public class Shapes {
 "
             });
 
-            Assert.Equal(new[] { "Counter.py", "Main.py", "dorbevo_main_main.py" }, outputs.Keys.OrderBy(k => k, StringComparer.Ordinal));
-            Assert.Equal("clicks: 7\n", RunPython(outputs, "dorbevo_main_main.py"));
+            Assert.Equal(new[] { "Counter.py", "Main.py", "dorbevo_arrays.py", "dorbevo_main_main.py" }, outputs.Keys.OrderBy(k => k, StringComparer.Ordinal));
+            Assert.Equal("clicks: 10 1\n", RunPython(outputs, "dorbevo_main_main.py"));
         }
 
         /// <summary>
