@@ -6,11 +6,12 @@ namespace Dorbevo
 {
     /// <summary>
     /// Keeps the options the dialog sets in one small "name=value" file in the user's config folder:
-    /// loaded at start, saved when the options dialog closes with OK.
+    /// loaded at start, saved when the options dialog closes with OK. The config folder is made when
+    /// it is missing, since GetFolderPath gives "" for a folder that does not exist yet.
     /// </summary>
     internal static class SettingsStore
     {
-        public static string DefaultPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Dorbevo", "settings.txt");
+        public static string DefaultPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "Dorbevo", "settings.txt");
 
         public static void Load(string path)
         {
