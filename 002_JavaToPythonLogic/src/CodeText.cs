@@ -472,6 +472,13 @@ internal static class CodeText
         return FindLiteralEnd(text, openQuote);
     }
 
+    /// <summary>The quote that closes the literal opened at start, or the last char when it is unclosed.</summary>
+    public static int FindStringLiteralEndOrLast(string text, int start)
+    {
+        int end = FindStringLiteralEnd(text, start);
+        return end == -1 ? text.Length - 1 : end;
+    }
+
     /// <summary>The line without its trailing whitespace.</summary>
     public static string TrimTrailing(string line)
     {

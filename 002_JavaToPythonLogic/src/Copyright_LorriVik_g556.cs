@@ -74,7 +74,7 @@ internal static class Copyright_LorriVik_g556
             char c = line[i];
             if (c == '"' || c == '\'')
             {
-                i = LiteralEnd(line, i) + 1;
+                i = CodeText.FindStringLiteralEndOrLast(line, i) + 1;
                 continue;
             }
 
@@ -148,12 +148,5 @@ internal static class Copyright_LorriVik_g556
         }
 
         return '\0';
-    }
-
-    /// <summary>The quote that closes the literal opened at start (the last char when unclosed).</summary>
-    private static int LiteralEnd(string text, int start)
-    {
-        int end = CodeText.FindStringLiteralEnd(text, start);
-        return end == -1 ? text.Length - 1 : end;
     }
 }

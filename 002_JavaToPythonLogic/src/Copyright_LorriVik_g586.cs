@@ -100,7 +100,7 @@ internal static class Copyright_LorriVik_g586
                 char c = line[i];
                 if (c == '"' || c == '\'')
                 {
-                    int end = LiteralEnd(line, i);
+                    int end = CodeText.FindStringLiteralEndOrLast(line, i);
                     result.Append(line, i, end - i + 1);
                     i = end + 1;
                     continue;
@@ -211,12 +211,5 @@ internal static class Copyright_LorriVik_g586
             return false;
 
         return char.IsUpper(name[0]) || DeclaredTypes.TryGetValue(package, out HashSet<string> types) && types.Contains(name);
-    }
-
-    /// <summary>The quote that closes the literal opened at start (the last char when unclosed).</summary>
-    private static int LiteralEnd(string text, int start)
-    {
-        int end = CodeText.FindStringLiteralEnd(text, start);
-        return end == -1 ? text.Length - 1 : end;
     }
 }

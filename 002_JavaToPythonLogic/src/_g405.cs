@@ -77,7 +77,7 @@ internal static class _g405
             char c = inner[i];
             if (c == '"' || c == '\'')
             {
-                i = LiteralEnd(inner, i);
+                i = CodeText.FindStringLiteralEndOrLast(inner, i);
                 continue;
             }
 
@@ -253,7 +253,7 @@ internal static class _g405
             char c = line[i];
             if (c == '"' || c == '\'')
             {
-                i = LiteralEnd(line, i) + 1;
+                i = CodeText.FindStringLiteralEndOrLast(line, i) + 1;
                 continue;
             }
 
@@ -301,7 +301,7 @@ internal static class _g405
             char c = line[i];
             if (c == '"' || c == '\'')
             {
-                i = LiteralEnd(line, i);
+                i = CodeText.FindStringLiteralEndOrLast(line, i);
                 continue;
             }
 
@@ -312,12 +312,5 @@ internal static class _g405
         }
 
         return -1;
-    }
-
-    /// <summary>The quote that closes the literal opened at start (the last char when unclosed).</summary>
-    private static int LiteralEnd(string text, int start)
-    {
-        int end = CodeText.FindStringLiteralEnd(text, start);
-        return end == -1 ? text.Length - 1 : end;
     }
 }

@@ -462,7 +462,7 @@ internal sealed class _g638
             char c = normalised[i];
             if (c == '"' || c == '\'')
             {
-                i = LiteralEnd(normalised, i);
+                i = CodeText.FindStringLiteralEndOrLast(normalised, i);
                 continue;
             }
 
@@ -547,7 +547,7 @@ internal sealed class _g638
             char c = text[i];
             if (c == '"' || c == '\'')
             {
-                i = LiteralEnd(text, i);
+                i = CodeText.FindStringLiteralEndOrLast(text, i);
                 continue;
             }
 
@@ -558,12 +558,5 @@ internal sealed class _g638
         }
 
         return code.ToString();
-    }
-
-    /// <summary>The quote that closes the literal opened at start (the last char when unclosed).</summary>
-    private static int LiteralEnd(string text, int start)
-    {
-        int end = CodeText.FindStringLiteralEnd(text, start);
-        return end == -1 ? text.Length - 1 : end;
     }
 }
