@@ -498,7 +498,7 @@ public static class SourceInfoPass {
 								// Most of the enum body is scanned only in the
 								// TypesAndStaticMembers and Members passes.
 								if (TypeNames._g800(enumConstantLineType)) {
-									Unconverted.CommentOutBlock(ref s, lines, i);
+									Unconverted.CommentOutBlock(ref enumConstantLine, lines, j);
 								} else {
 									_g738.Copyright_LorriVik_g746(ref enumConstantLine, false, true, out _, out _, out _, out _);
 								// A bare parameter-list token inside the enum means constants with

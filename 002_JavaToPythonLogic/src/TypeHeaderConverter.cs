@@ -9,6 +9,7 @@ internal static class TypeHeaderConverter
 
         header = CodeText.ReplaceFirstCode(header, "strictfp ", "", false, true);
         header = CodeText.ReplaceFirstCode(header, "abstract ", "", false, true);
+        isFinal = CodeText.IndexOfWord(header, Keywords._g477, 0, true) > -1;
         header = CodeText.ReplaceFirstCode(header, "final ", "", false, true);
         if (isStatic)
         {
@@ -51,6 +52,9 @@ internal static class TypeHeaderConverter
         // Searched after the implements clause is cut off, so superType holds only the extended
         // type and not the interface list that followed it.
         pos = CodeText.IndexOfWord(header, Keywords._g474, 0, true);
+        // A match inside angle brackets is a type parameter's bound; the search goes on past it.
+        while (pos > -1 && Brackets.IsInsideBrackets(header, pos, BracketType.Angle))
+            pos = CodeText.IndexOfWord(header, Keywords._g474, pos + 1, true);
         if (pos > -1 && !Brackets.IsInsideBrackets(header, pos, BracketType.Angle))
         {
             string superType = header.Substring(pos + Keywords._g474.Length).Trim();
@@ -60,8 +64,6 @@ internal static class TypeHeaderConverter
         // Done only after both clauses are removed, so the trailing type parameter list is now the
         // last thing in the header.
         header = StripGenericParameters(header);
-
-        isFinal = CodeText.IndexOfWord(header, Keywords._g477, 0, true) > -1;
 
         MethodConversionHelper.RemoveModifiers(ref header);
 
@@ -175,8 +177,9 @@ internal static class TypeHeaderConverter
         string bases = "";
         int pos = 0;
         pos = CodeText.IndexOfWord(header, Keywords._g474, pos, true);
-        // When extends sits inside angle brackets, header is left as it is, and its generic
-        // parameters are not stripped either.
+        // An extends inside angle brackets is a type parameter's bound; the search goes on past it.
+        while (pos > -1 && Brackets.IsInsideBrackets(header, pos, BracketType.Angle))
+            pos = CodeText.IndexOfWord(header, Keywords._g474, pos + 1, true);
         if (pos > -1)
         {
             if (!Brackets.IsInsideBrackets(header, pos, BracketType.Angle))

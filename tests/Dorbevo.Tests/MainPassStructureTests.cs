@@ -35,7 +35,8 @@ namespace Dorbevo.Tests
                 "    public Square() {\n        super(\"sq\");\n    }\n" +
                 "    public double area() {\n        return 1.0;\n    }\n" +
                 "}\n" +
-                "interface Drawable {\n    void draw(int x);\n}\n");
+                "interface Drawable {\n    void draw(int x);\n}\n" +
+                "interface Registry extends java.util.Map<String, Integer> {\n}\n");
 
             Assert.Contains("class Shape(Comparable):", python);
             Assert.Contains("    def __init__(self, name):", python);
@@ -45,6 +46,7 @@ namespace Dorbevo.Tests
             Assert.Contains("class Square(Shape):", python);
             Assert.Contains("class Drawable:", python);
             Assert.Contains("    def draw(self, x):\n        pass", python);
+            Assert.Contains("class Registry(dict):", python);
         }
 
         [Fact]
@@ -151,12 +153,16 @@ namespace Dorbevo.Tests
         {
             string python = Convert(InMethod(
                 "        class Local {\n            int y;\n        }\n        x = 2;\n") +
-                "record Point(int x, int y) {\n    int sum() {\n        return x + y;\n    }\n}\n");
+                "record Point(int x, int y) {\n    int sum() {\n        return x + y;\n    }\n}\n" +
+                "enum Color {\n    RED;\n    static class Helper {\n    }\n    int code() {\n        return 1;\n    }\n}\n");
 
             Assert.Contains("Local classes are not converted", python);
             Assert.Contains("        #class Local\n        #{\n        #    int y\n        #}\n        x = 2", python);
             Assert.Contains("records' are not converted", python);
             Assert.Contains("#record Point(int x, int y)\n#{\n#    int sum()\n#    {\n#        return x + y\n#    }\n#}", python);
+            // The nested class is skipped in the enum's scan, so the method after it still makes
+            // the enum complex.
+            Assert.Contains("Complex Java enums are not converted", python);
         }
 
         [Fact]
