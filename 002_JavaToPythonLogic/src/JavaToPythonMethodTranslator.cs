@@ -31,7 +31,6 @@ internal static class JavaToPythonMethodTranslator
         MathMethods.Add("exp", "exp");
         MathMethods.Add("expm1", "expm1");
         MathMethods.Add("floor", "floor");
-        MathMethods.Add("floorMod", "fmod");
         MathMethods.Add("hypot", "hypot");
         MathMethods.Add("isfinite", "isfinite");
         MathMethods.Add("isinf", "isinf");
@@ -527,6 +526,32 @@ internal static class JavaToPythonMethodTranslator
             source = ReplaceUnqualified(source, "E", "math.e", true);
         }
 
+        // floorMod takes the divisor's sign, as Python's % does; math.fmod would take the
+        // dividend's. "Math.floorMod(a, b)" becomes "((a) % (b))".
+        if (context.MathStaticImport == true)
+        {
+            source = ReplaceUnqualified(source, "floorMod(", "Math.floorMod(", true);
+        }
+
+        int floor_mod_index = -1;
+        while ((floor_mod_index = CodeText.IndexOfWord(source, "Math.floorMod(", floor_mod_index + 1, true)) > -1)
+        {
+            if (AppCore.IsAborted == true)
+                return;
+
+            int open_index = source.IndexOf('(', floor_mod_index);
+            int close_index = Brackets.FindClosingBracket(source, open_index);
+            if (close_index > -1)
+            {
+                List<string> operands = CodeText.SplitOutsideBrackets(Brackets.GetContents(source, open_index, close_index), ',', false);
+                if (operands.Count == 2)
+                {
+                    source = StringHelper.ReplaceAt(source, floor_mod_index, close_index + 1 - floor_mod_index,
+                        "((" + operands[0].Trim() + ") % (" + operands[1].Trim() + "))");
+                }
+            }
+        }
+
         if (CodeText.IndexOfWord(source, "Math.", 0, true) > -1 || context.MathStaticImport == true)
         {
             // This runs only when "Math." is present or the static import is on, so most lines
@@ -564,10 +589,9 @@ internal static class JavaToPythonMethodTranslator
                 string expression = Brackets.GetContents(source, open_index, close_index);
                 if (expression.Length > 0 && CodeText.SplitOutsideBrackets(expression, ',', false).Count == 1)
                 {
-                    // copysign(1, x) returns ±1.0 and never 0, so a zero argument does not give
-                    // the 0 that signum gives.
+                    // copysign(bool(x), x) gives ±1.0, and ±0.0 for a zero argument, as signum does.
                     source = StringHelper.ReplaceAt(source, signum_index, close_index + 1 - signum_index,
-                        "math.copysign(1, " + expression + ")");
+                        "math.copysign(bool(" + expression + "), " + expression + ")");
                 }
             }
         }

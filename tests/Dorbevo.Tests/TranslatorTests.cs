@@ -86,11 +86,13 @@ namespace Dorbevo.Tests
                 "double x = -2.5;\n" +
                 "double a = Math.abs(x);\n" +
                 "double r = Math.sqrt(a);\n" +
-                "double p = Math.random();\n");
+                "double p = Math.random();\n" +
+                "int m = Math.floorMod(-7, 3);\n");
 
             Assert.Contains("a = abs(x)", python);
             Assert.Contains("r = math.sqrt(a)", python);
             Assert.Contains("p = random.random()", python);
+            Assert.Contains("m = ((-7) % (3))", python);
             Assert.Contains("import math", python);
             Assert.Contains("import random", python);
         }
@@ -200,11 +202,13 @@ namespace Dorbevo.Tests
             string python = Convert(
                 "java.util.Calendar cal = java.util.Calendar.getInstance();\n" +
                 "int year = cal.get(java.util.Calendar.YEAR);\n" +
-                "cal.add(java.util.Calendar.YEAR, 1);\n");
+                "cal.add(java.util.Calendar.YEAR, 1);\n" +
+                "cal.set(2020, 1, 15);\n");
 
             Assert.Contains("cal = datetime.datetime.now()", python);
             Assert.Contains("year = cal.year", python);
             Assert.Contains("cal = cal.replace(year = cal.year + 1)", python);
+            Assert.Contains("cal = datetime.datetime(2020, 1, 15)", python);
         }
 
         [Fact]
