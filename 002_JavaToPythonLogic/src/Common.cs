@@ -61,9 +61,12 @@ internal static class Common
         {
             case "String":
             case "java.lang.String":
-            case "char":
             case "Character": // In Java the Character type is treated like a string, but is represented by a single character.
                 type = "str";
+                break;
+            case "char":
+                type = "str";
+                isOptional = false;
                 break;
             case "long":
             case "byte":

@@ -297,11 +297,11 @@ internal static class DeclarationConverter
                     lineIndex = lineIndex + 1;
                     if (initializers[i].Length > 0)
                     {
-                        lines.Insert(lineIndex, CodeText.GetIndent(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + " = " + initializers[i] + ";");
+                        lines.Insert(lineIndex, CodeText.GetIndent(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + (hasNameDims ? nameDims[i] : "") + " = " + initializers[i] + ";");
                     }
                     else
                     {
-                        lines.Insert(lineIndex, CodeText.GetIndent(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + ";");
+                        lines.Insert(lineIndex, CodeText.GetIndent(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + (hasNameDims ? nameDims[i] : "") + ";");
                     }
                 }
             }
@@ -409,11 +409,11 @@ internal static class DeclarationConverter
                     lineIndex = lineIndex + 1;
                     if (initializers[i].Length > 0)
                     {
-                        lines.Insert(lineIndex, CodeText.GetIndent(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + " = " + initializers[i] + ";");
+                        lines.Insert(lineIndex, CodeText.GetIndent(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + (hasNameDims ? nameDims[i] : "") + " = " + initializers[i] + ";");
                     }
                     else
                     {
-                        lines.Insert(lineIndex, CodeText.GetIndent(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + ";");
+                        lines.Insert(lineIndex, CodeText.GetIndent(line) + modifiers + (modifiers.Length > 0 ? " " : "") + typeText + " " + names[i] + (hasNameDims ? nameDims[i] : "") + ";");
                     }
                 }
             }

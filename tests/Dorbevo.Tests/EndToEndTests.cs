@@ -254,10 +254,15 @@ public class Collections1 {
         } finally {
             System.out.println(""done"");
         }
+        try {
+            divide(2, 0);
+        } catch (final IllegalArgumentException e) {
+            System.out.println(""again: "" + e.getMessage());
+        }
     }
 }
 ", "Exceptions1.java",
-                "5\ncaught: division by zero\ndone\n");
+                "5\ncaught: division by zero\ndone\nagain: division by zero\n");
         }
 
         /// <summary>

@@ -313,6 +313,7 @@ namespace JavaToPythonLogicCS
                         selfPrefix = PythonKeywords.Self;
                     }
                     line = StringHelper.ReplaceAt(line, position, name.Length, ReplacementName);
+                    end = end + ReplacementName.Length - name.Length;
                 }
                 else if (qualifier.Length == 0 && !Member.IsStatic)
                 {
@@ -323,6 +324,7 @@ namespace JavaToPythonLogicCS
                 {
                     line = line.Insert(position, selfPrefix + ".");
                     position = position + (selfPrefix + ".").Length;
+                    end = end + (selfPrefix + ".").Length;
                 }
             }
 
