@@ -18,7 +18,7 @@ namespace Dorbevo.Tests
         /// Writes the files into a fresh folder, runs python3 on entry there and returns what it
         /// printed, with "\n" line ends. A failed run fails the test with python's error output.
         /// </summary>
-        static string RunPython(IReadOnlyDictionary<string, string> files, string entry)
+        internal static string RunPython(IReadOnlyDictionary<string, string> files, string entry)
         {
             string folder = Path.Combine(Path.GetTempPath(), "dorbevo_e2e_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);

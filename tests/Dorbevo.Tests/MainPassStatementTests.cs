@@ -163,21 +163,9 @@ namespace Dorbevo.Tests
                 + "            public int compare(String a, String b) {\n                return a.length() - b.length();\n            }\n        };\n"
                 + "        System.out.println(sum + k + grid[1][2] + grid.length);\n        System.out.println(twice.apply(21) + byLen.compare(\"aa\", \"b\"));\n    }\n}\n", "Demo.java");
 
-            string script = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dorbevo_main_pass_statements.py");
-            System.IO.File.WriteAllText(script, python);
-            System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("python3", script)
-            {
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            using System.Diagnostics.Process process = System.Diagnostics.Process.Start(start)!;
-            string output = process.StandardOutput.ReadToEnd();
-            string errors = process.StandardError.ReadToEnd();
-            process.WaitForExit();
-            System.IO.File.Delete(script);
+            string output = EndToEndTests.RunPython(new System.Collections.Generic.Dictionary<string, string> { ["Demo.py"] = python }, "Demo.py");
 
-            Assert.True(process.ExitCode == 0, errors + python);
-            Assert.Equal("10\n43\n", output.Replace("\r", ""));
+            Assert.Equal("10\n43\n", output);
         }
 
         [Fact]

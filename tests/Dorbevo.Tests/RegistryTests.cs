@@ -309,20 +309,8 @@ public class Bank {
     }
 }
 ", "Bank.java");
-            string script = Path.Combine(Path.GetTempPath(), "dorbevo_registry_bank.py");
-            File.WriteAllText(script, python);
-            System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("python3", script)
-            {
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            using System.Diagnostics.Process process = System.Diagnostics.Process.Start(start)!;
-            string output = process.StandardOutput.ReadToEnd();
-            string errors = process.StandardError.ReadToEnd();
-            process.WaitForExit();
-            File.Delete(script);
-            Assert.True(process.ExitCode == 0, errors);
-            Assert.Equal("17\n8\n25\n2\n", output.Replace("\r", ""));
+            string output = EndToEndTests.RunPython(new System.Collections.Generic.Dictionary<string, string> { ["Bank.py"] = python }, "Bank.py");
+            Assert.Equal("17\n8\n25\n2\n", output);
         }
 
         // ----- inheritance, overloads and constructors -----
