@@ -55,7 +55,7 @@ internal static class TypeHeaderConverter
         // A match inside angle brackets is a type parameter's bound; the search goes on past it.
         while (pos > -1 && Brackets.IsInsideBrackets(header, pos, BracketType.Angle))
             pos = CodeText.IndexOfWord(header, Keywords._g474, pos + 1, true);
-        if (pos > -1 && !Brackets.IsInsideBrackets(header, pos, BracketType.Angle))
+        if (pos > -1)
         {
             string superType = header.Substring(pos + Keywords._g474.Length).Trim();
             baseClass = CodeParser.GetFollowingOperand(superType, -1, ExpressionBoundary.None);
