@@ -30,14 +30,14 @@ internal static class Copyright_LorriVik_g556
 
         if (baseClassName.Length > 0)
         {
-            foreach (MemberDataCS field in registry.Copyright_LorriVik_g874(baseClassName))
+            foreach (MemberDataCS field in registry.GetVisibleFields(baseClassName))
             {
                 // IsPublic holds "is private" (MemberRegistry passes it that way); private fields are not inherited.
                 if (!field.IsPublic && !ownNames.Contains(field.Name))
                     inheritedFields[field.Name] = field.IsStatic ? simpleBase : "";
             }
 
-            foreach (CustomMemberDataCS method in registry.Copyright_LorriVik_g873(baseClassName))
+            foreach (CustomMemberDataCS method in registry.GetVisibleMethods(baseClassName))
             {
                 string name = method.Member?.Name ?? "";
                 if (name.Length > 0 && !method.Member.IsConstructor && !ownNames.Contains(name))
@@ -49,14 +49,14 @@ internal static class Copyright_LorriVik_g556
         if (currentKey.Length > 0)
         {
             HashSet<TypeReference> interfaces = new HashSet<TypeReference>();
-            registry.CollectAllInterfaces(currentKey, JavaClassTracker.Instance.Copyright_LorriVik_g1161, interfaces);
+            registry.CollectAllInterfaces(currentKey, JavaClassTracker.Instance.CurrentTypeParameterCount, interfaces);
             foreach (TypeReference implemented in interfaces)
             {
-                ClassConversionCS info = registry.Copyright_LorriVik_g1360(implemented.Name, implemented.GenericParameterCount);
+                ClassConversionCS info = registry.FindClass(implemented.Name, implemented.GenericParameterCount);
                 if (info is null)
                     continue;
 
-                foreach (Copyright_LorriVik_g162 member in info.Members)
+                foreach (RegisteredMember member in info.Members)
                 {
                     string name = member.Member?.Name ?? "";
                     if (member.IsField && name.Length > 0 && !ownNames.Contains(name) && !inheritedFields.ContainsKey(name))
@@ -122,13 +122,13 @@ internal static class Copyright_LorriVik_g556
         if (string.IsNullOrEmpty(currentKey))
             return names;
 
-        if (registry.Copyright_LorriVik_g1343.TryGetValue(currentKey, out List<MemberDataCS> fields))
+        if (registry.FieldsByClass.TryGetValue(currentKey, out List<MemberDataCS> fields))
         {
             foreach (MemberDataCS field in fields)
                 names.Add(field.Name);
         }
 
-        if (registry.Copyright_LorriVik_g1344.TryGetValue(currentKey, out List<CustomMemberDataCS> methods))
+        if (registry.MethodsByClass.TryGetValue(currentKey, out List<CustomMemberDataCS> methods))
         {
             foreach (CustomMemberDataCS method in methods)
                 names.Add(method.Member?.Name ?? "");
@@ -137,7 +137,7 @@ internal static class Copyright_LorriVik_g556
         return names;
     }
 
-    private static bool IsLocal(MemberRegistry registry, string name) => registry.Copyright_LorriVik_g1341.Exists(local => local.Name == name);
+    private static bool IsLocal(MemberRegistry registry, string name) => registry.LocalVariables.Exists(local => local.Name == name);
 
     private static char PreviousNonSpace(string text, int index)
     {

@@ -192,7 +192,7 @@ internal static class Copyright_LorriVik_g586
         if (string.IsNullOrEmpty(packageName))
             return false;
 
-        return packageName == ImplicitPackage || packageName == JavaToPythonLogic.JavaClassTracker.Instance.Copyright_LorriVik_g1176
+        return packageName == ImplicitPackage || packageName == JavaToPythonLogic.JavaClassTracker.Instance.PackageName
             || Options.ImportOptions._g829("import " + packageName + ";");
     }
 

@@ -472,7 +472,7 @@ internal static class DeclarationConverter
             {
                 if (section == _g0.FieldInitializers)
                 {
-                    ClassConversionCS outputter = MemberRegistry.Instance._g1358;
+                    ClassConversionCS outputter = MemberRegistry.Instance.CurrentClassInfo;
                     if (typeHint.Length > 0)
                     {
                         // Falls back to the static writer when no outputter is active.
@@ -502,7 +502,7 @@ internal static class DeclarationConverter
                 // assignments in the initializer section.
                 if (isStatic) // only if field was static we need to write original field
                 {
-                    ClassConversionCS writer = MemberRegistry.Instance._g1358;
+                    ClassConversionCS writer = MemberRegistry.Instance.CurrentClassInfo;
                     if (writer != null)
                     {
                         writer.RegisterField(names[0], arrayDims.Length > 0, CodeOrigin.UserCode, isVolatile);
@@ -514,7 +514,7 @@ internal static class DeclarationConverter
                 // For a local declaration whose name was already registered with a type, the
                 // registration is updated, and the name in the line is replaced with the stored
                 // one when replaceName is set.
-                if (section == _g0.LocalDeclaration && MemberRegistry.Instance._g1395(names[0], out var temp, out var tempType) && tempType != ClassInfoCS.None)
+                if (section == _g0.LocalDeclaration && MemberRegistry.Instance.TryGetConvertedLocalName(names[0], out var temp, out var tempType) && tempType != ClassInfoCS.None)
                 {
                     MemberRegistry.Instance.HandleSpecialKind(names[0], tempType);
 

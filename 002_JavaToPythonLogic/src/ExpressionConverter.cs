@@ -311,7 +311,7 @@ internal static class ExpressionConverter
     /// </summary>
     static bool IsDeclaredInSource(string methodName)
     {
-        foreach (List<CustomMemberDataCS> methods in MemberRegistry.Instance.Copyright_LorriVik_g1344.Values)
+        foreach (List<CustomMemberDataCS> methods in MemberRegistry.Instance.MethodsByClass.Values)
         {
             if (methods.Exists(method => method.Member.Name == methodName))
                 return true;

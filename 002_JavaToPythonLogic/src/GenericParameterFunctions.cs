@@ -257,7 +257,7 @@ internal static class GenericParameterFunctions
         }
 
         List<string> arguments = SplitParameters(qualifierGenerics);
-        ClassConversionCS classInfo = MemberRegistry.Instance.Copyright_LorriVik_g1360(qualifierType, arguments.Count);
+        ClassConversionCS classInfo = MemberRegistry.Instance.FindClass(qualifierType, arguments.Count);
         if (classInfo == null)
         {
             return;

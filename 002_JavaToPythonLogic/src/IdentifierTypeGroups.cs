@@ -69,7 +69,7 @@ internal static class IdentifierTypeGroups
 
         // The wildcards of a user class's type arguments are left to the class lookup.
         if (genericParameters != null && genericParameters.IndexOf('?') > -1
-            && MemberRegistry.Instance.Copyright_LorriVik_g1360(typeName ?? "", GenericParameterFunctions.CountParameters(genericParameters)) == null)
+            && MemberRegistry.Instance.FindClass(typeName ?? "", GenericParameterFunctions.CountParameters(genericParameters)) == null)
         {
             List<string> parameters = GenericParameterFunctions.SplitParameters(genericParameters);
             for (int i = 0; i < parameters.Count; i++)

@@ -2852,7 +2852,7 @@ internal static class JavaToPythonMethodTranslator
         while ((index = CodeText.IndexOfOutsideLiterals(source, ".name()", index + 1, true)) > -1)
         {
             string id = Qualifiers.GetQualifier(source, index + 1);
-            if (id.Length > 0 && MemberRegistry.Instance._g1374(TypeAnalyzer.InferTypeName(id)) &&
+            if (id.Length > 0 && MemberRegistry.Instance.IsEnumType(TypeAnalyzer.InferTypeName(id)) &&
                 SymbolTables.Current.Find(id + ".name()", true) == null)
                 source = StringHelper.ReplaceAt(source, index, ".name()".Length, ".name");
         }

@@ -44,7 +44,7 @@ public static class MainPass
 		int lineIndex;
 		if (!isNested)
 		{
-			JavaClassTracker.Instance.Copyright_LorriVik_g1191(false, fileName);
+			JavaClassTracker.Instance.BeginFile(false, fileName);
 			_g133._g134();
 			_g133._g135();
 			_g133._g137();

@@ -25,7 +25,7 @@ internal sealed class MemberInfoCS
     /// </summary>
     public int TypeParameterCount { get; }
 
-    public bool _g383 { get; }
+    public bool HasVarArgs { get; }
 
     public bool IsStatic { get; }
 
@@ -42,7 +42,7 @@ internal sealed class MemberInfoCS
         IsAbstract = isAbstract;
         ParameterCount = parameterCount;
         TypeParameterCount = minimumArgumentCount;
-        _g383 = hasVarArgs;
+        HasVarArgs = hasVarArgs;
         IsStatic = isStatic;
         IsExcluded = isExcluded;
     }
@@ -52,7 +52,7 @@ internal sealed class MemberInfoCS
     /// </summary>
     public bool AcceptsArgumentCount(int argumentCount)
     {
-        if (_g383)
+        if (HasVarArgs)
         {
             return argumentCount >= TypeParameterCount;
         }

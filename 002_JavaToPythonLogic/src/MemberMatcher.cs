@@ -275,7 +275,7 @@ internal static class MemberMatcher
                     return true;
                 }
                 // Another object of the class ("other.x" where other is a Point in Point).
-                _g388 qualifierType = Qualifiers.Copyright_LorriVik_g945(qualifier, out bool isStaticReference);
+                ParsedType qualifierType = Qualifiers.ResolveQualifierType(qualifier, out bool isStaticReference);
                 return qualifierType != null && !isStaticReference && qualifierType.TypeName == className;
             default:
                 return qualifier.Length == 0;
@@ -284,7 +284,7 @@ internal static class MemberMatcher
 
     private static bool IsLocalName(string name)
     {
-        foreach (MemberDataCS local in MemberRegistry.Instance.Copyright_LorriVik_g1341)
+        foreach (MemberDataCS local in MemberRegistry.Instance.LocalVariables)
         {
             if (local.Name == name)
             {
@@ -300,7 +300,7 @@ internal static class MemberMatcher
     /// </summary>
     private static bool IsCallableLocal(string name)
     {
-        foreach (MemberDataCS local in MemberRegistry.Instance.Copyright_LorriVik_g1341)
+        foreach (MemberDataCS local in MemberRegistry.Instance.LocalVariables)
         {
             if (local.Name == name && local.FileNode != null && FunctionalInterfaces.IsFunctionalInterface(local.FileNode.TypeName ?? ""))
             {

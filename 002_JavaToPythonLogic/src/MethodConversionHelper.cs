@@ -24,7 +24,7 @@ internal static class MethodConversionHelper
 			string param = parameters[paramIndex].Trim();
 
 			VariableTypeConverter paramDet;
-			if (method._g383)
+			if (method.HasVarArgs)
 			{
 				bool passedDirectly = false;
 				string before, between, after;

@@ -11,7 +11,7 @@ using System.Linq;
 /// </summary>
 internal static class MethodDeclarationConverter
 {
-	public static void ConvertMethodDeclaration (ref string VBnetMethod, string originalReturnType, bool keepModifiers, out bool isSynchronized, out string methodReturnType, out _g388 methodReturnTypeObj, bool convertTypes, _g1957 item, out int anonymousClassParamCount, bool isConstructor)
+	public static void ConvertMethodDeclaration (ref string VBnetMethod, string originalReturnType, bool keepModifiers, out bool isSynchronized, out string methodReturnType, out ParsedType methodReturnTypeObj, bool convertTypes, _g1957 item, out int anonymousClassParamCount, bool isConstructor)
 	{
 		methodReturnType = TypeNames._g792(VBnetMethod);
 		methodReturnTypeObj = null;
@@ -155,7 +155,7 @@ internal static class MethodDeclarationConverter
 			else
 			{
 				CodeParser.SplitDeclaredType(returnType, out string typeName, out string typeArgs, out string arrayBrackets);
-				methodReturnTypeObj = new _g388(typeName, typeArgs, arrayBrackets);
+				methodReturnTypeObj = new ParsedType(typeName, typeArgs, arrayBrackets);
 				if (Options.PythonOptions.IncludeTypeHints)
 				{
 					string gtrThan = " -:> " + Common.PythonTypeHint(typeName, typeArgs, arrayBrackets, item, false);
@@ -190,7 +190,7 @@ internal static class MethodDeclarationConverter
 				bool isVarArg, isFinal;
 				if (SeparateType(ref paramTemp, out paramName, out paramArrayBrackets, out paramTypeArgs, out paramType, out isVarArg, out isFinal))
 				{
-					if (isFinal && ! JavaClassTracker.Instance.Copyright_LorriVik_g1140)
+					if (isFinal && ! JavaClassTracker.Instance.IsSourceInfoPass)
 					{
 						ConversionMessages.AddMessage(MessageKind.FinalParameter);
 					}

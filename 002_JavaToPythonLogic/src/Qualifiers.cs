@@ -28,7 +28,7 @@ internal static class Qualifiers
     /// argument list whose arguments the header accepts. The qualifier is always "" (constructor
     /// calls are never qualified in the converted line).
     /// </summary>
-    public static bool Copyright_LorriVik_g941(string line, string name, int position, out string qualifier, out int start, out int end, bool isDeclarationLine, MemberInfoCS header, IReadOnlyList<VariableDeclarationInfo> parameters, bool isOverloaded, bool unused)
+    public static bool MatchesConstructorCall(string line, string name, int position, out string qualifier, out int start, out int end, bool isDeclarationLine, MemberInfoCS header, IReadOnlyList<VariableDeclarationInfo> parameters, bool isOverloaded, bool unused)
     {
         qualifier = "";
         start = position;
@@ -54,7 +54,7 @@ internal static class Qualifiers
     /// isStaticReference is true), this, Outer.this, outerInstance, or a local or field whose
     /// declared type is a user class. Null when it is none of these.
     /// </summary>
-    public static _g388 Copyright_LorriVik_g945(string qualifier, out bool isStaticReference)
+    public static ParsedType ResolveQualifierType(string qualifier, out bool isStaticReference)
     {
         isStaticReference = false;
         string text = (qualifier ?? "").Trim();
@@ -68,12 +68,12 @@ internal static class Qualifiers
         }
         if (text.EndsWith(".this"))
         {
-            ClassConversionCS outer = MemberRegistry.Instance.Copyright_LorriVik_g1360(text.Substring(0, text.Length - ".this".Length));
+            ClassConversionCS outer = MemberRegistry.Instance.FindClass(text.Substring(0, text.Length - ".this".Length));
             return outer == null ? null : MakeType(outer.FullName);
         }
         if (text == "outerInstance")
         {
-            return MakeType(JavaClassTracker.Instance._g1180);
+            return MakeType(JavaClassTracker.Instance.OuterClassKey);
         }
         if (Identifiers.IsIdentifier(text) || IsDottedName(text))
         {
@@ -84,10 +84,10 @@ internal static class Qualifiers
                 {
                     return null;
                 }
-                ClassConversionCS variableType = MemberRegistry.Instance.Copyright_LorriVik_g1360(variable.FileNode.TypeName ?? "");
-                return variableType == null ? null : new _g388(variableType.FullName, variable.FileNode.GenericParameters ?? "", "");
+                ClassConversionCS variableType = MemberRegistry.Instance.FindClass(variable.FileNode.TypeName ?? "");
+                return variableType == null ? null : new ParsedType(variableType.FullName, variable.FileNode.GenericParameters ?? "", "");
             }
-            ClassConversionCS classInfo = MemberRegistry.Instance.Copyright_LorriVik_g1360(text);
+            ClassConversionCS classInfo = MemberRegistry.Instance.FindClass(text);
             if (classInfo != null)
             {
                 isStaticReference = true;
@@ -97,9 +97,9 @@ internal static class Qualifiers
         return null;
     }
 
-    private static _g388 MakeType(string classKey)
+    private static ParsedType MakeType(string classKey)
     {
-        return string.IsNullOrEmpty(classKey) ? null : new _g388(classKey, "", "");
+        return string.IsNullOrEmpty(classKey) ? null : new ParsedType(classKey, "", "");
     }
 
     private static bool IsDottedName(string text)

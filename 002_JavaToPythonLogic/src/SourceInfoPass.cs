@@ -10,7 +10,7 @@ public static class SourceInfoPass {
 		int timer = System.Environment.TickCount;
 
 		System.Collections.Generic.List<string> lines = CodeText.SplitLines(source);
-		JavaClassTracker.Instance.Copyright_LorriVik_g1191(true, sourceName);
+		JavaClassTracker.Instance.BeginFile(true, sourceName);
 		_g433 braceStmt = new _g433();
 		System.Collections.Generic.Dictionary<string, string> importedClasses = new System.Collections.Generic.Dictionary<string, string>();
 		System.Collections.Generic.Dictionary<string, string> staticImportedClasses = new System.Collections.Generic.Dictionary<string, string>();
@@ -89,9 +89,9 @@ public static class SourceInfoPass {
 			if (noBlockStart == "{") {
 				bool initializerWasCaptured = false;
 				if (pass == _g0.FieldInitializers) {
-					if (TypeNames._g780(lines, i, classMembersPresent || JavaClassTracker.Instance._g1163 == ClassKind.InterfaceType)) {
+					if (TypeNames._g780(lines, i, classMembersPresent || JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType)) {
 						initializerWasCaptured = true;
-						ClassConversionCS classInfoT = MemberRegistry.Instance._g1358;
+						ClassConversionCS classInfoT = MemberRegistry.Instance.CurrentClassInfo;
 						if (classInfoT != null) {
 							classInfoT.FoundLocalType(lines, i);
 						}
@@ -118,7 +118,7 @@ public static class SourceInfoPass {
 					// pushes and pops stay paired across nested classes.
 					if (pass == _g0.Copyright_LorriVik_g556 &&accessStorageElementsStack.Count > 0) {
 						accessStorageElements = accessStorageElementsStack.Pop();
-						MemberRegistry.Instance._g889(accessStorageElements); 
+						MemberRegistry.Instance.RecordImplementedInterfaces(accessStorageElements); 
 					}
 					if (pass == _g0.Members) {
 						// Anonymous inner classes are left out of the pop below, which keeps its
@@ -126,16 +126,16 @@ public static class SourceInfoPass {
 						if (StringHelper.IndexOf(JavaClassTracker.Instance.GetFullClassName(), $"AnonymousInnerClass") == -1) {
 							_g573._g577();
 						}
-						ClassConversionCS classInfoU = MemberRegistry.Instance._g1358;
+						ClassConversionCS classInfoU = MemberRegistry.Instance.CurrentClassInfo;
 						if (classInfoU != null) {
 							classInfoU.EndClass(); 
 						}
 					}
 					braceStmt._g438();
-					JavaClassTracker.Instance._g1165(); 
+					JavaClassTracker.Instance.PopClass(); 
 					// After popping the scope, the current interface name follows whatever type
 					// now encloses the scan.
-					if (JavaClassTracker.Instance._g1163 == ClassKind.InterfaceType) {
+					if (JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType) {
 						currentInterface = JavaClassTracker.Instance.GetFullClassName();
 					} else {
 						currentInterface = "";
@@ -164,8 +164,8 @@ public static class SourceInfoPass {
 
 			// Imported short names in the line are rewritten with the recorded mappings; both maps
 			// are cleared at each package statement.
-			MemberRegistry.Instance._g878(ref s, importedClasses);
-			MemberRegistry.Instance._g878(ref s, staticImportedClasses);
+			MemberRegistry.Instance.ReplaceImportedNames(ref s, importedClasses);
+			MemberRegistry.Instance.ReplaceImportedNames(ref s, staticImportedClasses);
 			// A bare parameter-list token outside members starts a multi-line construct, so the
 			// loop jumps to the line where its next statement begins.
 			if (!classMembersPresent && s.Trim() == Keywords._g379 && Unconverted._g448(s, lines, i)) {
@@ -176,13 +176,13 @@ public static class SourceInfoPass {
 			continue;
 			}
 
-			if (JavaClassTracker.Instance._g1163 == ClassKind.InterfaceType) {
+			if (JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType) {
 				DeclarationType lineType0 = TypeNames._g770(s, Unconverted._g448(s, lines, i), JavaClassTracker.Instance.GetFullClassName());
 				if (!TypeNames._g799(s, lineType0, out _)) {
 					if (TypeNames._g777(s, "", out bool isMethod)) {
 						// An interface line that is not a method has the keyword below removed and
 						// is marked consumed, unless the class info has already handled it.
-						if (!isMethod && !(MemberRegistry.Instance._g1358.HandleInterfaceLine(s, lines, i))) {
+						if (!isMethod && !(MemberRegistry.Instance.CurrentClassInfo.HandleInterfaceLine(s, lines, i))) {
 							s = CodeText.ReplaceFirstCode(s, Keywords._g469 + " ", "", false, true);
 							Unconverted._g447(lines, i);
 						}
@@ -190,9 +190,9 @@ public static class SourceInfoPass {
 						if (pass == _g0.Members) {
 							string interfaceMethodName = TypeNames._g792(s);
 							if (interfaceMethodName.Length > 0) {
-								JavaClassTracker.Instance._g1183(s);
-								MemberRegistry.Instance.AddMethod(s, interfaceMethodName, currentInterface, false, false, false, returnsArray, JavaClassTracker.Instance._g1154);
-								JavaClassTracker.Instance._g1147();
+								JavaClassTracker.Instance.EnterMethod(s);
+								MemberRegistry.Instance.AddMethod(s, interfaceMethodName, currentInterface, false, false, false, returnsArray, JavaClassTracker.Instance.IsInitializerBlock);
+								JavaClassTracker.Instance.ExitMethod();
 							}
 						}
 					} else if (lineType0 == DeclarationType.FieldDeclaration) { 
@@ -261,7 +261,7 @@ public static class SourceInfoPass {
 			switch (lineType) {
 				case DeclarationType.ConstructorMethodHeader:
 				case DeclarationType.StandardMethodHeader:
-				JavaClassTracker.Instance._g1183(s);
+				JavaClassTracker.Instance.EnterMethod(s);
 				bool configDbInitializer = TypeNames._g775(s);
 				// A method counts as standard when the parameter-list token occurs in its header
 				// and it is not an initializer.
@@ -274,12 +274,12 @@ public static class SourceInfoPass {
 							if (lineType == DeclarationType.ConstructorMethodHeader) {
 								MemberRegistry.Instance.AddConstructor(s, refClass, parentClassIsInterface);
 							} else {
-								MemberRegistry.Instance.AddMethod(s, methodOrConstructorName, refClass, parentClassIsInterface, standardMethodHeader, false, returnsArray, JavaClassTracker.Instance._g1154);
+								MemberRegistry.Instance.AddMethod(s, methodOrConstructorName, refClass, parentClassIsInterface, standardMethodHeader, false, returnsArray, JavaClassTracker.Instance.IsInitializerBlock);
 							}
 						}
 				} else if(pass == _g0.TypesAndStaticMembers) {
 					if (standardMethodHeader) {
-						ClassConversionCS classInfo = MemberRegistry.Instance._g1358;
+						ClassConversionCS classInfo = MemberRegistry.Instance.CurrentClassInfo;
 						if (classInfo != null) {
 							string stmt = TypeNames.Copyright_LorriVik_g766(s);
 							string listOfParamTypes = TypeNames._g789(s);
@@ -291,7 +291,7 @@ public static class SourceInfoPass {
 							} else {
 								numParams = CodeText.SplitOutsideBrackets(listOfParamTypes, ',', false).Count;
 							}
-							classInfo.RegisterMethod(TypeNames._g792(s), stmt.Length > 0, numParams, numParams, stmt.EndsWith(']'), CodeOrigin.UserCode, CodeText.MatchesAt(s, 0, Keywords._g495, true, true), JavaClassTracker.Instance._g1154);
+							classInfo.RegisterMethod(TypeNames._g792(s), stmt.Length > 0, numParams, numParams, stmt.EndsWith(']'), CodeOrigin.UserCode, CodeText.MatchesAt(s, 0, Keywords._g495, true, true), JavaClassTracker.Instance.IsInitializerBlock);
 						}
 					}
 				}
@@ -302,7 +302,7 @@ public static class SourceInfoPass {
 					priorMethodIsStandard = standardMethodHeader; 
 					classMembersBraceCount = 0;
 				}
-				JavaClassTracker.Instance._g1147();
+				JavaClassTracker.Instance.ExitMethod();
 				break;
 			case DeclarationType.RecordHeader:
 				if (isInterfaceLine) {
@@ -319,12 +319,12 @@ public static class SourceInfoPass {
 			// depth zero.
 			braceStmt._g437();
 			if (pass == _g0.TypesAndStaticMembers) {
-				ClassConversionCS classInfo = MemberRegistry.Instance._g1358;
+				ClassConversionCS classInfo = MemberRegistry.Instance.CurrentClassInfo;
 				if (classInfo != null) {
 					classInfo.AddNestedType(className);
 				}
 			}
-			JavaClassTracker.Instance.Copyright_LorriVik_g1201(className, classGenerics, whereConstraints, ClassKind.ClassType);
+			JavaClassTracker.Instance.PushClass(className, classGenerics, whereConstraints, ClassKind.ClassType);
 			// Each class pushes its own list, so the implemented interfaces it collects are
 			// attached to that class when its closing brace pops the list.
 			if (pass == _g0.Copyright_LorriVik_g556) { 
@@ -359,29 +359,29 @@ public static class SourceInfoPass {
 							}
 						}
 					}
-					JavaClassTracker.Instance.Copyright_LorriVik_g1192(baseClassStmt, derivedClassGenerics);
+					JavaClassTracker.Instance.SetBaseClass(baseClassStmt, derivedClassGenerics);
 
 					int generic = GenericParameterFunctions.CountParameters(derivedClassGenerics);
-					JavaClassTracker.Instance._g1202(baseClassStmt, generic);
-					JavaClassTracker.Instance._g1200(baseGenerics);
+					JavaClassTracker.Instance.ResolveBaseClass(baseClassStmt, generic);
+					JavaClassTracker.Instance.SetImplementedTypes(baseGenerics);
 
 					if (pass == _g0.TypesAndStaticMembers) {
 						bool thereAreParams = CodeText.IndexOfWord(s, Keywords._g379, 0, true) > -1;
 						ClassConversionCS current = new ClassConversionCS(className, JavaClassTracker.Instance.ClassName, ClassKind.ClassType,
-							            JavaClassTracker.Instance._g1160, thereAreParams, false, false);
-						MemberRegistry.Instance._g1359(className, current);
-						Copyright_LorriVik_g586._g598(JavaClassTracker.Instance.Copyright_LorriVik_g1176, className);
+							            JavaClassTracker.Instance.CurrentTypeParameterNames, thereAreParams, false, false);
+						MemberRegistry.Instance.RegisterClass(className, current);
+						Copyright_LorriVik_g586._g598(JavaClassTracker.Instance.PackageName, className);
 
 						// A nested class, where scope depth is more than one and no parameter-list
 						// token appears, is registered in its parent's inner-class list.
 						if (JavaClassTracker.Instance.ClassLevel > 1 && CodeText.IndexOfWord(s, Keywords._g379, 0, true) == -1) {
-						ClassConversionCS parentClass = MemberRegistry.Instance.Copyright_LorriVik_g1361(JavaClassTracker.Instance._g1180);
+						ClassConversionCS parentClass = MemberRegistry.Instance.GetClassByKey(JavaClassTracker.Instance.OuterClassKey);
 						if (parentClass != null) {
 							parentClass.InnerClasses.Add(className);
 						}
 					}
 				} else if (pass == _g0.BaseClasses) {
-					ClassConversionCS classInf = MemberRegistry.Instance._g1358;
+					ClassConversionCS classInf = MemberRegistry.Instance.CurrentClassInfo;
 					if (classInf != null) {
 						classInf.SetBaseType(s, baseClassStmt, derivedClassGenerics);
 						if (baseClassStmt.Length > 0) {
@@ -391,7 +391,7 @@ public static class SourceInfoPass {
 				} else if (pass == _g0.Copyright_LorriVik_g556) {
 						if (baseClassStmt.Length > 0) {
 							try {
-							TypeNames._g802(MemberRegistry.Instance._g1358);
+							TypeNames._g802(MemberRegistry.Instance.CurrentClassInfo);
 							} catch {
 						}
 					}
@@ -401,8 +401,8 @@ public static class SourceInfoPass {
 						bool isSuperClass = JavaClassTracker.Instance.ClassLevel == 1;
 						bool isInterface = CodeText.IndexOfWord(s, Keywords._g379, 0, true) > -1;
 						if (!isSuperClass && !isInterface) {
-							string outerClass = JavaClassTracker.Instance._g1173;
-							MemberRegistry.Instance.AddField("outerInstance", true, className, false, false, JavaClassTracker.Instance._g1199, "", outerClass, false);
+							string outerClass = JavaClassTracker.Instance.OuterClassName;
+							MemberRegistry.Instance.AddField("outerInstance", true, className, false, false, JavaClassTracker.Instance.OuterClassTypeParameters, "", outerClass, false);
 						}
 						MemberRegistry.Instance.AddField(PythonKeywords.Self, true, className, false, false, "", "", className, false);
 						if (baseClassStmt.Length > 0) {
@@ -417,20 +417,20 @@ public static class SourceInfoPass {
 				braceStmt._g437();
 				if (currentInterface.Length > 0) {
 					if (pass == _g0.TypesAndStaticMembers) {
-				ClassConversionCS classInfo = MemberRegistry.Instance._g1358;
+				ClassConversionCS classInfo = MemberRegistry.Instance.CurrentClassInfo;
 						if (classInfo != null) {
 							classInfo.AddNestedType(currentInterface);
 						}
 					}
 
 					TypeNames._g805(s, out System.Collections.Generic.List<string> interfaceGenerics, out System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> whereConstraints);
-					JavaClassTracker.Instance.Copyright_LorriVik_g1201(currentInterface, interfaceGenerics, whereConstraints, ClassKind.InterfaceType);
+					JavaClassTracker.Instance.PushClass(currentInterface, interfaceGenerics, whereConstraints, ClassKind.InterfaceType);
 					if (pass == _g0.TypesAndStaticMembers) {
-						MemberRegistry.Instance._g1359(currentInterface, new ClassConversionCS(currentInterface, JavaClassTracker.Instance.ClassName, ClassKind.InterfaceType,
-							JavaClassTracker.Instance._g1160, false, isNullable && CodeText.IndexOfWord(s, Keywords._g474, 0, true) == -1, false));
-						Copyright_LorriVik_g586._g598(JavaClassTracker.Instance.Copyright_LorriVik_g1176, currentInterface);
+						MemberRegistry.Instance.RegisterClass(currentInterface, new ClassConversionCS(currentInterface, JavaClassTracker.Instance.ClassName, ClassKind.InterfaceType,
+							JavaClassTracker.Instance.CurrentTypeParameterNames, false, isNullable && CodeText.IndexOfWord(s, Keywords._g474, 0, true) == -1, false));
+						Copyright_LorriVik_g586._g598(JavaClassTracker.Instance.PackageName, currentInterface);
 					} else if (pass == _g0.BaseClasses) {
-						MemberRegistry.Instance.Copyright_LorriVik_g886(s); 
+						MemberRegistry.Instance.RecordExtendedInterfaces(s); 
 					} else if (pass == _g0.BaseInterfaceMembers) {
 						System.Collections.Generic.List<string> interfaceList = null;
 						int implementsInterfaces = CodeText.IndexOfWord(s, Keywords._g474, 0, true);
@@ -477,8 +477,8 @@ public static class SourceInfoPass {
 
 						ClassConversionCS enumInfo = null;
 						if (pass == _g0.TypesAndStaticMembers) {
-							MemberRegistry.Instance.Copyright_LorriVik_g876(enumName);
-							Copyright_LorriVik_g586._g598(JavaClassTracker.Instance.Copyright_LorriVik_g1176, enumName);
+							MemberRegistry.Instance.AddEnumName(enumName);
+							Copyright_LorriVik_g586._g598(JavaClassTracker.Instance.PackageName, enumName);
 						}
 
 						if (nextStatementLine > -1) {
@@ -544,7 +544,7 @@ public static class SourceInfoPass {
 						if (pass == _g0.TypesAndStaticMembers) {
 							bool enumStaticMembersPresent1 = enumConstantLinesStart || enumStaticMembersPresent;
 							enumInfo = new ClassConversionCS(enumName, fullyQualifiedEnumName, ClassKind.EnumType, null, false, false, enumStaticMembersPresent1);
-							MemberRegistry.Instance._g1359(enumName, enumInfo);
+							MemberRegistry.Instance.RegisterClass(enumName, enumInfo);
 						}
 					}
 				}
@@ -579,7 +579,7 @@ public static class SourceInfoPass {
 				break;
 			case DeclarationType.PackageStatement: {
 				string package = TypeNames.Copyright_LorriVik_g791(s);
-				JavaClassTracker.Instance._g1167(package);
+				JavaClassTracker.Instance.SetPackageName(package);
 
 				// Imported name mappings are per file, so a new package statement starts empty
 				// maps.
@@ -605,7 +605,7 @@ public static class SourceInfoPass {
 	/// type is not an interface or is its own base.
 	/// </summary>
 	private static void RegisterBaseInterfaceMembers(string baseInterface, string baseInterfaceWithoutGenerics, string baseGenerics) {
-		ClassConversionCS classInfo = MemberRegistry.Instance._g1358;
+		ClassConversionCS classInfo = MemberRegistry.Instance.CurrentClassInfo;
 		if (classInfo == null || classInfo.VariableType != ClassKind.InterfaceType) {
 			return;
 		}
@@ -614,15 +614,15 @@ public static class SourceInfoPass {
 		}
 
 		int generics = GenericParameterFunctions.CountParameters(baseGenerics);
-		ClassConversionCS baseIntface = MemberRegistry.Instance.Copyright_LorriVik_g1360(baseInterface, generics);
+		ClassConversionCS baseIntface = MemberRegistry.Instance.FindClass(baseInterface, generics);
 		if (baseIntface == null) {
 			return;
 		}
 
-		string @namespace = JavaClassTracker.Instance.Copyright_LorriVik_g1176;
-		string refClass = JavaClassTracker.Instance._g1173;
+		string @namespace = JavaClassTracker.Instance.PackageName;
+		string refClass = JavaClassTracker.Instance.OuterClassName;
 		
-		MemberRegistry.Instance._g888(baseIntface.Members, null, classInfo.Name, classInfo.GenericParameterCount, refClass, @namespace);
+		MemberRegistry.Instance.InheritInterfaceMembers(baseIntface.Members, null, classInfo.Name, classInfo.GenericParameterCount, refClass, @namespace);
 	}
 
 

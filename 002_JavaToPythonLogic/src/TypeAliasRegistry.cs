@@ -94,7 +94,7 @@ internal sealed class TypeAliasRegistry
             }
         }
 
-        foreach (Copyright_LorriVik_g1185.Copyright_LorriVik_g1187 openClass in JavaClassTracker.Instance.Copyright_LorriVik_g1138)
+        foreach (JavaClassTrackerBase.ClassEntry openClass in JavaClassTracker.Instance.OpenClasses)
         {
             if (openClass.TypeParameterNames != null && openClass.TypeParameterNames.Contains(typeName))
             {

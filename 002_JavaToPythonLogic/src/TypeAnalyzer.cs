@@ -470,7 +470,7 @@ internal static class TypeAnalyzer
                 // A nested type of a user class: Outer.Inner.
                 while (next < parts.Count && IsPlainName(parts[next]) && char.IsUpper(parts[next][0]) &&
                        (MemberRegistry.Instance.IsDefinedClass(typeNameText + "." + parts[next]) ||
-                        MemberRegistry.Instance._g1374(typeNameText + "." + parts[next])))
+                        MemberRegistry.Instance.IsEnumType(typeNameText + "." + parts[next])))
                 {
                     typeNameText += "." + parts[next];
                     next++;
@@ -889,7 +889,7 @@ internal static class TypeAnalyzer
             }
             // A constant of a user enum has the enum's type; a static field of a user class its
             // declared type.
-            if (MemberRegistry.Instance._g1374(owner))
+            if (MemberRegistry.Instance.IsEnumType(owner))
                 return owner;
             return MemberRegistry.Instance.IsDefinedClass(owner) ? FieldType(owner, member) : null;
         }

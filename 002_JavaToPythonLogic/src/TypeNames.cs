@@ -566,11 +566,11 @@ internal static class TypeNames
         if (classInfo?.BaseType is null)
             return;
 
-        ClassConversionCS baseInfo = MemberRegistry.Instance.Copyright_LorriVik_g1360(classInfo.BaseType.Name, classInfo.BaseType.GenericParameterCount);
+        ClassConversionCS baseInfo = MemberRegistry.Instance.FindClass(classInfo.BaseType.Name, classInfo.BaseType.GenericParameterCount);
         if (baseInfo is null || ReferenceEquals(baseInfo, classInfo))
             return;
 
-        MemberRegistry.Instance._g888(baseInfo.Members, null, classInfo.Name, classInfo.GenericParameterCount, "", "");
+        MemberRegistry.Instance.InheritInterfaceMembers(baseInfo.Members, null, classInfo.Name, classInfo.GenericParameterCount, "", "");
     }
 
     /// <summary>True for the Java list types (simple or qualified, with or without type arguments).</summary>

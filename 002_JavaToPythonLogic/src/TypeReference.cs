@@ -7,28 +7,28 @@ using System;
 /// </summary>
 internal sealed class TypeReference : IEquatable<TypeReference>
 {
-    public string Copyright_LorriVik_g391 { get; }
+    public string SimpleName { get; }
 
     public string WrittenName { get; }
 
     public string Name { get; }
 
-    public string _g394 { get; }
+    public string TypeArguments { get; }
 
     public int GenericParameterCount { get; }
 
     public TypeReference(string simpleName, string writtenName, string name, string typeArguments)
     {
-        Copyright_LorriVik_g391 = simpleName ?? "";
+        SimpleName = simpleName ?? "";
         WrittenName = writtenName ?? "";
         Name = name ?? "";
-        _g394 = typeArguments ?? "";
-        GenericParameterCount = GenericParameterFunctions.CountParameters(_g394);
+        TypeArguments = typeArguments ?? "";
+        GenericParameterCount = GenericParameterFunctions.CountParameters(TypeArguments);
     }
 
     public bool Equals(TypeReference other)
     {
-        return other is not null && Name == other.Name && _g394 == other._g394;
+        return other is not null && Name == other.Name && TypeArguments == other.TypeArguments;
     }
 
     public override bool Equals(object obj)
@@ -38,11 +38,11 @@ internal sealed class TypeReference : IEquatable<TypeReference>
 
     public override int GetHashCode()
     {
-        return HashCode.Combine(Name, _g394);
+        return HashCode.Combine(Name, TypeArguments);
     }
 
     public override string ToString()
     {
-        return Name + _g394;
+        return Name + TypeArguments;
     }
 }

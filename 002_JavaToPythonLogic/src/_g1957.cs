@@ -125,8 +125,8 @@ internal sealed class _g1957
 
                 // Names imported by import statements are rewritten first, so every later step
                 // sees the names as they will appear in the output.
-                MemberRegistry.Instance._g878(ref line, _importedTypeNames);
-                MemberRegistry.Instance._g878(ref line, _importedMemberNames);
+                MemberRegistry.Instance.ReplaceImportedNames(ref line, _importedTypeNames);
+                MemberRegistry.Instance.ReplaceImportedNames(ref line, _importedMemberNames);
 
                 if (!isNestedConversion)
                     ConversionState.CurrentStatement = line;
@@ -207,7 +207,7 @@ internal sealed class _g1957
                     if (enumLineComplete)
                         break;
                 }
-                else if (JavaClassTracker.Instance._g1163 == ClassKind.InterfaceType && !_g1968)
+                else if (JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType && !_g1968)
                 {
                     ConvertInterfaceMember(ref line, lines, lineIndex, out handledAsInterfaceMember);
                 }
@@ -345,7 +345,7 @@ internal sealed class _g1957
                                 // The package name only sets the namespace context. Nothing is
                                 // written for it.
                                 string packageName = TypeNames.Copyright_LorriVik_g791(line);
-                                JavaClassTracker.Instance._g1167(packageName);
+                                JavaClassTracker.Instance.SetPackageName(packageName);
                                 return;
                         }
 
@@ -613,7 +613,7 @@ internal sealed class _g1957
 
                         // References to members inherited from the base class (this variable, the
                         // base's registry key) or to constants of implemented interfaces are made explicit.
-                        string conditionVariable = JavaClassTracker.Instance.Copyright_LorriVik_g1195;
+                        string conditionVariable = JavaClassTracker.Instance.BaseClassKey;
 
                         Copyright_LorriVik_g556._g557(ref line, conditionVariable);
 
@@ -640,8 +640,8 @@ internal sealed class _g1957
                         line = CodeText.ReplaceCode(line, ".class.getName()", ".__name__", true, true);
                         _g833._g845(ref line, isFieldDeclaration || isVariableDeclaration);
 
-                        MemberRegistry.Instance.Copyright_LorriVik_g881(ref line, false);
-                        MemberRegistry.Instance._g880(ref line, false);
+                        MemberRegistry.Instance.AddOuterInstanceArguments(ref line, false);
+                        MemberRegistry.Instance.RewriteNestedClassReferences(ref line, false);
                         _g738._g749(ref line);
 
                         string localMethodName = JavaClassTracker.Instance.GetFullClassName();
@@ -781,7 +781,7 @@ internal sealed class _g1957
     /// </summary>
     private void FinishMethod(string line, List<string> lines, ref int lineIndex, StringBuilder output)
     {
-        JavaClassTracker.Instance._g1147();
+        JavaClassTracker.Instance.ExitMethod();
         _g1968 = false;
         _isInConstructor = false;
         _isStaticMethod = false;
@@ -806,20 +806,20 @@ internal sealed class _g1957
         _isStaticMethod = CodeText.IndexOfWord(line, Keywords._g379, 0, true) > -1;
 
         _isInConstructor = false;
-        JavaClassTracker.Instance._g1183(CodeText._g1297(lines, lineIndex));
+        JavaClassTracker.Instance.EnterMethod(CodeText._g1297(lines, lineIndex));
         _g833._g838(_g1972);
 
-        MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string methodName, out _g388 methodInfo, true, this, out int namedArguments, false);
+        MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string methodName, out ParsedType methodInfo, true, this, out int namedArguments, false);
 
         // Overloads are flagged, because Python keeps only the last definition with a given name.
-        if (methodName.Length > 0 && MemberRegistry.Instance._g1397(methodName) > 1)
+        if (methodName.Length > 0 && MemberRegistry.Instance.CountMethods(methodName) > 1)
             ConversionMessages.AddMessage(MessageKind.MethodOverloads);
 
         if (methodName == "_static_initializer")
             _hasStaticInitializer = true;
 
         if (methodInfo is not null)
-            _currentMethod = new VariableTypeConverter(methodInfo.TypeName, methodInfo._g368, methodInfo.ArrayBrackets);
+            _currentMethod = new VariableTypeConverter(methodInfo.TypeName, methodInfo.TypeArguments, methodInfo.ArrayBrackets);
         else
             _currentMethod = null;
 
@@ -843,7 +843,7 @@ internal sealed class _g1957
             }
         }
 
-        if (!mainMethodDetected && MemberRegistry.Instance._g1394(out string converted, out ClassInfoCS adjustNamedArgsType))
+        if (!mainMethodDetected && MemberRegistry.Instance.TryGetConvertedMethodName(out string converted, out ClassInfoCS adjustNamedArgsType))
         {
             if (adjustNamedArgsType != ClassInfoCS.None)
                 MemberRegistry.Instance.HandleSpecialKind(methodName, adjustNamedArgsType);
@@ -888,10 +888,10 @@ internal sealed class _g1957
 
         _isInConstructor = true;
         _currentMethod = null;
-        JavaClassTracker.Instance._g1183(CodeText._g1297(lines, lineIndex));
+        JavaClassTracker.Instance.EnterMethod(CodeText._g1297(lines, lineIndex));
         _g833._g838(_g1972);
 
-        MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string methodName, out _g388 _, true, this, out _, true);
+        MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string methodName, out ParsedType _, true, this, out _, true);
 
         // The following constructor lines are only rewritten when the next non-empty line is the
         // opening brace.
@@ -924,8 +924,8 @@ internal sealed class _g1957
             string bodyFirstLine = lines[firstBodyLine];
 
             string startOfLine = CodeText.GetIndent(line);
-            // When _g1166 is above zero, inserted lines are indented one level less.
-            if (JavaClassTracker.Instance.Copyright_LorriVik_g1166 > 0 && startOfLine.Length > Indentation.Unit.Length)
+            // When IndentReduction is above zero, inserted lines are indented one level less.
+            if (JavaClassTracker.Instance.IndentReduction > 0 && startOfLine.Length > Indentation.Unit.Length)
                 startOfLine = startOfLine[Indentation.Unit.Length..];
 
             bool chainedThisCall = CodeText.MatchesAt(bodyFirstLine, 0, "this(", true, true);
@@ -950,7 +950,7 @@ internal sealed class _g1957
                     }
                     else if (chainedSuperCall)
                     {
-                        TypeReference outerType = MemberRegistry.Instance.GetBaseType(JavaClassTracker.Instance.ClassName, JavaClassTracker.Instance.Copyright_LorriVik_g1161);
+                        TypeReference outerType = MemberRegistry.Instance.GetBaseType(JavaClassTracker.Instance.ClassName, JavaClassTracker.Instance.CurrentTypeParameterCount);
                         if (outerType is not null)
                         {
                             int paramListStart = bodyFirstLine.IndexOf('(');
@@ -960,8 +960,8 @@ internal sealed class _g1957
                                 // A dummy "new" expression is built so the reference rewriter can
                                 // infer the outer type's constructor arguments. Only the text from
                                 // its "(" on is kept.
-                                string forInference = "x = new " + outerType.Name + outerType._g394 + args;
-                                MemberRegistry.Instance.Copyright_LorriVik_g881(ref forInference, false);
+                                string forInference = "x = new " + outerType.Name + outerType.TypeArguments + args;
+                                MemberRegistry.Instance.AddOuterInstanceArguments(ref forInference, false);
                                 int index = forInference.IndexOf('(');
                                 if (index > -1)
                                 {
@@ -975,13 +975,13 @@ internal sealed class _g1957
             }
             else if (innerClassScope)
             {
-                TypeReference outerType = MemberRegistry.Instance.GetBaseType(JavaClassTracker.Instance.ClassName, JavaClassTracker.Instance.Copyright_LorriVik_g1161);
+                TypeReference outerType = MemberRegistry.Instance.GetBaseType(JavaClassTracker.Instance.ClassName, JavaClassTracker.Instance.CurrentTypeParameterCount);
                 if (outerType is not null)
                 {
-                    ClassConversionCS outerTypeState = MemberRegistry.Instance.Copyright_LorriVik_g1361(outerType.Name);
+                    ClassConversionCS outerTypeState = MemberRegistry.Instance.GetClassByKey(outerType.Name);
                     if (outerTypeState is not null && outerTypeState.TakesOuterInstance)
                     {
-                        string typeArgs = _g738._g743(outerType.Copyright_LorriVik_g391, JavaClassTracker.Instance._g1173);
+                        string typeArgs = _g738._g743(outerType.SimpleName, JavaClassTracker.Instance.OuterClassName);
                         insertIndex = firstBodyLine;
                         // A constructor with no explicit chain still calls the outer type's base
                         // constructor, when that state's _g1215 flag is set.
@@ -989,8 +989,8 @@ internal sealed class _g1957
                     }
                 }
             }
-            else if (JavaClassTracker.Instance.Copyright_LorriVik_g1195.Length > 0
-                && MemberRegistry.Instance.Copyright_LorriVik_g1361(JavaClassTracker.Instance.Copyright_LorriVik_g1195) is not null)
+            else if (JavaClassTracker.Instance.BaseClassKey.Length > 0
+                && MemberRegistry.Instance.GetClassByKey(JavaClassTracker.Instance.BaseClassKey) is not null)
             {
                 // Java calls a user base class's no-argument constructor implicitly; Python only
                 // runs it when the call is written.
@@ -998,7 +998,7 @@ internal sealed class _g1957
                 lines.Insert(insertIndex, Keywords.Super + "();");
             }
 
-            ClassConversionCS methodState = MemberRegistry.Instance._g1358;
+            ClassConversionCS methodState = MemberRegistry.Instance.CurrentClassInfo;
 
             if (innerClassScope)
             {
@@ -1006,7 +1006,7 @@ internal sealed class _g1957
                 string parameters = Brackets.GetContents(line, parenthesisLocation);
                 if (StringHelper.IndexOf(parameters, "outerInstance") == -1)
                 {
-                    string owningClass = JavaClassTracker.Instance._g1199;
+                    string owningClass = JavaClassTracker.Instance.OuterClassTypeParameters;
                     if (parameters.Length == 0)
                         line = line.Insert(parenthesisLocation + 1, "outerInstance");
                     else
@@ -1016,7 +1016,7 @@ internal sealed class _g1957
                     // the base part has been built.
                     insertIndex++;
                     lines.Insert(insertIndex, startOfLine + Indentation.Unit + "this.outerInstance = outerInstance;");
-                    MemberRegistry.Instance.AddLocalVariable("outerInstance", 0, false, owningClass, "", JavaClassTracker.Instance._g1173);
+                    MemberRegistry.Instance.AddLocalVariable("outerInstance", 0, false, owningClass, "", JavaClassTracker.Instance.OuterClassName);
 
                     if (methodState is not null && methodState.HasLocalTypes)
                     {
@@ -1059,7 +1059,7 @@ internal sealed class _g1957
 
             if (localClassName.Length > 0)
             {
-                ClassConversionCS constructorState = MemberRegistry.Instance._g1358;
+                ClassConversionCS constructorState = MemberRegistry.Instance.CurrentClassInfo;
                 // Several constructors for one class are flagged, because Python allows only one
                 // __init__.
                 if (constructorState is not null && constructorState.ReplacementCount > 1)
@@ -1363,7 +1363,7 @@ internal sealed class _g1957
             // a matching closing brace.
             if (_g1969.Count == 0 || currentBlock.State != BlockState.WaitingForOpeningBrace)
             {
-                if (TypeNames._g780(lines, lineIndex, _g1968 || JavaClassTracker.Instance._g1163 == ClassKind.InterfaceType || _isInEnum))
+                if (TypeNames._g780(lines, lineIndex, _g1968 || JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType || _isInEnum))
                 {
                     if (JavaClassTracker.Instance.IsCurrentClassEnum)
                         _g738._g748(lines, lineIndex);
@@ -1413,7 +1413,7 @@ internal sealed class _g1957
                 }
 
                 if (classEnded || interfaceEnded)
-                    JavaClassTracker.Instance._g1165();
+                    JavaClassTracker.Instance.PopClass();
 
                 if (!isNestedConversion)
                     ConversionMessages.InsertMessages(output);
@@ -1627,13 +1627,13 @@ internal sealed class _g1957
     /// </summary>
     private void ConvertAbstractMethodHeader(ref string line, List<string> lines, int lineIndex)
     {
-        JavaClassTracker.Instance._g1183(CodeText._g1297(lines, lineIndex));
+        JavaClassTracker.Instance.EnterMethod(CodeText._g1297(lines, lineIndex));
         _g833._g838(_g1972);
 
         line = CodeText.ReplaceFirstCode(line, "abstract ", "", false, true);
         // The ";" goes first: the declaration converter appends the return type hint.
         line = line.TrimEnd().TrimEnd(';');
-        MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string newMethodName, out _g388 _, false, this, out _, false);
+        MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string newMethodName, out ParsedType _, false, this, out _, false);
         line = CodeText.ReplaceFirstCode(line, Keywords._g477 + " ", "", false, true);
 
         _g1968 = true;
@@ -1646,7 +1646,7 @@ internal sealed class _g1957
         lines.Insert(lineIndex + 1, CodeText.GetIndent(line) + Indentation.Unit + "pass");
         lines.Insert(lineIndex + 1, CodeText.GetIndent(line) + "{");
 
-        JavaClassTracker.Instance._g1147();
+        JavaClassTracker.Instance.ExitMethod();
 
         int parenthIndex = line.IndexOf('(');
         if (parenthIndex > -1)
@@ -1654,7 +1654,7 @@ internal sealed class _g1957
 
         line = line + ":";
 
-        if (MemberRegistry.Instance._g1394(out string methodNameInReferences))
+        if (MemberRegistry.Instance.TryGetConvertedMethodName(out string methodNameInReferences))
             line = CodeText.ReplaceFirstCode(line, newMethodName + "(", methodNameInReferences + "(", false, true);
 
         _g1969.Push(new ConvState(BlockType.MethodBlock));
@@ -1715,9 +1715,9 @@ internal sealed class _g1957
         CodeParser._g1478(conversion, out string baseTypeName, out string baseTypeArgs);
 
         JavaClassTracker.Instance.EnterClass(className, typesUsedInInheritance, typeParametersDictionary, ClassKind.ClassType, isStaticType, isStandalone, className.Contains("AnonymousInnerClass"), requirements);
-        JavaClassTracker.Instance.Copyright_LorriVik_g1192(baseTypeName, baseTypeArgs);
-        JavaClassTracker.Instance._g1202(baseTypeName, GenericParameterFunctions.CountParameters(baseTypeArgs));
-        JavaClassTracker.Instance._g1200(classesExtendedAndInherited);
+        JavaClassTracker.Instance.SetBaseClass(baseTypeName, baseTypeArgs);
+        JavaClassTracker.Instance.ResolveBaseClass(baseTypeName, GenericParameterFunctions.CountParameters(baseTypeArgs));
+        JavaClassTracker.Instance.SetImplementedTypes(classesExtendedAndInherited);
 
         FunctionalInterfaces._g1799(className, GenericParameterFunctions.FormatParameters(typesUsedInInheritance));
 
@@ -1740,7 +1740,7 @@ internal sealed class _g1957
             hasOuterInstance = false;
         }
 
-        ClassConversionCS directState = MemberRegistry.Instance._g1358;
+        ClassConversionCS directState = MemberRegistry.Instance.CurrentClassInfo;
 
         if (directState is not null && directState.HasLocalTypes)
         {
@@ -1748,7 +1748,7 @@ internal sealed class _g1957
             if (nextLine > -1 && CodeText.MatchesAt(lines[nextLine], 0, '{', true))
             {
                 string startOfLine = CodeText.GetIndent(line) + Indentation.Unit;
-                if (JavaClassTracker.Instance.Copyright_LorriVik_g1166 > 0 && startOfLine.Length > Indentation.Unit.Length)
+                if (JavaClassTracker.Instance.IndentReduction > 0 && startOfLine.Length > Indentation.Unit.Length)
                     startOfLine = startOfLine[Indentation.Unit.Length..];
 
                 // If the class has no constructor of its own, a default constructor is generated
@@ -1882,12 +1882,12 @@ internal sealed class _g1957
             if (line.Contains(Keywords._g460))
                 line = CodeText.ReplaceFirstCode(line, Keywords._g460 + " ", "", false, true);
 
-            JavaClassTracker.Instance._g1183(CodeText._g1297(lines, lineIndex));
+            JavaClassTracker.Instance.EnterMethod(CodeText._g1297(lines, lineIndex));
             _g833._g838(_g1972);
 
             // The ";" goes first: the declaration converter appends the return type hint.
             line = line.TrimEnd().TrimEnd(';');
-            MethodDeclarationConverter.ConvertMethodDeclaration(ref line, "", true, out _, out string methodName, out _g388 _, false, this, out _, false);
+            MethodDeclarationConverter.ConvertMethodDeclaration(ref line, "", true, out _, out string methodName, out ParsedType _, false, this, out _, false);
 
             _g1968 = true;
 
@@ -1897,7 +1897,7 @@ internal sealed class _g1957
             lines.Insert(lineIndex + 1, CodeText.GetIndent(line) + Indentation.Unit + "pass");
             lines.Insert(lineIndex + 1, CodeText.GetIndent(line) + "{");
 
-            JavaClassTracker.Instance._g1147();
+            JavaClassTracker.Instance.ExitMethod();
 
             int parenthIndex = line.IndexOf('(');
 
@@ -1906,7 +1906,7 @@ internal sealed class _g1957
 
             line = line + ":";
 
-            if (MemberRegistry.Instance._g1394(out string methodNameInReferences))
+            if (MemberRegistry.Instance.TryGetConvertedMethodName(out string methodNameInReferences))
                 line = CodeText.ReplaceFirstCode(line, methodName + "(", methodNameInReferences + "(", false, true);
 
             _g1969.Push(new ConvState(BlockType.MethodBlock));
@@ -2212,7 +2212,7 @@ internal sealed class _g1957
 
             string value = Qualifiers.GetQualifier(line, index + 1);
 
-            if (value.Length > 0 && MemberRegistry.Instance._g1374(value))
+            if (value.Length > 0 && MemberRegistry.Instance.IsEnumType(value))
             {
                 int indexOfOpenParenthesis = line.IndexOf('(', index);
                 int indexOfClosingParenth = Brackets.FindClosingBracket(line, indexOfOpenParenthesis);
@@ -2233,7 +2233,7 @@ internal sealed class _g1957
 
             string value = Qualifiers.GetQualifier(line, index2 + 1);
 
-            if (value.Length > 0 && MemberRegistry.Instance._g1374(value))
+            if (value.Length > 0 && MemberRegistry.Instance.IsEnumType(value))
             {
                 int startOfTypeNameIndex = StringHelper.LastIndexOfOrdinal(line, value, index2);
                 int startOfLenCallIndex = index2 + ".values()".Length;
@@ -2540,11 +2540,11 @@ internal sealed class _g1957
         {
             string startOfLine = CodeText.GetIndent(line);
 
-            if (JavaClassTracker.Instance.Copyright_LorriVik_g1166 > 0 && startOfLine.Length > Indentation.Unit.Length)
+            if (JavaClassTracker.Instance.IndentReduction > 0 && startOfLine.Length > Indentation.Unit.Length)
                 startOfLine = startOfLine[Indentation.Unit.Length..];
 
-            string outerNative = JavaClassTracker.Instance._g1173;
-            string owningClass = JavaClassTracker.Instance._g1199;
+            string outerNative = JavaClassTracker.Instance.OuterClassName;
+            string owningClass = JavaClassTracker.Instance.OuterClassTypeParameters;
 
             int position = openBraceLine + 1;
 
@@ -2553,7 +2553,7 @@ internal sealed class _g1957
             position++;
             lines.Insert(position, "");
 
-            ClassConversionCS directState = MemberRegistry.Instance._g1358;
+            ClassConversionCS directState = MemberRegistry.Instance.CurrentClassInfo;
 
             if (directState is null || !directState.HasConstructor)
             {
@@ -2568,7 +2568,7 @@ internal sealed class _g1957
 
                 if (baseType.Length > 0)
                 {
-                    ClassConversionCS parentState = MemberRegistry.Instance.Copyright_LorriVik_g1360(baseType);
+                    ClassConversionCS parentState = MemberRegistry.Instance.FindClass(baseType);
                     if (parentState is not null && parentState.TakesOuterInstance)
                     {
                         string argsType = _g738._g743(baseType, outerNative);

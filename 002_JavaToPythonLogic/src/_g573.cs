@@ -145,7 +145,7 @@ internal static class _g573
         {
             string fieldName = Identifiers.GetLastWord(code[..equals], -1);
             if (fieldName.Length > 0)
-                JavaToPythonLogic.MemberRegistry.Instance._g1358?.AddField("this." + fieldName + " = " + Keywords.New + " " + GeneratedClassName + _classCount + "(" + arguments + ");");
+                JavaToPythonLogic.MemberRegistry.Instance.CurrentClassInfo?.AddField("this." + fieldName + " = " + Keywords.New + " " + GeneratedClassName + _classCount + "(" + arguments + ");");
         }
 
         return true;
@@ -243,7 +243,7 @@ internal static class _g573
     {
         string enclosingKey = JavaToPythonLogic.JavaClassTracker.Instance.ClassName;
         JavaToPythonLogicCS.ClassConversionCS classInfo = new JavaToPythonLogicCS.ClassConversionCS(className, (enclosingKey.Length > 0 ? enclosingKey + "." : "") + className, ClassKind.ClassType, null, isStatic, false, false);
-        JavaToPythonLogic.MemberRegistry.Instance._g1359(className, classInfo);
+        JavaToPythonLogic.MemberRegistry.Instance.RegisterClass(className, classInfo);
 
         if (openBraceLine < 0 || closeBraceLine < 0)
             return;
@@ -261,14 +261,14 @@ internal static class _g573
     {
         string name = Regex.Replace(baseType, @"<.*$", "").Trim();
         string simpleName = name[(name.LastIndexOf('.') + 1)..];
-        return simpleName == "Closeable" || JavaToPythonLogic.MemberRegistry.Instance.Copyright_LorriVik_g1360(simpleName) is not null;
+        return simpleName == "Closeable" || JavaToPythonLogic.MemberRegistry.Instance.FindClass(simpleName) is not null;
     }
 
     private static bool IsInterface(string baseType)
     {
         string name = Regex.Replace(baseType, @"<.*$", "").Trim();
         string simpleName = name[(name.LastIndexOf('.') + 1)..];
-        JavaToPythonLogicCS.ClassConversionCS? sourceType = JavaToPythonLogic.MemberRegistry.Instance.Copyright_LorriVik_g1360(simpleName);
+        JavaToPythonLogicCS.ClassConversionCS? sourceType = JavaToPythonLogic.MemberRegistry.Instance.FindClass(simpleName);
         if (sourceType is not null)
             return sourceType.VariableType == ClassKind.InterfaceType;
 

@@ -230,7 +230,7 @@ internal sealed class _g638
         if (typeName.Length == 0)
             return "";
 
-        JavaToPythonLogicCS.ClassConversionCS type = JavaToPythonLogic.MemberRegistry.Instance.Copyright_LorriVik_g1360(typeName);
+        JavaToPythonLogicCS.ClassConversionCS type = JavaToPythonLogic.MemberRegistry.Instance.FindClass(typeName);
         if (type is not null)
             return type.VariableType == ClassKind.EnumType ? typeName : "";
 

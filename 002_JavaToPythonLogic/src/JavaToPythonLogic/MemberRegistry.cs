@@ -7,7 +7,7 @@ namespace JavaToPythonLogic
 {
 	// Registers fields, local variables, methods and constructors and converts references to them.
 
-	internal sealed class MemberRegistry : Copyright_LorriVik_g870
+	internal sealed class MemberRegistry : MemberRegistryBase
 	{
 		private MemberRegistry()
 		{
@@ -21,7 +21,7 @@ namespace JavaToPythonLogic
 			}
 			string convertedName;
 			ReservedWords.Copyright_LorriVik_g257(name, out convertedName);
-			ClassConversionCS classInfo = Copyright_LorriVik_g1361(className, 0);
+			ClassConversionCS classInfo = GetClassByKey(className, 0);
 			if (classInfo != null)
 			{
 				classInfo.RegisterField(name, false, CodeOrigin.UserCode, false);
@@ -29,13 +29,13 @@ namespace JavaToPythonLogic
 			// Constants are filed under the given class name rather than the current class key, so
 			// they can be registered for a class that is not open.
 			MemberDataCS field = new MemberDataCS(name, true, scopeName, className, false, ClassInfoCS.None, convertedName, 0, true, true, "", "", className);
-			if (Copyright_LorriVik_g1343.TryGetValue(className, out List<MemberDataCS> fields))
+			if (FieldsByClass.TryGetValue(className, out List<MemberDataCS> fields))
 			{
 				fields.Add(field);
 			}
 			else
 			{
-				Copyright_LorriVik_g1343.TryAdd(className, new List<MemberDataCS>()
+				FieldsByClass.TryAdd(className, new List<MemberDataCS>()
 					{ field
 				});
 			}
@@ -44,7 +44,7 @@ namespace JavaToPythonLogic
 		public MemberDataCS AddLocalVariable(string name, int position, bool isFinal, string typeText, string initializerText, string ownerName)
 		{
 			// A name that already passes this check is rejected before any conversion is done.
-			if (Copyright_LorriVik_g1381(name))
+			if (IsUntrackedName(name))
 			{
 				return null;
 			}
@@ -59,11 +59,11 @@ namespace JavaToPythonLogic
 			MemberDataCS variable = new MemberDataCS(name, false, "", "", false, kind, convertedName, position, isFinal, false, typeText, initializerText, ownerName);
 			// The same check is repeated after the variable is built; if it now passes, the list
 			// is processed before the new variable is added.
-			if (Copyright_LorriVik_g1381(name))
+			if (IsUntrackedName(name))
 			{
-				_g405.Copyright_LorriVik_g431(name, Copyright_LorriVik_g1341);
+				_g405.Copyright_LorriVik_g431(name, LocalVariables);
 			}
-			Copyright_LorriVik_g1341.Add(variable);
+			LocalVariables.Add(variable);
 			return variable;
 		}
 
@@ -87,13 +87,13 @@ namespace JavaToPythonLogic
 					scopeKey = scopeName;
 				}
 			}
-			if (Copyright_LorriVik_g1343.TryGetValue(scopeKey, out List<MemberDataCS> fields))
+			if (FieldsByClass.TryGetValue(scopeKey, out List<MemberDataCS> fields))
 			{
 				fields.Add(field);
 			}
 			else
 			{
-				Copyright_LorriVik_g1343.TryAdd(scopeKey, new List<MemberDataCS>()
+				FieldsByClass.TryAdd(scopeKey, new List<MemberDataCS>()
 					{ field
 				});
 			}
@@ -148,11 +148,11 @@ namespace JavaToPythonLogic
 			string pythonName = ReservedWords.Copyright_LorriVik_g251(name, isStatic);
 			string convertedName = Options.Copyright_LorriVik_g268.Copyright_LorriVik_g305(name, pythonName, isStatic, kind != ClassInfoCS.None);
 			CustomMemberDataCS method = new CustomMemberDataCS(name, scopeName, JavaClassTracker.Instance.ClassName, isStatic, returnType, headerSuffix, parseHeader, isAbstract, parameterCount, minimumArgumentCount, parameters, hasVarArgs, headerPrefix, kind, convertedName, lacksKeyword, hasKeyword, isOverride);
-			Copyright_LorriVik_g1115.Copyright_LorriVik_g1116(method, Copyright_LorriVik_g1344, "");
+			OverloadMarker.MarkMethodOverloads(method, MethodsByClass, "");
 			// TryAdd creates the list only the first time this key is seen; later methods are
 			// appended to the existing list.
-			Copyright_LorriVik_g1344.TryAdd(scopeKey, new List<CustomMemberDataCS>());
-			Copyright_LorriVik_g1344[scopeKey].Add(method);
+			MethodsByClass.TryAdd(scopeKey, new List<CustomMemberDataCS>());
+			MethodsByClass[scopeKey].Add(method);
 		}
 
 		public void AddConstructor(string declaration, string name, bool isPrivate)
@@ -165,20 +165,20 @@ namespace JavaToPythonLogic
 			// nameless constructor is never registered.
 			ParseParameters(declaration, name, true, out int parameterCount, out int minimumArgumentCount, out bool hasVarArgs, out List<VariableDeclarationInfo> parameters);
 			string className = JavaClassTracker.Instance.ClassName;
-			ClassConversionCS classInfo = Copyright_LorriVik_g1361(className);
+			ClassConversionCS classInfo = GetClassByKey(className);
 			if (classInfo != null)
 			{
 				classInfo.FoundAnonymousClass();
 			}
 			ConstructorHeader constructor = new ConstructorHeader(name, className, isPrivate, parameterCount, minimumArgumentCount, parameters);
-			Copyright_LorriVik_g1115.Copyright_LorriVik_g1117(constructor, Copyright_LorriVik_g1345);
-			if (Copyright_LorriVik_g1345.TryGetValue(className, out List<ConstructorHeader> constructors))
+			OverloadMarker.MarkConstructorOverloads(constructor, ConstructorsByClass);
+			if (ConstructorsByClass.TryGetValue(className, out List<ConstructorHeader> constructors))
 			{
 				constructors.Add(constructor);
 			}
 			else
 			{
-				Copyright_LorriVik_g1345.TryAdd(className, new List<ConstructorHeader>()
+				ConstructorsByClass.TryAdd(className, new List<ConstructorHeader>()
 					{ constructor
 				});
 			}
@@ -197,14 +197,14 @@ namespace JavaToPythonLogic
 				if (isConstructor)
 				{
 					string simpleName = TypeAnalyzer.GetSimpleName(className, 0);
-					ClassConversionCS classInfo = Copyright_LorriVik_g1360(simpleName);
+					ClassConversionCS classInfo = FindClass(simpleName);
 					if (classInfo != null && classInfo.TakesOuterInstance)
 					{
-						string outerTypeName = JavaClassTracker.Instance._g1199;
+						string outerTypeName = JavaClassTracker.Instance.OuterClassTypeParameters;
 						// For classes that need it, an outer-instance parameter is put first, so
 						// parameter and minimum counts include it, e.g. "(int x)" becomes two
 						// parameters.
-						parameterText = JavaClassTracker.Instance._g1173 + outerTypeName + " outerInstance" + (parameterText.Length > 0 ? ", " + parameterText : "");
+						parameterText = JavaClassTracker.Instance.OuterClassName + outerTypeName + " outerInstance" + (parameterText.Length > 0 ? ", " + parameterText : "");
 					}
 				}
 				if (parameterText.Length > 0)
@@ -234,11 +234,11 @@ namespace JavaToPythonLogic
 		{
 			// The index is stepped back after each removal so the element moved into the freed
 			// slot is still checked.
-			for (int index = 0; index < Copyright_LorriVik_g1341.Count; index++)
+			for (int index = 0; index < LocalVariables.Count; index++)
 			{
-				if (Copyright_LorriVik_g1341[index].DeclarationLevel == -1)
+				if (LocalVariables[index].DeclarationLevel == -1)
 				{
-					Copyright_LorriVik_g1341.RemoveAt(index);
+					LocalVariables.RemoveAt(index);
 					index--;
 				}
 			}
@@ -246,22 +246,22 @@ namespace JavaToPythonLogic
 
 		public void TrimLocals(int position)
 		{
-			Unconverted.TrimLocals(position, Copyright_LorriVik_g1341);
+			Unconverted.TrimLocals(position, LocalVariables);
 		}
 
 		public void ConvertFieldReferences(ref string line, string contextName, bool option, _g1957 context)
 		{
 			// Only fields registered under the current class key are rewritten here; qualified and
 			// outer-class references are handled separately.
-			if (Copyright_LorriVik_g1343.Count == 0)
+			if (FieldsByClass.Count == 0)
 			{
 				return;
 			}
-			if (Copyright_LorriVik_g1343.TryGetValue(JavaClassTracker.Instance.ClassName, out List<MemberDataCS> fields))
+			if (FieldsByClass.TryGetValue(JavaClassTracker.Instance.ClassName, out List<MemberDataCS> fields))
 			{
 				// The fields the class inherits from user base classes follow its own, so they are
 				// converted by their types too.
-				foreach (MemberDataCS field in Copyright_LorriVik_g874(JavaClassTracker.Instance.ClassName))
+				foreach (MemberDataCS field in GetVisibleFields(JavaClassTracker.Instance.ClassName))
 				{
 					field.ReplaceClassLevelReferences(ref line, contextName, option, context);
 				}
@@ -270,11 +270,11 @@ namespace JavaToPythonLogic
 
 		public void ConvertThisFieldReference(ref string line, int position, string contextName, bool option, _g1957 context)
 		{
-			if (Copyright_LorriVik_g1343.Count == 0)
+			if (FieldsByClass.Count == 0)
 			{
 				return;
 			}
-			if (Copyright_LorriVik_g1343.TryGetValue(JavaClassTracker.Instance.ClassName, out List<MemberDataCS> fields))
+			if (FieldsByClass.TryGetValue(JavaClassTracker.Instance.ClassName, out List<MemberDataCS> fields))
 			{
 				foreach (MemberDataCS field in fields)
 				{
@@ -298,20 +298,20 @@ namespace JavaToPythonLogic
 
 		public void ConvertOuterClassFieldReferences(ref string line, string contextName, bool option, _g1957 context)
 		{
-			if (Copyright_LorriVik_g1343.Count == 0)
+			if (FieldsByClass.Count == 0)
 			{
 				return;
 			}
 			// This runs only when the current name contains a dot, which marks a nested class. The
 			// depth counts from 1 for each enclosing name visited.
-			if (JavaClassTracker.Instance.Copyright_LorriVik_g1171.IndexOf('.') > -1)
+			if (JavaClassTracker.Instance.CurrentClassPath.IndexOf('.') > -1)
 			{
 				int depth = 0;
 
-				foreach (string enclosingName in JavaClassTracker.Instance.Copyright_LorriVik_g1178)
+				foreach (string enclosingName in JavaClassTracker.Instance.EnclosingClassKeys)
 				{
 					depth++;
-					if (Copyright_LorriVik_g1343.TryGetValue(enclosingName, out List<MemberDataCS> fields))
+					if (FieldsByClass.TryGetValue(enclosingName, out List<MemberDataCS> fields))
 					{
 						foreach (MemberDataCS field in fields)
 						{
@@ -324,7 +324,7 @@ namespace JavaToPythonLogic
 
 		public void ConvertLocalVariableReferences(ref string line, string contextName, bool option, _g1957 context)
 		{
-			foreach (MemberDataCS variable in Copyright_LorriVik_g1341)
+			foreach (MemberDataCS variable in LocalVariables)
 			{
 				variable.ReplaceLocalReferences(ref line, contextName, option, context);
 			}
@@ -353,10 +353,10 @@ namespace JavaToPythonLogic
 				{
 					continue;
 				}
-				_g388 qualifierType = Qualifiers.Copyright_LorriVik_g945(qualifier, out bool isStaticReference);
+				ParsedType qualifierType = Qualifiers.ResolveQualifierType(qualifier, out bool isStaticReference);
 				// Qualifiers that resolve to the current class are skipped, because unqualified
 				// references in that class are converted elsewhere.
-				if (qualifierType != null && !(qualifierType.TypeName == JavaClassTracker.Instance.ClassName) && Copyright_LorriVik_g1343.TryGetValue(qualifierType.TypeName, out List<MemberDataCS> fields))
+				if (qualifierType != null && !(qualifierType.TypeName == JavaClassTracker.Instance.ClassName) && FieldsByClass.TryGetValue(qualifierType.TypeName, out List<MemberDataCS> fields))
 				{
 					foreach (MemberDataCS field in fields)
 					{
@@ -375,11 +375,11 @@ namespace JavaToPythonLogic
 
 		public void ConvertMethodCalls(ref string line, string contextName, bool option, _g1957 context)
 		{
-			if (Copyright_LorriVik_g1344.Count == 0)
+			if (MethodsByClass.Count == 0)
 			{
 				return;
 			}
-			if (Copyright_LorriVik_g1344.TryGetValue(JavaClassTracker.Instance.ClassName, out List<CustomMemberDataCS> methods))
+			if (MethodsByClass.TryGetValue(JavaClassTracker.Instance.ClassName, out List<CustomMemberDataCS> methods))
 			{
 				foreach (CustomMemberDataCS method in methods)
 				{
@@ -394,18 +394,18 @@ namespace JavaToPythonLogic
 
 		public void ConvertOuterClassMethodCalls(ref string line, string contextName, bool option, _g1957 context)
 		{
-			if (Copyright_LorriVik_g1344.Count == 0)
+			if (MethodsByClass.Count == 0)
 			{
 				return;
 			}
-			if (JavaClassTracker.Instance.Copyright_LorriVik_g1171.IndexOf('.') > -1)
+			if (JavaClassTracker.Instance.CurrentClassPath.IndexOf('.') > -1)
 			{
 				int depth = 0;
 
-				foreach (string enclosingName in JavaClassTracker.Instance.Copyright_LorriVik_g1178)
+				foreach (string enclosingName in JavaClassTracker.Instance.EnclosingClassKeys)
 				{
 					depth++;
-					if (Copyright_LorriVik_g1344.TryGetValue(enclosingName, out List<CustomMemberDataCS> methods))
+					if (MethodsByClass.TryGetValue(enclosingName, out List<CustomMemberDataCS> methods))
 					{
 						foreach (CustomMemberDataCS method in methods)
 						{
@@ -419,14 +419,14 @@ namespace JavaToPythonLogic
 		public void ConvertConstructorCalls(ref string line, bool option, _g1957 context)
 		{
 			int position;
-			if (Copyright_LorriVik_g1345.Count > 0)
+			if (ConstructorsByClass.Count > 0)
 			{
 				// A "this(" call is tried against the current class's constructors in order; the
 				// first one that matches and converts wins.
 				int thisIndex = CodeText.IndexOfWord(line, "this(", 0, true);
 				if (thisIndex > -1)
 				{
-					if (Copyright_LorriVik_g1345.TryGetValue(JavaClassTracker.Instance.ClassName, out List<ConstructorHeader> constructors))
+					if (ConstructorsByClass.TryGetValue(JavaClassTracker.Instance.ClassName, out List<ConstructorHeader> constructors))
 					{
 						foreach (ConstructorHeader constructor in constructors)
 						{
@@ -442,14 +442,14 @@ namespace JavaToPythonLogic
 			{
 				// A "super(" call is matched against the constructors of the class named by this
 				// tracker property.
-				if (Copyright_LorriVik_g1345.TryGetValue(JavaClassTracker.Instance.Copyright_LorriVik_g1195, out List<ConstructorHeader> baseConstructors))
+				if (ConstructorsByClass.TryGetValue(JavaClassTracker.Instance.BaseClassKey, out List<ConstructorHeader> baseConstructors))
 				{
 					int superIndex = CodeText.IndexOfWord(line, "super(", 0, true);
 					if (superIndex > -1)
 					{
 						foreach (ConstructorHeader baseConstructor in baseConstructors)
 						{
-							if (baseConstructor.ConvertSuperCall(ref line, JavaClassTracker.Instance.Copyright_LorriVik_g1195, option, superIndex))
+							if (baseConstructor.ConvertSuperCall(ref line, JavaClassTracker.Instance.BaseClassKey, option, superIndex))
 							{
 								break;
 							}
@@ -472,13 +472,13 @@ namespace JavaToPythonLogic
 				}
 				string simpleTypeName = null;
 
-				foreach (string className in Copyright_LorriVik_g1345.Keys)
+				foreach (string className in ConstructorsByClass.Keys)
 				{
 					if (StringHelper.EndsWithOrdinal(className, typeText))
 					{
 						bool? typeMatches = null;
 						bool converted = false;
-						foreach (ConstructorHeader constructor in Copyright_LorriVik_g1345[className])
+						foreach (ConstructorHeader constructor in ConstructorsByClass[className])
 						{
 							// Private constructors are only used from inside their own class.
 							if (constructor.IsPrivate && className != JavaClassTracker.Instance.ClassName)
@@ -540,8 +540,8 @@ namespace JavaToPythonLogic
 				{
 					continue;
 				}
-				_g388 qualifierType = Qualifiers.Copyright_LorriVik_g945(qualifier, out bool isStaticReference);
-				if (qualifierType != null && !(qualifierType.TypeName == JavaClassTracker.Instance.ClassName) && Copyright_LorriVik_g1344.TryGetValue(qualifierType.TypeName, out List<CustomMemberDataCS> methods))
+				ParsedType qualifierType = Qualifiers.ResolveQualifierType(qualifier, out bool isStaticReference);
+				if (qualifierType != null && !(qualifierType.TypeName == JavaClassTracker.Instance.ClassName) && MethodsByClass.TryGetValue(qualifierType.TypeName, out List<CustomMemberDataCS> methods))
 				{
 					foreach (CustomMemberDataCS method in methods)
 					{
@@ -564,7 +564,7 @@ namespace JavaToPythonLogic
 
 		public bool IsSpecialClass(string className)
 		{
-			ClassConversionCS classInfo = Copyright_LorriVik_g1360(className, 0);
+			ClassConversionCS classInfo = FindClass(className, 0);
 			return classInfo != null && classInfo.HasUnknownReplacement;
 		}
 

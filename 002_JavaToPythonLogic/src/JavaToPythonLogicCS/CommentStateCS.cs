@@ -28,7 +28,7 @@ namespace JavaToPythonLogicCS
         /// <summary>
         /// The static members registered on the type, handed on to derived interfaces.
         /// </summary>
-        public List<Copyright_LorriVik_g162> Members { get; } = new List<Copyright_LorriVik_g162>();
+        public List<RegisteredMember> Members { get; } = new List<RegisteredMember>();
 
         /// <summary>
         /// Simple names of the non-static nested classes (they take the outer instance).
@@ -89,7 +89,7 @@ namespace JavaToPythonLogicCS
             }
 
             MemberInfoCS member = new MemberInfoCS(name, hasReturnType, false, false, maximumParameterCount, minimumParameterCount, false, true, isExcluded);
-            Members.Add(new Copyright_LorriVik_g162(member, false, returnsArray, origin, isPrivate));
+            Members.Add(new RegisteredMember(member, false, returnsArray, origin, isPrivate));
         }
 
         public void RegisterField(string name, bool isArray, CodeOrigin origin, bool isPrivate)
@@ -99,7 +99,7 @@ namespace JavaToPythonLogicCS
                 return;
             }
 
-            foreach (Copyright_LorriVik_g162 existing in Members)
+            foreach (RegisteredMember existing in Members)
             {
                 if (existing.IsField && existing.Member.Name == name)
                 {
@@ -108,7 +108,7 @@ namespace JavaToPythonLogicCS
             }
 
             MemberInfoCS member = new MemberInfoCS(name, false, false, false, 0, 0, false, true, false);
-            Members.Add(new Copyright_LorriVik_g162(member, true, isArray, origin, isPrivate));
+            Members.Add(new RegisteredMember(member, true, isArray, origin, isPrivate));
         }
 
         public void AddNestedType(string name)

@@ -7,17 +7,17 @@ using System.Collections.Generic;
 /// being converted. Registry keys are the dotted class path from the outermost class, e.g.
 /// "Outer.Inner".
 /// </summary>
-internal abstract class Copyright_LorriVik_g1185
+internal abstract class JavaClassTrackerBase
 {
     /// <summary>
     /// One open class.
     /// </summary>
-    internal class Copyright_LorriVik_g1187
+    internal class ClassEntry
     {
         /// <summary>
         /// The class name as the header gives it.
         /// </summary>
-        public string _g547 { get; }
+        public string DeclaredName { get; }
 
         /// <summary>
         /// The registry key of the class ("Outer.Inner"); set when the entry is pushed.
@@ -38,9 +38,9 @@ internal abstract class Copyright_LorriVik_g1185
 
         public List<string> ImplementedTypes { get; internal set; } = new List<string>();
 
-        public Copyright_LorriVik_g1187(string className, IReadOnlyList<string> typeParameterNames, ClassKind kind, IReadOnlyDictionary<string, List<string>> typeParameterBounds)
+        public ClassEntry(string className, IReadOnlyList<string> typeParameterNames, ClassKind kind, IReadOnlyDictionary<string, List<string>> typeParameterBounds)
         {
-            _g547 = className ?? "";
+            DeclaredName = className ?? "";
             TypeParameterNames = typeParameterNames ?? new List<string>();
             Kind = kind;
             TypeParameterBounds = typeParameterBounds ?? new Dictionary<string, List<string>>();
@@ -55,29 +55,29 @@ internal abstract class Copyright_LorriVik_g1185
     /// <summary>
     /// The open classes, innermost on top.
     /// </summary>
-    public Stack<Copyright_LorriVik_g1187> Copyright_LorriVik_g1138 { get; } = new Stack<Copyright_LorriVik_g1187>();
+    public Stack<ClassEntry> OpenClasses { get; } = new Stack<ClassEntry>();
 
     /// <summary>
-    /// True while the source-info pre-scan runs (set by Copyright_LorriVik_g1191).
+    /// True while the source-info pre-scan runs (set by BeginFile).
     /// </summary>
-    public bool Copyright_LorriVik_g1140 { get; private set; }
+    public bool IsSourceInfoPass { get; private set; }
 
     /// <summary>
-    /// Set for the header entered by _g1183 when it opens no callable method (an initializer
+    /// Set for the header entered by EnterMethod when it opens no callable method (an initializer
     /// block); such members are registered as excluded from call rewriting.
     /// </summary>
-    public bool _g1154 { get; private set; }
+    public bool IsInitializerBlock { get; private set; }
 
     /// <summary>
     /// The package of the file being converted.
     /// </summary>
-    public string Copyright_LorriVik_g1176 { get; private set; } = "";
+    public string PackageName { get; private set; } = "";
 
     /// <summary>
     /// The depth of the indentation the generated class lines drop; the converter writes
     /// classes at the indentation of their Java source, so there is none.
     /// </summary>
-    public int Copyright_LorriVik_g1166 { get; private set; }
+    public int IndentReduction { get; private set; }
 
     /// <summary>
     /// The nesting depth of the current class: 1 for a top-level class, 0 outside any class.
@@ -86,7 +86,7 @@ internal abstract class Copyright_LorriVik_g1185
     {
         get
         {
-            return Copyright_LorriVik_g1138.Count;
+            return OpenClasses.Count;
         }
     }
 
@@ -104,7 +104,7 @@ internal abstract class Copyright_LorriVik_g1185
     /// <summary>
     /// The dotted class path of the current class; it has a dot only in a nested class.
     /// </summary>
-    public string Copyright_LorriVik_g1171
+    public string CurrentClassPath
     {
         get
         {
@@ -115,7 +115,7 @@ internal abstract class Copyright_LorriVik_g1185
     /// <summary>
     /// The registry key of the enclosing class, "" for a top-level class.
     /// </summary>
-    public string _g1180
+    public string OuterClassKey
     {
         get
         {
@@ -126,23 +126,23 @@ internal abstract class Copyright_LorriVik_g1185
     /// <summary>
     /// The name of the enclosing class, "" for a top-level class (the type of outerInstance).
     /// </summary>
-    public string _g1173
+    public string OuterClassName
     {
         get
         {
-            Copyright_LorriVik_g1187 outer = GetEnclosingEntry(1);
-            return outer == null ? "" : outer._g547;
+            ClassEntry outer = GetEnclosingEntry(1);
+            return outer == null ? "" : outer.DeclaredName;
         }
     }
 
     /// <summary>
     /// The type parameters of the enclosing class as written after its name ("<T>"), "" if none.
     /// </summary>
-    public string _g1199
+    public string OuterClassTypeParameters
     {
         get
         {
-            Copyright_LorriVik_g1187 outer = GetEnclosingEntry(1);
+            ClassEntry outer = GetEnclosingEntry(1);
             if (outer == null || outer.TypeParameterNames.Count == 0)
             {
                 return "";
@@ -154,12 +154,12 @@ internal abstract class Copyright_LorriVik_g1185
     /// <summary>
     /// The registry keys of the enclosing classes, the innermost first.
     /// </summary>
-    public IEnumerable<string> Copyright_LorriVik_g1178
+    public IEnumerable<string> EnclosingClassKeys
     {
         get
         {
             bool first = true;
-            foreach (Copyright_LorriVik_g1187 entry in Copyright_LorriVik_g1138)
+            foreach (ClassEntry entry in OpenClasses)
             {
                 if (first)
                 {
@@ -174,37 +174,37 @@ internal abstract class Copyright_LorriVik_g1185
     /// <summary>
     /// The current class's kind; a class when none is open.
     /// </summary>
-    public ClassKind _g1163
+    public ClassKind CurrentClassKind
     {
         get
         {
-            return Copyright_LorriVik_g1138.Count > 0 ? Copyright_LorriVik_g1138.Peek().Kind : ClassKind.ClassType;
+            return OpenClasses.Count > 0 ? OpenClasses.Peek().Kind : ClassKind.ClassType;
         }
     }
 
     /// <summary>
     /// The current class's type parameter names, null when it has none.
     /// </summary>
-    public IReadOnlyList<string> _g1160
+    public IReadOnlyList<string> CurrentTypeParameterNames
     {
         get
         {
-            if (Copyright_LorriVik_g1138.Count == 0 || Copyright_LorriVik_g1138.Peek().TypeParameterNames.Count == 0)
+            if (OpenClasses.Count == 0 || OpenClasses.Peek().TypeParameterNames.Count == 0)
             {
                 return null;
             }
-            return Copyright_LorriVik_g1138.Peek().TypeParameterNames;
+            return OpenClasses.Peek().TypeParameterNames;
         }
     }
 
     /// <summary>
     /// The current class's number of type parameters.
     /// </summary>
-    public int Copyright_LorriVik_g1161
+    public int CurrentTypeParameterCount
     {
         get
         {
-            return Copyright_LorriVik_g1138.Count > 0 ? Copyright_LorriVik_g1138.Peek().TypeParameterNames.Count : 0;
+            return OpenClasses.Count > 0 ? OpenClasses.Peek().TypeParameterNames.Count : 0;
         }
     }
 
@@ -212,16 +212,16 @@ internal abstract class Copyright_LorriVik_g1185
     /// The registry key of the current class's base class ("" for none), resolved to the user
     /// class it names where the registry knows it.
     /// </summary>
-    public string Copyright_LorriVik_g1195
+    public string BaseClassKey
     {
         get
         {
-            return Copyright_LorriVik_g1138.Count > 0 ? Copyright_LorriVik_g1138.Peek().BaseClassName : "";
+            return OpenClasses.Count > 0 ? OpenClasses.Peek().BaseClassName : "";
         }
     }
 
     /// <summary>
-    /// The method header entered last (kept after _g1147 so the registry can look the method up).
+    /// The method header entered last (kept after ExitMethod so the registry can look the method up).
     /// </summary>
     public string CurrentMethodHeader
     {
@@ -232,7 +232,7 @@ internal abstract class Copyright_LorriVik_g1185
     }
 
     /// <summary>
-    /// True between _g1183 and _g1147: in the main pass, while the body of a method is converted.
+    /// True between EnterMethod and ExitMethod: in the main pass, while the body of a method is converted.
     /// </summary>
     public bool IsInMethod { get; private set; }
 
@@ -241,7 +241,7 @@ internal abstract class Copyright_LorriVik_g1185
     /// </summary>
     public string GetFullClassName()
     {
-        return Copyright_LorriVik_g1138.Count > 0 ? Copyright_LorriVik_g1138.Peek()._g547 : "";
+        return OpenClasses.Count > 0 ? OpenClasses.Peek().DeclaredName : "";
     }
 
     /// <summary>
@@ -255,17 +255,17 @@ internal abstract class Copyright_LorriVik_g1185
     /// <summary>
     /// Starts a pass over one file: no class or method is open, and the package is unknown.
     /// </summary>
-    public void Copyright_LorriVik_g1191(bool isSourceInfoPass, string sourceName)
+    public void BeginFile(bool isSourceInfoPass, string sourceName)
     {
-        Copyright_LorriVik_g1138.Clear();
-        Copyright_LorriVik_g1140 = isSourceInfoPass;
-        Copyright_LorriVik_g1176 = "";
+        OpenClasses.Clear();
+        IsSourceInfoPass = isSourceInfoPass;
+        PackageName = "";
         methodHeader = "";
-        _g1154 = false;
+        IsInitializerBlock = false;
         IsInMethod = false;
         fileName = System.IO.Path.GetFileNameWithoutExtension(sourceName ?? "") ?? "";
-        Copyright_LorriVik_g1174();
-        Copyright_LorriVik_g1181();
+        UpdateCurrentClassKey();
+        UpdateOuterClassKey();
     }
 
     /// <summary>
@@ -273,116 +273,116 @@ internal abstract class Copyright_LorriVik_g1185
     /// </summary>
     public void Clear()
     {
-        Copyright_LorriVik_g1191(false, "");
+        BeginFile(false, "");
     }
 
-    public void _g1167(string packageName)
+    public void SetPackageName(string packageName)
     {
-        Copyright_LorriVik_g1176 = packageName ?? "";
+        PackageName = packageName ?? "";
     }
 
     /// <summary>
     /// Opens a class or interface; a header for the class already on top is ignored.
     /// </summary>
-    public void Copyright_LorriVik_g1201(string className, IReadOnlyList<string> typeParameterNames, IReadOnlyDictionary<string, List<string>> typeParameterBounds, ClassKind kind)
+    public void PushClass(string className, IReadOnlyList<string> typeParameterNames, IReadOnlyDictionary<string, List<string>> typeParameterBounds, ClassKind kind)
     {
-        if (Copyright_LorriVik_g1138.Count > 0 && Copyright_LorriVik_g1138.Peek()._g547 == className)
+        if (OpenClasses.Count > 0 && OpenClasses.Peek().DeclaredName == className)
         {
             return;
         }
-        Copyright_LorriVik_g1138.Push(new Copyright_LorriVik_g1187(className, typeParameterNames, kind, typeParameterBounds));
-        Copyright_LorriVik_g1174();
-        Copyright_LorriVik_g1181();
+        OpenClasses.Push(new ClassEntry(className, typeParameterNames, kind, typeParameterBounds));
+        UpdateCurrentClassKey();
+        UpdateOuterClassKey();
     }
 
     /// <summary>
     /// Closes the current class.
     /// </summary>
-    public void _g1165()
+    public void PopClass()
     {
-        if (Copyright_LorriVik_g1138.Count > 0)
+        if (OpenClasses.Count > 0)
         {
-            Copyright_LorriVik_g1138.Pop();
+            OpenClasses.Pop();
         }
-        Copyright_LorriVik_g1174();
-        Copyright_LorriVik_g1181();
+        UpdateCurrentClassKey();
+        UpdateOuterClassKey();
     }
 
     /// <summary>
     /// Records the base class of the current class as written (type arguments apart).
     /// </summary>
-    public virtual void Copyright_LorriVik_g1192(string baseClassName, string baseTypeArguments)
+    public virtual void SetBaseClass(string baseClassName, string baseTypeArguments)
     {
-        if (Copyright_LorriVik_g1138.Count == 0)
+        if (OpenClasses.Count == 0)
         {
             return;
         }
-        Copyright_LorriVik_g1187 entry = Copyright_LorriVik_g1138.Peek();
+        ClassEntry entry = OpenClasses.Peek();
         entry.BaseClassName = baseClassName ?? "";
         entry.BaseClassTypeArguments = baseTypeArguments ?? "";
     }
 
     /// <summary>
-    /// Resolves the base class recorded by Copyright_LorriVik_g1192 to the registry key of the
+    /// Resolves the base class recorded by SetBaseClass to the registry key of the
     /// user class it names, given its generic arity.
     /// </summary>
-    public void _g1202(string baseClassName, int arity)
+    public void ResolveBaseClass(string baseClassName, int arity)
     {
-        if (Copyright_LorriVik_g1138.Count == 0 || string.IsNullOrEmpty(baseClassName))
+        if (OpenClasses.Count == 0 || string.IsNullOrEmpty(baseClassName))
         {
             return;
         }
-        Copyright_LorriVik_g1187 entry = Copyright_LorriVik_g1138.Peek();
+        ClassEntry entry = OpenClasses.Peek();
         entry.BaseClassArity = arity;
-        JavaToPythonLogicCS.ClassConversionCS baseInfo = JavaToPythonLogic.MemberRegistry.Instance.Copyright_LorriVik_g1360(baseClassName, arity);
+        JavaToPythonLogicCS.ClassConversionCS baseInfo = JavaToPythonLogic.MemberRegistry.Instance.FindClass(baseClassName, arity);
         entry.BaseClassName = baseInfo != null ? baseInfo.FullName : baseClassName;
     }
 
     /// <summary>
     /// Records the types the current class implements (or, for an interface, extends).
     /// </summary>
-    public void _g1200(List<string> implementedTypes)
+    public void SetImplementedTypes(List<string> implementedTypes)
     {
-        if (Copyright_LorriVik_g1138.Count > 0)
+        if (OpenClasses.Count > 0)
         {
-            Copyright_LorriVik_g1138.Peek().ImplementedTypes = implementedTypes ?? new List<string>();
+            OpenClasses.Peek().ImplementedTypes = implementedTypes ?? new List<string>();
         }
     }
 
     /// <summary>
     /// Enters a method whose header (merged onto one line) is given.
     /// </summary>
-    public void _g1183(string header)
+    public void EnterMethod(string header)
     {
         methodHeader = header ?? "";
-        _g1154 = methodHeader.IndexOf('(') == -1;
+        IsInitializerBlock = methodHeader.IndexOf('(') == -1;
         IsInMethod = true;
     }
 
     /// <summary>
     /// Leaves the method; its header stays readable until the next one is entered.
     /// </summary>
-    public void _g1147()
+    public void ExitMethod()
     {
-        _g1154 = false;
+        IsInitializerBlock = false;
         IsInMethod = false;
     }
 
     /// <summary>
     /// Gives the class just pushed its registry key and recomputes the current key.
     /// </summary>
-    protected void Copyright_LorriVik_g1174()
+    protected void UpdateCurrentClassKey()
     {
-        if (Copyright_LorriVik_g1138.Count == 0)
+        if (OpenClasses.Count == 0)
         {
             currentClassKey = "";
             return;
         }
-        Copyright_LorriVik_g1187 top = Copyright_LorriVik_g1138.Peek();
+        ClassEntry top = OpenClasses.Peek();
         if (top.Name.Length == 0)
         {
-            Copyright_LorriVik_g1187 outer = GetEnclosingEntry(1);
-            top.Name = outer == null || outer.Name.Length == 0 ? top._g547 : outer.Name + "." + top._g547;
+            ClassEntry outer = GetEnclosingEntry(1);
+            top.Name = outer == null || outer.Name.Length == 0 ? top.DeclaredName : outer.Name + "." + top.DeclaredName;
         }
         currentClassKey = top.Name;
     }
@@ -390,16 +390,16 @@ internal abstract class Copyright_LorriVik_g1185
     /// <summary>
     /// Recomputes the values that depend on the enclosing class.
     /// </summary>
-    protected void Copyright_LorriVik_g1181()
+    protected void UpdateOuterClassKey()
     {
-        Copyright_LorriVik_g1187 outer = GetEnclosingEntry(1);
+        ClassEntry outer = GetEnclosingEntry(1);
         outerClassKey = outer == null ? "" : outer.Name;
     }
 
-    private Copyright_LorriVik_g1187 GetEnclosingEntry(int level)
+    private ClassEntry GetEnclosingEntry(int level)
     {
         int index = 0;
-        foreach (Copyright_LorriVik_g1187 entry in Copyright_LorriVik_g1138)
+        foreach (ClassEntry entry in OpenClasses)
         {
             if (index == level)
             {

@@ -8,7 +8,7 @@ using JavaToPythonLogicCS;
 /// the class infos the pre-scan builds, the enum names and the interfaces each class implements,
 /// and the lookups the converters and the member data classes ask it.
 /// </summary>
-internal abstract class Copyright_LorriVik_g870
+internal abstract class MemberRegistryBase
 {
     private readonly Dictionary<string, ClassConversionCS> classesByKey = new Dictionary<string, ClassConversionCS>();
     private readonly Dictionary<string, List<ClassConversionCS>> classesBySimpleName = new Dictionary<string, List<ClassConversionCS>>();
@@ -18,22 +18,22 @@ internal abstract class Copyright_LorriVik_g870
     /// <summary>
     /// The locals and parameters in scope on the current line.
     /// </summary>
-    public List<MemberDataCS> Copyright_LorriVik_g1341 { get; } = new List<MemberDataCS>();
+    public List<MemberDataCS> LocalVariables { get; } = new List<MemberDataCS>();
 
     /// <summary>
     /// Fields by the registry key of their class.
     /// </summary>
-    public Dictionary<string, List<MemberDataCS>> Copyright_LorriVik_g1343 { get; } = new Dictionary<string, List<MemberDataCS>>();
+    public Dictionary<string, List<MemberDataCS>> FieldsByClass { get; } = new Dictionary<string, List<MemberDataCS>>();
 
     /// <summary>
     /// Methods by the registry key of their class.
     /// </summary>
-    public Dictionary<string, List<CustomMemberDataCS>> Copyright_LorriVik_g1344 { get; } = new Dictionary<string, List<CustomMemberDataCS>>();
+    public Dictionary<string, List<CustomMemberDataCS>> MethodsByClass { get; } = new Dictionary<string, List<CustomMemberDataCS>>();
 
     /// <summary>
     /// Constructors by the registry key of their class, in the order the classes were met.
     /// </summary>
-    public Dictionary<string, List<ConstructorHeader>> Copyright_LorriVik_g1345 { get; } = new Dictionary<string, List<ConstructorHeader>>();
+    public Dictionary<string, List<ConstructorHeader>> ConstructorsByClass { get; } = new Dictionary<string, List<ConstructorHeader>>();
 
     /// <summary>
     /// Forgets everything registered; called before the pre-scan of a new conversion.
@@ -44,10 +44,10 @@ internal abstract class Copyright_LorriVik_g870
         classesBySimpleName.Clear();
         enumNames.Clear();
         interfacesByKey.Clear();
-        Copyright_LorriVik_g1341.Clear();
-        Copyright_LorriVik_g1343.Clear();
-        Copyright_LorriVik_g1344.Clear();
-        Copyright_LorriVik_g1345.Clear();
+        LocalVariables.Clear();
+        FieldsByClass.Clear();
+        MethodsByClass.Clear();
+        ConstructorsByClass.Clear();
     }
 
     // ----- class infos -----
@@ -55,11 +55,11 @@ internal abstract class Copyright_LorriVik_g870
     /// <summary>
     /// The class info of the current class, null outside a registered class.
     /// </summary>
-    public ClassConversionCS _g1358
+    public ClassConversionCS CurrentClassInfo
     {
         get
         {
-            return Copyright_LorriVik_g1361(JavaClassTracker.Instance.ClassName);
+            return GetClassByKey(JavaClassTracker.Instance.ClassName);
         }
     }
 
@@ -67,7 +67,7 @@ internal abstract class Copyright_LorriVik_g870
     /// Registers the class info of a type declared under its simple name; the info carries its
     /// registry key.
     /// </summary>
-    public void _g1359(string simpleName, ClassConversionCS classInfo)
+    public void RegisterClass(string simpleName, ClassConversionCS classInfo)
     {
         if (classInfo == null)
         {
@@ -86,7 +86,7 @@ internal abstract class Copyright_LorriVik_g870
     /// <summary>
     /// The class info registered under exactly this key, null if none.
     /// </summary>
-    public ClassConversionCS Copyright_LorriVik_g1361(string classKey, int arity = 0)
+    public ClassConversionCS GetClassByKey(string classKey, int arity = 0)
     {
         if (classKey != null && classesByKey.TryGetValue(classKey, out ClassConversionCS classInfo))
         {
@@ -101,7 +101,7 @@ internal abstract class Copyright_LorriVik_g870
     /// then outwards, then anywhere. Type arguments are ignored; the arity picks among classes of
     /// one name.
     /// </summary>
-    public ClassConversionCS Copyright_LorriVik_g1360(string typeName, int arity = -1)
+    public ClassConversionCS FindClass(string typeName, int arity = -1)
     {
         if (string.IsNullOrEmpty(typeName))
         {
@@ -156,7 +156,7 @@ internal abstract class Copyright_LorriVik_g870
     /// </summary>
     public bool TryGetClass(string typeName, int arity, out ClassConversionCS classDefinition)
     {
-        classDefinition = Copyright_LorriVik_g1360(typeName, arity);
+        classDefinition = FindClass(typeName, arity);
         return classDefinition != null;
     }
 
@@ -165,7 +165,7 @@ internal abstract class Copyright_LorriVik_g870
     /// </summary>
     public bool IsDefinedClass(string typeName)
     {
-        return Copyright_LorriVik_g1360(typeName) != null;
+        return FindClass(typeName) != null;
     }
 
     /// <summary>
@@ -174,18 +174,18 @@ internal abstract class Copyright_LorriVik_g870
     /// </summary>
     public TypeReference GetBaseType(string typeName, int arity)
     {
-        ClassConversionCS classInfo = Copyright_LorriVik_g1360(typeName, arity);
+        ClassConversionCS classInfo = FindClass(typeName, arity);
         if (classInfo == null || classInfo.BaseType == null)
         {
             return null;
         }
         TypeReference baseType = classInfo.BaseType;
-        ClassConversionCS baseInfo = Copyright_LorriVik_g1360(baseType.Name, baseType.GenericParameterCount);
+        ClassConversionCS baseInfo = FindClass(baseType.Name, baseType.GenericParameterCount);
         if (baseInfo == null)
         {
             return baseType;
         }
-        return new TypeReference(baseType.Copyright_LorriVik_g391, baseType.WrittenName, baseInfo.FullName, baseType._g394);
+        return new TypeReference(baseType.SimpleName, baseType.WrittenName, baseInfo.FullName, baseType.TypeArguments);
     }
 
     /// <summary>
@@ -193,7 +193,7 @@ internal abstract class Copyright_LorriVik_g870
     /// </summary>
     public void CollectImplementedInterfaces(string typeName, int arity, HashSet<TypeReference> interfaces)
     {
-        ClassConversionCS classInfo = Copyright_LorriVik_g1360(typeName, arity);
+        ClassConversionCS classInfo = FindClass(typeName, arity);
         string key = classInfo != null ? classInfo.FullName : StripTypeArguments(typeName);
         if (!interfacesByKey.TryGetValue(key, out List<string> written))
         {
@@ -216,7 +216,7 @@ internal abstract class Copyright_LorriVik_g870
 
     private void CollectAllInterfaces(string typeName, int arity, HashSet<TypeReference> interfaces, HashSet<string> visited)
     {
-        ClassConversionCS classInfo = Copyright_LorriVik_g1360(typeName, arity);
+        ClassConversionCS classInfo = FindClass(typeName, arity);
         string key = classInfo != null ? classInfo.FullName : StripTypeArguments(typeName);
         if (!visited.Add(key))
         {
@@ -238,7 +238,7 @@ internal abstract class Copyright_LorriVik_g870
     /// <summary>
     /// Records the interfaces the class being closed implements (names as written).
     /// </summary>
-    public void _g889(List<string> interfaceNames)
+    public void RecordImplementedInterfaces(List<string> interfaceNames)
     {
         string key = JavaClassTracker.Instance.ClassName;
         if (interfaceNames == null || interfaceNames.Count == 0 || key.Length == 0)
@@ -251,7 +251,7 @@ internal abstract class Copyright_LorriVik_g870
     /// <summary>
     /// Records the base interfaces an interface header extends.
     /// </summary>
-    public void Copyright_LorriVik_g886(string headerLine)
+    public void RecordExtendedInterfaces(string headerLine)
     {
         string key = JavaClassTracker.Instance.ClassName;
         int extendsIndex = CodeText.IndexOfWord(headerLine, "extends", 0, true);
@@ -280,14 +280,14 @@ internal abstract class Copyright_LorriVik_g870
     /// Copies the members a base interface registered into the current interface (members it
     /// already has are kept).
     /// </summary>
-    public void _g888(IReadOnlyList<Copyright_LorriVik_g162> baseMembers, IReadOnlyDictionary<string, string> typeArgumentMap, string className, int arity, string outerClassName, string packageName)
+    public void InheritInterfaceMembers(IReadOnlyList<RegisteredMember> baseMembers, IReadOnlyDictionary<string, string> typeArgumentMap, string className, int arity, string outerClassName, string packageName)
     {
-        ClassConversionCS current = Copyright_LorriVik_g1360(className, arity);
+        ClassConversionCS current = FindClass(className, arity);
         if (current == null || baseMembers == null)
         {
             return;
         }
-        foreach (Copyright_LorriVik_g162 member in baseMembers)
+        foreach (RegisteredMember member in baseMembers)
         {
             if (!current.Members.Exists(own => own.IsField == member.IsField && own.Member.Name == member.Member.Name && own.Member.ParameterCount == member.Member.ParameterCount))
             {
@@ -298,7 +298,7 @@ internal abstract class Copyright_LorriVik_g870
 
     // ----- enums -----
 
-    public void Copyright_LorriVik_g876(string enumName)
+    public void AddEnumName(string enumName)
     {
         if (!string.IsNullOrEmpty(enumName))
         {
@@ -309,14 +309,14 @@ internal abstract class Copyright_LorriVik_g870
     /// <summary>
     /// True when the (possibly qualified) name is an enum of the user's source.
     /// </summary>
-    public bool _g1374(string typeName)
+    public bool IsEnumType(string typeName)
     {
         string name = StripTypeArguments(typeName ?? "");
         if (enumNames.Contains(name) || enumNames.Contains(name.Substring(name.LastIndexOf('.') + 1)))
         {
             return true;
         }
-        ClassConversionCS classInfo = Copyright_LorriVik_g1360(name);
+        ClassConversionCS classInfo = FindClass(name);
         return classInfo != null && classInfo.VariableType == ClassKind.EnumType;
     }
 
@@ -325,9 +325,9 @@ internal abstract class Copyright_LorriVik_g870
     /// </summary>
     public bool IsEnumConstant(string name)
     {
-        foreach (KeyValuePair<string, List<MemberDataCS>> entry in Copyright_LorriVik_g1343)
+        foreach (KeyValuePair<string, List<MemberDataCS>> entry in FieldsByClass)
         {
-            if (!_g1374(entry.Key))
+            if (!IsEnumType(entry.Key))
             {
                 continue;
             }
@@ -371,14 +371,14 @@ internal abstract class Copyright_LorriVik_g870
     /// The methods visible in a class: its own, then those of its base classes that it does not
     /// declare again.
     /// </summary>
-    public IReadOnlyList<CustomMemberDataCS> Copyright_LorriVik_g873(string classKey)
+    public IReadOnlyList<CustomMemberDataCS> GetVisibleMethods(string classKey)
     {
         List<CustomMemberDataCS> visible = new List<CustomMemberDataCS>();
         HashSet<string> visited = new HashSet<string>();
         string key = classKey;
         while (key != null && visited.Add(key))
         {
-            if (Copyright_LorriVik_g1344.TryGetValue(key, out List<CustomMemberDataCS> methods))
+            if (MethodsByClass.TryGetValue(key, out List<CustomMemberDataCS> methods))
             {
                 foreach (CustomMemberDataCS method in methods)
                 {
@@ -396,7 +396,7 @@ internal abstract class Copyright_LorriVik_g870
     /// <summary>
     /// The fields visible in a class: its own, then the non-private ones of its base classes.
     /// </summary>
-    public IReadOnlyList<MemberDataCS> Copyright_LorriVik_g874(string classKey)
+    public IReadOnlyList<MemberDataCS> GetVisibleFields(string classKey)
     {
         List<MemberDataCS> visible = new List<MemberDataCS>();
         HashSet<string> visited = new HashSet<string>();
@@ -404,7 +404,7 @@ internal abstract class Copyright_LorriVik_g870
         bool own = true;
         while (key != null && visited.Add(key))
         {
-            if (Copyright_LorriVik_g1343.TryGetValue(key, out List<MemberDataCS> fields))
+            if (FieldsByClass.TryGetValue(key, out List<MemberDataCS> fields))
             {
                 foreach (MemberDataCS field in fields)
                 {
@@ -423,7 +423,7 @@ internal abstract class Copyright_LorriVik_g870
     /// <summary>
     /// True for a name that is not tracked as a local: "" and text that is no Java identifier.
     /// </summary>
-    public bool Copyright_LorriVik_g1381(string name)
+    public bool IsUntrackedName(string name)
     {
         return string.IsNullOrEmpty(name) || !Identifiers.IsIdentifier(name) || name == "_";
     }
@@ -434,14 +434,14 @@ internal abstract class Copyright_LorriVik_g870
     /// </summary>
     public bool IsIgnoredField(string name)
     {
-        foreach (MemberDataCS local in Copyright_LorriVik_g1341)
+        foreach (MemberDataCS local in LocalVariables)
         {
             if (local.Name == name)
             {
                 return true;
             }
         }
-        if (Copyright_LorriVik_g1343.TryGetValue(JavaClassTracker.Instance.ClassName, out List<MemberDataCS> fields))
+        if (FieldsByClass.TryGetValue(JavaClassTracker.Instance.ClassName, out List<MemberDataCS> fields))
         {
             foreach (MemberDataCS field in fields)
             {
@@ -460,7 +460,7 @@ internal abstract class Copyright_LorriVik_g870
     /// </summary>
     public bool IsIgnoredMethod(string name)
     {
-        if (Copyright_LorriVik_g1344.TryGetValue(JavaClassTracker.Instance.ClassName, out List<CustomMemberDataCS> methods))
+        if (MethodsByClass.TryGetValue(JavaClassTracker.Instance.ClassName, out List<CustomMemberDataCS> methods))
         {
             foreach (CustomMemberDataCS method in methods)
             {
@@ -476,10 +476,10 @@ internal abstract class Copyright_LorriVik_g870
     /// <summary>
     /// The number of methods of this name in the current class (more than one = overloads).
     /// </summary>
-    public int _g1397(string methodName)
+    public int CountMethods(string methodName)
     {
         int count = 0;
-        if (Copyright_LorriVik_g1344.TryGetValue(JavaClassTracker.Instance.ClassName, out List<CustomMemberDataCS> methods))
+        if (MethodsByClass.TryGetValue(JavaClassTracker.Instance.ClassName, out List<CustomMemberDataCS> methods))
         {
             foreach (CustomMemberDataCS method in methods)
             {
@@ -492,16 +492,16 @@ internal abstract class Copyright_LorriVik_g870
         return count;
     }
 
-    public bool _g1394(out string convertedName)
+    public bool TryGetConvertedMethodName(out string convertedName)
     {
-        return _g1394(out convertedName, out _);
+        return TryGetConvertedMethodName(out convertedName, out _);
     }
 
     /// <summary>
     /// For the method whose header the class tracker entered last: true when the registry gave it
     /// another Python name, which is returned with its kind.
     /// </summary>
-    public bool _g1394(out string convertedName, out ClassInfoCS kind)
+    public bool TryGetConvertedMethodName(out string convertedName, out ClassInfoCS kind)
     {
         convertedName = "";
         kind = ClassInfoCS.None;
@@ -518,11 +518,11 @@ internal abstract class Copyright_LorriVik_g870
     /// <summary>
     /// True when a local of this name is registered; returns its Python name and kind.
     /// </summary>
-    public bool _g1395(string localName, out string convertedName, out ClassInfoCS kind)
+    public bool TryGetConvertedLocalName(string localName, out string convertedName, out ClassInfoCS kind)
     {
-        for (int index = Copyright_LorriVik_g1341.Count - 1; index >= 0; index--)
+        for (int index = LocalVariables.Count - 1; index >= 0; index--)
         {
-            MemberDataCS local = Copyright_LorriVik_g1341[index];
+            MemberDataCS local = LocalVariables[index];
             if (local.Name == localName)
             {
                 convertedName = local.ReplacementName;
@@ -542,7 +542,7 @@ internal abstract class Copyright_LorriVik_g870
     public MemberDataCS FindVariable(string name)
     {
         MemberDataCS found = null;
-        foreach (MemberDataCS local in Copyright_LorriVik_g1341)
+        foreach (MemberDataCS local in LocalVariables)
         {
             if (IsNamed(local, name) && (found == null || local.DeclarationLevel >= found.DeclarationLevel))
             {
@@ -555,7 +555,7 @@ internal abstract class Copyright_LorriVik_g870
         }
         foreach (string key in CurrentAndEnclosingKeys())
         {
-            foreach (MemberDataCS field in Copyright_LorriVik_g874(key))
+            foreach (MemberDataCS field in GetVisibleFields(key))
             {
                 if (IsNamed(field, name))
                 {
@@ -581,12 +581,12 @@ internal abstract class Copyright_LorriVik_g870
     /// </summary>
     public MemberDataCS FindField(string className, string fieldName)
     {
-        ClassConversionCS classInfo = Copyright_LorriVik_g1360(className ?? "");
+        ClassConversionCS classInfo = FindClass(className ?? "");
         if (classInfo == null)
         {
             return null;
         }
-        foreach (MemberDataCS field in Copyright_LorriVik_g874(classInfo.FullName))
+        foreach (MemberDataCS field in GetVisibleFields(classInfo.FullName))
         {
             if (IsNamed(field, fieldName))
             {
@@ -609,12 +609,12 @@ internal abstract class Copyright_LorriVik_g870
         }
         else
         {
-            ClassConversionCS classInfo = Copyright_LorriVik_g1360(className);
+            ClassConversionCS classInfo = FindClass(className);
             keys = new[] { classInfo != null ? classInfo.FullName : StripTypeArguments(className) };
         }
         foreach (string key in keys)
         {
-            foreach (CustomMemberDataCS method in Copyright_LorriVik_g873(key))
+            foreach (CustomMemberDataCS method in GetVisibleMethods(key))
             {
                 if (method.Member.Name == methodName)
                 {
@@ -634,7 +634,7 @@ internal abstract class Copyright_LorriVik_g870
     /// '.', not the name a declaration introduces, not a local or field of that name (unless it is
     /// called), and nothing inside literals or a trailing comment.
     /// </summary>
-    public void _g878(ref string line, Dictionary<string, string> nameMap)
+    public void ReplaceImportedNames(ref string line, Dictionary<string, string> nameMap)
     {
         if (nameMap == null || nameMap.Count == 0 || string.IsNullOrEmpty(line))
         {
@@ -692,9 +692,9 @@ internal abstract class Copyright_LorriVik_g870
     /// Passes the outer instance to the constructors of non-static nested classes: in
     /// `new Inner(a)` it adds `this` (written in the class that declares Inner) or the chain of
     /// `outerInstance` that reaches that class, as the first argument. `x.new Inner(a)` is left to
-    /// _g880.
+    /// RewriteNestedClassReferences.
     /// </summary>
-    public void Copyright_LorriVik_g881(ref string line, bool unused)
+    public void AddOuterInstanceArguments(ref string line, bool unused)
     {
         int position = -1;
         while ((position = CodeText.IndexOfWord(line, "new", position + 1, true)) > -1)
@@ -709,7 +709,7 @@ internal abstract class Copyright_LorriVik_g870
             {
                 continue;
             }
-            ClassConversionCS classInfo = Copyright_LorriVik_g1360(typeText);
+            ClassConversionCS classInfo = FindClass(typeText);
             if (classInfo == null)
             {
                 continue;
@@ -746,7 +746,7 @@ internal abstract class Copyright_LorriVik_g870
     /// qualifier with its outer classes (`Color.RED` gives `Game.Color.RED`), since Python finds
     /// a nested class only through its outer class.
     /// </summary>
-    public void _g880(ref string line, bool unused)
+    public void RewriteNestedClassReferences(ref string line, bool unused)
     {
         RemoveExplicitTypeArguments(ref line);
         RewriteQualifiedCreations(ref line);
@@ -822,7 +822,7 @@ internal abstract class Copyright_LorriVik_g870
             }
             if (next < line.Length && line[next] == '.' && classesBySimpleName.ContainsKey(word) && FindVariable(word) == null)
             {
-                ClassConversionCS classInfo = Copyright_LorriVik_g1360(word);
+                ClassConversionCS classInfo = FindClass(word);
                 if (classInfo != null && classInfo.FullName.IndexOf('.') > -1 && classInfo.FullName != word)
                 {
                     line = line.Substring(0, index) + classInfo.FullName + line.Substring(end);
@@ -863,7 +863,7 @@ internal abstract class Copyright_LorriVik_g870
             line = line.Substring(0, qualifierStart) + creation + line.Substring(open + 1);
             position = qualifierStart;
             string typeText = Identifiers.GetQualifiedIdentifier(line, position + 3);
-            ClassConversionCS classInfo = Copyright_LorriVik_g1360(typeText);
+            ClassConversionCS classInfo = FindClass(typeText);
             if (classInfo != null)
             {
                 QualifyNestedClassName(ref line, position + 3, typeText, classInfo);
@@ -940,12 +940,12 @@ internal abstract class Copyright_LorriVik_g870
 
     private string GetBaseKey(string classKey)
     {
-        ClassConversionCS classInfo = Copyright_LorriVik_g1361(classKey);
+        ClassConversionCS classInfo = GetClassByKey(classKey);
         if (classInfo == null || classInfo.BaseType == null)
         {
             return null;
         }
-        ClassConversionCS baseInfo = Copyright_LorriVik_g1360(classInfo.BaseType.Name, classInfo.BaseType.GenericParameterCount);
+        ClassConversionCS baseInfo = FindClass(classInfo.BaseType.Name, classInfo.BaseType.GenericParameterCount);
         return baseInfo?.FullName;
     }
 
@@ -972,7 +972,7 @@ internal abstract class Copyright_LorriVik_g870
             return null;
         }
         string name = Identifiers.GetLastWord(header, open - 1);
-        if (name.Length == 0 || !Copyright_LorriVik_g1344.TryGetValue(JavaClassTracker.Instance.ClassName, out List<CustomMemberDataCS> methods))
+        if (name.Length == 0 || !MethodsByClass.TryGetValue(JavaClassTracker.Instance.ClassName, out List<CustomMemberDataCS> methods))
         {
             return null;
         }
@@ -1020,7 +1020,7 @@ internal abstract class Copyright_LorriVik_g870
             typeArguments = name.Substring(angle);
             name = name.Substring(0, angle).Trim();
         }
-        ClassConversionCS classInfo = Copyright_LorriVik_g1360(name, GenericParameterFunctions.CountParameters(typeArguments));
+        ClassConversionCS classInfo = FindClass(name, GenericParameterFunctions.CountParameters(typeArguments));
         string simpleName = name.Substring(name.LastIndexOf('.') + 1);
         return new TypeReference(simpleName, writtenName.Trim(), classInfo != null ? classInfo.FullName : name, typeArguments);
     }

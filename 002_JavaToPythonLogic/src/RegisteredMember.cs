@@ -3,7 +3,7 @@
 /// CommentStateCS keeps it and hands it on to derived interfaces, and as the class tracker keeps
 /// the members a class takes over.
 /// </summary>
-internal sealed class Copyright_LorriVik_g162
+internal sealed class RegisteredMember
 {
     public MemberInfoCS Member { get; }
 
@@ -18,7 +18,7 @@ internal sealed class Copyright_LorriVik_g162
 
     public bool IsPrivate { get; }
 
-    public Copyright_LorriVik_g162(MemberInfoCS member, bool isField, bool isArray, CodeOrigin origin, bool isPrivate)
+    public RegisteredMember(MemberInfoCS member, bool isField, bool isArray, CodeOrigin origin, bool isPrivate)
     {
         Member = member;
         IsField = isField;

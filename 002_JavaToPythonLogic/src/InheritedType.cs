@@ -1,13 +1,13 @@
 /// <summary>
 /// One type that a tracked class implements or extends, by its registry name and generic arity.
 /// </summary>
-internal sealed class Copyright_LorriVik_g601
+internal sealed class InheritedType
 {
     public string Name { get; }
 
     public int GenericParameterCount { get; }
 
-    public Copyright_LorriVik_g601(string name, int genericParameterCount)
+    public InheritedType(string name, int genericParameterCount)
     {
         Name = name;
         GenericParameterCount = genericParameterCount;

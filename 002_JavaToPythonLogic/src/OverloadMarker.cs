@@ -7,12 +7,12 @@ using JavaToPythonLogicCS;
 /// constructor of one name, every one of that name is marked, so that a call is matched against
 /// them by its argument types and not by its argument count alone.
 /// </summary>
-internal static class Copyright_LorriVik_g1115
+internal static class OverloadMarker
 {
     /// <summary>
     /// Called before method is added; scopeSuffix names a nested scope of the class ("" for none).
     /// </summary>
-    public static void Copyright_LorriVik_g1116(CustomMemberDataCS method, Dictionary<string, List<CustomMemberDataCS>> methods, string scopeSuffix)
+    public static void MarkMethodOverloads(CustomMemberDataCS method, Dictionary<string, List<CustomMemberDataCS>> methods, string scopeSuffix)
     {
         string key = scopeSuffix.Length > 0 ? method.ClassName + "." + scopeSuffix : method.ClassName;
         if (!methods.TryGetValue(key, out List<CustomMemberDataCS> existing))
@@ -32,7 +32,7 @@ internal static class Copyright_LorriVik_g1115
     /// <summary>
     /// Called before constructor is added under the current class.
     /// </summary>
-    public static void Copyright_LorriVik_g1117(ConstructorHeader constructor, Dictionary<string, List<ConstructorHeader>> constructors)
+    public static void MarkConstructorOverloads(ConstructorHeader constructor, Dictionary<string, List<ConstructorHeader>> constructors)
     {
         if (!constructors.TryGetValue(JavaClassTracker.Instance.ClassName, out List<ConstructorHeader> existing) || existing.Count == 0)
         {
