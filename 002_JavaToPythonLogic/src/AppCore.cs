@@ -70,10 +70,10 @@ public static class AppCore
     /// <summary>
     /// The SourceInfoPass passes, in the order each one needs what the ones before it recorded.
     /// </summary>
-    static readonly _g0[] SourceInfoPasses =
+    static readonly ScanPass[] SourceInfoPasses =
     {
-        _g0.TypesAndStaticMembers, _g0.BaseClasses, _g0.Copyright_LorriVik_g556,
-        _g0.BaseInterfaceMembers, _g0.Members, _g0.FieldInitializers
+        ScanPass.TypesAndStaticMembers, ScanPass.BaseClasses, ScanPass.InheritedMembers,
+        ScanPass.BaseInterfaceMembers, ScanPass.Members, ScanPass.FieldInitializers
     };
 
     /// <summary>
@@ -98,7 +98,7 @@ public static class AppCore
             string source = JavaSourceLayout.Prepare(javaSource);
             bool isStatements = isSnippet && SourceInfoPass.IsFieldsOrStatementsOnly(source) && !JavaSourceLayout.HasFieldModifiers(source);
 
-            foreach (_g0 pass in SourceInfoPasses)
+            foreach (ScanPass pass in SourceInfoPasses)
                 SourceInfoPass.AcquireSourceInfo(source, pass, isStatements, sourceName);
 
             string converted = ConvertPrepared(source, sourceName, isStatements);
@@ -131,18 +131,18 @@ public static class AppCore
             foreach (KeyValuePair<string, string> file in javaFiles)
                 sources[file.Key] = JavaSourceLayout.Prepare(file.Value);
 
-            foreach (_g0 pass in SourceInfoPasses)
+            foreach (ScanPass pass in SourceInfoPasses)
             {
                 foreach (KeyValuePair<string, string> file in sources)
                 {
                     SourceInfoPass.AcquireSourceInfo(file.Value, pass, false, Path.GetFileNameWithoutExtension(file.Key));
-                    Copyright_LorriVik_g586.KeepImportsOf(file.Key);
+                    KnownPackages.KeepImportsOf(file.Key);
                 }
             }
 
             foreach (KeyValuePair<string, string> file in sources)
             {
-                Copyright_LorriVik_g586.UseImportsOf(file.Key);
+                KnownPackages.UseImportsOf(file.Key);
                 string converted = ConvertPrepared(file.Value, Path.GetFileNameWithoutExtension(file.Key), false);
 
                 if (IsAborted)
@@ -286,7 +286,7 @@ public static class AppCore
         JavaToPythonLogic.MemberRegistry.Instance.Clear();
         JavaToPythonLogic.JavaClassTracker.Instance.Clear();
         ReservedWords.Reset();
-        Copyright_LorriVik_g586.Clear();
+        KnownPackages.Clear();
         TypeAliasRegistry.Instance.Clear();
         JavaToPythonLogicCS.ClassConversionCS.ClearLocalTypes();
     }

@@ -372,7 +372,7 @@ internal static class DeclarationConverter
     /// Converts a field declaration. Static fields become class-level assignments; instance fields
     /// are written into the field initializer output when section is FieldInitializers.
     /// </summary>
-    public static void ConvertFieldDeclaration(ref string line, string memberScope, _g0 section, bool replaceName, System.Collections.Generic.List<string> lines, ref int lineIndex, _g1957 context, out bool isTransient, out bool hasInstance, out string typeHint)
+    public static void ConvertFieldDeclaration(ref string line, string memberScope, ScanPass section, bool replaceName, System.Collections.Generic.List<string> lines, ref int lineIndex, _g1957 context, out bool isTransient, out bool hasInstance, out string typeHint)
     {
         typeHint = "";
         bool isStatic = CodeText.IndexOfWord(line, Keywords._g379, 0, true) > -1;
@@ -470,7 +470,7 @@ internal static class DeclarationConverter
             }
             else
             {
-                if (section == _g0.FieldInitializers)
+                if (section == ScanPass.FieldInitializers)
                 {
                     ClassConversionCS outputter = MemberRegistry.Instance.CurrentClassInfo;
                     if (typeHint.Length > 0)
@@ -495,7 +495,7 @@ internal static class DeclarationConverter
                     }
                 }
             }
-            if (section == _g0.Members)
+            if (section == ScanPass.Members)
             {
                 MemberRegistry.Instance.AddField(names[0], isVolatile, memberScope, constant, isStatic, generics, arrayDims, typeName, replaceName);
                 // Instance fields need no separate declaration, because they are emitted as
@@ -514,7 +514,7 @@ internal static class DeclarationConverter
                 // For a local declaration whose name was already registered with a type, the
                 // registration is updated, and the name in the line is replaced with the stored
                 // one when replaceName is set.
-                if (section == _g0.LocalDeclaration && MemberRegistry.Instance.TryGetConvertedLocalName(names[0], out var temp, out var tempType) && tempType != ClassInfoCS.None)
+                if (section == ScanPass.LocalDeclaration && MemberRegistry.Instance.TryGetConvertedLocalName(names[0], out var temp, out var tempType) && tempType != ClassInfoCS.None)
                 {
                     MemberRegistry.Instance.HandleSpecialKind(names[0], tempType);
 

@@ -3,7 +3,7 @@ using System.Text;
 
 /// <summary>
 /// The Python imports one conversion's output needs. The main pass sets the flags while it
-/// converts; at its end _g637 writes the import lines on top of the output.
+/// converts; at its end PrependImports writes the import lines on top of the output.
 /// </summary>
 internal sealed class ImportTracker
 {
@@ -23,27 +23,27 @@ internal sealed class ImportTracker
     /// <summary>
     /// typing.ClassVar, for a static field written with a type hint.
     /// </summary>
-    public void _g625() { _classVar = true; }
+    public void AddClassVar() { _classVar = true; }
 
     /// <summary>
     /// enum.Enum, the base of a converted enum.
     /// </summary>
-    public void _g629() { _enum = true; }
+    public void AddEnumImport() { _enum = true; }
 
     /// <summary>
     /// typing.Generic and TypeVar, for a generic class's base list.
     /// </summary>
-    public void _g630() { _generic = true; }
+    public void AddGeneric() { _generic = true; }
 
     /// <summary>
     /// The math module.
     /// </summary>
-    public void _g632() { _math = true; }
+    public void AddMathImport() { _math = true; }
 
     /// <summary>
     /// Writes the collected imports, followed by a blank line, in front of the output.
     /// </summary>
-    public void _g637(StringBuilder output)
+    public void PrependImports(StringBuilder output)
     {
         List<string> lines = new();
 

@@ -45,9 +45,9 @@ public static class MainPass
 		if (!isNested)
 		{
 			JavaClassTracker.Instance.BeginFile(false, fileName);
-			_g133._g134();
-			_g133._g135();
-			_g133._g137();
+			ScopeResets.Reset();
+			ScopeResets.ResetType();
+			ScopeResets.ResetMethod();
 			if (ConversionState.IsSnippet && ClassConversionCS.HasStaticLocalTypes)
 			{
 				processor._g1973(false);
@@ -87,7 +87,7 @@ public static class MainPass
 		if (!isNested)
 		{
 			_g833._g840(processor, output);
-			processor.Copyright_LorriVik_g1971._g637(output);
+			processor.Copyright_LorriVik_g1971.PrependImports(output);
 		}
 		if (!isNested)
 		{

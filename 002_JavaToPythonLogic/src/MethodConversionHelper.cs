@@ -81,7 +81,7 @@ internal static class MethodConversionHelper
 
 	public static void RemoveModifiers (ref string VBnetMethod)
 	{
-		string modifiers = TypeNames._g785(VBnetMethod);
+		string modifiers = TypeNames.GetAccessModifier(VBnetMethod);
 		if (modifiers.Length > 0)
 		{
 			VBnetMethod = CodeText.ReplaceFirstCode(VBnetMethod, modifiers + " ", "", false, true);
@@ -149,7 +149,7 @@ internal static class MethodConversionHelper
 		bool pyCmntStyle = false;
 		// The markers look like XML tags built from the configured names, for example <name> and
 		// </name>.
-		string pyDocMarker = "<" + Options.ImportOptions.Copyright_LorriVik_g821 + ">", pyDocMarkerEnd = "</" + Options.ImportOptions.Copyright_LorriVik_g821 + ">", pyCmntMarker = "<" + Options.ImportOptions._g819 + ">", pyCmntMarkerEnd = "</" + Options.ImportOptions._g819 + ">";
+		string pyDocMarker = "<" + Options.ImportOptions.CommentedOutRegionTag + ">", pyDocMarkerEnd = "</" + Options.ImportOptions.CommentedOutRegionTag + ">", pyCmntMarker = "<" + Options.ImportOptions.RemovedCommentRegionTag + ">", pyCmntMarkerEnd = "</" + Options.ImportOptions.RemovedCommentRegionTag + ">";
 
 		int i = -1;
 		while (i < lines.Count - 1)
@@ -192,13 +192,13 @@ internal static class MethodConversionHelper
 				{
 					// A marker with an empty configured name is never matched, so that style is
 					// turned off.
-					if (Options.ImportOptions._g819.Length > 0 && CodeText.IndexOfOutsideLiterals(commentStr, pyCmntMarker, 0, true) > -1)
+					if (Options.ImportOptions.RemovedCommentRegionTag.Length > 0 && CodeText.IndexOfOutsideLiterals(commentStr, pyCmntMarker, 0, true) > -1)
 					{
 						pyCmntStyle = true;
 						lines[i] = "ignore";
 						continue;
 					}
-					else if (Options.ImportOptions.Copyright_LorriVik_g821.Length > 0 && ! tempInsideCommentBlock && CodeText.IndexOfOutsideLiterals(commentStr, pyDocMarker, 0, true) > -1)
+					else if (Options.ImportOptions.CommentedOutRegionTag.Length > 0 && ! tempInsideCommentBlock && CodeText.IndexOfOutsideLiterals(commentStr, pyDocMarker, 0, true) > -1)
 					{
 						int commentDelimiterIndex = StringHelper.IndexOf(commentStr, CommentHelper.Copyright_LorriVik_g141);
 						if (CodeText.MatchesAt(commentStr, (commentDelimiterIndex + CommentHelper.Copyright_LorriVik_g141.Length), pyDocMarker, true, true))
@@ -245,7 +245,7 @@ internal static class MethodConversionHelper
 			string commentStr = lines[i];
 			if (CodeText.MatchesAt(commentStr, 0, CommentHelper.Copyright_LorriVik_g141, true, true))
 			{
-				Options.ImportOptions._g830(commentStr, lines, i, ref lineNumber, ref addblankline);
+				Options.ImportOptions.ProcessCommentLine(commentStr, lines, i, ref lineNumber, ref addblankline);
 			}
 
 		}

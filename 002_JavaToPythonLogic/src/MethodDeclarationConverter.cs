@@ -13,7 +13,7 @@ internal static class MethodDeclarationConverter
 {
 	public static void ConvertMethodDeclaration (ref string VBnetMethod, string originalReturnType, bool keepModifiers, out bool isSynchronized, out string methodReturnType, out ParsedType methodReturnTypeObj, bool convertTypes, _g1957 item, out int anonymousClassParamCount, bool isConstructor)
 	{
-		methodReturnType = TypeNames._g792(VBnetMethod);
+		methodReturnType = TypeNames.GetMethodName(VBnetMethod);
 		methodReturnTypeObj = null;
 		anonymousClassParamCount = 0;
 
@@ -50,7 +50,7 @@ internal static class MethodDeclarationConverter
 		}
 
 		//remove the modifiers
-		string modifiers = TypeNames._g765(VBnetMethod);
+		string modifiers = TypeNames.GetOtherModifiers(VBnetMethod);
 		if (modifiers.Length > 0)
 		{
 			// When the modifiers sit between spaces they collapse to one space, which keeps the
@@ -91,7 +91,7 @@ internal static class MethodDeclarationConverter
 		if (lessThanIndex > -1 && lessThanIndex < startParen)
 		{
 			int tempGreaterIndex = Brackets.FindClosingAngle(VBnetMethod, lessThanIndex);
-			if (tempGreaterIndex > -1 && TypeNames._g794(VBnetMethod.Substring(0, lessThanIndex).Trim()))
+			if (tempGreaterIndex > -1 && TypeNames.HasOnlyModifiers(VBnetMethod.Substring(0, lessThanIndex).Trim()))
 			{
 				if (VBnetMethod[tempGreaterIndex + 1] == ' ')
 				{
@@ -141,7 +141,7 @@ internal static class MethodDeclarationConverter
 		if (! isConstructor)
 		{
 			//get the return type
-			string returnType = TypeNames.Copyright_LorriVik_g766(VBnetMethod);
+			string returnType = TypeNames.GetReturnType(VBnetMethod);
 			if (returnType.Length == 0)
 			{
 				if (Options.PythonOptions.IncludeTypeHints)

@@ -59,19 +59,19 @@ public static class Options
         /// Tag name of comment regions that are removed (from a "&lt;name&gt;" comment through
         /// "&lt;/name&gt;"); "" turns the regions off.
         /// </summary>
-        internal static string _g819 = "";
+        internal static string RemovedCommentRegionTag = "";
 
         /// <summary>
         /// Tag name of comment regions whose lines are kept as comments; "" turns them off.
         /// </summary>
-        internal static string Copyright_LorriVik_g821 = "";
+        internal static string CommentedOutRegionTag = "";
 
         /// <summary>
         /// True when the package an import names (Java "import [static] a.b.C;" or Python "from
         /// a.b import C" / "import a.b") is one of the IgnoreImports prefixes or lies under one,
         /// matched by whole dotted segments: "java" covers "java.util" but not "javafx".
         /// </summary>
-        internal static bool _g829(string importLine)
+        internal static bool IsIgnoredImport(string importLine)
         {
             string package = importLine.Trim().TrimEnd(';').Trim();
 
@@ -109,7 +109,7 @@ public static class Options
         /// Hook for each comment line after the block comments are reshaped; comments are kept
         /// as they are.
         /// </summary>
-        internal static void _g830(string commentLine, List<string> lines, int i, ref int lineNumber, ref bool addBlankLine)
+        internal static void ProcessCommentLine(string commentLine, List<string> lines, int i, ref int lineNumber, ref bool addBlankLine)
         {
         }
     }
@@ -166,12 +166,12 @@ public static class Options
     /// The naming of converted members: each method gets the Java name and the name the
     /// converter chose, and returns the name to use; the converter's choice is kept.
     /// </summary>
-    internal static class Copyright_LorriVik_g268
+    internal static class Naming
     {
         /// <summary>
         /// The name of a method.
         /// </summary>
-        internal static string Copyright_LorriVik_g305(string javaName, string defaultPythonName, bool isStatic, bool special)
+        internal static string MethodName(string javaName, string defaultPythonName, bool isStatic, bool special)
         {
             return defaultPythonName;
         }
@@ -179,7 +179,7 @@ public static class Options
         /// <summary>
         /// The name of a local variable.
         /// </summary>
-        internal static string Copyright_LorriVik_g306(string javaName, string defaultPythonName, bool special)
+        internal static string LocalName(string javaName, string defaultPythonName, bool special)
         {
             return defaultPythonName;
         }
@@ -187,7 +187,7 @@ public static class Options
         /// <summary>
         /// The name of a field.
         /// </summary>
-        internal static string Copyright_LorriVik_g307(string javaName, string defaultPythonName, bool isPrivate, bool special)
+        internal static string FieldName(string javaName, string defaultPythonName, bool isPrivate, bool special)
         {
             return defaultPythonName;
         }

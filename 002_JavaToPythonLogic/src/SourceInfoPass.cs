@@ -5,13 +5,13 @@ using JavaToPythonLogic;
 /// a different kind of information, so callers run it several times with different pass values.
 /// </summary>
 public static class SourceInfoPass {
-	public static void AcquireSourceInfo(string source, _g0 pass, bool insideClassMembers, string sourceName) {
+	public static void AcquireSourceInfo(string source, ScanPass pass, bool insideClassMembers, string sourceName) {
 		bool topLevelCommentsOn = Diagnostics.IsEnabled;
 		int timer = System.Environment.TickCount;
 
 		System.Collections.Generic.List<string> lines = CodeText.SplitLines(source);
 		JavaClassTracker.Instance.BeginFile(true, sourceName);
-		_g433 braceStmt = new _g433();
+		TypeBraceTracker braceStmt = new TypeBraceTracker();
 		System.Collections.Generic.Dictionary<string, string> importedClasses = new System.Collections.Generic.Dictionary<string, string>();
 		System.Collections.Generic.Dictionary<string, string> staticImportedClasses = new System.Collections.Generic.Dictionary<string, string>();
 		// When the scan starts inside a class body, one opening brace is already counted, so the
@@ -25,9 +25,9 @@ public static class SourceInfoPass {
 			classMembersBraceCount = 0;
 		}
 		System.Collections.Generic.Stack<System.Collections.Generic.List<string>> accessStorageElementsStack = new System.Collections.Generic.Stack<System.Collections.Generic.List<string>>();
-		_g573._g134(); 
+		AnonymousClasses.Reset(); 
 		string currentInterface = "";
-		Copyright_LorriVik_g586._g134();
+		KnownPackages.Reset();
 		try {
 		for (int i = 0; i < lines.Count; i++) {
 			// Stops as soon as the global cancel flag is set; the finally block still clears the
@@ -54,12 +54,12 @@ public static class SourceInfoPass {
 			int endLine;
 			// Matched lines from i through the statement end are marked by the call below, so the
 			// loop skips them on later iterations.
-			if (TypeNames.Copyright_LorriVik_g801(s, lines, i, out endLine)) {
+			if (TypeNames.IsAnnotationTypeOrModule(s, lines, i, out endLine)) {
 				Unconverted._g447(lines, i);
 				continue; 
 			}
 
-			_g133.Copyright_LorriVik_g136(); 
+			ScopeResets.ResetLine(); 
 			string blockStart;
 			// Splits off any trailing block start, so the checks below see only the statement
 			// text.
@@ -88,8 +88,8 @@ public static class SourceInfoPass {
 			// class info captures; such a brace is not counted as nesting.
 			if (noBlockStart == "{") {
 				bool initializerWasCaptured = false;
-				if (pass == _g0.FieldInitializers) {
-					if (TypeNames._g780(lines, i, classMembersPresent || JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType)) {
+				if (pass == ScanPass.FieldInitializers) {
+					if (TypeNames.OpensInitializerBlock(lines, i, classMembersPresent || JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType)) {
 						initializerWasCaptured = true;
 						ClassConversionCS classInfoT = MemberRegistry.Instance.CurrentClassInfo;
 						if (classInfoT != null) {
@@ -99,7 +99,7 @@ public static class SourceInfoPass {
 				}
 
 				if (!initializerWasCaptured) {
-					braceStmt._g439();
+					braceStmt.OpenBrace();
 					if (classMembersPresent) {
 						classMembersBraceCount++;
 					}
@@ -112,26 +112,26 @@ public static class SourceInfoPass {
 			// A closing brace at depth zero ends the current type, so per-type state is finalized
 			// here and the scope is popped to the enclosing type.
 			if (noBlockStart.StartsWith('}')) {
-				braceStmt._g440();
-				if (braceStmt._g442 == 0) {
+				braceStmt.CloseBrace();
+				if (braceStmt.Depth == 0) {
 					// The entry pushed for this class when its header was seen is popped here, so
 					// pushes and pops stay paired across nested classes.
-					if (pass == _g0.Copyright_LorriVik_g556 &&accessStorageElementsStack.Count > 0) {
+					if (pass == ScanPass.InheritedMembers &&accessStorageElementsStack.Count > 0) {
 						accessStorageElements = accessStorageElementsStack.Pop();
 						MemberRegistry.Instance.RecordImplementedInterfaces(accessStorageElements); 
 					}
-					if (pass == _g0.Members) {
+					if (pass == ScanPass.Members) {
 						// Anonymous inner classes are left out of the pop below, which keeps its
 						// push/pop pairs matched.
 						if (StringHelper.IndexOf(JavaClassTracker.Instance.GetFullClassName(), $"AnonymousInnerClass") == -1) {
-							_g573._g577();
+							AnonymousClasses.DropQueuedClasses();
 						}
 						ClassConversionCS classInfoU = MemberRegistry.Instance.CurrentClassInfo;
 						if (classInfoU != null) {
 							classInfoU.EndClass(); 
 						}
 					}
-					braceStmt._g438();
+					braceStmt.ExitType();
 					JavaClassTracker.Instance.PopClass(); 
 					// After popping the scope, the current interface name follows whatever type
 					// now encloses the scan.
@@ -177,9 +177,9 @@ public static class SourceInfoPass {
 			}
 
 			if (JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType) {
-				DeclarationType lineType0 = TypeNames._g770(s, Unconverted._g448(s, lines, i), JavaClassTracker.Instance.GetFullClassName());
-				if (!TypeNames._g799(s, lineType0, out _)) {
-					if (TypeNames._g777(s, "", out bool isMethod)) {
+				DeclarationType lineType0 = TypeNames.GetDeclarationType(s, Unconverted._g448(s, lines, i), JavaClassTracker.Instance.GetFullClassName());
+				if (!TypeNames.IsNestedTypeDeclaration(s, lineType0, out _)) {
+					if (TypeNames.IsInterfaceMember(s, "", out bool isMethod)) {
 						// An interface line that is not a method has the keyword below removed and
 						// is marked consumed, unless the class info has already handled it.
 						if (!isMethod && !(MemberRegistry.Instance.CurrentClassInfo.HandleInterfaceLine(s, lines, i))) {
@@ -187,8 +187,8 @@ public static class SourceInfoPass {
 							Unconverted._g447(lines, i);
 						}
 
-						if (pass == _g0.Members) {
-							string interfaceMethodName = TypeNames._g792(s);
+						if (pass == ScanPass.Members) {
+							string interfaceMethodName = TypeNames.GetMethodName(s);
 							if (interfaceMethodName.Length > 0) {
 								JavaClassTracker.Instance.EnterMethod(s);
 								MemberRegistry.Instance.AddMethod(s, interfaceMethodName, currentInterface, false, false, false, returnsArray, JavaClassTracker.Instance.IsInitializerBlock);
@@ -217,9 +217,9 @@ public static class SourceInfoPass {
 			string varAssignment;
 			// Array declarations can span lines; arrayEnd is their last line, and every path that
 			// skips the array moves i to it.
-			if (_g573._g578(s, lines, i, out modifiersAndType, out varAssignment, out _, out _, out int arrayEnd)) {
-				if (pass == _g0.Members) {
-					if (_g573._g580(s, classMembersPresent, priorMethodIsStandard, importedClasses, staticImportedClasses, modifiersAndType, lines, i, arrayEnd)) {
+			if (AnonymousClasses.StartsAnonymousClass(s, lines, i, out modifiersAndType, out varAssignment, out _, out _, out int arrayEnd)) {
+				if (pass == ScanPass.Members) {
+					if (AnonymousClasses.RegisterScannedClass(s, classMembersPresent, priorMethodIsStandard, importedClasses, staticImportedClasses, modifiersAndType, lines, i, arrayEnd)) {
 						if (classMembersPresent) {
 							i = arrayEnd;
 							continue;
@@ -256,19 +256,19 @@ public static class SourceInfoPass {
 				classMembersPresent = true;
 				classMembersBraceCount = 0;
 			} else {
-				lineType = TypeNames._g770(s, isInterfaceLine, JavaClassTracker.Instance.GetFullClassName());
+				lineType = TypeNames.GetDeclarationType(s, isInterfaceLine, JavaClassTracker.Instance.GetFullClassName());
 			}
 			switch (lineType) {
 				case DeclarationType.ConstructorMethodHeader:
 				case DeclarationType.StandardMethodHeader:
 				JavaClassTracker.Instance.EnterMethod(s);
-				bool configDbInitializer = TypeNames._g775(s);
+				bool configDbInitializer = TypeNames.HasNoBody(s);
 				// A method counts as standard when the parameter-list token occurs in its header
 				// and it is not an initializer.
 				bool standardMethodHeader = !configDbInitializer && CodeText.IndexOfWord(s, Keywords._g379, 0, true) > -1;
-				if (pass == _g0.Members) {
+				if (pass == ScanPass.Members) {
 					bool parentClassIsInterface = CodeText.MatchesAt(s, 0, Keywords._g495, true, true);
-					string methodOrConstructorName = TypeNames._g792(s);
+					string methodOrConstructorName = TypeNames.GetMethodName(s);
 					string refClass = JavaClassTracker.Instance.GetFullClassName();
 					if (methodOrConstructorName.Length > 0) {
 							if (lineType == DeclarationType.ConstructorMethodHeader) {
@@ -277,12 +277,12 @@ public static class SourceInfoPass {
 								MemberRegistry.Instance.AddMethod(s, methodOrConstructorName, refClass, parentClassIsInterface, standardMethodHeader, false, returnsArray, JavaClassTracker.Instance.IsInitializerBlock);
 							}
 						}
-				} else if(pass == _g0.TypesAndStaticMembers) {
+				} else if(pass == ScanPass.TypesAndStaticMembers) {
 					if (standardMethodHeader) {
 						ClassConversionCS classInfo = MemberRegistry.Instance.CurrentClassInfo;
 						if (classInfo != null) {
-							string stmt = TypeNames.Copyright_LorriVik_g766(s);
-							string listOfParamTypes = TypeNames._g789(s);
+							string stmt = TypeNames.GetReturnType(s);
+							string listOfParamTypes = TypeNames.GetParameterList(s);
 							// Both the minimum and the maximum parameter count are set to this
 							// value, so "a, b" registers a method with exactly 2 parameters.
 							int numParams = 0;
@@ -291,7 +291,7 @@ public static class SourceInfoPass {
 							} else {
 								numParams = CodeText.SplitOutsideBrackets(listOfParamTypes, ',', false).Count;
 							}
-							classInfo.RegisterMethod(TypeNames._g792(s), stmt.Length > 0, numParams, numParams, stmt.EndsWith(']'), CodeOrigin.UserCode, CodeText.MatchesAt(s, 0, Keywords._g495, true, true), JavaClassTracker.Instance.IsInitializerBlock);
+							classInfo.RegisterMethod(TypeNames.GetMethodName(s), stmt.Length > 0, numParams, numParams, stmt.EndsWith(']'), CodeOrigin.UserCode, CodeText.MatchesAt(s, 0, Keywords._g495, true, true), JavaClassTracker.Instance.IsInitializerBlock);
 						}
 					}
 				}
@@ -313,12 +313,12 @@ public static class SourceInfoPass {
 				break;
 		case DeclarationType.ClassHeader:
 		{
-			string className = TypeNames.Copyright_LorriVik_g781(s);
-			TypeNames._g805(s, out System.Collections.Generic.List<string> classGenerics, out System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> whereConstraints);
+			string className = TypeNames.GetClassName(s);
+			TypeNames.GetTypeParameters(s, out System.Collections.Generic.List<string> classGenerics, out System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> whereConstraints);
 			// Opens a new type scope; each type header is meant to close at its matching brace at
 			// depth zero.
-			braceStmt._g437();
-			if (pass == _g0.TypesAndStaticMembers) {
+			braceStmt.EnterType();
+			if (pass == ScanPass.TypesAndStaticMembers) {
 				ClassConversionCS classInfo = MemberRegistry.Instance.CurrentClassInfo;
 				if (classInfo != null) {
 					classInfo.AddNestedType(className);
@@ -327,7 +327,7 @@ public static class SourceInfoPass {
 			JavaClassTracker.Instance.PushClass(className, classGenerics, whereConstraints, ClassKind.ClassType);
 			// Each class pushes its own list, so the implemented interfaces it collects are
 			// attached to that class when its closing brace pops the list.
-			if (pass == _g0.Copyright_LorriVik_g556) { 
+			if (pass == ScanPass.InheritedMembers) { 
 						accessStorageElementsStack.Push(new System.Collections.Generic.List<string>());
 					}
 					if (className.Length > 0) {
@@ -353,7 +353,7 @@ public static class SourceInfoPass {
 					System.Collections.Generic.List<string> implementsIntfs = CodeText.SplitOutsideBrackets(s.Substring(implementsClassPos + Keywords._g484.Length).Trim(), ',', false);
 						for (int k = 0; k < implementsIntfs.Count; k++) {
 							baseGenerics.Add(implementsIntfs[k].Trim());
-							if (pass == _g0.Copyright_LorriVik_g556) {
+							if (pass == ScanPass.InheritedMembers) {
 								string implementsIntf = Identifiers.GetQualifiedIdentifier(implementsIntfs[k].Trim(), 0);
 							accessStorageElementsStack.Peek().Add(implementsIntf); 
 							}
@@ -365,12 +365,12 @@ public static class SourceInfoPass {
 					JavaClassTracker.Instance.ResolveBaseClass(baseClassStmt, generic);
 					JavaClassTracker.Instance.SetImplementedTypes(baseGenerics);
 
-					if (pass == _g0.TypesAndStaticMembers) {
+					if (pass == ScanPass.TypesAndStaticMembers) {
 						bool thereAreParams = CodeText.IndexOfWord(s, Keywords._g379, 0, true) > -1;
 						ClassConversionCS current = new ClassConversionCS(className, JavaClassTracker.Instance.ClassName, ClassKind.ClassType,
 							            JavaClassTracker.Instance.CurrentTypeParameterNames, thereAreParams, false, false);
 						MemberRegistry.Instance.RegisterClass(className, current);
-						Copyright_LorriVik_g586._g598(JavaClassTracker.Instance.PackageName, className);
+						KnownPackages.AddDeclaredType(JavaClassTracker.Instance.PackageName, className);
 
 						// A nested class, where scope depth is more than one and no parameter-list
 						// token appears, is registered in its parent's inner-class list.
@@ -380,7 +380,7 @@ public static class SourceInfoPass {
 							parentClass.InnerClasses.Add(className);
 						}
 					}
-				} else if (pass == _g0.BaseClasses) {
+				} else if (pass == ScanPass.BaseClasses) {
 					ClassConversionCS classInf = MemberRegistry.Instance.CurrentClassInfo;
 					if (classInf != null) {
 						classInf.SetBaseType(s, baseClassStmt, derivedClassGenerics);
@@ -388,14 +388,14 @@ public static class SourceInfoPass {
 							classInf.MarkHasBaseClass();
 						}
 					}
-				} else if (pass == _g0.Copyright_LorriVik_g556) {
+				} else if (pass == ScanPass.InheritedMembers) {
 						if (baseClassStmt.Length > 0) {
 							try {
-							TypeNames._g802(MemberRegistry.Instance.CurrentClassInfo);
+							TypeNames.CopyBaseClassMembers(MemberRegistry.Instance.CurrentClassInfo);
 							} catch {
 						}
 					}
-				} else if (pass == _g0.Members) {
+				} else if (pass == ScanPass.Members) {
 						// Nested non-interface classes get an implicit outer-instance member so
 						// that references to the enclosing instance can be resolved.
 						bool isSuperClass = JavaClassTracker.Instance.ClassLevel == 1;
@@ -413,25 +413,25 @@ public static class SourceInfoPass {
 				break;
 		}
 			case DeclarationType.InterfaceHeader: {
-				currentInterface = TypeNames._g783(s, out bool thereAreParamsInInterface);
-				braceStmt._g437();
+				currentInterface = TypeNames.GetInterfaceName(s, out bool thereAreParamsInInterface);
+				braceStmt.EnterType();
 				if (currentInterface.Length > 0) {
-					if (pass == _g0.TypesAndStaticMembers) {
+					if (pass == ScanPass.TypesAndStaticMembers) {
 				ClassConversionCS classInfo = MemberRegistry.Instance.CurrentClassInfo;
 						if (classInfo != null) {
 							classInfo.AddNestedType(currentInterface);
 						}
 					}
 
-					TypeNames._g805(s, out System.Collections.Generic.List<string> interfaceGenerics, out System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> whereConstraints);
+					TypeNames.GetTypeParameters(s, out System.Collections.Generic.List<string> interfaceGenerics, out System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> whereConstraints);
 					JavaClassTracker.Instance.PushClass(currentInterface, interfaceGenerics, whereConstraints, ClassKind.InterfaceType);
-					if (pass == _g0.TypesAndStaticMembers) {
+					if (pass == ScanPass.TypesAndStaticMembers) {
 						MemberRegistry.Instance.RegisterClass(currentInterface, new ClassConversionCS(currentInterface, JavaClassTracker.Instance.ClassName, ClassKind.InterfaceType,
 							JavaClassTracker.Instance.CurrentTypeParameterNames, false, isNullable && CodeText.IndexOfWord(s, Keywords._g474, 0, true) == -1, false));
-						Copyright_LorriVik_g586._g598(JavaClassTracker.Instance.PackageName, currentInterface);
-					} else if (pass == _g0.BaseClasses) {
+						KnownPackages.AddDeclaredType(JavaClassTracker.Instance.PackageName, currentInterface);
+					} else if (pass == ScanPass.BaseClasses) {
 						MemberRegistry.Instance.RecordExtendedInterfaces(s); 
-					} else if (pass == _g0.BaseInterfaceMembers) {
+					} else if (pass == ScanPass.BaseInterfaceMembers) {
 						System.Collections.Generic.List<string> interfaceList = null;
 						int implementsInterfaces = CodeText.IndexOfWord(s, Keywords._g474, 0, true);
 						// For interfaces, extends lists the base interfaces; each one's members
@@ -464,7 +464,7 @@ public static class SourceInfoPass {
 				// The enum body is scanned from i+1 up to the next statement line, and then i
 				// jumps there, so enum lines are not parsed again.
 				int nextStatementLine = Unconverted._g449(lines, i);
-				if (pass == _g0.TypesAndStaticMembers || pass == _g0.Members) {
+				if (pass == ScanPass.TypesAndStaticMembers || pass == ScanPass.Members) {
 						string enumName = TypeNames.GetEnumName(s);
 						if (enumName.Length > 0) {
 							string enumNamespace = JavaClassTracker.Instance.ClassName;
@@ -476,9 +476,9 @@ public static class SourceInfoPass {
 							}
 
 						ClassConversionCS enumInfo = null;
-						if (pass == _g0.TypesAndStaticMembers) {
+						if (pass == ScanPass.TypesAndStaticMembers) {
 							MemberRegistry.Instance.AddEnumName(enumName);
-							Copyright_LorriVik_g586._g598(JavaClassTracker.Instance.PackageName, enumName);
+							KnownPackages.AddDeclaredType(JavaClassTracker.Instance.PackageName, enumName);
 						}
 
 						if (nextStatementLine > -1) {
@@ -494,21 +494,21 @@ public static class SourceInfoPass {
 								string enumConstantPreBlockStart;
 								CommentHelper.ExtractComment(ref enumConstantLine, out enumConstantPreBlockStart);
 								bool enumConstantInInterface = Unconverted._g448(enumConstantLine, lines, j);
-								DeclarationType enumConstantLineType = TypeNames._g770(enumConstantLine, enumConstantInInterface, "");
+								DeclarationType enumConstantLineType = TypeNames.GetDeclarationType(enumConstantLine, enumConstantInInterface, "");
 								// Most of the enum body is scanned only in the
 								// TypesAndStaticMembers and Members passes.
-								if (TypeNames._g800(enumConstantLineType)) {
+								if (TypeNames.IsTypeHeader(enumConstantLineType)) {
 									Unconverted.CommentOutBlock(ref enumConstantLine, lines, j);
 								} else {
 									_g738.Copyright_LorriVik_g746(ref enumConstantLine, false, true, out _, out _, out _, out _);
 								// A bare parameter-list token inside the enum means constants with
 								// arguments follow, which counts as static members being present.
-								if (pass == _g0.TypesAndStaticMembers && !enumHasMembersAssignedDuringSearch && enumConstantLine.Trim() == Keywords._g379) {
+								if (pass == ScanPass.TypesAndStaticMembers && !enumHasMembersAssignedDuringSearch && enumConstantLine.Trim() == Keywords._g379) {
 									enumHasMembersAssignedDuringSearch = true;
 									enumConstantLinesStart = true;
 									continue;
 								} else if (enumConstantLineType == DeclarationType.EnumConstant) {
-									if (pass == _g0.Members) {
+									if (pass == ScanPass.Members) {
 										// One line can hold several constants, such as "A, B, C;";
 										// each name is recorded without the trailing semicolon.
 										System.Collections.Generic.List<string> separateEnumConstants = CodeText.SplitOutsideBrackets(enumConstantLine, ',', false);
@@ -523,8 +523,8 @@ public static class SourceInfoPass {
 										}
 									}
 								} else if (enumConstantLineType == DeclarationType.StandardMethodHeader || enumConstantLineType == DeclarationType.ConstructorMethodHeader) {
-									bool configDbInitializer1 = TypeNames._g775(enumConstantLine);
-									if (pass == _g0.TypesAndStaticMembers) {
+									bool configDbInitializer1 = TypeNames.HasNoBody(enumConstantLine);
+									if (pass == ScanPass.TypesAndStaticMembers) {
 										enumStaticMembersPresent = true;
 									}
 									if (!configDbInitializer1) {
@@ -535,13 +535,13 @@ public static class SourceInfoPass {
 										}
 									}
 								} else if (enumConstantLineType == DeclarationType.FieldDeclaration) {
-									if (pass == _g0.TypesAndStaticMembers) { 
+									if (pass == ScanPass.TypesAndStaticMembers) { 
 										enumStaticMembersPresent = true; 
 									}
 								}
 							}
 						}
-						if (pass == _g0.TypesAndStaticMembers) {
+						if (pass == ScanPass.TypesAndStaticMembers) {
 							bool enumStaticMembersPresent1 = enumConstantLinesStart || enumStaticMembersPresent;
 							enumInfo = new ClassConversionCS(enumName, fullyQualifiedEnumName, ClassKind.EnumType, null, false, false, enumStaticMembersPresent1);
 							MemberRegistry.Instance.RegisterClass(enumName, enumInfo);
@@ -555,7 +555,7 @@ public static class SourceInfoPass {
 				break;
 			}
 			case DeclarationType.FieldDeclaration:
-			if (pass == _g0.Members || pass == _g0.FieldInitializers) { 
+			if (pass == ScanPass.Members || pass == ScanPass.FieldInitializers) { 
 					int fldStmtLines = i;
 					DeclarationConverter.ConvertFieldDeclaration(ref s, JavaClassTracker.Instance.GetFullClassName(), pass, false, lines, ref fldStmtLines, null, out _, out _, out _);
 			}
@@ -571,14 +571,14 @@ public static class SourceInfoPass {
 			if (CodeText.IndexOfWord(s, Keywords._g379, 0, true) <= -1) {
 				if (s.Contains(".*")) {
 					s = CodeText.ReplaceCode(s, ".*", "", false, true);
-					Copyright_LorriVik_g586.Copyright_LorriVik_g596(Identifiers.GetIdentifierBefore(s.TrimEnd(';'), -1));
+					KnownPackages.AddImportedPackage(Identifiers.GetIdentifierBefore(s.TrimEnd(';'), -1));
 				} else if (s.IndexOf('.') > -1) {
-					TypeNames._g798(s, importedClasses, staticImportedClasses, out _);
+					TypeNames.RecordImport(s, importedClasses, staticImportedClasses, out _);
 				}
 		}
 				break;
 			case DeclarationType.PackageStatement: {
-				string package = TypeNames.Copyright_LorriVik_g791(s);
+				string package = TypeNames.GetPackageName(s);
 				JavaClassTracker.Instance.SetPackageName(package);
 
 				// Imported name mappings are per file, so a new package statement starts empty
@@ -644,17 +644,17 @@ public static class SourceInfoPass {
 					return false;
 				}
 				if (!StringHelper.StartsWithOrdinal(trimmed, CommentHelper.Marker)) {
-					if (TypeNames.Copyright_LorriVik_g786(trimmed)) {
+					if (TypeNames.IsPackageImportOrTypeHeader(trimmed)) {
 						return false;
 					}
-					if (TypeNames._g779(trimmed)) {
+					if (TypeNames.IsStatement(trimmed)) {
 						return true;
 					}
 					if (StringHelper.StartsWithOrdinal(trimmed, "var ")) {
 						return true;
 					}
 					CommentHelper.ExtractComment(ref trimmed, out _);  
-					DeclarationType lineType = TypeNames._g770(trimmed, Unconverted._g448(trimmed, lines, i), "");
+					DeclarationType lineType = TypeNames.GetDeclarationType(trimmed, Unconverted._g448(trimmed, lines, i), "");
 					if (lineType == DeclarationType.FieldDeclaration) {
 						if (CodeText.IndexOfWord(trimmed, Keywords._g379, 0, true) > -1) {
 							return false;

@@ -15,7 +15,7 @@ internal sealed class TranslationContext
     /// Records a static import of System.out, System, Math or Character and returns true (the
     /// import line is then dropped); returns false for any other static import.
     /// </summary>
-    public bool Copyright_LorriVik_g611(string staticImportLine)
+    public bool TryRecordStaticImport(string staticImportLine)
     {
         string imported = staticImportLine.Trim().TrimEnd(';').Trim();
         if (imported.StartsWith("import", StringComparison.Ordinal))

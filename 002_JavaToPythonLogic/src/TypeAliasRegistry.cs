@@ -86,7 +86,7 @@ internal sealed class TypeAliasRegistry
         string methodHeader = JavaClassTracker.Instance.CurrentMethodHeader;
         if (methodHeader != null && methodHeader.Length > 0)
         {
-            TypeNames._g805(methodHeader, out List<string> methodTypeParameters, out Dictionary<string, List<string>> methodBounds);
+            TypeNames.GetTypeParameters(methodHeader, out List<string> methodTypeParameters, out Dictionary<string, List<string>> methodBounds);
             if (methodTypeParameters.Contains(typeName))
             {
                 isTypeParameter = true;

@@ -144,10 +144,10 @@ internal static class TypeAnalyzer
             package == "java.util")
             return true;
 
-        if (singleTypeImports && Copyright_LorriVik_g586.IsImportedType(qualifiedName))
+        if (singleTypeImports && KnownPackages.IsImportedType(qualifiedName))
             return true;
 
-        return Copyright_LorriVik_g586._g595(qualifiedName, out string knownPackage) && knownPackage == package;
+        return KnownPackages.TryGetKnownPackage(qualifiedName, out string knownPackage) && knownPackage == package;
     }
 
     /// <summary>

@@ -115,7 +115,7 @@ internal static class TypeHeaderConverter
                 bases += typeParameters[i];
             }
             bases += "]";
-            context.Copyright_LorriVik_g1971._g630();
+            context.Copyright_LorriVik_g1971.AddGeneric();
         }
         // These replacements run in order on the joined text. The short name comes before its
         // qualified form, so the qualified form may already have been rewritten by the time its
@@ -221,7 +221,7 @@ internal static class TypeHeaderConverter
                 bases += typeParameters[i];
             }
             bases += "]";
-            context.Copyright_LorriVik_g1971._g630();
+            context.Copyright_LorriVik_g1971.AddGeneric();
         }
         if (bases.Length > 0)
         {

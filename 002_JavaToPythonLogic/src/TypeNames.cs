@@ -12,7 +12,7 @@ using JavaToPythonLogicCS;
 internal static class TypeNames
 {
     /// <summary>Unboxing methods and the built-in kind each one returns.</summary>
-    public static readonly Dictionary<string, BuiltInType> Copyright_LorriVik_g756 = new Dictionary<string, BuiltInType>
+    public static readonly Dictionary<string, BuiltInType> UnboxingMethods = new Dictionary<string, BuiltInType>
     {
         { "intValue", BuiltInType.Int },
         { "longValue", BuiltInType.Long },
@@ -48,7 +48,7 @@ internal static class TypeNames
     /// The kind of a structure-only line: a lone brace, else, try, finally, do, break or continue.
     /// Anything else (also "break label;" and "} while (c);") is None.
     /// </summary>
-    public static TypesOfControlLine Copyright_LorriVik_g761(string line, bool isInEnum)
+    public static TypesOfControlLine GetControlLineType(string line, bool isInEnum)
     {
         string text = line.Trim();
         switch (text)
@@ -85,7 +85,7 @@ internal static class TypeNames
     /// final, as it stands in the text ("abstract", "native", "default"); "" if there is none.
     /// static and final stay: the method header converter still reads them.
     /// </summary>
-    public static string _g765(string header)
+    public static string GetOtherModifiers(string header)
     {
         List<(string Word, int Start)> words = ReadModifiers(header, out _);
         int first = -1;
@@ -117,7 +117,7 @@ internal static class TypeNames
     /// The return type of a method header ("int", "List&lt;String&gt;", "int[]"); "" for void and for
     /// constructors.
     /// </summary>
-    public static string Copyright_LorriVik_g766(string header)
+    public static string GetReturnType(string header)
     {
         if (!ParseMethodHeader(header, out string returnType, out _, out _, out _))
             return "";
@@ -126,7 +126,7 @@ internal static class TypeNames
     }
 
     /// <summary>True if this interface method header is a "default" method followed by its body.</summary>
-    public static bool _g767(string line, List<string> lines, int lineIndex)
+    public static bool IsDefaultMethodWithBody(string line, List<string> lines, int lineIndex)
     {
         bool isDefault = false;
         foreach ((string word, int _) in ReadModifiers(line, out _))
@@ -144,7 +144,7 @@ internal static class TypeNames
     /// statement (an interface method, or a call in a snippet). A constructor has no return type;
     /// currentClassName is not needed for that.
     /// </summary>
-    public static DeclarationType _g770(string statement, bool nextLineBeginsBlock, string currentClassName)
+    public static DeclarationType GetDeclarationType(string statement, bool nextLineBeginsBlock, string currentClassName)
     {
         string text = statement.Trim();
         if (text.Length == 0)
@@ -204,7 +204,7 @@ internal static class TypeNames
     }
 
     /// <summary>True if the header has no body: abstract or native, or ending with ";".</summary>
-    public static bool _g775(string line)
+    public static bool HasNoBody(string line)
     {
         foreach ((string word, int _) in ReadModifiers(line.Trim(), out _))
         {
@@ -219,7 +219,7 @@ internal static class TypeNames
     /// True if the line declares an interface member (a method header or a field); isMethod tells
     /// which.
     /// </summary>
-    public static bool _g777(string line, string className, out bool isMethod)
+    public static bool IsInterfaceMember(string line, string className, out bool isMethod)
     {
         isMethod = false;
         string text = line.Trim();
@@ -245,7 +245,7 @@ internal static class TypeNames
     /// True if the line is clearly a statement: it starts with a control keyword, or it is a call,
     /// an assignment or an increment.
     /// </summary>
-    public static bool _g779(string line)
+    public static bool IsStatement(string line)
     {
         string text = line.Trim();
         if (text.Length == 0)
@@ -323,7 +323,7 @@ internal static class TypeNames
     /// initializer can stand (insideBody: inside a member body, an interface or an enum) it is
     /// false, and the brace is an ordinary nested block.
     /// </summary>
-    public static bool _g780(List<string> lines, int lineIndex, bool insideBody)
+    public static bool OpensInitializerBlock(List<string> lines, int lineIndex, bool insideBody)
     {
         if (insideBody)
             return false;
@@ -349,15 +349,15 @@ internal static class TypeNames
     }
 
     /// <summary>The class name of a class header, without its type parameters.</summary>
-    public static string Copyright_LorriVik_g781(string line) => NameAfterKeyword(line, "class");
+    public static string GetClassName(string line) => NameAfterKeyword(line, "class");
 
     /// <summary>The enum name of an enum header.</summary>
     public static string GetEnumName(string line) => NameAfterKeyword(line, "enum");
 
-    public static string _g783(string line) => _g783(line, out _);
+    public static string GetInterfaceName(string line) => GetInterfaceName(line, out _);
 
     /// <summary>The interface name of an interface header; hasTypeParameters tells if "&lt;" follows it.</summary>
-    public static string _g783(string line, out bool hasTypeParameters)
+    public static string GetInterfaceName(string line, out bool hasTypeParameters)
     {
         string name = NameAfterKeyword(line, "interface");
         hasTypeParameters = false;
@@ -372,7 +372,7 @@ internal static class TypeNames
     }
 
     /// <summary>The access modifier (public, private or protected) among the leading modifiers; "".</summary>
-    public static string _g785(string line)
+    public static string GetAccessModifier(string line)
     {
         foreach ((string word, int _) in ReadModifiers(line, out _))
         {
@@ -387,7 +387,7 @@ internal static class TypeNames
     /// True if the line can only stand at file or type level (package, import, or a type
     /// header), so the source is not a snippet of fields or statements.
     /// </summary>
-    public static bool Copyright_LorriVik_g786(string line)
+    public static bool IsPackageImportOrTypeHeader(string line)
     {
         string text = line.Trim();
         if (StartsWithWord(text, "package") || StartsWithWord(text, "import"))
@@ -403,13 +403,13 @@ internal static class TypeNames
     }
 
     /// <summary>The parameter list text of a method header, trimmed; "" if there is none.</summary>
-    public static string _g789(string line)
+    public static string GetParameterList(string line)
     {
         return ParseMethodHeader(line, out _, out _, out string parameters, out _) ? parameters : "";
     }
 
     /// <summary>The package name of "package a.b;".</summary>
-    public static string Copyright_LorriVik_g791(string line)
+    public static string GetPackageName(string line)
     {
         string text = line.Trim();
         if (!StartsWithWord(text, "package"))
@@ -419,13 +419,13 @@ internal static class TypeNames
     }
 
     /// <summary>The method or constructor name of a header; "" if the line is not method-shaped.</summary>
-    public static string _g792(string line)
+    public static string GetMethodName(string line)
     {
         return ParseMethodHeader(line, out _, out string name, out _, out _) ? name : "";
     }
 
     /// <summary>True if the text (before a "&lt;") holds only modifiers and annotations.</summary>
-    public static bool _g794(string text)
+    public static bool HasOnlyModifiers(string text)
     {
         ReadModifiers(text.Trim(), out int restIndex);
         return restIndex >= text.Trim().Length;
@@ -438,7 +438,7 @@ internal static class TypeNames
     /// is true when catch clauses follow, hasCodeAfterBlock when a finally clause follows: both
     /// need an outer try around the "with" block.
     /// </summary>
-    public static void _g795(List<string> lines, int lineIndex, out int resourceBlockOpenLine, out int resourceBlockEndLine, out int statementEndLine, out bool hasOtherLinesInBetween, out bool hasCodeAfterBlock)
+    public static void AnalyzeTryWithResources(List<string> lines, int lineIndex, out int resourceBlockOpenLine, out int resourceBlockEndLine, out int statementEndLine, out bool hasOtherLinesInBetween, out bool hasCodeAfterBlock)
     {
         hasOtherLinesInBetween = false;
         hasCodeAfterBlock = false;
@@ -473,11 +473,11 @@ internal static class TypeNames
     }
 
     /// <summary>
-    /// Records an import: a single-type import is noted in Copyright_LorriVik_g586, a nested class
+    /// Records an import: a single-type import is noted in KnownPackages, a nested class
     /// ("a.b.Outer.Inner") maps its short name to "Outer.Inner" in typeMap; a static import maps the member to "Class.member" in memberMap. ignore is true
     /// for java.lang, which Java imports implicitly (the other packages follow the import options).
     /// </summary>
-    public static void _g798(string importLine, Dictionary<string, string> typeMap, Dictionary<string, string> memberMap, out bool ignore)
+    public static void RecordImport(string importLine, Dictionary<string, string> typeMap, Dictionary<string, string> memberMap, out bool ignore)
     {
         ignore = false;
         string text = importLine.Trim().TrimEnd(';').Trim();
@@ -500,7 +500,7 @@ internal static class TypeNames
             return;
 
         if (!isStatic)
-            Copyright_LorriVik_g586.AddImportedType(text);
+            KnownPackages.AddImportedType(text);
 
         string shortName = parts[parts.Length - 1];
         string qualified = string.Join(".", parts, firstTypePart, parts.Length - firstTypePart);
@@ -516,30 +516,30 @@ internal static class TypeNames
     }
 
     /// <summary>True if the line declares a nested type (class, interface, enum or record); its name.</summary>
-    public static bool _g799(string line, DeclarationType type, out string nestedTypeName)
+    public static bool IsNestedTypeDeclaration(string line, DeclarationType type, out string nestedTypeName)
     {
         nestedTypeName = "";
-        if (!_g800(type))
+        if (!IsTypeHeader(type))
             return false;
 
         nestedTypeName = type switch
         {
-            DeclarationType.ClassHeader => Copyright_LorriVik_g781(line),
-            DeclarationType.InterfaceHeader => _g783(line),
+            DeclarationType.ClassHeader => GetClassName(line),
+            DeclarationType.InterfaceHeader => GetInterfaceName(line),
             DeclarationType.EnumHeader => GetEnumName(line),
             _ => NameAfterKeyword(line, "record")
         };
         return true;
     }
 
-    public static bool _g800(DeclarationType type) => type is DeclarationType.ClassHeader or DeclarationType.InterfaceHeader or DeclarationType.EnumHeader or DeclarationType.RecordHeader;
+    public static bool IsTypeHeader(DeclarationType type) => type is DeclarationType.ClassHeader or DeclarationType.InterfaceHeader or DeclarationType.EnumHeader or DeclarationType.RecordHeader;
 
     /// <summary>
     /// True if the statement starting at lineIndex carries nothing the scan can use and must be
     /// skipped as a whole: an annotation type declaration ("@interface"), or a module declaration.
     /// endLine is its last line.
     /// </summary>
-    public static bool Copyright_LorriVik_g801(string line, List<string> lines, int lineIndex, out int endLine)
+    public static bool IsAnnotationTypeOrModule(string line, List<string> lines, int lineIndex, out int endLine)
     {
         endLine = lineIndex;
         string text = line.Trim();
@@ -561,7 +561,7 @@ internal static class TypeNames
     /// to inherited members resolve. The base class's info must already exist; a missing base is
     /// left alone.
     /// </summary>
-    public static void _g802(ClassConversionCS classInfo)
+    public static void CopyBaseClassMembers(ClassConversionCS classInfo)
     {
         if (classInfo?.BaseType is null)
             return;
@@ -601,7 +601,7 @@ internal static class TypeNames
     /// bounds: "class A&lt;T extends B &amp; C, U&gt;" gives [T, U] and {T: [B, C]}. Both are empty
     /// when the header declares none.
     /// </summary>
-    public static void _g805(string line, out List<string> typeParameters, out Dictionary<string, List<string>> bounds)
+    public static void GetTypeParameters(string line, out List<string> typeParameters, out Dictionary<string, List<string>> bounds)
     {
         typeParameters = new List<string>();
         bounds = new Dictionary<string, List<string>>();

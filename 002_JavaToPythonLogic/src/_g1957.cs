@@ -106,7 +106,7 @@ internal sealed class _g1957
                 if (line.TrimStart() == "pass" || CodeText.MatchesAt(line, 0, CommentHelper.Marker, true, true))
                     break;
 
-                _g133.Copyright_LorriVik_g136();
+                ScopeResets.ResetLine();
 
                 // The trailing comment is split off first, so later rewrites cannot touch it. It
                 // is appended back after the converted code at the end.
@@ -186,8 +186,8 @@ internal sealed class _g1957
 
                 // An anonymous class that cannot be restructured is commented out as a whole with
                 // a note, and the rest of the conversion is skipped.
-                if (_g573._g578(line, lines, lineIndex, out string anonTypeName, out string anonClassBody, out int anonOpenBraceIndex, out int anonCloseBraceIndex, out int anonClassStartIndex)
-                    && !_g573.Copyright_LorriVik_g581(ref line, _g1968, _isStaticMethod, anonTypeName, anonClassBody, lines, lineIndex, anonOpenBraceIndex, anonClassStartIndex))
+                if (AnonymousClasses.StartsAnonymousClass(line, lines, lineIndex, out string anonTypeName, out string anonClassBody, out int anonOpenBraceIndex, out int anonCloseBraceIndex, out int anonClassStartIndex)
+                    && !AnonymousClasses.ReplaceWithGeneratedClass(ref line, _g1968, _isStaticMethod, anonTypeName, anonClassBody, lines, lineIndex, anonOpenBraceIndex, anonClassStartIndex))
                 {
                     Unconverted.CommentOutBlock(ref line, lines, lineIndex);
                     ConversionMessages.AddMessage(MessageKind.AnonymousInnerClassCouldNotBeConverted);
@@ -244,7 +244,7 @@ internal sealed class _g1957
                     }
                     else
                     {
-                        declarationType = TypeNames._g770(line, nextLineBeginsBlock, JavaClassTracker.Instance.GetFullClassName());
+                        declarationType = TypeNames.GetDeclarationType(line, nextLineBeginsBlock, JavaClassTracker.Instance.GetFullClassName());
 
                         bool lineFinished = false;
 
@@ -259,9 +259,9 @@ internal sealed class _g1957
                                 break;
 
                             case DeclarationType.StandardMethodHeader:
-                                if (TypeNames._g775(line))
+                                if (TypeNames.HasNoBody(line))
                                 {
-                                    // Methods classified by _g775 have no body. The abstract
+                                    // Methods classified by HasNoBody have no body. The abstract
                                     // converter writes a stub body instead.
                                     ConvertAbstractMethodHeader(ref line, lines, lineIndex);
                                 }
@@ -304,21 +304,21 @@ internal sealed class _g1957
                                 }
 
                                 _isInEnum = true;
-                                Copyright_LorriVik_g1971._g629();
+                                Copyright_LorriVik_g1971.AddEnumImport();
                                 break;
 
                             case DeclarationType.FieldDeclaration:
                                 // A field declaration may take up several lines. When the helper
                                 // consumes them, nothing else is written here.
-                                DeclarationConverter.ConvertFieldDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), _g0.None, false, lines, ref startIndex, this, out _, out bool fieldLineConsumed, out typeHintWording);
+                                DeclarationConverter.ConvertFieldDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), ScanPass.None, false, lines, ref startIndex, this, out _, out bool fieldLineConsumed, out typeHintWording);
                                 if (fieldLineConsumed)
                                     return;
 
                                 if (Options.PythonOptions.IncludeTypeHints)
-                                    Copyright_LorriVik_g1971._g625();
+                                    Copyright_LorriVik_g1971.AddClassVar();
 
                                 isFieldDeclaration = true;
-                                _g573._g579(lines, ref startIndex);
+                                AnonymousClasses.InsertQueuedClasses(lines, ref startIndex);
 
                                 break;
 
@@ -340,11 +340,11 @@ internal sealed class _g1957
 
                             case DeclarationType.PackageStatement:
                                 if (ConversionState.IsSnippet)
-                                    Copyright_LorriVik_g586._g134();
+                                    KnownPackages.Reset();
 
                                 // The package name only sets the namespace context. Nothing is
                                 // written for it.
-                                string packageName = TypeNames.Copyright_LorriVik_g791(line);
+                                string packageName = TypeNames.GetPackageName(line);
                                 JavaClassTracker.Instance.SetPackageName(packageName);
                                 return;
                         }
@@ -615,7 +615,7 @@ internal sealed class _g1957
                         // base's registry key) or to constants of implemented interfaces are made explicit.
                         string conditionVariable = JavaClassTracker.Instance.BaseClassKey;
 
-                        Copyright_LorriVik_g556._g557(ref line, conditionVariable);
+                        InheritedMembers.QualifyReferences(ref line, conditionVariable);
 
                         ConvertStaticAccessThroughInstance(ref line);
                         ConvertCastArguments(ref line);
@@ -627,7 +627,7 @@ internal sealed class _g1957
                     if (declarationType is DeclarationType.MethodLogic or DeclarationType.FieldDeclaration
                         or DeclarationType.StandardMethodHeader or DeclarationType.ConstructorMethodHeader)
                     {
-                        Copyright_LorriVik_g586._g554(ref line, isVariableDeclaration || isFieldDeclaration);
+                        KnownPackages.RemovePackagePrefixes(ref line, isVariableDeclaration || isFieldDeclaration);
                     }
 
                     if (declarationType == DeclarationType.MethodLogic || declarationType == DeclarationType.FieldDeclaration)
@@ -681,14 +681,14 @@ internal sealed class _g1957
                     ConvertEnumValueCalls(ref line);
                     JavaToPythonMethodTranslator.TranslateMathMethods(ref line, _staticImports, Copyright_LorriVik_g1971);
 
-                    // Any "math." use other than math.pow is recorded once in _g1971 by _g632.
+                    // Any "math." use other than math.pow is recorded once in _g1971 by AddMathImport.
                     // math.pow alone does not trigger it.
                     int mathIndex = -1;
                     while ((mathIndex = CodeText.IndexOfWord(line, "math.", mathIndex + 1, true)) > -1)
                     {
                         if (!CodeText.MatchesAt(line, mathIndex, "math.pow(", false, true))
                         {
-                            Copyright_LorriVik_g1971._g632();
+                            Copyright_LorriVik_g1971.AddMathImport();
                             break;
                         }
                     }
@@ -795,8 +795,8 @@ internal sealed class _g1957
             _hasStaticInitializer = false;
         }
 
-        _g133._g137();
-        _g573._g579(lines, ref lineIndex);
+        ScopeResets.ResetMethod();
+        AnonymousClasses.InsertQueuedClasses(lines, ref lineIndex);
     }
 
     private void ConvertMethodHeader(ref string line, List<string> lines, int lineIndex, StringBuilder output)
@@ -1219,24 +1219,24 @@ internal sealed class _g1957
         if (CodeText.IndexOfWord(line, Keywords._g379, 0, true) > -1)
         {
             // A single static member is mapped to "Class.member", so bare uses are qualified.
-            TypeNames._g798(line, _importedTypeNames, _importedMemberNames, out _);
+            TypeNames.RecordImport(line, _importedTypeNames, _importedMemberNames, out _);
 
-            if (_staticImports.Copyright_LorriVik_g611(line))
+            if (_staticImports.TryRecordStaticImport(line))
             {
                 shouldIgnore = true;
                 return;
             }
 
-            if (Options.ImportOptions._g829(line))
+            if (Options.ImportOptions.IsIgnoredImport(line))
             {
                 shouldIgnore = true;
                 return;
             }
 
-            if (Copyright_LorriVik_g586._g595(Identifiers.GetIdentifierBefore(line.TrimEnd(';', '.', '*'), -1), out string? namespaceInImport) && namespaceInImport.Length > 0
-                && !Copyright_LorriVik_g586._g599(namespaceInImport))
+            if (KnownPackages.TryGetKnownPackage(Identifiers.GetIdentifierBefore(line.TrimEnd(';', '.', '*'), -1), out string? namespaceInImport) && namespaceInImport.Length > 0
+                && !KnownPackages.NeedsNoImport(namespaceInImport))
             {
-                Copyright_LorriVik_g586.Copyright_LorriVik_g596(namespaceInImport);
+                KnownPackages.AddImportedPackage(namespaceInImport);
             }
 
             ConversionMessages.AddMessage(MessageKind.JavaImportStaticCouldNotBeConverted);
@@ -1245,25 +1245,25 @@ internal sealed class _g1957
             return;
         }
 
-        // Wildcard imports become "from pkg import *". Packages for which _g599 returns true are
+        // Wildcard imports become "from pkg import *". Packages for which NeedsNoImport returns true are
         // dropped.
         if (line.Contains(".*"))
         {
             line = CodeText.ReplaceCode(line, ".*", "", false, true);
             string namespaceOfImport = Identifiers.GetIdentifierBefore(line.TrimEnd(';'), -1);
 
-            if (Copyright_LorriVik_g586._g599(namespaceOfImport))
+            if (KnownPackages.NeedsNoImport(namespaceOfImport))
             {
                 shouldIgnore = true;
                 return;
             }
 
-            Copyright_LorriVik_g586.Copyright_LorriVik_g596(namespaceOfImport, out _);
+            KnownPackages.AddImportedPackage(namespaceOfImport, out _);
             line = "from " + namespaceOfImport + " import *";
         }
         else if (line.IndexOf('.') > -1)
         {
-            TypeNames._g798(line, _importedTypeNames, _importedMemberNames, out bool ignoreImport);
+            TypeNames.RecordImport(line, _importedTypeNames, _importedMemberNames, out bool ignoreImport);
             if (ignoreImport)
             {
                 shouldIgnore = true;
@@ -1326,9 +1326,9 @@ internal sealed class _g1957
             }
         }
 
-        // The final check of _g807._g829 runs on the converted text, so some imports may only be
+        // The final check of _g807.IsIgnoredImport runs on the converted text, so some imports may only be
         // dropped after rewriting.
-        if (Options.ImportOptions._g829(line))
+        if (Options.ImportOptions.IsIgnoredImport(line))
             shouldIgnore = true;
     }
 
@@ -1340,7 +1340,7 @@ internal sealed class _g1957
     {
         skipRestOfLine = false;
 
-        TypesOfControlLine lineContents = TypeNames.Copyright_LorriVik_g761(line, _isInEnum);
+        TypesOfControlLine lineContents = TypeNames.GetControlLineType(line, _isInEnum);
 
         if (lineContents == TypesOfControlLine.None)
         {
@@ -1363,7 +1363,7 @@ internal sealed class _g1957
             // a matching closing brace.
             if (_g1969.Count == 0 || currentBlock.State != BlockState.WaitingForOpeningBrace)
             {
-                if (TypeNames._g780(lines, lineIndex, _g1968 || JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType || _isInEnum))
+                if (TypeNames.OpensInitializerBlock(lines, lineIndex, _g1968 || JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType || _isInEnum))
                 {
                     if (JavaClassTracker.Instance.IsCurrentClassEnum)
                         _g738._g748(lines, lineIndex);
@@ -1406,10 +1406,10 @@ internal sealed class _g1957
 
                 if (classEnded)
                 {
-                    _g133._g135();
+                    ScopeResets.ResetType();
 
                     if (StringHelper.IndexOf(JavaClassTracker.Instance.GetFullClassName(), "AnonymousInnerClass") == -1)
-                        _g573._g577();
+                        AnonymousClasses.DropQueuedClasses();
                 }
 
                 if (classEnded || interfaceEnded)
@@ -1664,7 +1664,7 @@ internal sealed class _g1957
     {
         // The class header is not written to output at once. Inheritance, generics and outer
         // instance state are set up first.
-        _g133._g135();
+        ScopeResets.ResetType();
 
         int index = CodeText.IndexOfWord(line, "non-sealed ", 0, true);
         if (index > -1)
@@ -1673,11 +1673,11 @@ internal sealed class _g1957
             line = line.Remove(index, "non-sealed ".Length);
         }
 
-        TypeNames._g805(lines[lineIndex], out var typesUsedInInheritance, out var typeParametersDictionary);
+        TypeNames.GetTypeParameters(lines[lineIndex], out var typesUsedInInheritance, out var typeParametersDictionary);
 
         _g833._g839(_g1972, typesUsedInInheritance);
 
-        string className = TypeNames.Copyright_LorriVik_g781(line);
+        string className = TypeNames.GetClassName(line);
 
         if (ReservedWords.TryGetReplacement(className, out string translated))
             line = CodeText.ReplaceFirstCode(line, className, translated, false, true);
@@ -1808,11 +1808,11 @@ internal sealed class _g1957
                 line = line[..permitsIndex].TrimEnd();
         }
 
-        TypeNames._g805(lines[lineIndex], out var typesUsedInInheritance, out var typeParametersDictionary);
+        TypeNames.GetTypeParameters(lines[lineIndex], out var typesUsedInInheritance, out var typeParametersDictionary);
 
         _g833._g839(_g1972, typesUsedInInheritance);
 
-        string interfaceName = TypeNames._g783(line);
+        string interfaceName = TypeNames.GetInterfaceName(line);
 
         if (ReservedWords.TryGetReplacement(interfaceName, out string newInterfaceName))
             line = CodeText.ReplaceFirstCode(line, interfaceName, newInterfaceName, false, true);
@@ -1835,20 +1835,20 @@ internal sealed class _g1957
     {
         handled = false;
 
-        DeclarationType type = TypeNames._g770(line, Unconverted._g448(line, lines, lineIndex), "");
+        DeclarationType type = TypeNames.GetDeclarationType(line, Unconverted._g448(line, lines, lineIndex), "");
 
-        if (TypeNames._g800(type))
+        if (TypeNames.IsTypeHeader(type))
             return;
 
         if (type == DeclarationType.StandardMethodHeader)
         {
             // A member with no access modifier gets the one from Keywords._g497 added.
-            if (TypeNames._g785(line).Length == 0)
+            if (TypeNames.GetAccessModifier(line).Length == 0)
                 line = CodeText.GetIndent(line) + Keywords._g497 + " " + line.TrimStart();
 
             // A member with a default body loses its "default" keyword and is converted like a
             // normal method.
-            if (TypeNames._g767(line, lines, lineIndex))
+            if (TypeNames.IsDefaultMethodWithBody(line, lines, lineIndex))
             {
                 line = CodeText.ReplaceFirstCode(line, Keywords._g469 + " ", "", false, true);
                 return;
@@ -1860,7 +1860,7 @@ internal sealed class _g1957
 
             if (CodeText.IndexOfWord(line, "static", 0, true) == -1)
             {
-                string modifier = TypeNames._g785(line);
+                string modifier = TypeNames.GetAccessModifier(line);
                 if (modifier.Length > 0)
                 {
                     int index = CodeText.IndexOfWord(line, modifier, 0, true);
@@ -1925,7 +1925,7 @@ internal sealed class _g1957
 
         if (Unconverted._g448(line, lines, lineIndex, out _))
         {
-            TypeNames._g795(lines, lineIndex, out _, out int finallyFoundLine, out _, out bool hasOtherLinesInBetween, out bool hasCodeAfterBlock);
+            TypeNames.AnalyzeTryWithResources(lines, lineIndex, out _, out int finallyFoundLine, out _, out bool hasOtherLinesInBetween, out bool hasCodeAfterBlock);
             restructured = hasOtherLinesInBetween || hasCodeAfterBlock;
 
             if (restructured)
@@ -2063,7 +2063,7 @@ internal sealed class _g1957
     /// </summary>
     private void RemoveUnboxingCalls(ref string line)
     {
-        foreach (string key in TypeNames.Copyright_LorriVik_g756.Keys)
+        foreach (string key in TypeNames.UnboxingMethods.Keys)
         {
             int index = -1;
             while ((index = CodeText.IndexOfOutsideLiterals(line, "." + key, index + 1, true)) > -1)
@@ -2075,7 +2075,7 @@ internal sealed class _g1957
 
                 if (value.Length > 0 && TypeAnalyzer.SplitTypeName(value, out string? typeName, out _, out _, false, false))
                 {
-                    BuiltInType cilType = TypeNames.Copyright_LorriVik_g756[key];
+                    BuiltInType cilType = TypeNames.UnboxingMethods[key];
 
                     if (TypeAnalyzer.GetBuiltInType(typeName) == cilType ||
                         ((typeName == "BigInteger" || typeName == "java.math.BigInteger") && (cilType == BuiltInType.Int || cilType == BuiltInType.Long)))

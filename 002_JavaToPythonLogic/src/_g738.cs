@@ -116,7 +116,7 @@ internal static class _g738
     }
 
     /// <summary>
-    /// A block without a header at type level (TypeNames._g780 only reports those): an instance
+    /// A block without a header at type level (TypeNames.OpensInitializerBlock only reports those): an instance
     /// initializer. The source-info pass has already given its statements to the constructors
     /// (ClassConversionCS.FoundLocalType), so the whole block is removed here; its lines go to
     /// removedLines and are marked "ignore".

@@ -22,7 +22,7 @@ internal static class _g833
 
         // Only a list that follows modifiers alone is a type-parameter list; "List<T> f()" is a
         // return type.
-        if (!TypeNames._g794(header[..open]))
+        if (!TypeNames.HasOnlyModifiers(header[..open]))
             return;
 
         int close = Brackets.FindClosingAngle(header, open);
@@ -64,7 +64,7 @@ internal static class _g833
 
         typeVars.Append("\r\n");
         output.Insert(0, typeVars.ToString());
-        context.Copyright_LorriVik_g1971._g630();
+        context.Copyright_LorriVik_g1971.AddGeneric();
     }
 
     /// <summary>

@@ -4,7 +4,7 @@ using Xunit;
 namespace Dorbevo.Tests
 {
     /// <summary>
-    /// The statement rewrites of the main pass (_g833, _g738, _g573, FunctionalInterfaces,
+    /// The statement rewrites of the main pass (_g833, _g738, AnonymousClasses, FunctionalInterfaces,
     /// Copyright_LorriVik_g191, _g699, _g720), reached through the public conversion entry.
     /// </summary>
     public class MainPassStatementTests

@@ -51,7 +51,7 @@ namespace JavaToPythonLogic
 			string pythonName = ReservedWords.Copyright_LorriVik_g248(name, isFinal);
 			// The kind is always None here, so the special-kind branch below never runs.
 			ClassInfoCS kind = ClassInfoCS.None;
-			string convertedName = Options.Copyright_LorriVik_g268.Copyright_LorriVik_g306(name, pythonName, kind != ClassInfoCS.None);
+			string convertedName = Options.Naming.LocalName(name, pythonName, kind != ClassInfoCS.None);
 			if (kind != ClassInfoCS.None)
 			{
 				HandleSpecialKind(name, kind);
@@ -71,7 +71,7 @@ namespace JavaToPythonLogic
 		{
 			ClassInfoCS kind = ClassInfoCS.None;
 			string pythonName = ReservedWords.Copyright_LorriVik_g249(name, isFinal, isPrivate);
-			string convertedName = Options.Copyright_LorriVik_g268.Copyright_LorriVik_g307(name, pythonName, isPrivate, kind != ClassInfoCS.None);
+			string convertedName = Options.Naming.FieldName(name, pythonName, isPrivate, kind != ClassInfoCS.None);
 			string scopeKey = JavaClassTracker.Instance.ClassName;
 			MemberDataCS field = new MemberDataCS(name, true, scopeName, scopeKey, isPrivate, kind, convertedName, 0, isFinal, isStatic, typeText, initializerText, ownerName);
 			// Nested-scope fields are keyed as "Class.scope", or just the scope name when no class
@@ -114,7 +114,7 @@ namespace JavaToPythonLogic
 			string headerSuffix = "";
 			if (parseHeader)
 			{
-				string headerText = TypeNames.Copyright_LorriVik_g766(declaration);
+				string headerText = TypeNames.GetReturnType(declaration);
 				if (headerText.Length > 0)
 				{
 					CodeParser.SplitDeclaredType(headerText, out headerPrefix, out returnType, out headerSuffix);
@@ -146,7 +146,7 @@ namespace JavaToPythonLogic
 			bool hasKeyword = !isAbstract && !isStatic && !isDefault && !lacksKeyword && CodeText.IndexOfWord(declaration, Keywords._g460, 0, true) > -1;
 			ClassInfoCS kind = ClassInfoCS.None;
 			string pythonName = ReservedWords.Copyright_LorriVik_g251(name, isStatic);
-			string convertedName = Options.Copyright_LorriVik_g268.Copyright_LorriVik_g305(name, pythonName, isStatic, kind != ClassInfoCS.None);
+			string convertedName = Options.Naming.MethodName(name, pythonName, isStatic, kind != ClassInfoCS.None);
 			CustomMemberDataCS method = new CustomMemberDataCS(name, scopeName, JavaClassTracker.Instance.ClassName, isStatic, returnType, headerSuffix, parseHeader, isAbstract, parameterCount, minimumArgumentCount, parameters, hasVarArgs, headerPrefix, kind, convertedName, lacksKeyword, hasKeyword, isOverride);
 			OverloadMarker.MarkMethodOverloads(method, MethodsByClass, "");
 			// TryAdd creates the list only the first time this key is seen; later methods are

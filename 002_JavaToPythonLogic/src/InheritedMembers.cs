@@ -10,10 +10,10 @@ using JavaToPythonLogicCS;
 /// interface "Config.MAX". The later member rewrites then treat them like any explicit
 /// reference (this becomes self).
 /// </summary>
-internal static class Copyright_LorriVik_g556
+internal static class InheritedMembers
 {
     /// <param name="baseClassName">The registry key of the base class; "" when there is none.</param>
-    public static void _g557(ref string line, string baseClassName)
+    public static void QualifyReferences(ref string line, string baseClassName)
     {
         if (string.IsNullOrWhiteSpace(line))
             return;

@@ -2,16 +2,16 @@
 /// The resets of per-scope conversion state, one per scope level: the whole run, a type, a line
 /// and a method.
 /// </summary>
-internal static class _g133
+internal static class ScopeResets
 {
     /// <summary>
     /// At the start of a top-level main-pass run: the pending messages, the anonymous-class
     /// numbering and queue, the functional-interface records and the locals.
     /// </summary>
-    public static void _g134()
+    public static void Reset()
     {
         ConversionMessages.ResetLine();
-        _g573._g134();
+        AnonymousClasses.Reset();
         FunctionalInterfaces.Reset();
         JavaToPythonLogic.MemberRegistry.Instance.TrimLocals(0);
     }
@@ -21,7 +21,7 @@ internal static class _g133
     /// state lives in the class tracker and the block stack, which keep it themselves, so
     /// nothing is left to clear here.
     /// </summary>
-    public static void _g135()
+    public static void ResetType()
     {
     }
 
@@ -29,7 +29,7 @@ internal static class _g133
     /// Per line, just before the trailing comment is split off. The messages of a line are
     /// cleared by ConversionMessages.ResetLine at the line start, so nothing is left to clear.
     /// </summary>
-    public static void Copyright_LorriVik_g136()
+    public static void ResetLine()
     {
     }
 
@@ -37,7 +37,7 @@ internal static class _g133
     /// Per method: at run start and when a method finishes; the method's parameters and locals
     /// go out of scope.
     /// </summary>
-    public static void _g137()
+    public static void ResetMethod()
     {
         JavaToPythonLogic.MemberRegistry.Instance.TrimLocals(0);
     }

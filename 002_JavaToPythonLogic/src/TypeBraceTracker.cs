@@ -4,14 +4,14 @@ using System.Collections.Generic;
 /// Brace tracker for one SourceInfoPass scan: one counter of open braces per open type. With no
 /// type open (snippet braces outside any type) the depth reads -1, so no type's end is seen.
 /// </summary>
-internal sealed class _g433
+internal sealed class TypeBraceTracker
 {
     readonly Stack<int> _openBraces = new();
 
     /// <summary>
     /// At a class or interface header.
     /// </summary>
-    public void _g437()
+    public void EnterType()
     {
         _openBraces.Push(0);
     }
@@ -19,7 +19,7 @@ internal sealed class _g433
     /// <summary>
     /// Pops the counter of the type that just closed.
     /// </summary>
-    public void _g438()
+    public void ExitType()
     {
         if (_openBraces.Count > 0)
             _openBraces.Pop();
@@ -28,7 +28,7 @@ internal sealed class _g433
     /// <summary>
     /// On an opening brace inside the current type.
     /// </summary>
-    public void _g439()
+    public void OpenBrace()
     {
         if (_openBraces.Count > 0)
             _openBraces.Push(_openBraces.Pop() + 1);
@@ -37,7 +37,7 @@ internal sealed class _g433
     /// <summary>
     /// On a closing brace inside the current type.
     /// </summary>
-    public void _g440()
+    public void CloseBrace()
     {
         if (_openBraces.Count > 0)
             _openBraces.Push(_openBraces.Pop() - 1);
@@ -46,7 +46,7 @@ internal sealed class _g433
     /// <summary>
     /// The open braces of the innermost type; 0 once its closing brace is reached.
     /// </summary>
-    public int _g442
+    public int Depth
     {
         get { return _openBraces.Count > 0 ? _openBraces.Peek() : -1; }
     }

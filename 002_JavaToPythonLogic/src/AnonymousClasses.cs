@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 /// the member that holds the expression. The source-info passes and the main pass number the
 /// classes in the same order, so both give each class the same name.
 /// </summary>
-internal static class _g573
+internal static class AnonymousClasses
 {
     public const string GeneratedClassName = "AnonymousInnerClass";
 
@@ -31,7 +31,7 @@ internal static class _g573
     /// <summary>
     /// Clears the numbering and the queue (start of every pass).
     /// </summary>
-    public static void _g134()
+    public static void Reset()
     {
         _classCount = 0;
         _queuedClassLines.Clear();
@@ -41,7 +41,7 @@ internal static class _g573
     /// At the end of a class that is not itself a generated one: classes still queued belong to
     /// it and can no longer be written after one of its members, so they are dropped.
     /// </summary>
-    public static void _g577()
+    public static void DropQueuedClasses()
     {
         _queuedClassLines.Clear();
     }
@@ -53,7 +53,7 @@ internal static class _g573
     /// braces, and lastLine the last line of the statement that holds it (the close brace line,
     /// or the lines after it that only finish the statement, such as ");").
     /// </summary>
-    public static bool _g578(string line, List<string> lines, int lineIndex, out string baseTypeName, out string classBody, out int openBraceLine, out int closeBraceLine, out int lastLine)
+    public static bool StartsAnonymousClass(string line, List<string> lines, int lineIndex, out string baseTypeName, out string classBody, out int openBraceLine, out int closeBraceLine, out int lastLine)
     {
         baseTypeName = "";
         classBody = "";
@@ -124,7 +124,7 @@ internal static class _g573
     /// constructors. False when the class is not converted (no body), so the caller skips its
     /// lines.
     /// </summary>
-    public static bool _g580(string line, bool insideMemberBody, bool priorMethodIsStandard, Dictionary<string, string> importedTypes, Dictionary<string, string> staticImportedTypes, string baseTypeName, List<string> lines, int lineIndex, int lastLine)
+    public static bool RegisterScannedClass(string line, bool insideMemberBody, bool priorMethodIsStandard, Dictionary<string, string> importedTypes, Dictionary<string, string> staticImportedTypes, string baseTypeName, List<string> lines, int lineIndex, int lastLine)
     {
         if (baseTypeName.Length == 0 || lastLine <= lineIndex)
             return false;
@@ -154,11 +154,11 @@ internal static class _g573
     /// <summary>
     /// Main pass: replaces "new Base(args)" by "new AnonymousInnerClassN(args)" (the "new" is
     /// converted later like any other), joins the text that finishes the statement after the
-    /// body, marks the body lines "ignore", and queues the generated class, which _g579 writes
+    /// body, marks the body lines "ignore", and queues the generated class, which InsertQueuedClasses writes
     /// after the current member. It is static when the expression sits in a static method. False
     /// when the class cannot be restructured.
     /// </summary>
-    public static bool Copyright_LorriVik_g581(ref string line, bool insideMethod, bool isStaticMethod, string baseTypeName, string classBody, List<string> lines, int lineIndex, int openBraceLine, int lastLine)
+    public static bool ReplaceWithGeneratedClass(ref string line, bool insideMethod, bool isStaticMethod, string baseTypeName, string classBody, List<string> lines, int lineIndex, int openBraceLine, int lastLine)
     {
         string code = line.TrimEnd();
         bool braceOnLine = code.EndsWith('{');
@@ -222,7 +222,7 @@ internal static class _g573
     /// Writes the queued generated classes after lineIndex (the last line of the current member)
     /// and moves lineIndex to their last line.
     /// </summary>
-    public static void _g579(List<string> lines, ref int lineIndex)
+    public static void InsertQueuedClasses(List<string> lines, ref int lineIndex)
     {
         if (_queuedClassLines.Count == 0 || lines is null)
             return;

@@ -7,7 +7,7 @@ using System.Text;
 /// Code that names a type through a known package ("com.acme.Util.run()", "java.lang.Math.abs")
 /// is shortened to the simple name, which is how Python code refers to an imported name.
 /// </summary>
-internal static class Copyright_LorriVik_g586
+internal static class KnownPackages
 {
     /// <summary>java.lang is imported implicitly in Java, so it is always known.</summary>
     private const string ImplicitPackage = "java.lang";
@@ -31,7 +31,7 @@ internal static class Copyright_LorriVik_g586
     /// Forgets the imported packages: every scan pass over a file, and a snippet's package
     /// statement, start with the imports of one file. The declared types stay.
     /// </summary>
-    public static void _g134()
+    public static void Reset()
     {
         ImportedPackages.Clear();
         ImportedTypes.Clear();
@@ -55,7 +55,7 @@ internal static class Copyright_LorriVik_g586
     /// <summary>Puts back the imports KeepImportsOf kept for file, in place of the last scanned file's.</summary>
     public static void UseImportsOf(string file)
     {
-        _g134();
+        Reset();
         ImportedPackages.UnionWith(ImportsByFile[file].Packages);
         ImportedTypes.UnionWith(ImportsByFile[file].Types);
     }
@@ -80,7 +80,7 @@ internal static class Copyright_LorriVik_g586
     /// Removes a known package in front of a type name in code, outside literals: "java.util.List"
     /// becomes "List" once java.util is known. The longest known package is taken first.
     /// </summary>
-    public static void _g554(ref string line, bool isDeclaration)
+    public static void RemovePackagePrefixes(ref string line, bool isDeclaration)
     {
         if (line.IndexOf('.') == -1)
             return;
@@ -131,7 +131,7 @@ internal static class Copyright_LorriVik_g586
     }
 
     /// <summary>True if qualifiedName lies in a known package; packageName is the longest such package.</summary>
-    public static bool _g595(string qualifiedName, out string packageName)
+    public static bool TryGetKnownPackage(string qualifiedName, out string packageName)
     {
         packageName = "";
         if (string.IsNullOrEmpty(qualifiedName))
@@ -147,10 +147,10 @@ internal static class Copyright_LorriVik_g586
     }
 
     /// <summary>Records an imported package (from a wildcard or static import).</summary>
-    public static void Copyright_LorriVik_g596(string packageName) => Copyright_LorriVik_g596(packageName, out _);
+    public static void AddImportedPackage(string packageName) => AddImportedPackage(packageName, out _);
 
     /// <summary>Records an imported package; added is false when it was known already.</summary>
-    public static void Copyright_LorriVik_g596(string packageName, out bool added)
+    public static void AddImportedPackage(string packageName, out bool added)
     {
         added = false;
         string name = (packageName ?? "").Trim().TrimEnd('.', ';');
@@ -169,7 +169,7 @@ internal static class Copyright_LorriVik_g586
     public static bool IsImportedType(string qualifiedName) => !string.IsNullOrEmpty(qualifiedName) && ImportedTypes.Contains(qualifiedName);
 
     /// <summary>Records a type declared in the source under its package ("" for none).</summary>
-    public static void _g598(string packageName, string typeName)
+    public static void AddDeclaredType(string packageName, string typeName)
     {
         string package = packageName ?? "";
         if (!DeclaredTypes.TryGetValue(package, out HashSet<string> types))
@@ -187,13 +187,13 @@ internal static class Copyright_LorriVik_g586
     /// options ignore, or the package of the file being converted (its types are in the same
     /// module folder). Other packages of the converted source keep their import.
     /// </summary>
-    public static bool _g599(string packageName)
+    public static bool NeedsNoImport(string packageName)
     {
         if (string.IsNullOrEmpty(packageName))
             return false;
 
         return packageName == ImplicitPackage || packageName == JavaToPythonLogic.JavaClassTracker.Instance.PackageName
-            || Options.ImportOptions._g829("import " + packageName + ";");
+            || Options.ImportOptions.IsIgnoredImport("import " + packageName + ";");
     }
 
     /// <summary>
