@@ -78,7 +78,7 @@ internal static class AnonymousClasses
         }
         else
         {
-            int next = CodeParser._g1490(lines, lineIndex + 1);
+            int next = CodeParser.FindNextCodeLine(lines, lineIndex + 1);
             if (next == -1 || lines[next].Trim() != "{")
                 return false;
 
@@ -104,14 +104,14 @@ internal static class AnonymousClasses
         if (lines[closeBraceLine].Trim() == "}")
         {
             // The layout step puts the rest of the statement ("});" or "};") on the next lines.
-            int next = CodeParser._g1490(lines, closeBraceLine + 1);
+            int next = CodeParser.FindNextCodeLine(lines, closeBraceLine + 1);
             while (next > -1 && Regex.IsMatch(lines[next].Trim(), @"^[);,.\]]"))
             {
                 lastLine = next;
                 if (lines[next].Trim().EndsWith(';'))
                     break;
 
-                next = CodeParser._g1490(lines, next + 1);
+                next = CodeParser.FindNextCodeLine(lines, next + 1);
             }
         }
 
@@ -133,7 +133,7 @@ internal static class AnonymousClasses
 
         string code = line.TrimEnd().TrimEnd('{').TrimEnd();
         bool isStatic = insideMemberBody ? priorMethodIsStandard : CodeText.IndexOfWord(code, Keywords._g379, 0, true) > -1;
-        int openLine = code.Length < line.TrimEnd().Length ? lineIndex : CodeParser._g1490(lines, lineIndex + 1);
+        int openLine = code.Length < line.TrimEnd().Length ? lineIndex : CodeParser.FindNextCodeLine(lines, lineIndex + 1);
         Register(GeneratedClassName + _classCount, isStatic, lines, openLine, openLine > -1 ? FindClosingBraceLine(lines, openLine, openLine == lineIndex) : -1);
 
         // An instance field holding the class is set up in the constructors like any other
@@ -237,7 +237,7 @@ internal static class AnonymousClasses
     /// Registers the generated class like a class the source declares, so that its creation gets
     /// its outer instance and qualifier from the registry's reference rewrites. A body that starts
     /// with a block ("new ArrayList&lt;&gt;() {{ add(1); }}") gets that block as its constructor
-    /// (_g738._g748), so it counts as having one and no default constructor is generated.
+    /// (ClassStructureHelper.InsertDoubleBraceConstructor), so it counts as having one and no default constructor is generated.
     /// </summary>
     private static void Register(string className, bool isStatic, List<string> lines, int openBraceLine, int closeBraceLine)
     {
@@ -248,7 +248,7 @@ internal static class AnonymousClasses
         if (openBraceLine < 0 || closeBraceLine < 0)
             return;
 
-        int firstBodyLine = CodeParser._g1490(lines, openBraceLine + 1);
+        int firstBodyLine = CodeParser.FindNextCodeLine(lines, openBraceLine + 1);
         if (firstBodyLine > -1 && firstBodyLine < closeBraceLine && lines[firstBodyLine].Trim() == "{")
             classInfo.FoundAnonymousClass();
     }

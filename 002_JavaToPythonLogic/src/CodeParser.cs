@@ -49,7 +49,7 @@ internal static class CodeParser
     }
 
     /// <summary>Splits "pkg.Base&lt;T&gt;" into its name and its type arguments (with brackets).</summary>
-    public static void _g1478(string typeText, out string typeName, out string typeArguments)
+    public static void SplitGenericType(string typeText, out string typeName, out string typeArguments)
     {
         string text = (typeText ?? "").Trim();
         typeArguments = "";
@@ -68,7 +68,7 @@ internal static class CodeParser
     }
 
     /// <summary>The simple type name: the text after the last '.', without type arguments or array brackets.</summary>
-    public static string Copyright_LorriVik_g1486(string typeText)
+    public static string GetSimpleTypeName(string typeText)
     {
         string text = (typeText ?? "").Trim();
         int open = text.IndexOf('<');
@@ -131,7 +131,7 @@ internal static class CodeParser
     /// Index of the first line at or after start that holds code: not blank, not an "ignore"
     /// marker and not a comment-only line. -1 if there is none.
     /// </summary>
-    public static int _g1490(List<string> lines, int start)
+    public static int FindNextCodeLine(List<string> lines, int start)
     {
         if (lines is null)
             return -1;
@@ -146,7 +146,7 @@ internal static class CodeParser
     }
 
     /// <summary>True when the value is one literal constant: a number, true, false, null, or one char or string literal.</summary>
-    public static bool Copyright_LorriVik_g1466(string value)
+    public static bool IsLiteral(string value)
     {
         string v = (value ?? "").Trim();
         if (v.Length == 0)
@@ -176,7 +176,7 @@ internal static class CodeParser
     /// </summary>
     public static bool IsElementContainer(string typeName)
     {
-        return ElementContainers.Contains(Copyright_LorriVik_g1486(typeName));
+        return ElementContainers.Contains(GetSimpleTypeName(typeName));
     }
 
     /// <summary>
@@ -691,7 +691,7 @@ internal static class CodeParser
     /// through a new instance. start is the index of the "new" expression, end the index of its
     /// ')'. True when a member access follows the expression.
     /// </summary>
-    public static bool _g1495(ref string line, ref int newIndex, ref int startIndex, out int start, out int end)
+    public static bool TryFindAccessedNewExpression(ref string line, ref int newIndex, ref int startIndex, out int start, out int end)
     {
         start = -1;
         end = -1;
@@ -706,15 +706,15 @@ internal static class CodeParser
     }
 
     /// <summary>Where a statement that must run before this line goes: before an if header, into an else-if, or before the line.</summary>
-    public static _g1434 _g1519(string line)
+    public static InsertionPoint GetInsertionPoint(string line)
     {
         string s = (line ?? "").TrimStart();
         if (s.StartsWith("elif ", StringComparison.Ordinal) || s.StartsWith("elif(", StringComparison.Ordinal)
             || (s.StartsWith("else", StringComparison.Ordinal) && s.Substring(4).TrimStart().StartsWith("if", StringComparison.Ordinal)))
-            return _g1434.ElseIfHeader;
+            return InsertionPoint.ElseIfHeader;
         if (CodeText.MatchesAt(s, 0, "if", false, true))
-            return _g1434.IfHeader;
-        return _g1434.BeforeLine;
+            return InsertionPoint.IfHeader;
+        return InsertionPoint.BeforeLine;
     }
 
     /// <summary>
@@ -723,13 +723,13 @@ internal static class CodeParser
     /// an if block and its elif, so for an else-if header the statement is written commented out
     /// and the line gets the pattern-variable message.
     /// </summary>
-    public static void _g1520(ref string line, _g1434 location, StringBuilder output, string statement, List<string> lines, int lineIndex, out bool insertedLine, _g1957 context, string prefix, string suffix)
+    public static void InsertStatementBefore(ref string line, InsertionPoint location, StringBuilder output, string statement, List<string> lines, int lineIndex, out bool insertedLine, _g1957 context, string prefix, string suffix)
     {
         insertedLine = false;
         if (output is null || string.IsNullOrWhiteSpace(statement))
             return;
         string indent = CodeText.GetIndent(line);
-        if (location == _g1434.ElseIfHeader)
+        if (location == InsertionPoint.ElseIfHeader)
         {
             ConversionMessages.AddMessage(MessageKind.InstanceOfOperatorPatternVariable);
             indent += CommentHelper.Marker;

@@ -252,7 +252,7 @@ internal static class DeclarationConverter
             if (eqPos > -1) //check if not assigned "final" constant, like "0", "true", "3.1"
             {
                 string value = line.Substring(eqPos + 1).Trim().TrimEnd([';', ' ']);
-                if (CodeText.SplitOutsideBrackets(value, ',', false).Count == 1 && !CodeParser.Copyright_LorriVik_g1466(value))
+                if (CodeText.SplitOutsideBrackets(value, ',', false).Count == 1 && !CodeParser.IsLiteral(value))
                 {
                     isFinal = false;
                 }
@@ -347,7 +347,7 @@ internal static class DeclarationConverter
             {
                 val = "typeof(" + GenericParameterFunctions.GetElementParameter(generics) + ")";
             }
-            else if (_g720.Copyright_LorriVik_g731(typeName))
+            else if (WrapperConversions.IsInstantiatedByDefault(typeName))
             {
                 val = "new " + typeName + "()";
             }
@@ -455,7 +455,7 @@ internal static class DeclarationConverter
             {
                 initVal = "None";
             }
-            else if (_g720.Copyright_LorriVik_g731(typeName))
+            else if (WrapperConversions.IsInstantiatedByDefault(typeName))
             {
                 initVal = "new " + typeName + "()";
             }

@@ -72,7 +72,7 @@ internal static class ExpressionConverter
     /// <summary>
     /// Collection factories that need no type: Arrays.asList(a, b) and List.of(a, b) -> [a, b],
     /// Set.of(a) -> {a} (set() when empty), Map.of(k, v) -> {k: v}. (An array's a.length is the
-    /// main pass's, _g833._g862.)
+    /// main pass's, StatementRewriter.ConvertArrayLength.)
     /// </summary>
     public static void ConvertCollectionMethods(ref string line)
     {
@@ -198,7 +198,7 @@ internal static class ExpressionConverter
 
         // The wrapper constants by the main pass's own table (it gives Java's true and false,
         // which the final pass has already turned into Python's before this point).
-        _g720._g729(ref line, false);
+        WrapperConversions.ReplaceWrapperConstants(ref line, false);
         line = CodeText.ReplaceCode(line, "true", "True", true, true);
         line = CodeText.ReplaceCode(line, "false", "False", true, true);
 

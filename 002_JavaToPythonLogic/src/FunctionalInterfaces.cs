@@ -59,7 +59,7 @@ internal static class FunctionalInterfaces
     /// The early call rewrite: "f.apply(x)" gives "f(x)" when f is a value of a functional
     /// interface type (or of unknown type and the method is one only functional interfaces have).
     /// </summary>
-    public static void _g1795(ref string line)
+    public static void ConvertFunctionalCalls(ref string line)
     {
         int index = -1;
         while ((index = CodeText.IndexOfOutsideLiterals(line, ".", index + 1, true)) > -1)
@@ -99,7 +99,7 @@ internal static class FunctionalInterfaces
     /// type parameters) and its base type. A base that is a functional interface makes the
     /// current class one of its implementers.
     /// </summary>
-    public static void _g1799(string typeName, string typeArguments)
+    public static void RegisterType(string typeName, string typeArguments)
     {
         if (string.IsNullOrEmpty(typeName))
             return;
@@ -117,7 +117,7 @@ internal static class FunctionalInterfaces
     /// <summary>
     /// Records the functional interfaces among the types the current class implements.
     /// </summary>
-    public static void Copyright_LorriVik_g1801(List<string> implementedTypes)
+    public static void RegisterImplementedTypes(List<string> implementedTypes)
     {
         if (implementedTypes is null)
             return;
@@ -132,7 +132,7 @@ internal static class FunctionalInterfaces
     /// ("apply" with one parameter in a class implementing Function) is renamed "__call__" in the
     /// header and in methodName.
     /// </summary>
-    public static void _g1802(ref string line, ref string methodName, int parameterCount, bool isInstanceMethod)
+    public static void RenameImplementingMethod(ref string line, ref string methodName, int parameterCount, bool isInstanceMethod)
     {
         if (!isInstanceMethod || string.IsNullOrEmpty(methodName))
             return;

@@ -86,7 +86,7 @@ public static class MainPass
 		}
 		if (!isNested)
 		{
-			_g833._g840(processor, output);
+			StatementRewriter.InsertTypeVarDeclarations(processor, output);
 			processor.Copyright_LorriVik_g1971.PrependImports(output);
 		}
 		if (!isNested)

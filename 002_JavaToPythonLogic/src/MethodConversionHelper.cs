@@ -139,7 +139,7 @@ internal static class MethodConversionHelper
 		//removed from the code.
 		//---------------------------------------
 
-		_g405._g409(lines);
+		StatementRecognizer.StripCommentDecoration(lines);
 
 		bool tempInsideCommentBlock = false;
 		bool doubleSlashesRemoved = false;

@@ -55,7 +55,7 @@ public static class SourceInfoPass {
 			// Matched lines from i through the statement end are marked by the call below, so the
 			// loop skips them on later iterations.
 			if (TypeNames.IsAnnotationTypeOrModule(s, lines, i, out endLine)) {
-				Unconverted._g447(lines, i);
+				Unconverted.CommentOutFollowingLines(lines, i);
 				continue; 
 			}
 
@@ -73,7 +73,7 @@ public static class SourceInfoPass {
 			// Annotation-style prefixes are stripped first; if the line held only the annotation
 			// or a type marker, nothing is left to scan.
 			if (StringHelper.StartsWithOrdinal(noBlockStart, "@@")) {
-				_g738.Copyright_LorriVik_g746(ref s, false, false, out _, out returnsArray, out isType, out isNullable);
+				ClassStructureHelper.StripAnnotations(ref s, false, false, out _, out returnsArray, out isType, out isNullable);
 				if (isType) {
 					continue; 
 				}
@@ -168,8 +168,8 @@ public static class SourceInfoPass {
 			MemberRegistry.Instance.ReplaceImportedNames(ref s, staticImportedClasses);
 			// A bare parameter-list token outside members starts a multi-line construct, so the
 			// loop jumps to the line where its next statement begins.
-			if (!classMembersPresent && s.Trim() == Keywords._g379 && Unconverted._g448(s, lines, i)) {
-			int interfaceStmtLines = Unconverted._g449(lines, i);
+			if (!classMembersPresent && s.Trim() == Keywords._g379 && Unconverted.IsFollowedByBlock(s, lines, i)) {
+			int interfaceStmtLines = Unconverted.FindBlockEnd(lines, i);
 			if (interfaceStmtLines > -1) {
 				i = interfaceStmtLines;
 			}
@@ -177,14 +177,14 @@ public static class SourceInfoPass {
 			}
 
 			if (JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType) {
-				DeclarationType lineType0 = TypeNames.GetDeclarationType(s, Unconverted._g448(s, lines, i), JavaClassTracker.Instance.GetFullClassName());
+				DeclarationType lineType0 = TypeNames.GetDeclarationType(s, Unconverted.IsFollowedByBlock(s, lines, i), JavaClassTracker.Instance.GetFullClassName());
 				if (!TypeNames.IsNestedTypeDeclaration(s, lineType0, out _)) {
 					if (TypeNames.IsInterfaceMember(s, "", out bool isMethod)) {
 						// An interface line that is not a method has the keyword below removed and
 						// is marked consumed, unless the class info has already handled it.
 						if (!isMethod && !(MemberRegistry.Instance.CurrentClassInfo.HandleInterfaceLine(s, lines, i))) {
 							s = CodeText.ReplaceFirstCode(s, Keywords._g469 + " ", "", false, true);
-							Unconverted._g447(lines, i);
+							Unconverted.CommentOutFollowingLines(lines, i);
 						}
 
 						if (pass == ScanPass.Members) {
@@ -199,9 +199,9 @@ public static class SourceInfoPass {
 						// A lambda-valued interface field with a block body is jumped over
 						// completely, so its body is not scanned as declarations.
 						if (StringHelper.EndsWithOrdinal(s, "->")) { 
-							int fieldStmtLine = CodeParser._g1490(lines, i + 1); 
+							int fieldStmtLine = CodeParser.FindNextCodeLine(lines, i + 1); 
 						if (fieldStmtLine > -1 && CodeText.MatchesAt(lines[fieldStmtLine], 0, '{', true)) {
-								int nextLine = Unconverted._g449(lines, fieldStmtLine);
+								int nextLine = Unconverted.FindBlockEnd(lines, fieldStmtLine);
 								if (nextLine > -1) {
 									i = nextLine;
 								}
@@ -247,7 +247,7 @@ public static class SourceInfoPass {
 			if (noBlockStart.StartsWith('(') || noBlockStart.StartsWith(')') || noBlockStart.StartsWith('{') || noBlockStart.StartsWith('}') || noBlockStart.StartsWith(',')) {
 				continue; 
 			}
-			bool isInterfaceLine = Unconverted._g448(s, lines, i);
+			bool isInterfaceLine = Unconverted.IsFollowedByBlock(s, lines, i);
 			DeclarationType lineType;
 			// An interface-context line containing "->" starts a lambda body, so the lines that
 			// follow are skipped like member bodies.
@@ -338,7 +338,7 @@ public static class SourceInfoPass {
 				// bound such as <T extends X> is skipped.
 				while ((extendsClassPos = CodeText.IndexOfWord(s, Keywords._g474, extendsClassPos + 1, true)) > -1) {
 					if (!Brackets.IsInsideBrackets(s, extendsClassPos, BracketType.Angle)) {
-						CodeParser._g1478(CodeParser.GetFollowingOperand(s.Substring(extendsClassPos + Keywords._g474.Length).Trim(), -1, ExpressionBoundary.None), out baseClassStmt, out derivedClassGenerics);
+						CodeParser.SplitGenericType(CodeParser.GetFollowingOperand(s.Substring(extendsClassPos + Keywords._g474.Length).Trim(), -1, ExpressionBoundary.None), out baseClassStmt, out derivedClassGenerics);
 						break;
 					}
 				}
@@ -445,8 +445,8 @@ public static class SourceInfoPass {
 								if (intfcTrimmed.Length > 0) {
 									string baseIntfc;
 									string baseGenerics;
-									CodeParser._g1478(intfcTrimmed, out baseIntfc, out baseGenerics);
-									string baseIntfcWithoutGenerics = CodeParser.Copyright_LorriVik_g1486(baseIntfc);
+									CodeParser.SplitGenericType(intfcTrimmed, out baseIntfc, out baseGenerics);
+									string baseIntfcWithoutGenerics = CodeParser.GetSimpleTypeName(baseIntfc);
 									// A base interface that fails to resolve is ignored, so the
 									// other bases are still registered.
 									try {
@@ -463,7 +463,7 @@ public static class SourceInfoPass {
 			case DeclarationType.EnumHeader: {
 				// The enum body is scanned from i+1 up to the next statement line, and then i
 				// jumps there, so enum lines are not parsed again.
-				int nextStatementLine = Unconverted._g449(lines, i);
+				int nextStatementLine = Unconverted.FindBlockEnd(lines, i);
 				if (pass == ScanPass.TypesAndStaticMembers || pass == ScanPass.Members) {
 						string enumName = TypeNames.GetEnumName(s);
 						if (enumName.Length > 0) {
@@ -493,14 +493,14 @@ public static class SourceInfoPass {
 								}
 								string enumConstantPreBlockStart;
 								CommentHelper.ExtractComment(ref enumConstantLine, out enumConstantPreBlockStart);
-								bool enumConstantInInterface = Unconverted._g448(enumConstantLine, lines, j);
+								bool enumConstantInInterface = Unconverted.IsFollowedByBlock(enumConstantLine, lines, j);
 								DeclarationType enumConstantLineType = TypeNames.GetDeclarationType(enumConstantLine, enumConstantInInterface, "");
 								// Most of the enum body is scanned only in the
 								// TypesAndStaticMembers and Members passes.
 								if (TypeNames.IsTypeHeader(enumConstantLineType)) {
 									Unconverted.CommentOutBlock(ref enumConstantLine, lines, j);
 								} else {
-									_g738.Copyright_LorriVik_g746(ref enumConstantLine, false, true, out _, out _, out _, out _);
+									ClassStructureHelper.StripAnnotations(ref enumConstantLine, false, true, out _, out _, out _, out _);
 								// A bare parameter-list token inside the enum means constants with
 								// arguments follow, which counts as static members being present.
 								if (pass == ScanPass.TypesAndStaticMembers && !enumHasMembersAssignedDuringSearch && enumConstantLine.Trim() == Keywords._g379) {
@@ -529,7 +529,7 @@ public static class SourceInfoPass {
 									}
 									if (!configDbInitializer1) {
 										// skip all other defs in method header line(s)
-										int nextLine = Unconverted._g449(lines, j);
+										int nextLine = Unconverted.FindBlockEnd(lines, j);
 										if (nextLine > -1) {
 											j = nextLine;
 										}
@@ -654,7 +654,7 @@ public static class SourceInfoPass {
 						return true;
 					}
 					CommentHelper.ExtractComment(ref trimmed, out _);  
-					DeclarationType lineType = TypeNames.GetDeclarationType(trimmed, Unconverted._g448(trimmed, lines, i), "");
+					DeclarationType lineType = TypeNames.GetDeclarationType(trimmed, Unconverted.IsFollowedByBlock(trimmed, lines, i), "");
 					if (lineType == DeclarationType.FieldDeclaration) {
 						if (CodeText.IndexOfWord(trimmed, Keywords._g379, 0, true) > -1) {
 							return false;

@@ -135,7 +135,7 @@ internal static class TypeNames
                 isDefault = true;
         }
 
-        return isDefault && Unconverted._g448(line, lines, lineIndex);
+        return isDefault && Unconverted.IsFollowedByBlock(line, lines, lineIndex);
     }
 
     /// <summary>
@@ -442,8 +442,8 @@ internal static class TypeNames
     {
         hasOtherLinesInBetween = false;
         hasCodeAfterBlock = false;
-        Unconverted._g448(lines[lineIndex], lines, lineIndex, out resourceBlockOpenLine);
-        resourceBlockEndLine = Unconverted._g449(lines, lineIndex);
+        Unconverted.IsFollowedByBlock(lines[lineIndex], lines, lineIndex, out resourceBlockOpenLine);
+        resourceBlockEndLine = Unconverted.FindBlockEnd(lines, lineIndex);
         statementEndLine = resourceBlockEndLine;
         if (resourceBlockEndLine == -1)
         {
@@ -452,7 +452,7 @@ internal static class TypeNames
             return;
         }
 
-        int next = CodeParser._g1490(lines, resourceBlockEndLine + 1);
+        int next = CodeParser.FindNextCodeLine(lines, resourceBlockEndLine + 1);
         while (next > -1)
         {
             string text = lines[next].Trim();
@@ -463,12 +463,12 @@ internal static class TypeNames
             else
                 break;
 
-            int end = Unconverted._g449(lines, next);
+            int end = Unconverted.FindBlockEnd(lines, next);
             if (end == -1)
                 break;
 
             statementEndLine = end;
-            next = CodeParser._g1490(lines, end + 1);
+            next = CodeParser.FindNextCodeLine(lines, end + 1);
         }
     }
 
@@ -550,7 +550,7 @@ internal static class TypeNames
         if (!skip)
             return false;
 
-        int end = Unconverted._g449(lines, lineIndex);
+        int end = Unconverted.FindBlockEnd(lines, lineIndex);
         if (end > -1)
             endLine = end;
         return true;

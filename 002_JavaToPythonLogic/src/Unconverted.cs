@@ -28,7 +28,7 @@ internal static class Unconverted
         if (!IsComment(line))
             line = CommentHelper.Copyright_LorriVik_g151(line);
 
-        _g447(lines, lineIndex);
+        CommentOutFollowingLines(lines, lineIndex);
     }
 
     /// <summary>
@@ -36,7 +36,7 @@ internal static class Unconverted
     /// at lineIndex (its last closing brace, or the ";" that ends it); the caller handles the
     /// line at lineIndex itself.
     /// </summary>
-    public static void _g447(List<string> lines, int lineIndex)
+    public static void CommentOutFollowingLines(List<string> lines, int lineIndex)
     {
         int end = FindStatementEnd(lines, lineIndex);
         string headerIndent = lineIndex >= 0 && lineIndex < lines.Count ? CodeText.GetIndent(lines[lineIndex]) : "";
@@ -56,10 +56,10 @@ internal static class Unconverted
     }
 
     /// <summary>True if a block follows the line: it ends with "{", or the next code line starts with "{".</summary>
-    public static bool _g448(string line, List<string> lines, int lineIndex) => _g448(line, lines, lineIndex, out _);
+    public static bool IsFollowedByBlock(string line, List<string> lines, int lineIndex) => IsFollowedByBlock(line, lines, lineIndex, out _);
 
-    /// <summary>As <see cref="_g448(string, List{string}, int)"/>; openBraceLine is the line of the "{" (-1 if none).</summary>
-    public static bool _g448(string line, List<string> lines, int lineIndex, out int openBraceLine)
+    /// <summary>As <see cref="IsFollowedByBlock(string, List{string}, int)"/>; openBraceLine is the line of the "{" (-1 if none).</summary>
+    public static bool IsFollowedByBlock(string line, List<string> lines, int lineIndex, out int openBraceLine)
     {
         openBraceLine = -1;
         string text = StripComment(line ?? "").Trim();
@@ -75,7 +75,7 @@ internal static class Unconverted
         if (lines is null)
             return false;
 
-        int next = CodeParser._g1490(lines, lineIndex + 1);
+        int next = CodeParser.FindNextCodeLine(lines, lineIndex + 1);
         if (next > -1 && lines[next].TrimStart().StartsWith('{'))
         {
             openBraceLine = next;
@@ -89,7 +89,7 @@ internal static class Unconverted
     /// The index of the line holding the "}" that closes the first block opened at or after
     /// lineIndex, or -1.
     /// </summary>
-    public static int _g449(List<string> lines, int lineIndex)
+    public static int FindBlockEnd(List<string> lines, int lineIndex)
     {
         int depth = 0;
         bool opened = false;
@@ -123,7 +123,7 @@ internal static class Unconverted
     /// whole word when find is a name). With matchAtLineStart only a line that starts with find
     /// counts. foundLine is the first line found, or -1.
     /// </summary>
-    public static bool _g450(List<string> lines, string find, int startIndex, bool matchAtLineStart, bool ignoreCase, out int foundLine)
+    public static bool TryFindCodeLine(List<string> lines, string find, int startIndex, bool matchAtLineStart, bool ignoreCase, out int foundLine)
     {
         foundLine = -1;
         StringComparison comparison = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
@@ -170,7 +170,7 @@ internal static class Unconverted
     /// The else / else if clauses that follow get the same treatment, since their headers are
     /// converted without this call.
     /// </summary>
-    public static void _g458(List<string> lines, int lineIndex)
+    public static void AddMissingBraces(List<string> lines, int lineIndex)
     {
         if (lineIndex < 0 || lineIndex >= lines.Count)
             return;
@@ -184,7 +184,7 @@ internal static class Unconverted
         if (headerCode.EndsWith(';') && !StartsWithWord(headerCode, "while"))
             return;
 
-        int bodyStart = CodeParser._g1490(lines, lineIndex + 1);
+        int bodyStart = CodeParser.FindNextCodeLine(lines, lineIndex + 1);
         if (bodyStart == -1)
             return;
 
@@ -197,14 +197,14 @@ internal static class Unconverted
         int bodyEnd;
         if (bodyText.StartsWith('{'))
         {
-            bodyEnd = _g449(lines, bodyStart);
+            bodyEnd = FindBlockEnd(lines, bodyStart);
             if (bodyEnd == -1)
                 return;
         }
         else
         {
             if (IsControlHeader(bodyText))
-                _g458(lines, bodyStart);
+                AddMissingBraces(lines, bodyStart);
 
             bodyEnd = FindStatementEnd(lines, bodyStart);
             string indent = CodeText.GetIndent(header);
@@ -215,9 +215,9 @@ internal static class Unconverted
 
         if (StartsWithWord(headerCode, "if") || StartsWithWord(headerCode, "else"))
         {
-            int next = CodeParser._g1490(lines, bodyEnd + 1);
+            int next = CodeParser.FindNextCodeLine(lines, bodyEnd + 1);
             if (next > -1 && StartsWithWord(StripComment(lines[next]).Trim(), "else"))
-                _g458(lines, next);
+                AddMissingBraces(lines, next);
         }
     }
 
@@ -272,7 +272,7 @@ internal static class Unconverted
                 // An unbraced control statement: its body is the next statement.
                 if (IsControlHeader(code) && (i == start))
                 {
-                    int next = CodeParser._g1490(lines, i + 1);
+                    int next = CodeParser.FindNextCodeLine(lines, i + 1);
                     if (next == -1)
                         return i;
                     if (!lines[next].TrimStart().StartsWith('{'))
@@ -285,7 +285,7 @@ internal static class Unconverted
             // The block of the statement has closed at this line.
             if (isDo && !IsDoWhileEnd(code))
             {
-                int next = CodeParser._g1490(lines, i + 1);
+                int next = CodeParser.FindNextCodeLine(lines, i + 1);
                 if (next > -1 && IsDoWhileEnd(StripComment(lines[next]).Trim()))
                     return next;
                 return i;
@@ -304,7 +304,7 @@ internal static class Unconverted
         if (isDo)
             return end;
 
-        int next = CodeParser._g1490(lines, end + 1);
+        int next = CodeParser.FindNextCodeLine(lines, end + 1);
         if (next == -1)
             return end;
 

@@ -20,7 +20,7 @@ internal sealed class _g1957
     private TranslationContext _staticImports = new TranslationContext();
     public bool _g1968 { get; private set; }
     public Stack<ConvState> _g1969 { get; private set; } = new Stack<ConvState>();
-    public Stack<_g638> _g1970 { get; private set; } = new Stack<_g638>();
+    public Stack<SwitchConverter> _g1970 { get; private set; } = new Stack<SwitchConverter>();
     public ImportTracker Copyright_LorriVik_g1971 { get; private set; } = new ImportTracker();
     public HashSet<string> _g1972 { get; private set; } = [];
 
@@ -48,7 +48,7 @@ internal sealed class _g1957
             clone._importedMemberNames = CloneObjs.Clone(_importedMemberNames);
             clone._enumConverter = _enumConverter.Clone;
             clone._g1972 = CloneObjs.Clone<string>(_g1972, null);
-            clone._g1970 = CloneObjs.Clone(_g1970, static (_g638 s) => s.Clone);
+            clone._g1970 = CloneObjs.Clone(_g1970, static (SwitchConverter s) => s.Clone);
             return clone;
         }
     }
@@ -97,9 +97,9 @@ internal sealed class _g1957
                     break;
 
                 // Top-level lines that do not pass the _g975 check get a recomputed prefix from
-                // _g833._g842 in front of their trimmed text.
+                // StatementRewriter.GetIndentation in front of their trimmed text.
                 if (!isNestedConversion && !ConversionMessages._g975(line))
-                    line = _g833._g842(line, this) + line.TrimStart();
+                    line = StatementRewriter.GetIndentation(line, this) + line.TrimStart();
 
                 // A line already reduced to "pass", or one starting with the comment marker, needs
                 // no further conversion.
@@ -135,25 +135,25 @@ internal sealed class _g1957
                 // ConvertImport unchanged.
                 if (!CodeText.MatchesAt(line, 0, "import ", true, true))
                 {
-                    Copyright_LorriVik_g191.Copyright_LorriVik_g201(ref line, lines, lineIndex);
-                    Copyright_LorriVik_g191._g200(ref line);
-                    FunctionalInterfaces._g1795(ref line);
+                    LineNormalizer.ConvertTextBlock(ref line, lines, lineIndex);
+                    LineNormalizer.RemoveJavaLangPrefix(ref line);
+                    FunctionalInterfaces.ConvertFunctionalCalls(ref line);
                 }
 
-                _g738._g742(ref line, lines, lineIndex);
+                ClassStructureHelper.JoinDeclarationHeader(ref line, lines, lineIndex);
 
                 if (!_g1968)
-                    _g405._g425(ref line, out _);
+                    StatementRecognizer.TryConvertStaticInitializer(ref line, out _);
 
-                _g738.Copyright_LorriVik_g746(ref line, isNestedConversion, _isInEnum, out _, out _, out bool isAnnotationInterface, out _);
+                ClassStructureHelper.StripAnnotations(ref line, isNestedConversion, _isInEnum, out _, out _, out bool isAnnotationInterface, out _);
 
                 // Annotation interfaces cannot be converted. The header is commented out,
-                // Unconverted._g447 is called on the following lines, and a note is recorded.
+                // Unconverted.CommentOutFollowingLines is called on the following lines, and a note is recorded.
                 if (isAnnotationInterface)
                 {
                     ConversionMessages.AddMessage(MessageKind.AnnotationInterface);
                     line = CommentHelper.Copyright_LorriVik_g151(line);
-                    Unconverted._g447(lines, lineIndex);
+                    Unconverted.CommentOutFollowingLines(lines, lineIndex);
                     break;
                 }
 
@@ -220,11 +220,11 @@ internal sealed class _g1957
                     if (string.IsNullOrWhiteSpace(line))
                         break;
 
-                    _g699._g707(line, lines, lineIndex);
+                    SwitchExpressions.CommentOutArms(line, lines, lineIndex);
 
-                    // _g750 may consume the line and move lineIndex, or report that the statement
+                    // JoinMultiLineStatement may consume the line and move lineIndex, or report that the statement
                     // ends here.
-                    if (_g738._g750(ref line, lines, ref lineIndex, out bool endOfStatement))
+                    if (ClassStructureHelper.JoinMultiLineStatement(ref line, lines, ref lineIndex, out bool endOfStatement))
                         return;
 
                     if (endOfStatement)
@@ -232,9 +232,9 @@ internal sealed class _g1957
 
                     ConvertLambdaParameters(ref line);
 
-                    // The semicolon stripped earlier is added back, so _g448 can tell a statement
+                    // The semicolon stripped earlier is added back, so IsFollowedByBlock can tell a statement
                     // from a header whose brace follows.
-                    bool nextLineBeginsBlock = Unconverted._g448(line + (endsWithSemicolon ? ";" : ""), lines, lineIndex);
+                    bool nextLineBeginsBlock = Unconverted.IsFollowedByBlock(line + (endsWithSemicolon ? ";" : ""), lines, lineIndex);
 
                     // Once inside a method body every line is method logic, so declaration
                     // detection runs only at type level.
@@ -374,30 +374,30 @@ internal sealed class _g1957
                         {
                             ConvertAssert(ref line);
                         }
-                        else if (_g405._g420(line))
+                        else if (StatementRecognizer.IsIfHeader(line))
                         {
-                            // The loop and if handlers call Unconverted._g458 before the header is
+                            // The loop and if handlers call Unconverted.AddMissingBraces before the header is
                             // rewritten, while the original brace layout can still be inspected.
-                            Unconverted._g458(lines, lineIndex);
+                            Unconverted.AddMissingBraces(lines, lineIndex);
 
-                            _g833.Copyright_LorriVik_g861(ref line);
+                            StatementRewriter.RemoveConditionParentheses(ref line);
                             line += ":";
-                            _g833._g863(lines, lineIndex);
+                            StatementRewriter.EnsureBlockBody(lines, lineIndex);
                             _g1969.Push(new ConvState(BlockType.IfBlock));
                         }
-                        else if (_g405.Copyright_LorriVik_g421(line))
+                        else if (StatementRecognizer.IsElseIfHeader(line))
                         {
                             // "else if" becomes "elif". The stack keeps ElseIfBlock so its closing
                             // brace is matched.
                             line = CodeText.ReplaceCode(line, "else if", "elif", false, true);
-                            _g833.Copyright_LorriVik_g861(ref line);
+                            StatementRewriter.RemoveConditionParentheses(ref line);
                             line += ":";
-                            _g833._g863(lines, lineIndex);
+                            StatementRewriter.EnsureBlockBody(lines, lineIndex);
                             _g1969.Push(new ConvState(BlockType.ElseIfBlock));
                         }
-                        else if (_g405._g422(line))
+                        else if (StatementRecognizer.IsForHeader(line))
                         {
-                            Unconverted._g458(lines, lineIndex);
+                            Unconverted.AddMissingBraces(lines, lineIndex);
 
                             // A C-style for loop becomes range() or enumerate() when possible.
                             // Otherwise it becomes a while loop, and its step expression is stored
@@ -410,24 +410,24 @@ internal sealed class _g1957
                                 // For a while conversion the step expression is held by the block,
                                 // so a later continue can emit it before jumping, as the Continue
                                 // branch of ConvertBlockLine does.
-                                _g833._g869(ref line, output, _g1969.Count, out string forLoopStepExpression);
+                                StatementRewriter.ConvertForToWhile(ref line, output, _g1969.Count, out string forLoopStepExpression);
 
                                 forBlock.SetExitText(forLoopStepExpression);
 
-                                // _g863 is only called here when the for loop has no step
+                                // EnsureBlockBody is only called here when the for loop has no step
                                 // expression.
                                 if (forLoopStepExpression.Length == 0)
-                                    _g833._g863(lines, lineIndex);
+                                    StatementRewriter.EnsureBlockBody(lines, lineIndex);
 
                                 _g1969.Push(forBlock);
                             }
                             else
                             {
-                                _g833._g863(lines, lineIndex);
+                                StatementRewriter.EnsureBlockBody(lines, lineIndex);
                                 _g1969.Push(new ConvState(BlockType.ForBlock));
                             }
                         }
-                        else if (_g405._g423(line, out bool isWhileStart, out isDoWhileConditional))
+                        else if (StatementRecognizer.IsWhileLine(line, out bool isWhileStart, out isDoWhileConditional))
                         {
                             if (isWhileStart)
                             {
@@ -440,12 +440,12 @@ internal sealed class _g1957
                                     line = line.TrimEnd(';');
                                 }
 
-                                Unconverted._g458(lines, lineIndex);
+                                Unconverted.AddMissingBraces(lines, lineIndex);
                                 _g1969.Push(new ConvState(BlockType.WhileBlock));
 
-                                _g833.Copyright_LorriVik_g861(ref line);
+                                StatementRewriter.RemoveConditionParentheses(ref line);
                                 line += ":";
-                                _g833._g863(lines, lineIndex);
+                                StatementRewriter.EnsureBlockBody(lines, lineIndex);
                             }
                             else if (isDoWhileConditional && _g1969.Count > 0 && _g1969.Peek().Type == BlockType.DoWhileBlock)
                             {
@@ -512,11 +512,11 @@ internal sealed class _g1957
                                 ConvState switchBlock = new ConvState(BlockType.SwitchBlock);
                                 _g1969.Push(switchBlock);
 
-                                _g638 switchStatement = new _g638(line, lines, lineIndex);
+                                SwitchConverter switchStatement = new SwitchConverter(line, lines, lineIndex);
                                 _g1970.Push(switchStatement);
 
-                                if (Options.PythonOptions.ConvertSwitchToMatchCase && switchStatement.Copyright_LorriVik_g646)
-                                    _g833.Copyright_LorriVik_g841(ref line);
+                                if (Options.PythonOptions.ConvertSwitchToMatchCase && switchStatement.CanUseMatch)
+                                    StatementRewriter.ConvertSwitchToMatch(ref line);
                                 else
                                     return;
                             }
@@ -528,7 +528,7 @@ internal sealed class _g1957
                                 // "case ... ->" forms are left to the other rewrites.
                                 if (line.EndsWith(':') && _g1970.Count > 0)
                                 {
-                                    _g1970.Peek()._g649(ref line, lines, lineIndex, out bool caseHandled);
+                                    _g1970.Peek().ConvertCase(ref line, lines, lineIndex, out bool caseHandled);
                                     if (caseHandled)
                                         return;
                                 }
@@ -541,7 +541,7 @@ internal sealed class _g1957
                                     if (_g1970.Count <= 0)
                                         break;
 
-                                    _g1970.Peek()._g650(ref line, lines, ref lineIndex, output, out bool defaultHandled);
+                                    _g1970.Peek().ConvertDefault(ref line, lines, ref lineIndex, output, out bool defaultHandled);
                                     if (!defaultHandled)
                                         break;
 
@@ -577,7 +577,7 @@ internal sealed class _g1957
                                 if (CodeText.MatchesAt(line, 0, "synchronized", true, true))
                                 {
                                     ConversionMessages.AddMessage(MessageKind.SynchronizedBlock);
-                                    _g833._g863(lines, lineIndex);
+                                    StatementRewriter.EnsureBlockBody(lines, lineIndex);
                                     _g1969.Push(new ConvState(BlockType.SynchronizedBlock));
                                 }
                                 else
@@ -607,9 +607,9 @@ internal sealed class _g1957
                             }
                         }
 
-                        _g833._g848(ref line);
+                        StatementRewriter.ConvertThisConstructorCall(ref line);
 
-                        _g833.Copyright_LorriVik_g866(ref line, lines, lineIndex, output, isDoWhileConditional, out convertedDoWhileConditional, this, "");
+                        StatementRewriter.SeparateSideEffects(ref line, lines, lineIndex, output, isDoWhileConditional, out convertedDoWhileConditional, this, "");
 
                         // References to members inherited from the base class (this variable, the
                         // base's registry key) or to constants of implemented interfaces are made explicit.
@@ -638,11 +638,11 @@ internal sealed class _g1957
 
                         // The Java ".class.getName()" becomes ".__name__".
                         line = CodeText.ReplaceCode(line, ".class.getName()", ".__name__", true, true);
-                        _g833._g845(ref line, isFieldDeclaration || isVariableDeclaration);
+                        StatementRewriter.ConvertClassObjects(ref line, isFieldDeclaration || isVariableDeclaration);
 
                         MemberRegistry.Instance.AddOuterInstanceArguments(ref line, false);
                         MemberRegistry.Instance.RewriteNestedClassReferences(ref line, false);
-                        _g738._g749(ref line);
+                        ClassStructureHelper.ConvertQualifiedThis(ref line);
 
                         string localMethodName = JavaClassTracker.Instance.GetFullClassName();
 
@@ -661,7 +661,7 @@ internal sealed class _g1957
 
                         JavaToPythonMethodTranslator.TranslateArraysMethods(ref line);
 
-                        _g833._g862(ref line);
+                        StatementRewriter.ConvertArrayLength(ref line);
                     }
                 }
 
@@ -670,9 +670,9 @@ internal sealed class _g1957
                     if (!isNestedConversion)
                         MemberRegistry.Instance.RemoveUnusedLocals();
 
-                    _g833._g852(ref line);
-                    _g833._g854(ref line);
-                    _g720._g729(ref line, isVariableDeclaration);
+                    StatementRewriter.ConvertMethodReferences(ref line);
+                    StatementRewriter.RewriteAfterMethodReferences(ref line);
+                    WrapperConversions.ReplaceWrapperConstants(ref line, isVariableDeclaration);
                     JavaToPythonMethodTranslator.TranslateStringFormat(ref line);
                     JavaToPythonMethodTranslator.TranslateWrapperClassMethods(ref line);
 
@@ -705,11 +705,11 @@ internal sealed class _g1957
 
                 if (declarationType is DeclarationType.MethodLogic or DeclarationType.FieldDeclaration)
                 {
-                    _g833._g847(ref line);
+                    StatementRewriter.RemoveExplicitTypeArguments(ref line);
 
                     ConvertNewExpressions(ref line);
 
-                    _g833._g843(ref line);
+                    StatementRewriter.ConvertCollectionConstructors(ref line);
                 }
             }
             while (false);
@@ -766,7 +766,7 @@ internal sealed class _g1957
 
             // A method ends here, without a closing brace, when no non-empty line follows it in
             // the file.
-            if (_g1968 && !isNestedConversion && ConversionState.IsSnippet && CodeParser._g1490(lines, lineIndex + 1) == -1)
+            if (_g1968 && !isNestedConversion && ConversionState.IsSnippet && CodeParser.FindNextCodeLine(lines, lineIndex + 1) == -1)
                 FinishMethod(line, lines, ref startIndex, output);
         }
         catch (Exception ex)
@@ -807,7 +807,7 @@ internal sealed class _g1957
 
         _isInConstructor = false;
         JavaClassTracker.Instance.EnterMethod(CodeText._g1297(lines, lineIndex));
-        _g833._g838(_g1972);
+        StatementRewriter.AddMethodTypeParameters(_g1972);
 
         MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string methodName, out ParsedType methodInfo, true, this, out int namedArguments, false);
 
@@ -861,7 +861,7 @@ internal sealed class _g1957
         }
         else
         {
-            FunctionalInterfaces._g1802(ref line, ref methodName, namedArguments, !_isStaticMethod);
+            FunctionalInterfaces.RenameImplementingMethod(ref line, ref methodName, namedArguments, !_isStaticMethod);
 
             int startingParenthesisIndex = line.IndexOf('(');
             // "self" is added on its own when the parameter list is empty. Otherwise it is added
@@ -872,7 +872,7 @@ internal sealed class _g1957
 
         line = CodeText.GetIndent(line) + "def " + line.TrimStart() + ":";
 
-        _g833._g863(lines, lineIndex);
+        StatementRewriter.EnsureBlockBody(lines, lineIndex);
         _g1969.Push(new ConvState(BlockType.MethodBlock));
     }
 
@@ -889,13 +889,13 @@ internal sealed class _g1957
         _isInConstructor = true;
         _currentMethod = null;
         JavaClassTracker.Instance.EnterMethod(CodeText._g1297(lines, lineIndex));
-        _g833._g838(_g1972);
+        StatementRewriter.AddMethodTypeParameters(_g1972);
 
         MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string methodName, out ParsedType _, true, this, out _, true);
 
         // The following constructor lines are only rewritten when the next non-empty line is the
         // opening brace.
-        int openBraceLine = CodeParser._g1490(lines, lineIndex + 1);
+        int openBraceLine = CodeParser.FindNextCodeLine(lines, lineIndex + 1);
 
         if (openBraceLine > -1 && CodeText.MatchesAt(lines[openBraceLine], 0, '{', true))
         {
@@ -903,9 +903,9 @@ internal sealed class _g1957
             // context's _g2073 flag is set.
             bool innerClassScope = !_isStaticMethod && !_isInEnum && JavaClassTracker.Instance.IsInnerInstanceClass;
 
-            int firstBodyLine = CodeParser._g1490(lines, openBraceLine + 1);
+            int firstBodyLine = CodeParser.FindNextCodeLine(lines, openBraceLine + 1);
 
-            int endBraceIndex = Unconverted._g449(lines, openBraceLine);
+            int endBraceIndex = Unconverted.FindBlockEnd(lines, openBraceLine);
             if (endBraceIndex > -1)
             {
                 // A this( or super( call after the first body line is flagged, because it cannot
@@ -981,7 +981,7 @@ internal sealed class _g1957
                     ClassConversionCS outerTypeState = MemberRegistry.Instance.GetClassByKey(outerType.Name);
                     if (outerTypeState is not null && outerTypeState.TakesOuterInstance)
                     {
-                        string typeArgs = _g738._g743(outerType.SimpleName, JavaClassTracker.Instance.OuterClassName);
+                        string typeArgs = ClassStructureHelper.GetOuterInstanceArgument(outerType.SimpleName, JavaClassTracker.Instance.OuterClassName);
                         insertIndex = firstBodyLine;
                         // A constructor with no explicit chain still calls the outer type's base
                         // constructor, when that state's _g1215 flag is set.
@@ -1037,7 +1037,7 @@ internal sealed class _g1957
                 }
                 else if (methodState.ReplacementCount > 1)
                 {
-                    int nextNonEmptyLine = CodeParser._g1490(lines, openBraceLine + 1);
+                    int nextNonEmptyLine = CodeParser.FindNextCodeLine(lines, openBraceLine + 1);
                     if (nextNonEmptyLine > -1 && !StringHelper.StartsWithOrdinal(lines[nextNonEmptyLine].TrimStart(), "this("))
                     {
                         openBraceLine++;
@@ -1081,7 +1081,7 @@ internal sealed class _g1957
 
         line = CodeText.GetIndent(line) + "def " + line.TrimStart() + ":";
 
-        _g833._g863(lines, lineIndex);
+        StatementRewriter.EnsureBlockBody(lines, lineIndex);
         _g1969.Push(new ConvState(BlockType.ConstructorBlock));
     }
 
@@ -1099,9 +1099,9 @@ internal sealed class _g1957
         // enhanced for.
         if (CodeText.IndexOfOutsideLiterals(Brackets.GetInnerText(line, index), ';', 0) > -1)
         {
-            _g405._g415(line, out string prefix, out string middle, out string suffix);
+            StatementRecognizer.SplitForHeader(line, out string prefix, out string middle, out string suffix);
 
-            _g833._g855(prefix, middle, suffix, lines, lineIndex, out isWhileConversion, out string rangeTo, out string step, out string loopVariable, out string rangeFrom, out string declaration, out string collection);
+            StatementRewriter.AnalyzeForLoop(prefix, middle, suffix, lines, lineIndex, out isWhileConversion, out string rangeTo, out string step, out string loopVariable, out string rangeFrom, out string declaration, out string collection);
 
             if (isWhileConversion)
                 return;
@@ -1358,7 +1358,7 @@ internal sealed class _g1957
             else
                 currentBlock = new ConvState(BlockType.UnknownBlock);
 
-            // A brace that no header is waiting for either gets merged away by _g738, which then
+            // A brace that no header is waiting for either gets merged away by ClassStructureHelper, which then
             // rereads the line before it, or opens an unnamed block. Both kinds must be popped by
             // a matching closing brace.
             if (_g1969.Count == 0 || currentBlock.State != BlockState.WaitingForOpeningBrace)
@@ -1366,11 +1366,11 @@ internal sealed class _g1957
                 if (TypeNames.OpensInitializerBlock(lines, lineIndex, _g1968 || JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType || _isInEnum))
                 {
                     if (JavaClassTracker.Instance.IsCurrentClassEnum)
-                        _g738._g748(lines, lineIndex);
+                        ClassStructureHelper.InsertDoubleBraceConstructor(lines, lineIndex);
                     else
                     {
                         List<string> removedLines = new List<string>();
-                        _g738._g747(lines, lineIndex, removedLines);
+                        ClassStructureHelper.RemoveInitializerBlock(lines, lineIndex, removedLines);
                     }
 
                     // The previous line is reread, because lines have been rearranged around this
@@ -1446,7 +1446,7 @@ internal sealed class _g1957
         if (lineContents == TypesOfControlLine.Else)
         {
             line += ":";
-            _g833._g863(lines, lineIndex);
+            StatementRewriter.EnsureBlockBody(lines, lineIndex);
             _g1969.Push(new ConvState(BlockType.ElseBlock));
             return;
         }
@@ -1479,13 +1479,13 @@ internal sealed class _g1957
         {
             _g1968 = true;
             line = line + ":";
-            _g833._g863(lines, lineIndex);
+            StatementRewriter.EnsureBlockBody(lines, lineIndex);
             _g1969.Push(new ConvState(BlockType.TryBlock));
         }
         else if (lineContents == TypesOfControlLine.Finally)
         {
             line = line + ":";
-            _g833._g863(lines, lineIndex);
+            StatementRewriter.EnsureBlockBody(lines, lineIndex);
             _g1969.Push(new ConvState(BlockType.FinallyBlock));
         }
         else if (lineContents == TypesOfControlLine.Do)
@@ -1493,7 +1493,7 @@ internal sealed class _g1957
             // do { } becomes "loop_condition = True" followed by "while loop_condition:". The
             // closing condition line then updates the flag.
             _g1968 = true;
-            Unconverted._g458(lines, lineIndex);
+            Unconverted.AddMissingBraces(lines, lineIndex);
             _doWhileDepth++;
             string? tabs = CodeText.GetIndent(line);
             if (_doWhileDepth > 1)
@@ -1506,7 +1506,7 @@ internal sealed class _g1957
                 _ = output.Append("\r\n" + tabs + "loop_condition = True");
                 line = tabs + "while loop_condition:";
             }
-            _g833._g863(lines, lineIndex, true);
+            StatementRewriter.EnsureBlockBody(lines, lineIndex, true);
             _g1969.Push(new ConvState(BlockType.DoWhileBlock));
         }
     }
@@ -1601,7 +1601,7 @@ internal sealed class _g1957
                     CodeParser.SplitDeclaredType(exceptionWithType, out string typeName, out string firstVar, out string secondVar);
 
                     // The exception variable is only registered when it is used later in the file.
-                    if (Unconverted._g450(lines, variable, lineIndex + 1, false, false, out _))
+                    if (Unconverted.TryFindCodeLine(lines, variable, lineIndex + 1, false, false, out _))
                         MemberRegistry.Instance.AddLocalVariable(variable, _g1969.Count, false, firstVar, secondVar, typeName);
 
                     line = CodeText.GetIndent(line) + "except " + JavaTypes.ToPythonExceptionName(typeName) + " as " + variable + ":";
@@ -1617,7 +1617,7 @@ internal sealed class _g1957
             line = CodeText.GetIndent(line) + "except:";
         }
 
-        _g833._g863(lines, lineIndex);
+        StatementRewriter.EnsureBlockBody(lines, lineIndex);
         _g1969.Push(new ConvState(BlockType.CatchBlock));
     }
 
@@ -1628,7 +1628,7 @@ internal sealed class _g1957
     private void ConvertAbstractMethodHeader(ref string line, List<string> lines, int lineIndex)
     {
         JavaClassTracker.Instance.EnterMethod(CodeText._g1297(lines, lineIndex));
-        _g833._g838(_g1972);
+        StatementRewriter.AddMethodTypeParameters(_g1972);
 
         line = CodeText.ReplaceFirstCode(line, "abstract ", "", false, true);
         // The ";" goes first: the declaration converter appends the return type hint.
@@ -1675,7 +1675,7 @@ internal sealed class _g1957
 
         TypeNames.GetTypeParameters(lines[lineIndex], out var typesUsedInInheritance, out var typeParametersDictionary);
 
-        _g833._g839(_g1972, typesUsedInInheritance);
+        StatementRewriter.AddClassTypeParameters(_g1972, typesUsedInInheritance);
 
         string className = TypeNames.GetClassName(line);
 
@@ -1697,8 +1697,8 @@ internal sealed class _g1957
             {
                 foreach (string item in classesExtendedAndInherited)
                 {
-                    CodeParser._g1478(item, out string itemTypeName, out string itemTypeArgs);
-                    requirements.Add(new TypeReference(CodeParser.Copyright_LorriVik_g1486(itemTypeName), itemTypeName, itemTypeName, itemTypeArgs));
+                    CodeParser.SplitGenericType(item, out string itemTypeName, out string itemTypeArgs);
+                    requirements.Add(new TypeReference(CodeParser.GetSimpleTypeName(itemTypeName), itemTypeName, itemTypeName, itemTypeArgs));
                 }
             }
         }
@@ -1712,20 +1712,20 @@ internal sealed class _g1957
             MemberRegistry.Instance.CollectAllInterfaces(assumedOuterClass, assumedGenericArity, requirements);
         }
 
-        CodeParser._g1478(conversion, out string baseTypeName, out string baseTypeArgs);
+        CodeParser.SplitGenericType(conversion, out string baseTypeName, out string baseTypeArgs);
 
         JavaClassTracker.Instance.EnterClass(className, typesUsedInInheritance, typeParametersDictionary, ClassKind.ClassType, isStaticType, isStandalone, className.Contains("AnonymousInnerClass"), requirements);
         JavaClassTracker.Instance.SetBaseClass(baseTypeName, baseTypeArgs);
         JavaClassTracker.Instance.ResolveBaseClass(baseTypeName, GenericParameterFunctions.CountParameters(baseTypeArgs));
         JavaClassTracker.Instance.SetImplementedTypes(classesExtendedAndInherited);
 
-        FunctionalInterfaces._g1799(className, GenericParameterFunctions.FormatParameters(typesUsedInInheritance));
+        FunctionalInterfaces.RegisterType(className, GenericParameterFunctions.FormatParameters(typesUsedInInheritance));
 
         if (conversion.Length > 0)
-            FunctionalInterfaces._g1799(baseTypeName, baseTypeArgs);
+            FunctionalInterfaces.RegisterType(baseTypeName, baseTypeArgs);
 
         if (classesExtendedAndInherited is not null)
-            FunctionalInterfaces.Copyright_LorriVik_g1801(classesExtendedAndInherited);
+            FunctionalInterfaces.RegisterImplementedTypes(classesExtendedAndInherited);
 
         bool hasOuterInstance;
         // Classes that are neither top-level (depth 1) nor standalone get an outer instance field
@@ -1744,7 +1744,7 @@ internal sealed class _g1957
 
         if (directState is not null && directState.HasLocalTypes)
         {
-            int nextLine = CodeParser._g1490(lines, lineIndex + 1);
+            int nextLine = CodeParser.FindNextCodeLine(lines, lineIndex + 1);
             if (nextLine > -1 && CodeText.MatchesAt(lines[nextLine], 0, '{', true))
             {
                 string startOfLine = CodeText.GetIndent(line) + Indentation.Unit;
@@ -1790,7 +1790,7 @@ internal sealed class _g1957
             }
         }
 
-        _g833._g863(lines, lineIndex);
+        StatementRewriter.EnsureBlockBody(lines, lineIndex);
     }
 
     private void ConvertInterfaceHeader(ref string line, List<string> lines, int lineIndex, ref string? allocatedFieldInitialization)
@@ -1810,7 +1810,7 @@ internal sealed class _g1957
 
         TypeNames.GetTypeParameters(lines[lineIndex], out var typesUsedInInheritance, out var typeParametersDictionary);
 
-        _g833._g839(_g1972, typesUsedInInheritance);
+        StatementRewriter.AddClassTypeParameters(_g1972, typesUsedInInheritance);
 
         string interfaceName = TypeNames.GetInterfaceName(line);
 
@@ -1823,7 +1823,7 @@ internal sealed class _g1957
 
         _g1969.Push(new ConvState(BlockType.InterfaceBlock));
 
-        _g833._g863(lines, lineIndex);
+        StatementRewriter.EnsureBlockBody(lines, lineIndex);
     }
 
     /// <summary>
@@ -1835,7 +1835,7 @@ internal sealed class _g1957
     {
         handled = false;
 
-        DeclarationType type = TypeNames.GetDeclarationType(line, Unconverted._g448(line, lines, lineIndex), "");
+        DeclarationType type = TypeNames.GetDeclarationType(line, Unconverted.IsFollowedByBlock(line, lines, lineIndex), "");
 
         if (TypeNames.IsTypeHeader(type))
             return;
@@ -1883,7 +1883,7 @@ internal sealed class _g1957
                 line = CodeText.ReplaceFirstCode(line, Keywords._g460 + " ", "", false, true);
 
             JavaClassTracker.Instance.EnterMethod(CodeText._g1297(lines, lineIndex));
-            _g833._g838(_g1972);
+            StatementRewriter.AddMethodTypeParameters(_g1972);
 
             // The ";" goes first: the declaration converter appends the return type hint.
             line = line.TrimEnd().TrimEnd(';');
@@ -1921,9 +1921,9 @@ internal sealed class _g1957
     private void ConvertTryWithResources(ref string line, List<string> lines, ref int lineIndex, out bool restructured)
     {
         restructured = false;
-        _g833._g863(lines, lineIndex);
+        StatementRewriter.EnsureBlockBody(lines, lineIndex);
 
-        if (Unconverted._g448(line, lines, lineIndex, out _))
+        if (Unconverted.IsFollowedByBlock(line, lines, lineIndex, out _))
         {
             TypeNames.AnalyzeTryWithResources(lines, lineIndex, out _, out int finallyFoundLine, out _, out bool hasOtherLinesInBetween, out bool hasCodeAfterBlock);
             restructured = hasOtherLinesInBetween || hasCodeAfterBlock;
@@ -2140,20 +2140,20 @@ internal sealed class _g1957
 
                             if (expression.Length > 0 && !CodeText.MatchesAt(line, 0, Keywords.Copyright_LorriVik_g516, true, true))
                             {
-                                _g1434 ifLoc = CodeParser._g1519(line);
+                                InsertionPoint ifLoc = CodeParser.GetInsertionPoint(line);
                                 string backupVarname = Indentation.Copyright_LorriVik_g1836;
 
                                 string extraConversion_backup = MainPass.ExecuteNested("boolean " + backupVarname + " = " + instance.Trim() + " instanceof " + next + ";", true, null, false);
-                                CodeParser._g1520(ref line, ifLoc, output, extraConversion_backup, lines, lineIndex, out bool insertedLine, context, "", "");
+                                CodeParser.InsertStatementBefore(ref line, ifLoc, output, extraConversion_backup, lines, lineIndex, out bool insertedLine, context, "", "");
 
                                 // Once the first insertion has made an if block, the second one
                                 // goes into that block as well.
                                 if (insertedLine)
-                                    ifLoc = _g1434.IfBlock;
+                                    ifLoc = InsertionPoint.IfBlock;
 
                                 string extraConversion_patternVar = next + " " + patternVar + " = " + backupVarname + " ? (" + next.Trim() + ")" + expression + " : null;";
                                 extraConversion_patternVar = MainPass.ExecuteNested(extraConversion_patternVar, true, null, false);
-                                CodeParser._g1520(ref line, ifLoc, output, extraConversion_patternVar, lines, lineIndex, out insertedLine, context, "", "");
+                                CodeParser.InsertStatementBefore(ref line, ifLoc, output, extraConversion_patternVar, lines, lineIndex, out insertedLine, context, "", "");
 
                                 int objExprIndex = StringHelper.LastIndexOfOrdinal(line, instance.Trim(), index);
                                 int splitIndex = StringHelper.IndexOf(line, patternVar, endIndex) + patternVar.Length;
@@ -2323,9 +2323,9 @@ internal sealed class _g1957
                 }
                 else
                 {
-                    // Arrays sized without initializer values get their dimensions from _g864.
+                    // Arrays sized without initializer values get their dimensions from BuildSizedArray.
                     // Empty brackets give "[]".
-                    string collectionDimensions = Brackets.GetContents(line, firstOpenBracketIndex).Trim().Length > 0 ? _g833._g864(line.Substring(firstOpenBracketIndex, 1 + firstCloseBracketIndex - firstOpenBracketIndex), Common.DefaultValue(firstTokenAfterNew)) : "[]";
+                    string collectionDimensions = Brackets.GetContents(line, firstOpenBracketIndex).Trim().Length > 0 ? StatementRewriter.BuildSizedArray(line.Substring(firstOpenBracketIndex, 1 + firstCloseBracketIndex - firstOpenBracketIndex), Common.DefaultValue(firstTokenAfterNew)) : "[]";
 
                     line = StringHelper.ReplaceAt(line, index, 1 + firstCloseBracketIndex - index, collectionDimensions);
                 }
@@ -2350,9 +2350,9 @@ internal sealed class _g1957
                             int newTypeIndex = StringHelper.IndexOf(line, singleStr, objectOrCollectionIndex);
                             int endIndex = newTypeIndex + singleStr.Length;
 
-                            // For types matched by _g720._g734, only the constructor argument is
+                            // For types matched by WrapperConversions.IsWrapperType, only the constructor argument is
                             // kept, and scanning goes on.
-                            if (_g720._g734(objOrCollObj))
+                            if (WrapperConversions.IsWrapperType(objOrCollObj))
                             {
                                 string parenthInterior = Brackets.GetContents(singleStr, startOfCollectionPostfix, firstParenthIndex);
                                 int posOfOpen = line.IndexOf('(', index);
@@ -2485,7 +2485,7 @@ internal sealed class _g1957
             else
                 continue;
 
-            if (CodeParser._g1495(ref line, ref index6, ref startIndex, out int closeParenthIndex, out int endParenthIndex))
+            if (CodeParser.TryFindAccessedNewExpression(ref line, ref index6, ref startIndex, out int closeParenthIndex, out int endParenthIndex))
             {
                 VariablePrivateInfo conversion = new VariablePrivateInfo(callObject, generics, "");
                 int endIndexOfCall = endParenthIndex + 1;
@@ -2515,7 +2515,7 @@ internal sealed class _g1957
             if (endIndex == -1)
                 break;
 
-            if (_g405._g432(ref line, index7 + 1, out _, out string arg, out _))
+            if (StatementRecognizer.TryParseCast(ref line, index7 + 1, out _, out string arg, out _))
             {
                 int endIndexOfCall = endIndex + 1;
 
@@ -2536,7 +2536,7 @@ internal sealed class _g1957
     /// </summary>
     private void InsertOuterInstanceMembers(string line, string className, List<string> lines, int lineIndex, string baseType)
     {
-        if (Unconverted._g450(lines, "{", lineIndex, true, false, out int openBraceLine))
+        if (Unconverted.TryFindCodeLine(lines, "{", lineIndex, true, false, out int openBraceLine))
         {
             string startOfLine = CodeText.GetIndent(line);
 
@@ -2571,7 +2571,7 @@ internal sealed class _g1957
                     ClassConversionCS parentState = MemberRegistry.Instance.FindClass(baseType);
                     if (parentState is not null && parentState.TakesOuterInstance)
                     {
-                        string argsType = _g738._g743(baseType, outerNative);
+                        string argsType = ClassStructureHelper.GetOuterInstanceArgument(baseType, outerNative);
                         position++;
                         lines.Insert(position, startOfLine + Indentation.Unit + Indentation.Unit + "super(" + argsType + ");");
                     }

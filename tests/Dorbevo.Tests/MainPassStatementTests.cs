@@ -4,8 +4,8 @@ using Xunit;
 namespace Dorbevo.Tests
 {
     /// <summary>
-    /// The statement rewrites of the main pass (_g833, _g738, AnonymousClasses, FunctionalInterfaces,
-    /// Copyright_LorriVik_g191, _g699, _g720), reached through the public conversion entry.
+    /// The statement rewrites of the main pass (StatementRewriter, ClassStructureHelper, AnonymousClasses, FunctionalInterfaces,
+    /// LineNormalizer, SwitchExpressions, WrapperConversions), reached through the public conversion entry.
     /// </summary>
     public class MainPassStatementTests
     {

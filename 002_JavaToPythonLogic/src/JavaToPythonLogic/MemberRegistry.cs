@@ -61,7 +61,7 @@ namespace JavaToPythonLogic
 			// is processed before the new variable is added.
 			if (IsUntrackedName(name))
 			{
-				_g405.Copyright_LorriVik_g431(name, LocalVariables);
+				StatementRecognizer.RemoveLocalsNamed(name, LocalVariables);
 			}
 			LocalVariables.Add(variable);
 			return variable;
@@ -487,7 +487,7 @@ namespace JavaToPythonLogic
 							}
 							if (simpleTypeName == null)
 							{
-								simpleTypeName = CodeParser.Copyright_LorriVik_g1486(typeText);
+								simpleTypeName = CodeParser.GetSimpleTypeName(typeText);
 							}
 							if (simpleTypeName != constructor.Header.Name)
 							{

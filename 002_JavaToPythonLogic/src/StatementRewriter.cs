@@ -6,13 +6,13 @@ using System.Text.RegularExpressions;
 /// Statement rewrites of the main pass (_g1957): indentation, block headers, loops, arrays and the
 /// per-line expression rewrites in the order _g1957 calls them.
 /// </summary>
-internal static class _g833
+internal static class StatementRewriter
 {
     /// <summary>
     /// At a method or constructor header: adds the method's own type parameters ("&lt;T, U extends
     /// X&gt;" in front of the return type) to the set of names that need TypeVar lines.
     /// </summary>
-    public static void _g838(HashSet<string> typeVariables)
+    public static void AddMethodTypeParameters(HashSet<string> typeVariables)
     {
         string header = JavaToPythonLogic.JavaClassTracker.Instance.CurrentMethodHeader ?? "";
         int open = header.IndexOf('<');
@@ -36,7 +36,7 @@ internal static class _g833
     /// Adds the type parameters of a class or interface header ("T", "U" of "class A&lt;T, U extends
     /// B&gt;") to the set of TypeVar names.
     /// </summary>
-    public static void _g839(HashSet<string> typeVariables, List<string> typeParameters)
+    public static void AddClassTypeParameters(HashSet<string> typeVariables, List<string> typeParameters)
     {
         if (typeParameters is null)
             return;
@@ -50,7 +50,7 @@ internal static class _g833
     /// at the start of the output (the imports are inserted in front of it afterwards) when type
     /// hints are on, and asks for the typing import.
     /// </summary>
-    public static void _g840(_g1957 context, StringBuilder output)
+    public static void InsertTypeVarDeclarations(_g1957 context, StringBuilder output)
     {
         if (context is null || context._g1972.Count == 0 || !Options.PythonOptions.IncludeTypeHints)
             return;
@@ -70,7 +70,7 @@ internal static class _g833
     /// <summary>
     /// "switch (x)" becomes "match x:".
     /// </summary>
-    public static void Copyright_LorriVik_g841(ref string line)
+    public static void ConvertSwitchToMatch(ref string line)
     {
         int open = line.IndexOf('(');
         if (open == -1)
@@ -89,7 +89,7 @@ internal static class _g833
     /// label; a switch converted to an if/elif chain writes no header, so its case labels sit one
     /// level higher.
     /// </summary>
-    public static string _g842(string line, _g1957 context)
+    public static string GetIndentation(string line, _g1957 context)
     {
         // A block without a header (a bare "{ }" in a body, or the braces around a case) has no
         // Python line of its own, so it adds no level.
@@ -107,7 +107,7 @@ internal static class _g833
                 || StringHelper.StartsWithOrdinal(StringHelper.RemoveWhitespace(trimmed), Keywords._g469 + ":");
 
             ConvState[] blocks = context._g1969.ToArray();
-            _g638[] switches = context._g1970.ToArray();
+            SwitchConverter[] switches = context._g1970.ToArray();
             int switchIndex = 0;
 
             for (int i = 0; i < blocks.Length; i++)
@@ -115,7 +115,7 @@ internal static class _g833
                 if (blocks[i].Type != BlockType.SwitchBlock)
                     continue;
 
-                bool isMatch = switchIndex < switches.Length && Options.PythonOptions.ConvertSwitchToMatchCase && switches[switchIndex].Copyright_LorriVik_g646;
+                bool isMatch = switchIndex < switches.Length && Options.PythonOptions.ConvertSwitchToMatchCase && switches[switchIndex].CanUseMatch;
                 switchIndex++;
 
                 // Only the switch on top of the stack owns a case label of this line.
@@ -143,7 +143,7 @@ internal static class _g833
     /// "dict(16)") become empty literals, the Java set classes become Python sets and the queue
     /// classes Python lists ("ArrayDeque()" gives "[]").
     /// </summary>
-    public static void _g843(ref string line)
+    public static void ConvertCollectionConstructors(ref string line)
     {
         // The queue classes are used as Python lists (offer gives append, poll gives pop(0)).
         foreach (string queueType in new[] { "ArrayDeque", "ConcurrentLinkedQueue", "ConcurrentLinkedDeque", "LinkedBlockingQueue", "LinkedBlockingDeque" })
@@ -204,7 +204,7 @@ internal static class _g833
     /// "X.__name__", "o.getClass().getName()" gives "type(o).__name__", "o.getClass()" gives
     /// "type(o)" and "X.class" gives "X".
     /// </summary>
-    public static void _g845(ref string line, bool isDeclaration)
+    public static void ConvertClassObjects(ref string line, bool isDeclaration)
     {
         line = CodeText.ReplaceCode(line, ".class.getSimpleName()", ".__name__", false, true);
         line = CodeText.ReplaceCode(line, ".class.getCanonicalName()", ".__name__", false, true);
@@ -263,7 +263,7 @@ internal static class _g833
     /// Before the "new" conversion: explicit type arguments of a generic method call are dropped,
     /// "Collections.&lt;String&gt;emptyList()" gives "Collections.emptyList()".
     /// </summary>
-    public static void _g847(ref string line)
+    public static void RemoveExplicitTypeArguments(ref string line)
     {
         int index = -1;
         while ((index = CodeText.IndexOfOutsideLiterals(line, ".<", index + 1, true)) > -1)
@@ -284,7 +284,7 @@ internal static class _g833
     /// A constructor chained with "this(...)" calls the same class's initializer:
     /// "this(a, b);" gives "this.__init__(a, b);" ("this" becomes "self" in the final pass).
     /// </summary>
-    public static void _g848(ref string line)
+    public static void ConvertThisConstructorCall(ref string line)
     {
         if (CodeText.MatchesAt(line, 0, "this(", true, true))
         {
@@ -327,7 +327,7 @@ internal static class _g833
     /// type for the collections, "ArrayList::new" gives "list") and any other
     /// "x::m" gives the attribute "x.m" (bound for an instance, plain for a type).
     /// </summary>
-    public static void _g852(ref string line)
+    public static void ConvertMethodReferences(ref string line)
     {
         int index = -1;
         while ((index = CodeText.IndexOfOutsideLiterals(line, "::", index + 1, true)) > -1)
@@ -368,10 +368,10 @@ internal static class _g833
     }
 
     /// <summary>
-    /// One of the first method-logic rewrites (after _g852). Nothing in the code shows what it
-    /// changes, so the line is left as it is.
+    /// One of the first method-logic rewrites (after ConvertMethodReferences); it leaves the line as
+    /// it is.
     /// </summary>
-    public static void _g854(ref string line)
+    public static void RewriteAfterMethodReferences(ref string line)
     {
     }
 
@@ -381,7 +381,7 @@ internal static class _g833
     /// is exclusive (a "&lt;=" bound gets "+ 1"), step is "+1" or the signed step, and collection
     /// names c for a bound "c.size()". Otherwise isWhileConversion asks for a while loop.
     /// </summary>
-    public static void _g855(string initializer, string condition, string update, List<string> lines, int lineIndex, out bool isWhileConversion, out string rangeTo, out string step, out string loopVariable, out string rangeFrom, out string declaration, out string collection)
+    public static void AnalyzeForLoop(string initializer, string condition, string update, List<string> lines, int lineIndex, out bool isWhileConversion, out string rangeTo, out string step, out string loopVariable, out string rangeFrom, out string declaration, out string collection)
     {
         isWhileConversion = true;
         rangeTo = "";
@@ -480,7 +480,7 @@ internal static class _g833
     /// Drops the parentheses around the condition of an if, elif or while header:
     /// "if (a &amp;&amp; b)" gives "if a &amp;&amp; b".
     /// </summary>
-    public static void Copyright_LorriVik_g861(ref string line)
+    public static void RemoveConditionParentheses(ref string line)
     {
         int open = line.IndexOf('(');
         if (open == -1)
@@ -498,14 +498,14 @@ internal static class _g833
         string rest = line[(close + 1)..].Trim();
 
         // A statement on the header line ("if (x) return;") is the whole body: it is kept for
-        // _g863, which the caller runs next and which writes it as a block of its own.
+        // EnsureBlockBody, which the caller runs next and which writes it as a block of its own.
         _pendingBody = rest.Length > 0 && rest != "{" ? rest : "";
 
         line = CodeText.GetIndent(line) + keyword + " " + condition;
     }
 
     /// <summary>
-    /// The statement that stood on the last header line after its condition, until _g863 writes
+    /// The statement that stood on the last header line after its condition, until EnsureBlockBody writes
     /// it as the header's body.
     /// </summary>
     private static string _pendingBody = "";
@@ -514,7 +514,7 @@ internal static class _g833
     /// Array lengths: "a.length" (the field, not a call) gives "len(a)". A receiver whose type is
     /// known and not an array, "this", and an assigned "x.length = ..." keep their field.
     /// </summary>
-    public static void _g862(ref string line)
+    public static void ConvertArrayLength(ref string line)
     {
         int index = -1;
         while ((index = CodeText.IndexOfOutsideLiterals(line, ".length", index + 1, true)) > -1)
@@ -553,7 +553,7 @@ internal static class _g833
     /// its closing brace), a "pass" line is inserted, because a Python block cannot be empty.
     /// isDo: the block is a do body, closed by "} while (...)".
     /// </summary>
-    public static void _g863(List<string> lines, int headerIndex, bool isDo = false)
+    public static void EnsureBlockBody(List<string> lines, int headerIndex, bool isDo = false)
     {
         if (lines is null)
             return;
@@ -585,7 +585,7 @@ internal static class _g833
     /// An array created with sizes: "[3][4]" with default "0" gives "[[0] * 4 for _ in range(3)]",
     /// "[n]" gives "[0] * n". Dimensions left empty ("[3][]") hold None.
     /// </summary>
-    public static string _g864(string dimensions, string defaultValue)
+    public static string BuildSizedArray(string dimensions, string defaultValue)
     {
         List<string> sizes = new List<string>();
         int index = 0;
@@ -630,7 +630,7 @@ internal static class _g833
     /// "while ((s = r.readLine()) != null)" gives "while (s := r.readLine()) != null". For a
     /// do-while condition the following increments are returned in convertedDoWhileCondition.
     /// </summary>
-    public static void Copyright_LorriVik_g866(ref string line, List<string> lines, int lineIndex, StringBuilder output, bool isDoWhileCondition, out string convertedDoWhileCondition, _g1957 context, string indentation)
+    public static void SeparateSideEffects(ref string line, List<string> lines, int lineIndex, StringBuilder output, bool isDoWhileCondition, out string convertedDoWhileCondition, _g1957 context, string indentation)
     {
         convertedDoWhileCondition = "";
 
@@ -744,11 +744,11 @@ internal static class _g833
     /// ("while True:" without a condition), and step returns the update statements, each on a new
     /// line at body indentation, to be written at the end of the body and before a continue.
     /// </summary>
-    public static void _g869(ref string forHeader, StringBuilder output, int depth, out string step)
+    public static void ConvertForToWhile(ref string forHeader, StringBuilder output, int depth, out string step)
     {
         step = "";
 
-        _g405._g415(forHeader, out string initializer, out string condition, out string update);
+        StatementRecognizer.SplitForHeader(forHeader, out string initializer, out string condition, out string update);
 
         string indent = CodeText.GetIndent(forHeader);
         if (indent.Length == 0 && depth > 0)
@@ -839,19 +839,19 @@ internal static class _g833
     }
 
     /// <summary>
-    /// Writes the lambdas that _g738._g750 took out of this statement as local functions before
+    /// Writes the lambdas that ClassStructureHelper.JoinMultiLineStatement took out of this statement as local functions before
     /// it: "def lambda_N(params):" and the body, converted by a nested main pass and indented one
     /// level below the def.
     /// </summary>
     private static void WritePendingLambdas(string line, StringBuilder output, _g1957 context)
     {
-        for (int p = 0; p < _g738.PendingLambdas.Count; p++)
+        for (int p = 0; p < ClassStructureHelper.PendingLambdas.Count; p++)
         {
-            (string name, string parameters, List<string> body) = _g738.PendingLambdas[p];
+            (string name, string parameters, List<string> body) = ClassStructureHelper.PendingLambdas[p];
             if (CodeText.IndexOfWord(line, name, 0, true) == -1)
                 continue;
 
-            _g738.PendingLambdas.RemoveAt(p);
+            ClassStructureHelper.PendingLambdas.RemoveAt(p);
             p--;
 
             string indent = CodeText.GetIndent(line);

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 /// Class-structure steps of the main pass: annotations, initializer blocks, outer-instance
 /// arguments and statements that span several lines.
 /// </summary>
-internal static class _g738
+internal static class ClassStructureHelper
 {
     /// <summary>
     /// The early line step: a declaration whose header goes on over the next lines ("extends",
@@ -13,13 +13,13 @@ internal static class _g738
     /// the end of the line) is joined into one line, so the header converters see all of it. The
     /// joined lines are marked "ignore".
     /// </summary>
-    public static void _g742(ref string line, List<string> lines, int lineIndex)
+    public static void JoinDeclarationHeader(ref string line, List<string> lines, int lineIndex)
     {
         if (lines is null || lineIndex < 0 || lineIndex >= lines.Count || line.Trim().Length == 0)
             return;
 
         bool joined = false;
-        int next = CodeParser._g1490(lines, lineIndex + 1);
+        int next = CodeParser.FindNextCodeLine(lines, lineIndex + 1);
         while (next > -1)
         {
             string nextText = lines[next].Trim();
@@ -35,7 +35,7 @@ internal static class _g738
             line = line.TrimEnd() + " " + nextText.Trim();
             lines[next] = "ignore";
             joined = true;
-            next = CodeParser._g1490(lines, next + 1);
+            next = CodeParser.FindNextCodeLine(lines, next + 1);
         }
 
         if (joined)
@@ -46,7 +46,7 @@ internal static class _g738
     /// The argument that a generated constructor passes to super(...) when the base class is an
     /// inner class that needs an outer instance: the outer instance this class holds.
     /// </summary>
-    public static string _g743(string baseType, string outerPrefix)
+    public static string GetOuterInstanceArgument(string baseType, string outerPrefix)
     {
         return "outerInstance";
     }
@@ -57,7 +57,7 @@ internal static class _g738
     /// reported. An annotation type declaration ("@@interface") is left as it is and reported
     /// through isAnnotationInterface.
     /// </summary>
-    public static void Copyright_LorriVik_g746(ref string line, bool isNestedConversion, bool isInEnum, out string annotations, out bool hasOverride, out bool isAnnotationInterface, out bool isFunctionalInterface)
+    public static void StripAnnotations(ref string line, bool isNestedConversion, bool isInEnum, out string annotations, out bool hasOverride, out bool isAnnotationInterface, out bool isFunctionalInterface)
     {
         annotations = "";
         hasOverride = false;
@@ -121,7 +121,7 @@ internal static class _g738
     /// (ClassConversionCS.FoundLocalType), so the whole block is removed here; its lines go to
     /// removedLines and are marked "ignore".
     /// </summary>
-    public static void _g747(List<string> lines, int braceLine, List<string> removedLines)
+    public static void RemoveInitializerBlock(List<string> lines, int braceLine, List<string> removedLines)
     {
         int closeLine = FindClosingBraceLine(lines, braceLine);
         if (closeLine == -1)
@@ -139,7 +139,7 @@ internal static class _g738
     /// initializer ("new ArrayList&lt;&gt;() {{ add(1); }}"), so it becomes the generated class's
     /// constructor. A constructor header is inserted before the brace.
     /// </summary>
-    public static void _g748(List<string> lines, int braceLine)
+    public static void InsertDoubleBraceConstructor(List<string> lines, int braceLine)
     {
         string className = JavaToPythonLogic.JavaClassTracker.Instance.GetFullClassName();
         lines.Insert(braceLine, CodeText.GetIndent(lines[braceLine]) + "public " + className + "()");
@@ -150,7 +150,7 @@ internal static class _g738
     /// and the outer instance the inner class keeps otherwise ("Outer.this.x" gives
     /// "this.outerInstance.x").
     /// </summary>
-    public static void _g749(ref string line)
+    public static void ConvertQualifiedThis(ref string line)
     {
         int index = -1;
         while ((index = CodeText.IndexOfOutsideLiterals(line, ".this", index + 1, true)) > -1)
@@ -182,7 +182,7 @@ internal static class _g738
     /// expression ("x -&gt; { return x * 2; }" gives "x -&gt; x * 2"). Returns true when the line
     /// was rewritten and must be read again (lineIndex is moved back).
     /// </summary>
-    public static bool _g750(ref string line, List<string> lines, ref int lineIndex, out bool endOfStatement)
+    public static bool JoinMultiLineStatement(ref string line, List<string> lines, ref int lineIndex, out bool endOfStatement)
     {
         endOfStatement = false;
 
@@ -193,9 +193,9 @@ internal static class _g738
         if (code.Length == 0)
             return false;
 
-        // A switch expression was reported by _g699._g707, which also commented out its arms; its
+        // A switch expression was reported by SwitchExpressions.CommentOutArms, which also commented out its arms; its
         // first line is commented out here and written as it is.
-        if (_g699.IsSwitchExpression(code))
+        if (SwitchExpressions.IsSwitchExpression(code))
         {
             line = CommentHelper.Copyright_LorriVik_g151(line);
             endOfStatement = true;
@@ -203,7 +203,7 @@ internal static class _g738
         }
 
         bool joined = false;
-        int next = CodeParser._g1490(lines, lineIndex + 1);
+        int next = CodeParser.FindNextCodeLine(lines, lineIndex + 1);
         while (next > -1)
         {
             string nextText = lines[next].Trim();
@@ -263,7 +263,7 @@ internal static class _g738
                         break;
 
                     joined = true;
-                    next = CodeParser._g1490(lines, close + 1);
+                    next = CodeParser.FindNextCodeLine(lines, close + 1);
                     continue;
                 }
 
@@ -282,7 +282,7 @@ internal static class _g738
                     code = code + rest;
 
                 joined = true;
-                next = CodeParser._g1490(lines, close + 1);
+                next = CodeParser.FindNextCodeLine(lines, close + 1);
                 continue;
             }
 
@@ -293,7 +293,7 @@ internal static class _g738
             code = code + separator + nextText;
             lines[next] = "ignore";
             joined = true;
-            next = CodeParser._g1490(lines, next + 1);
+            next = CodeParser.FindNextCodeLine(lines, next + 1);
         }
 
         if (!joined)
@@ -322,7 +322,7 @@ internal static class _g738
         int restLine = closeLine;
         if (rest.Length == 0)
         {
-            restLine = CodeParser._g1490(lines, closeLine + 1);
+            restLine = CodeParser.FindNextCodeLine(lines, closeLine + 1);
             rest = restLine == -1 ? "" : lines[restLine].Trim();
         }
 
@@ -361,9 +361,9 @@ internal static class _g738
     }
 
     /// <summary>
-    /// Lambdas with a block body of several statements, taken out of their statement by _g750:
+    /// Lambdas with a block body of several statements, taken out of their statement by JoinMultiLineStatement:
     /// the function name that now stands in the statement, its parameter names and the body
-    /// lines (Java). _g833.Copyright_LorriVik_g866 writes each as a local "def" before the
+    /// lines (Java). StatementRewriter.SeparateSideEffects writes each as a local "def" before the
     /// statement that uses it.
     /// </summary>
     internal static readonly List<(string Name, string Parameters, List<string> Body)> PendingLambdas = new List<(string, string, List<string>)>();

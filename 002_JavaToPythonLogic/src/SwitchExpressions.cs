@@ -6,9 +6,9 @@ using System.Text.RegularExpressions;
 /// ("x = switch (v)" followed by its block of "case A -&gt; value;" arms) yields a value, which
 /// neither an if/elif chain nor a match statement does line by line, so it is reported.
 /// </summary>
-internal static class _g699
+internal static class SwitchExpressions
 {
-    public static void _g707(string line, List<string> lines, int lineIndex)
+    public static void CommentOutArms(string line, List<string> lines, int lineIndex)
     {
         if (!IsSwitchExpression(line))
             return;
@@ -51,7 +51,7 @@ internal static class _g699
     /// <summary>
     /// True when the line holds a switch expression: a switch statement starts the line, and
     /// anything before the keyword ("x =", "return", "foo(") makes it an expression. The
-    /// multi-line step (_g738._g750) comments such a line out.
+    /// multi-line step (ClassStructureHelper.JoinMultiLineStatement) comments such a line out.
     /// </summary>
     public static bool IsSwitchExpression(string line)
     {

@@ -5,12 +5,12 @@ using System.Text;
 /// <summary>
 /// One switch statement being converted. Its case and default labels become Python 3.10
 /// "case A | B:" / "case _:" when the match option is on and every label is a value pattern
-/// (Copyright_LorriVik_g646), else an if/elif/else chain on the switch expression. Arrow labels
+/// (CanUseMatch), else an if/elif/else chain on the switch expression. Arrow labels
 /// are first rewritten to the colon form, bare constants of an enum switch are qualified with the
 /// enum type, empty cases that fall through into the next label are merged into it, and a label
 /// without statements gets a "pass" body.
 /// </summary>
-internal sealed class _g638
+internal sealed class SwitchConverter
 {
     private readonly string _expression;
     private readonly string _enumTypeName;
@@ -20,10 +20,10 @@ internal sealed class _g638
     /// <summary>True if the switch can become "match": it has labels, every label value is a
     /// literal or a dotted name (a bare name would be a capture pattern), and "default" (if any)
     /// comes last.</summary>
-    public bool Copyright_LorriVik_g646 { get; private set; }
+    public bool CanUseMatch { get; private set; }
 
     /// <summary>Parses "switch (expr)" at lineIndex and pre-scans the labels of its body.</summary>
-    public _g638(string headerLine, List<string> lines, int lineIndex)
+    public SwitchConverter(string headerLine, List<string> lines, int lineIndex)
     {
         int open = headerLine.IndexOf('(');
         int close = open > -1 ? Brackets.FindClosingBracket(headerLine, open) : -1;
@@ -34,7 +34,7 @@ internal sealed class _g638
         List<string> labels = ReadLabels(lines, lineIndex);
 
         // "match" needs at least one case.
-        Copyright_LorriVik_g646 = _expression.Length > 0 && labels.Count > 0;
+        CanUseMatch = _expression.Length > 0 && labels.Count > 0;
         bool defaultSeen = false;
         foreach (string label in labels)
         {
@@ -46,34 +46,34 @@ internal sealed class _g638
 
             // A case after default: Python's "case _" and "else" must come last.
             if (defaultSeen)
-                Copyright_LorriVik_g646 = false;
+                CanUseMatch = false;
 
             string text = label.Substring("case".Length).Trim();
             if (text.Contains("->") || !text.EndsWith(':'))
             {
-                Copyright_LorriVik_g646 = false;
+                CanUseMatch = false;
                 continue;
             }
 
             foreach (string value in SplitLabels(text.TrimEnd(':')))
             {
                 if (!IsValuePattern(Qualify(value)))
-                    Copyright_LorriVik_g646 = false;
+                    CanUseMatch = false;
             }
         }
     }
 
-    public _g638 Clone
+    public SwitchConverter Clone
     {
         get
         {
-            _g638 copy = (_g638)MemberwiseClone();
+            SwitchConverter copy = (SwitchConverter)MemberwiseClone();
             copy._pendingLabels = new List<string>(_pendingLabels);
             return copy;
         }
     }
 
-    private bool IsMatch => Options.PythonOptions.ConvertSwitchToMatchCase && Copyright_LorriVik_g646;
+    private bool IsMatch => Options.PythonOptions.ConvertSwitchToMatchCase && CanUseMatch;
 
     /// <summary>The variable that holds the switch value of an if/elif chain when the expression has side effects.</summary>
     private const string TemporaryName = "switch_value";
@@ -83,7 +83,7 @@ internal sealed class _g638
     /// statements of its own falls through into the next label: it writes nothing (handled) and
     /// its values join the next label.
     /// </summary>
-    public void _g649(ref string line, List<string> lines, int lineIndex, out bool handled)
+    public void ConvertCase(ref string line, List<string> lines, int lineIndex, out bool handled)
     {
         handled = false;
         string text = line.Trim();
@@ -94,7 +94,7 @@ internal sealed class _g638
         foreach (string value in SplitLabels(text.Substring("case".Length).Trim().TrimEnd(':')))
             values.Add(Qualify(value));
 
-        int next = CodeParser._g1490(lines, lineIndex + 1);
+        int next = CodeParser.FindNextCodeLine(lines, lineIndex + 1);
         if (next > -1 && IsLabel(lines[next].Trim()))
         {
             _pendingLabels = values;
@@ -139,7 +139,7 @@ internal sealed class _g638
     /// the switch body first; then nothing is written for this line (handled) and lineIndex moves
     /// back so the line now in its place is read next.
     /// </summary>
-    public void _g650(ref string line, List<string> lines, ref int lineIndex, StringBuilder output, out bool handled)
+    public void ConvertDefault(ref string line, List<string> lines, ref int lineIndex, StringBuilder output, out bool handled)
     {
         handled = false;
         string indent = CodeText.GetIndent(line);
@@ -204,7 +204,7 @@ internal sealed class _g638
                     }
 
                     // The arm is a block on the following lines.
-                    int blockEnd = Unconverted._g449(lines, i + 1);
+                    int blockEnd = Unconverted.FindBlockEnd(lines, i + 1);
                     if (blockEnd > -1)
                         lines.Insert(blockEnd + 1, bodyIndent + "break;");
                     continue;
@@ -270,7 +270,7 @@ internal sealed class _g638
         if (switchEnd == -1 || sectionEnd + 1 >= switchEnd)
             return false;
 
-        int nextLabel = CodeParser._g1490(lines, sectionEnd + 1);
+        int nextLabel = CodeParser.FindNextCodeLine(lines, sectionEnd + 1);
         if (nextLabel == -1 || nextLabel >= switchEnd)
             return false;
 
@@ -361,17 +361,17 @@ internal sealed class _g638
     /// </summary>
     private static void UnwrapCaseBlock(List<string> lines, int lineIndex)
     {
-        int open = CodeParser._g1490(lines, lineIndex + 1);
+        int open = CodeParser.FindNextCodeLine(lines, lineIndex + 1);
         if (open == -1 || lines[open].Trim() != "{")
             return;
 
-        int close = Unconverted._g449(lines, open);
+        int close = Unconverted.FindBlockEnd(lines, open);
         if (close == -1 || lines[close].Trim() != "}")
             return;
 
-        int after = CodeParser._g1490(lines, close + 1);
+        int after = CodeParser.FindNextCodeLine(lines, close + 1);
         if (after > -1 && lines[after].Trim() is "break;" or "break")
-            after = CodeParser._g1490(lines, after + 1);
+            after = CodeParser.FindNextCodeLine(lines, after + 1);
 
         if (after > -1 && !IsLabel(lines[after].Trim()) && !lines[after].Trim().StartsWith('}'))
             return;

@@ -7,14 +7,14 @@ using JavaToPythonLogicCS;
 /// for-header split, the static initializer, a cast at a position, and the comment pre-mark
 /// that ProcessComments runs first.
 /// </summary>
-internal static class _g405
+internal static class StatementRecognizer
 {
     /// <summary>
     /// First step of ProcessComments: drops the "*" decoration of block comments - the second "*"
     /// of an opening "/**" and the "*" at the start of each continuation line (" * text" becomes
     /// " text") - so the converted comment lines carry only their text.
     /// </summary>
-    public static void _g409(List<string> lines)
+    public static void StripCommentDecoration(List<string> lines)
     {
         bool insideBlockComment = false;
         for (int i = 0; i < lines.Count; i++)
@@ -56,7 +56,7 @@ internal static class _g405
     /// Splits "for (init; condition; update)" at its top-level semicolons; the parts are trimmed
     /// ("" when a part is empty or missing).
     /// </summary>
-    public static void _g415(string forHeader, out string init, out string condition, out string update)
+    public static void SplitForHeader(string forHeader, out string init, out string condition, out string update)
     {
         init = "";
         condition = "";
@@ -101,10 +101,10 @@ internal static class _g405
     }
 
     /// <summary>True if the line starts with "if (".</summary>
-    public static bool _g420(string line) => StartsWithKeywordAndParen(line.TrimStart(), "if");
+    public static bool IsIfHeader(string line) => StartsWithKeywordAndParen(line.TrimStart(), "if");
 
     /// <summary>True if the line starts with "else if (".</summary>
-    public static bool Copyright_LorriVik_g421(string line)
+    public static bool IsElseIfHeader(string line)
     {
         string text = line.TrimStart();
         if (!text.StartsWith("else", StringComparison.Ordinal) || text.Length == 4 || !char.IsWhiteSpace(text[4]))
@@ -114,13 +114,13 @@ internal static class _g405
     }
 
     /// <summary>True if the line starts with "for (".</summary>
-    public static bool _g422(string line) => StartsWithKeywordAndParen(line.TrimStart(), "for");
+    public static bool IsForHeader(string line) => StartsWithKeywordAndParen(line.TrimStart(), "for");
 
     /// <summary>
     /// True for a "while (…)" line (isWhileStart) or the "} while (…);" line that ends a do-while
     /// (isDoWhileCondition).
     /// </summary>
-    public static bool _g423(string line, out bool isWhileStart, out bool isDoWhileCondition)
+    public static bool IsWhileLine(string line, out bool isWhileStart, out bool isDoWhileCondition)
     {
         isWhileStart = false;
         isDoWhileCondition = false;
@@ -140,7 +140,7 @@ internal static class _g405
     /// At type level, a bare "static" (the header of a static initializer block) becomes the header
     /// of a method named "_static_initializer", which the converter calls after the method ends.
     /// </summary>
-    public static bool _g425(ref string line, out bool isStaticInitializer)
+    public static bool TryConvertStaticInitializer(ref string line, out bool isStaticInitializer)
     {
         isStaticInitializer = line.Trim() == "static";
         if (!isStaticInitializer)
@@ -154,7 +154,7 @@ internal static class _g405
     /// Drops the locals already registered under name, so a new declaration of that name replaces
     /// them.
     /// </summary>
-    public static void Copyright_LorriVik_g431(string name, List<MemberDataCS> locals)
+    public static void RemoveLocalsNamed(string name, List<MemberDataCS> locals)
     {
         locals?.RemoveAll(local => local.Name == name);
     }
@@ -166,7 +166,7 @@ internal static class _g405
     /// ")" and operand the text of the operand (a name, literal, call chain or parenthesised
     /// expression).
     /// </summary>
-    public static bool _g432(ref string line, int openParenIndex, out int closeParenIndex, out string castType, out string operand)
+    public static bool TryParseCast(ref string line, int openParenIndex, out int closeParenIndex, out string castType, out string operand)
     {
         closeParenIndex = -1;
         castType = "";

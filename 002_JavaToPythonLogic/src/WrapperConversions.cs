@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// Java wrapper classes (Integer, Long, Double, ...): their constructors, which only box a value,
 /// and their constants.
 /// </summary>
-internal static class _g720
+internal static class WrapperConversions
 {
     private static readonly HashSet<string> WrapperTypes = new HashSet<string>
     {
@@ -50,7 +50,7 @@ internal static class _g720
     /// variable of any class type starts out as null, whatever the class, so no type does: the
     /// declaration converters then give None or the primitive default.
     /// </summary>
-    public static bool Copyright_LorriVik_g731(string typeName)
+    public static bool IsInstantiatedByDefault(string typeName)
     {
         return false;
     }
@@ -59,7 +59,7 @@ internal static class _g720
     /// The wrapper constants become their values: "Integer.MAX_VALUE" gives "2147483647",
     /// "Double.NaN" gives "float('nan')".
     /// </summary>
-    public static void _g729(ref string line, bool isVariableDeclaration)
+    public static void ReplaceWrapperConstants(ref string line, bool isVariableDeclaration)
     {
         if (line.IndexOf('.') == -1)
             return;
@@ -81,7 +81,7 @@ internal static class _g720
     /// <summary>
     /// True for the wrapper classes, whose "new Integer(5)" is only the value 5 in Python.
     /// </summary>
-    public static bool _g734(string typeName)
+    public static bool IsWrapperType(string typeName)
     {
         return typeName is not null && WrapperTypes.Contains(typeName.Trim());
     }

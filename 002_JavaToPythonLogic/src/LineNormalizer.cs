@@ -5,7 +5,7 @@ using System.Text;
 /// The first per-line rewrites of the main pass. They run on every line except imports, whose
 /// package path they would change.
 /// </summary>
-internal static class Copyright_LorriVik_g191
+internal static class LineNormalizer
 {
     private const string TextBlockQuotes = "\"\"\"";
 
@@ -16,7 +16,7 @@ internal static class Copyright_LorriVik_g191
     /// line gives a final "\n"), quotes are escaped and a "\" at a line end joins the lines. The
     /// lines it took are marked "ignore".
     /// </summary>
-    public static void Copyright_LorriVik_g201(ref string line, List<string> lines, int lineIndex)
+    public static void ConvertTextBlock(ref string line, List<string> lines, int lineIndex)
     {
         if (lines is null || lineIndex < 0 || lineIndex >= lines.Count)
             return;
@@ -100,7 +100,7 @@ internal static class Copyright_LorriVik_g191
     /// "java.lang.Math.abs(x)" gives "Math.abs(x)" and "java.lang.String s" gives "String s", so
     /// the later rewrites that know the short names apply. Subpackages ("java.lang.reflect") stay.
     /// </summary>
-    public static void _g200(ref string line)
+    public static void RemoveJavaLangPrefix(ref string line)
     {
         const string prefix = "java.lang.";
         int index = -1;
