@@ -132,7 +132,7 @@ internal static class AnonymousClasses
         _classCount++;
 
         string code = line.TrimEnd().TrimEnd('{').TrimEnd();
-        bool isStatic = insideMemberBody ? priorMethodIsStandard : CodeText.IndexOfWord(code, Keywords._g379, 0, true) > -1;
+        bool isStatic = insideMemberBody ? priorMethodIsStandard : CodeText.IndexOfWord(code, Keywords.Static, 0, true) > -1;
         int openLine = code.Length < line.TrimEnd().Length ? lineIndex : CodeParser.FindNextCodeLine(lines, lineIndex + 1);
         Register(GeneratedClassName + _classCount, isStatic, lines, openLine, openLine > -1 ? FindClosingBraceLine(lines, openLine, openLine == lineIndex) : -1);
 
@@ -190,12 +190,12 @@ internal static class AnonymousClasses
 
         string indent = CodeText.GetIndent(lines[lineIndex]);
         bool isInterface = arguments.Trim().Length == 0 && IsInterface(baseType);
-        string header = indent + (isStaticMethod ? Keywords._g379 + " " : "") + "class " + className;
+        string header = indent + (isStaticMethod ? Keywords.Static + " " : "") + "class " + className;
 
         // A library base (Runnable, Thread, ...) has no Python definition, so it is left out of
         // the header; a functional one is still recorded, so its method becomes "__call__".
         if (IsSourceType(baseType))
-            header += " " + (isInterface ? Keywords._g484 : Keywords._g474) + " " + baseType;
+            header += " " + (isInterface ? Keywords.Implements : Keywords.Extends) + " " + baseType;
         else
             FunctionalInterfaces.RegisterImplementation(className, baseType);
 

@@ -99,7 +99,7 @@ internal static class Brackets
     }
 
     /// <summary>Index of the '&lt;' that matches the '&gt;' at index, or -1 (so a '&gt;' with no match is a shift operator).</summary>
-    public static int Copyright_LorriVik_g131(string text, int index)
+    public static int FindOpeningAngle(string text, int index)
     {
         if (text is null || index < 0 || index >= text.Length || text[index] != '>')
             return -1;
@@ -245,7 +245,7 @@ internal static class Brackets
     /// The first '[' of the run of [..] groups that ends at the ']' at index ("int[][]" gives the
     /// first '['), or -1.
     /// </summary>
-    public static int _g118(string text, int index)
+    public static int FindStartOfBracketGroups(string text, int index)
     {
         if (text is null || index < 0 || index >= text.Length || text[index] != ']')
             return -1;

@@ -197,7 +197,7 @@ internal static class ClassStructureHelper
         // first line is commented out here and written as it is.
         if (SwitchExpressions.IsSwitchExpression(code))
         {
-            line = CommentHelper.Copyright_LorriVik_g151(line);
+            line = CommentHelper.CommentOut(line);
             endOfStatement = true;
             return false;
         }

@@ -388,7 +388,7 @@ internal static class CodeParser
                 primaryStart = Brackets.FindOpeningParen(text, i);
             else if (c == '>' && !(i > 0 && text[i - 1] == '-'))
             {
-                int open = Brackets.Copyright_LorriVik_g131(text, i);
+                int open = Brackets.FindOpeningAngle(text, i);
                 primaryStart = open > -1 && Brackets.FindGenericClose(text, open, mask) == i ? open : -1;
             }
             else if (CodeText.IsWordChar(c))
@@ -603,7 +603,7 @@ internal static class CodeParser
         if (text.Length == 0)
             return false;
         Common.SplitDeclaration(text, out string name, out _, out _, out string rest);
-        return name.Length > 0 && rest.Trim().Length == 0 && !PythonKeywords._g920(name) || PrimitiveTypes.Contains(text);
+        return name.Length > 0 && rest.Trim().Length == 0 && !PythonKeywords.IsReservedWord(name) || PrimitiveTypes.Contains(text);
     }
 
     /// <summary>
@@ -636,7 +636,7 @@ internal static class CodeParser
                 break;
         }
         string type = Identifiers.GetQualifiedIdentifier(s, 0);
-        if (type.Length == 0 || (PythonKeywords._g920(type) && !PrimitiveTypes.Contains(type)) || type == "void")
+        if (type.Length == 0 || (PythonKeywords.IsReservedWord(type) && !PrimitiveTypes.Contains(type)) || type == "void")
             return false;
         int i = type.Length;
         bool separated = false;
@@ -673,7 +673,7 @@ internal static class CodeParser
         if (nameStart == i && !separated)
             return false;
         string name = Identifiers.GetIdentifier(s, nameStart);
-        if (!Identifiers.IsIdentifier(name) || PythonKeywords._g920(name) || name == "instanceof")
+        if (!Identifiers.IsIdentifier(name) || PythonKeywords.IsReservedWord(name) || name == "instanceof")
             return false;
         int rest = nameStart + name.Length;
         while (rest < s.Length && char.IsWhiteSpace(s[rest]))
@@ -723,7 +723,7 @@ internal static class CodeParser
     /// an if block and its elif, so for an else-if header the statement is written commented out
     /// and the line gets the pattern-variable message.
     /// </summary>
-    public static void InsertStatementBefore(ref string line, InsertionPoint location, StringBuilder output, string statement, List<string> lines, int lineIndex, out bool insertedLine, _g1957 context, string prefix, string suffix)
+    public static void InsertStatementBefore(ref string line, InsertionPoint location, StringBuilder output, string statement, List<string> lines, int lineIndex, out bool insertedLine, ConversionContext context, string prefix, string suffix)
     {
         insertedLine = false;
         if (output is null || string.IsNullOrWhiteSpace(statement))

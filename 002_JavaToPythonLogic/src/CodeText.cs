@@ -13,7 +13,7 @@ using System.Text;
 internal static class CodeText
 {
     /// <summary>The indentation of the line being converted; set once per line.</summary>
-    public static string _g1284 { get; set; } = "";
+    public static string CurrentIndent { get; set; } = "";
 
     /// <summary>True for a letter, a digit, '_' or '$'.</summary>
     internal static bool IsWordChar(char c) => char.IsLetterOrDigit(c) || c == '_' || c == '$';
@@ -193,7 +193,7 @@ internal static class CodeText
     /// without its trailing comment, joined with its continuation lines when the parameter list
     /// is spread over several lines.
     /// </summary>
-    public static string _g1297(List<string> lines, int index)
+    public static string GetMethodHeader(List<string> lines, int index)
     {
         if (lines is null || index < 0 || index >= lines.Count)
             return "";
@@ -201,7 +201,7 @@ internal static class CodeText
         for (int i = index; i < lines.Count; i++)
         {
             string part = lines[i];
-            int comment = CommentHelper._g147(part);
+            int comment = CommentHelper.IndexOfComment(part);
             if (comment > -1)
                 part = part.Substring(0, comment);
             part = part.TrimEnd();
@@ -405,7 +405,7 @@ internal static class CodeText
     /// Last index of find that lies entirely within [0..start] and outside literals (.NET
     /// LastIndexOf semantics); start -1 searches from the end. Returns -1 if none.
     /// </summary>
-    public static int _g1314(string text, string find, int start, bool caseSensitive)
+    public static int LastIndexOfOutsideLiterals(string text, string find, int start, bool caseSensitive)
     {
         if (string.IsNullOrEmpty(text) || string.IsNullOrEmpty(find))
             return -1;
@@ -421,9 +421,9 @@ internal static class CodeText
     }
 
     /// <summary>Char form of the backward search.</summary>
-    public static int _g1314(string text, char find, int start)
+    public static int LastIndexOfOutsideLiterals(string text, char find, int start)
     {
-        return _g1314(text, find.ToString(), start, true);
+        return LastIndexOfOutsideLiterals(text, find.ToString(), start, true);
     }
 
     /// <summary>First non-whitespace char at or after start, or '\0'.</summary>
@@ -457,7 +457,7 @@ internal static class CodeText
     }
 
     /// <summary>Returns the indentation with count chars removed, or "" when it is not longer.</summary>
-    public static string _g1337(string indent, int count)
+    public static string ReduceIndent(string indent, int count)
     {
         if (indent is null || indent.Length <= count)
             return "";

@@ -9,16 +9,16 @@ internal static class CommentHelper
     public const string Marker = "//";
 
     /// <summary>The line-comment marker, as tested at the start of a line.</summary>
-    public const string Copyright_LorriVik_g141 = "//";
+    public const string CommentLinePrefix = "//";
 
     /// <summary>The line-comment marker, as tested at the start of a source line in the first pass.</summary>
-    public const string _g143 = "//";
+    public const string SourceCommentPrefix = "//";
 
     /// <summary>
     /// Index of the "//" that starts a trailing line comment outside literals, or -1. A "/*" after
     /// it is part of the comment.
     /// </summary>
-    public static int _g147(string line)
+    public static int IndexOfComment(string line)
     {
         return CodeText.IndexOfOutsideLiterals(line, Marker, 0, true);
     }
@@ -33,7 +33,7 @@ internal static class CommentHelper
         comment = "";
         if (string.IsNullOrEmpty(line))
             return;
-        int index = _g147(line);
+        int index = IndexOfComment(line);
         if (index == -1)
             return;
         comment = line.Substring(index + Marker.Length);
@@ -41,7 +41,7 @@ internal static class CommentHelper
     }
 
     /// <summary>The line commented out, keeping its indentation.</summary>
-    public static string Copyright_LorriVik_g151(string line)
+    public static string CommentOut(string line)
     {
         line ??= "";
         string indent = CodeText.GetIndent(line);

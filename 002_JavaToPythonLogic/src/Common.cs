@@ -52,7 +52,7 @@ internal static class Common
     /// on, nested arguments stay bare: "Optional[Dict[str, int]]". "int", "", "[]" gives
     /// "Optional[List[int]]".
     /// </summary>
-    public static string PythonTypeHint(string typeName, string typeArguments, string arrayBrackets, _g1957? context, bool isNested = false)
+    public static string PythonTypeHint(string typeName, string typeArguments, string arrayBrackets, ConversionContext? context, bool isNested = false)
     {
         bool isOptional = true;
         string type;
@@ -120,12 +120,12 @@ internal static class Common
                 if (TypeNames.IsListType(typeName))
                 {
                     type = "List";
-                    context?.Copyright_LorriVik_g1971.AddList();
+                    context?.Imports.AddList();
                 }
                 else if (IsMapType(typeName))
                 {
                     type = "Dict";
-                    context?.Copyright_LorriVik_g1971.AddDict();
+                    context?.Imports.AddDict();
                 }
                 else if (typeName == "Optional" || typeName == "java.util.Optional")
                 {
@@ -135,7 +135,7 @@ internal static class Common
                 else if (FunctionalInterfaces.IsFunctionalInterface(typeName))
                 {
                     type = "Callable";
-                    context?.Copyright_LorriVik_g1971.AddCallable();
+                    context?.Imports.AddCallable();
                 }
                 else
                 {
@@ -159,7 +159,7 @@ internal static class Common
                 if (!StringHelper.StartsWithOrdinal(type, "Optional["))
                 {
                     type = "Optional[" + type + "]";
-                    context?.Copyright_LorriVik_g1971.AddOptional();
+                    context?.Imports.AddOptional();
                 }
             }
         }
@@ -173,10 +173,10 @@ internal static class Common
             else
             {
                 type = "Optional[List[" + type + "]]";
-                context?.Copyright_LorriVik_g1971.AddOptional();
+                context?.Imports.AddOptional();
             }
 
-            context?.Copyright_LorriVik_g1971.AddList();
+            context?.Imports.AddList();
         }
 
         return type;

@@ -75,10 +75,10 @@ internal static class ConversionMessages
     }
 
     /// <summary>
-    /// True for a message line written by _g984 or _g990, so the main pass leaves its
+    /// True for a message line written by InsertMessagesBefore or AttachMessage, so the main pass leaves its
     /// indentation as it is.
     /// </summary>
-    public static bool _g975(string rawLine)
+    public static bool IsMessageLine(string rawLine)
     {
         string trimmed = rawLine.TrimStart();
 
@@ -95,7 +95,7 @@ internal static class ConversionMessages
     /// Inserts the pending messages as Java comment lines before lines[i] (used before the passes
     /// run, while comments are still Java comments); addLines is the number inserted.
     /// </summary>
-    public static void _g984(List<string> lines, int i, out int addLines)
+    public static void InsertMessagesBefore(List<string> lines, int i, out int addLines)
     {
         addLines = 0;
         string indent = LeadingWhitespace(lines[i]);
@@ -113,7 +113,7 @@ internal static class ConversionMessages
     /// Attaches a message to the later line lines[i] by inserting its comment line before it;
     /// a second call for the same line inserts nothing.
     /// </summary>
-    public static void _g990(List<string> lines, int i, MessageKind kind)
+    public static void AttachMessage(List<string> lines, int i, MessageKind kind)
     {
         string messageLine = LeadingWhitespace(lines[i]) + MessageLine(kind, CommentHelper.Marker);
 

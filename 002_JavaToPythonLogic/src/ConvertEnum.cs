@@ -23,7 +23,7 @@ internal sealed class ConvertEnum
         _lastValue = "-1";
     }
 
-    public void ConvertHeader(ref string line, _g1957 context, ref DeclarationType declarationType, List<string> lines, int lineIndex, out bool isComplex)
+    public void ConvertHeader(ref string line, ConversionContext context, ref DeclarationType declarationType, List<string> lines, int lineIndex, out bool isComplex)
     {
         isComplex = false;
         string name1 = TypeNames.GetEnumName(line);
@@ -52,7 +52,7 @@ internal sealed class ConvertEnum
         MethodConversionHelper.RemoveModifiers(ref line);
 
         line = CodeText.GetIndent(line) + "class " + name1 + "(Enum):";
-        context._g1969.Push(new ConvState(BlockType.EnumBlock));
+        context.BlockStack.Push(new ConvState(BlockType.EnumBlock));
         declarationType = DeclarationType.ClassHeader;
 
         string replacement;
@@ -67,12 +67,12 @@ internal sealed class ConvertEnum
     /// </summary>
     string _lastValue = "-1";
 
-    public void ConvertMembers(ref string line, _g1957 context, List<string> lines, int lineIndex, StringBuilder converted, ref string comment, out bool handled, out bool continueLoop)
+    public void ConvertMembers(ref string line, ConversionContext context, List<string> lines, int lineIndex, StringBuilder converted, ref string comment, out bool handled, out bool continueLoop)
     {
         handled = false;
         continueLoop = false;
 
-        if (context._g1968)
+        if (context.IsInMethodBody)
             return;
 
         if (!string.IsNullOrWhiteSpace(line) && line.Trim() != "{" && line.Trim() != "}")

@@ -120,9 +120,9 @@ public static class ConvertJava
                             }
                         }
 
-                        _g1957.ConvertInstanceOf(ref currentLine);
+                        ConversionContext.ConvertInstanceOf(ref currentLine);
 
-                        _g1957.ConvertNewExpressions(ref currentLine);
+                        ConversionContext.ConvertNewExpressions(ref currentLine);
 
                         // A multi-line statement is written by that call, so this line is not
                         // appended again below.

@@ -43,7 +43,7 @@ internal static class DeclarationConverter
 
                 if (word.IndexOf('<') == -1) // ignore something like "Map<String, V>"
                 {
-                    if (word == Keywords._g497 || word == Keywords._g495 || word == Keywords.Copyright_LorriVik_g496 || word == Keywords._g379 || word == Keywords._g477 || word == "volatile")
+                    if (word == Keywords.Public || word == Keywords.Private || word == Keywords.Protected || word == Keywords.Static || word == Keywords.Final || word == "volatile")
                     {
                         isModifier = true;
                     }
@@ -82,7 +82,7 @@ internal static class DeclarationConverter
                 return false;
             }
             string keyword = declaration.Substring(0, pos);
-            if (keyword == Keywords._g477)
+            if (keyword == Keywords.Final)
             {
                 if (modifiers.Length == 0)
                 {
@@ -203,7 +203,7 @@ internal static class DeclarationConverter
                         if (CodeText.NextNonSpaceChar(rest, eqPos + 1) == '{')
                         {
                             int bracePos = rest.IndexOf('{', eqPos + 1);
-                            rest = rest.Insert(bracePos, PythonKeywords._g927 + " " + typeName + generics + dim + " ");
+                            rest = rest.Insert(bracePos, PythonKeywords.New + " " + typeName + generics + dim + " ");
                         }
                     }
                     else
@@ -217,8 +217,8 @@ internal static class DeclarationConverter
                             int match = Brackets.FindClosingBracket(rest, bracketPos);
                             if (match > -1)
                             {
-                                rest = StringHelper._g1243(rest, bracketPos, '[');
-                                rest = StringHelper._g1243(rest, match, ']');
+                                rest = StringHelper.ReplaceCharAt(rest, bracketPos, '[');
+                                rest = StringHelper.ReplaceCharAt(rest, match, ']');
                             }
                         }
                     }
@@ -239,11 +239,11 @@ internal static class DeclarationConverter
     /// Converts a local declaration line. Extra names are split onto following lines, lineIndex is
     /// advanced past them, and the current line becomes a first-name assignment.
     /// </summary>
-    public static void ConvertLocalDeclaration(ref string line, System.Collections.Generic.List<string> lines, ref int lineIndex, _g1957 context, out string typeHint)
+    public static void ConvertLocalDeclaration(ref string line, System.Collections.Generic.List<string> lines, ref int lineIndex, ConversionContext context, out string typeHint)
     {
         typeHint = "";
         bool isFinal = false;
-        if (CodeText.IndexOfWord(line, Keywords._g477, 0, true) > -1) //remove "final" keyword before variable or field
+        if (CodeText.IndexOfWord(line, Keywords.Final, 0, true) > -1) //remove "final" keyword before variable or field
         {
             isFinal = true;
             int eqPos = CodeText.IndexOfOutsideLiterals(line, '=', 0);
@@ -263,7 +263,7 @@ internal static class DeclarationConverter
             }
             if (!isFinal)
             {
-                line = CodeText.ReplaceFirstCode(line, Keywords._g477 + " ", "", false, true);
+                line = CodeText.ReplaceFirstCode(line, Keywords.Final + " ", "", false, true);
                 ConversionMessages.AddMessage(MessageKind.OriginalVariableMarkedFinal);
             }
         }
@@ -364,7 +364,7 @@ internal static class DeclarationConverter
 
             // Records the variable against the current context depth so later steps can resolve
             // it.
-            MemberRegistry.Instance.AddLocalVariable(names[0], context._g1969.Count, constant, generics, arrayDims, typeName); // track variable data
+            MemberRegistry.Instance.AddLocalVariable(names[0], context.BlockStack.Count, constant, generics, arrayDims, typeName); // track variable data
         }
     }
 
@@ -372,18 +372,18 @@ internal static class DeclarationConverter
     /// Converts a field declaration. Static fields become class-level assignments; instance fields
     /// are written into the field initializer output when section is FieldInitializers.
     /// </summary>
-    public static void ConvertFieldDeclaration(ref string line, string memberScope, ScanPass section, bool replaceName, System.Collections.Generic.List<string> lines, ref int lineIndex, _g1957 context, out bool isTransient, out bool hasInstance, out string typeHint)
+    public static void ConvertFieldDeclaration(ref string line, string memberScope, ScanPass section, bool replaceName, System.Collections.Generic.List<string> lines, ref int lineIndex, ConversionContext context, out bool isTransient, out bool hasInstance, out string typeHint)
     {
         typeHint = "";
-        bool isStatic = CodeText.IndexOfWord(line, Keywords._g379, 0, true) > -1;
+        bool isStatic = CodeText.IndexOfWord(line, Keywords.Static, 0, true) > -1;
         hasInstance = !isStatic;
-        bool isFinal = CodeText.IndexOfWord(line, Keywords._g477, 0, true) > -1; // check if original field was marked final
+        bool isFinal = CodeText.IndexOfWord(line, Keywords.Final, 0, true) > -1; // check if original field was marked final
         // Marked constant only when static, final and initialised in the declaration.
         bool isInitWithInstance = isStatic && isFinal && line.IndexOf('=') > -1; // a static field like "static final String s = new String("hi")";
         if (isStatic && isFinal)
         {
             // Puts the modifiers into the "static final" order before parsing.
-            line = CodeText.ReplaceFirstCode(line, Keywords._g477 + " " + Keywords._g379, Keywords._g379 + " " + Keywords._g477, false, true);
+            line = CodeText.ReplaceFirstCode(line, Keywords.Final + " " + Keywords.Static, Keywords.Static + " " + Keywords.Final, false, true);
         }
 
         string modifiers;
@@ -399,7 +399,7 @@ internal static class DeclarationConverter
         if (ParseDeclaration(line, true, out modifiers, out dims, out names, out hasInitializer, out initializers, out generics, out isTransient, out nameDims, out hasNameDims, out typeName, out isVar))
         {
 
-            bool isVolatile = CodeText.IndexOfWord(line, Keywords._g495 + " ", 0, true) > -1;
+            bool isVolatile = CodeText.IndexOfWord(line, Keywords.Private + " ", 0, true) > -1;
             if (names.Count > 1)
             {
                 string typeText = typeName + generics + dims;

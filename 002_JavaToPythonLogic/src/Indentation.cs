@@ -5,8 +5,8 @@ internal static class Indentation
     public const string Unit = "    ";
 
     /// <summary>Name of the generated method that sets up the fields shared by all constructors.</summary>
-    public const string _g1828 = "_instance_initializer";
+    public const string InstanceInitializerName = "_instance_initializer";
 
     /// <summary>Name of the temporary boolean that holds an instanceof test with a pattern variable.</summary>
-    public const string Copyright_LorriVik_g1836 = "_is_instance_backup";
+    public const string InstanceOfBackupVariable = "_is_instance_backup";
 }

@@ -1,31 +1,31 @@
-/// <summary>Java keyword strings (the obfuscated ids follow the alphabetical order of the keywords).</summary>
+/// <summary>Java keyword strings.</summary>
 internal static class Keywords
 {
-    public const string _g379 = "static";
-    public const string _g460 = "abstract";
-    public const string _g463 = "break";
-    public const string _g464 = "case";
-    public const string _g465 = "catch";
-    public const string Copyright_LorriVik_g466 = "class";
-    public const string _g468 = "continue";
-    public const string _g469 = "default";
+    public const string Static = "static";
+    public const string Abstract = "abstract";
+    public const string Break = "break";
+    public const string Case = "case";
+    public const string Catch = "catch";
+    public const string Class = "class";
+    public const string Continue = "continue";
+    public const string Default = "default";
     public const string Enum = "enum";
-    public const string _g474 = "extends";
-    public const string _g477 = "final";
-    public const string _g484 = "implements";
+    public const string Extends = "extends";
+    public const string Final = "final";
+    public const string Implements = "implements";
     public const string New = "new";
-    public const string _g495 = "private";
-    public const string Copyright_LorriVik_g496 = "protected";
-    public const string _g497 = "public";
-    public const string _g500 = "return";
+    public const string Private = "private";
+    public const string Protected = "protected";
+    public const string Public = "public";
+    public const string Return = "return";
     public const string Super = "super";
-    public const string _g505 = "switch";
-    public const string Copyright_LorriVik_g506 = "this";
-    public const string _g507 = "throw";
-    public const string _g508 = "throws";
-    public const string _g510 = "try";
-    public const string Copyright_LorriVik_g515 = "void";
-    public const string Copyright_LorriVik_g516 = "while";
+    public const string Switch = "switch";
+    public const string This = "this";
+    public const string Throw = "throw";
+    public const string Throws = "throws";
+    public const string Try = "try";
+    public const string Void = "void";
+    public const string While = "while";
 
     /// <summary>The Python null value, written as "x is " + NullValue.</summary>
     public const string NullValue = "None";

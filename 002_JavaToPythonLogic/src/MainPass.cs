@@ -10,8 +10,8 @@ using System.Text;
 /// </summary>
 public static class MainPass
 {
-	private static _g1957 nestedProcessor;
-	internal static string ExecuteNested(string source, bool initFlag = true, _g1957 parent = null, bool passFlag = false)
+	private static ConversionContext nestedProcessor;
+	internal static string ExecuteNested(string source, bool initFlag = true, ConversionContext parent = null, bool passFlag = false)
 	{
 		try
 		{
@@ -29,15 +29,15 @@ public static class MainPass
 	{
 		int startTicks = global::System.Environment.TickCount;
 		StringBuilder output = new StringBuilder(source.Length);
-		_g1957 processor;
+		ConversionContext processor;
 		if (isNested && nestedProcessor != null)
 		{
 			processor = nestedProcessor;
 		}
 		else
 		{
-			processor = new _g1957();
-			processor._g1973(initFlag);
+			processor = new ConversionContext();
+			processor.SetInMethodBody(initFlag);
 		}
 		List<string> lines = CodeText.SplitLines(source);
 		bool profiling;
@@ -50,7 +50,7 @@ public static class MainPass
 			ScopeResets.ResetMethod();
 			if (ConversionState.IsSnippet && ClassConversionCS.HasStaticLocalTypes)
 			{
-				processor._g1973(false);
+				processor.SetInMethodBody(false);
 				int insertIndex = 0;
 				// Synthesized constructor lines go at the front, so they are processed before any
 				// source line.
@@ -81,13 +81,13 @@ public static class MainPass
 				{
 					Diagnostics.LogLine(line, "MainPass.Execute", fileName, isNested);
 				}
-				processor._g1974(ref line, lines, ref lineIndex, isNested, passFlag, output, fileName);
+				processor.ConvertLine(ref line, lines, ref lineIndex, isNested, passFlag, output, fileName);
 			}
 		}
 		if (!isNested)
 		{
 			StatementRewriter.InsertTypeVarDeclarations(processor, output);
-			processor.Copyright_LorriVik_g1971.PrependImports(output);
+			processor.Imports.PrependImports(output);
 		}
 		if (!isNested)
 		{

@@ -210,7 +210,7 @@ internal static class MemberMatcher
             {
                 return before > 0 && line[before - 1] == '[';
             }
-            int open = Brackets.Copyright_LorriVik_g131(line, before);
+            int open = Brackets.FindOpeningAngle(line, before);
             return open > 0 && char.IsLetterOrDigit(line[open - 1]);
         }
         if (!Identifiers.IsIdentifierCharacter(previous))

@@ -166,7 +166,7 @@ internal static class MethodConversionHelper
 
 			if (pyCmntStyle)
 			{
-				if (CodeText.MatchesAt(commentStr, 0, CommentHelper.Copyright_LorriVik_g141, true, true) && CodeText.IndexOfOutsideLiterals(commentStr, pyCmntMarkerEnd, 0, true) > -1)
+				if (CodeText.MatchesAt(commentStr, 0, CommentHelper.CommentLinePrefix, true, true) && CodeText.IndexOfOutsideLiterals(commentStr, pyCmntMarkerEnd, 0, true) > -1)
 				{
 					pyCmntStyle = false;
 				}
@@ -176,19 +176,19 @@ internal static class MethodConversionHelper
 			}
 			else if (pyDocStyle)
 			{
-				if (CodeText.MatchesAt(commentStr, 0, CommentHelper.Copyright_LorriVik_g141, true, true) && CodeText.IndexOfOutsideLiterals(commentStr, pyDocMarkerEnd, 0, true) > -1)
+				if (CodeText.MatchesAt(commentStr, 0, CommentHelper.CommentLinePrefix, true, true) && CodeText.IndexOfOutsideLiterals(commentStr, pyDocMarkerEnd, 0, true) > -1)
 				{
 					pyDocStyle = false;
 					lines[i] = "ignore";
 				}
 				else
 				{
-					lines[i] = CommentHelper.Copyright_LorriVik_g151(commentStr);
+					lines[i] = CommentHelper.CommentOut(commentStr);
 				}
 			}
 			else
 			{
-				if (CodeText.MatchesAt(commentStr, 0, CommentHelper.Copyright_LorriVik_g141, true, true))
+				if (CodeText.MatchesAt(commentStr, 0, CommentHelper.CommentLinePrefix, true, true))
 				{
 					// A marker with an empty configured name is never matched, so that style is
 					// turned off.
@@ -200,8 +200,8 @@ internal static class MethodConversionHelper
 					}
 					else if (Options.ImportOptions.CommentedOutRegionTag.Length > 0 && ! tempInsideCommentBlock && CodeText.IndexOfOutsideLiterals(commentStr, pyDocMarker, 0, true) > -1)
 					{
-						int commentDelimiterIndex = StringHelper.IndexOf(commentStr, CommentHelper.Copyright_LorriVik_g141);
-						if (CodeText.MatchesAt(commentStr, (commentDelimiterIndex + CommentHelper.Copyright_LorriVik_g141.Length), pyDocMarker, true, true))
+						int commentDelimiterIndex = StringHelper.IndexOf(commentStr, CommentHelper.CommentLinePrefix);
+						if (CodeText.MatchesAt(commentStr, (commentDelimiterIndex + CommentHelper.CommentLinePrefix.Length), pyDocMarker, true, true))
 						{
 							pyDocStyle = true;
 							lines[i] = "ignore";
@@ -212,7 +212,7 @@ internal static class MethodConversionHelper
 
 				if (! tempInsideCommentBlock)
 				{
-					if (CodeText.MatchesAt(commentStr, 0, CommentHelper.Copyright_LorriVik_g141, true, true))
+					if (CodeText.MatchesAt(commentStr, 0, CommentHelper.CommentLinePrefix, true, true))
 					{
 						continue;
 					}
@@ -224,7 +224,7 @@ internal static class MethodConversionHelper
 					}
 				}
 				ConvertBlockComment(ref commentStr, lines, ref lineNumber, ref tempInsideCommentBlock, ref doubleSlashesRemoved, out bool blankLineNeeded);
-				ConversionMessages._g984(lines, i, out int addLines);
+				ConversionMessages.InsertMessagesBefore(lines, i, out int addLines);
 				// Lines may have been inserted before i, so i is moved forward to keep commentStr
 				// written back to the line it came from.
 				i = i + addLines;
@@ -243,7 +243,7 @@ internal static class MethodConversionHelper
 			i++;
 			int lineNumber = i;
 			string commentStr = lines[i];
-			if (CodeText.MatchesAt(commentStr, 0, CommentHelper.Copyright_LorriVik_g141, true, true))
+			if (CodeText.MatchesAt(commentStr, 0, CommentHelper.CommentLinePrefix, true, true))
 			{
 				Options.ImportOptions.ProcessCommentLine(commentStr, lines, i, ref lineNumber, ref addblankline);
 			}
@@ -274,7 +274,7 @@ internal static class MethodConversionHelper
 		}
 		else if (CodeText.IndexOfOutsideLiterals(commentStr, "/*", 0, true) > -1)
 		{
-			int singleLineIndex = CommentHelper._g147(commentStr);
+			int singleLineIndex = CommentHelper.IndexOfComment(commentStr);
 
 			int startComment = -1;
 			while ((startComment = CodeText.IndexOfOutsideLiterals(commentStr, "/*", startComment + 1, true)) > -1)

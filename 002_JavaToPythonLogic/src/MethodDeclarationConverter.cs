@@ -11,7 +11,7 @@ using System.Linq;
 /// </summary>
 internal static class MethodDeclarationConverter
 {
-	public static void ConvertMethodDeclaration (ref string VBnetMethod, string originalReturnType, bool keepModifiers, out bool isSynchronized, out string methodReturnType, out ParsedType methodReturnTypeObj, bool convertTypes, _g1957 item, out int anonymousClassParamCount, bool isConstructor)
+	public static void ConvertMethodDeclaration (ref string VBnetMethod, string originalReturnType, bool keepModifiers, out bool isSynchronized, out string methodReturnType, out ParsedType methodReturnTypeObj, bool convertTypes, ConversionContext item, out int anonymousClassParamCount, bool isConstructor)
 	{
 		methodReturnType = TypeNames.GetMethodName(VBnetMethod);
 		methodReturnTypeObj = null;
@@ -41,7 +41,7 @@ internal static class MethodDeclarationConverter
 
 		// Everything from the throws keyword onward is cut off, so this has to run before the
 		// parameter list and return type are parsed.
-		int throwsIndex = CodeText.IndexOfOutsideLiterals(VBnetMethod, Keywords._g508, 0, true);
+		int throwsIndex = CodeText.IndexOfOutsideLiterals(VBnetMethod, Keywords.Throws, 0, true);
 		if (throwsIndex > -1)
 		{
 			//remove the throws clause
@@ -173,7 +173,7 @@ internal static class MethodDeclarationConverter
 	/// Splits a comma-separated Java parameter list and rebuilds it as names, each with an optional
 	/// "*" for varargs and an optional type hint; an empty input gives an empty result.
 	/// </summary>
-	public static string ConvertParameters (string _params, bool convertTypes, bool useMatchParamCount, int matchParamCount, _g1957 item)
+	public static string ConvertParameters (string _params, bool convertTypes, bool useMatchParamCount, int matchParamCount, ConversionContext item)
 	{
 		if (_params.Length > 0)
 		{
@@ -251,10 +251,10 @@ internal static class MethodDeclarationConverter
 
 		MethodConversionHelper.ExtractAnnotations(ref _param, out string annotations, out bool overrideExists, out bool functionalInterfaceExists);
 
-		if (CodeText.IndexOfWord(_param, Keywords._g477, 0, true) > -1)
+		if (CodeText.IndexOfWord(_param, Keywords.Final, 0, true) > -1)
 		{
 			isFinal = true;
-			_param = CodeText.ReplaceFirstCode(_param, Keywords._g477, "", false, true);
+			_param = CodeText.ReplaceFirstCode(_param, Keywords.Final, "", false, true);
 		}
 
 		_param = _param.Trim();
@@ -269,7 +269,7 @@ internal static class MethodDeclarationConverter
 			string tempParam;
 			if (temp.EndsWith(']'))
 			{
-				int startBracket = Brackets._g118(temp, temp.Length - 1);
+				int startBracket = Brackets.FindStartOfBracketGroups(temp, temp.Length - 1);
 				string tempArrayBrackets = temp.Substring(startBracket);
 
 				tempParam = temp.Substring(0, startBracket).TrimEnd();

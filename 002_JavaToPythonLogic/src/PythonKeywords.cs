@@ -12,7 +12,7 @@ internal static class PythonKeywords
     public const string Cls = "super";
 
     /// <summary>The "new" keyword.</summary>
-    public const string _g927 = "new";
+    public const string New = "new";
 
     private static readonly HashSet<string> JavaReserved = new HashSet<string>
     {
@@ -25,7 +25,7 @@ internal static class PythonKeywords
     };
 
     /// <summary>True when the word is a Java keyword or literal, so it cannot be a variable name.</summary>
-    public static bool _g920(string word)
+    public static bool IsReservedWord(string word)
     {
         return word is not null && JavaReserved.Contains(word);
     }

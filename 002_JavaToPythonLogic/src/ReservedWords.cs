@@ -31,7 +31,7 @@ internal static class ReservedWords
 
     /// <summary>
     /// True when the type name (class, interface or enum) needs a Python-safe replacement, which
-    /// is given in replacement; later lines get their references renamed by _g264.
+    /// is given in replacement; later lines get their references renamed by RenameReplacedTypes.
     /// </summary>
     public static bool TryGetReplacement(string name, out string replacement)
     {
@@ -45,7 +45,7 @@ internal static class ReservedWords
     }
 
     /// <summary>Renames, in a line, the references to type names that were replaced.</summary>
-    public static void _g264(ref string line)
+    public static void RenameReplacedTypes(ref string line)
     {
         if (string.IsNullOrEmpty(line))
             return;
@@ -78,26 +78,26 @@ internal static class ReservedWords
     }
 
     /// <summary>The Python name of a constant, or "" when it can stay.</summary>
-    public static bool Copyright_LorriVik_g257(string name, out string convertedName)
+    public static bool TryGetConstantName(string name, out string convertedName)
     {
         convertedName = IsReserved(name) ? name + "_" : "";
         return convertedName.Length > 0;
     }
 
     /// <summary>The Python name of a local variable, or "" when it can stay.</summary>
-    public static string Copyright_LorriVik_g248(string name, bool isFinal)
+    public static string GetLocalVariableName(string name, bool isFinal)
     {
         return IsReserved(name) ? name + "_" : "";
     }
 
     /// <summary>The Python name of a field, or "" when it can stay.</summary>
-    public static string Copyright_LorriVik_g249(string name, bool isFinal, bool isPrivate)
+    public static string GetFieldName(string name, bool isFinal, bool isPrivate)
     {
         return IsReserved(name) ? name + "_" : "";
     }
 
     /// <summary>The Python name of a method, or "" when it can stay.</summary>
-    public static string Copyright_LorriVik_g251(string name, bool isStatic)
+    public static string GetMethodName(string name, bool isStatic)
     {
         return IsReserved(name) ? name + "_" : "";
     }

@@ -48,7 +48,7 @@ public static class SourceInfoPass {
 			if (topLevelCommentsOn) {
 				Diagnostics.LogLine(s, $"AcquireSourceInfoPass({pass.ToString()})", sourceName, false);
 			}
-			if (string.IsNullOrWhiteSpace(s) || CodeText.MatchesAt(s, 0, CommentHelper._g143, true, true)) {
+			if (string.IsNullOrWhiteSpace(s) || CodeText.MatchesAt(s, 0, CommentHelper.SourceCommentPrefix, true, true)) {
 				continue; 
 			}
 			int endLine;
@@ -154,7 +154,7 @@ public static class SourceInfoPass {
 			}
  
 			if (classMembersPresent) {
-				int nestedStart = CodeText._g1314(s, '{', -1);
+				int nestedStart = CodeText.LastIndexOfOutsideLiterals(s, '{', -1);
 				// An opening brace on a member line increases depth only when the second call
 				// returns -1 for that position.
 				if (nestedStart > -1 && Brackets.FindClosingBracket(s, nestedStart) == -1) {
@@ -168,7 +168,7 @@ public static class SourceInfoPass {
 			MemberRegistry.Instance.ReplaceImportedNames(ref s, staticImportedClasses);
 			// A bare parameter-list token outside members starts a multi-line construct, so the
 			// loop jumps to the line where its next statement begins.
-			if (!classMembersPresent && s.Trim() == Keywords._g379 && Unconverted.IsFollowedByBlock(s, lines, i)) {
+			if (!classMembersPresent && s.Trim() == Keywords.Static && Unconverted.IsFollowedByBlock(s, lines, i)) {
 			int interfaceStmtLines = Unconverted.FindBlockEnd(lines, i);
 			if (interfaceStmtLines > -1) {
 				i = interfaceStmtLines;
@@ -183,7 +183,7 @@ public static class SourceInfoPass {
 						// An interface line that is not a method has the keyword below removed and
 						// is marked consumed, unless the class info has already handled it.
 						if (!isMethod && !(MemberRegistry.Instance.CurrentClassInfo.HandleInterfaceLine(s, lines, i))) {
-							s = CodeText.ReplaceFirstCode(s, Keywords._g469 + " ", "", false, true);
+							s = CodeText.ReplaceFirstCode(s, Keywords.Default + " ", "", false, true);
 							Unconverted.CommentOutFollowingLines(lines, i);
 						}
 
@@ -265,9 +265,9 @@ public static class SourceInfoPass {
 				bool configDbInitializer = TypeNames.HasNoBody(s);
 				// A method counts as standard when the parameter-list token occurs in its header
 				// and it is not an initializer.
-				bool standardMethodHeader = !configDbInitializer && CodeText.IndexOfWord(s, Keywords._g379, 0, true) > -1;
+				bool standardMethodHeader = !configDbInitializer && CodeText.IndexOfWord(s, Keywords.Static, 0, true) > -1;
 				if (pass == ScanPass.Members) {
-					bool parentClassIsInterface = CodeText.MatchesAt(s, 0, Keywords._g495, true, true);
+					bool parentClassIsInterface = CodeText.MatchesAt(s, 0, Keywords.Private, true, true);
 					string methodOrConstructorName = TypeNames.GetMethodName(s);
 					string refClass = JavaClassTracker.Instance.GetFullClassName();
 					if (methodOrConstructorName.Length > 0) {
@@ -291,7 +291,7 @@ public static class SourceInfoPass {
 							} else {
 								numParams = CodeText.SplitOutsideBrackets(listOfParamTypes, ',', false).Count;
 							}
-							classInfo.RegisterMethod(TypeNames.GetMethodName(s), stmt.Length > 0, numParams, numParams, stmt.EndsWith(']'), CodeOrigin.UserCode, CodeText.MatchesAt(s, 0, Keywords._g495, true, true), JavaClassTracker.Instance.IsInitializerBlock);
+							classInfo.RegisterMethod(TypeNames.GetMethodName(s), stmt.Length > 0, numParams, numParams, stmt.EndsWith(']'), CodeOrigin.UserCode, CodeText.MatchesAt(s, 0, Keywords.Private, true, true), JavaClassTracker.Instance.IsInitializerBlock);
 						}
 					}
 				}
@@ -308,7 +308,7 @@ public static class SourceInfoPass {
 				if (isInterfaceLine) {
 					Unconverted.CommentOutBlock(ref s, lines, i); 
 				} else {
-					s = CommentHelper.Copyright_LorriVik_g151(s); 
+					s = CommentHelper.CommentOut(s); 
 				}
 				break;
 		case DeclarationType.ClassHeader:
@@ -336,21 +336,21 @@ public static class SourceInfoPass {
 				int extendsClassPos = -1;
 				// Only an extends keyword outside angle brackets counts; one inside a generic
 				// bound such as <T extends X> is skipped.
-				while ((extendsClassPos = CodeText.IndexOfWord(s, Keywords._g474, extendsClassPos + 1, true)) > -1) {
+				while ((extendsClassPos = CodeText.IndexOfWord(s, Keywords.Extends, extendsClassPos + 1, true)) > -1) {
 					if (!Brackets.IsInsideBrackets(s, extendsClassPos, BracketType.Angle)) {
-						CodeParser.SplitGenericType(CodeParser.GetFollowingOperand(s.Substring(extendsClassPos + Keywords._g474.Length).Trim(), -1, ExpressionBoundary.None), out baseClassStmt, out derivedClassGenerics);
+						CodeParser.SplitGenericType(CodeParser.GetFollowingOperand(s.Substring(extendsClassPos + Keywords.Extends.Length).Trim(), -1, ExpressionBoundary.None), out baseClassStmt, out derivedClassGenerics);
 						break;
 					}
 				}
 				System.Collections.Generic.List<string> baseGenerics = new System.Collections.Generic.List<string>();
-				int implementsClassPos = CodeText.IndexOfWord(s, Keywords._g484, 0, true);
+				int implementsClassPos = CodeText.IndexOfWord(s, Keywords.Implements, 0, true);
 				// An implements keyword found inside angle brackets belongs to a generic argument
 				// and is ignored.
 				if (Brackets.IsInsideBrackets(s, implementsClassPos, BracketType.Angle)) {
 					implementsClassPos = -1;
 				}
 				if (implementsClassPos > -1) {
-					System.Collections.Generic.List<string> implementsIntfs = CodeText.SplitOutsideBrackets(s.Substring(implementsClassPos + Keywords._g484.Length).Trim(), ',', false);
+					System.Collections.Generic.List<string> implementsIntfs = CodeText.SplitOutsideBrackets(s.Substring(implementsClassPos + Keywords.Implements.Length).Trim(), ',', false);
 						for (int k = 0; k < implementsIntfs.Count; k++) {
 							baseGenerics.Add(implementsIntfs[k].Trim());
 							if (pass == ScanPass.InheritedMembers) {
@@ -366,7 +366,7 @@ public static class SourceInfoPass {
 					JavaClassTracker.Instance.SetImplementedTypes(baseGenerics);
 
 					if (pass == ScanPass.TypesAndStaticMembers) {
-						bool thereAreParams = CodeText.IndexOfWord(s, Keywords._g379, 0, true) > -1;
+						bool thereAreParams = CodeText.IndexOfWord(s, Keywords.Static, 0, true) > -1;
 						ClassConversionCS current = new ClassConversionCS(className, JavaClassTracker.Instance.ClassName, ClassKind.ClassType,
 							            JavaClassTracker.Instance.CurrentTypeParameterNames, thereAreParams, false, false);
 						MemberRegistry.Instance.RegisterClass(className, current);
@@ -374,7 +374,7 @@ public static class SourceInfoPass {
 
 						// A nested class, where scope depth is more than one and no parameter-list
 						// token appears, is registered in its parent's inner-class list.
-						if (JavaClassTracker.Instance.ClassLevel > 1 && CodeText.IndexOfWord(s, Keywords._g379, 0, true) == -1) {
+						if (JavaClassTracker.Instance.ClassLevel > 1 && CodeText.IndexOfWord(s, Keywords.Static, 0, true) == -1) {
 						ClassConversionCS parentClass = MemberRegistry.Instance.GetClassByKey(JavaClassTracker.Instance.OuterClassKey);
 						if (parentClass != null) {
 							parentClass.InnerClasses.Add(className);
@@ -399,7 +399,7 @@ public static class SourceInfoPass {
 						// Nested non-interface classes get an implicit outer-instance member so
 						// that references to the enclosing instance can be resolved.
 						bool isSuperClass = JavaClassTracker.Instance.ClassLevel == 1;
-						bool isInterface = CodeText.IndexOfWord(s, Keywords._g379, 0, true) > -1;
+						bool isInterface = CodeText.IndexOfWord(s, Keywords.Static, 0, true) > -1;
 						if (!isSuperClass && !isInterface) {
 							string outerClass = JavaClassTracker.Instance.OuterClassName;
 							MemberRegistry.Instance.AddField("outerInstance", true, className, false, false, JavaClassTracker.Instance.OuterClassTypeParameters, "", outerClass, false);
@@ -427,17 +427,17 @@ public static class SourceInfoPass {
 					JavaClassTracker.Instance.PushClass(currentInterface, interfaceGenerics, whereConstraints, ClassKind.InterfaceType);
 					if (pass == ScanPass.TypesAndStaticMembers) {
 						MemberRegistry.Instance.RegisterClass(currentInterface, new ClassConversionCS(currentInterface, JavaClassTracker.Instance.ClassName, ClassKind.InterfaceType,
-							JavaClassTracker.Instance.CurrentTypeParameterNames, false, isNullable && CodeText.IndexOfWord(s, Keywords._g474, 0, true) == -1, false));
+							JavaClassTracker.Instance.CurrentTypeParameterNames, false, isNullable && CodeText.IndexOfWord(s, Keywords.Extends, 0, true) == -1, false));
 						KnownPackages.AddDeclaredType(JavaClassTracker.Instance.PackageName, currentInterface);
 					} else if (pass == ScanPass.BaseClasses) {
 						MemberRegistry.Instance.RecordExtendedInterfaces(s); 
 					} else if (pass == ScanPass.BaseInterfaceMembers) {
 						System.Collections.Generic.List<string> interfaceList = null;
-						int implementsInterfaces = CodeText.IndexOfWord(s, Keywords._g474, 0, true);
+						int implementsInterfaces = CodeText.IndexOfWord(s, Keywords.Extends, 0, true);
 						// For interfaces, extends lists the base interfaces; each one's members
 						// are copied into the current interface.
 						if (implementsInterfaces > -1 && !(Brackets.IsInsideBrackets(s, implementsInterfaces, BracketType.Angle))) {
-							interfaceList = CodeText.SplitOutsideBrackets(s.Substring(implementsInterfaces + Keywords._g474.Length).Trim(), ',', false);
+							interfaceList = CodeText.SplitOutsideBrackets(s.Substring(implementsInterfaces + Keywords.Extends.Length).Trim(), ',', false);
 					}
 					if (interfaceList != null) {
 							foreach (string intfc in interfaceList) {
@@ -503,7 +503,7 @@ public static class SourceInfoPass {
 									ClassStructureHelper.StripAnnotations(ref enumConstantLine, false, true, out _, out _, out _, out _);
 								// A bare parameter-list token inside the enum means constants with
 								// arguments follow, which counts as static members being present.
-								if (pass == ScanPass.TypesAndStaticMembers && !enumHasMembersAssignedDuringSearch && enumConstantLine.Trim() == Keywords._g379) {
+								if (pass == ScanPass.TypesAndStaticMembers && !enumHasMembersAssignedDuringSearch && enumConstantLine.Trim() == Keywords.Static) {
 									enumHasMembersAssignedDuringSearch = true;
 									enumConstantLinesStart = true;
 									continue;
@@ -568,7 +568,7 @@ public static class SourceInfoPass {
 
 			// Only lines without the parameter-list token are treated as imports; wildcard imports
 			// record a whole package.
-			if (CodeText.IndexOfWord(s, Keywords._g379, 0, true) <= -1) {
+			if (CodeText.IndexOfWord(s, Keywords.Static, 0, true) <= -1) {
 				if (s.Contains(".*")) {
 					s = CodeText.ReplaceCode(s, ".*", "", false, true);
 					KnownPackages.AddImportedPackage(Identifiers.GetIdentifierBefore(s.TrimEnd(';'), -1));
@@ -656,7 +656,7 @@ public static class SourceInfoPass {
 					CommentHelper.ExtractComment(ref trimmed, out _);  
 					DeclarationType lineType = TypeNames.GetDeclarationType(trimmed, Unconverted.IsFollowedByBlock(trimmed, lines, i), "");
 					if (lineType == DeclarationType.FieldDeclaration) {
-						if (CodeText.IndexOfWord(trimmed, Keywords._g379, 0, true) > -1) {
+						if (CodeText.IndexOfWord(trimmed, Keywords.Static, 0, true) > -1) {
 							return false;
 						}
 						if (CodeText.IndexOfWord(trimmed, "volatile", 0, true) > -1) {

@@ -3,8 +3,8 @@ using System.Text;
 using System.Text.RegularExpressions;
 
 /// <summary>
-/// Statement rewrites of the main pass (_g1957): indentation, block headers, loops, arrays and the
-/// per-line expression rewrites in the order _g1957 calls them.
+/// Statement rewrites of the main pass (ConversionContext): indentation, block headers, loops, arrays and the
+/// per-line expression rewrites in the order ConversionContext calls them.
 /// </summary>
 internal static class StatementRewriter
 {
@@ -50,12 +50,12 @@ internal static class StatementRewriter
     /// at the start of the output (the imports are inserted in front of it afterwards) when type
     /// hints are on, and asks for the typing import.
     /// </summary>
-    public static void InsertTypeVarDeclarations(_g1957 context, StringBuilder output)
+    public static void InsertTypeVarDeclarations(ConversionContext context, StringBuilder output)
     {
-        if (context is null || context._g1972.Count == 0 || !Options.PythonOptions.IncludeTypeHints)
+        if (context is null || context.TypeVariables.Count == 0 || !Options.PythonOptions.IncludeTypeHints)
             return;
 
-        List<string> names = new List<string>(context._g1972);
+        List<string> names = new List<string>(context.TypeVariables);
         names.Sort(System.StringComparer.Ordinal);
 
         StringBuilder typeVars = new StringBuilder();
@@ -64,7 +64,7 @@ internal static class StatementRewriter
 
         typeVars.Append("\r\n");
         output.Insert(0, typeVars.ToString());
-        context.Copyright_LorriVik_g1971.AddGeneric();
+        context.Imports.AddGeneric();
     }
 
     /// <summary>
@@ -89,25 +89,25 @@ internal static class StatementRewriter
     /// label; a switch converted to an if/elif chain writes no header, so its case labels sit one
     /// level higher.
     /// </summary>
-    public static string GetIndentation(string line, _g1957 context)
+    public static string GetIndentation(string line, ConversionContext context)
     {
         // A block without a header (a bare "{ }" in a body, or the braces around a case) has no
         // Python line of its own, so it adds no level.
         int depth = 0;
-        foreach (ConvState block in context._g1969)
+        foreach (ConvState block in context.BlockStack)
         {
             if (block.Type != BlockType.UnknownBlock)
                 depth++;
         }
 
-        if (context._g1970.Count > 0)
+        if (context.SwitchStack.Count > 0)
         {
             string trimmed = line.Trim();
-            bool isCaseLabel = CodeText.MatchesAt(trimmed, 0, Keywords._g464 + " ", false, true)
-                || StringHelper.StartsWithOrdinal(StringHelper.RemoveWhitespace(trimmed), Keywords._g469 + ":");
+            bool isCaseLabel = CodeText.MatchesAt(trimmed, 0, Keywords.Case + " ", false, true)
+                || StringHelper.StartsWithOrdinal(StringHelper.RemoveWhitespace(trimmed), Keywords.Default + ":");
 
-            ConvState[] blocks = context._g1969.ToArray();
-            SwitchConverter[] switches = context._g1970.ToArray();
+            ConvState[] blocks = context.BlockStack.ToArray();
+            SwitchConverter[] switches = context.SwitchStack.ToArray();
             int switchIndex = 0;
 
             for (int i = 0; i < blocks.Length; i++)
@@ -630,7 +630,7 @@ internal static class StatementRewriter
     /// "while ((s = r.readLine()) != null)" gives "while (s := r.readLine()) != null". For a
     /// do-while condition the following increments are returned in convertedDoWhileCondition.
     /// </summary>
-    public static void SeparateSideEffects(ref string line, List<string> lines, int lineIndex, StringBuilder output, bool isDoWhileCondition, out string convertedDoWhileCondition, _g1957 context, string indentation)
+    public static void SeparateSideEffects(ref string line, List<string> lines, int lineIndex, StringBuilder output, bool isDoWhileCondition, out string convertedDoWhileCondition, ConversionContext context, string indentation)
     {
         convertedDoWhileCondition = "";
 
@@ -823,7 +823,7 @@ internal static class StatementRewriter
     /// Converts one Java statement through a nested main pass; the statement itself is kept when
     /// the nested conversion gives nothing.
     /// </summary>
-    private static string ConvertStatement(string statement, _g1957? context = null)
+    private static string ConvertStatement(string statement, ConversionContext? context = null)
     {
         string converted = "";
         try
@@ -843,7 +843,7 @@ internal static class StatementRewriter
     /// it: "def lambda_N(params):" and the body, converted by a nested main pass and indented one
     /// level below the def.
     /// </summary>
-    private static void WritePendingLambdas(string line, StringBuilder output, _g1957 context)
+    private static void WritePendingLambdas(string line, StringBuilder output, ConversionContext context)
     {
         for (int p = 0; p < ClassStructureHelper.PendingLambdas.Count; p++)
         {

@@ -31,7 +31,7 @@ internal static class StringHelper
     }
 
     /// <summary>A copy of the text with the char at index replaced (unchanged when out of range).</summary>
-    public static string _g1243(string text, int index, char replacement)
+    public static string ReplaceCharAt(string text, int index, char replacement)
     {
         if (text is null || index < 0 || index >= text.Length)
             return text ?? "";

@@ -35,14 +35,14 @@ internal static class SwitchExpressions
             foreach (char c in code)
                 depth += c == '{' ? 1 : c == '}' ? -1 : 0;
 
-            lines[i] = CommentHelper.Copyright_LorriVik_g151(lines[i]);
+            lines[i] = CommentHelper.CommentOut(lines[i]);
             if (depth > 0)
                 continue;
 
             // The ";" that ends the statement may stand on the next line.
             int next = i + 1;
             if (!code.TrimEnd().EndsWith(';') && next < lines.Count && lines[next].Trim().StartsWith(';'))
-                lines[next] = CommentHelper.Copyright_LorriVik_g151(lines[next]);
+                lines[next] = CommentHelper.CommentOut(lines[next]);
 
             break;
         }
@@ -55,8 +55,8 @@ internal static class SwitchExpressions
     /// </summary>
     public static bool IsSwitchExpression(string line)
     {
-        int index = CodeText.IndexOfWord(line, Keywords._g505, 0, true);
-        if (index <= 0 || CodeText.NextNonSpaceChar(line, index + Keywords._g505.Length) != '(')
+        int index = CodeText.IndexOfWord(line, Keywords.Switch, 0, true);
+        if (index <= 0 || CodeText.NextNonSpaceChar(line, index + Keywords.Switch.Length) != '(')
             return false;
 
         string before = line[..index].Trim();

@@ -1,27 +1,27 @@
 internal static class TypeHeaderConverter
 {
-    public static void ConvertClassHeader(string originalHeader, ref string header, System.Collections.Generic.List<string> interfaces, _g1957 context, out string baseClass, out bool isSerializable, out bool isFinal, out bool isStatic, ref string baseList, System.Collections.Generic.List<string> typeParameters)
+    public static void ConvertClassHeader(string originalHeader, ref string header, System.Collections.Generic.List<string> interfaces, ConversionContext context, out string baseClass, out bool isSerializable, out bool isFinal, out bool isStatic, ref string baseList, System.Collections.Generic.List<string> typeParameters)
     {
         baseClass = "";
         int pos = 0;
         isSerializable = false;
-        isStatic = CodeText.IndexOfWord(header, Keywords._g379, pos, true) > -1;
+        isStatic = CodeText.IndexOfWord(header, Keywords.Static, pos, true) > -1;
 
         header = CodeText.ReplaceFirstCode(header, "strictfp ", "", false, true);
         header = CodeText.ReplaceFirstCode(header, "abstract ", "", false, true);
-        isFinal = CodeText.IndexOfWord(header, Keywords._g477, 0, true) > -1;
+        isFinal = CodeText.IndexOfWord(header, Keywords.Final, 0, true) > -1;
         header = CodeText.ReplaceFirstCode(header, "final ", "", false, true);
         if (isStatic)
         {
-            header = CodeText.ReplaceFirstCode(header, Keywords._g379 + " ", "", false, true);
+            header = CodeText.ReplaceFirstCode(header, Keywords.Static + " ", "", false, true);
         }
 
-        pos = CodeText.IndexOfWord(header, Keywords._g484, pos, true);
+        pos = CodeText.IndexOfWord(header, Keywords.Implements, pos, true);
         // A match inside angle brackets belongs to a bound in a type parameter, not to the class
         // header, so it is skipped.
         if (pos > -1 && !Brackets.IsInsideBrackets(header, pos, BracketType.Angle))
         {
-            string s = header.Substring(pos + Keywords._g484.Length).Trim();
+            string s = header.Substring(pos + Keywords.Implements.Length).Trim();
             System.Collections.Generic.List<string> implemented = CodeText.SplitOutsideBrackets(s, ',', false);
             for (int n = 0; n < implemented.Count; n++)
             {
@@ -51,13 +51,13 @@ internal static class TypeHeaderConverter
 
         // Searched after the implements clause is cut off, so superType holds only the extended
         // type and not the interface list that followed it.
-        pos = CodeText.IndexOfWord(header, Keywords._g474, 0, true);
+        pos = CodeText.IndexOfWord(header, Keywords.Extends, 0, true);
         // A match inside angle brackets is a type parameter's bound; the search goes on past it.
         while (pos > -1 && Brackets.IsInsideBrackets(header, pos, BracketType.Angle))
-            pos = CodeText.IndexOfWord(header, Keywords._g474, pos + 1, true);
+            pos = CodeText.IndexOfWord(header, Keywords.Extends, pos + 1, true);
         if (pos > -1)
         {
-            string superType = header.Substring(pos + Keywords._g474.Length).Trim();
+            string superType = header.Substring(pos + Keywords.Extends.Length).Trim();
             baseClass = CodeParser.GetFollowingOperand(superType, -1, ExpressionBoundary.None);
             header = header.Substring(0, pos).TrimEnd();
         }
@@ -115,7 +115,7 @@ internal static class TypeHeaderConverter
                 bases += typeParameters[i];
             }
             bases += "]";
-            context.Copyright_LorriVik_g1971.AddGeneric();
+            context.Imports.AddGeneric();
         }
         // These replacements run in order on the joined text. The short name comes before its
         // qualified form, so the qualified form may already have been rewritten by the time its
@@ -167,24 +167,24 @@ internal static class TypeHeaderConverter
     /// Rewrites an interface header as a class header. Every extended interface becomes a base, and
     /// generic arguments are dropped from each one.
     /// </summary>
-    public static void ConvertInterfaceHeader(ref string header, System.Collections.Generic.List<string> typeParameters, _g1957 context, ref string baseList)
+    public static void ConvertInterfaceHeader(ref string header, System.Collections.Generic.List<string> typeParameters, ConversionContext context, ref string baseList)
     {
         header = CodeText.ReplaceFirstCode(header, "interface", "class", false, true);
         MethodConversionHelper.RemoveModifiers(ref header);
-        header = CodeText.ReplaceFirstCode(header, Keywords._g477 + " ", "", false, true);
-        header = CodeText.ReplaceFirstCode(header, Keywords._g379 + " ", "", false, true);
+        header = CodeText.ReplaceFirstCode(header, Keywords.Final + " ", "", false, true);
+        header = CodeText.ReplaceFirstCode(header, Keywords.Static + " ", "", false, true);
 
         string bases = "";
         int pos = 0;
-        pos = CodeText.IndexOfWord(header, Keywords._g474, pos, true);
+        pos = CodeText.IndexOfWord(header, Keywords.Extends, pos, true);
         // An extends inside angle brackets is a type parameter's bound; the search goes on past it.
         while (pos > -1 && Brackets.IsInsideBrackets(header, pos, BracketType.Angle))
-            pos = CodeText.IndexOfWord(header, Keywords._g474, pos + 1, true);
+            pos = CodeText.IndexOfWord(header, Keywords.Extends, pos + 1, true);
         if (pos > -1)
         {
             if (!Brackets.IsInsideBrackets(header, pos, BracketType.Angle))
             {
-                string s = header.Substring(pos + Keywords._g474.Length).Trim();
+                string s = header.Substring(pos + Keywords.Extends.Length).Trim();
                 header = header.Substring(0, pos).TrimEnd();
                 header = StripGenericParameters(header);
 
@@ -221,7 +221,7 @@ internal static class TypeHeaderConverter
                 bases += typeParameters[i];
             }
             bases += "]";
-            context.Copyright_LorriVik_g1971.AddGeneric();
+            context.Imports.AddGeneric();
         }
         if (bases.Length > 0)
         {
@@ -250,7 +250,7 @@ internal static class TypeHeaderConverter
     {
         if (text.EndsWith('>'))
         {
-            int pos = Brackets.Copyright_LorriVik_g131(text, text.Length - 1);
+            int pos = Brackets.FindOpeningAngle(text, text.Length - 1);
             if (pos > -1)
             {
                 return text.Substring(0, pos).TrimEnd();

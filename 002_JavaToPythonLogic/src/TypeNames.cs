@@ -710,7 +710,7 @@ internal static class TypeNames
         // A method's type parameters may have been moved right before the "(".
         if (before.EndsWith('>'))
         {
-            int open = Brackets.Copyright_LorriVik_g131(before, before.Length - 1);
+            int open = Brackets.FindOpeningAngle(before, before.Length - 1);
             if (open == -1)
                 return false;
             before = before.Substring(0, open).TrimEnd();

@@ -26,7 +26,7 @@ internal static class Unconverted
     public static void CommentOutBlock(ref string line, List<string> lines, int lineIndex)
     {
         if (!IsComment(line))
-            line = CommentHelper.Copyright_LorriVik_g151(line);
+            line = CommentHelper.CommentOut(line);
 
         CommentOutFollowingLines(lines, lineIndex);
     }
@@ -51,7 +51,7 @@ internal static class Unconverted
             if (text.StartsWith(headerIndent, StringComparison.Ordinal))
                 lines[i] = headerIndent + CommentHelper.Marker + text.Substring(headerIndent.Length);
             else
-                lines[i] = CommentHelper.Copyright_LorriVik_g151(text);
+                lines[i] = CommentHelper.CommentOut(text);
         }
     }
 
@@ -347,7 +347,7 @@ internal static class Unconverted
     /// <summary>The line without a trailing "//" comment (outside literals).</summary>
     private static string StripComment(string line)
     {
-        int index = CommentHelper._g147(line);
+        int index = CommentHelper.IndexOfComment(line);
         return index == -1 ? line : line.Substring(0, index).TrimEnd();
     }
 

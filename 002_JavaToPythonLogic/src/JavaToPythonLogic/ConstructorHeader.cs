@@ -38,7 +38,7 @@ namespace JavaToPythonLogic
 		{
 			string signature;
 			int start, end;
-			return Qualifiers.MatchesConstructorCall(line, Keywords.Copyright_LorriVik_g506, position, out signature, out start, out end, option, Header, Parameters, isMarked, false) && ConvertArguments(ref line, Keywords.Copyright_LorriVik_g506, signature, position);
+			return Qualifiers.MatchesConstructorCall(line, Keywords.This, position, out signature, out start, out end, option, Header, Parameters, isMarked, false) && ConvertArguments(ref line, Keywords.This, signature, position);
 		}
 
 		public bool ConvertSuperCall(ref string line, string className, bool option, int position)

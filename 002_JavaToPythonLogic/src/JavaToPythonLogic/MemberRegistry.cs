@@ -20,7 +20,7 @@ namespace JavaToPythonLogic
 				return;
 			}
 			string convertedName;
-			ReservedWords.Copyright_LorriVik_g257(name, out convertedName);
+			ReservedWords.TryGetConstantName(name, out convertedName);
 			ClassConversionCS classInfo = GetClassByKey(className, 0);
 			if (classInfo != null)
 			{
@@ -48,7 +48,7 @@ namespace JavaToPythonLogic
 			{
 				return null;
 			}
-			string pythonName = ReservedWords.Copyright_LorriVik_g248(name, isFinal);
+			string pythonName = ReservedWords.GetLocalVariableName(name, isFinal);
 			// The kind is always None here, so the special-kind branch below never runs.
 			ClassInfoCS kind = ClassInfoCS.None;
 			string convertedName = Options.Naming.LocalName(name, pythonName, kind != ClassInfoCS.None);
@@ -70,7 +70,7 @@ namespace JavaToPythonLogic
 		public MemberDataCS AddField(string name, bool isPrivate, string scopeName, bool isFinal, bool isStatic, string typeText, string initializerText, string ownerName, bool isInNestedScope)
 		{
 			ClassInfoCS kind = ClassInfoCS.None;
-			string pythonName = ReservedWords.Copyright_LorriVik_g249(name, isFinal, isPrivate);
+			string pythonName = ReservedWords.GetFieldName(name, isFinal, isPrivate);
 			string convertedName = Options.Naming.FieldName(name, pythonName, isPrivate, kind != ClassInfoCS.None);
 			string scopeKey = JavaClassTracker.Instance.ClassName;
 			MemberDataCS field = new MemberDataCS(name, true, scopeName, scopeKey, isPrivate, kind, convertedName, 0, isFinal, isStatic, typeText, initializerText, ownerName);
@@ -108,7 +108,7 @@ namespace JavaToPythonLogic
 				return;
 			}
 			// The header is parsed only when the declaration does not contain this keyword.
-			bool parseHeader = CodeText.IndexOfWord(declaration, Keywords.Copyright_LorriVik_g515, 0, true) <= -1;
+			bool parseHeader = CodeText.IndexOfWord(declaration, Keywords.Void, 0, true) <= -1;
 			string headerPrefix = "";
 			string returnType = "";
 			string headerSuffix = "";
@@ -142,10 +142,10 @@ namespace JavaToPythonLogic
 			}
 			// These two flags are mutually exclusive: hasKeyword can only be true when
 			// lacksKeyword is false, and both are false for abstract, static or default methods.
-			bool lacksKeyword = !isAbstract && !isStatic && !isDefault && CodeText.IndexOfWord(declaration, Keywords._g477, 0, true) == -1;
-			bool hasKeyword = !isAbstract && !isStatic && !isDefault && !lacksKeyword && CodeText.IndexOfWord(declaration, Keywords._g460, 0, true) > -1;
+			bool lacksKeyword = !isAbstract && !isStatic && !isDefault && CodeText.IndexOfWord(declaration, Keywords.Final, 0, true) == -1;
+			bool hasKeyword = !isAbstract && !isStatic && !isDefault && !lacksKeyword && CodeText.IndexOfWord(declaration, Keywords.Abstract, 0, true) > -1;
 			ClassInfoCS kind = ClassInfoCS.None;
-			string pythonName = ReservedWords.Copyright_LorriVik_g251(name, isStatic);
+			string pythonName = ReservedWords.GetMethodName(name, isStatic);
 			string convertedName = Options.Naming.MethodName(name, pythonName, isStatic, kind != ClassInfoCS.None);
 			CustomMemberDataCS method = new CustomMemberDataCS(name, scopeName, JavaClassTracker.Instance.ClassName, isStatic, returnType, headerSuffix, parseHeader, isAbstract, parameterCount, minimumArgumentCount, parameters, hasVarArgs, headerPrefix, kind, convertedName, lacksKeyword, hasKeyword, isOverride);
 			OverloadMarker.MarkMethodOverloads(method, MethodsByClass, "");
@@ -249,7 +249,7 @@ namespace JavaToPythonLogic
 			Unconverted.TrimLocals(position, LocalVariables);
 		}
 
-		public void ConvertFieldReferences(ref string line, string contextName, bool option, _g1957 context)
+		public void ConvertFieldReferences(ref string line, string contextName, bool option, ConversionContext context)
 		{
 			// Only fields registered under the current class key are rewritten here; qualified and
 			// outer-class references are handled separately.
@@ -268,7 +268,7 @@ namespace JavaToPythonLogic
 			}
 		}
 
-		public void ConvertThisFieldReference(ref string line, int position, string contextName, bool option, _g1957 context)
+		public void ConvertThisFieldReference(ref string line, int position, string contextName, bool option, ConversionContext context)
 		{
 			if (FieldsByClass.Count == 0)
 			{
@@ -296,7 +296,7 @@ namespace JavaToPythonLogic
 			}
 		}
 
-		public void ConvertOuterClassFieldReferences(ref string line, string contextName, bool option, _g1957 context)
+		public void ConvertOuterClassFieldReferences(ref string line, string contextName, bool option, ConversionContext context)
 		{
 			if (FieldsByClass.Count == 0)
 			{
@@ -322,7 +322,7 @@ namespace JavaToPythonLogic
 			}
 		}
 
-		public void ConvertLocalVariableReferences(ref string line, string contextName, bool option, _g1957 context)
+		public void ConvertLocalVariableReferences(ref string line, string contextName, bool option, ConversionContext context)
 		{
 			foreach (MemberDataCS variable in LocalVariables)
 			{
@@ -330,7 +330,7 @@ namespace JavaToPythonLogic
 			}
 		}
 
-		public void ConvertQualifiedFieldReferences(ref string line, string contextName, bool option, _g1957 context)
+		public void ConvertQualifiedFieldReferences(ref string line, string contextName, bool option, ConversionContext context)
 		{
 			int dotIndex = -1;
 			// After a successful rewrite, the scan continues from the returned member position so
@@ -373,7 +373,7 @@ namespace JavaToPythonLogic
 			}
 		}
 
-		public void ConvertMethodCalls(ref string line, string contextName, bool option, _g1957 context)
+		public void ConvertMethodCalls(ref string line, string contextName, bool option, ConversionContext context)
 		{
 			if (MethodsByClass.Count == 0)
 			{
@@ -392,7 +392,7 @@ namespace JavaToPythonLogic
 			}
 		}
 
-		public void ConvertOuterClassMethodCalls(ref string line, string contextName, bool option, _g1957 context)
+		public void ConvertOuterClassMethodCalls(ref string line, string contextName, bool option, ConversionContext context)
 		{
 			if (MethodsByClass.Count == 0)
 			{
@@ -416,7 +416,7 @@ namespace JavaToPythonLogic
 			}
 		}
 
-		public void ConvertConstructorCalls(ref string line, bool option, _g1957 context)
+		public void ConvertConstructorCalls(ref string line, bool option, ConversionContext context)
 		{
 			int position;
 			if (ConstructorsByClass.Count > 0)
@@ -520,7 +520,7 @@ namespace JavaToPythonLogic
 			}
 		}
 
-		public void ConvertQualifiedMethodCalls(ref string line, string contextName, bool option, _g1957 context)
+		public void ConvertQualifiedMethodCalls(ref string line, string contextName, bool option, ConversionContext context)
 		{
 			int dotIndex = -1;
 			while ((dotIndex = CodeText.IndexOfOutsideLiterals(line, '.', dotIndex + 1)) > -1)

@@ -102,7 +102,7 @@ namespace JavaToPythonLogicCS
         /// Rewrites the single reference at position. It reports false when the member is excluded,
         /// has no class name, does not match, or its argument list cannot be found.
         /// </summary>
-        public bool ReplaceGlobalReference(ref string line, string callerName, ref int position, bool isStaticCall, _g1957 context)
+        public bool ReplaceGlobalReference(ref string line, string callerName, ref int position, bool isStaticCall, ConversionContext context)
         {
             if (Member.IsExcluded)
             {
@@ -118,7 +118,7 @@ namespace JavaToPythonLogicCS
             return false;
         }
 
-        public void ReplaceClassLevelReferences(ref string line, string callerName, bool isStaticCall, _g1957 context)
+        public void ReplaceClassLevelReferences(ref string line, string callerName, bool isStaticCall, ConversionContext context)
         {
             if (Member.IsExcluded)
             {
@@ -136,7 +136,7 @@ namespace JavaToPythonLogicCS
         /// passes: public ones are first matched as member accesses under the global caller, then
         /// bare identifiers are matched at class level with outer-instance qualification.
         /// </summary>
-        public void ReplaceReferences(ref string line, string globalCallerName, string callerName, int outerLevel, bool isStaticCall, _g1957 context)
+        public void ReplaceReferences(ref string line, string globalCallerName, string callerName, int outerLevel, bool isStaticCall, ConversionContext context)
         {
             if (Member.IsExcluded)
             {
@@ -172,7 +172,7 @@ namespace JavaToPythonLogicCS
         /// The search restarts at position + 1, where AdjustReference has moved position past
         /// anything it inserted, so an added prefix is not matched again.
         /// </summary>
-        private void ReplaceAll(ref string line, ReferenceScope scope, string callerName, bool isStaticCall, bool useOuterInstance, int outerLevel, _g1957 context)
+        private void ReplaceAll(ref string line, ReferenceScope scope, string callerName, bool isStaticCall, bool useOuterInstance, int outerLevel, ConversionContext context)
         {
             int position = -1;
             while ((position = CodeText.IndexOfWord(line, Member.Name, position + 1, true)) > -1)
@@ -201,11 +201,11 @@ namespace JavaToPythonLogicCS
         /// position and end by the inserted length, so later steps still point at the name. For
         /// example, inserting "Foo." moves position forward by 4.
         /// </summary>
-        private bool AdjustReference(ref string line, string name, ref string qualifier, string typeArguments, bool useOuterInstance, int outerLevel, ref int start, ref int position, ref int end, _g1957 context)
+        private bool AdjustReference(ref string line, string name, ref string qualifier, string typeArguments, bool useOuterInstance, int outerLevel, ref int start, ref int position, ref int end, ConversionContext context)
         {
             // In a static context, an unqualified static member gets the class name prepared. For
             // example, "bar()" in class Foo becomes "Foo.bar()".
-            if (qualifier.Length == 0 && context != null && (context._isStaticMethod || context._g1968) && Member.IsStatic && ClassName.Length > 0)
+            if (qualifier.Length == 0 && context != null && (context._isStaticMethod || context.IsInMethodBody) && Member.IsStatic && ClassName.Length > 0)
             {
                 qualifier = ClassName;
                 string classPrefix = ClassName + ".";

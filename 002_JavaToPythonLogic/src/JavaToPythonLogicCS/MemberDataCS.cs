@@ -68,7 +68,7 @@ namespace JavaToPythonLogicCS
             return clone;
         }
 
-        public bool ReplaceGlobalReference(ref string line, string callerName, ref int position, bool isStaticCall, _g1957 context)
+        public bool ReplaceGlobalReference(ref string line, string callerName, ref int position, bool isStaticCall, ConversionContext context)
         {
             if (FullClassName.Length > 0 && MemberMatcher.IsFieldReference(line, Name, position, ReferenceScope.Global, IsStatic, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, true, callerName, isStaticCall, CodeOrigin.UserCode, false))
             {
@@ -78,7 +78,7 @@ namespace JavaToPythonLogicCS
             return false;
         }
 
-        public void ReplaceClassLevelReferences(ref string line, string callerName, bool isStaticCall, _g1957 context)
+        public void ReplaceClassLevelReferences(ref string line, string callerName, bool isStaticCall, ConversionContext context)
         {
             if (CodeText.IndexOfWord(line, Name, 0, true) > -1)
             {
@@ -92,7 +92,7 @@ namespace JavaToPythonLogicCS
         /// class-level identifier pass, which is skipped for names equal to the Python self and cls
         /// keywords.
         /// </summary>
-        public void ReplaceReferences(ref string line, string globalCallerName, string callerName, int outerLevel, bool isStaticCall, _g1957 context)
+        public void ReplaceReferences(ref string line, string globalCallerName, string callerName, int outerLevel, bool isStaticCall, ConversionContext context)
         {
             if (MemberRegistry.Instance.IsIgnoredField(Name))
             {
@@ -124,7 +124,7 @@ namespace JavaToPythonLogicCS
             }
         }
 
-        public void ReplaceLocalReferences(ref string line, string callerName, bool isStaticCall, _g1957 context)
+        public void ReplaceLocalReferences(ref string line, string callerName, bool isStaticCall, ConversionContext context)
         {
             if (CodeText.IndexOfWord(line, Name, 0, true) > -1)
             {
@@ -132,7 +132,7 @@ namespace JavaToPythonLogicCS
             }
         }
 
-        private void ReplaceAll(ref string line, ReferenceScope scope, string callerName, bool isStaticCall, bool useOuterInstance, int outerLevel, _g1957 context)
+        private void ReplaceAll(ref string line, ReferenceScope scope, string callerName, bool isStaticCall, bool useOuterInstance, int outerLevel, ConversionContext context)
         {
             int position = -1;
             // Local scope matches plain identifiers with no qualifier, so it uses an empty
@@ -180,9 +180,9 @@ namespace JavaToPythonLogicCS
         /// Same step order as the method version, but generics are always resolved with no type
         /// arguments, and the static qualifier is changed only while the name is still at position.
         /// </summary>
-        private void AdjustReference(ref string line, ref string qualifier, bool useOuterInstance, int outerLevel, ref int start, ref int position, ref int end, _g1957 context, bool isStaticCall)
+        private void AdjustReference(ref string line, ref string qualifier, bool useOuterInstance, int outerLevel, ref int start, ref int position, ref int end, ConversionContext context, bool isStaticCall)
         {
-            if (qualifier.Length == 0 && context != null && (context._isStaticMethod || context._g1968) && IsStatic && ClassName.Length > 0)
+            if (qualifier.Length == 0 && context != null && (context._isStaticMethod || context.IsInMethodBody) && IsStatic && ClassName.Length > 0)
             {
                 qualifier = ClassName;
                 string classPrefix = ClassName + ".";

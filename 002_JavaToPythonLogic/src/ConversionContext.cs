@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text;
 using JavaToPythonLogic;
 
-internal sealed class _g1957
+internal sealed class ConversionContext
 {
     private Dictionary<string, string> _importedTypeNames = [];
     private Dictionary<string, string> _importedMemberNames = [];
@@ -18,15 +18,15 @@ internal sealed class _g1957
     private bool _isInEnum;
     private bool _hasStaticInitializer;
     private TranslationContext _staticImports = new TranslationContext();
-    public bool _g1968 { get; private set; }
-    public Stack<ConvState> _g1969 { get; private set; } = new Stack<ConvState>();
-    public Stack<SwitchConverter> _g1970 { get; private set; } = new Stack<SwitchConverter>();
-    public ImportTracker Copyright_LorriVik_g1971 { get; private set; } = new ImportTracker();
-    public HashSet<string> _g1972 { get; private set; } = [];
+    public bool IsInMethodBody { get; private set; }
+    public Stack<ConvState> BlockStack { get; private set; } = new Stack<ConvState>();
+    public Stack<SwitchConverter> SwitchStack { get; private set; } = new Stack<SwitchConverter>();
+    public ImportTracker Imports { get; private set; } = new ImportTracker();
+    public HashSet<string> TypeVariables { get; private set; } = [];
 
-    public void _g1973(bool value)
+    public void SetInMethodBody(bool value)
     {
-        _g1968 = value;
+        IsInMethodBody = value;
     }
 
     /// <summary>
@@ -35,20 +35,20 @@ internal sealed class _g1957
     /// not reach these collections in the original. Other fields are copied as they are by
     /// MemberwiseClone.
     /// </summary>
-    public _g1957 Clone
+    public ConversionContext Clone
     {
         get
         {
-            _g1957 clone = (_g1957)MemberwiseClone();
+            ConversionContext clone = (ConversionContext)MemberwiseClone();
 
             // The stacks are copied with each element's own Clone, so blocks and switches in the
             // copy can change without changing this instance's.
-            clone._g1969 = CloneObjs.Clone(_g1969, static (ConvState c) => c.Clone);
+            clone.BlockStack = CloneObjs.Clone(BlockStack, static (ConvState c) => c.Clone);
             clone._importedTypeNames = CloneObjs.Clone(_importedTypeNames);
             clone._importedMemberNames = CloneObjs.Clone(_importedMemberNames);
             clone._enumConverter = _enumConverter.Clone;
-            clone._g1972 = CloneObjs.Clone<string>(_g1972, null);
-            clone._g1970 = CloneObjs.Clone(_g1970, static (SwitchConverter s) => s.Clone);
+            clone.TypeVariables = CloneObjs.Clone<string>(TypeVariables, null);
+            clone.SwitchStack = CloneObjs.Clone(SwitchStack, static (SwitchConverter s) => s.Clone);
             return clone;
         }
     }
@@ -59,7 +59,7 @@ internal sealed class _g1957
     /// so a rewritten line is read again. Nested conversions skip the per-line global setup and
     /// only recompute indentation when updateIndentation is set.
     /// </summary>
-    public void _g1974(ref string line, List<string> lines, ref int lineIndex, bool isNestedConversion, bool updateIndentation, StringBuilder output, string sourceName)
+    public void ConvertLine(ref string line, List<string> lines, ref int lineIndex, bool isNestedConversion, bool updateIndentation, StringBuilder output, string sourceName)
     {
         // Kept apart from lineIndex because field declarations and FinishMethod advance it through
         // helpers by ref while lineIndex still points at the line being converted.
@@ -75,7 +75,7 @@ internal sealed class _g1957
         // Indentation is recorded before any rewriting, so later steps can indent inserted Python
         // lines to match the original line.
         if (!isNestedConversion || updateIndentation)
-            CodeText._g1284 = CodeText.GetIndent(line);
+            CodeText.CurrentIndent = CodeText.GetIndent(line);
 
         string? singleLineComment = "";
         string? allocatedFieldInitialization = "";
@@ -96,9 +96,9 @@ internal sealed class _g1957
                 if (string.IsNullOrWhiteSpace(line))
                     break;
 
-                // Top-level lines that do not pass the _g975 check get a recomputed prefix from
+                // Top-level lines that do not pass the IsMessageLine check get a recomputed prefix from
                 // StatementRewriter.GetIndentation in front of their trimmed text.
-                if (!isNestedConversion && !ConversionMessages._g975(line))
+                if (!isNestedConversion && !ConversionMessages.IsMessageLine(line))
                     line = StatementRewriter.GetIndentation(line, this) + line.TrimStart();
 
                 // A line already reduced to "pass", or one starting with the comment marker, needs
@@ -142,7 +142,7 @@ internal sealed class _g1957
 
                 ClassStructureHelper.JoinDeclarationHeader(ref line, lines, lineIndex);
 
-                if (!_g1968)
+                if (!IsInMethodBody)
                     StatementRecognizer.TryConvertStaticInitializer(ref line, out _);
 
                 ClassStructureHelper.StripAnnotations(ref line, isNestedConversion, _isInEnum, out _, out _, out bool isAnnotationInterface, out _);
@@ -152,7 +152,7 @@ internal sealed class _g1957
                 if (isAnnotationInterface)
                 {
                     ConversionMessages.AddMessage(MessageKind.AnnotationInterface);
-                    line = CommentHelper.Copyright_LorriVik_g151(line);
+                    line = CommentHelper.CommentOut(line);
                     Unconverted.CommentOutFollowingLines(lines, lineIndex);
                     break;
                 }
@@ -176,7 +176,7 @@ internal sealed class _g1957
                 // Python body is never empty. Elsewhere it is dropped.
                 if (endsWithSemicolon && line.Trim() == ";")
                 {
-                    if (_g1968)
+                    if (IsInMethodBody)
                         line = CodeText.GetIndent(line) + "pass";
                     else
                         line = "";
@@ -187,7 +187,7 @@ internal sealed class _g1957
                 // An anonymous class that cannot be restructured is commented out as a whole with
                 // a note, and the rest of the conversion is skipped.
                 if (AnonymousClasses.StartsAnonymousClass(line, lines, lineIndex, out string anonTypeName, out string anonClassBody, out int anonOpenBraceIndex, out int anonCloseBraceIndex, out int anonClassStartIndex)
-                    && !AnonymousClasses.ReplaceWithGeneratedClass(ref line, _g1968, _isStaticMethod, anonTypeName, anonClassBody, lines, lineIndex, anonOpenBraceIndex, anonClassStartIndex))
+                    && !AnonymousClasses.ReplaceWithGeneratedClass(ref line, IsInMethodBody, _isStaticMethod, anonTypeName, anonClassBody, lines, lineIndex, anonOpenBraceIndex, anonClassStartIndex))
                 {
                     Unconverted.CommentOutBlock(ref line, lines, lineIndex);
                     ConversionMessages.AddMessage(MessageKind.AnonymousInnerClassCouldNotBeConverted);
@@ -207,15 +207,15 @@ internal sealed class _g1957
                     if (enumLineComplete)
                         break;
                 }
-                else if (JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType && !_g1968)
+                else if (JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType && !IsInMethodBody)
                 {
                     ConvertInterfaceMember(ref line, lines, lineIndex, out handledAsInterfaceMember);
                 }
 
                 if (!handledAsInterfaceMember)
                 {
-                    if (_g1969.Count > 0 && (!isNestedConversion || updateIndentation))
-                        _ = _g1969.Peek().State;
+                    if (BlockStack.Count > 0 && (!isNestedConversion || updateIndentation))
+                        _ = BlockStack.Peek().State;
 
                     if (string.IsNullOrWhiteSpace(line))
                         break;
@@ -238,7 +238,7 @@ internal sealed class _g1957
 
                     // Once inside a method body every line is method logic, so declaration
                     // detection runs only at type level.
-                    if (_g1968)
+                    if (IsInMethodBody)
                     {
                         declarationType = DeclarationType.MethodLogic;
                     }
@@ -254,7 +254,7 @@ internal sealed class _g1957
                                 // Lines classified as APIDeclaration cannot be converted and are
                                 // commented out with a note.
                                 ConversionMessages.AddMessage(MessageKind.NativeInterface);
-                                line = CommentHelper.Copyright_LorriVik_g151(line);
+                                line = CommentHelper.CommentOut(line);
                                 lineFinished = true;
                                 break;
 
@@ -304,7 +304,7 @@ internal sealed class _g1957
                                 }
 
                                 _isInEnum = true;
-                                Copyright_LorriVik_g1971.AddEnumImport();
+                                Imports.AddEnumImport();
                                 break;
 
                             case DeclarationType.FieldDeclaration:
@@ -315,7 +315,7 @@ internal sealed class _g1957
                                     return;
 
                                 if (Options.PythonOptions.IncludeTypeHints)
-                                    Copyright_LorriVik_g1971.AddClassVar();
+                                    Imports.AddClassVar();
 
                                 isFieldDeclaration = true;
                                 AnonymousClasses.InsertQueuedClasses(lines, ref startIndex);
@@ -357,11 +357,11 @@ internal sealed class _g1957
                     // changes how all later lines are classified.
                     if (declarationType == DeclarationType.MethodLogic)
                     {
-                        _g1968 = true;
+                        IsInMethodBody = true;
 
                         // Local classes declared inside a method body cannot be converted. The
                         // whole class is commented out.
-                        if (CodeText.MatchesAt(line, 0, Keywords.Copyright_LorriVik_g466, true, true))
+                        if (CodeText.MatchesAt(line, 0, Keywords.Class, true, true))
                         {
                             ConversionMessages.AddMessage(MessageKind.LocalClass);
                             Unconverted.CommentOutBlock(ref line, lines, lineIndex);
@@ -383,7 +383,7 @@ internal sealed class _g1957
                             StatementRewriter.RemoveConditionParentheses(ref line);
                             line += ":";
                             StatementRewriter.EnsureBlockBody(lines, lineIndex);
-                            _g1969.Push(new ConvState(BlockType.IfBlock));
+                            BlockStack.Push(new ConvState(BlockType.IfBlock));
                         }
                         else if (StatementRecognizer.IsElseIfHeader(line))
                         {
@@ -393,7 +393,7 @@ internal sealed class _g1957
                             StatementRewriter.RemoveConditionParentheses(ref line);
                             line += ":";
                             StatementRewriter.EnsureBlockBody(lines, lineIndex);
-                            _g1969.Push(new ConvState(BlockType.ElseIfBlock));
+                            BlockStack.Push(new ConvState(BlockType.ElseIfBlock));
                         }
                         else if (StatementRecognizer.IsForHeader(line))
                         {
@@ -410,7 +410,7 @@ internal sealed class _g1957
                                 // For a while conversion the step expression is held by the block,
                                 // so a later continue can emit it before jumping, as the Continue
                                 // branch of ConvertBlockLine does.
-                                StatementRewriter.ConvertForToWhile(ref line, output, _g1969.Count, out string forLoopStepExpression);
+                                StatementRewriter.ConvertForToWhile(ref line, output, BlockStack.Count, out string forLoopStepExpression);
 
                                 forBlock.SetExitText(forLoopStepExpression);
 
@@ -419,12 +419,12 @@ internal sealed class _g1957
                                 if (forLoopStepExpression.Length == 0)
                                     StatementRewriter.EnsureBlockBody(lines, lineIndex);
 
-                                _g1969.Push(forBlock);
+                                BlockStack.Push(forBlock);
                             }
                             else
                             {
                                 StatementRewriter.EnsureBlockBody(lines, lineIndex);
-                                _g1969.Push(new ConvState(BlockType.ForBlock));
+                                BlockStack.Push(new ConvState(BlockType.ForBlock));
                             }
                         }
                         else if (StatementRecognizer.IsWhileLine(line, out bool isWhileStart, out isDoWhileConditional))
@@ -441,13 +441,13 @@ internal sealed class _g1957
                                 }
 
                                 Unconverted.AddMissingBraces(lines, lineIndex);
-                                _g1969.Push(new ConvState(BlockType.WhileBlock));
+                                BlockStack.Push(new ConvState(BlockType.WhileBlock));
 
                                 StatementRewriter.RemoveConditionParentheses(ref line);
                                 line += ":";
                                 StatementRewriter.EnsureBlockBody(lines, lineIndex);
                             }
-                            else if (isDoWhileConditional && _g1969.Count > 0 && _g1969.Peek().Type == BlockType.DoWhileBlock)
+                            else if (isDoWhileConditional && BlockStack.Count > 0 && BlockStack.Peek().Type == BlockType.DoWhileBlock)
                             {
                                 convertedDoWhile = true;
 
@@ -479,56 +479,56 @@ internal sealed class _g1957
                                 _doWhileDepth--;
                             }
                         }
-                        else if (CodeText.MatchesAt(line, 0, Keywords._g500, true, true))
+                        else if (CodeText.MatchesAt(line, 0, Keywords.Return, true, true))
                         {
                             if (_currentMethod is not null)
                             {
-                                int continueIndex = StringHelper.IndexOf(line, Keywords._g500);
+                                int continueIndex = StringHelper.IndexOf(line, Keywords.Return);
                                 if (continueIndex > -1)
                                 {
                                     // Takes the text after the keyword, without spaces or the
                                     // semicolon, as the label. Example: "continue outer;" gives
                                     // "outer".
-                                    string label = line[(continueIndex + Keywords._g500.Length)..].TrimStart().TrimEnd([';', ' ']);
+                                    string label = line[(continueIndex + Keywords.Return.Length)..].TrimStart().TrimEnd([';', ' ']);
 
                                     // The line is only rebuilt when the current method reports
                                     // that the label was handled.
                                     if (_currentMethod.TryConvertValue(ref label, false))
-                                        line = CodeText.GetIndent(line) + Keywords._g500 + " " + label + ";";
+                                        line = CodeText.GetIndent(line) + Keywords.Return + " " + label + ";";
                                 }
                             }
                         }
-                        else if (CodeText.MatchesAt(line, 0, Keywords._g465, true, true))
+                        else if (CodeText.MatchesAt(line, 0, Keywords.Catch, true, true))
                         {
                             ConvertCatch(ref line, lines, lineIndex);
                         }
-                        else if (!CodeText.MatchesAt(line, 0, Keywords._g507, true, true))
+                        else if (!CodeText.MatchesAt(line, 0, Keywords.Throw, true, true))
                         {
                             // A switch header only starts a switch block when its body brace
-                            // follows. When _g1968 is not set, nothing is written for the header.
-                            // _g1968 here is the same flag that marks being inside a method body.
-                            if (nextLineBeginsBlock && CodeText.MatchesAt(line, 0, Keywords._g505, true, true))
+                            // follows. When IsInMethodBody is not set, nothing is written for the header.
+                            // IsInMethodBody here is the same flag that marks being inside a method body.
+                            if (nextLineBeginsBlock && CodeText.MatchesAt(line, 0, Keywords.Switch, true, true))
                             {
                                 ConvState switchBlock = new ConvState(BlockType.SwitchBlock);
-                                _g1969.Push(switchBlock);
+                                BlockStack.Push(switchBlock);
 
                                 SwitchConverter switchStatement = new SwitchConverter(line, lines, lineIndex);
-                                _g1970.Push(switchStatement);
+                                SwitchStack.Push(switchStatement);
 
                                 if (Options.PythonOptions.ConvertSwitchToMatchCase && switchStatement.CanUseMatch)
                                     StatementRewriter.ConvertSwitchToMatch(ref line);
                                 else
                                     return;
                             }
-                            else if (CodeText.MatchesAt(line, 0, Keywords._g464, true, true))
+                            else if (CodeText.MatchesAt(line, 0, Keywords.Case, true, true))
                             {
                                 CheckCasePattern(ref line);
 
                                 // Only "case ...:" lines are handed to the open switch statement.
                                 // "case ... ->" forms are left to the other rewrites.
-                                if (line.EndsWith(':') && _g1970.Count > 0)
+                                if (line.EndsWith(':') && SwitchStack.Count > 0)
                                 {
-                                    _g1970.Peek().ConvertCase(ref line, lines, lineIndex, out bool caseHandled);
+                                    SwitchStack.Peek().ConvertCase(ref line, lines, lineIndex, out bool caseHandled);
                                     if (caseHandled)
                                         return;
                                 }
@@ -536,12 +536,12 @@ internal sealed class _g1957
                             else
                             {
                                 // "default:" outside any switch is left as it is.
-                                if (StringHelper.RemoveWhitespace(line) == Keywords._g469 + ":")
+                                if (StringHelper.RemoveWhitespace(line) == Keywords.Default + ":")
                                 {
-                                    if (_g1970.Count <= 0)
+                                    if (SwitchStack.Count <= 0)
                                         break;
 
-                                    _g1970.Peek().ConvertDefault(ref line, lines, ref lineIndex, output, out bool defaultHandled);
+                                    SwitchStack.Peek().ConvertDefault(ref line, lines, ref lineIndex, output, out bool defaultHandled);
                                     if (!defaultHandled)
                                         break;
 
@@ -554,21 +554,21 @@ internal sealed class _g1957
                                 if (line.EndsWith(':') && Identifiers.IsIdentifier(line.TrimEnd(':').Trim()))
                                 {
                                     ConversionMessages.AddMessage(MessageKind.LabelsOrGotos);
-                                    line = CommentHelper.Copyright_LorriVik_g151(line);
+                                    line = CommentHelper.CommentOut(line);
                                     break;
                                 }
 
-                                if (CodeText.MatchesAt(line, 0, Keywords._g463, true, true))
+                                if (CodeText.MatchesAt(line, 0, Keywords.Break, true, true))
                                 {
                                     ConversionMessages.AddMessage(MessageKind.LabelsOrGotos);
-                                    line = CommentHelper.Copyright_LorriVik_g151(line);
+                                    line = CommentHelper.CommentOut(line);
                                     break;
                                 }
 
-                                if (CodeText.MatchesAt(line, 0, Keywords._g468, true, true))
+                                if (CodeText.MatchesAt(line, 0, Keywords.Continue, true, true))
                                 {
                                     ConversionMessages.AddMessage(MessageKind.LabelsOrGotos);
-                                    line = CommentHelper.Copyright_LorriVik_g151(line);
+                                    line = CommentHelper.CommentOut(line);
                                     break;
                                 }
 
@@ -578,14 +578,14 @@ internal sealed class _g1957
                                 {
                                     ConversionMessages.AddMessage(MessageKind.SynchronizedBlock);
                                     StatementRewriter.EnsureBlockBody(lines, lineIndex);
-                                    _g1969.Push(new ConvState(BlockType.SynchronizedBlock));
+                                    BlockStack.Push(new ConvState(BlockType.SynchronizedBlock));
                                 }
                                 else
                                 {
                                     // try-with-resources becomes a "with" statement. When it has
                                     // to be restructured, the new lines are read again from an
                                     // earlier index, so nothing is written now.
-                                    if (nextLineBeginsBlock && CodeText.MatchesAt(line, 0, Keywords._g510, true, true))
+                                    if (nextLineBeginsBlock && CodeText.MatchesAt(line, 0, Keywords.Try, true, true))
                                     {
                                         ConvertTryWithResources(ref line, lines, ref lineIndex, out bool tryRestructured);
 
@@ -650,7 +650,7 @@ internal sealed class _g1957
                         MemberRegistry.Instance.ConvertOuterClassFieldReferences(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
                         MemberRegistry.Instance.ConvertQualifiedFieldReferences(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
 
-                        // _g2095 only runs for method logic, never for field initializers.
+                        // ConvertLocalVariableReferences only runs for method logic, never for field initializers.
                         if (declarationType == DeclarationType.MethodLogic)
                             MemberRegistry.Instance.ConvertLocalVariableReferences(ref line, localMethodName, isVariableDeclaration, this);
 
@@ -677,18 +677,18 @@ internal sealed class _g1957
                     JavaToPythonMethodTranslator.TranslateWrapperClassMethods(ref line);
 
                     JavaToPythonMethodTranslator.TranslateObjectsMethods(ref line);
-                    JavaToPythonMethodTranslator.TranslateObjectMethods(ref line, Copyright_LorriVik_g1971);
+                    JavaToPythonMethodTranslator.TranslateObjectMethods(ref line, Imports);
                     ConvertEnumValueCalls(ref line);
-                    JavaToPythonMethodTranslator.TranslateMathMethods(ref line, _staticImports, Copyright_LorriVik_g1971);
+                    JavaToPythonMethodTranslator.TranslateMathMethods(ref line, _staticImports, Imports);
 
-                    // Any "math." use other than math.pow is recorded once in _g1971 by AddMathImport.
+                    // Any "math." use other than math.pow is recorded once in Imports by AddMathImport.
                     // math.pow alone does not trigger it.
                     int mathIndex = -1;
                     while ((mathIndex = CodeText.IndexOfWord(line, "math.", mathIndex + 1, true)) > -1)
                     {
                         if (!CodeText.MatchesAt(line, mathIndex, "math.pow(", false, true))
                         {
-                            Copyright_LorriVik_g1971.AddMathImport();
+                            Imports.AddMathImport();
                             break;
                         }
                     }
@@ -698,10 +698,10 @@ internal sealed class _g1957
                     JavaToPythonMethodTranslator.TranslateSystemMethods(ref line, _staticImports);
                     JavaToPythonMethodTranslator.TranslateStringLiteralMethods(ref line);
                     JavaToPythonMethodTranslator.TranslateBigInteger(ref line);
-                    JavaToPythonMethodTranslator.TranslateDateTime(ref line, Copyright_LorriVik_g1971);
+                    JavaToPythonMethodTranslator.TranslateDateTime(ref line, Imports);
                 }
 
-                ReservedWords._g264(ref line);
+                ReservedWords.RenameReplacedTypes(ref line);
 
                 if (declarationType is DeclarationType.MethodLogic or DeclarationType.FieldDeclaration)
                 {
@@ -732,7 +732,7 @@ internal sealed class _g1957
             // trailing ":", and the ":" is put back afterwards.
             if (allocatedFieldInitialization?.Length > 0)
             {
-                ReservedWords._g264(ref allocatedFieldInitialization);
+                ReservedWords.RenameReplacedTypes(ref allocatedFieldInitialization);
                 line = line.TrimEnd(':') + allocatedFieldInitialization + ":";
 
                 allocatedFieldInitialization = "";
@@ -757,16 +757,16 @@ internal sealed class _g1957
             }
 
             // The do-while block is popped after its condition line has been written.
-            if (convertedDoWhile && _g1969.Count > 0)
+            if (convertedDoWhile && BlockStack.Count > 0)
             {
                 PopBlock(false, out _, out _, out _, out _);
 
-                MemberRegistry.Instance.TrimLocals(_g1969.Count + 1);
+                MemberRegistry.Instance.TrimLocals(BlockStack.Count + 1);
             }
 
             // A method ends here, without a closing brace, when no non-empty line follows it in
             // the file.
-            if (_g1968 && !isNestedConversion && ConversionState.IsSnippet && CodeParser.FindNextCodeLine(lines, lineIndex + 1) == -1)
+            if (IsInMethodBody && !isNestedConversion && ConversionState.IsSnippet && CodeParser.FindNextCodeLine(lines, lineIndex + 1) == -1)
                 FinishMethod(line, lines, ref startIndex, output);
         }
         catch (Exception ex)
@@ -782,7 +782,7 @@ internal sealed class _g1957
     private void FinishMethod(string line, List<string> lines, ref int lineIndex, StringBuilder output)
     {
         JavaClassTracker.Instance.ExitMethod();
-        _g1968 = false;
+        IsInMethodBody = false;
         _isInConstructor = false;
         _isStaticMethod = false;
         _currentMethod = null;
@@ -791,7 +791,7 @@ internal sealed class _g1957
         {
             // The call is written at class level. Its indentation is the method's indentation with
             // the length of Indentation.Unit removed.
-            _ = output.Append("\r\n\r\n" + CodeText._g1337(CodeText.GetIndent(line), Indentation.Unit.Length) + "_static_initializer()");
+            _ = output.Append("\r\n\r\n" + CodeText.ReduceIndent(CodeText.GetIndent(line), Indentation.Unit.Length) + "_static_initializer()");
             _hasStaticInitializer = false;
         }
 
@@ -801,13 +801,13 @@ internal sealed class _g1957
 
     private void ConvertMethodHeader(ref string line, List<string> lines, int lineIndex, StringBuilder output)
     {
-        _g1968 = true;
-        // A method is static when its header contains the static keyword from Keywords._g379.
-        _isStaticMethod = CodeText.IndexOfWord(line, Keywords._g379, 0, true) > -1;
+        IsInMethodBody = true;
+        // A method is static when its header contains the static keyword from Keywords.Static.
+        _isStaticMethod = CodeText.IndexOfWord(line, Keywords.Static, 0, true) > -1;
 
         _isInConstructor = false;
-        JavaClassTracker.Instance.EnterMethod(CodeText._g1297(lines, lineIndex));
-        StatementRewriter.AddMethodTypeParameters(_g1972);
+        JavaClassTracker.Instance.EnterMethod(CodeText.GetMethodHeader(lines, lineIndex));
+        StatementRewriter.AddMethodTypeParameters(TypeVariables);
 
         MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string methodName, out ParsedType methodInfo, true, this, out int namedArguments, false);
 
@@ -823,7 +823,7 @@ internal sealed class _g1957
         else
             _currentMethod = null;
 
-        line = CodeText.ReplaceFirstCode(line, Keywords._g477 + " ", "", false, true);
+        line = CodeText.ReplaceFirstCode(line, Keywords.Final + " ", "", false, true);
 
         bool mainMethodDetected = false;
         // "static main" with a single parameter is treated as the program entry point. Such a
@@ -873,7 +873,7 @@ internal sealed class _g1957
         line = CodeText.GetIndent(line) + "def " + line.TrimStart() + ":";
 
         StatementRewriter.EnsureBlockBody(lines, lineIndex);
-        _g1969.Push(new ConvState(BlockType.MethodBlock));
+        BlockStack.Push(new ConvState(BlockType.MethodBlock));
     }
 
     /// <summary>
@@ -883,13 +883,13 @@ internal sealed class _g1957
     /// </summary>
     private void ConvertConstructorHeader(ref string line, List<string> lines, int lineIndex)
     {
-        _g1968 = true;
-        _isStaticMethod = CodeText.IndexOfWord(line, Keywords._g379, 0, true) > -1;
+        IsInMethodBody = true;
+        _isStaticMethod = CodeText.IndexOfWord(line, Keywords.Static, 0, true) > -1;
 
         _isInConstructor = true;
         _currentMethod = null;
-        JavaClassTracker.Instance.EnterMethod(CodeText._g1297(lines, lineIndex));
-        StatementRewriter.AddMethodTypeParameters(_g1972);
+        JavaClassTracker.Instance.EnterMethod(CodeText.GetMethodHeader(lines, lineIndex));
+        StatementRewriter.AddMethodTypeParameters(TypeVariables);
 
         MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string methodName, out ParsedType _, true, this, out _, true);
 
@@ -900,7 +900,7 @@ internal sealed class _g1957
         if (openBraceLine > -1 && CodeText.MatchesAt(lines[openBraceLine], 0, '{', true))
         {
             // Non-static constructors, outside an enum, get an outer instance parameter when the
-            // context's _g2073 flag is set.
+            // context's IsInnerInstanceClass flag is set.
             bool innerClassScope = !_isStaticMethod && !_isInEnum && JavaClassTracker.Instance.IsInnerInstanceClass;
 
             int firstBodyLine = CodeParser.FindNextCodeLine(lines, openBraceLine + 1);
@@ -915,7 +915,7 @@ internal sealed class _g1957
                     if (CodeText.MatchesAt(lines[i], 0, "this(", true, true)
                         || CodeText.MatchesAt(lines[i], 0, "super(", true, true))
                     {
-                        ConversionMessages._g990(lines, i, MessageKind.FlexibleConstructorBody);
+                        ConversionMessages.AttachMessage(lines, i, MessageKind.FlexibleConstructorBody);
                         break;
                     }
                 }
@@ -984,7 +984,7 @@ internal sealed class _g1957
                         string typeArgs = ClassStructureHelper.GetOuterInstanceArgument(outerType.SimpleName, JavaClassTracker.Instance.OuterClassName);
                         insertIndex = firstBodyLine;
                         // A constructor with no explicit chain still calls the outer type's base
-                        // constructor, when that state's _g1215 flag is set.
+                        // constructor, when that state's TakesOuterInstance flag is set.
                         lines.Insert(insertIndex, Keywords.Super + "(" + typeArgs + ");");
                     }
                 }
@@ -1041,7 +1041,7 @@ internal sealed class _g1957
                     if (nextNonEmptyLine > -1 && !StringHelper.StartsWithOrdinal(lines[nextNonEmptyLine].TrimStart(), "this("))
                     {
                         openBraceLine++;
-                        lines.Insert(openBraceLine, startOfLine + "this." + Indentation._g1828 + "();");
+                        lines.Insert(openBraceLine, startOfLine + "this." + Indentation.InstanceInitializerName + "();");
                         openBraceLine++;
                         lines.Insert(openBraceLine, "");
                     }
@@ -1082,7 +1082,7 @@ internal sealed class _g1957
         line = CodeText.GetIndent(line) + "def " + line.TrimStart() + ":";
 
         StatementRewriter.EnsureBlockBody(lines, lineIndex);
-        _g1969.Push(new ConvState(BlockType.ConstructorBlock));
+        BlockStack.Push(new ConvState(BlockType.ConstructorBlock));
     }
 
     /// <summary>
@@ -1109,7 +1109,7 @@ internal sealed class _g1957
             if (declaration.Length > 0)
             {
                 CodeParser.SplitDeclaredType(declaration, out string typeName, out string firstVar, out string secondVar);
-                MemberRegistry.Instance.AddLocalVariable(loopVariable, _g1969.Count + 1, false, firstVar, secondVar, typeName);
+                MemberRegistry.Instance.AddLocalVariable(loopVariable, BlockStack.Count + 1, false, firstVar, secondVar, typeName);
             }
 
             // Example: "for (int i = 0; i < list.size(); i++)" gives "for i, _ in
@@ -1202,7 +1202,7 @@ internal sealed class _g1957
 
         // The loop variable is registered one block deeper than the current depth, because the
         // loop block itself has not been pushed yet.
-        MemberRegistry.Instance.AddLocalVariable(variableName, _g1969.Count + 1, false, firstTypeArg, secondTypeArg, elementTypeName);
+        MemberRegistry.Instance.AddLocalVariable(variableName, BlockStack.Count + 1, false, firstTypeArg, secondTypeArg, elementTypeName);
 
         line = CodeText.GetIndent(line) + "for " + variableName + " in " + iterated + ":";
     }
@@ -1216,7 +1216,7 @@ internal sealed class _g1957
         shouldIgnore = false;
 
         // static imports
-        if (CodeText.IndexOfWord(line, Keywords._g379, 0, true) > -1)
+        if (CodeText.IndexOfWord(line, Keywords.Static, 0, true) > -1)
         {
             // A single static member is mapped to "Class.member", so bare uses are qualified.
             TypeNames.RecordImport(line, _importedTypeNames, _importedMemberNames, out _);
@@ -1240,7 +1240,7 @@ internal sealed class _g1957
             }
 
             ConversionMessages.AddMessage(MessageKind.JavaImportStaticCouldNotBeConverted);
-            line = CommentHelper.Copyright_LorriVik_g151(line);
+            line = CommentHelper.CommentOut(line);
 
             return;
         }
@@ -1316,7 +1316,7 @@ internal sealed class _g1957
                     }
                     else
                     {
-                        line = CommentHelper.Copyright_LorriVik_g151(line);
+                        line = CommentHelper.CommentOut(line);
                         return;
                     }
                 }
@@ -1326,7 +1326,7 @@ internal sealed class _g1957
             }
         }
 
-        // The final check of _g807.IsIgnoredImport runs on the converted text, so some imports may only be
+        // The final check of ImportOptions.IsIgnoredImport runs on the converted text, so some imports may only be
         // dropped after rewriting.
         if (Options.ImportOptions.IsIgnoredImport(line))
             shouldIgnore = true;
@@ -1353,17 +1353,17 @@ internal sealed class _g1957
         if (lineContents == TypesOfControlLine.OpeningBrace)
         {
             ConvState? currentBlock;
-            if (_g1969.Count > 0)
-                currentBlock = _g1969.Peek();
+            if (BlockStack.Count > 0)
+                currentBlock = BlockStack.Peek();
             else
                 currentBlock = new ConvState(BlockType.UnknownBlock);
 
             // A brace that no header is waiting for either gets merged away by ClassStructureHelper, which then
             // rereads the line before it, or opens an unnamed block. Both kinds must be popped by
             // a matching closing brace.
-            if (_g1969.Count == 0 || currentBlock.State != BlockState.WaitingForOpeningBrace)
+            if (BlockStack.Count == 0 || currentBlock.State != BlockState.WaitingForOpeningBrace)
             {
-                if (TypeNames.OpensInitializerBlock(lines, lineIndex, _g1968 || JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType || _isInEnum))
+                if (TypeNames.OpensInitializerBlock(lines, lineIndex, IsInMethodBody || JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType || _isInEnum))
                 {
                     if (JavaClassTracker.Instance.IsCurrentClassEnum)
                         ClassStructureHelper.InsertDoubleBraceConstructor(lines, lineIndex);
@@ -1379,7 +1379,7 @@ internal sealed class _g1957
                 }
                 else
                 {
-                    _g1969.Push(new ConvState(BlockType.UnknownBlock, BlockState.WaitingForClosingBrace));
+                    BlockStack.Push(new ConvState(BlockType.UnknownBlock, BlockState.WaitingForClosingBrace));
                 }
             }
             else if (currentBlock.State == BlockState.WaitingForOpeningBrace)
@@ -1393,11 +1393,11 @@ internal sealed class _g1957
 
         if (lineContents == TypesOfControlLine.ClosingBrace)
         {
-            if (_g1969.Count > 0)
+            if (BlockStack.Count > 0)
             {
                 // The switch stack is popped together with its block, so both stacks stay in step.
-                if (_g1969.Peek().Type == BlockType.SwitchBlock && _g1970.Count > 0)
-                    _g1970.Pop();
+                if (BlockStack.Peek().Type == BlockType.SwitchBlock && SwitchStack.Count > 0)
+                    SwitchStack.Pop();
 
                 ConvState? blockEnded = PopBlock(true, out bool classEnded, out bool methodEnded, out bool interfaceEnded, out bool enumEnded);
 
@@ -1419,10 +1419,10 @@ internal sealed class _g1957
                     ConversionMessages.InsertMessages(output);
 
                 if (blockEnded is not null)
-                    blockEnded.AppendClosingLine(line, output, ref singleLineComment, _g1968);
+                    blockEnded.AppendClosingLine(line, output, ref singleLineComment, IsInMethodBody);
 
                 // Variables declared deeper than the remaining block depth go out of scope here.
-                MemberRegistry.Instance.TrimLocals(_g1969.Count + 1);
+                MemberRegistry.Instance.TrimLocals(BlockStack.Count + 1);
 
                 if (enumEnded)
                 {
@@ -1435,25 +1435,25 @@ internal sealed class _g1957
             }
             else
             {
-                MemberRegistry.Instance.TrimLocals(_g1969.Count + 1);
+                MemberRegistry.Instance.TrimLocals(BlockStack.Count + 1);
                 return;
             }
         }
 
-        if (_g1969.Count > 0)
-            _ = _g1969.Peek().State;
+        if (BlockStack.Count > 0)
+            _ = BlockStack.Peek().State;
 
         if (lineContents == TypesOfControlLine.Else)
         {
             line += ":";
             StatementRewriter.EnsureBlockBody(lines, lineIndex);
-            _g1969.Push(new ConvState(BlockType.ElseBlock));
+            BlockStack.Push(new ConvState(BlockType.ElseBlock));
             return;
         }
 
         if (lineContents == TypesOfControlLine.Break)
         {
-            ConvState[] blocks = _g1969.ToArray();
+            ConvState[] blocks = BlockStack.ToArray();
 
             // A break that ends a switch case, or one inside a block nested in a case, is dropped,
             // because Python match cases do not fall through.
@@ -1477,22 +1477,22 @@ internal sealed class _g1957
         }
         else if (lineContents == TypesOfControlLine.Try)
         {
-            _g1968 = true;
+            IsInMethodBody = true;
             line = line + ":";
             StatementRewriter.EnsureBlockBody(lines, lineIndex);
-            _g1969.Push(new ConvState(BlockType.TryBlock));
+            BlockStack.Push(new ConvState(BlockType.TryBlock));
         }
         else if (lineContents == TypesOfControlLine.Finally)
         {
             line = line + ":";
             StatementRewriter.EnsureBlockBody(lines, lineIndex);
-            _g1969.Push(new ConvState(BlockType.FinallyBlock));
+            BlockStack.Push(new ConvState(BlockType.FinallyBlock));
         }
         else if (lineContents == TypesOfControlLine.Do)
         {
             // do { } becomes "loop_condition = True" followed by "while loop_condition:". The
             // closing condition line then updates the flag.
-            _g1968 = true;
+            IsInMethodBody = true;
             Unconverted.AddMissingBraces(lines, lineIndex);
             _doWhileDepth++;
             string? tabs = CodeText.GetIndent(line);
@@ -1507,7 +1507,7 @@ internal sealed class _g1957
                 line = tabs + "while loop_condition:";
             }
             StatementRewriter.EnsureBlockBody(lines, lineIndex, true);
-            _g1969.Push(new ConvState(BlockType.DoWhileBlock));
+            BlockStack.Push(new ConvState(BlockType.DoWhileBlock));
         }
     }
 
@@ -1586,9 +1586,9 @@ internal sealed class _g1957
             else
             {
                 // A "final" catch parameter has its modifier removed and is flagged.
-                if (StringHelper.StartsWithOrdinal(exception, Keywords._g477 + " "))
+                if (StringHelper.StartsWithOrdinal(exception, Keywords.Final + " "))
                 {
-                    exception = exception[(Keywords._g477.Length + 1)..];
+                    exception = exception[(Keywords.Final.Length + 1)..];
                     line = CodeText.ReplaceCode(line, "(final ", "(", false, true);
                     ConversionMessages.AddMessage(MessageKind.FinalCatchParameter);
                 }
@@ -1602,7 +1602,7 @@ internal sealed class _g1957
 
                     // The exception variable is only registered when it is used later in the file.
                     if (Unconverted.TryFindCodeLine(lines, variable, lineIndex + 1, false, false, out _))
-                        MemberRegistry.Instance.AddLocalVariable(variable, _g1969.Count, false, firstVar, secondVar, typeName);
+                        MemberRegistry.Instance.AddLocalVariable(variable, BlockStack.Count, false, firstVar, secondVar, typeName);
 
                     line = CodeText.GetIndent(line) + "except " + JavaTypes.ToPythonExceptionName(typeName) + " as " + variable + ":";
                 }
@@ -1618,7 +1618,7 @@ internal sealed class _g1957
         }
 
         StatementRewriter.EnsureBlockBody(lines, lineIndex);
-        _g1969.Push(new ConvState(BlockType.CatchBlock));
+        BlockStack.Push(new ConvState(BlockType.CatchBlock));
     }
 
     /// <summary>
@@ -1627,16 +1627,16 @@ internal sealed class _g1957
     /// </summary>
     private void ConvertAbstractMethodHeader(ref string line, List<string> lines, int lineIndex)
     {
-        JavaClassTracker.Instance.EnterMethod(CodeText._g1297(lines, lineIndex));
-        StatementRewriter.AddMethodTypeParameters(_g1972);
+        JavaClassTracker.Instance.EnterMethod(CodeText.GetMethodHeader(lines, lineIndex));
+        StatementRewriter.AddMethodTypeParameters(TypeVariables);
 
         line = CodeText.ReplaceFirstCode(line, "abstract ", "", false, true);
         // The ";" goes first: the declaration converter appends the return type hint.
         line = line.TrimEnd().TrimEnd(';');
         MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string newMethodName, out ParsedType _, false, this, out _, false);
-        line = CodeText.ReplaceFirstCode(line, Keywords._g477 + " ", "", false, true);
+        line = CodeText.ReplaceFirstCode(line, Keywords.Final + " ", "", false, true);
 
-        _g1968 = true;
+        IsInMethodBody = true;
 
         line = CodeText.GetIndent(line) + "def " + line.TrimStart().TrimEnd(';');
 
@@ -1657,7 +1657,7 @@ internal sealed class _g1957
         if (MemberRegistry.Instance.TryGetConvertedMethodName(out string methodNameInReferences))
             line = CodeText.ReplaceFirstCode(line, newMethodName + "(", methodNameInReferences + "(", false, true);
 
-        _g1969.Push(new ConvState(BlockType.MethodBlock));
+        BlockStack.Push(new ConvState(BlockType.MethodBlock));
     }
 
     private void ConvertClassHeader(ref string line, List<string> lines, int lineIndex, ref string? allocatedFieldInitialization)
@@ -1675,7 +1675,7 @@ internal sealed class _g1957
 
         TypeNames.GetTypeParameters(lines[lineIndex], out var typesUsedInInheritance, out var typeParametersDictionary);
 
-        StatementRewriter.AddClassTypeParameters(_g1972, typesUsedInInheritance);
+        StatementRewriter.AddClassTypeParameters(TypeVariables, typesUsedInInheritance);
 
         string className = TypeNames.GetClassName(line);
 
@@ -1686,7 +1686,7 @@ internal sealed class _g1957
 
         TypeHeaderConverter.ConvertClassHeader(className, ref line, classesExtendedAndInherited, this, out string conversion, out _, out bool isStaticType, out bool isStandalone, ref allocatedFieldInitialization, typesUsedInInheritance);
 
-        _g1969.Push(new ConvState(BlockType.ClassBlock));
+        BlockStack.Push(new ConvState(BlockType.ClassBlock));
 
         HashSet<TypeReference> requirements = new HashSet<TypeReference>();
         // Generated anonymous classes take their requirements from the types they extend. Named
@@ -1777,7 +1777,7 @@ internal sealed class _g1957
                     lines.Insert(nextLine, "");
 
                     nextLine++;
-                    lines.Insert(nextLine, startOfLine + "public void " + Indentation._g1828 + "()");
+                    lines.Insert(nextLine, startOfLine + "public void " + Indentation.InstanceInitializerName + "()");
 
                     nextLine++;
                     lines.Insert(nextLine, startOfLine + "{");
@@ -1810,7 +1810,7 @@ internal sealed class _g1957
 
         TypeNames.GetTypeParameters(lines[lineIndex], out var typesUsedInInheritance, out var typeParametersDictionary);
 
-        StatementRewriter.AddClassTypeParameters(_g1972, typesUsedInInheritance);
+        StatementRewriter.AddClassTypeParameters(TypeVariables, typesUsedInInheritance);
 
         string interfaceName = TypeNames.GetInterfaceName(line);
 
@@ -1821,7 +1821,7 @@ internal sealed class _g1957
 
         JavaClassTracker.Instance.EnterClass(interfaceName, typesUsedInInheritance, typeParametersDictionary, ClassKind.InterfaceType, true, false, false, new HashSet<TypeReference>());
 
-        _g1969.Push(new ConvState(BlockType.InterfaceBlock));
+        BlockStack.Push(new ConvState(BlockType.InterfaceBlock));
 
         StatementRewriter.EnsureBlockBody(lines, lineIndex);
     }
@@ -1842,15 +1842,15 @@ internal sealed class _g1957
 
         if (type == DeclarationType.StandardMethodHeader)
         {
-            // A member with no access modifier gets the one from Keywords._g497 added.
+            // A member with no access modifier gets the one from Keywords.Public added.
             if (TypeNames.GetAccessModifier(line).Length == 0)
-                line = CodeText.GetIndent(line) + Keywords._g497 + " " + line.TrimStart();
+                line = CodeText.GetIndent(line) + Keywords.Public + " " + line.TrimStart();
 
             // A member with a default body loses its "default" keyword and is converted like a
             // normal method.
             if (TypeNames.IsDefaultMethodWithBody(line, lines, lineIndex))
             {
-                line = CodeText.ReplaceFirstCode(line, Keywords._g469 + " ", "", false, true);
+                line = CodeText.ReplaceFirstCode(line, Keywords.Default + " ", "", false, true);
                 return;
             }
         }
@@ -1876,20 +1876,20 @@ internal sealed class _g1957
         {
             handled = true;
 
-            if (line.Contains(Keywords._g497))
-                line = CodeText.ReplaceFirstCode(line, Keywords._g497 + " ", "", false, true);
+            if (line.Contains(Keywords.Public))
+                line = CodeText.ReplaceFirstCode(line, Keywords.Public + " ", "", false, true);
 
-            if (line.Contains(Keywords._g460))
-                line = CodeText.ReplaceFirstCode(line, Keywords._g460 + " ", "", false, true);
+            if (line.Contains(Keywords.Abstract))
+                line = CodeText.ReplaceFirstCode(line, Keywords.Abstract + " ", "", false, true);
 
-            JavaClassTracker.Instance.EnterMethod(CodeText._g1297(lines, lineIndex));
-            StatementRewriter.AddMethodTypeParameters(_g1972);
+            JavaClassTracker.Instance.EnterMethod(CodeText.GetMethodHeader(lines, lineIndex));
+            StatementRewriter.AddMethodTypeParameters(TypeVariables);
 
             // The ";" goes first: the declaration converter appends the return type hint.
             line = line.TrimEnd().TrimEnd(';');
             MethodDeclarationConverter.ConvertMethodDeclaration(ref line, "", true, out _, out string methodName, out ParsedType _, false, this, out _, false);
 
-            _g1968 = true;
+            IsInMethodBody = true;
 
             line = CodeText.GetIndent(line) + "def " + line.TrimStart().TrimEnd(';');
 
@@ -1909,7 +1909,7 @@ internal sealed class _g1957
             if (MemberRegistry.Instance.TryGetConvertedMethodName(out string methodNameInReferences))
                 line = CodeText.ReplaceFirstCode(line, methodName + "(", methodNameInReferences + "(", false, true);
 
-            _g1969.Push(new ConvState(BlockType.MethodBlock));
+            BlockStack.Push(new ConvState(BlockType.MethodBlock));
         }
     }
 
@@ -1948,7 +1948,7 @@ internal sealed class _g1957
                 return;
             }
 
-            _g1969.Push(new ConvState(BlockType.TryWithResourceManagementBlock));
+            BlockStack.Push(new ConvState(BlockType.TryWithResourceManagementBlock));
 
             int index = line.IndexOf('(');
             List<string> resources = CodeText.SplitOutsideBrackets(Brackets.GetContents(line, index), ';', false);
@@ -2013,9 +2013,9 @@ internal sealed class _g1957
     /// </summary>
     private void CheckCasePattern(ref string line)
     {
-        int index = StringHelper.IndexOf(line, Keywords._g464, 0);
+        int index = StringHelper.IndexOf(line, Keywords.Case, 0);
 
-        string rest = line[(index + Keywords._g464.Length)..].TrimStart().TrimEnd([':', ' ']);
+        string rest = line[(index + Keywords.Case.Length)..].TrimStart().TrimEnd([':', ' ']);
 
         if (rest.IndexOf(' ') > -1)
         {
@@ -2039,7 +2039,7 @@ internal sealed class _g1957
     }
 
     /// <summary>
-    /// Flags "&gt;&gt;&gt;" when _g131 at the third "&gt;" returns -1 or less.
+    /// Flags "&gt;&gt;&gt;" when FindOpeningAngle at the third "&gt;" returns -1 or less.
     /// </summary>
     private void CheckUnsignedRightShift(ref string line)
     {
@@ -2049,7 +2049,7 @@ internal sealed class _g1957
             if (AppCore.IsAborted)
                 return;
 
-            if (Brackets.Copyright_LorriVik_g131(line, index + 2) <= -1)
+            if (Brackets.FindOpeningAngle(line, index + 2) <= -1)
             {
                 ConversionMessages.AddMessage(MessageKind.UnsignedRightShift);
                 break;
@@ -2099,10 +2099,10 @@ internal sealed class _g1957
     /// (ConvertJava) shares it: called there without lines or context, a pattern variable only
     /// gets its message.
     /// </summary>
-    internal static void ConvertInstanceOf(ref string line, StringBuilder output = null, List<string> lines = null, int lineIndex = -1, _g1957 context = null)
+    internal static void ConvertInstanceOf(ref string line, StringBuilder output = null, List<string> lines = null, int lineIndex = -1, ConversionContext context = null)
     {
         int index = line.Length;
-        while (index > 0 && (index = CodeText._g1314(line, "instanceof", index - 1, true)) > -1)
+        while (index > 0 && (index = CodeText.LastIndexOfOutsideLiterals(line, "instanceof", index - 1, true)) > -1)
         {
             if (AppCore.IsAborted)
                 return;
@@ -2129,7 +2129,7 @@ internal sealed class _g1957
                 {
                     string patternVar = Identifiers.GetQualifiedIdentifier(line, endIndex);
 
-                    if (patternVar.Length > 0 && !PythonKeywords._g920(patternVar))
+                    if (patternVar.Length > 0 && !PythonKeywords.IsReservedWord(patternVar))
                     {
                         // A pattern variable ("x instanceof T t") is split into a boolean backup
                         // variable and a conditional assignment of t, both inserted before the
@@ -2138,10 +2138,10 @@ internal sealed class _g1957
                         {
                             string expression = CodeParser.GetPrecedingOperand(line, index, ExpressionBoundary.None).Trim();
 
-                            if (expression.Length > 0 && !CodeText.MatchesAt(line, 0, Keywords.Copyright_LorriVik_g516, true, true))
+                            if (expression.Length > 0 && !CodeText.MatchesAt(line, 0, Keywords.While, true, true))
                             {
                                 InsertionPoint ifLoc = CodeParser.GetInsertionPoint(line);
-                                string backupVarname = Indentation.Copyright_LorriVik_g1836;
+                                string backupVarname = Indentation.InstanceOfBackupVariable;
 
                                 string extraConversion_backup = MainPass.ExecuteNested("boolean " + backupVarname + " = " + instance.Trim() + " instanceof " + next + ";", true, null, false);
                                 CodeParser.InsertStatementBefore(ref line, ifLoc, output, extraConversion_backup, lines, lineIndex, out bool insertedLine, context, "", "");
@@ -2161,7 +2161,7 @@ internal sealed class _g1957
                                 line = StringHelper.ReplaceAt(line, objExprIndex, splitIndex - objExprIndex, backupVarname);
 
                                 CodeParser.SplitDeclaredType(next, out string patternTypeName, out string typeNameInstanceId, out string typeArgs);
-                                MemberRegistry.Instance.AddLocalVariable(patternVar, context._g1969.Count, false, typeNameInstanceId, typeArgs, patternTypeName);
+                                MemberRegistry.Instance.AddLocalVariable(patternVar, context.BlockStack.Count, false, typeNameInstanceId, typeArgs, patternTypeName);
 
                                 patternVariable = true;
                             }
@@ -2425,7 +2425,7 @@ internal sealed class _g1957
 
     /// <summary>
     /// Rewrites static calls made through an instance or a type argument (after the marker
-    /// PythonKeywords._g927) into a direct call on the type.
+    /// PythonKeywords.New) into a direct call on the type.
     /// </summary>
     private void ConvertStaticAccessThroughInstance(ref string line)
     {
@@ -2433,12 +2433,12 @@ internal sealed class _g1957
             return;
 
         int index6 = -1;
-        while ((index6 = CodeText.IndexOfWord(line, PythonKeywords._g927, index6 + 1, true)) > -1)
+        while ((index6 = CodeText.IndexOfWord(line, PythonKeywords.New, index6 + 1, true)) > -1)
         {
             if (AppCore.IsAborted)
                 return;
 
-            int endOfCalledStatic = index6 + PythonKeywords._g927.Length;
+            int endOfCalledStatic = index6 + PythonKeywords.New.Length;
 
             if (endOfCalledStatic == line.Length)
                 continue;
@@ -2651,9 +2651,9 @@ internal sealed class _g1957
                                     break;
                                 }
                             }
-                            else if (CodeText.MatchesAt(genericsArgList[i], 0, firstGenericsArgToken + " " + Keywords._g474, true, true))
+                            else if (CodeText.MatchesAt(genericsArgList[i], 0, firstGenericsArgToken + " " + Keywords.Extends, true, true))
                             {
-                                int extendsIndex = CodeText.IndexOfWord(genericsArgList[i], Keywords._g474, 0, true);
+                                int extendsIndex = CodeText.IndexOfWord(genericsArgList[i], Keywords.Extends, 0, true);
                                 genericsArgList[i] = genericsArgList[i][..extendsIndex].Trim();
                             }
                             else if (!StringHelper.StartsWithOrdinal(StringHelper.RemoveWhitespace(genericsArgList[i]), firstGenericsArgToken + "<"))
@@ -2687,10 +2687,10 @@ internal sealed class _g1957
         interfaceEnded = false;
         enumEnded = false;
 
-        if (_g1969.Count == 0)
+        if (BlockStack.Count == 0)
             return null;
 
-        ConvState popped = _g1969.Pop();
+        ConvState popped = BlockStack.Pop();
 
         if (requireOpenedBlock && popped.State != BlockState.WaitingForClosingBrace)
             return null;
@@ -2724,9 +2724,9 @@ internal sealed class _g1957
     /// </summary>
     private ConvState? FindEnclosingLoop()
     {
-        if (_g1969 is not null && _g1969.Count > 0)
+        if (BlockStack is not null && BlockStack.Count > 0)
         {
-            ConvState[] array = _g1969.ToArray();
+            ConvState[] array = BlockStack.ToArray();
 
             for (int i = 0; i < array.Length; ++i)
                 if (array[i].Type is BlockType.ForBlock or BlockType.WhileBlock or BlockType.DoWhileBlock)
