@@ -250,7 +250,7 @@ internal static class AnonymousClasses
 
         int firstBodyLine = CodeParser.FindNextCodeLine(lines, openBraceLine + 1);
         if (firstBodyLine > -1 && firstBodyLine < closeBraceLine && lines[firstBodyLine].Trim() == "{")
-            classInfo.FoundAnonymousClass();
+            classInfo.CountConstructor();
     }
 
     /// <summary>
@@ -288,7 +288,7 @@ internal static class AnonymousClasses
         if (!code.EndsWith(')'))
             return false;
 
-        int open = Brackets.FindOpeningParen(code, code.Length - 1);
+        int open = Brackets.FindOpeningBracket(code, code.Length - 1);
         if (open <= 0)
             return false;
 

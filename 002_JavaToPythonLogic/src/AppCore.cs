@@ -29,7 +29,7 @@ public static class AppCore
     /// Read once, by HelperClassesHandling's static constructor (through the array helper's
     /// copyright line), so it is a readonly field initialized with the class.
     /// </summary>
-    public static readonly Product _currentProductEnum = Product.DorbevoJavaToPython;
+    public static readonly Product CurrentProduct = Product.DorbevoJavaToPython;
 
     /// <summary>
     /// Set by the app to abort a running conversion; every pass loop tests it and returns "" (or

@@ -69,7 +69,7 @@ internal static class Brackets
     }
 
     /// <summary>Index of the opening bracket that matches the closing bracket at index, or -1.</summary>
-    public static int FindOpeningParen(string text, int index)
+    public static int FindOpeningBracket(string text, int index)
     {
         if (text is null || index < 0 || index >= text.Length)
             return -1;
@@ -103,7 +103,7 @@ internal static class Brackets
     {
         if (text is null || index < 0 || index >= text.Length || text[index] != '>')
             return -1;
-        return FindOpeningParen(text, index);
+        return FindOpeningBracket(text, index);
     }
 
     /// <summary>Index of the '&gt;' that matches the '&lt;' at index, or -1.</summary>
@@ -253,7 +253,7 @@ internal static class Brackets
         int current = index;
         while (current >= 0 && text[current] == ']')
         {
-            int open = FindOpeningParen(text, current);
+            int open = FindOpeningBracket(text, current);
             if (open == -1)
                 break;
             start = open;

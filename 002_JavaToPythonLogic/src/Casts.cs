@@ -155,7 +155,7 @@ internal static class Casts
             // Only a cast before a cast, "(int) (double) x": the argument list of a call's
             // result otherwise.
             int close = line.LastIndexOf(')', open - 1);
-            int opening = Brackets.FindOpeningParen(line, close);
+            int opening = Brackets.FindOpeningBracket(line, close);
             string inner = opening > -1 ? line[(opening + 1)..close].Trim() : "";
             return PrimitiveTypes.Contains(inner) || IsReferenceType(inner);
         }

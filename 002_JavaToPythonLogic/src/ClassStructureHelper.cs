@@ -141,7 +141,7 @@ internal static class ClassStructureHelper
     /// </summary>
     public static void InsertDoubleBraceConstructor(List<string> lines, int braceLine)
     {
-        string className = JavaToPythonLogic.JavaClassTracker.Instance.GetFullClassName();
+        string className = JavaToPythonLogic.JavaClassTracker.Instance.GetSimpleClassName();
         lines.Insert(braceLine, CodeText.GetIndent(lines[braceLine]) + "public " + className + "()");
     }
 
@@ -168,7 +168,7 @@ internal static class ClassStructureHelper
             if (start == -1)
                 continue;
 
-            string replacement = simpleName == JavaToPythonLogic.JavaClassTracker.Instance.GetFullClassName() ? "this" : "this.outerInstance";
+            string replacement = simpleName == JavaToPythonLogic.JavaClassTracker.Instance.GetSimpleClassName() ? "this" : "this.outerInstance";
             line = StringHelper.ReplaceAt(line, start, after - start, replacement);
             index = start + replacement.Length - 1;
         }

@@ -385,7 +385,7 @@ internal static class CodeParser
                 primaryStart = k;
             }
             else if (c == ')' || c == ']')
-                primaryStart = Brackets.FindOpeningParen(text, i);
+                primaryStart = Brackets.FindOpeningBracket(text, i);
             else if (c == '>' && !(i > 0 && text[i - 1] == '-'))
             {
                 int open = Brackets.FindOpeningAngle(text, i);

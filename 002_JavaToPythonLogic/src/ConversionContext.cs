@@ -244,7 +244,7 @@ internal sealed class ConversionContext
                     }
                     else
                     {
-                        declarationType = TypeNames.GetDeclarationType(line, nextLineBeginsBlock, JavaClassTracker.Instance.GetFullClassName());
+                        declarationType = TypeNames.GetDeclarationType(line, nextLineBeginsBlock, JavaClassTracker.Instance.GetSimpleClassName());
 
                         bool lineFinished = false;
 
@@ -310,7 +310,7 @@ internal sealed class ConversionContext
                             case DeclarationType.FieldDeclaration:
                                 // A field declaration may take up several lines. When the helper
                                 // consumes them, nothing else is written here.
-                                DeclarationConverter.ConvertFieldDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), ScanPass.None, false, lines, ref startIndex, this, out _, out bool fieldLineConsumed, out typeHintWording);
+                                DeclarationConverter.ConvertFieldDeclaration(ref line, JavaClassTracker.Instance.GetSimpleClassName(), ScanPass.None, false, lines, ref startIndex, this, out _, out bool fieldLineConsumed, out typeHintWording);
                                 if (fieldLineConsumed)
                                     return;
 
@@ -644,7 +644,7 @@ internal sealed class ConversionContext
                         MemberRegistry.Instance.RewriteNestedClassReferences(ref line, false);
                         ClassStructureHelper.ConvertQualifiedThis(ref line);
 
-                        string localMethodName = JavaClassTracker.Instance.GetFullClassName();
+                        string localMethodName = JavaClassTracker.Instance.GetSimpleClassName();
 
                         MemberRegistry.Instance.ConvertFieldReferences(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
                         MemberRegistry.Instance.ConvertOuterClassFieldReferences(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
@@ -668,7 +668,7 @@ internal sealed class ConversionContext
                 if (declarationType == DeclarationType.MethodLogic)
                 {
                     if (!isNestedConversion)
-                        MemberRegistry.Instance.RemoveUnusedLocals();
+                        MemberRegistry.Instance.RemoveLambdaParameters();
 
                     StatementRewriter.ConvertMethodReferences(ref line);
                     StatementRewriter.RewriteAfterMethodReferences(ref line);
@@ -809,7 +809,7 @@ internal sealed class ConversionContext
         JavaClassTracker.Instance.EnterMethod(CodeText.GetMethodHeader(lines, lineIndex));
         StatementRewriter.AddMethodTypeParameters(TypeVariables);
 
-        MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string methodName, out ParsedType methodInfo, true, this, out int namedArguments, false);
+        MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetSimpleClassName(), false, out _, out string methodName, out ParsedType methodInfo, true, this, out int namedArguments, false);
 
         // Overloads are flagged, because Python keeps only the last definition with a given name.
         if (methodName.Length > 0 && MemberRegistry.Instance.CountMethods(methodName) > 1)
@@ -891,7 +891,7 @@ internal sealed class ConversionContext
         JavaClassTracker.Instance.EnterMethod(CodeText.GetMethodHeader(lines, lineIndex));
         StatementRewriter.AddMethodTypeParameters(TypeVariables);
 
-        MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string methodName, out ParsedType _, true, this, out _, true);
+        MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetSimpleClassName(), false, out _, out string methodName, out ParsedType _, true, this, out _, true);
 
         // The following constructor lines are only rewritten when the next non-empty line is the
         // opening brace.
@@ -1031,11 +1031,11 @@ internal sealed class ConversionContext
                 // With one field setup from HasLocalTypes, the setup is written inline. With several, a
                 // call to the shared setup method is inserted, unless the body starts with this(,
                 // whose target already runs the setup.
-                if (methodState.ReplacementCount == 1)
+                if (methodState.ConstructorCount == 1)
                 {
                     methodState.InsertLocalFields(lines, ref openBraceLine, startOfLine);
                 }
-                else if (methodState.ReplacementCount > 1)
+                else if (methodState.ConstructorCount > 1)
                 {
                     int nextNonEmptyLine = CodeParser.FindNextCodeLine(lines, openBraceLine + 1);
                     if (nextNonEmptyLine > -1 && !StringHelper.StartsWithOrdinal(lines[nextNonEmptyLine].TrimStart(), "this("))
@@ -1055,14 +1055,14 @@ internal sealed class ConversionContext
         }
         else
         {
-            string localClassName = JavaClassTracker.Instance.GetFullClassName();
+            string localClassName = JavaClassTracker.Instance.GetSimpleClassName();
 
             if (localClassName.Length > 0)
             {
                 ClassConversionCS constructorState = MemberRegistry.Instance.CurrentClassInfo;
                 // Several constructors for one class are flagged, because Python allows only one
                 // __init__.
-                if (constructorState is not null && constructorState.ReplacementCount > 1)
+                if (constructorState is not null && constructorState.ConstructorCount > 1)
                     ConversionMessages.AddMessage(MessageKind.MultipleConstructors);
 
                 line = CodeText.ReplaceFirstCode(line, localClassName, "__init__", false, true);
@@ -1365,7 +1365,7 @@ internal sealed class ConversionContext
             {
                 if (TypeNames.OpensInitializerBlock(lines, lineIndex, IsInMethodBody || JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType || _isInEnum))
                 {
-                    if (JavaClassTracker.Instance.IsCurrentClassEnum)
+                    if (JavaClassTracker.Instance.IsCurrentClassAnonymous)
                         ClassStructureHelper.InsertDoubleBraceConstructor(lines, lineIndex);
                     else
                     {
@@ -1408,7 +1408,7 @@ internal sealed class ConversionContext
                 {
                     ScopeResets.ResetType();
 
-                    if (StringHelper.IndexOf(JavaClassTracker.Instance.GetFullClassName(), "AnonymousInnerClass") == -1)
+                    if (StringHelper.IndexOf(JavaClassTracker.Instance.GetSimpleClassName(), "AnonymousInnerClass") == -1)
                         AnonymousClasses.DropQueuedClasses();
                 }
 
@@ -1528,7 +1528,7 @@ internal sealed class ConversionContext
             {
                 int endParenthIndex = line.LastIndexOf(')', index - 1);
 
-                int startParenthIndex = Brackets.FindOpeningParen(line, endParenthIndex);
+                int startParenthIndex = Brackets.FindOpeningBracket(line, endParenthIndex);
                 if (startParenthIndex > -1)
                 {
                     string inner = Brackets.GetContents(line, startParenthIndex, endParenthIndex);
@@ -1633,7 +1633,7 @@ internal sealed class ConversionContext
         line = CodeText.ReplaceFirstCode(line, "abstract ", "", false, true);
         // The ";" goes first: the declaration converter appends the return type hint.
         line = line.TrimEnd().TrimEnd(';');
-        MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetFullClassName(), false, out _, out string newMethodName, out ParsedType _, false, this, out _, false);
+        MethodDeclarationConverter.ConvertMethodDeclaration(ref line, JavaClassTracker.Instance.GetSimpleClassName(), false, out _, out string newMethodName, out ParsedType _, false, this, out _, false);
         line = CodeText.ReplaceFirstCode(line, Keywords.Final + " ", "", false, true);
 
         IsInMethodBody = true;
@@ -1760,7 +1760,7 @@ internal sealed class ConversionContext
                     lines.Insert(nextLine, "");
 
                     nextLine++;
-                    lines.Insert(nextLine, startOfLine + "public " + JavaClassTracker.Instance.GetFullClassName() + "()");
+                    lines.Insert(nextLine, startOfLine + "public " + JavaClassTracker.Instance.GetSimpleClassName() + "()");
 
                     nextLine++;
                     lines.Insert(nextLine, startOfLine + "{");
@@ -1771,7 +1771,7 @@ internal sealed class ConversionContext
                     lines.Insert(nextLine, startOfLine + "}");
 
                 }
-                else if (directState.ReplacementCount > 1)
+                else if (directState.ConstructorCount > 1)
                 {
                     nextLine++;
                     lines.Insert(nextLine, "");
@@ -2340,7 +2340,7 @@ internal sealed class ConversionContext
 
                 if (singleStr.EndsWith(')'))
                 {
-                    int startOfCollectionPostfix = Brackets.FindOpeningParen(singleStr, singleStr.Length - 1);
+                    int startOfCollectionPostfix = Brackets.FindOpeningBracket(singleStr, singleStr.Length - 1);
                     if (startOfCollectionPostfix > -1)
                     {
                         objOrCollObj = singleStr[..startOfCollectionPostfix].TrimEnd();
@@ -2558,7 +2558,7 @@ internal sealed class ConversionContext
             if (directState is null || !directState.HasConstructor)
             {
                 if (directState is not null)
-                    directState.FoundAnonymousClass();
+                    directState.CountConstructor();
 
                 position++;
                 lines.Insert(position, startOfLine + Indentation.Unit + "public " + className + "()");

@@ -136,7 +136,7 @@ internal sealed class ConvertEnum
 
                 if (member.EndsWith(')')) // Then it is an Enum with a constant initializer.
                 {
-                    int tgEnd = Brackets.FindOpeningParen(member, member.Length - 1);
+                    int tgEnd = Brackets.FindOpeningBracket(member, member.Length - 1);
                     if (tgEnd > -1)
                     {
                         string ct = Brackets.GetContents(member, tgEnd, member.Length - 1);

@@ -149,7 +149,7 @@ public static class ConvertJava
                             if (ch == ')')
                             {
                                 int closeTargetPos = currentLine.LastIndexOf(')', lambdaPos - 1);
-                                int openPos = Brackets.FindOpeningParen(currentLine, closeTargetPos);
+                                int openPos = Brackets.FindOpeningBracket(currentLine, closeTargetPos);
 
                                 if (openPos > -1)
                                 {

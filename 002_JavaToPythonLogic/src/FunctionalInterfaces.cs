@@ -104,7 +104,7 @@ internal static class FunctionalInterfaces
         if (string.IsNullOrEmpty(typeName))
             return;
 
-        string currentClass = JavaClassTracker.Instance.GetFullClassName();
+        string currentClass = JavaClassTracker.Instance.GetSimpleClassName();
         if (typeName == currentClass)
         {
             DeclaredTypes.Add(SimpleName(typeName));
@@ -122,7 +122,7 @@ internal static class FunctionalInterfaces
         if (implementedTypes is null)
             return;
 
-        string currentClass = JavaClassTracker.Instance.GetFullClassName();
+        string currentClass = JavaClassTracker.Instance.GetSimpleClassName();
         foreach (string implemented in implementedTypes)
             AddImplemented(currentClass, implemented);
     }
@@ -137,7 +137,7 @@ internal static class FunctionalInterfaces
         if (!isInstanceMethod || string.IsNullOrEmpty(methodName))
             return;
 
-        if (!ImplementedByClass.TryGetValue(JavaClassTracker.Instance.GetFullClassName(), out List<string>? interfaces))
+        if (!ImplementedByClass.TryGetValue(JavaClassTracker.Instance.GetSimpleClassName(), out List<string>? interfaces))
             return;
 
         foreach (string functional in interfaces)

@@ -9,14 +9,14 @@ internal static class HelperClasses
         get { return "closeable_interface.h"; }
     }
 
-    public static string ClosesableInterfaceClassName
+    public static string CloseableInterfaceClassName
     {
         get { return "Closeable"; }
     }
 
     public static string CloseableInterfaceClassText
     {
-        get { return "class " + ClosesableInterfaceClassName + ":\r    def close(self):\r        pass"; }
+        get { return "class " + CloseableInterfaceClassName + ":\r    def close(self):\r        pass"; }
     }
 
     public static string ArrayHelperClassName
@@ -36,7 +36,7 @@ internal static class HelperClasses
             // copy_of([1, 2], 4, 0) gives [1, 2, 0, 0], and copy_of([1, 2, 3], 2, 0) gives [1, 2].
             // fill takes either (lst, value) or (lst, from, to, value), with "to" exclusive.
             return "# ---------------------------------------------------------------------------------------------------------\r" +
-                "# Copyright © " + CopyrightInfo.CopyrightYearRange(AppCore._currentProductEnum) + " Brightline Code Labs Inc.\r" +
+                "# Copyright © " + CopyrightInfo.CopyrightYearRange(AppCore.CurrentProduct) + " Brightline Code Labs Inc.\r" +
                 "# This class can be used by anyone provided that the copyright notice remains intact.\r" +
                 "#\r" +
                 "# This class is used to replace some calls to java.util.Arrays methods with the Python equivalent.\r" +

@@ -32,8 +32,8 @@ internal static class InheritedMembers
         {
             foreach (MemberDataCS field in registry.GetVisibleFields(baseClassName))
             {
-                // IsPublic holds "is private" (MemberRegistry passes it that way); private fields are not inherited.
-                if (!field.IsPublic && !ownNames.Contains(field.Name))
+                // Private fields are not inherited.
+                if (!field.IsPrivate && !ownNames.Contains(field.Name))
                     inheritedFields[field.Name] = field.IsStatic ? simpleBase : "";
             }
 

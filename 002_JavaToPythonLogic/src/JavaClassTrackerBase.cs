@@ -239,7 +239,7 @@ internal abstract class JavaClassTrackerBase
     /// <summary>
     /// The current class's own name, "" outside any class.
     /// </summary>
-    public string GetFullClassName()
+    public string GetSimpleClassName()
     {
         return OpenClasses.Count > 0 ? OpenClasses.Peek().DeclaredName : "";
     }

@@ -1791,7 +1791,7 @@ internal static class JavaToPythonMethodTranslator
     /// <summary>
     /// Translates Java List methods to Python.
     /// </summary>
-    public static void TranslateCollectionMethods(ref string source, string name, int nameIndex, int nameEndIndex)
+    public static void TranslateAbstractListMethods(ref string source, string name, int nameIndex, int nameEndIndex)
     {
         // A two-argument add(i, x) becomes insert(i, x); other forms are handled further down.
         if (CallTranslator.RenameMethod(ref source, nameEndIndex, "add", "insert", 2))

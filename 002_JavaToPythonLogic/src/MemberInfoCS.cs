@@ -11,7 +11,7 @@ internal sealed class MemberInfoCS
     /// True when the method returns a value (its header has no void); only such methods get a
     /// return-type node and type-argument inference.
     /// </summary>
-    public bool IsGeneric { get; }
+    public bool HasReturnValue { get; }
 
     public bool IsConstructor { get; }
 
@@ -23,7 +23,7 @@ internal sealed class MemberInfoCS
     /// The number of arguments a call must at least pass: the index of the varargs parameter, or
     /// the parameter count when there is none.
     /// </summary>
-    public int TypeParameterCount { get; }
+    public int MinimumArgumentCount { get; }
 
     public bool HasVarArgs { get; }
 
@@ -37,11 +37,11 @@ internal sealed class MemberInfoCS
     public MemberInfoCS(string name, bool hasReturnValue, bool isConstructor, bool isAbstract, int parameterCount, int minimumArgumentCount, bool hasVarArgs, bool isStatic, bool isExcluded)
     {
         Name = name;
-        IsGeneric = hasReturnValue;
+        HasReturnValue = hasReturnValue;
         IsConstructor = isConstructor;
         IsAbstract = isAbstract;
         ParameterCount = parameterCount;
-        TypeParameterCount = minimumArgumentCount;
+        MinimumArgumentCount = minimumArgumentCount;
         HasVarArgs = hasVarArgs;
         IsStatic = isStatic;
         IsExcluded = isExcluded;
@@ -54,7 +54,7 @@ internal sealed class MemberInfoCS
     {
         if (HasVarArgs)
         {
-            return argumentCount >= TypeParameterCount;
+            return argumentCount >= MinimumArgumentCount;
         }
         return argumentCount == ParameterCount;
     }

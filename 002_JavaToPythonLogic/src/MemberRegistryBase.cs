@@ -333,7 +333,7 @@ internal abstract class MemberRegistryBase
             }
             foreach (MemberDataCS field in entry.Value)
             {
-                if (field.Name == name && field.IsStatic && field.IsShadowed)
+                if (field.Name == name && field.IsStatic && field.IsConstant)
                 {
                     return true;
                 }
@@ -408,7 +408,7 @@ internal abstract class MemberRegistryBase
             {
                 foreach (MemberDataCS field in fields)
                 {
-                    if ((own || !field.IsPublic) && !visible.Exists(existing => existing.Name == field.Name))
+                    if ((own || !field.IsPrivate) && !visible.Exists(existing => existing.Name == field.Name))
                     {
                         visible.Add(field);
                     }
@@ -511,7 +511,7 @@ internal abstract class MemberRegistryBase
             return false;
         }
         convertedName = method.ReplacementName;
-        kind = method.OwnerClass;
+        kind = method.Kind;
         return true;
     }
 
@@ -526,7 +526,7 @@ internal abstract class MemberRegistryBase
             if (local.Name == localName)
             {
                 convertedName = local.ReplacementName;
-                kind = local.OwnerClass;
+                kind = local.Kind;
                 return true;
             }
         }

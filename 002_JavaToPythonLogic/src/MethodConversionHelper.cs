@@ -30,20 +30,20 @@ internal static class MethodConversionHelper
 				string before, between, after;
 				// A single argument at the varargs position that is the last one and passes this
 				// test is passed as it is, with no per-element conversion.
-				if (paramIndex == method.TypeParameterCount && paramIndex == parameters.Count - 1 && TypeAnalyzer.SplitTypeName(param, out before, out between, out after, false, false) && after.Length > 0)
+				if (paramIndex == method.MinimumArgumentCount && paramIndex == parameters.Count - 1 && TypeAnalyzer.SplitTypeName(param, out before, out between, out after, false, false) && after.Length > 0)
 				{
 					passedDirectly = true;
 				}
 				// An array variable passed alone there is spread into the Python *args.
-				bool spreadArray = paramIndex == method.TypeParameterCount && paramIndex == parameters.Count - 1
+				bool spreadArray = paramIndex == method.MinimumArgumentCount && paramIndex == parameters.Count - 1
 					&& (passedDirectly || Identifiers.IsIdentifier(param) && (JavaToPythonLogic.MemberRegistry.Instance.FindVariable(param)?.FileNode?.ArrayBrackets?.Length ?? 0) > 0);
-				if (paramIndex >= method.TypeParameterCount)
+				if (paramIndex >= method.MinimumArgumentCount)
 				{
 					if (! passedDirectly)
 					{
 						// Every argument at or past the varargs position is converted with the
 						// type of the varargs parameter.
-						VariableTypeConverter varArgDet = new VariableTypeConverter(cSharpParamItems[method.TypeParameterCount].TypeName, cSharpParamItems[method.TypeParameterCount].GenericParameters, "");
+						VariableTypeConverter varArgDet = new VariableTypeConverter(cSharpParamItems[method.MinimumArgumentCount].TypeName, cSharpParamItems[method.MinimumArgumentCount].GenericParameters, "");
 						varArgDet.TryConvertValue(ref param, false);
 					}
 					if (spreadArray)
@@ -92,14 +92,14 @@ internal static class MethodConversionHelper
 	/// Swaps currentString for otherString inside str, then moves startLine and endLine by the
 	/// change in length so they still point at the same text.
 	/// </summary>
-	public static void UpdateCurrentString (ref string str, string otherString, ref string currentString, ref int currentStringIndex, ref int startLine, ref int endLine)
+	public static void AdjustStaticQualifier (ref string str, string otherString, ref string currentString, ref int currentStringIndex, ref int startLine, ref int endLine)
 	{
 		if (currentString.Length == 0)
 		{
 			return;
 		}
 
-		if (currentString == PythonKeywords.Self || currentString == PythonKeywords.Cls)
+		if (currentString == PythonKeywords.Self || currentString == PythonKeywords.Super)
 		{
 			str = StringHelper.ReplaceAt(str, currentStringIndex, currentString.Length, otherString);
 			int changeLength = otherString.Length - currentString.Length;

@@ -23,8 +23,8 @@ internal static class OverloadMarker
         {
             if (other.Member.Name == method.Member.Name)
             {
-                other.FoundReturn();
-                method.FoundReturn();
+                other.MarkOverloaded();
+                method.MarkOverloaded();
             }
         }
     }
@@ -40,8 +40,8 @@ internal static class OverloadMarker
         }
         foreach (ConstructorHeader other in existing)
         {
-            other.Mark();
+            other.MarkOverloaded();
         }
-        constructor.Mark();
+        constructor.MarkOverloaded();
     }
 }

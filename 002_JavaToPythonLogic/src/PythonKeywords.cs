@@ -9,7 +9,7 @@ using System.Collections.Generic;
 internal static class PythonKeywords
 {
     public const string Self = "this";
-    public const string Cls = "super";
+    public const string Super = "super";
 
     /// <summary>The "new" keyword.</summary>
     public const string New = "new";

@@ -123,7 +123,7 @@ public static class SourceInfoPass {
 					if (pass == ScanPass.Members) {
 						// Anonymous inner classes are left out of the pop below, which keeps its
 						// push/pop pairs matched.
-						if (StringHelper.IndexOf(JavaClassTracker.Instance.GetFullClassName(), $"AnonymousInnerClass") == -1) {
+						if (StringHelper.IndexOf(JavaClassTracker.Instance.GetSimpleClassName(), $"AnonymousInnerClass") == -1) {
 							AnonymousClasses.DropQueuedClasses();
 						}
 						ClassConversionCS classInfoU = MemberRegistry.Instance.CurrentClassInfo;
@@ -136,7 +136,7 @@ public static class SourceInfoPass {
 					// After popping the scope, the current interface name follows whatever type
 					// now encloses the scan.
 					if (JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType) {
-						currentInterface = JavaClassTracker.Instance.GetFullClassName();
+						currentInterface = JavaClassTracker.Instance.GetSimpleClassName();
 					} else {
 						currentInterface = "";
 					}
@@ -177,7 +177,7 @@ public static class SourceInfoPass {
 			}
 
 			if (JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType) {
-				DeclarationType lineType0 = TypeNames.GetDeclarationType(s, Unconverted.IsFollowedByBlock(s, lines, i), JavaClassTracker.Instance.GetFullClassName());
+				DeclarationType lineType0 = TypeNames.GetDeclarationType(s, Unconverted.IsFollowedByBlock(s, lines, i), JavaClassTracker.Instance.GetSimpleClassName());
 				if (!TypeNames.IsNestedTypeDeclaration(s, lineType0, out _)) {
 					if (TypeNames.IsInterfaceMember(s, "", out bool isMethod)) {
 						// An interface line that is not a method has the keyword below removed and
@@ -256,7 +256,7 @@ public static class SourceInfoPass {
 				classMembersPresent = true;
 				classMembersBraceCount = 0;
 			} else {
-				lineType = TypeNames.GetDeclarationType(s, isInterfaceLine, JavaClassTracker.Instance.GetFullClassName());
+				lineType = TypeNames.GetDeclarationType(s, isInterfaceLine, JavaClassTracker.Instance.GetSimpleClassName());
 			}
 			switch (lineType) {
 				case DeclarationType.ConstructorMethodHeader:
@@ -269,7 +269,7 @@ public static class SourceInfoPass {
 				if (pass == ScanPass.Members) {
 					bool parentClassIsInterface = CodeText.MatchesAt(s, 0, Keywords.Private, true, true);
 					string methodOrConstructorName = TypeNames.GetMethodName(s);
-					string refClass = JavaClassTracker.Instance.GetFullClassName();
+					string refClass = JavaClassTracker.Instance.GetSimpleClassName();
 					if (methodOrConstructorName.Length > 0) {
 							if (lineType == DeclarationType.ConstructorMethodHeader) {
 								MemberRegistry.Instance.AddConstructor(s, refClass, parentClassIsInterface);
@@ -406,7 +406,7 @@ public static class SourceInfoPass {
 						}
 						MemberRegistry.Instance.AddField(PythonKeywords.Self, true, className, false, false, "", "", className, false);
 						if (baseClassStmt.Length > 0) {
-							MemberRegistry.Instance.AddField(PythonKeywords.Cls, true, className, false, false, "", "", baseClassStmt, false);
+							MemberRegistry.Instance.AddField(PythonKeywords.Super, true, className, false, false, "", "", baseClassStmt, false);
 						}
 					}
 				}
@@ -557,7 +557,7 @@ public static class SourceInfoPass {
 			case DeclarationType.FieldDeclaration:
 			if (pass == ScanPass.Members || pass == ScanPass.FieldInitializers) { 
 					int fldStmtLines = i;
-					DeclarationConverter.ConvertFieldDeclaration(ref s, JavaClassTracker.Instance.GetFullClassName(), pass, false, lines, ref fldStmtLines, null, out _, out _, out _);
+					DeclarationConverter.ConvertFieldDeclaration(ref s, JavaClassTracker.Instance.GetSimpleClassName(), pass, false, lines, ref fldStmtLines, null, out _, out _, out _);
 			}
 			if (arrayStart) {
 				i = arrayEnd;

@@ -9,7 +9,7 @@ namespace JavaToPythonLogic
 	{
 		private readonly string ownerClassName;
 
-		private bool isMarked;
+		private bool isOverloaded;
 
 		public IReadOnlyList<VariableDeclarationInfo> Parameters {get;}
 
@@ -25,9 +25,9 @@ namespace JavaToPythonLogic
 			this.ownerClassName = ownerClassName;
 		}
 
-		public void Mark()
+		public void MarkOverloaded()
 		{
-			isMarked = true;
+			isOverloaded = true;
 		}
 
 		/// <summary>
@@ -38,7 +38,7 @@ namespace JavaToPythonLogic
 		{
 			string signature;
 			int start, end;
-			return Qualifiers.MatchesConstructorCall(line, Keywords.This, position, out signature, out start, out end, option, Header, Parameters, isMarked, false) && ConvertArguments(ref line, Keywords.This, signature, position);
+			return Qualifiers.MatchesConstructorCall(line, Keywords.This, position, out signature, out start, out end, option, Header, Parameters, isOverloaded, false) && ConvertArguments(ref line, Keywords.This, signature, position);
 		}
 
 		public bool ConvertSuperCall(ref string line, string className, bool option, int position)
@@ -47,7 +47,7 @@ namespace JavaToPythonLogic
 			int start, end;
 			// A super call is only matched against constructors whose owner is the given class, so
 			// an unrelated class with the same constructor name is skipped.
-			return ownerClassName == className && Qualifiers.MatchesConstructorCall(line, Keywords.Super, position, out signature, out start, out end, option, Header, Parameters, isMarked, false) && ConvertArguments(ref line, Keywords.Super, signature, position);
+			return ownerClassName == className && Qualifiers.MatchesConstructorCall(line, Keywords.Super, position, out signature, out start, out end, option, Header, Parameters, isOverloaded, false) && ConvertArguments(ref line, Keywords.Super, signature, position);
 		}
 
 		public bool ConvertNewCall(ref string line, string className, int position, bool option)
@@ -57,7 +57,7 @@ namespace JavaToPythonLogic
 			int namePosition = StringHelper.IndexOf(line, className, position);
 			string signature;
 			int start, end;
-			return Qualifiers.MatchesConstructorCall(line, className, namePosition, out signature, out start, out end, option, Header, Parameters, isMarked, false) && ConvertArguments(ref line, className, signature, namePosition);
+			return Qualifiers.MatchesConstructorCall(line, className, namePosition, out signature, out start, out end, option, Header, Parameters, isOverloaded, false) && ConvertArguments(ref line, className, signature, namePosition);
 		}
 
 		private bool ConvertArguments(ref string line, string keyword, string signature, int position)

@@ -113,7 +113,7 @@ namespace JavaToPythonLogic
 			}
 		}
 
-		public bool IsCurrentClassEnum {
+		public bool IsCurrentClassAnonymous {
 			get
 			{
 				return OpenClasses.Count > 0 && ((ClassState)OpenClasses.Peek()).IsEnum;

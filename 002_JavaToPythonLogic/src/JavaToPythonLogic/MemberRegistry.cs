@@ -168,7 +168,7 @@ namespace JavaToPythonLogic
 			ClassConversionCS classInfo = GetClassByKey(className);
 			if (classInfo != null)
 			{
-				classInfo.FoundAnonymousClass();
+				classInfo.CountConstructor();
 			}
 			ConstructorHeader constructor = new ConstructorHeader(name, className, isPrivate, parameterCount, minimumArgumentCount, parameters);
 			OverloadMarker.MarkConstructorOverloads(constructor, ConstructorsByClass);
@@ -230,7 +230,7 @@ namespace JavaToPythonLogic
 			}
 		}
 
-		public void RemoveUnusedLocals()
+		public void RemoveLambdaParameters()
 		{
 			// The index is stepped back after each removal so the element moved into the freed
 			// slot is still checked.
@@ -565,7 +565,7 @@ namespace JavaToPythonLogic
 		public bool IsSpecialClass(string className)
 		{
 			ClassConversionCS classInfo = FindClass(className, 0);
-			return classInfo != null && classInfo.HasUnknownReplacement;
+			return classInfo != null && classInfo.IsComplexEnum;
 		}
 
 		public static MemberRegistry Instance {get;} = new MemberRegistry();

@@ -10,8 +10,8 @@ namespace JavaToPythonLogicCS
     /// </summary>
     internal sealed class ClassConversionCS : CommentStateCS
     {
-        public bool HasUnknownReplacement { get; }
-        public int ReplacementCount { get; private set; }
+        public bool IsComplexEnum { get; }
+        public int ConstructorCount { get; private set; }
         private readonly HashSet<string> _localTypes = new HashSet<string>();
         /// <summary>
         /// Static field lines are shared across all instances, so they build up until this is
@@ -21,22 +21,22 @@ namespace JavaToPythonLogicCS
         {
             _staticLocalTypes.Clear();
         }
-        public ClassConversionCS(string type, string member, ClassKind variableType, IReadOnlyList<string> paramListTypes, bool isAnonymous, bool isTestStart, bool hasUnknownReplacement) : base(type, member, variableType, paramListTypes, isAnonymous, isTestStart)
+        public ClassConversionCS(string type, string member, ClassKind variableType, IReadOnlyList<string> paramListTypes, bool isAnonymous, bool isTestStart, bool isComplexEnum) : base(type, member, variableType, paramListTypes, isAnonymous, isTestStart)
         {
-            HasUnknownReplacement = hasUnknownReplacement;
+            IsComplexEnum = isComplexEnum;
         }
 
         public bool HasPublicAccess
         {
             get
             {
-                return VariableType == ClassKind.EnumType && !HasUnknownReplacement;
+                return VariableType == ClassKind.EnumType && !IsComplexEnum;
             }
         }
 
-        public void FoundAnonymousClass()
+        public void CountConstructor()
         {
-            ReplacementCount++;
+            ConstructorCount++;
         }
 
         /// <summary>

@@ -77,7 +77,7 @@ namespace JavaToPythonLogicCS
         {
             get
             {
-                return this is ClassConversionCS classInfo && classInfo.ReplacementCount > 0;
+                return this is ClassConversionCS classInfo && classInfo.ConstructorCount > 0;
             }
         }
 

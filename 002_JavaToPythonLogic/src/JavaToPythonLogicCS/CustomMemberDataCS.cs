@@ -14,37 +14,37 @@ namespace JavaToPythonLogicCS
         public bool IsInterfaceMember { get; }
         public bool IsDefaultMember { get; }
         public string Prefix { get; }
-        public bool IsPublic { get; }
+        public bool IsPrivate { get; }
         public MemberInfoCS Member { get; }
         public IReadOnlyList<VariableDeclarationInfo> Params { get; private set; }
-        public bool FoundReturnStatement { get; private set; }
+        public bool IsOverloaded { get; private set; }
         public VariablePrivateInfo? FileNode { get; private set; }
         public string FullClassName { get; private set; }
         public string ClassName { get; private set; }
         public int ClassLevel { get; private set; }
-        public ClassInfoCS OwnerClass { get; private set; }
+        public ClassInfoCS Kind { get; private set; }
         public string ReplacementName { get; private set; }
         public List<string> EnclosingClassNames { get; private set; } = new List<string>();
 
         /// <summary>
         /// The class level is read from the shared conversion context at construction, not passed
-        /// in, so the object must be built while that context is on the owning class. A FileNode is
-        /// created only for generic members, so non-generic members skip all generic handling.
+        /// in, so the object must be built while that context is on the owning class. A FileNode (the
+        /// return type) is created only for methods with a return value.
         /// </summary>
-        public CustomMemberDataCS(string name, string fullClassName, string className, bool isPublic, string genericConstraints, string genericArguments, bool isStatic, bool isGeneric, int parameterCount, int typeParameterCount, IReadOnlyList<VariableDeclarationInfo> methodParams, bool isVarArgs, string genericDeclaration, ClassInfoCS ownerClass, string replacementName, bool isInterfaceMember, bool isDefaultMember, bool isExcluded)
+        public CustomMemberDataCS(string name, string fullClassName, string className, bool isPrivate, string genericConstraints, string genericArguments, bool isStatic, bool isGeneric, int parameterCount, int typeParameterCount, IReadOnlyList<VariableDeclarationInfo> methodParams, bool isVarArgs, string genericDeclaration, ClassInfoCS kind, string replacementName, bool isInterfaceMember, bool isDefaultMember, bool isExcluded)
         {
             Params = methodParams;
             Member = new MemberInfoCS(name, isStatic, false, false, parameterCount, typeParameterCount, isVarArgs, isGeneric, isExcluded);
             Prefix = GlobalSettings.MemberPrefix.Trim();
-            IsPublic = isPublic;
+            IsPrivate = isPrivate;
             ClassLevel = JavaClassTracker.Instance.ClassLevel;
             FullClassName = fullClassName;
             ClassName = className;
-            OwnerClass = ownerClass;
+            Kind = kind;
             ReplacementName = replacementName;
             IsInterfaceMember = isInterfaceMember;
             IsDefaultMember = isDefaultMember;
-            if (Member.IsGeneric)
+            if (Member.HasReturnValue)
             {
                 FileNode = new VariablePrivateInfo(genericDeclaration, genericConstraints, genericArguments);
             }
@@ -73,9 +73,9 @@ namespace JavaToPythonLogicCS
             }
         }
 
-        public void FoundReturn()
+        public void MarkOverloaded()
         {
-            FoundReturnStatement = true;
+            IsOverloaded = true;
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace JavaToPythonLogicCS
 
         public void UpdateClassNames()
         {
-            FullClassName = JavaClassTracker.Instance.GetFullClassName();
+            FullClassName = JavaClassTracker.Instance.GetSimpleClassName();
             ClassName = JavaClassTracker.Instance.ClassName;
         }
 
@@ -110,7 +110,7 @@ namespace JavaToPythonLogicCS
             }
 
             if (FullClassName.Length > 0
-                && MemberMatcher.IsMethodReference(line, Member.Name, position, ReferenceScope.Global, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, out string typeArguments, true, callerName, Member, isStaticCall, CodeOrigin.UserCode, Params, FoundReturnStatement, false, false, false)
+                && MemberMatcher.IsMethodReference(line, Member.Name, position, ReferenceScope.Global, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, out string typeArguments, true, callerName, Member, isStaticCall, CodeOrigin.UserCode, Params, IsOverloaded, false, false, false)
                 && AdjustReference(ref line, Member.Name, ref qualifier, typeArguments, false, 0, ref start, ref position, ref end, context))
             {
                 return true;
@@ -133,7 +133,7 @@ namespace JavaToPythonLogicCS
 
         /// <summary>
         /// Static members are qualified at class level only. Instance members go through two
-        /// passes: public ones are first matched as member accesses under the global caller, then
+        /// passes: private ones are first matched as member accesses under the global caller, then
         /// bare identifiers are matched at class level with outer-instance qualification.
         /// </summary>
         public void ReplaceReferences(ref string line, string globalCallerName, string callerName, int outerLevel, bool isStaticCall, ConversionContext context)
@@ -157,7 +157,7 @@ namespace JavaToPythonLogicCS
             }
             else
             {
-                if (IsPublic && CodeText.IndexOfWord(line, Member.Name, 0, true) > -1)
+                if (IsPrivate && CodeText.IndexOfWord(line, Member.Name, 0, true) > -1)
                 {
                     ReplaceAll(ref line, ReferenceScope.Global, globalCallerName, isStaticCall, false, 0, context);
                 }
@@ -182,7 +182,7 @@ namespace JavaToPythonLogicCS
                     return;
                 }
 
-                if (MemberMatcher.IsMethodReference(line, Member.Name, position, scope, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, out string typeArguments, false, callerName, Member, isStaticCall, CodeOrigin.UserCode, Params, FoundReturnStatement, false, false, false))
+                if (MemberMatcher.IsMethodReference(line, Member.Name, position, scope, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, out string typeArguments, false, callerName, Member, isStaticCall, CodeOrigin.UserCode, Params, IsOverloaded, false, false, false))
                 {
                     AdjustReference(ref line, Member.Name, ref qualifier, typeArguments, useOuterInstance, outerLevel, ref start, ref position, ref end, context);
                     // A reference left unqualified that still starts with the member name is
@@ -224,14 +224,14 @@ namespace JavaToPythonLogicCS
 
             if (Member.IsStatic && qualifier.Length > 0)
             {
-                MethodConversionHelper.UpdateCurrentString(ref line, ClassName, ref qualifier, ref start, ref position, ref end);
+                MethodConversionHelper.AdjustStaticQualifier(ref line, ClassName, ref qualifier, ref start, ref position, ref end);
             }
 
             if (FileNode != null)
             {
                 // For a generic call written without type arguments, the arguments are inferred
                 // from the call so the generics can be resolved.
-                if (Member.IsGeneric && typeArguments.Length == 0 && Member.TypeParameterCount > 0)
+                if (Member.HasReturnValue && typeArguments.Length == 0 && Member.MinimumArgumentCount > 0)
                 {
                     typeArguments = GenericParameterFunctions.InferTypeArguments(line, position, end, Params);
                 }

@@ -10,17 +10,17 @@ namespace JavaToPythonLogicCS
     /// </summary>
     internal sealed class MemberDataCS
     {
-        public bool IsPublic { get; }
+        public bool IsPrivate { get; }
         public bool IsClassMember { get; }
         public string Name { get; }
         public bool IsStatic { get; }
-        public bool IsShadowed { get; }
+        public bool IsConstant { get; }
         public int DeclarationLevel { get; }
         public VariablePrivateInfo FileNode { get; private set; }
         public string FullClassName { get; private set; }
         public string ClassName { get; private set; }
         public int ClassLevel { get; private set; }
-        public ClassInfoCS OwnerClass { get; private set; }
+        public ClassInfoCS Kind { get; private set; }
         public string ReplacementName { get; private set; }
         public List<string> EnclosingClassNames { get; private set; } = new List<string>();
 
@@ -28,18 +28,18 @@ namespace JavaToPythonLogicCS
         /// The class level comes from the shared context at construction. Unlike methods, every
         /// field gets a FileNode, so AdjustReference can always use it.
         /// </summary>
-        public MemberDataCS(string name, bool isClassMember, string fullClassName, string className, bool isPublic, ClassInfoCS ownerClass, string replacementName, int declarationLevel, bool isShadowed, bool isStatic, string genericConstraints, string genericArguments, string genericDeclaration)
+        public MemberDataCS(string name, bool isClassMember, string fullClassName, string className, bool isPrivate, ClassInfoCS kind, string replacementName, int declarationLevel, bool isConstant, bool isStatic, string genericConstraints, string genericArguments, string genericDeclaration)
         {
             Name = name;
             IsStatic = isStatic;
-            IsShadowed = isShadowed;
+            IsConstant = isConstant;
             DeclarationLevel = declarationLevel;
             IsClassMember = isClassMember;
-            IsPublic = isPublic;
+            IsPrivate = isPrivate;
             ClassLevel = JavaClassTracker.Instance.ClassLevel;
             FullClassName = fullClassName;
             ClassName = className;
-            OwnerClass = ownerClass;
+            Kind = kind;
             ReplacementName = replacementName;
             FileNode = new VariablePrivateInfo(genericDeclaration, genericConstraints, genericArguments);
         }
@@ -88,9 +88,8 @@ namespace JavaToPythonLogicCS
 
         /// <summary>
         /// Ignored fields and enum constants are left as written. Static fields are qualified at
-        /// class level only. Instance fields get a global member pass when public, then a
-        /// class-level identifier pass, which is skipped for names equal to the Python self and cls
-        /// keywords.
+        /// class level only. Instance fields get a global member pass when private, then a
+        /// class-level identifier pass, which is skipped for the pseudo-fields "this" and "super".
         /// </summary>
         public void ReplaceReferences(ref string line, string globalCallerName, string callerName, int outerLevel, bool isStaticCall, ConversionContext context)
         {
@@ -113,11 +112,11 @@ namespace JavaToPythonLogicCS
             }
             else
             {
-                if (IsPublic && CodeText.IndexOfWord(line, Name, 0, true) > -1)
+                if (IsPrivate && CodeText.IndexOfWord(line, Name, 0, true) > -1)
                 {
                     ReplaceAll(ref line, ReferenceScope.Global, globalCallerName, isStaticCall, false, 0, context);
                 }
-                if (Name != PythonKeywords.Self && Name != PythonKeywords.Cls && CodeText.IndexOfWord(line, Name, 0, true) > -1)
+                if (Name != PythonKeywords.Self && Name != PythonKeywords.Super && CodeText.IndexOfWord(line, Name, 0, true) > -1)
                 {
                     ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, true, outerLevel, context);
                 }
@@ -210,7 +209,7 @@ namespace JavaToPythonLogicCS
 
             if (IsStatic && qualifier.Length > 0 && position < line.Length && CodeText.MatchesAt(line, position, Name, false, true))
             {
-                MethodConversionHelper.UpdateCurrentString(ref line, ClassName, ref qualifier, ref start, ref position, ref end);
+                MethodConversionHelper.AdjustStaticQualifier(ref line, ClassName, ref qualifier, ref start, ref position, ref end);
             }
 
             // Fields named outerInstance are never given an outer-instance prefix.
@@ -226,20 +225,20 @@ namespace JavaToPythonLogicCS
                 }
             }
 
-            // Shadowed fields, non-class members and qualified or static names get no "self.". A
+            // Constant fields, non-class members and qualified or static names get no "self.". A
             // rename still applies to them.
             if (Name != "this" && Name != "super" && position < line.Length && CodeText.MatchesAt(line, position, Name, false, true))
             {
                 string selfPrefix = "";
                 if (ReplacementName.Length > 0)
                 {
-                    if (IsClassMember && qualifier.Length == 0 && !IsStatic && !IsShadowed)
+                    if (IsClassMember && qualifier.Length == 0 && !IsStatic && !IsConstant)
                     {
                         selfPrefix = PythonKeywords.Self;
                     }
                     line = StringHelper.ReplaceAt(line, position, Name.Length, ReplacementName);
                 }
-                else if (IsClassMember && qualifier.Length == 0 && !IsStatic && !IsShadowed)
+                else if (IsClassMember && qualifier.Length == 0 && !IsStatic && !IsConstant)
                 {
                     selfPrefix = PythonKeywords.Self;
                 }

@@ -713,7 +713,7 @@ internal sealed class VariablePrivateInfo
                 else if (info.IsCollection)
                     JavaToPythonMethodTranslator.TranslateCommonCollectionMethods(ref code, variableText, ref start, ref end);
                 else if (info.IsAbstractList)
-                    JavaToPythonMethodTranslator.TranslateCollectionMethods(ref code, variableText, start, end);
+                    JavaToPythonMethodTranslator.TranslateAbstractListMethods(ref code, variableText, start, end);
                 else if (info.IsDateObject)
                     JavaToPythonMethodTranslator.TranslateDateGetters(ref code, variableText, ref start, ref end);
                 else if (info.IsCalendarObject)
