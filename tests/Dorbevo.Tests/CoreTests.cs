@@ -7,7 +7,7 @@ using Xunit;
 namespace Dorbevo.Tests
 {
     /// <summary>
-    /// The core rules (issue 4), each reached through the public entry AppCore.Convert: the line
+    /// The core rules, each reached through the public entry AppCore.Convert: the line
     /// limit, each dialog setting, the messages, the abort flag and the imports on top.
     /// </summary>
     public class CoreTests

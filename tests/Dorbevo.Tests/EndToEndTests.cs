@@ -8,7 +8,7 @@ using Xunit;
 namespace Dorbevo.Tests
 {
     /// <summary>
-    /// Whole conversions (issue 10): small Java programs go through AppCore's entry, and the
+    /// Whole conversions: small Java programs go through AppCore's entry, and the
     /// Python they give must run under python3 and print what the Java program prints (written
     /// here from a run of java 17).
     /// </summary>
