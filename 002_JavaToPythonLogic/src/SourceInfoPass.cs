@@ -6,25 +6,25 @@ using JavaToPythonLogic;
 /// </summary>
 public static class SourceInfoPass {
 	public static void AcquireSourceInfo(string source, ScanPass pass, bool insideClassMembers, string sourceName) {
-		bool topLevelCommentsOn = Diagnostics.IsEnabled;
+		bool loggingOn = Diagnostics.IsEnabled;
 		int timer = System.Environment.TickCount;
 
 		System.Collections.Generic.List<string> lines = CodeText.SplitLines(source);
 		JavaClassTracker.Instance.BeginFile(true, sourceName);
-		TypeBraceTracker braceStmt = new TypeBraceTracker();
+		TypeBraceTracker typeBraces = new TypeBraceTracker();
 		System.Collections.Generic.Dictionary<string, string> importedClasses = new System.Collections.Generic.Dictionary<string, string>();
 		System.Collections.Generic.Dictionary<string, string> staticImportedClasses = new System.Collections.Generic.Dictionary<string, string>();
 		// When the scan starts inside a class body, one opening brace is already counted, so the
 		// first matching closing brace ends the member body.
 		bool classMembersPresent = insideClassMembers;
-		bool priorMethodIsStandard = false;
+		bool priorMethodIsStatic = false;
 		int classMembersBraceCount;
 		if (insideClassMembers) {
 			classMembersBraceCount = 1;
 		} else {
 			classMembersBraceCount = 0;
 		}
-		System.Collections.Generic.Stack<System.Collections.Generic.List<string>> accessStorageElementsStack = new System.Collections.Generic.Stack<System.Collections.Generic.List<string>>();
+		System.Collections.Generic.Stack<System.Collections.Generic.List<string>> implementedInterfacesStack = new System.Collections.Generic.Stack<System.Collections.Generic.List<string>>();
 		AnonymousClasses.Reset(); 
 		string currentInterface = "";
 		KnownPackages.Reset();
@@ -45,40 +45,37 @@ public static class SourceInfoPass {
 				continue;
 			}
 			ConversionState.CurrentLine = s;
-			if (topLevelCommentsOn) {
-				Diagnostics.LogLine(s, $"AcquireSourceInfoPass({pass.ToString()})", sourceName, false);
+			if (loggingOn) {
+				Diagnostics.LogLine(s, $"AcquireSourceInfoPass({pass})", sourceName, false);
 			}
 			if (string.IsNullOrWhiteSpace(s) || CodeText.MatchesAt(s, 0, CommentHelper.SourceCommentPrefix, true, true)) {
 				continue; 
 			}
-			int endLine;
 			// Matched lines from i through the statement end are marked by the call below, so the
 			// loop skips them on later iterations.
-			if (TypeNames.IsAnnotationTypeOrModule(s, lines, i, out endLine)) {
+			if (TypeNames.IsAnnotationTypeOrModule(s, lines, i, out _)) {
 				Unconverted.CommentOutFollowingLines(lines, i);
 				continue; 
 			}
 
 			ScopeResets.ResetLine(); 
-			string blockStart;
-			// Splits off any trailing block start, so the checks below see only the statement
-			// text.
-			CommentHelper.ExtractComment(ref s, out blockStart);  
+			// Splits off any trailing comment, so the checks below see only the statement text.
+			CommentHelper.ExtractComment(ref s, out _);  
 			ConversionState.CurrentStatement = s;
 
-			string noBlockStart = s.Trim();
-			bool returnsArray = false;
-			bool isNullable = false;
-			bool isType;
+			string statement = s.Trim();
+			bool hasOverride = false;
+			bool isFunctionalInterface = false;
+			bool isAnnotationInterface;
 			// Annotation-style prefixes are stripped first; if the line held only the annotation
 			// or a type marker, nothing is left to scan.
-			if (StringHelper.StartsWithOrdinal(noBlockStart, "@@")) {
-				ClassStructureHelper.StripAnnotations(ref s, false, false, out _, out returnsArray, out isType, out isNullable);
-				if (isType) {
+			if (StringHelper.StartsWithOrdinal(statement, "@@")) {
+				ClassStructureHelper.StripAnnotations(ref s, false, false, out _, out hasOverride, out isAnnotationInterface, out isFunctionalInterface);
+				if (isAnnotationInterface) {
 					continue; 
 				}
-				noBlockStart = s.Trim();
-				if (noBlockStart.Length == 0) {
+				statement = s.Trim();
+				if (statement.Length == 0) {
 					continue; 
 				}
 			}
@@ -86,20 +83,20 @@ public static class SourceInfoPass {
  
 			// In the FieldInitializers pass, a lone brace can open an initializer block that the
 			// class info captures; such a brace is not counted as nesting.
-			if (noBlockStart == "{") {
+			if (statement == "{") {
 				bool initializerWasCaptured = false;
 				if (pass == ScanPass.FieldInitializers) {
 					if (TypeNames.OpensInitializerBlock(lines, i, classMembersPresent || JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType)) {
 						initializerWasCaptured = true;
-						ClassConversionCS classInfoT = MemberRegistry.Instance.CurrentClassInfo;
-						if (classInfoT != null) {
-							classInfoT.FoundLocalType(lines, i);
+						ClassConversionCS classInfo = MemberRegistry.Instance.CurrentClassInfo;
+						if (classInfo != null) {
+							classInfo.FoundLocalType(lines, i);
 						}
 					}
 				}
 
 				if (!initializerWasCaptured) {
-					braceStmt.OpenBrace();
+					typeBraces.OpenBrace();
 					if (classMembersPresent) {
 						classMembersBraceCount++;
 					}
@@ -108,30 +105,29 @@ public static class SourceInfoPass {
 				continue; 
 			}
 
-			System.Collections.Generic.List<string> accessStorageElements;
 			// A closing brace at depth zero ends the current type, so per-type state is finalized
 			// here and the scope is popped to the enclosing type.
-			if (noBlockStart.StartsWith('}')) {
-				braceStmt.CloseBrace();
-				if (braceStmt.Depth == 0) {
+			if (statement.StartsWith('}')) {
+				typeBraces.CloseBrace();
+				if (typeBraces.Depth == 0) {
 					// The entry pushed for this class when its header was seen is popped here, so
 					// pushes and pops stay paired across nested classes.
-					if (pass == ScanPass.InheritedMembers &&accessStorageElementsStack.Count > 0) {
-						accessStorageElements = accessStorageElementsStack.Pop();
-						MemberRegistry.Instance.RecordImplementedInterfaces(accessStorageElements); 
+					if (pass == ScanPass.InheritedMembers &&implementedInterfacesStack.Count > 0) {
+						System.Collections.Generic.List<string> implementedInterfaces = implementedInterfacesStack.Pop();
+						MemberRegistry.Instance.RecordImplementedInterfaces(implementedInterfaces); 
 					}
 					if (pass == ScanPass.Members) {
-						// Anonymous inner classes are left out of the pop below, which keeps its
-						// push/pop pairs matched.
-						if (StringHelper.IndexOf(JavaClassTracker.Instance.GetSimpleClassName(), $"AnonymousInnerClass") == -1) {
+						// At the end of a class that is not itself a generated anonymous class, the
+						// queued generated classes are dropped.
+						if (StringHelper.IndexOf(JavaClassTracker.Instance.GetSimpleClassName(), AnonymousClasses.GeneratedClassName) == -1) {
 							AnonymousClasses.DropQueuedClasses();
 						}
-						ClassConversionCS classInfoU = MemberRegistry.Instance.CurrentClassInfo;
-						if (classInfoU != null) {
-							classInfoU.EndClass(); 
+						ClassConversionCS classInfo = MemberRegistry.Instance.CurrentClassInfo;
+						if (classInfo != null) {
+							classInfo.EndClass(); 
 						}
 					}
-					braceStmt.ExitType();
+					typeBraces.ExitType();
 					JavaClassTracker.Instance.PopClass(); 
 					// After popping the scope, the current interface name follows whatever type
 					// now encloses the scan.
@@ -147,7 +143,7 @@ public static class SourceInfoPass {
 					classMembersBraceCount--;
 					if (classMembersBraceCount == 0) {
 						classMembersPresent = false;
-						priorMethodIsStandard = false;
+						priorMethodIsStatic = false;
 					}
 				}
 				continue; 
@@ -155,8 +151,8 @@ public static class SourceInfoPass {
  
 			if (classMembersPresent) {
 				int nestedStart = CodeText.LastIndexOfOutsideLiterals(s, '{', -1);
-				// An opening brace on a member line increases depth only when the second call
-				// returns -1 for that position.
+				// An opening brace on a member line that is not closed on the same line increases
+				// the depth.
 				if (nestedStart > -1 && Brackets.FindClosingBracket(s, nestedStart) == -1) {
 					classMembersBraceCount++;
 				}
@@ -166,19 +162,19 @@ public static class SourceInfoPass {
 			// are cleared at each package statement.
 			MemberRegistry.Instance.ReplaceImportedNames(ref s, importedClasses);
 			MemberRegistry.Instance.ReplaceImportedNames(ref s, staticImportedClasses);
-			// A bare parameter-list token outside members starts a multi-line construct, so the
-			// loop jumps to the line where its next statement begins.
+			// A lone "static" followed by a block (a static initializer) outside members is skipped
+			// to its closing brace.
 			if (!classMembersPresent && s.Trim() == Keywords.Static && Unconverted.IsFollowedByBlock(s, lines, i)) {
-			int interfaceStmtLines = Unconverted.FindBlockEnd(lines, i);
-			if (interfaceStmtLines > -1) {
-				i = interfaceStmtLines;
+			int blockEndLine = Unconverted.FindBlockEnd(lines, i);
+			if (blockEndLine > -1) {
+				i = blockEndLine;
 			}
 			continue;
 			}
 
 			if (JavaClassTracker.Instance.CurrentClassKind == ClassKind.InterfaceType) {
-				DeclarationType lineType0 = TypeNames.GetDeclarationType(s, Unconverted.IsFollowedByBlock(s, lines, i), JavaClassTracker.Instance.GetSimpleClassName());
-				if (!TypeNames.IsNestedTypeDeclaration(s, lineType0, out _)) {
+				DeclarationType interfaceLineType = TypeNames.GetDeclarationType(s, Unconverted.IsFollowedByBlock(s, lines, i), JavaClassTracker.Instance.GetSimpleClassName());
+				if (!TypeNames.IsNestedTypeDeclaration(s, interfaceLineType, out _)) {
 					if (TypeNames.IsInterfaceMember(s, "", out bool isMethod)) {
 						// An interface line that is not a method has the keyword below removed and
 						// is marked consumed, unless the class info has already handled it.
@@ -191,11 +187,11 @@ public static class SourceInfoPass {
 							string interfaceMethodName = TypeNames.GetMethodName(s);
 							if (interfaceMethodName.Length > 0) {
 								JavaClassTracker.Instance.EnterMethod(s);
-								MemberRegistry.Instance.AddMethod(s, interfaceMethodName, currentInterface, false, false, false, returnsArray, JavaClassTracker.Instance.IsInitializerBlock);
+								MemberRegistry.Instance.AddMethod(s, interfaceMethodName, currentInterface, false, false, false, hasOverride, JavaClassTracker.Instance.IsInitializerBlock);
 								JavaClassTracker.Instance.ExitMethod();
 							}
 						}
-					} else if (lineType0 == DeclarationType.FieldDeclaration) { 
+					} else if (interfaceLineType == DeclarationType.FieldDeclaration) { 
 						// A lambda-valued interface field with a block body is jumped over
 						// completely, so its body is not scanned as declarations.
 						if (StringHelper.EndsWithOrdinal(s, "->")) { 
@@ -212,30 +208,28 @@ public static class SourceInfoPass {
 				}
 			}
 
-			bool arrayStart = false;
-			string modifiersAndType;
-			string varAssignment;
-			// Array declarations can span lines; arrayEnd is their last line, and every path that
-			// skips the array moves i to it.
-			if (AnonymousClasses.StartsAnonymousClass(s, lines, i, out modifiersAndType, out varAssignment, out _, out _, out int arrayEnd)) {
+			bool isAnonymousClassField = false;
+			// An anonymous class can span lines; anonymousClassEndLine is the last line of its
+			// statement, and every path that skips it moves i there.
+			if (AnonymousClasses.StartsAnonymousClass(s, lines, i, out string anonymousBaseType, out _, out _, out _, out int anonymousClassEndLine)) {
 				if (pass == ScanPass.Members) {
-					if (AnonymousClasses.RegisterScannedClass(s, classMembersPresent, priorMethodIsStandard, importedClasses, staticImportedClasses, modifiersAndType, lines, i, arrayEnd)) {
+					if (AnonymousClasses.RegisterScannedClass(s, classMembersPresent, priorMethodIsStatic, importedClasses, staticImportedClasses, anonymousBaseType, lines, i, anonymousClassEndLine)) {
 						if (classMembersPresent) {
-							i = arrayEnd;
+							i = anonymousClassEndLine;
 							continue;
 						} else {
-							arrayStart = true;
+							isAnonymousClassField = true;
 							int equalsPos = s.IndexOf('=');
 							if (equalsPos > -1) {
 							s = s.Substring(0, equalsPos).TrimEnd() + ";";
 							}
 						}
 					} else {
-						i = arrayEnd;
+						i = anonymousClassEndLine;
 						continue;
 					}
 				} else {
-					i = arrayEnd;
+					i = anonymousClassEndLine;
 					continue;
 				}
 			}
@@ -244,68 +238,65 @@ public static class SourceInfoPass {
 			if (classMembersPresent) {
 				continue; 
 			}
-			if (noBlockStart.StartsWith('(') || noBlockStart.StartsWith(')') || noBlockStart.StartsWith('{') || noBlockStart.StartsWith('}') || noBlockStart.StartsWith(',')) {
+			if (statement.StartsWith('(') || statement.StartsWith(')') || statement.StartsWith('{') || statement.StartsWith('}') || statement.StartsWith(',')) {
 				continue; 
 			}
-			bool isInterfaceLine = Unconverted.IsFollowedByBlock(s, lines, i);
+			bool blockFollows = Unconverted.IsFollowedByBlock(s, lines, i);
 			DeclarationType lineType;
-			// An interface-context line containing "->" starts a lambda body, so the lines that
+			// A line ending in "->" and followed by a block starts a lambda body, so the lines that
 			// follow are skipped like member bodies.
-			if (isInterfaceLine && StringHelper.EndsWithOrdinal(s, "->")) {
+			if (blockFollows && StringHelper.EndsWithOrdinal(s, "->")) {
 				lineType = DeclarationType.FieldDeclaration;
 				classMembersPresent = true;
 				classMembersBraceCount = 0;
 			} else {
-				lineType = TypeNames.GetDeclarationType(s, isInterfaceLine, JavaClassTracker.Instance.GetSimpleClassName());
+				lineType = TypeNames.GetDeclarationType(s, blockFollows, JavaClassTracker.Instance.GetSimpleClassName());
 			}
 			switch (lineType) {
 				case DeclarationType.ConstructorMethodHeader:
 				case DeclarationType.StandardMethodHeader:
 				JavaClassTracker.Instance.EnterMethod(s);
-				bool configDbInitializer = TypeNames.HasNoBody(s);
-				// A method counts as standard when the parameter-list token occurs in its header
-				// and it is not an initializer.
-				bool standardMethodHeader = !configDbInitializer && CodeText.IndexOfWord(s, Keywords.Static, 0, true) > -1;
+				bool hasNoBody = TypeNames.HasNoBody(s);
+				// A method is static when "static" occurs in its header and it has a body.
+				bool isStaticMethod = !hasNoBody && CodeText.IndexOfWord(s, Keywords.Static, 0, true) > -1;
 				if (pass == ScanPass.Members) {
-					bool parentClassIsInterface = CodeText.MatchesAt(s, 0, Keywords.Private, true, true);
+					bool isPrivate = CodeText.MatchesAt(s, 0, Keywords.Private, true, true);
 					string methodOrConstructorName = TypeNames.GetMethodName(s);
 					string refClass = JavaClassTracker.Instance.GetSimpleClassName();
 					if (methodOrConstructorName.Length > 0) {
 							if (lineType == DeclarationType.ConstructorMethodHeader) {
-								MemberRegistry.Instance.AddConstructor(s, refClass, parentClassIsInterface);
+								MemberRegistry.Instance.AddConstructor(s, refClass, isPrivate);
 							} else {
-								MemberRegistry.Instance.AddMethod(s, methodOrConstructorName, refClass, parentClassIsInterface, standardMethodHeader, false, returnsArray, JavaClassTracker.Instance.IsInitializerBlock);
+								MemberRegistry.Instance.AddMethod(s, methodOrConstructorName, refClass, isPrivate, isStaticMethod, false, hasOverride, JavaClassTracker.Instance.IsInitializerBlock);
 							}
 						}
 				} else if(pass == ScanPass.TypesAndStaticMembers) {
-					if (standardMethodHeader) {
+					if (isStaticMethod) {
 						ClassConversionCS classInfo = MemberRegistry.Instance.CurrentClassInfo;
 						if (classInfo != null) {
-							string stmt = TypeNames.GetReturnType(s);
-							string listOfParamTypes = TypeNames.GetParameterList(s);
+							string returnType = TypeNames.GetReturnType(s);
+							string parameterList = TypeNames.GetParameterList(s);
 							// Both the minimum and the maximum parameter count are set to this
 							// value, so "a, b" registers a method with exactly 2 parameters.
 							int numParams = 0;
-							if (listOfParamTypes.Length == 0) {
-								numParams = 0;
-							} else {
-								numParams = CodeText.SplitOutsideBrackets(listOfParamTypes, ',', false).Count;
+							if (parameterList.Length > 0) {
+								numParams = CodeText.SplitOutsideBrackets(parameterList, ',', false).Count;
 							}
-							classInfo.RegisterMethod(TypeNames.GetMethodName(s), stmt.Length > 0, numParams, numParams, stmt.EndsWith(']'), CodeOrigin.UserCode, CodeText.MatchesAt(s, 0, Keywords.Private, true, true), JavaClassTracker.Instance.IsInitializerBlock);
+							classInfo.RegisterMethod(TypeNames.GetMethodName(s), returnType.Length > 0, numParams, numParams, returnType.EndsWith(']'), CodeOrigin.UserCode, CodeText.MatchesAt(s, 0, Keywords.Private, true, true), JavaClassTracker.Instance.IsInitializerBlock);
 						}
 					}
 				}
-				// Initializers do not open a member body here, so the brace count is not reset for
-				// them.
-				if (!configDbInitializer) {
+				// Headers without a body (abstract, native, ending in ";") open no member body, so
+				// the brace count is not reset for them.
+				if (!hasNoBody) {
 					classMembersPresent = true;
-					priorMethodIsStandard = standardMethodHeader; 
+					priorMethodIsStatic = isStaticMethod; 
 					classMembersBraceCount = 0;
 				}
 				JavaClassTracker.Instance.ExitMethod();
 				break;
 			case DeclarationType.RecordHeader:
-				if (isInterfaceLine) {
+				if (blockFollows) {
 					Unconverted.CommentOutBlock(ref s, lines, i); 
 				} else {
 					s = CommentHelper.CommentOut(s); 
@@ -317,7 +308,7 @@ public static class SourceInfoPass {
 			TypeNames.GetTypeParameters(s, out System.Collections.Generic.List<string> classGenerics, out System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> whereConstraints);
 			// Opens a new type scope; each type header is meant to close at its matching brace at
 			// depth zero.
-			braceStmt.EnterType();
+			typeBraces.EnterType();
 			if (pass == ScanPass.TypesAndStaticMembers) {
 				ClassConversionCS classInfo = MemberRegistry.Instance.CurrentClassInfo;
 				if (classInfo != null) {
@@ -328,7 +319,7 @@ public static class SourceInfoPass {
 			// Each class pushes its own list, so the implemented interfaces it collects are
 			// attached to that class when its closing brace pops the list.
 			if (pass == ScanPass.InheritedMembers) { 
-						accessStorageElementsStack.Push(new System.Collections.Generic.List<string>());
+						implementedInterfacesStack.Push(new System.Collections.Generic.List<string>());
 					}
 					if (className.Length > 0) {
 				string baseClassStmt = "";
@@ -355,7 +346,7 @@ public static class SourceInfoPass {
 							baseGenerics.Add(implementsIntfs[k].Trim());
 							if (pass == ScanPass.InheritedMembers) {
 								string implementsIntf = Identifiers.GetQualifiedIdentifier(implementsIntfs[k].Trim(), 0);
-							accessStorageElementsStack.Peek().Add(implementsIntf); 
+							implementedInterfacesStack.Peek().Add(implementsIntf); 
 							}
 						}
 					}
@@ -366,14 +357,14 @@ public static class SourceInfoPass {
 					JavaClassTracker.Instance.SetImplementedTypes(baseGenerics);
 
 					if (pass == ScanPass.TypesAndStaticMembers) {
-						bool thereAreParams = CodeText.IndexOfWord(s, Keywords.Static, 0, true) > -1;
+						bool isStatic = CodeText.IndexOfWord(s, Keywords.Static, 0, true) > -1;
 						ClassConversionCS current = new ClassConversionCS(className, JavaClassTracker.Instance.ClassName, ClassKind.ClassType,
-							            JavaClassTracker.Instance.CurrentTypeParameterNames, thereAreParams, false, false);
+							            JavaClassTracker.Instance.CurrentTypeParameterNames, isStatic, false, false);
 						MemberRegistry.Instance.RegisterClass(className, current);
 						KnownPackages.AddDeclaredType(JavaClassTracker.Instance.PackageName, className);
 
-						// A nested class, where scope depth is more than one and no parameter-list
-						// token appears, is registered in its parent's inner-class list.
+						// A nested class that is not static (an inner class) is registered in its
+						// parent's inner-class list.
 						if (JavaClassTracker.Instance.ClassLevel > 1 && CodeText.IndexOfWord(s, Keywords.Static, 0, true) == -1) {
 						ClassConversionCS parentClass = MemberRegistry.Instance.GetClassByKey(JavaClassTracker.Instance.OuterClassKey);
 						if (parentClass != null) {
@@ -381,11 +372,11 @@ public static class SourceInfoPass {
 						}
 					}
 				} else if (pass == ScanPass.BaseClasses) {
-					ClassConversionCS classInf = MemberRegistry.Instance.CurrentClassInfo;
-					if (classInf != null) {
-						classInf.SetBaseType(s, baseClassStmt, derivedClassGenerics);
+					ClassConversionCS classInfo = MemberRegistry.Instance.CurrentClassInfo;
+					if (classInfo != null) {
+						classInfo.SetBaseType(s, baseClassStmt, derivedClassGenerics);
 						if (baseClassStmt.Length > 0) {
-							classInf.MarkHasBaseClass();
+							classInfo.MarkHasBaseClass();
 						}
 					}
 				} else if (pass == ScanPass.InheritedMembers) {
@@ -396,11 +387,11 @@ public static class SourceInfoPass {
 						}
 					}
 				} else if (pass == ScanPass.Members) {
-						// Nested non-interface classes get an implicit outer-instance member so
+						// Nested non-static classes get an implicit outer-instance member so
 						// that references to the enclosing instance can be resolved.
-						bool isSuperClass = JavaClassTracker.Instance.ClassLevel == 1;
-						bool isInterface = CodeText.IndexOfWord(s, Keywords.Static, 0, true) > -1;
-						if (!isSuperClass && !isInterface) {
+						bool isTopLevel = JavaClassTracker.Instance.ClassLevel == 1;
+						bool isStatic = CodeText.IndexOfWord(s, Keywords.Static, 0, true) > -1;
+						if (!isTopLevel && !isStatic) {
 							string outerClass = JavaClassTracker.Instance.OuterClassName;
 							MemberRegistry.Instance.AddField("outerInstance", true, className, false, false, JavaClassTracker.Instance.OuterClassTypeParameters, "", outerClass, false);
 						}
@@ -413,8 +404,8 @@ public static class SourceInfoPass {
 				break;
 		}
 			case DeclarationType.InterfaceHeader: {
-				currentInterface = TypeNames.GetInterfaceName(s, out bool thereAreParamsInInterface);
-				braceStmt.EnterType();
+				currentInterface = TypeNames.GetInterfaceName(s);
+				typeBraces.EnterType();
 				if (currentInterface.Length > 0) {
 					if (pass == ScanPass.TypesAndStaticMembers) {
 				ClassConversionCS classInfo = MemberRegistry.Instance.CurrentClassInfo;
@@ -427,17 +418,17 @@ public static class SourceInfoPass {
 					JavaClassTracker.Instance.PushClass(currentInterface, interfaceGenerics, whereConstraints, ClassKind.InterfaceType);
 					if (pass == ScanPass.TypesAndStaticMembers) {
 						MemberRegistry.Instance.RegisterClass(currentInterface, new ClassConversionCS(currentInterface, JavaClassTracker.Instance.ClassName, ClassKind.InterfaceType,
-							JavaClassTracker.Instance.CurrentTypeParameterNames, false, isNullable && CodeText.IndexOfWord(s, Keywords.Extends, 0, true) == -1, false));
+							JavaClassTracker.Instance.CurrentTypeParameterNames, false, isFunctionalInterface && CodeText.IndexOfWord(s, Keywords.Extends, 0, true) == -1, false));
 						KnownPackages.AddDeclaredType(JavaClassTracker.Instance.PackageName, currentInterface);
 					} else if (pass == ScanPass.BaseClasses) {
 						MemberRegistry.Instance.RecordExtendedInterfaces(s); 
 					} else if (pass == ScanPass.BaseInterfaceMembers) {
 						System.Collections.Generic.List<string> interfaceList = null;
-						int implementsInterfaces = CodeText.IndexOfWord(s, Keywords.Extends, 0, true);
+						int extendsIndex = CodeText.IndexOfWord(s, Keywords.Extends, 0, true);
 						// For interfaces, extends lists the base interfaces; each one's members
 						// are copied into the current interface.
-						if (implementsInterfaces > -1 && !(Brackets.IsInsideBrackets(s, implementsInterfaces, BracketType.Angle))) {
-							interfaceList = CodeText.SplitOutsideBrackets(s.Substring(implementsInterfaces + Keywords.Extends.Length).Trim(), ',', false);
+						if (extendsIndex > -1 && !(Brackets.IsInsideBrackets(s, extendsIndex, BracketType.Angle))) {
+							interfaceList = CodeText.SplitOutsideBrackets(s.Substring(extendsIndex + Keywords.Extends.Length).Trim(), ',', false);
 					}
 					if (interfaceList != null) {
 							foreach (string intfc in interfaceList) {
@@ -482,30 +473,29 @@ public static class SourceInfoPass {
 						}
 
 						if (nextStatementLine > -1) {
-							bool enumConstantLinesStart = false;
+							bool enumHasStaticBlock = false;
 							bool enumStaticMembersPresent = false;
-							bool enumHasMembersAssignedDuringSearch = false;
+							bool staticBlockSeen = false;
 							for (int j = i + 1; j < nextStatementLine; j++) {
 								string enumConstantLine = lines[j].TrimEnd();
 								if (string.IsNullOrWhiteSpace(enumConstantLine) || CodeText.MatchesAt(enumConstantLine, 0, CommentHelper.Marker, true, true) || CodeText.MatchesAt(enumConstantLine, 0, '{', true) ||
 									CodeText.MatchesAt(enumConstantLine, 0, '}', true)) {
 									continue; 
 								}
-								string enumConstantPreBlockStart;
-								CommentHelper.ExtractComment(ref enumConstantLine, out enumConstantPreBlockStart);
-								bool enumConstantInInterface = Unconverted.IsFollowedByBlock(enumConstantLine, lines, j);
-								DeclarationType enumConstantLineType = TypeNames.GetDeclarationType(enumConstantLine, enumConstantInInterface, "");
+								CommentHelper.ExtractComment(ref enumConstantLine, out _);
+								bool enumBlockFollows = Unconverted.IsFollowedByBlock(enumConstantLine, lines, j);
+								DeclarationType enumConstantLineType = TypeNames.GetDeclarationType(enumConstantLine, enumBlockFollows, "");
 								// Most of the enum body is scanned only in the
 								// TypesAndStaticMembers and Members passes.
 								if (TypeNames.IsTypeHeader(enumConstantLineType)) {
 									Unconverted.CommentOutBlock(ref enumConstantLine, lines, j);
 								} else {
 									ClassStructureHelper.StripAnnotations(ref enumConstantLine, false, true, out _, out _, out _, out _);
-								// A bare parameter-list token inside the enum means constants with
-								// arguments follow, which counts as static members being present.
-								if (pass == ScanPass.TypesAndStaticMembers && !enumHasMembersAssignedDuringSearch && enumConstantLine.Trim() == Keywords.Static) {
-									enumHasMembersAssignedDuringSearch = true;
-									enumConstantLinesStart = true;
+								// A lone "static" (a static initializer block) in the enum counts as a
+								// static member.
+								if (pass == ScanPass.TypesAndStaticMembers && !staticBlockSeen && enumConstantLine.Trim() == Keywords.Static) {
+									staticBlockSeen = true;
+									enumHasStaticBlock = true;
 									continue;
 								} else if (enumConstantLineType == DeclarationType.EnumConstant) {
 									if (pass == ScanPass.Members) {
@@ -523,11 +513,11 @@ public static class SourceInfoPass {
 										}
 									}
 								} else if (enumConstantLineType == DeclarationType.StandardMethodHeader || enumConstantLineType == DeclarationType.ConstructorMethodHeader) {
-									bool configDbInitializer1 = TypeNames.HasNoBody(enumConstantLine);
+									bool enumMethodHasNoBody = TypeNames.HasNoBody(enumConstantLine);
 									if (pass == ScanPass.TypesAndStaticMembers) {
 										enumStaticMembersPresent = true;
 									}
-									if (!configDbInitializer1) {
+									if (!enumMethodHasNoBody) {
 										// skip all other defs in method header line(s)
 										int nextLine = Unconverted.FindBlockEnd(lines, j);
 										if (nextLine > -1) {
@@ -542,8 +532,7 @@ public static class SourceInfoPass {
 							}
 						}
 						if (pass == ScanPass.TypesAndStaticMembers) {
-							bool enumStaticMembersPresent1 = enumConstantLinesStart || enumStaticMembersPresent;
-							enumInfo = new ClassConversionCS(enumName, fullyQualifiedEnumName, ClassKind.EnumType, null, false, false, enumStaticMembersPresent1);
+							enumInfo = new ClassConversionCS(enumName, fullyQualifiedEnumName, ClassKind.EnumType, null, false, false, enumHasStaticBlock || enumStaticMembersPresent);
 							MemberRegistry.Instance.RegisterClass(enumName, enumInfo);
 						}
 					}
@@ -559,15 +548,14 @@ public static class SourceInfoPass {
 					int fldStmtLines = i;
 					DeclarationConverter.ConvertFieldDeclaration(ref s, JavaClassTracker.Instance.GetSimpleClassName(), pass, false, lines, ref fldStmtLines, null, out _, out _, out _);
 			}
-			if (arrayStart) {
-				i = arrayEnd;
+			if (isAnonymousClassField) {
+				i = anonymousClassEndLine;
 			}
 				break;
 
 		case DeclarationType.ImportStatement:
 
-			// Only lines without the parameter-list token are treated as imports; wildcard imports
-			// record a whole package.
+			// Static imports are left to the main pass; a wildcard import records a whole package.
 			if (CodeText.IndexOfWord(s, Keywords.Static, 0, true) <= -1) {
 				if (s.Contains(".*")) {
 					s = CodeText.ReplaceCode(s, ".*", "", false, true);
@@ -594,7 +582,7 @@ public static class SourceInfoPass {
 		}
 		finally {
 			ConversionState.CurrentLine = "";
-			if (topLevelCommentsOn)	{
+			if (loggingOn)	{
 				Diagnostics.LogTime(sourceName, System.Environment.TickCount - timer, "ASIP");
 			}
 		}
@@ -632,7 +620,7 @@ public static class SourceInfoPass {
 
 	/// <summary>
 	/// Returns true when the source looks like loose fields or statements, not type declarations; a
-	/// bracket line, a parameter-list token or volatile makes it false.
+	/// bracket line, a field declared static or volatile makes it false.
 	/// </summary>
 	public static bool IsFieldsOrStatementsOnly(string source) {
 		System.Collections.Generic.List<string> lines = CodeText.SplitLines(source);
