@@ -69,7 +69,7 @@ internal static class AnonymousClasses
         if (braceOnLine)
             code = code[..^1].TrimEnd();
 
-        if (!FindCreationAtEnd(code, out int newIndex, out baseTypeName, out _))
+        if (!FindCreationAtEnd(code, out _, out baseTypeName, out _))
             return false;
 
         if (braceOnLine)
@@ -124,7 +124,7 @@ internal static class AnonymousClasses
     /// constructors. False when the class is not converted (no body), so the caller skips its
     /// lines.
     /// </summary>
-    public static bool RegisterScannedClass(string line, bool insideMemberBody, bool priorMethodIsStandard, Dictionary<string, string> importedTypes, Dictionary<string, string> staticImportedTypes, string baseTypeName, List<string> lines, int lineIndex, int lastLine)
+    public static bool RegisterScannedClass(string line, bool insideMemberBody, bool priorMethodIsStatic, Dictionary<string, string> importedTypes, Dictionary<string, string> staticImportedTypes, string baseTypeName, List<string> lines, int lineIndex, int lastLine)
     {
         if (baseTypeName.Length == 0 || lastLine <= lineIndex)
             return false;
@@ -132,7 +132,7 @@ internal static class AnonymousClasses
         _classCount++;
 
         string code = line.TrimEnd().TrimEnd('{').TrimEnd();
-        bool isStatic = insideMemberBody ? priorMethodIsStandard : CodeText.IndexOfWord(code, Keywords.Static, 0, true) > -1;
+        bool isStatic = insideMemberBody ? priorMethodIsStatic : CodeText.IndexOfWord(code, Keywords.Static, 0, true) > -1;
         int openLine = code.Length < line.TrimEnd().Length ? lineIndex : CodeParser.FindNextCodeLine(lines, lineIndex + 1);
         Register(GeneratedClassName + _classCount, isStatic, lines, openLine, openLine > -1 ? FindClosingBraceLine(lines, openLine, openLine == lineIndex) : -1);
 
@@ -154,9 +154,9 @@ internal static class AnonymousClasses
     /// <summary>
     /// Main pass: replaces "new Base(args)" by "new AnonymousInnerClassN(args)" (the "new" is
     /// converted later like any other), joins the text that finishes the statement after the
-    /// body, marks the body lines "ignore", and queues the generated class, which InsertQueuedClasses writes
-    /// after the current member. It is static when the expression sits in a static method. False
-    /// when the class cannot be restructured.
+    /// body, marks the body lines "ignore", and queues the generated class, which
+    /// InsertQueuedClasses writes after the current member. It is static when the expression sits
+    /// in a static method. False when the class cannot be restructured.
     /// </summary>
     public static bool ReplaceWithGeneratedClass(ref string line, bool insideMethod, bool isStaticMethod, string baseTypeName, string classBody, List<string> lines, int lineIndex, int openBraceLine, int lastLine)
     {
@@ -237,7 +237,8 @@ internal static class AnonymousClasses
     /// Registers the generated class like a class the source declares, so that its creation gets
     /// its outer instance and qualifier from the registry's reference rewrites. A body that starts
     /// with a block ("new ArrayList&lt;&gt;() {{ add(1); }}") gets that block as its constructor
-    /// (ClassStructureHelper.InsertDoubleBraceConstructor), so it counts as having one and no default constructor is generated.
+    /// (ClassStructureHelper.InsertDoubleBraceConstructor), so it counts as having one and no
+    /// default constructor is generated.
     /// </summary>
     private static void Register(string className, bool isStatic, List<string> lines, int openBraceLine, int closeBraceLine)
     {
