@@ -434,14 +434,14 @@ internal static class TypeNames
     /// <summary>
     /// Looks at what follows the body of a try-with-resources that starts at lineIndex. The body's
     /// braces are at resourceBlockOpenLine and resourceBlockEndLine; statementEndLine is the last
-    /// line of the whole statement (with its catch and finally clauses). hasOtherLinesInBetween
-    /// is true when catch clauses follow, hasCodeAfterBlock when a finally clause follows: both
-    /// need an outer try around the "with" block.
+    /// line of the whole statement (with its catch and finally clauses). hasCatch is true when
+    /// catch clauses follow, hasFinally when a finally clause follows: both need an outer try
+    /// around the "with" block.
     /// </summary>
-    public static void AnalyzeTryWithResources(List<string> lines, int lineIndex, out int resourceBlockOpenLine, out int resourceBlockEndLine, out int statementEndLine, out bool hasOtherLinesInBetween, out bool hasCodeAfterBlock)
+    public static void AnalyzeTryWithResources(List<string> lines, int lineIndex, out int resourceBlockOpenLine, out int resourceBlockEndLine, out int statementEndLine, out bool hasCatch, out bool hasFinally)
     {
-        hasOtherLinesInBetween = false;
-        hasCodeAfterBlock = false;
+        hasCatch = false;
+        hasFinally = false;
         Unconverted.IsFollowedByBlock(lines[lineIndex], lines, lineIndex, out resourceBlockOpenLine);
         resourceBlockEndLine = Unconverted.FindBlockEnd(lines, lineIndex);
         statementEndLine = resourceBlockEndLine;
@@ -457,9 +457,9 @@ internal static class TypeNames
         {
             string text = lines[next].Trim();
             if (StartsWithWord(text, "catch"))
-                hasOtherLinesInBetween = true;
+                hasCatch = true;
             else if (StartsWithWord(text, "finally"))
-                hasCodeAfterBlock = true;
+                hasFinally = true;
             else
                 break;
 
@@ -474,8 +474,9 @@ internal static class TypeNames
 
     /// <summary>
     /// Records an import: a single-type import is noted in KnownPackages, a nested class
-    /// ("a.b.Outer.Inner") maps its short name to "Outer.Inner" in typeMap; a static import maps the member to "Class.member" in memberMap. ignore is true
-    /// for java.lang, which Java imports implicitly (the other packages follow the import options).
+    /// ("a.b.Outer.Inner") maps its short name to "Outer.Inner" in typeMap; a static import maps
+    /// the member to "Class.member" in memberMap. ignore is true for java.lang, which Java imports
+    /// implicitly (the other packages follow the import options).
     /// </summary>
     public static void RecordImport(string importLine, Dictionary<string, string> typeMap, Dictionary<string, string> memberMap, out bool ignore)
     {
