@@ -2,7 +2,6 @@ using JavaToPythonLogicCS;
 using System;
 using System.Collections.Generic;
 using LorriVik_for_Java_To_Python_Logic;
-using System.Linq;
 using System.Text;
 using JavaToPythonLogic;
 
@@ -214,9 +213,6 @@ internal sealed class ConversionContext
 
                 if (!handledAsInterfaceMember)
                 {
-                    if (BlockStack.Count > 0 && (!isNestedConversion || updateIndentation))
-                        _ = BlockStack.Peek().State;
-
                     if (string.IsNullOrWhiteSpace(line))
                         break;
 
@@ -741,19 +737,19 @@ internal sealed class ConversionContext
             // Output lines are separated with CRLF. The first line gets no separator. Trailing
             // semicolons are always removed.
             if (output.Length == 0)
-                _ = output.Append(line.TrimEnd(';'));
+                output.Append(line.TrimEnd(';'));
             else
-                _ = output.Append("\r\n" + line.TrimEnd(';'));
+                output.Append("\r\n" + line.TrimEnd(';'));
 
             if (singleLineComment?.Length > 0)
-                _ = output.Append(" " + CommentHelper.Marker + singleLineComment);
+                output.Append(" " + CommentHelper.Marker + singleLineComment);
 
             // The converted do-while condition is written as an extra line at the same
             // indentation, after the converted line.
             if (isDoWhileConditional && convertedDoWhileConditional?.Length > 0)
             {
                 string nextLine = CodeText.GetIndent(line) + MainPass.ExecuteNested(convertedDoWhileConditional, true, null, false).TrimStart();
-                _ = output.Append("\r\n" + nextLine);
+                output.Append("\r\n" + nextLine);
             }
 
             // The do-while block is popped after its condition line has been written.
@@ -791,7 +787,7 @@ internal sealed class ConversionContext
         {
             // The call is written at class level. Its indentation is the method's indentation with
             // the length of Indentation.Unit removed.
-            _ = output.Append("\r\n\r\n" + CodeText.ReduceIndent(CodeText.GetIndent(line), Indentation.Unit.Length) + "_static_initializer()");
+            output.Append("\r\n\r\n" + CodeText.ReduceIndent(CodeText.GetIndent(line), Indentation.Unit.Length) + "_static_initializer()");
             _hasStaticInitializer = false;
         }
 
@@ -1440,9 +1436,6 @@ internal sealed class ConversionContext
             }
         }
 
-        if (BlockStack.Count > 0)
-            _ = BlockStack.Peek().State;
-
         if (lineContents == TypesOfControlLine.Else)
         {
             line += ":";
@@ -1471,7 +1464,7 @@ internal sealed class ConversionContext
             // or the loop would never advance.
             if (loopBlock is not null && loopBlock.ExitText.Length > 0)
             {
-                _ = output.Append("\r\n" + CodeText.GetIndent(line) + loopBlock.ExitText.TrimStart());
+                output.Append("\r\n" + CodeText.GetIndent(line) + loopBlock.ExitText.TrimStart());
                 return;
             }
         }
@@ -1498,12 +1491,12 @@ internal sealed class ConversionContext
             string? tabs = CodeText.GetIndent(line);
             if (_doWhileDepth > 1)
             {
-                _ = output.Append("\r\n" + tabs + "loop_condition" + _doWhileDepth + " = True");
+                output.Append("\r\n" + tabs + "loop_condition" + _doWhileDepth + " = True");
                 line = tabs + "while loop_condition" + _doWhileDepth + ":";
             }
             else
             {
-                _ = output.Append("\r\n" + tabs + "loop_condition = True");
+                output.Append("\r\n" + tabs + "loop_condition = True");
                 line = tabs + "while loop_condition:";
             }
             StatementRewriter.EnsureBlockBody(lines, lineIndex, true);
