@@ -479,18 +479,18 @@ internal sealed class ConversionContext
                         {
                             if (_currentMethod is not null)
                             {
-                                int continueIndex = StringHelper.IndexOf(line, Keywords.Return);
-                                if (continueIndex > -1)
+                                int returnIndex = StringHelper.IndexOf(line, Keywords.Return);
+                                if (returnIndex > -1)
                                 {
-                                    // Takes the text after the keyword, without spaces or the
-                                    // semicolon, as the label. Example: "continue outer;" gives
-                                    // "outer".
-                                    string label = line[(continueIndex + Keywords.Return.Length)..].TrimStart().TrimEnd([';', ' ']);
+                                    // Takes the text after "return", without spaces or the
+                                    // semicolon, as the returned value. Example: "return x;"
+                                    // gives "x".
+                                    string returnValue = line[(returnIndex + Keywords.Return.Length)..].TrimStart().TrimEnd([';', ' ']);
 
-                                    // The line is only rebuilt when the current method reports
-                                    // that the label was handled.
-                                    if (_currentMethod.TryConvertValue(ref label, false))
-                                        line = CodeText.GetIndent(line) + Keywords.Return + " " + label + ";";
+                                    // The line is only rebuilt when the method's return-type
+                                    // converter changed the value.
+                                    if (_currentMethod.TryConvertValue(ref returnValue, false))
+                                        line = CodeText.GetIndent(line) + Keywords.Return + " " + returnValue + ";";
                                 }
                             }
                         }
@@ -501,8 +501,9 @@ internal sealed class ConversionContext
                         else if (!CodeText.MatchesAt(line, 0, Keywords.Throw, true, true))
                         {
                             // A switch header only starts a switch block when its body brace
-                            // follows. When IsInMethodBody is not set, nothing is written for the header.
-                            // IsInMethodBody here is the same flag that marks being inside a method body.
+                            // follows. When the switch is not converted to match (option
+                            // ConvertSwitchToMatchCase off, or the switch cannot become one),
+                            // nothing is written for the header.
                             if (nextLineBeginsBlock && CodeText.MatchesAt(line, 0, Keywords.Switch, true, true))
                             {
                                 ConvState switchBlock = new ConvState(BlockType.SwitchBlock);
@@ -607,11 +608,9 @@ internal sealed class ConversionContext
 
                         StatementRewriter.SeparateSideEffects(ref line, lines, lineIndex, output, isDoWhileConditional, out convertedDoWhileConditional, this, "");
 
-                        // References to members inherited from the base class (this variable, the
-                        // base's registry key) or to constants of implemented interfaces are made explicit.
-                        string conditionVariable = JavaClassTracker.Instance.BaseClassKey;
-
-                        InheritedMembers.QualifyReferences(ref line, conditionVariable);
+                        // References to members inherited from the base class (given by its
+                        // registry key) or to constants of implemented interfaces are made explicit.
+                        InheritedMembers.QualifyReferences(ref line, JavaClassTracker.Instance.BaseClassKey);
 
                         ConvertStaticAccessThroughInstance(ref line);
                         ConvertCastArguments(ref line);
@@ -640,20 +639,20 @@ internal sealed class ConversionContext
                         MemberRegistry.Instance.RewriteNestedClassReferences(ref line, false);
                         ClassStructureHelper.ConvertQualifiedThis(ref line);
 
-                        string localMethodName = JavaClassTracker.Instance.GetSimpleClassName();
+                        string className = JavaClassTracker.Instance.GetSimpleClassName();
 
-                        MemberRegistry.Instance.ConvertFieldReferences(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
-                        MemberRegistry.Instance.ConvertOuterClassFieldReferences(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
-                        MemberRegistry.Instance.ConvertQualifiedFieldReferences(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
+                        MemberRegistry.Instance.ConvertFieldReferences(ref line, className, isVariableDeclaration || isFieldDeclaration, this);
+                        MemberRegistry.Instance.ConvertOuterClassFieldReferences(ref line, className, isVariableDeclaration || isFieldDeclaration, this);
+                        MemberRegistry.Instance.ConvertQualifiedFieldReferences(ref line, className, isVariableDeclaration || isFieldDeclaration, this);
 
                         // ConvertLocalVariableReferences only runs for method logic, never for field initializers.
                         if (declarationType == DeclarationType.MethodLogic)
-                            MemberRegistry.Instance.ConvertLocalVariableReferences(ref line, localMethodName, isVariableDeclaration, this);
+                            MemberRegistry.Instance.ConvertLocalVariableReferences(ref line, className, isVariableDeclaration, this);
 
-                        MemberRegistry.Instance.ConvertMethodCalls(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
-                        MemberRegistry.Instance.ConvertOuterClassMethodCalls(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
+                        MemberRegistry.Instance.ConvertMethodCalls(ref line, className, isVariableDeclaration || isFieldDeclaration, this);
+                        MemberRegistry.Instance.ConvertOuterClassMethodCalls(ref line, className, isVariableDeclaration || isFieldDeclaration, this);
                         MemberRegistry.Instance.ConvertConstructorCalls(ref line, isVariableDeclaration || isFieldDeclaration, this);
-                        MemberRegistry.Instance.ConvertQualifiedMethodCalls(ref line, localMethodName, isVariableDeclaration || isFieldDeclaration, this);
+                        MemberRegistry.Instance.ConvertQualifiedMethodCalls(ref line, className, isVariableDeclaration || isFieldDeclaration, this);
 
                         JavaToPythonMethodTranslator.TranslateArraysMethods(ref line);
 
@@ -798,7 +797,7 @@ internal sealed class ConversionContext
     private void ConvertMethodHeader(ref string line, List<string> lines, int lineIndex, StringBuilder output)
     {
         IsInMethodBody = true;
-        // A method is static when its header contains the static keyword from Keywords.Static.
+        // A method is static when its header contains the keyword "static".
         _isStaticMethod = CodeText.IndexOfWord(line, Keywords.Static, 0, true) > -1;
 
         _isInConstructor = false;
@@ -895,8 +894,8 @@ internal sealed class ConversionContext
 
         if (openBraceLine > -1 && CodeText.MatchesAt(lines[openBraceLine], 0, '{', true))
         {
-            // Non-static constructors, outside an enum, get an outer instance parameter when the
-            // context's IsInnerInstanceClass flag is set.
+            // Non-static constructors, outside an enum, get an outer instance parameter when
+            // JavaClassTracker.IsInnerInstanceClass is set.
             bool innerClassScope = !_isStaticMethod && !_isInEnum && JavaClassTracker.Instance.IsInnerInstanceClass;
 
             int firstBodyLine = CodeParser.FindNextCodeLine(lines, openBraceLine + 1);
@@ -980,7 +979,7 @@ internal sealed class ConversionContext
                         string typeArgs = ClassStructureHelper.GetOuterInstanceArgument(outerType.SimpleName, JavaClassTracker.Instance.OuterClassName);
                         insertIndex = firstBodyLine;
                         // A constructor with no explicit chain still calls the outer type's base
-                        // constructor, when that state's TakesOuterInstance flag is set.
+                        // constructor, when that state's TakesOuterInstance is set.
                         lines.Insert(insertIndex, Keywords.Super + "(" + typeArgs + ");");
                     }
                 }
@@ -1267,11 +1266,11 @@ internal sealed class ConversionContext
             }
 
             string importTarget = Identifiers.GetIdentifierBefore(line.TrimEnd(';', ' '), -1);
-            int index2 = importTarget.LastIndexOf('.');
+            int lastDot = importTarget.LastIndexOf('.');
 
-            if (MemberRegistry.Instance.IsDefinedClass(importTarget) && index2 > -1)
+            if (MemberRegistry.Instance.IsDefinedClass(importTarget) && lastDot > -1)
             {
-                string namespaceName = importTarget[..index2];
+                string namespaceName = importTarget[..lastDot];
 
                 line = CodeText.GetIndent(line) + "import " + namespaceName + ";";
             }
@@ -1488,16 +1487,16 @@ internal sealed class ConversionContext
             IsInMethodBody = true;
             Unconverted.AddMissingBraces(lines, lineIndex);
             _doWhileDepth++;
-            string? tabs = CodeText.GetIndent(line);
+            string indent = CodeText.GetIndent(line);
             if (_doWhileDepth > 1)
             {
-                output.Append("\r\n" + tabs + "loop_condition" + _doWhileDepth + " = True");
-                line = tabs + "while loop_condition" + _doWhileDepth + ":";
+                output.Append("\r\n" + indent + "loop_condition" + _doWhileDepth + " = True");
+                line = indent + "while loop_condition" + _doWhileDepth + ":";
             }
             else
             {
-                output.Append("\r\n" + tabs + "loop_condition = True");
-                line = tabs + "while loop_condition:";
+                output.Append("\r\n" + indent + "loop_condition = True");
+                line = indent + "while loop_condition:";
             }
             StatementRewriter.EnsureBlockBody(lines, lineIndex, true);
             BlockStack.Push(new ConvState(BlockType.DoWhileBlock));
@@ -1835,7 +1834,7 @@ internal sealed class ConversionContext
 
         if (type == DeclarationType.StandardMethodHeader)
         {
-            // A member with no access modifier gets the one from Keywords.Public added.
+            // A member with no access modifier gets "public" added.
             if (TypeNames.GetAccessModifier(line).Length == 0)
                 line = CodeText.GetIndent(line) + Keywords.Public + " " + line.TrimStart();
 
@@ -2032,7 +2031,7 @@ internal sealed class ConversionContext
     }
 
     /// <summary>
-    /// Flags "&gt;&gt;&gt;" when FindOpeningAngle at the third "&gt;" returns -1 or less.
+    /// Flags "&gt;&gt;&gt;" when its third "&gt;" closes no "&lt;" (FindOpeningAngle returns -1).
     /// </summary>
     private void CheckUnsignedRightShift(ref string line)
     {
@@ -2068,10 +2067,10 @@ internal sealed class ConversionContext
 
                 if (value.Length > 0 && TypeAnalyzer.SplitTypeName(value, out string? typeName, out _, out _, false, false))
                 {
-                    BuiltInType cilType = TypeNames.UnboxingMethods[key];
+                    BuiltInType builtInType = TypeNames.UnboxingMethods[key];
 
-                    if (TypeAnalyzer.GetBuiltInType(typeName) == cilType ||
-                        ((typeName == "BigInteger" || typeName == "java.math.BigInteger") && (cilType == BuiltInType.Int || cilType == BuiltInType.Long)))
+                    if (TypeAnalyzer.GetBuiltInType(typeName) == builtInType ||
+                        ((typeName == "BigInteger" || typeName == "java.math.BigInteger") && (builtInType == BuiltInType.Int || builtInType == BuiltInType.Long)))
                     {
                         line = line.Remove(index, ("." + key).Length);
 
@@ -2218,18 +2217,18 @@ internal sealed class ConversionContext
             }
         }
 
-        int index2 = -1;
-        while ((index2 = CodeText.IndexOfOutsideLiterals(line, ".values()", index2 + 1, true)) > -1)
+        int valuesIndex = -1;
+        while ((valuesIndex = CodeText.IndexOfOutsideLiterals(line, ".values()", valuesIndex + 1, true)) > -1)
         {
             if (AppCore.IsAborted)
                 return;
 
-            string value = Qualifiers.GetQualifier(line, index2 + 1);
+            string value = Qualifiers.GetQualifier(line, valuesIndex + 1);
 
             if (value.Length > 0 && MemberRegistry.Instance.IsEnumType(value))
             {
-                int startOfTypeNameIndex = StringHelper.LastIndexOfOrdinal(line, value, index2);
-                int startOfLenCallIndex = index2 + ".values()".Length;
+                int startOfTypeNameIndex = StringHelper.LastIndexOfOrdinal(line, value, valuesIndex);
+                int startOfLenCallIndex = valuesIndex + ".values()".Length;
                 int newCallIndex;
 
                 if (startOfLenCallIndex < line.Length && CodeText.MatchesAt(line, startOfLenCallIndex, ".length", false, true))
@@ -2241,11 +2240,11 @@ internal sealed class ConversionContext
 
                     // Both indexes are moved right by the length of "len(", so they still point at
                     // the same text after the insertion.
-                    index2 += "len(".Length;
+                    valuesIndex += "len(".Length;
                     startOfTypeNameIndex += "len(".Length;
                 }
 
-                newCallIndex = line.IndexOf(')', index2);
+                newCallIndex = line.IndexOf(')', valuesIndex);
 
                 line = StringHelper.ReplaceAt(line, startOfTypeNameIndex, 1 + newCallIndex - startOfTypeNameIndex, "[e.name for e in " + value + "]");
             }
@@ -2417,28 +2416,28 @@ internal sealed class ConversionContext
     }
 
     /// <summary>
-    /// Rewrites static calls made through an instance or a type argument (after the marker
-    /// PythonKeywords.New) into a direct call on the type.
+    /// Rewrites static calls made through an instance or a type argument (after the keyword
+    /// "new") into a direct call on the type.
     /// </summary>
     private void ConvertStaticAccessThroughInstance(ref string line)
     {
         if (line.IndexOf('.') == -1)
             return;
 
-        int index6 = -1;
-        while ((index6 = CodeText.IndexOfWord(line, PythonKeywords.New, index6 + 1, true)) > -1)
+        int index = -1;
+        while ((index = CodeText.IndexOfWord(line, PythonKeywords.New, index + 1, true)) > -1)
         {
             if (AppCore.IsAborted)
                 return;
 
-            int endOfCalledStatic = index6 + PythonKeywords.New.Length;
+            int endOfCalledStatic = index + PythonKeywords.New.Length;
 
             if (endOfCalledStatic == line.Length)
                 continue;
 
             char c = CodeText.NextNonSpaceChar(line, endOfCalledStatic);
 
-            // A marker followed by "(" or "=" is a call or an assignment, not static access
+            // A "new" followed by "(" or "=" is a call or an assignment, not static access
             // through an instance.
             if (c is '(' or '=')
                 continue;
@@ -2448,7 +2447,7 @@ internal sealed class ConversionContext
             if (callObject.Length == 0)
                 continue;
 
-            int indexOfFirstParenth = line.IndexOf('(', index6);
+            int indexOfFirstParenth = line.IndexOf('(', index);
 
             if (indexOfFirstParenth == -1)
                 continue;
@@ -2478,7 +2477,7 @@ internal sealed class ConversionContext
             else
                 continue;
 
-            if (CodeParser.TryFindAccessedNewExpression(ref line, ref index6, ref startIndex, out int closeParenthIndex, out int endParenthIndex))
+            if (CodeParser.TryFindAccessedNewExpression(ref line, ref index, ref startIndex, out int closeParenthIndex, out int endParenthIndex))
             {
                 VariablePrivateInfo conversion = new VariablePrivateInfo(callObject, generics, "");
                 int endIndexOfCall = endParenthIndex + 1;
@@ -2497,18 +2496,18 @@ internal sealed class ConversionContext
         if (line.IndexOf('(') == -1)
             return;
 
-        int index7 = -1;
-        while ((index7 = CodeText.IndexOfOutsideLiterals(line, "((", index7 + 1, true)) > -1)
+        int index = -1;
+        while ((index = CodeText.IndexOfOutsideLiterals(line, "((", index + 1, true)) > -1)
         {
             if (AppCore.IsAborted)
                 return;
 
-            int endIndex = Brackets.FindClosingBracket(line, index7);
+            int endIndex = Brackets.FindClosingBracket(line, index);
 
             if (endIndex == -1)
                 break;
 
-            if (StatementRecognizer.TryParseCast(ref line, index7 + 1, out _, out string arg, out _))
+            if (StatementRecognizer.TryParseCast(ref line, index + 1, out _, out string arg, out _))
             {
                 int endIndexOfCall = endIndex + 1;
 
@@ -2516,7 +2515,7 @@ internal sealed class ConversionContext
                 if (typeName.Length > 0 && Identifiers.IsIdentifier(typeName))
                 {
                     VariablePrivateInfo cast = new VariablePrivateInfo(typeName, firstVar, secondVar);
-                    VariablePrivateInfo.ConvertUsage(cast, ref line, ref index7, ref endIndexOfCall);
+                    VariablePrivateInfo.ConvertUsage(cast, ref line, ref index, ref endIndexOfCall);
                 }
             }
         }
