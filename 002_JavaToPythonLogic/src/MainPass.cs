@@ -11,23 +11,23 @@ using System.Text;
 public static class MainPass
 {
 	private static ConversionContext nestedProcessor;
-	internal static string ExecuteNested(string source, bool initFlag = true, ConversionContext parent = null, bool passFlag = false)
+	internal static string ExecuteNested(string source, bool startInMethodBody = true, ConversionContext parent = null, bool updateIndentation = false)
 	{
 		try
 		{
 			// Nested runs reuse the parent's processor state. The finally block clears it so a
 			// later top-level call never picks it up.
 			nestedProcessor = parent == null ? null : parent.Clone;
-			return Execute(source, true, passFlag, initFlag, "");
+			return Execute(source, true, updateIndentation, startInMethodBody, "");
 		}
 		finally
 		{
 			nestedProcessor = null;
 		}
 	}
-	public static string Execute(string source, bool isNested, bool passFlag, bool initFlag, string fileName)
+	public static string Execute(string source, bool isNested, bool updateIndentation, bool startInMethodBody, string fileName)
 	{
-		int startTicks = global::System.Environment.TickCount;
+		int startTicks = Environment.TickCount;
 		StringBuilder output = new StringBuilder(source.Length);
 		ConversionContext processor;
 		if (isNested && nestedProcessor != null)
@@ -37,11 +37,9 @@ public static class MainPass
 		else
 		{
 			processor = new ConversionContext();
-			processor.SetInMethodBody(initFlag);
+			processor.SetInMethodBody(startInMethodBody);
 		}
 		List<string> lines = CodeText.SplitLines(source);
-		bool profiling;
-		int lineIndex;
 		if (!isNested)
 		{
 			JavaClassTracker.Instance.BeginFile(false, fileName);
@@ -62,8 +60,8 @@ public static class MainPass
 				lines.Insert(insertIndex, Indentation.Unit + "}");
 			}
 		}
-		profiling = Diagnostics.IsEnabled;
-		lineIndex = -1;
+		bool profiling = Diagnostics.IsEnabled;
+		int lineIndex = -1;
 		// lineIndex is passed by ref, so the processor may advance it to consume several lines at
 		// once.
 		while (lineIndex < lines.Count - 1)
@@ -81,21 +79,18 @@ public static class MainPass
 				{
 					Diagnostics.LogLine(line, "MainPass.Execute", fileName, isNested);
 				}
-				processor.ConvertLine(ref line, lines, ref lineIndex, isNested, passFlag, output, fileName);
+				processor.ConvertLine(ref line, lines, ref lineIndex, isNested, updateIndentation, output, fileName);
 			}
 		}
 		if (!isNested)
 		{
 			StatementRewriter.InsertTypeVarDeclarations(processor, output);
 			processor.Imports.PrependImports(output);
-		}
-		if (!isNested)
-		{
 			ConversionState.CurrentLine = "";
 		}
 		if (profiling)
 		{
-			Diagnostics.LogTime(fileName, global::System.Environment.TickCount - startTicks, "MP");
+			Diagnostics.LogTime(fileName, Environment.TickCount - startTicks, "MP");
 		}
 		return output.ToString();
 	}
