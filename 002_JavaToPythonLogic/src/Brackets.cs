@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// Bracket matching. Brackets inside string and char literals are skipped, and an index that
 /// is out of range or not on a bracket gives -1 (or "") rather than an exception.
