@@ -616,7 +616,7 @@ internal static class CodeParser
         while (true)
         {
             if (s.StartsWith("final ", StringComparison.Ordinal))
-                s = s.Substring(6).TrimStart();
+                s = s.Substring("final ".Length).TrimStart();
             else if (s.StartsWith('@'))
             {
                 string annotation = Identifiers.GetQualifiedIdentifier(s, 1);
@@ -687,21 +687,21 @@ internal static class CodeParser
     }
 
     /// <summary>
-    /// Finds the argument list of the "new T(...)" whose '(' is at startIndex in a static access
-    /// through a new instance. start is the index of the "new" expression, end the index of its
-    /// ')'. True when a member access follows the expression.
+    /// Finds the argument list of the "new T(...)" whose '(' is at openParenIndex in a static access
+    /// through a new instance. newStart is the index of the "new" expression, closeParenIndex the
+    /// index of its ')'. True when a member access follows the expression.
     /// </summary>
-    public static bool TryFindAccessedNewExpression(ref string line, ref int newIndex, ref int startIndex, out int start, out int end)
+    public static bool TryFindAccessedNewExpression(ref string line, ref int newIndex, ref int openParenIndex, out int newStart, out int closeParenIndex)
     {
-        start = -1;
-        end = -1;
-        if (line is null || startIndex < 0 || startIndex >= line.Length || line[startIndex] != '(')
+        newStart = -1;
+        closeParenIndex = -1;
+        if (line is null || openParenIndex < 0 || openParenIndex >= line.Length || line[openParenIndex] != '(')
             return false;
-        int close = Brackets.FindClosingBracket(line, startIndex);
+        int close = Brackets.FindClosingBracket(line, openParenIndex);
         if (close == -1)
             return false;
-        start = Math.Max(newIndex, 0);
-        end = close;
+        newStart = Math.Max(newIndex, 0);
+        closeParenIndex = close;
         return CodeText.NextNonSpaceChar(line, close + 1) == '.';
     }
 
@@ -710,7 +710,7 @@ internal static class CodeParser
     {
         string s = (line ?? "").TrimStart();
         if (s.StartsWith("elif ", StringComparison.Ordinal) || s.StartsWith("elif(", StringComparison.Ordinal)
-            || (s.StartsWith("else", StringComparison.Ordinal) && s.Substring(4).TrimStart().StartsWith("if", StringComparison.Ordinal)))
+            || (s.StartsWith("else", StringComparison.Ordinal) && s.Substring("else".Length).TrimStart().StartsWith("if", StringComparison.Ordinal)))
             return InsertionPoint.ElseIfHeader;
         if (CodeText.MatchesAt(s, 0, "if", false, true))
             return InsertionPoint.IfHeader;

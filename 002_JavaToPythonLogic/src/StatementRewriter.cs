@@ -381,14 +381,14 @@ internal static class StatementRewriter
     /// is exclusive (a "&lt;=" bound gets "+ 1"), step is "+1" or the signed step, and collection
     /// names c for a bound "c.size()". Otherwise isWhileConversion asks for a while loop.
     /// </summary>
-    public static void AnalyzeForLoop(string initializer, string condition, string update, List<string> lines, int lineIndex, out bool isWhileConversion, out string rangeTo, out string step, out string loopVariable, out string rangeFrom, out string declaration, out string collection)
+    public static void AnalyzeForLoop(string initializer, string condition, string update, List<string> lines, int lineIndex, out bool isWhileConversion, out string rangeTo, out string step, out string loopVariable, out string rangeFrom, out string declaredType, out string collection)
     {
         isWhileConversion = true;
         rangeTo = "";
         step = "";
         loopVariable = "";
         rangeFrom = "";
-        declaration = "";
+        declaredType = "";
         collection = "";
 
         initializer = (initializer ?? "").Trim();
@@ -469,7 +469,7 @@ internal static class StatementRewriter
         loopVariable = variable;
         rangeFrom = startValue;
         rangeTo = bound;
-        declaration = typeText;
+        declaredType = typeText;
         step = stepValue == 1 ? "+1" : stepValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
         if (StringHelper.EndsWithOrdinal(bound, ".size()"))
@@ -1226,7 +1226,7 @@ internal static class StatementRewriter
                 return false;
 
             string code = lines[i];
-            int comment = code.IndexOf("//", System.StringComparison.Ordinal);
+            int comment = code.IndexOf(CommentHelper.Marker, System.StringComparison.Ordinal);
             if (comment > -1)
                 code = code[..comment];
 
