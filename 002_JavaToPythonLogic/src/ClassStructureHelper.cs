@@ -434,7 +434,7 @@ internal static class ClassStructureHelper
         if (Regex.IsMatch(code.Trim(), @"^[A-Z_$][A-Z0-9_$]*\s*(\(.*\))?\s*,$"))
             return false;
 
-        return Regex.IsMatch(code, @"(\+|-|\*|/|%|&&|\|\||=|\?|:|,|\.|&|\||\^|->)$") && !code.EndsWith("//", System.StringComparison.Ordinal)
+        return Regex.IsMatch(code, @"(\+|-|\*|/|%|&&|\|\||=|\?|:|,|\.|&|\||\^|->)$") && !code.EndsWith(CommentHelper.Marker, System.StringComparison.Ordinal)
             && !Regex.IsMatch(code.Trim(), @"^(case\b.*|default\s*|[A-Za-z_$][\w$]*\s*):$");
     }
 

@@ -107,10 +107,10 @@ internal static class StatementRecognizer
     public static bool IsElseIfHeader(string line)
     {
         string text = line.TrimStart();
-        if (!text.StartsWith("else", StringComparison.Ordinal) || text.Length == 4 || !char.IsWhiteSpace(text[4]))
+        if (!text.StartsWith("else", StringComparison.Ordinal) || text.Length == "else".Length || !char.IsWhiteSpace(text["else".Length]))
             return false;
 
-        return StartsWithKeywordAndParen(text.Substring(4).TrimStart(), "if");
+        return StartsWithKeywordAndParen(text.Substring("else".Length).TrimStart(), "if");
     }
 
     /// <summary>True if the line starts with "for (".</summary>

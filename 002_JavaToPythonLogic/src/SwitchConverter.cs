@@ -181,7 +181,7 @@ internal sealed class SwitchConverter
         for (int i = headerIndex; i < lines.Count; i++)
         {
             string text = lines[i].Trim();
-            if (text == "ignore" || text.StartsWith("//", StringComparison.Ordinal))
+            if (text == "ignore" || text.StartsWith(CommentHelper.Marker, StringComparison.Ordinal))
                 continue;
 
             if (opened && depth == 1 && IsLabel(text))
@@ -304,7 +304,7 @@ internal sealed class SwitchConverter
         for (int i = lineIndex + 1; i < lines.Count; i++)
         {
             string text = lines[i].Trim();
-            if (text == "ignore" || text.StartsWith("//", StringComparison.Ordinal))
+            if (text == "ignore" || text.StartsWith(CommentHelper.Marker, StringComparison.Ordinal))
                 continue;
 
             if (depth == 0 && IsLabel(text))
@@ -339,7 +339,7 @@ internal sealed class SwitchConverter
         for (int i = start; i < lines.Count; i++)
         {
             string text = lines[i].Trim();
-            if (text == "ignore" || text.StartsWith("//", StringComparison.Ordinal))
+            if (text == "ignore" || text.StartsWith(CommentHelper.Marker, StringComparison.Ordinal))
                 continue;
 
             foreach (char c in text)
@@ -387,7 +387,7 @@ internal sealed class SwitchConverter
         for (int i = lineIndex + 1; i < lines.Count; i++)
         {
             string text = lines[i].Trim();
-            if (text.Length == 0 || text == "ignore" || text.StartsWith("//", StringComparison.Ordinal))
+            if (text.Length == 0 || text == "ignore" || text.StartsWith(CommentHelper.Marker, StringComparison.Ordinal))
                 continue;
 
             if (text == "{")
@@ -429,7 +429,7 @@ internal sealed class SwitchConverter
         for (int i = headerIndex; i < lines.Count; i++)
         {
             string text = lines[i].Trim();
-            if (text == "ignore" || text.StartsWith("//", StringComparison.Ordinal))
+            if (text == "ignore" || text.StartsWith(CommentHelper.Marker, StringComparison.Ordinal))
                 continue;
 
             if (opened && depth == 1 && IsLabel(text))
@@ -515,7 +515,7 @@ internal sealed class SwitchConverter
         for (int i = start; i > stop; i--)
         {
             string text = lines[i].Trim();
-            if (text.Length > 0 && text != "ignore" && !text.StartsWith("//", StringComparison.Ordinal) && text != "}" && text != "{")
+            if (text.Length > 0 && text != "ignore" && !text.StartsWith(CommentHelper.Marker, StringComparison.Ordinal) && text != "}" && text != "{")
                 return i;
         }
 
