@@ -22,7 +22,7 @@ internal abstract class JavaClassTrackerBase
         /// <summary>
         /// The registry key of the class ("Outer.Inner"); set when the entry is pushed.
         /// </summary>
-        public string Name { get; internal set; } = "";
+        public string Key { get; internal set; } = "";
 
         public IReadOnlyList<string> TypeParameterNames { get; }
 
@@ -166,7 +166,7 @@ internal abstract class JavaClassTrackerBase
                     first = false;
                     continue;
                 }
-                yield return entry.Name;
+                yield return entry.Key;
             }
         }
     }
@@ -379,12 +379,12 @@ internal abstract class JavaClassTrackerBase
             return;
         }
         ClassEntry top = OpenClasses.Peek();
-        if (top.Name.Length == 0)
+        if (top.Key.Length == 0)
         {
             ClassEntry outer = GetEnclosingEntry(1);
-            top.Name = outer == null || outer.Name.Length == 0 ? top.DeclaredName : outer.Name + "." + top.DeclaredName;
+            top.Key = outer == null || outer.Key.Length == 0 ? top.DeclaredName : outer.Key + "." + top.DeclaredName;
         }
-        currentClassKey = top.Name;
+        currentClassKey = top.Key;
     }
 
     /// <summary>
@@ -393,7 +393,7 @@ internal abstract class JavaClassTrackerBase
     protected void UpdateOuterClassKey()
     {
         ClassEntry outer = GetEnclosingEntry(1);
-        outerClassKey = outer == null ? "" : outer.Name;
+        outerClassKey = outer == null ? "" : outer.Key;
     }
 
     private ClassEntry GetEnclosingEntry(int level)

@@ -8,7 +8,7 @@ namespace JavaToPythonLogic
 	internal sealed class JavaClassTracker : JavaClassTrackerBase
 	{
 		/// <summary>
-		/// Per-class entry on the tracker stack; it adds interface, static and enum flags and
+		/// Per-class entry on the tracker stack; it adds interface, static and anonymous-class flags and
 		/// caches the class's registered fields and methods.
 		/// </summary>
 		private sealed class ClassState : JavaClassTrackerBase.ClassEntry
@@ -17,9 +17,9 @@ namespace JavaToPythonLogic
 
 			public bool IsStatic {get;}
 
-			public bool IsEnum {get;}
+			public bool IsAnonymous {get;}
 
-			public IReadOnlyList<InheritedType> TypeParameters {get; private set;}
+			public IReadOnlyList<InheritedType> InheritedTypes {get; private set;}
 
 			public IReadOnlyList<CustomMemberDataCS> Methods {get; private set;}
 
@@ -28,30 +28,30 @@ namespace JavaToPythonLogic
 			public List<RegisteredMember> AddedItems {get; private set;} = new List<RegisteredMember>();
 
 			/// <summary>
-			/// Type parameters are copied into a list in set enumeration order, so their order is
+			/// Inherited types are copied into a list in set enumeration order, so their order is
 			/// not guaranteed to match the declaration.
 			/// </summary>
-			public ClassState(string className, IReadOnlyList<string> baseTypes, ClassKind kind, bool isInterface, bool isStatic, bool isEnum, HashSet<TypeReference> typeParameters, IReadOnlyDictionary<string, List<string>> typeParameterBounds) : base(className, baseTypes, kind, typeParameterBounds)
+			public ClassState(string className, IReadOnlyList<string> typeParameterNames, ClassKind kind, bool isInterface, bool isStatic, bool isAnonymous, HashSet<TypeReference> inheritedTypes, IReadOnlyDictionary<string, List<string>> typeParameterBounds) : base(className, typeParameterNames, kind, typeParameterBounds)
 			{
 				IsInterface = isInterface;
 				IsStatic = isStatic;
-				IsEnum = isEnum;
-				List<InheritedType> parameterList = new List<InheritedType>();
-				foreach (TypeReference typeParameter in typeParameters)
+				IsAnonymous = isAnonymous;
+				List<InheritedType> inheritedTypeList = new List<InheritedType>();
+				foreach (TypeReference inheritedType in inheritedTypes)
 				{
-					parameterList.Add(new InheritedType(typeParameter.Name, typeParameter.GenericParameterCount));
+					inheritedTypeList.Add(new InheritedType(inheritedType.Name, inheritedType.GenericParameterCount));
 				}
-				TypeParameters = parameterList;
+				InheritedTypes = inheritedTypeList;
 			}
 
 			public void RefreshMembers()
 			{
 				// An empty class name skips the lookup, so Fields and Methods stay as they were,
 				// null before the first refresh.
-				if (Name.Length > 0)
+				if (Key.Length > 0)
 				{
-					Fields = MemberRegistry.Instance.GetVisibleFields(Name);
-					Methods = MemberRegistry.Instance.GetVisibleMethods(Name);
+					Fields = MemberRegistry.Instance.GetVisibleFields(Key);
+					Methods = MemberRegistry.Instance.GetVisibleMethods(Key);
 				}
 			}
 
@@ -78,7 +78,7 @@ namespace JavaToPythonLogic
 			((ClassState)OpenClasses.Peek()).AddedItems.AddRange(items);
 		}
 
-		public void EnterClass(string className, IReadOnlyList<string> baseTypes, IReadOnlyDictionary<string, List<string>> typeParameterBounds, ClassKind kind, bool isInterface, bool isStatic, bool isEnum, HashSet<TypeReference> typeParameters)
+		public void EnterClass(string className, IReadOnlyList<string> typeParameterNames, IReadOnlyDictionary<string, List<string>> typeParameterBounds, ClassKind kind, bool isInterface, bool isStatic, bool isAnonymous, HashSet<TypeReference> inheritedTypes)
 		{
 			// Entering the class already on top is ignored, so a repeated call for the same class
 			// does not push a duplicate level.
@@ -86,8 +86,7 @@ namespace JavaToPythonLogic
 			{
 				return;
 			}
-			ClassState c = new ClassState(className, baseTypes, kind, isInterface, isStatic, isEnum, typeParameters, typeParameterBounds);
-			OpenClasses.Push(c);
+			OpenClasses.Push(new ClassState(className, typeParameterNames, kind, isInterface, isStatic, isAnonymous, inheritedTypes, typeParameterBounds));
 			UpdateCurrentClassKey();
 			UpdateOuterClassKey();
 		}
@@ -99,11 +98,11 @@ namespace JavaToPythonLogic
 			}
 		}
 
-		public override void SetBaseClass(string first, string second)
+		public override void SetBaseClass(string baseClassName, string baseTypeArguments)
 		{
 			if (OpenClasses.Count > 0)
 			{
-				base.SetBaseClass(first, second);
+				base.SetBaseClass(baseClassName, baseTypeArguments);
 				// Members are refreshed only when this flag is clear, and only after the base
 				// update has run, so the lookup sees the updated state.
 				if (!IsSourceInfoPass)
@@ -116,7 +115,7 @@ namespace JavaToPythonLogic
 		public bool IsCurrentClassAnonymous {
 			get
 			{
-				return OpenClasses.Count > 0 && ((ClassState)OpenClasses.Peek()).IsEnum;
+				return OpenClasses.Count > 0 && ((ClassState)OpenClasses.Peek()).IsAnonymous;
 			}
 		}
 
@@ -125,7 +124,7 @@ namespace JavaToPythonLogic
 			{
 				// True only when the stack is at least two deep and the top class is not static,
 				// that is, a non-static nested class.
-				return(OpenClasses.Count <= 0 || !IsCurrentClassStatic) && OpenClasses.Count > 1;
+				return OpenClasses.Count > 1 && !IsCurrentClassStatic;
 			}
 		}
 
