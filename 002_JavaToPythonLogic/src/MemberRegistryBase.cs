@@ -254,12 +254,12 @@ internal abstract class MemberRegistryBase
     public void RecordExtendedInterfaces(string headerLine)
     {
         string key = JavaClassTracker.Instance.ClassName;
-        int extendsIndex = CodeText.IndexOfWord(headerLine, "extends", 0, true);
+        int extendsIndex = CodeText.IndexOfWord(headerLine, Keywords.Extends, 0, true);
         if (key.Length == 0 || extendsIndex == -1)
         {
             return;
         }
-        string list = headerLine.Substring(extendsIndex + "extends".Length);
+        string list = headerLine.Substring(extendsIndex + Keywords.Extends.Length);
         int braceIndex = list.IndexOf('{');
         if (braceIndex > -1)
         {
@@ -697,13 +697,13 @@ internal abstract class MemberRegistryBase
     public void AddOuterInstanceArguments(ref string line, bool unused)
     {
         int position = -1;
-        while ((position = CodeText.IndexOfWord(line, "new", position + 1, true)) > -1)
+        while ((position = CodeText.IndexOfWord(line, Keywords.New, position + 1, true)) > -1)
         {
             if (position > 0 && CodeText.PreviousNonSpaceChar(line, position - 1) == '.')
             {
                 continue;
             }
-            int nameStart = position + 3;
+            int nameStart = position + Keywords.New.Length;
             string typeText = Identifiers.GetQualifiedIdentifier(line, nameStart);
             if (typeText.Length == 0)
             {
@@ -836,7 +836,7 @@ internal abstract class MemberRegistryBase
     private void RewriteQualifiedCreations(ref string line)
     {
         int position = -1;
-        while ((position = CodeText.IndexOfWord(line, "new", position + 1, true)) > -1)
+        while ((position = CodeText.IndexOfWord(line, Keywords.New, position + 1, true)) > -1)
         {
             int dot = position - 1;
             while (dot >= 0 && line[dot] == ' ')
@@ -862,11 +862,11 @@ internal abstract class MemberRegistryBase
             string creation = line.Substring(position, open + 1 - position) + (arguments.Length == 0 ? qualifier : qualifier + ", ");
             line = line.Substring(0, qualifierStart) + creation + line.Substring(open + 1);
             position = qualifierStart;
-            string typeText = Identifiers.GetQualifiedIdentifier(line, position + 3);
+            string typeText = Identifiers.GetQualifiedIdentifier(line, position + Keywords.New.Length);
             ClassConversionCS classInfo = FindClass(typeText);
             if (classInfo != null)
             {
-                QualifyNestedClassName(ref line, position + 3, typeText, classInfo);
+                QualifyNestedClassName(ref line, position + Keywords.New.Length, typeText, classInfo);
             }
         }
     }
