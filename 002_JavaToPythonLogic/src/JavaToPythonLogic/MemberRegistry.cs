@@ -1,5 +1,4 @@
 using JavaToPythonLogicCS;
-using System;
 using System.Collections.Generic;
 using LorriVik_for_Java_To_Python_Logic;
 
@@ -41,7 +40,7 @@ namespace JavaToPythonLogic
 			}
 		}
 
-		public MemberDataCS AddLocalVariable(string name, int position, bool isFinal, string typeText, string initializerText, string ownerName)
+		public MemberDataCS AddLocalVariable(string name, int declarationLevel, bool isFinal, string typeArguments, string arrayBrackets, string typeName)
 		{
 			// A name that already passes this check is rejected before any conversion is done.
 			if (IsUntrackedName(name))
@@ -56,7 +55,7 @@ namespace JavaToPythonLogic
 			{
 				HandleSpecialKind(name, kind);
 			}
-			MemberDataCS variable = new MemberDataCS(name, false, "", "", false, kind, convertedName, position, isFinal, false, typeText, initializerText, ownerName);
+			MemberDataCS variable = new MemberDataCS(name, false, "", "", false, kind, convertedName, declarationLevel, isFinal, false, typeArguments, arrayBrackets, typeName);
 			// The same check is repeated after the variable is built; if it now passes, the list
 			// is processed before the new variable is added.
 			if (IsUntrackedName(name))
@@ -67,13 +66,13 @@ namespace JavaToPythonLogic
 			return variable;
 		}
 
-		public MemberDataCS AddField(string name, bool isPrivate, string scopeName, bool isFinal, bool isStatic, string typeText, string initializerText, string ownerName, bool isInNestedScope)
+		public MemberDataCS AddField(string name, bool isPrivate, string scopeName, bool isFinal, bool isStatic, string typeArguments, string arrayBrackets, string typeName, bool isInNestedScope)
 		{
 			ClassInfoCS kind = ClassInfoCS.None;
 			string pythonName = ReservedWords.GetFieldName(name, isFinal, isPrivate);
 			string convertedName = Options.Naming.FieldName(name, pythonName, isPrivate, kind != ClassInfoCS.None);
 			string scopeKey = JavaClassTracker.Instance.ClassName;
-			MemberDataCS field = new MemberDataCS(name, true, scopeName, scopeKey, isPrivate, kind, convertedName, 0, isFinal, isStatic, typeText, initializerText, ownerName);
+			MemberDataCS field = new MemberDataCS(name, true, scopeName, scopeKey, isPrivate, kind, convertedName, 0, isFinal, isStatic, typeArguments, arrayBrackets, typeName);
 			// Nested-scope fields are keyed as "Class.scope", or just the scope name when no class
 			// is open, e.g. "Outer" and "run" give "Outer.run".
 			if (isInNestedScope)
@@ -100,24 +99,24 @@ namespace JavaToPythonLogic
 			return field;
 		}
 
-		public void AddMethod(string declaration, string name, string scopeName, bool isStatic, bool isAbstract, bool isInNestedScope, bool isDefault, bool isOverride)
+		public void AddMethod(string declaration, string name, string scopeName, bool isPrivate, bool isStatic, bool isInNestedScope, bool isDefault, bool isExcluded)
 		{
 			// Declarations ending in ']' are skipped and register no method.
 			if (declaration.EndsWith(']'))
 			{
 				return;
 			}
-			// The header is parsed only when the declaration does not contain this keyword.
-			bool parseHeader = CodeText.IndexOfWord(declaration, Keywords.Void, 0, true) <= -1;
-			string headerPrefix = "";
-			string returnType = "";
-			string headerSuffix = "";
-			if (parseHeader)
+			// The return type is read only when the declaration is not void.
+			bool hasReturnValue = CodeText.IndexOfWord(declaration, Keywords.Void, 0, true) <= -1;
+			string typeName = "";
+			string typeArguments = "";
+			string arrayBrackets = "";
+			if (hasReturnValue)
 			{
 				string headerText = TypeNames.GetReturnType(declaration);
 				if (headerText.Length > 0)
 				{
-					CodeParser.SplitDeclaredType(headerText, out headerPrefix, out returnType, out headerSuffix);
+					CodeParser.SplitDeclaredType(headerText, out typeName, out typeArguments, out arrayBrackets);
 				}
 			}
 			string scopeKey = JavaClassTracker.Instance.ClassName;
@@ -140,14 +139,14 @@ namespace JavaToPythonLogic
 			{
 				ParseParameters(declaration, scopeName, false, out parameterCount, out minimumArgumentCount, out hasVarArgs, out parameters);
 			}
-			// These two flags are mutually exclusive: hasKeyword can only be true when
-			// lacksKeyword is false, and both are false for abstract, static or default methods.
-			bool lacksKeyword = !isAbstract && !isStatic && !isDefault && CodeText.IndexOfWord(declaration, Keywords.Final, 0, true) == -1;
-			bool hasKeyword = !isAbstract && !isStatic && !isDefault && !lacksKeyword && CodeText.IndexOfWord(declaration, Keywords.Abstract, 0, true) > -1;
+			// These two flags are mutually exclusive: hasAbstract can only be true when
+			// lacksFinal is false, and both are false when isPrivate, isStatic or isDefault is set.
+			bool lacksFinal = !isStatic && !isPrivate && !isDefault && CodeText.IndexOfWord(declaration, Keywords.Final, 0, true) == -1;
+			bool hasAbstract = !isStatic && !isPrivate && !isDefault && !lacksFinal && CodeText.IndexOfWord(declaration, Keywords.Abstract, 0, true) > -1;
 			ClassInfoCS kind = ClassInfoCS.None;
-			string pythonName = ReservedWords.GetMethodName(name, isStatic);
-			string convertedName = Options.Naming.MethodName(name, pythonName, isStatic, kind != ClassInfoCS.None);
-			CustomMemberDataCS method = new CustomMemberDataCS(name, scopeName, JavaClassTracker.Instance.ClassName, isStatic, returnType, headerSuffix, parseHeader, isAbstract, parameterCount, minimumArgumentCount, parameters, hasVarArgs, headerPrefix, kind, convertedName, lacksKeyword, hasKeyword, isOverride);
+			string pythonName = ReservedWords.GetMethodName(name, isPrivate);
+			string convertedName = Options.Naming.MethodName(name, pythonName, isPrivate, kind != ClassInfoCS.None);
+			CustomMemberDataCS method = new CustomMemberDataCS(name, scopeName, JavaClassTracker.Instance.ClassName, isPrivate, typeArguments, arrayBrackets, hasReturnValue, isStatic, parameterCount, minimumArgumentCount, parameters, hasVarArgs, typeName, kind, convertedName, lacksFinal, hasAbstract, isExcluded);
 			OverloadMarker.MarkMethodOverloads(method, MethodsByClass, "");
 			// TryAdd creates the list only the first time this key is seen; later methods are
 			// appended to the existing list.
@@ -218,13 +217,13 @@ namespace JavaToPythonLogic
 					for (int index = 0; index < parameterCount; index++)
 					{
 						string parameter = parts[index].Trim();
-						MethodDeclarationConverter.SeparateType(ref parameter, out string parameterName, out string typeName, out string genericTypeName, out string annotations, out bool isVarArgs, out bool isFinal);
+						MethodDeclarationConverter.SeparateType(ref parameter, out string parameterName, out string arrayBrackets, out string typeArguments, out string typeName, out bool isVarArgs, out bool isFinal);
 						if (isVarArgs)
 						{
 							hasVarArgs = true;
 							minimumArgumentCount = index;
 						}
-						parameters.Add(new VariableDeclarationInfo(parameterName, annotations, typeName, genericTypeName, isVarArgs));
+						parameters.Add(new VariableDeclarationInfo(parameterName, typeName, arrayBrackets, typeArguments, isVarArgs));
 					}
 				}
 			}
@@ -249,7 +248,7 @@ namespace JavaToPythonLogic
 			Unconverted.TrimLocals(position, LocalVariables);
 		}
 
-		public void ConvertFieldReferences(ref string line, string contextName, bool option, ConversionContext context)
+		public void ConvertFieldReferences(ref string line, string contextName, bool isDeclarationLine, ConversionContext context)
 		{
 			// Only fields registered under the current class key are rewritten here; qualified and
 			// outer-class references are handled separately.
@@ -257,18 +256,18 @@ namespace JavaToPythonLogic
 			{
 				return;
 			}
-			if (FieldsByClass.TryGetValue(JavaClassTracker.Instance.ClassName, out List<MemberDataCS> fields))
+			if (FieldsByClass.ContainsKey(JavaClassTracker.Instance.ClassName))
 			{
 				// The fields the class inherits from user base classes follow its own, so they are
 				// converted by their types too.
 				foreach (MemberDataCS field in GetVisibleFields(JavaClassTracker.Instance.ClassName))
 				{
-					field.ReplaceClassLevelReferences(ref line, contextName, option, context);
+					field.ReplaceClassLevelReferences(ref line, contextName, isDeclarationLine, context);
 				}
 			}
 		}
 
-		public void ConvertThisFieldReference(ref string line, int position, string contextName, bool option, ConversionContext context)
+		public void ConvertThisFieldReference(ref string line, int position, string contextName, bool isDeclarationLine, ConversionContext context)
 		{
 			if (FieldsByClass.Count == 0)
 			{
@@ -284,7 +283,7 @@ namespace JavaToPythonLogic
 					if (field.Name == "this")
 					{
 						line = line.Insert(position, "this.");
-						field.ReplaceClassLevelReferences(ref line, contextName, option, context);
+						field.ReplaceClassLevelReferences(ref line, contextName, isDeclarationLine, context);
 						if (position >= line.Length || !CodeText.MatchesAt(line, position, "this.", false, true))
 						{
 							break;
@@ -296,7 +295,7 @@ namespace JavaToPythonLogic
 			}
 		}
 
-		public void ConvertOuterClassFieldReferences(ref string line, string contextName, bool option, ConversionContext context)
+		public void ConvertOuterClassFieldReferences(ref string line, string contextName, bool isDeclarationLine, ConversionContext context)
 		{
 			if (FieldsByClass.Count == 0)
 			{
@@ -315,22 +314,22 @@ namespace JavaToPythonLogic
 					{
 						foreach (MemberDataCS field in fields)
 						{
-							field.ReplaceReferences(ref line, contextName, enclosingName, depth, option, context);
+							field.ReplaceReferences(ref line, contextName, enclosingName, depth, isDeclarationLine, context);
 						}
 					}
 				}
 			}
 		}
 
-		public void ConvertLocalVariableReferences(ref string line, string contextName, bool option, ConversionContext context)
+		public void ConvertLocalVariableReferences(ref string line, string contextName, bool isDeclarationLine, ConversionContext context)
 		{
 			foreach (MemberDataCS variable in LocalVariables)
 			{
-				variable.ReplaceLocalReferences(ref line, contextName, option, context);
+				variable.ReplaceLocalReferences(ref line, contextName, isDeclarationLine, context);
 			}
 		}
 
-		public void ConvertQualifiedFieldReferences(ref string line, string contextName, bool option, ConversionContext context)
+		public void ConvertQualifiedFieldReferences(ref string line, string contextName, bool isDeclarationLine, ConversionContext context)
 		{
 			int dotIndex = -1;
 			// After a successful rewrite, the scan continues from the returned member position so
@@ -356,13 +355,13 @@ namespace JavaToPythonLogic
 				ParsedType qualifierType = Qualifiers.ResolveQualifierType(qualifier, out bool isStaticReference);
 				// Qualifiers that resolve to the current class are skipped, because unqualified
 				// references in that class are converted elsewhere.
-				if (qualifierType != null && !(qualifierType.TypeName == JavaClassTracker.Instance.ClassName) && FieldsByClass.TryGetValue(qualifierType.TypeName, out List<MemberDataCS> fields))
+				if (qualifierType != null && qualifierType.TypeName != JavaClassTracker.Instance.ClassName && FieldsByClass.TryGetValue(qualifierType.TypeName, out List<MemberDataCS> fields))
 				{
 					foreach (MemberDataCS field in fields)
 					{
 						// A static qualifier only matches fields with this flag; the first field
 						// that converts ends the search for this dot.
-						if ((isStaticReference && !field.IsStatic) || !(field.Name == memberName) || !field.ReplaceGlobalReference(ref line, contextName, ref memberStart, option, context))
+						if ((isStaticReference && !field.IsStatic) || field.Name != memberName || !field.ReplaceGlobalReference(ref line, contextName, ref memberStart, isDeclarationLine, context))
 						{
 							continue;
 						}
@@ -373,7 +372,7 @@ namespace JavaToPythonLogic
 			}
 		}
 
-		public void ConvertMethodCalls(ref string line, string contextName, bool option, ConversionContext context)
+		public void ConvertMethodCalls(ref string line, string contextName, bool isDeclarationLine, ConversionContext context)
 		{
 			if (MethodsByClass.Count == 0)
 			{
@@ -386,13 +385,13 @@ namespace JavaToPythonLogic
 					// Methods with this flag are left out of unqualified call conversion.
 					if (!method.Member.IsExcluded)
 					{
-						method.ReplaceClassLevelReferences(ref line, contextName, option, context);
+						method.ReplaceClassLevelReferences(ref line, contextName, isDeclarationLine, context);
 					}
 				}
 			}
 		}
 
-		public void ConvertOuterClassMethodCalls(ref string line, string contextName, bool option, ConversionContext context)
+		public void ConvertOuterClassMethodCalls(ref string line, string contextName, bool isDeclarationLine, ConversionContext context)
 		{
 			if (MethodsByClass.Count == 0)
 			{
@@ -409,16 +408,15 @@ namespace JavaToPythonLogic
 					{
 						foreach (CustomMemberDataCS method in methods)
 						{
-							method.ReplaceReferences(ref line, contextName, enclosingName, depth, option, context);
+							method.ReplaceReferences(ref line, contextName, enclosingName, depth, isDeclarationLine, context);
 						}
 					}
 				}
 			}
 		}
 
-		public void ConvertConstructorCalls(ref string line, bool option, ConversionContext context)
+		public void ConvertConstructorCalls(ref string line, bool isDeclarationLine, ConversionContext context)
 		{
-			int position;
 			if (ConstructorsByClass.Count > 0)
 			{
 				// A "this(" call is tried against the current class's constructors in order; the
@@ -430,7 +428,7 @@ namespace JavaToPythonLogic
 					{
 						foreach (ConstructorHeader constructor in constructors)
 						{
-							if (constructor.ConvertThisCall(ref line, thisIndex, option))
+							if (constructor.ConvertThisCall(ref line, thisIndex, isDeclarationLine))
 							{
 								break;
 							}
@@ -449,7 +447,7 @@ namespace JavaToPythonLogic
 					{
 						foreach (ConstructorHeader baseConstructor in baseConstructors)
 						{
-							if (baseConstructor.ConvertSuperCall(ref line, JavaClassTracker.Instance.BaseClassKey, option, superIndex))
+							if (baseConstructor.ConvertSuperCall(ref line, JavaClassTracker.Instance.BaseClassKey, isDeclarationLine, superIndex))
 							{
 								break;
 							}
@@ -457,7 +455,7 @@ namespace JavaToPythonLogic
 					}
 				}
 			}
-			position = -1;
+			int position = -1;
 			while ((position = CodeText.IndexOfWord(line, Keywords.New, position + 1, true)) > -1)
 			{
 				if (AppCore.IsAborted)
@@ -503,7 +501,7 @@ namespace JavaToPythonLogic
 							{
 								break;
 							}
-							if (constructor.ConvertNewCall(ref line, simpleTypeName, typeStart, option))
+							if (constructor.ConvertNewCall(ref line, simpleTypeName, typeStart, isDeclarationLine))
 							{
 								converted = true;
 								break;
@@ -520,7 +518,7 @@ namespace JavaToPythonLogic
 			}
 		}
 
-		public void ConvertQualifiedMethodCalls(ref string line, string contextName, bool option, ConversionContext context)
+		public void ConvertQualifiedMethodCalls(ref string line, string contextName, bool isDeclarationLine, ConversionContext context)
 		{
 			int dotIndex = -1;
 			while ((dotIndex = CodeText.IndexOfOutsideLiterals(line, '.', dotIndex + 1)) > -1)
@@ -541,13 +539,13 @@ namespace JavaToPythonLogic
 					continue;
 				}
 				ParsedType qualifierType = Qualifiers.ResolveQualifierType(qualifier, out bool isStaticReference);
-				if (qualifierType != null && !(qualifierType.TypeName == JavaClassTracker.Instance.ClassName) && MethodsByClass.TryGetValue(qualifierType.TypeName, out List<CustomMemberDataCS> methods))
+				if (qualifierType != null && qualifierType.TypeName != JavaClassTracker.Instance.ClassName && MethodsByClass.TryGetValue(qualifierType.TypeName, out List<CustomMemberDataCS> methods))
 				{
 					foreach (CustomMemberDataCS method in methods)
 					{
 						// Same matching rule as for qualified fields, but using the method's
 						// header name and static flag.
-						if ((isStaticReference && !method.Member.IsStatic) || !(method.Member.Name == memberName) || !method.ReplaceGlobalReference(ref line, contextName, ref memberStart, option, context))
+						if ((isStaticReference && !method.Member.IsStatic) || method.Member.Name != memberName || !method.ReplaceGlobalReference(ref line, contextName, ref memberStart, isDeclarationLine, context))
 						{
 							continue;
 						}
