@@ -84,9 +84,9 @@ internal static class MemberMatcher
         {
             return true;
         }
-        for (int index2 = 0; index2 < arguments.Count && index2 < parameters.Count; index2++)
+        for (int argumentIndex = 0; argumentIndex < arguments.Count && argumentIndex < parameters.Count; argumentIndex++)
         {
-            if (!LiteralFits(arguments[index2].Trim(), parameters[index2]))
+            if (!LiteralFits(arguments[argumentIndex].Trim(), parameters[argumentIndex]))
             {
                 return false;
             }

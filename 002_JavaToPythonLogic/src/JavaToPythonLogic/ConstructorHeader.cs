@@ -34,39 +34,33 @@ namespace JavaToPythonLogic
 		/// The match must succeed before arguments are rewritten; a false result lets the caller
 		/// try the next overload.
 		/// </summary>
-		public bool ConvertThisCall(ref string line, int position, bool option)
+		public bool ConvertThisCall(ref string line, int position, bool isDeclarationLine)
 		{
-			string signature;
-			int start, end;
-			return Qualifiers.MatchesConstructorCall(line, Keywords.This, position, out signature, out start, out end, option, Header, Parameters, isOverloaded, false) && ConvertArguments(ref line, Keywords.This, signature, position);
+			return Qualifiers.MatchesConstructorCall(line, Keywords.This, position, out string qualifier, out _, out _, isDeclarationLine, Header, Parameters, isOverloaded, false) && ConvertArguments(ref line, Keywords.This, qualifier, position);
 		}
 
-		public bool ConvertSuperCall(ref string line, string className, bool option, int position)
+		public bool ConvertSuperCall(ref string line, string className, bool isDeclarationLine, int position)
 		{
-			string signature;
-			int start, end;
 			// A super call is only matched against constructors whose owner is the given class, so
 			// an unrelated class with the same constructor name is skipped.
-			return ownerClassName == className && Qualifiers.MatchesConstructorCall(line, Keywords.Super, position, out signature, out start, out end, option, Header, Parameters, isOverloaded, false) && ConvertArguments(ref line, Keywords.Super, signature, position);
+			return ownerClassName == className && Qualifiers.MatchesConstructorCall(line, Keywords.Super, position, out string qualifier, out _, out _, isDeclarationLine, Header, Parameters, isOverloaded, false) && ConvertArguments(ref line, Keywords.Super, qualifier, position);
 		}
 
-		public bool ConvertNewCall(ref string line, string className, int position, bool option)
+		public bool ConvertNewCall(ref string line, string className, int position, bool isDeclarationLine)
 		{
 			// Matching and argument conversion both start at the class name's position, not at the
 			// given start position.
 			int namePosition = StringHelper.IndexOf(line, className, position);
-			string signature;
-			int start, end;
-			return Qualifiers.MatchesConstructorCall(line, className, namePosition, out signature, out start, out end, option, Header, Parameters, isOverloaded, false) && ConvertArguments(ref line, className, signature, namePosition);
+			return Qualifiers.MatchesConstructorCall(line, className, namePosition, out string qualifier, out _, out _, isDeclarationLine, Header, Parameters, isOverloaded, false) && ConvertArguments(ref line, className, qualifier, namePosition);
 		}
 
-		private bool ConvertArguments(ref string line, string keyword, string signature, int position)
+		private bool ConvertArguments(ref string line, string keyword, string qualifier, int position)
 		{
 			// With no parameter list, a position past the end, or no keyword at that position, the
 			// line is left as it is but true is still returned.
 			if (Parameters != null && position < line.Length && CodeText.MatchesAt(line, position, keyword, false, true))
 			{
-				int openParenIndex = CodeParser.FindArgumentListStart(line, position, keyword, out string fullFunctionSignature);
+				int openParenIndex = CodeParser.FindArgumentListStart(line, position, keyword, out string typeArguments);
 				if (openParenIndex == -1)
 				{
 					return false;
@@ -75,7 +69,7 @@ namespace JavaToPythonLogic
 				// An empty argument list is not rewritten.
 				if (argumentText.Length > 0)
 				{
-					string convertedArguments = MethodConversionHelper.ConvertCallArguments(argumentText, Header, Parameters, signature, fullFunctionSignature, out bool changed);
+					string convertedArguments = MethodConversionHelper.ConvertCallArguments(argumentText, Header, Parameters, qualifier, typeArguments, out bool changed);
 					if (changed)
 					{
 						int closeParenIndex = Brackets.FindClosingBracket(line, openParenIndex);
