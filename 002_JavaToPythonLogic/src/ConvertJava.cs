@@ -17,7 +17,7 @@ public static class ConvertJava
         List<string> lines = CodeText.SplitLines(javaCode);
         int entry = 0;
 
-        bool isAutoOn = Diagnostics.IsEnabled;
+        bool isTracing = Diagnostics.IsEnabled;
         int lineNum = -1;
         // lineNum starts at -1 and is incremented at the top of the loop, so every continue still
         // advances to the next line.
@@ -29,18 +29,17 @@ public static class ConvertJava
             }
 
             lineNum++;
-            int line = lineNum;
+            int lastLineIndex = lineNum;
             string currentLine = lines[lineNum];
             // A line holding exactly "ignore" produces no output.
             if (currentLine == "ignore")
                 continue;
 
-            if (isAutoOn)
+            if (isTracing)
                 Diagnostics.LogLine(currentLine, "FinalPass.Execute", fileName, false);
 
             ConversionMessages.ResetLine();
 
-            bool addNewline = false;
             string comment = "";
 
             try
@@ -110,10 +109,10 @@ public static class ConvertJava
 
                             if (pos + Keywords.Super.Length < currentLine.Length && currentLine[pos + Keywords.Super.Length] == '.')
                             {
-                                int attPos = pos + Keywords.Super.Length + 1;
-                                string attIde = Identifiers.GetQualifiedIdentifier(currentLine.Substring(attPos), 0);
+                                int memberStart = pos + Keywords.Super.Length + 1;
+                                string memberName = Identifiers.GetQualifiedIdentifier(currentLine.Substring(memberStart), 0);
 
-                                if (CodeText.NextNonSpaceChar(currentLine, attPos + attIde.Length) == '(')
+                                if (CodeText.NextNonSpaceChar(currentLine, memberStart + memberName.Length) == '(')
                                     currentLine = StringHelper.ReplaceAt(currentLine, pos, Keywords.Super.Length, Keywords.Super + "()");
                                 else
                                     currentLine = StringHelper.ReplaceAt(currentLine, pos, Keywords.Super.Length, "self");
@@ -126,10 +125,10 @@ public static class ConvertJava
 
                         // A multi-line statement is written by that call, so this line is not
                         // appended again below.
-                        if (StatementConverter.ConvertMultiLineStatement(currentLine, lines, ref line, comment))
+                        if (StatementConverter.ConvertMultiLineStatement(currentLine, lines, ref lastLineIndex, comment))
                         {
                             // The loop goes on after the last line the statement consumed.
-                            lineNum = line;
+                            lineNum = lastLineIndex;
                             continue;
                         }
 
@@ -148,33 +147,33 @@ public static class ConvertJava
 
                             if (ch == ')')
                             {
-                                int closeTargetPos = currentLine.LastIndexOf(')', lambdaPos - 1);
-                                int openPos = Brackets.FindOpeningBracket(currentLine, closeTargetPos);
+                                int closeParamsPos = currentLine.LastIndexOf(')', lambdaPos - 1);
+                                int openPos = Brackets.FindOpeningBracket(currentLine, closeParamsPos);
 
                                 if (openPos > -1)
                                 {
-                                    string target = Brackets.GetContents(currentLine, openPos, closeTargetPos);
+                                    string parameterText = Brackets.GetContents(currentLine, openPos, closeParamsPos);
 
-                                    if (target.Length > 0)
+                                    if (parameterText.Length > 0)
                                     {
-                                        string targetlist = "";
-                                        List<string> windows = CodeText.SplitOutsideBrackets(target, ',', false);
-                                        for (int i = 0; i < windows.Count; i++)
+                                        string parameterList = "";
+                                        List<string> parameters = CodeText.SplitOutsideBrackets(parameterText, ',', false);
+                                        for (int i = 0; i < parameters.Count; i++)
                                         {
                                             if (i > 0)
-                                                targetlist += ", ";
+                                                parameterList += ", ";
 
-                                            string window = windows[i].Trim();
-                                            string targetParam;
-                                            if (window.Contains(' '))
-                                                targetParam = Identifiers.GetLastWord(window, -1);
+                                            string parameter = parameters[i].Trim();
+                                            string parameterName;
+                                            if (parameter.Contains(' '))
+                                                parameterName = Identifiers.GetLastWord(parameter, -1);
                                             else
-                                                targetParam = window;
+                                                parameterName = parameter;
 
-                                            targetlist += targetParam;
+                                            parameterList += parameterName;
                                         }
 
-                                        currentLine = StringHelper.ReplaceAt(currentLine, openPos, lambdaPos + "->".Length - openPos, "lambda " + targetlist + " :");
+                                        currentLine = StringHelper.ReplaceAt(currentLine, openPos, lambdaPos + "->".Length - openPos, "lambda " + parameterList + " :");
                                     }
                                     else
                                         currentLine = StringHelper.ReplaceAt(currentLine, openPos, lambdaPos + "->".Length - openPos, "lambda :");
@@ -182,11 +181,11 @@ public static class ConvertJava
                             }
                             else
                             {
-                                string targetParam = Identifiers.GetIdentifierBefore(currentLine, lambdaPos - 1);
-                                if (targetParam.Length > 0)
+                                string parameterName = Identifiers.GetIdentifierBefore(currentLine, lambdaPos - 1);
+                                if (parameterName.Length > 0)
                                 {
-                                    int targetStart = StringHelper.LastIndexOfOrdinal(currentLine, targetParam, lambdaPos - 1);
-                                    currentLine = StringHelper.ReplaceAt(currentLine, targetStart, lambdaPos + "->".Length - targetStart, "lambda " + targetParam + " :");
+                                    int parameterStart = StringHelper.LastIndexOfOrdinal(currentLine, parameterName, lambdaPos - 1);
+                                    currentLine = StringHelper.ReplaceAt(currentLine, parameterStart, lambdaPos + "->".Length - parameterStart, "lambda " + parameterName + " :");
                                 }
                             }
                         }
@@ -194,10 +193,10 @@ public static class ConvertJava
                         if (Options.PythonOptions.IncludeTypeHints)
                         {
                             // Only the last "-:>" in the line is turned back into "->".
-                            int dashPos = StringHelper.LastIndexOfOrdinal(currentLine, "-:>");
+                            int returnArrowPos = StringHelper.LastIndexOfOrdinal(currentLine, "-:>");
 
-                            if (dashPos > -1)
-                                currentLine = StringHelper.ReplaceAt(currentLine, dashPos, "-:>".Length, "->");
+                            if (returnArrowPos > -1)
+                                currentLine = StringHelper.ReplaceAt(currentLine, returnArrowPos, "-:>".Length, "->");
                         }
 
                         ExpressionConverter.ConvertStringMethods(ref currentLine);
@@ -255,7 +254,7 @@ public static class ConvertJava
                 }
 
                 // The first output line gets no leading CRLF.
-                if (converted.Length == 0 | addNewline)
+                if (converted.Length == 0)
                 {
                     converted.Append(currentLine);
                 }
@@ -282,7 +281,7 @@ public static class ConvertJava
         PostProcessing.Finish(ref convertedJava);
 
         ConversionState.CurrentLine = "";
-        if (isAutoOn)
+        if (isTracing)
         {
             Diagnostics.LogTime(fileName, Environment.TickCount - tickCount, "FP");
         }
