@@ -31,12 +31,9 @@ internal sealed class VariableDeclarationInfo
         bool isField)
     {
         // Class lookup needs the generic parameter count, 0 when there are none.
-        int genericParameterCount = genericParameters.Length > 0
-            ? GenericParameterFunctions.CountParameters(genericParameters)
-            : 0;
-        ClassConversionCS classDefinition;
+        int genericParameterCount = GenericParameterFunctions.CountParameters(genericParameters);
 
-        if (MemberRegistry.Instance.TryGetClass(typeName, genericParameterCount, out classDefinition))
+        if (MemberRegistry.Instance.TryGetClass(typeName, genericParameterCount, out ClassConversionCS classDefinition))
             TypeName = classDefinition.FullName;
         else
             TypeName = typeName;
@@ -85,9 +82,8 @@ internal sealed class VariableDeclarationInfo
                 // The alias is cleared before the type is replaced, so a second call does nothing.
                 DeclaredType.ClearAlias();
 
-                string aliasType, aliasGenericParameters, aliasArrayBrackets;
-                CodeParser.SplitDeclaredType(aliasTarget, out aliasType, out aliasGenericParameters,
-                    out aliasArrayBrackets);
+                CodeParser.SplitDeclaredType(aliasTarget, out string aliasType, out string aliasGenericParameters,
+                    out string aliasArrayBrackets);
                 TypeName = aliasType;
                 GenericParameters = aliasGenericParameters;
                 ArrayBrackets = aliasArrayBrackets;

@@ -1,6 +1,5 @@
 using JavaToPythonLogicCS;
 using JavaToPythonLogic;
-using System;
 using System.Collections.Generic;
 
 #nullable disable
@@ -95,9 +94,8 @@ internal sealed class VariablePrivateInfo
         if (genericParameters.Length == 0 && TypeNames.IsListType(typeName))
             genericParameters = "<Object>";
 
-        string outputType, outputGenericParameters;    // the outputs
         bool hasConflictingTypes = IdentifierTypeGroups.AddIfAppropriate(typeName, genericParameters,
-            out outputType, out outputGenericParameters);
+            out string outputType, out string outputGenericParameters);
 
         // When type groups conflict, only the non-empty outputs replace the defaults, so an empty
         // output leaves TypeName or GenericParameters empty.
@@ -134,12 +132,7 @@ internal sealed class VariablePrivateInfo
         if (!hasConflictingTypes)
             ResolveClass(out classDefinition);
 
-        TypeReference baseType;
-
-        if (classDefinition != null)
-            baseType = classDefinition.BaseType;
-        else
-            baseType = null;
+        TypeReference baseType = classDefinition?.BaseType;
 
         // ***************** <> We determine various logical facts about the object <> *****************
         if (ArrayBrackets.Length == 0)
@@ -173,7 +166,7 @@ internal sealed class VariablePrivateInfo
             else if (!TypeAnalyzer.IsPrimitive(builtInType) && !MemberRegistry.Instance.IsDefinedClass(TypeName))
                 UsesObjectMethods = true;
 
-            // use "Date" & "Calendar" in type name so it works with both qualified & unqualified names
+            // Both the qualified and the simple name are accepted.
             if (TypeName == "java.util.Date" || TypeName == "Date")
                 IsDateObject = true;
             else if (TypeName == "java.time.LocalDateTime" || TypeName == "LocalDateTime")
@@ -239,14 +232,13 @@ internal sealed class VariablePrivateInfo
     /// <summary>
     /// Replaces @this type with the type that its alias stands for.
     /// </summary>
-    private bool ResolveAlias()
+    private void ResolveAlias()
     {
         string aliasTarget = TypeAliasRegistry.Instance.GetAliasTarget(TypeName);
 
         if (aliasTarget.Length > 0)
         {
-            string aliasType, aliasGenericParameters, aliasArrayBrackets;
-            CodeParser.SplitDeclaredType(aliasTarget, out aliasType, out aliasGenericParameters, out aliasArrayBrackets);
+            CodeParser.SplitDeclaredType(aliasTarget, out string aliasType, out string aliasGenericParameters, out _);
 
             // The alias is skipped when its element parameter is the type's own name, which would
             // make the type refer to itself.
@@ -259,12 +251,8 @@ internal sealed class VariablePrivateInfo
                 // kept.
                 if (aliasGenericParameters.Length > 0)
                     GenericParameters = aliasGenericParameters;
-
-                return true;
             }
         }
-
-        return false;
     }
 
     // *********
@@ -281,11 +269,9 @@ internal sealed class VariablePrivateInfo
         {
             SetCollectionFlags(baseType.Name);
 
-            ClassConversionCS baseClass;
-
             // Recursion stops at java. base types and at bases not found in the registry.
             if (!StringHelper.StartsWithOrdinal(baseType.Name, "java.") &&
-                MemberRegistry.Instance.TryGetClass(baseType.Name, baseType.GenericParameterCount, out baseClass))
+                MemberRegistry.Instance.TryGetClass(baseType.Name, baseType.GenericParameterCount, out ClassConversionCS baseClass))
             {
                 HashSet<TypeReference> baseInterfaces = new HashSet<TypeReference>();
                 MemberRegistry.Instance.CollectAllInterfaces(baseClass.FullName, baseClass.GenericParameterCount,
@@ -376,9 +362,8 @@ internal sealed class VariablePrivateInfo
 
                 IsContainer = true;
 
-                string elementType, elementGenericParameters, elementArrayBrackets;
-                CodeParser.SplitDeclaredType(elementDeclaration, out elementType, out elementGenericParameters,
-                    out elementArrayBrackets);
+                CodeParser.SplitDeclaredType(elementDeclaration, out string elementType, out string elementGenericParameters,
+                    out string elementArrayBrackets);
                 // The element info is built recursively, so nested generics such as
                 // List<List<String>> give a chain of infos.
                 ElementInfo = new VariablePrivateInfo(elementType, elementGenericParameters, elementArrayBrackets);
@@ -410,9 +395,8 @@ internal sealed class VariablePrivateInfo
 
                 if (nextChar != ']' && nextChar != ',' && nextChar != '[')
                 {
-                    int indexersEnd, indexerCount;
-                    indexersEnd = Brackets.FindEndOfIndexers(code, openBracket, TypeArrayDimensions,
-                        out indexerCount);
+                    int indexersEnd = Brackets.FindEndOfIndexers(code, openBracket, TypeArrayDimensions,
+                        out int indexerCount);
 
                     if (indexersEnd > -1)
                     {
@@ -511,12 +495,9 @@ internal sealed class VariablePrivateInfo
             if (AppCore.IsAborted)
                 return;
 
-            int innerStart, innerEnd;
-            bool isFirstPass;
-
             // An inner nested expression is converted first; if that moves the variable text, the
             // outer pass stops after updating the bounds.
-            if (NestedExpressions.TryFindInner(code, start, end, out innerStart, out innerEnd))
+            if (NestedExpressions.TryFindInner(code, start, end, out int innerStart, out int innerEnd))
             {
                 int innerEndExclusive = innerEnd + 1;
                 ConvertUsage(info, ref code, ref innerStart, ref innerEndExclusive);
@@ -534,19 +515,17 @@ internal sealed class VariablePrivateInfo
                 }
             }
 
-            isFirstPass = true;
+            bool isFirstPass = true;
 
             // The first pass handles the variable itself; further passes follow element accesses
             // as long as the current info is an array or generic collection.
             while (isFirstPass || (info.IsGenericCollection || info.ArrayBrackets.Length > 0))
             {
-                ElementAccessKind accessKind;
-
                 if (isFirstPass)
                     isFirstPass = false;
                 else
                 {
-                    info = info.GetAccessedElement(ref code, ref variableText, ref end, out accessKind);
+                    info = info.GetAccessedElement(ref code, ref variableText, ref end, out _);
 
                     if (info == null)
                         return;
@@ -603,11 +582,9 @@ internal sealed class VariablePrivateInfo
                     return;
                 }
 
-                MethodConversion appliedConversion;
-
                 // A matched method conversion ends the conversion of this usage.
                 if (info.MethodConversions != null && MethodCallConverter.TryConvert(ref code, info.MethodConversions,
-                        variableText, ref start, ref end, out appliedConversion))
+                        variableText, ref start, ref end, out _))
                 {
                     return;
                 }
@@ -668,8 +645,7 @@ internal sealed class VariablePrivateInfo
                             {
                                 string convertedArgument = argument;
 
-                                if (convertedArgument.Length > 0 &&
-                                    info.ElementInfo.TypeConverter.TryConvertValue(ref convertedArgument, false))
+                                if (info.ElementInfo.TypeConverter.TryConvertValue(ref convertedArgument, false))
                                 {
                                     code = StringHelper.ReplaceAt(code, openParenthesis + 1,
                                         closeParenthesis - openParenthesis - 1, convertedArgument);

@@ -246,8 +246,7 @@ internal sealed class VariableTypeConverter
     /// </summary>
     private static bool IsNumericOperand(string operand)
     {
-        string typeName, genericParameters, arrayBrackets;
-        return TypeAnalyzer.SplitTypeName(operand, out typeName, out genericParameters, out arrayBrackets, false, false) &&
+        return TypeAnalyzer.SplitTypeName(operand, out string typeName, out string genericParameters, out string arrayBrackets, false, false) &&
                genericParameters.Length == 0 && arrayBrackets.Length == 0 &&
                TypeAnalyzer.IsNumeric(TypeAnalyzer.GetBuiltInType(typeName));
     }
@@ -264,8 +263,7 @@ internal sealed class VariableTypeConverter
         if (operand.Length == 0 || operand.StartsWith("ord(", System.StringComparison.Ordinal))
             return false;
 
-        string typeName, genericParameters, arrayBrackets;
-        return TypeAnalyzer.SplitTypeName(operand, out typeName, out genericParameters, out arrayBrackets, false, false) &&
+        return TypeAnalyzer.SplitTypeName(operand, out string typeName, out _, out string arrayBrackets, false, false) &&
                arrayBrackets.Length == 0 && (typeName == "char" || typeName == "Character" || typeName == "java.lang.Character");
     }
 
@@ -275,30 +273,21 @@ internal sealed class VariableTypeConverter
     /// </summary>
     private bool TryConvertConditional(ref string value)
     {
-        int trueStart;
-        string trueValue;
-        int falseStart;
-        string falseValue;
-
-        if (CodeParser.TrySplitConditional(value, out trueStart, out trueValue, out falseStart, out falseValue))
+        if (CodeParser.TrySplitConditional(value, out int trueStart, out string trueValue, out int falseStart, out string falseValue))
         {
-            bool isFalseConverted, isTrueConverted;
-            string trueClass, trueGenerics, trueArrayBrackets;
-
             // Only object creations without casts, generics or arrays are compared for a shared
             // base class.
             if (BuiltInKind == BuiltInType.None && !trueValue.StartsWith('(') && !falseValue.StartsWith('(') &&
-                TypeAnalyzer.SplitTypeName(trueValue, out trueClass, out trueGenerics, out trueArrayBrackets,
+                TypeAnalyzer.SplitTypeName(trueValue, out string trueClass, out string trueGenerics, out string trueArrayBrackets,
                     false, false) &&
                 trueArrayBrackets.Length == 0 && trueGenerics.Length == 0)
             {
                 TypeReference trueBaseType = MemberRegistry.Instance.GetBaseType(trueClass,
                     GenericParameterFunctions.CountParameters(trueGenerics));
-                string falseClass, falseGenerics, falseArrayBrackets;
 
                 if (trueBaseType != null &&
-                    TypeAnalyzer.SplitTypeName(falseValue, out falseClass, out falseGenerics,
-                        out falseArrayBrackets, false, false) &&
+                    TypeAnalyzer.SplitTypeName(falseValue, out string falseClass, out string falseGenerics,
+                        out string falseArrayBrackets, false, false) &&
                     falseArrayBrackets.Length == 0 && falseGenerics.Length == 0 && trueClass != falseClass)
                 {
                     TypeReference falseBaseType = MemberRegistry.Instance.GetBaseType(falseClass,
@@ -315,7 +304,7 @@ internal sealed class VariableTypeConverter
                 }
             }
 
-            isFalseConverted = false;
+            bool isFalseConverted = false;
 
             // A null branch is left as it was.
             if (!CodeParser.IsNullLiteral(falseValue))
@@ -331,7 +320,7 @@ internal sealed class VariableTypeConverter
                 }
             }
 
-            isTrueConverted = false;
+            bool isTrueConverted = false;
 
             if (!CodeParser.IsNullLiteral(trueValue))
             {
@@ -364,9 +353,7 @@ internal sealed class VariableTypeConverter
 
         if (end < code.Length)
         {
-            string followingOperator;
-            bool isAssignment;
-            followingOperator = CodeParser.GetFollowingOperator(code, end, out isAssignment);
+            string followingOperator = CodeParser.GetFollowingOperator(code, end, out bool isAssignment);
 
             if (followingOperator.Length > 0)
             {
