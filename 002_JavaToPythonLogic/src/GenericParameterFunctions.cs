@@ -245,7 +245,7 @@ internal static class GenericParameterFunctions
     /// </summary>
     private static void AddQualifierTypeArguments(string qualifier, Dictionary<string, string> values)
     {
-        if (qualifier == null || qualifier.Length == 0 || qualifier == "this" || qualifier == "super")
+        if (qualifier == null || qualifier.Length == 0 || qualifier == Keywords.This || qualifier == Keywords.Super)
         {
             return;
         }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using JavaToPythonLogic;
 
 /// <summary>
 /// The method-call rules of the library types that the typed translators of
