@@ -77,13 +77,12 @@ internal static class JavaToPythonMethodTranslator
                     List<string> arguments = CodeText.SplitOutsideBrackets(expression, ',', false);
                     if (arguments.Count == 2)
                     {
-                        // A leading '!' is removed along with the call and becomes " != ". The
-                        // range replaced starts at the '!'.
+                        // Java's Objects.equals compares by value and is null-safe; Python's "=="
+                        // is used in its place. A leading '!' is removed along with the call and
+                        // becomes " != ". The range replaced starts at the '!'.
                         if (index > 0 && CodeText.PreviousNonSpaceChar(source, index - 1) == '!')
                         {
                             int not_index = source.LastIndexOf('!', index - 1);
-                            // Java's Objects.equals compares by value and is null-safe; Python's
-                            // "==" is used in its place.
                             source = StringHelper.ReplaceAt(source, not_index, close_index + 1 - not_index,
                                 arguments[0].Trim() + " != " + arguments[1].Trim());
                         }
@@ -162,12 +161,12 @@ internal static class JavaToPythonMethodTranslator
         // source array from index 0 into index 0, and then it becomes a .copy() assignment.
         if (StringHelper.StartsWithOrdinal(source.TrimStart(), "System.arraycopy("))
         {
-            int source_index = StringHelper.IndexOf(source, "System.arraycopy(");
-            int source_open_index = source.IndexOf('(', source_index);
-            int source_close_index = Brackets.FindClosingBracket(source, source_open_index);
-            if (source_close_index > -1)
+            int arraycopy_index = StringHelper.IndexOf(source, "System.arraycopy(");
+            int arraycopy_open_index = source.IndexOf('(', arraycopy_index);
+            int arraycopy_close_index = Brackets.FindClosingBracket(source, arraycopy_open_index);
+            if (arraycopy_close_index > -1)
             {
-                string expression = Brackets.GetContents(source, source_open_index, source_close_index);
+                string expression = Brackets.GetContents(source, arraycopy_open_index, arraycopy_close_index);
                 if (expression.Length > 0)
                 {
                     List<string> arguments = CodeText.SplitOutsideBrackets(expression, ',', false);
@@ -178,8 +177,8 @@ internal static class JavaToPythonMethodTranslator
                         // The second form matches code that has already had .length turned into
                         // len().
                         if (arguments[4].Trim() == from_array + ".length" ||
-                            arguments[4].Trim() == "len(" + from_array + ")") // C# to Python conversion
-                            source = StringHelper.ReplaceAt(source, source_index, source_close_index + 1 - source_index,
+                            arguments[4].Trim() == "len(" + from_array + ")")
+                            source = StringHelper.ReplaceAt(source, arraycopy_index, arraycopy_close_index + 1 - arraycopy_index,
                                 to_array + " = " + from_array + ".copy()");
                     }
                 }
@@ -237,26 +236,25 @@ internal static class JavaToPythonMethodTranslator
                         string id = argument_list[0].Trim();
 
                         if (argument_list[1].Trim() == id + ".length" ||
-                            argument_list[1].Trim() == "len(" + id + ")") // C# to Python conversion
+                            argument_list[1].Trim() == "len(" + id + ")")
                             source = StringHelper.ReplaceAt(source, copyOf_index, close_index + 1 - copyOf_index,
                                 id + ".copy()");
                         else
                         {
-                            string type_name, extra, extra2;
                             // A padded copy is only emitted when the first argument splits as an
                             // array type. Padding uses the Java default for the element type: 0,
                             // False, '\0' or None.
-                            if (TypeAnalyzer.SplitTypeName(argument_list[0], out type_name, out extra, out extra2, false, false) &&
-                                extra2 == "[]")
+                            if (TypeAnalyzer.SplitTypeName(argument_list[0], out string type_name, out _, out string array_brackets, false, false) &&
+                                array_brackets == "[]")
                             {
-                                BuiltInType type_spec = TypeAnalyzer.GetBuiltInType(type_name);
+                                BuiltInType element_type = TypeAnalyzer.GetBuiltInType(type_name);
 
                                 string initialization_value;
-                                if (TypeAnalyzer.IsNumeric(type_spec) == true)
+                                if (TypeAnalyzer.IsNumeric(element_type) == true)
                                     initialization_value = "0";
-                                else if (type_spec == BuiltInType.Boolean)
+                                else if (element_type == BuiltInType.Boolean)
                                     initialization_value = "False";
-                                else if (type_spec == BuiltInType.Char)
+                                else if (element_type == BuiltInType.Char)
                                     initialization_value = @"'\0'";
                                 else
                                     initialization_value = "None";
@@ -291,13 +289,13 @@ internal static class JavaToPythonMethodTranslator
                     if (argument_list.Count == 3)
                     {
                         string array = argument_list[0].Trim();
-                        string arg2 = argument_list[1].Trim();
-                        string arg3 = argument_list[2].Trim();
+                        string from_index = argument_list[1].Trim();
+                        string to_index = argument_list[2].Trim();
 
                         // Java copyOfRange(a, from, to) excludes "to", and so does the Python
                         // slice a[from:to].
                         source = StringHelper.ReplaceAt(source, copyOfRange_index, close_index + 1 - copyOfRange_index,
-                            array + "[" + arg2 + ":" + arg3 + "]");
+                            array + "[" + from_index + ":" + to_index + "]");
                     }
                 }
             }
@@ -361,16 +359,16 @@ internal static class JavaToPythonMethodTranslator
         {
             // This takes the first '(' in the line, which is only the print call's '(' because the
             // line was checked to start with System.out.print(.
-            int System_index = source.IndexOf('(');
-            int close_index = Brackets.FindClosingBracket(source, System_index);
+            int open_index = source.IndexOf('(');
+            int close_index = Brackets.FindClosingBracket(source, open_index);
             if (close_index > -1)
             {
-                string argument = Brackets.GetContents(source, System_index, close_index);
+                string argument = Brackets.GetContents(source, open_index, close_index);
                 if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
-                    int java_System_index = StringHelper.IndexOf(source, "System");
+                    int print_index = StringHelper.IndexOf(source, "System");
 
-                    source = StringHelper.ReplaceAt(source, java_System_index, close_index + 1 - java_System_index,
+                    source = StringHelper.ReplaceAt(source, print_index, close_index + 1 - print_index,
                         "python_print(" + argument + ", end = \"\")");
                 }
             }
@@ -395,19 +393,19 @@ internal static class JavaToPythonMethodTranslator
         int printf_index = CodeText.IndexOfWord(source, "System.out.printf", 0, true);
         if (printf_index > -1)
         {
-            bool isPrintf_index = CodeText.MatchesAt(source, 0, "System.out.printf", true, true);
+            bool startsWithPrintf = CodeText.MatchesAt(source, 0, "System.out.printf", true, true);
 
             bool isFormatAssignedToString = false;
             // An assignment counts only when the left side is a plain identifier or a declaration.
             // The text before the call is then dropped, and the leading whitespace is kept.
-            if (!isPrintf_index && CodeText.PreviousNonSpaceChar(source, printf_index - 1) == '=')
+            if (!startsWithPrintf && CodeText.PreviousNonSpaceChar(source, printf_index - 1) == '=')
             {
                 int assignment_index = source.LastIndexOf('=', printf_index);
                 if (Identifiers.IsIdentifier(source.Substring(0, assignment_index).Trim()) || CodeParser.IsDeclaration(source))
                     isFormatAssignedToString = true;
             }
 
-            if ((isPrintf_index || isFormatAssignedToString) && CodeText.NextNonSpaceChar(source, printf_index + "System.out.printf".Length) == '(')
+            if ((startsWithPrintf || isFormatAssignedToString) && CodeText.NextNonSpaceChar(source, printf_index + "System.out.printf".Length) == '(')
             {
                 int open_index = source.IndexOf('(', printf_index);
                 int close_index = Brackets.FindClosingBracket(source, open_index);
@@ -442,27 +440,27 @@ internal static class JavaToPythonMethodTranslator
                 }
                 else
                 {
-                    string format_String = argument_list[0].Trim();
-                    if (format_String.Length == 0) // malformed code
+                    string format_literal = argument_list[0].Trim();
+                    if (format_literal.Length == 0) // malformed code
                         return false;
 
                     // Only literal format strings can be rewritten, because ConvertFormatString
                     // works on the literal text.
-                    if (!StringHelper.StartsWithOrdinal(format_String, "\"")) // format string is not a literal
+                    if (!StringHelper.StartsWithOrdinal(format_literal, "\"")) // format string is not a literal
                         return false;
 
-                    format_String = ConvertFormatString(format_String);
+                    format_literal = ConvertFormatString(format_literal);
 
-                    string format = "python_print(" + format_String + ".format(";
+                    string print_call = "python_print(" + format_literal + ".format(";
                     for (int i = 1; i < argument_list.Count; i++)
                     {
                         if (i > 1)
-                            format += ", ";
-                        format += argument_list[i].Trim();
+                            print_call += ", ";
+                        print_call += argument_list[i].Trim();
                     }
-                    format += "), end = \"\")";
+                    print_call += "), end = \"\")";
 
-                    source = StringHelper.ReplaceAt(source, printf_index, close_index + 1 - printf_index, format);
+                    source = StringHelper.ReplaceAt(source, printf_index, close_index + 1 - printf_index, print_call);
 
                     if (isFormatAssignedToString)
                         source = CodeText.GetIndent(source) + source.Substring(printf_index);
@@ -657,20 +655,20 @@ internal static class JavaToPythonMethodTranslator
             // empty literal "", which is just its two quotes.
             if (TypeAnalyzer.IsStringLiteral(argument_list[0].Trim()) == true) //String literal
             {
-                string StringLiteral = argument_list[0].Trim();
+                string literal = argument_list[0].Trim();
 
-                if (StringLiteral.Length > 2)
+                if (literal.Length > 2)
                 {
                     if (argument_list.Count == 1)
-                        source = StringHelper.ReplaceAt(source, constructor_index, close_index + 1 - constructor_index, "int(" + StringLiteral + ")");
+                        source = StringHelper.ReplaceAt(source, constructor_index, close_index + 1 - constructor_index, "int(" + literal + ")");
                     else if (argument_list.Count == 2)
                     {
                         // Only radix 10 and 16 are rewritten; any other radix leaves the
                         // constructor unchanged.
                         if (argument_list[1].Trim() == "10")
-                            source = StringHelper.ReplaceAt(source, constructor_index, close_index + 1 - constructor_index, "int(" + StringLiteral + ")");
+                            source = StringHelper.ReplaceAt(source, constructor_index, close_index + 1 - constructor_index, "int(" + literal + ")");
                         else if (argument_list[1].Trim() == "16")
-                            source = StringHelper.ReplaceAt(source, constructor_index, close_index + 1 - constructor_index, "int(" + StringLiteral + ", 16)");
+                            source = StringHelper.ReplaceAt(source, constructor_index, close_index + 1 - constructor_index, "int(" + literal + ", 16)");
                     }
                 }
             }
@@ -678,7 +676,8 @@ internal static class JavaToPythonMethodTranslator
     }
 
     /// <summary>
-    /// Translates Wrapper Classe's methods from Java to Python.
+    /// Translates the static methods of the wrapper classes (parseX, toString, valueOf) from Java
+    /// to Python.
     /// </summary>
     public static void TranslateWrapperClassMethods(ref string source)
     {
@@ -709,8 +708,8 @@ internal static class JavaToPythonMethodTranslator
             if (AppCore.IsAborted == true)
                 return;
 
-            string WrapperClass_name = Qualifiers.GetQualifier(source, valueOf_index + 1);
-            switch (WrapperClass_name)
+            string wrapper_name = Qualifiers.GetQualifier(source, valueOf_index + 1);
+            switch (wrapper_name)
             {
                 case "Boolean":
                 case "Integer":
@@ -734,42 +733,41 @@ internal static class JavaToPythonMethodTranslator
                 string argument = Brackets.GetContents(source, open_index);
                 if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
-                    int java_index = StringHelper.LastIndexOfOrdinal(source, WrapperClass_name, valueOf_index);
+                    int wrapper_index = StringHelper.LastIndexOfOrdinal(source, wrapper_name, valueOf_index);
 
                     bool argument_conversion_done = false;
 
-                    string simple_name, extra, extra2;
-                    if (TypeAnalyzer.SplitTypeName(argument, out simple_name, out extra, out extra2, false, false) && extra2.Length == 0)
+                    if (TypeAnalyzer.SplitTypeName(argument, out string argument_type_name, out _, out string argument_brackets, false, false) && argument_brackets.Length == 0)
                     {
-                        BuiltInType argument_type = TypeAnalyzer.GetBuiltInType(simple_name);
-                        BuiltInType WrapperClass_type = TypeAnalyzer.GetBuiltInType(JavaTypes.ToPrimitiveName(WrapperClass_name));
+                        BuiltInType argument_type = TypeAnalyzer.GetBuiltInType(argument_type_name);
+                        BuiltInType wrapper_type = TypeAnalyzer.GetBuiltInType(JavaTypes.ToPrimitiveName(wrapper_name));
                         // When the argument already has the wrapper's primitive type, the call is
                         // removed and the bare argument is kept.
-                        if (argument_type == WrapperClass_type)
+                        if (argument_type == wrapper_type)
                         {
                             argument_conversion_done = true;
-                            source = StringHelper.ReplaceAt(source, java_index, close_index + 1 - java_index, argument);
+                            source = StringHelper.ReplaceAt(source, wrapper_index, close_index + 1 - wrapper_index, argument);
                         }
                     }
 
                     if (!argument_conversion_done)
                     {
-                        switch (WrapperClass_name)
+                        switch (wrapper_name)
                         {
                             case "Boolean":
                                 // Only the qualifier and method name are replaced, so
                                 // Boolean.valueOf(x) becomes bool(x) with its parentheses kept.
-                                source = StringHelper.ReplaceAt(source, java_index, open_index - java_index, "bool");
+                                source = StringHelper.ReplaceAt(source, wrapper_index, open_index - wrapper_index, "bool");
                                 continue;
                             case "Float":
                             case "Double":
-                                source = StringHelper.ReplaceAt(source, java_index, open_index - java_index, "float");
+                                source = StringHelper.ReplaceAt(source, wrapper_index, open_index - wrapper_index, "float");
                                 continue;
                             case "Integer":
                             case "Short":
                             case "Long":
                             case "Byte":
-                                source = StringHelper.ReplaceAt(source, java_index, open_index - java_index, "int");
+                                source = StringHelper.ReplaceAt(source, wrapper_index, open_index - wrapper_index, "int");
                                 continue;
                             default:
                                 continue;
@@ -853,9 +851,7 @@ internal static class JavaToPythonMethodTranslator
 
         TranslateStringBuilders(ref source);
 
-        int index;
-
-        index = -1;
+        int index = -1;
         while ((index = CodeText.IndexOfOutsideLiterals(source, ".clone()", index + 1, true)) > -1)
         {
             if (AppCore.IsAborted == true)
@@ -922,12 +918,11 @@ internal static class JavaToPythonMethodTranslator
                         {
                             int left_operand_index = StringHelper.LastIndexOfOrdinal(source, left_operand, index);
 
-                            string name, extra, extra2;
-                            if (TypeAnalyzer.SplitTypeName(left_operand, out name, out extra, out extra2, false, false))
+                            if (TypeAnalyzer.SplitTypeName(left_operand, out string type_name, out string generics, out string array_brackets, false, false))
                             {
                                 // Primitives and strings are compared by value with ==; other
                                 // types are compared with "is", which tests identity.
-                                if (extra.Length == 0 && extra2.Length == 0 && JavaTypes.IsPrimitiveOrString(name) == true)
+                                if (generics.Length == 0 && array_brackets.Length == 0 && JavaTypes.IsPrimitiveOrString(type_name) == true)
                                 {
                                     if (left_operand_index > 0 && CodeText.EndsWithAt(source, left_operand_index - 1, '!', true))
                                     {
@@ -1099,8 +1094,8 @@ internal static class JavaToPythonMethodTranslator
                 string arguments = Brackets.GetContents(source, parametersOpenIndex);
                 if (arguments.Length > 0)
                 {
-                    int ArgumentsCount = CodeText.SplitOutsideBrackets(arguments, ',', false).Count;
-                    if (ArgumentsCount == 5 || ArgumentsCount == 6)
+                    int argument_count = CodeText.SplitOutsideBrackets(arguments, ',', false).Count;
+                    if (argument_count == 5 || argument_count == 6)
                     {
                         source = StringHelper.ReplaceAt(source, index, parametersCloseIndex + 1 - index, "datetime.datetime(" + arguments + ")");
                         imports.AddDateTimeImport();
@@ -1218,11 +1213,11 @@ internal static class JavaToPythonMethodTranslator
                 if (AppCore.IsAborted == true)
                     return;
 
-                // The index points just past "new ", at "DateTimeFromDate()". TranslateChainedCall
-                // searches from there for the '(' of the call.
-                int parametersOpenIndex = index + Keywords.New.Length + 1; //+1 for the space after the keyword
+                // markerIndex points just past "new ", at "DateTimeFromDate()".
+                // TranslateChainedCall searches from there for the '(' of the call.
+                int markerIndex = index + Keywords.New.Length + 1; //+1 for the space after the keyword
 
-                TranslateChainedCall(ref source, "java.util.Date", ref index, ref parametersOpenIndex);
+                TranslateChainedCall(ref source, "java.util.Date", ref index, ref markerIndex);
             }
 
             // Only the "new" forms are rewritten here. A "DateTimeFromDate()" without "new" in
@@ -1239,9 +1234,9 @@ internal static class JavaToPythonMethodTranslator
                 if (AppCore.IsAborted == true)
                     return;
 
-                int parametersOpenIndex = index + Keywords.New.Length + 1; //+1 for the space after the keyword
+                int markerIndex = index + Keywords.New.Length + 1; //+1 for the space after the keyword
 
-                TranslateChainedCall(ref source, "java.util.Calendar", ref index, ref parametersOpenIndex);
+                TranslateChainedCall(ref source, "java.util.Calendar", ref index, ref markerIndex);
             }
 
             source = CodeText.ReplaceCode(source, Keywords.New + " DateTimeFromCalendar()", "datetime.datetime.now()", true, true);
@@ -1261,11 +1256,11 @@ internal static class JavaToPythonMethodTranslator
                 // If the call is followed directly by the end of the text, ';' or ')', no member
                 // call is chained onto it, so there is nothing to translate.
                 if (checkIndex == source.Length || source[checkIndex] == ';' || source[checkIndex] == ')')
-                    return; // variable initialized on another line
+                    return;
 
                 int previousIndex = nameIndex;
                 VariablePrivateInfo.ConvertUsage(new VariablePrivateInfo(typeName, "", ""), ref source, ref nameIndex, ref checkIndex);
-                // TranslateMemberCall can move nameIndex, so the end index is shifted by the same
+                // ConvertUsage can move nameIndex, so the end index is shifted by the same
                 // amount to keep the span length unchanged.
                 nameEndIndex = nameEndIndex + (nameIndex - previousIndex);
             }
@@ -1283,7 +1278,7 @@ internal static class JavaToPythonMethodTranslator
             {
                 int checkIndex = parametersCloseIndex + 1;
                 if (checkIndex == source.Length || source[checkIndex] == ';' || source[checkIndex] == ')')
-                    return; // variable initialized on another line
+                    return;
 
                 int previousIndex = nameIndex;
                 VariablePrivateInfo.ConvertUsage(new VariablePrivateInfo(typeName, "", ""), ref source, ref nameIndex, ref checkIndex);
@@ -1339,8 +1334,7 @@ internal static class JavaToPythonMethodTranslator
                     List<string> argument_list = CodeText.SplitOutsideBrackets(arguments, ',', false);
                     if (argument_list.Count == 1)
                     {
-                        string a = argument_list[0].Trim();
-                        source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex, name + " = " + a);
+                        source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex, name + " = " + argument_list[0].Trim());
                     }
                 }
             }
@@ -1433,47 +1427,47 @@ internal static class JavaToPythonMethodTranslator
                 string argument = Brackets.GetContents(source, open_index, close_index);
                 if (argument.Length > 0 && CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
-                    string changed = "";
+                    string field = "";
                     switch (argument)
                     {
                         case "java.util.Calendar.YEAR":
                         case "Calendar.YEAR":
                         case "1":
-                            changed = "year";
+                            field = "year";
                             break;
                         case "java.util.Calendar.MONTH":
                         case "Calendar.MONTH":
                         case "2":
-                            changed = "month";
+                            field = "month";
                             break;
                         case "java.util.Calendar.DATE":
                         case "Calendar.DATE":
                         case "java.util.Calendar.DAY_OF_MONTH":
                         case "Calendar.DAY_OF_MONTH":
                         case "5":
-                            changed = "day";
+                            field = "day";
                             break;
                         case "java.util.Calendar.HOUR_OF_DAY":
                         case "Calendar.HOUR_OF_DAY":
                         case "11":
-                            changed = "hour";
+                            field = "hour";
                             break;
                         case "java.util.Calendar.MINUTE":
                         case "Calendar.MINUTE":
                         case "12":
-                            changed = "minute";
+                            field = "minute";
                             break;
                         case "java.util.Calendar.SECOND":
                         case "Calendar.SECOND":
                         case "13":
-                            changed = "second";
+                            field = "second";
                             break;
                     }
 
-                    if (changed.Length > 0)
+                    if (field.Length > 0)
                     {
                         source = StringHelper.ReplaceAt(source, nameEndIndex, close_index + 1 - nameEndIndex,
-                            "." + changed);
+                            "." + field);
                     }
                 }
             }
@@ -1588,7 +1582,7 @@ internal static class JavaToPythonMethodTranslator
                 string argument = Brackets.GetContents(source, open_index, close_index);
                 if (CodeText.SplitOutsideBrackets(argument, ',', false).Count == 1)
                 {
-                    string overlay = source.Substring(close_index + 1).TrimStart();
+                    string after_call = source.Substring(close_index + 1).TrimStart();
 
                     string operatorString = "";
                     char afterArg = CodeText.NextNonSpaceChar(source, close_index + 1);
@@ -1596,21 +1590,21 @@ internal static class JavaToPythonMethodTranslator
                     // a < b. Other uses of compareTo are left unchanged.
                     if (afterArg == '<')
                     {
-                        if (StringHelper.StartsWithOrdinal(overlay, "<= 0") || StringHelper.StartsWithOrdinal(overlay, "<=0"))
+                        if (StringHelper.StartsWithOrdinal(after_call, "<= 0") || StringHelper.StartsWithOrdinal(after_call, "<=0"))
                             operatorString = "<=";
-                        else if (StringHelper.StartsWithOrdinal(overlay, "< 0") || StringHelper.StartsWithOrdinal(overlay, "<0"))
+                        else if (StringHelper.StartsWithOrdinal(after_call, "< 0") || StringHelper.StartsWithOrdinal(after_call, "<0"))
                             operatorString = "<";
                     }
                     else if (afterArg == '>')
                     {
-                        if (StringHelper.StartsWithOrdinal(overlay, ">= 0") || StringHelper.StartsWithOrdinal(overlay, ">=0"))
+                        if (StringHelper.StartsWithOrdinal(after_call, ">= 0") || StringHelper.StartsWithOrdinal(after_call, ">=0"))
                             operatorString = ">=";
-                        else if (StringHelper.StartsWithOrdinal(overlay, "> 0") || StringHelper.StartsWithOrdinal(overlay, ">0"))
+                        else if (StringHelper.StartsWithOrdinal(after_call, "> 0") || StringHelper.StartsWithOrdinal(after_call, ">0"))
                             operatorString = ">";
                     }
                     else if (afterArg == '=')
                     {
-                        if (StringHelper.StartsWithOrdinal(overlay, "== 0") || StringHelper.StartsWithOrdinal(overlay, "==0"))
+                        if (StringHelper.StartsWithOrdinal(after_call, "== 0") || StringHelper.StartsWithOrdinal(after_call, "==0"))
                             operatorString = "==";
                     }
 
@@ -1637,19 +1631,19 @@ internal static class JavaToPythonMethodTranslator
         // the 1-character difference in length.
         if (CallTranslator.GetToIndexer(ref source, name, nameIndex, "get"))
         {
-            if (name == "super") //super.setProperty translation
+            if (name == Keywords.Super)
             {
-                source = StringHelper.ReplaceAt(source, nameIndex, "super".Length, "self");
-                nameEndIndex = nameEndIndex - ("super".Length - "self".Length);
+                source = StringHelper.ReplaceAt(source, nameIndex, Keywords.Super.Length, "self");
+                nameEndIndex = nameEndIndex - (Keywords.Super.Length - "self".Length);
             }
             return;
         }
         if (CallTranslator.SetToIndexer(ref source, name, "put"))
         {
-            if (name == "super") //super.setProperty translation
+            if (name == Keywords.Super)
             {
-                source = StringHelper.ReplaceAt(source, nameIndex, "super".Length, "self");
-                nameEndIndex = nameEndIndex - ("super".Length - "self".Length);
+                source = StringHelper.ReplaceAt(source, nameIndex, Keywords.Super.Length, "self");
+                nameEndIndex = nameEndIndex - (Keywords.Super.Length - "self".Length);
             }
             return;
         }
@@ -1665,8 +1659,8 @@ internal static class JavaToPythonMethodTranslator
                 {
                     if (nameIndex > 0 && CodeText.PreviousNonSpaceChar(source, nameIndex - 1) == '!')
                     {
-                        // The '!' is removed after the replacement. It lies before nameIndex, so
-                        // removing it does not shift the rewritten text's start.
+                        // The '!' is removed after the replacement: it lies before nameIndex, so the
+                        // replacement does not move it. The name's indexes are found again below.
                         int not_index = source.LastIndexOf('!', nameIndex);
 
                         source = StringHelper.ReplaceAt(source, nameIndex, close_index + 1 - nameIndex,
@@ -1789,7 +1783,7 @@ internal static class JavaToPythonMethodTranslator
     }
 
     /// <summary>
-    /// Translates Java List methods to Python.
+    /// Translates the methods of a class that extends AbstractList.
     /// </summary>
     public static void TranslateAbstractListMethods(ref string source, string name, int nameIndex, int nameEndIndex)
     {
@@ -1805,20 +1799,20 @@ internal static class JavaToPythonMethodTranslator
 
         if (CallTranslator.SetToIndexer(ref source, name, "set"))
         {
-            if (name == "super") //super.setProperty translation
+            if (name == Keywords.Super)
             {
-                source = StringHelper.ReplaceAt(source, nameIndex, "super".Length, "self");
-                nameEndIndex -= "super".Length - "self".Length;
+                source = StringHelper.ReplaceAt(source, nameIndex, Keywords.Super.Length, "self");
+                nameEndIndex -= Keywords.Super.Length - "self".Length;
             }
             return;
         }
 
         if (CallTranslator.GetToIndexer(ref source, name, nameIndex, "get"))
         {
-            if (name == "super") //super.setProperty translation
+            if (name == Keywords.Super)
             {
-                source = StringHelper.ReplaceAt(source, nameIndex, "super".Length, "self");
-                nameEndIndex -= "super".Length - "self".Length;
+                source = StringHelper.ReplaceAt(source, nameIndex, Keywords.Super.Length, "self");
+                nameEndIndex -= Keywords.Super.Length - "self".Length;
             }
         }
     }
@@ -1838,20 +1832,20 @@ internal static class JavaToPythonMethodTranslator
 
         if (CallTranslator.SetToIndexer(ref source, name, "set"))
         {
-            if (name == "super") //super.setProperty translation
+            if (name == Keywords.Super)
             {
-                source = StringHelper.ReplaceAt(source, nameIndex, "super".Length, "self");
-                nameEndIndex = nameEndIndex - ("super".Length - "self".Length);
+                source = StringHelper.ReplaceAt(source, nameIndex, Keywords.Super.Length, "self");
+                nameEndIndex = nameEndIndex - (Keywords.Super.Length - "self".Length);
             }
             return;
         }
 
         if (CallTranslator.GetToIndexer(ref source, name, nameIndex, "get"))
         {
-            if (name == "super") //super.setProperty translation
+            if (name == Keywords.Super)
             {
-                source = StringHelper.ReplaceAt(source, nameIndex, "super".Length, "self");
-                nameEndIndex = nameEndIndex - ("super".Length - "self".Length);
+                source = StringHelper.ReplaceAt(source, nameIndex, Keywords.Super.Length, "self");
+                nameEndIndex = nameEndIndex - (Keywords.Super.Length - "self".Length);
             }
 
             // list.get(list.size()-1) was already turned into an index, and a last-element index
@@ -1894,7 +1888,8 @@ internal static class JavaToPythonMethodTranslator
     }
 
     /// <summary>
-    /// Translates Java List methods to Python.
+    /// Translates isEmpty(), size() and contains() on any collection (also on a map's keys()/values()
+    /// view); true when one was translated.
     /// </summary>
     public static bool TranslateCommonCollectionMethods(ref string source, string name,
         ref int nameIndex,
@@ -1974,12 +1969,10 @@ internal static class JavaToPythonMethodTranslator
             string arguments = Brackets.GetContents(source, open_index);
             if (arguments.Length > 0 && CodeText.SplitOutsideBrackets(arguments, ',', false).Count == 1)
             {
-                // An integer literal argument is read as a position, so it becomes pop; anything
-                // else is treated as a value to remove.
+                // An int-typed argument (literal or expression) is read as a position, so it
+                // becomes pop; anything else is treated as a value to remove.
                 if (TypeAnalyzer.IsIntegerExpression(arguments) == true)
                     source = StringHelper.ReplaceAt(source, nameEndIndex, ".remove".Length, ".pop");
-                else
-                    source = StringHelper.ReplaceAt(source, nameEndIndex, ".remove".Length, ".remove");
                 return true;
             }
         }
@@ -2093,9 +2086,9 @@ internal static class JavaToPythonMethodTranslator
             }
         }
     }
-    private static string ConvertFormatString(string source)
+    private static string ConvertFormatString(string formatLiteral)
     {
-        string result = source;
+        string result = formatLiteral;
         // Literal braces are doubled first so that they survive str.format, and so that the "{n}"
         // placeholders added below are not doubled. For example, "{%d}" becomes "{{{0:d}}}".
         result = result.Replace("{", "{{");
@@ -2103,7 +2096,7 @@ internal static class JavaToPythonMethodTranslator
         // "%n" is a line separator and takes no argument; an escaped "%%n" stays as it is.
         result = System.Text.RegularExpressions.Regex.Replace(result, "(?<!%)((?:%%)*)%n", "$1\\n");
 
-        int index = 1;
+        int implicitArgumentNumber = 1;
         int percentIndex = -1;
         while ((percentIndex = result.IndexOf('%', percentIndex + 1)) > -1)
         {
@@ -2123,29 +2116,23 @@ internal static class JavaToPythonMethodTranslator
                     // half-rewritten.
                     string originalResult = result; // set aside in case of error
 
-                    int lastCharacterIndex;
-                    bool isLeftJustified;
-                    int number;
-                    string width;
-                    string precision;
-                    bool isZeroFilled;
-                    char specifier;
-                    JavaTypes.ParseFormatSpecifier(ref result, percentIndex, index, out lastCharacterIndex, out isLeftJustified,
-                        out number, out width, out precision, out isZeroFilled, out specifier);
+                    JavaTypes.ParseFormatSpecifier(ref result, percentIndex, implicitArgumentNumber, out int lastCharacterIndex,
+                        out bool isLeftJustified, out int number, out string width, out string precision, out bool isZeroFilled,
+                        out char specifier);
 
-                    char converted;
-                    bool stringSpecifier = false;
+                    char pythonConversion;
+                    bool isStringSpecifier = false;
                     // A '\0' specifier adds no type letter and 's' is left out as well, so only
                     // width and precision go after the colon. Other listed letters are kept as
                     // they are, because Python uses the same letters for them.
                     switch (specifier)
                     {
                         case '\0':
-                            converted = '\0';
+                            pythonConversion = '\0';
                             break;
                         case 's':
-                            converted = '\0';
-                            stringSpecifier = true;
+                            pythonConversion = '\0';
+                            isStringSpecifier = true;
                             break;
                         case 'E':
                         case 'G':
@@ -2157,7 +2144,7 @@ internal static class JavaToPythonMethodTranslator
                         case 'g':
                         case 'o':
                         case 'x':
-                            converted = specifier;
+                            pythonConversion = specifier;
                             break;
                         default:
                             ConversionMessages.AddMessage(MessageKind.JavaFormatSpecifierCannotBeConverted);
@@ -2167,7 +2154,7 @@ internal static class JavaToPythonMethodTranslator
                     // Java argument indexes are 1-based and Python's are 0-based, so "%1$s"
                     // becomes "{0}", and an unnumbered second specifier becomes "{1}".
                     string substitution = "{" + (number - 1); // - 1 for 0 based index
-                    if (width.Length > 0 || converted != '\0' || precision.Length > 0)
+                    if (width.Length > 0 || pythonConversion != '\0' || precision.Length > 0)
                     {
                         substitution += ":";
 
@@ -2190,14 +2177,14 @@ internal static class JavaToPythonMethodTranslator
                         {
                             // A precision on %s limits the length of the string in Java; here it
                             // is dropped and a note is added instead.
-                            if (stringSpecifier == true)
+                            if (isStringSpecifier == true)
                                 ConversionMessages.AddMessage(MessageKind.SettingFormatSpecifierMaximumStringWidth);
                             else
                                 substitution += "." + precision;
                         }
 
-                        if (converted != '\0')
-                            substitution += converted;
+                        if (pythonConversion != '\0')
+                            substitution += pythonConversion;
                     }
                     substitution += "}";
 
@@ -2205,7 +2192,7 @@ internal static class JavaToPythonMethodTranslator
 
                     // The implicit argument counter advances only for real specifiers, not for
                     // "%%".
-                    index++;
+                    implicitArgumentNumber++;
                 }
             }
         }
@@ -2227,15 +2214,15 @@ internal static class JavaToPythonMethodTranslator
             // in Java.
             if (CodeText.MatchesAt(source, nameEndIndex, "==", true, true))
             {
-                int not_index = StringHelper.IndexOf(source, "==", nameEndIndex);
-                source = StringHelper.ReplaceAt(source, not_index, "==".Length, " is ");
+                int operator_index = StringHelper.IndexOf(source, "==", nameEndIndex);
+                source = StringHelper.ReplaceAt(source, operator_index, "==".Length, " is ");
                 CodeText.CollapseSpaces(ref source);
                 return;
             }
             if (CodeText.MatchesAt(source, nameEndIndex, "!=", true, true))
             {
-                int not_index = StringHelper.IndexOf(source, "!=", nameEndIndex);
-                source = StringHelper.ReplaceAt(source, not_index, "!=".Length, " is not ");
+                int operator_index = StringHelper.IndexOf(source, "!=", nameEndIndex);
+                source = StringHelper.ReplaceAt(source, operator_index, "!=".Length, " is not ");
                 CodeText.CollapseSpaces(ref source);
                 return;
             }
@@ -2514,8 +2501,9 @@ internal static class JavaToPythonMethodTranslator
                 operandToRight = CodeParser.StripOuterParentheses(operandToRight);  //remove left-associative parentheses
                 source = StringHelper.ReplaceAt(source, operandToRightIndex, operandToRightLength, "str(" + operandToRight + ")");
 
-                // The next operator is searched for after the operand, which has grown by the five
-                // characters of "str()".
+                // The next operator is searched for after the operand, counting the five
+                // characters of "str()" (the operand grows by only three when outer parentheses
+                // were stripped).
                 plusOperatorIndex = operandToRightEnd + "str()".Length;
 
                 if (plusOperatorIndex == source.Length)
@@ -2527,8 +2515,8 @@ internal static class JavaToPythonMethodTranslator
     }
 
     /// <summary>
-    /// Translates String literal+ string literal or String literal+ expression
-    /// or expression+ String literal.
+    /// Translates member calls on string-returning calls (input()) and on String literals, alone or
+    /// in a "+" concatenation, as calls on a String.
     /// </summary>
     public static void TranslateStringLiteralMethods(ref string source)
     {
@@ -3051,19 +3039,19 @@ internal static class JavaToPythonMethodTranslator
 
             // Left to right: a String operand makes the rest concatenation.
             HashSet<int> wrapped = new HashSet<int>();
-            BuiltInType sum = TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(operands[0]));
+            BuiltInType sum_type = TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(operands[0]));
             for (int i = 1; i < operands.Count; i++)
             {
-                BuiltInType operand = TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(operands[i]));
-                bool sum_is_number = sum == BuiltInType.Char || TypeAnalyzer.IsNumeric(sum);
-                bool operand_is_number = operand == BuiltInType.Char || TypeAnalyzer.IsNumeric(operand);
+                BuiltInType operand_type = TypeAnalyzer.GetBuiltInType(TypeAnalyzer.InferTypeName(operands[i]));
+                bool sum_is_number = sum_type == BuiltInType.Char || TypeAnalyzer.IsNumeric(sum_type);
+                bool operand_is_number = operand_type == BuiltInType.Char || TypeAnalyzer.IsNumeric(operand_type);
                 if (!sum_is_number || !operand_is_number)
                     break;
-                if (sum == BuiltInType.Char && i == 1)
+                if (sum_type == BuiltInType.Char && i == 1)
                     wrapped.Add(0);
-                if (operand == BuiltInType.Char)
+                if (operand_type == BuiltInType.Char)
                     wrapped.Add(i);
-                sum = BuiltInType.Int;
+                sum_type = BuiltInType.Int;
             }
 
             for (int i = operands.Count - 1; i >= 0; i--)
@@ -3099,7 +3087,7 @@ internal static class JavaToPythonMethodTranslator
             if (next == c || next == '=' || next == '>' || previous == c)
                 continue; // ++, --, +=, -=, ->
             char before = i > 0 ? CodeText.PreviousNonSpaceChar(source, i - 1) : '\0';
-            if (before == '\0' || "=(,?:+-*/%<>!&|^[{".IndexOf(before) > -1 || (i >= 6 && source.Substring(0, i).TrimEnd().EndsWith("return")))
+            if (before == '\0' || "=(,?:+-*/%<>!&|^[{".IndexOf(before) > -1 || (i >= Keywords.Return.Length && source.Substring(0, i).TrimEnd().EndsWith(Keywords.Return)))
                 continue; // a sign
             return i;
         }
