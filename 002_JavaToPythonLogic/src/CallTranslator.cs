@@ -18,7 +18,7 @@ internal static class CallTranslator
         int index = -1;
         while ((index = FindCall(source, javaName, index + 1)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int open_index = source.IndexOf('(', index + javaName.Length);
@@ -47,7 +47,7 @@ internal static class CallTranslator
         int index = -1;
         while ((index = FindCall(source, javaName, index + 1)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int open_index = source.IndexOf('(', index + javaName.Length);
@@ -73,7 +73,7 @@ internal static class CallTranslator
         int index = -1;
         while ((index = FindCall(source, javaName, index + 1)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int open_index = source.IndexOf('(', index + javaName.Length);

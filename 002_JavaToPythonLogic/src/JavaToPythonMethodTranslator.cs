@@ -64,7 +64,7 @@ internal static class JavaToPythonMethodTranslator
         int index = -1;
         while ((index = CodeText.IndexOfWord(source, "Objects.equals(", index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int open_index = source.IndexOf('(', index);
@@ -98,7 +98,7 @@ internal static class JavaToPythonMethodTranslator
         while ((isNull_index = CodeText.IndexOfWord(source, "Objects.isNull(",
             isNull_index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int open_index = source.IndexOf('(', isNull_index);
@@ -127,7 +127,7 @@ internal static class JavaToPythonMethodTranslator
         while ((nonNull_index = CodeText.IndexOfWord(source, "Objects.nonNull(",
             nonNull_index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int open_index = source.IndexOf('(', nonNull_index);
@@ -193,7 +193,7 @@ internal static class JavaToPythonMethodTranslator
         int fill_index = -1;
         while ((fill_index = CodeText.IndexOfWord(source, "java.util.Arrays.fill(", fill_index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int open_index = source.IndexOf('(', fill_index);
@@ -220,7 +220,7 @@ internal static class JavaToPythonMethodTranslator
         int copyOf_index = -1;
         while ((copyOf_index = CodeText.IndexOfWord(source, "java.util.Arrays.copyOf(", copyOf_index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int open_index = source.IndexOf('(', copyOf_index);
@@ -250,7 +250,7 @@ internal static class JavaToPythonMethodTranslator
                                 BuiltInType element_type = TypeAnalyzer.GetBuiltInType(type_name);
 
                                 string initialization_value;
-                                if (TypeAnalyzer.IsNumeric(element_type) == true)
+                                if (TypeAnalyzer.IsNumeric(element_type))
                                     initialization_value = "0";
                                 else if (element_type == BuiltInType.Boolean)
                                     initialization_value = "False";
@@ -275,7 +275,7 @@ internal static class JavaToPythonMethodTranslator
         while ((copyOfRange_index = CodeText.IndexOfWord(source, "java.util.Arrays.copyOfRange(",
             copyOfRange_index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int open_index = source.IndexOf('(', copyOfRange_index);
@@ -304,7 +304,7 @@ internal static class JavaToPythonMethodTranslator
         int sort_index = -1;
         while ((sort_index = CodeText.IndexOfWord(source, "java.util.Arrays.sort(", sort_index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int open_index = source.IndexOf('(', sort_index);
@@ -332,7 +332,7 @@ internal static class JavaToPythonMethodTranslator
     {
         // Under a static import, a bare out.print is qualified first so that the replacements
         // below also match it.
-        if (context.OutStaticImport == true || context.SystemStaticImport == true)
+        if (context.OutStaticImport || context.SystemStaticImport)
         {
             source = ReplaceUnqualified(source, "out.print", "System.out.print", false);
             source = ReplaceUnqualified(source, "out.println", "System.out.println", false);
@@ -385,7 +385,7 @@ internal static class JavaToPythonMethodTranslator
         // format is renamed to printf first so that a single path handles both.
         source = CodeText.ReplaceCode(source, "System.out.format", "System.out.printf", false, true);
 
-        if (context.OutStaticImport == true || context.SystemStaticImport == true)
+        if (context.OutStaticImport || context.SystemStaticImport)
         {
             source = ReplaceUnqualified(source, "out.printf", "System.out.printf", false);
         }
@@ -488,7 +488,7 @@ internal static class JavaToPythonMethodTranslator
         source = CodeText.ReplaceCode(source, "Math.round", "round", true, true);
         source = CodeText.ReplaceCode(source, "Math.rint", "round", true, true);
 
-        if (context.MathStaticImport == true)
+        if (context.MathStaticImport)
         {
             // Under a static import, bare names are rewritten as well. This runs after the
             // qualified forms so that "Math.rint" is not turned into "Math.round".
@@ -501,7 +501,7 @@ internal static class JavaToPythonMethodTranslator
             imports.AddRandomImport();
             source = CodeText.ReplaceCode(source, "Math.random()", "random.random()", true, true);
         }
-        else if (context.MathStaticImport == true && CodeText.IndexOfWord(source, "random()", 0, true) > -1)
+        else if (context.MathStaticImport && CodeText.IndexOfWord(source, "random()", 0, true) > -1)
         {
             imports.AddRandomImport();
             source = ReplaceUnqualified(source, "random()", "random.random()", true);
@@ -510,7 +510,7 @@ internal static class JavaToPythonMethodTranslator
         source = CodeText.ReplaceCode(source, "Double.NaN", "math.nan", true, true);
         source = CodeText.ReplaceCode(source, "Math.PI", "math.pi", true, true);
 
-        if (context.MathStaticImport == true)
+        if (context.MathStaticImport)
         {
             // Under a static import, any separate word PI or E is rewritten, including an
             // unrelated identifier with that name.
@@ -519,14 +519,14 @@ internal static class JavaToPythonMethodTranslator
 
         source = CodeText.ReplaceCode(source, "Math.E", "math.e", true, true);
 
-        if (context.MathStaticImport == true)
+        if (context.MathStaticImport)
         {
             source = ReplaceUnqualified(source, "E", "math.e", true);
         }
 
         // floorMod takes the divisor's sign, as Python's % does; math.fmod would take the
         // dividend's. "Math.floorMod(a, b)" becomes "((a) % (b))".
-        if (context.MathStaticImport == true)
+        if (context.MathStaticImport)
         {
             source = ReplaceUnqualified(source, "floorMod(", "Math.floorMod(", true);
         }
@@ -534,7 +534,7 @@ internal static class JavaToPythonMethodTranslator
         int floor_mod_index = -1;
         while ((floor_mod_index = CodeText.IndexOfWord(source, "Math.floorMod(", floor_mod_index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int open_index = source.IndexOf('(', floor_mod_index);
@@ -550,7 +550,7 @@ internal static class JavaToPythonMethodTranslator
             }
         }
 
-        if (CodeText.IndexOfWord(source, "Math.", 0, true) > -1 || context.MathStaticImport == true)
+        if (CodeText.IndexOfWord(source, "Math.", 0, true) > -1 || context.MathStaticImport)
         {
             // This runs only when "Math." is present or the static import is on, so most lines
             // skip the loop.
@@ -558,7 +558,7 @@ internal static class JavaToPythonMethodTranslator
             {
                 source = CodeText.ReplaceCode(source, "Math." + method, "math." + MathMethods[method], true, true);
 
-                if (context.MathStaticImport == true)
+                if (context.MathStaticImport)
                 {
                     source = ReplaceUnqualified(source, method, "math." + MathMethods[method], true);
                 }
@@ -568,7 +568,7 @@ internal static class JavaToPythonMethodTranslator
         // pow is not in the table above and is rewritten separately with its '(' included.
         source = CodeText.ReplaceCode(source, "Math.pow(", "math.pow(", true, true);
 
-        if (context.MathStaticImport == true)
+        if (context.MathStaticImport)
         {
             source = ReplaceUnqualified(source, "pow(", "math.pow(", true);
         }
@@ -577,7 +577,7 @@ internal static class JavaToPythonMethodTranslator
         while ((signum_index = CodeText.IndexOfWord(source, "Math.signum(",
             signum_index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int open_index = source.IndexOf('(', signum_index);
@@ -603,13 +603,13 @@ internal static class JavaToPythonMethodTranslator
         TranslateCharArithmetic(ref source);
         TranslateCharCasts(ref source);
 
-        if (CodeText.IndexOfWord(source, "Character.", 0, true) > -1 || context.CharacterStaticImport == true)
+        if (CodeText.IndexOfWord(source, "Character.", 0, true) > -1 || context.CharacterStaticImport)
         {
             foreach (string method in CharacterMethods.Keys)
             {
                 CallTranslator.ReplaceWithMethodCall(ref source, "Character." + method, CharacterMethods[method]);
 
-                if (context.CharacterStaticImport == true)
+                if (context.CharacterStaticImport)
                 {
                     CallTranslator.ReplaceWithMethodCall(ref source, method, CharacterMethods[method]);
                 }
@@ -638,7 +638,7 @@ internal static class JavaToPythonMethodTranslator
         int constructor_index = -1;
         while ((constructor_index = CodeText.IndexOfWord(source, Keywords.New + " BigInteger(", constructor_index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int open_index = source.IndexOf('(', constructor_index);
@@ -653,7 +653,7 @@ internal static class JavaToPythonMethodTranslator
             List<string> argument_list = CodeText.SplitOutsideBrackets(arguments, ',', false);
             // Only string-literal arguments are converted. Length greater than 2 excludes the
             // empty literal "", which is just its two quotes.
-            if (TypeAnalyzer.IsStringLiteral(argument_list[0].Trim()) == true) //String literal
+            if (TypeAnalyzer.IsStringLiteral(argument_list[0].Trim())) //String literal
             {
                 string literal = argument_list[0].Trim();
 
@@ -705,7 +705,7 @@ internal static class JavaToPythonMethodTranslator
         int valueOf_index = -1;
         while ((valueOf_index = CodeText.IndexOfOutsideLiterals(source, ".valueOf(", valueOf_index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             string wrapper_name = Qualifiers.GetQualifier(source, valueOf_index + 1);
@@ -854,7 +854,7 @@ internal static class JavaToPythonMethodTranslator
         int index = -1;
         while ((index = CodeText.IndexOfOutsideLiterals(source, ".clone()", index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             string id = Qualifiers.GetQualifier(source, index + 1);
@@ -873,13 +873,13 @@ internal static class JavaToPythonMethodTranslator
         index = -1;
         while ((index = CodeText.IndexOfOutsideLiterals(source, ".equals(", index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             string left_operand = Qualifiers.GetQualifier(source, index + 1);
             if (left_operand.Length > 0)
             {
-                if (TypeAnalyzer.IsStringLiteral(left_operand) == true) // string literal
+                if (TypeAnalyzer.IsStringLiteral(left_operand)) // string literal
                 {
                     int open_index = source.IndexOf('(', index);
                     int close_index = Brackets.FindClosingBracket(source, open_index);
@@ -922,7 +922,7 @@ internal static class JavaToPythonMethodTranslator
                             {
                                 // Primitives and strings are compared by value with ==; other
                                 // types are compared with "is", which tests identity.
-                                if (generics.Length == 0 && array_brackets.Length == 0 && JavaTypes.IsPrimitiveOrString(type_name) == true)
+                                if (generics.Length == 0 && array_brackets.Length == 0 && JavaTypes.IsPrimitiveOrString(type_name))
                                 {
                                     if (left_operand_index > 0 && CodeText.EndsWithAt(source, left_operand_index - 1, '!', true))
                                     {
@@ -968,7 +968,7 @@ internal static class JavaToPythonMethodTranslator
         index = -1;
         while ((index = CodeText.IndexOfOutsideLiterals(source, ".toString()", index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             string id = Qualifiers.GetQualifier(source, index + 1);
@@ -983,7 +983,7 @@ internal static class JavaToPythonMethodTranslator
         index = -1;
         while ((index = CodeText.IndexOfOutsideLiterals(source, ".hashCode()", index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             string id = Qualifiers.GetQualifier(source, index + 1);
@@ -998,7 +998,7 @@ internal static class JavaToPythonMethodTranslator
         index = -1;
         while ((index = CodeText.IndexOfOutsideLiterals(source, ".getClass()", index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             string id = Qualifiers.GetQualifier(source, index + 1);
@@ -1031,7 +1031,7 @@ internal static class JavaToPythonMethodTranslator
         int index = -1;
         while ((index = CodeText.IndexOfWord(source, "new java.util.Date(", index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int parametersOpenIndex = source.IndexOf('(', index);
@@ -1082,7 +1082,7 @@ internal static class JavaToPythonMethodTranslator
         int index = -1;
         while ((index = CodeText.IndexOfWord(source, "LocalDateTime.of(", index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int parametersOpenIndex = source.IndexOf('(', index);
@@ -1210,7 +1210,7 @@ internal static class JavaToPythonMethodTranslator
             int index = -1;
             while ((index = CodeText.IndexOfWord(source, Keywords.New + " DateTimeFromDate()", index + 1, true)) > -1)
             {
-                if (AppCore.IsAborted == true)
+                if (AppCore.IsAborted)
                     return;
 
                 // markerIndex points just past "new ", at "DateTimeFromDate()".
@@ -1231,7 +1231,7 @@ internal static class JavaToPythonMethodTranslator
             int index = -1;
             while ((index = CodeText.IndexOfWord(source, Keywords.New + " DateTimeFromCalendar()", index + 1, true)) > -1)
             {
-                if (AppCore.IsAborted == true)
+                if (AppCore.IsAborted)
                     return;
 
                 int markerIndex = index + Keywords.New.Length + 1; //+1 for the space after the keyword
@@ -1971,7 +1971,7 @@ internal static class JavaToPythonMethodTranslator
             {
                 // An int-typed argument (literal or expression) is read as a position, so it
                 // becomes pop; anything else is treated as a value to remove.
-                if (TypeAnalyzer.IsIntegerExpression(arguments) == true)
+                if (TypeAnalyzer.IsIntegerExpression(arguments))
                     source = StringHelper.ReplaceAt(source, nameEndIndex, ".remove".Length, ".pop");
                 return true;
             }
@@ -2044,7 +2044,7 @@ internal static class JavaToPythonMethodTranslator
         int index = -1;
         while ((index = CodeText.IndexOfWord(source, "String.format(", index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int open_index = source.IndexOf('(', index);
@@ -2100,7 +2100,7 @@ internal static class JavaToPythonMethodTranslator
         int percentIndex = -1;
         while ((percentIndex = result.IndexOf('%', percentIndex + 1)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return "";
 
             if (percentIndex + 1 < result.Length)
@@ -2162,7 +2162,7 @@ internal static class JavaToPythonMethodTranslator
                         {
                             // The "0" fill is written before the alignment sign, so "%05d" becomes
                             // "{0:0>5d}".
-                            if (isZeroFilled == true)
+                            if (isZeroFilled)
                                 substitution += "0";
 
                             if (isLeftJustified)
@@ -2177,7 +2177,7 @@ internal static class JavaToPythonMethodTranslator
                         {
                             // A precision on %s limits the length of the string in Java; here it
                             // is dropped and a note is added instead.
-                            if (isStringSpecifier == true)
+                            if (isStringSpecifier)
                                 ConversionMessages.AddMessage(MessageKind.SettingFormatSpecifierMaximumStringWidth);
                             else
                                 substitution += "." + precision;
@@ -2429,7 +2429,7 @@ internal static class JavaToPythonMethodTranslator
             // that is not numeric.
             while (char_to_left == '+')
             {
-                if (AppCore.IsAborted == true)
+                if (AppCore.IsAborted)
                     return;
 
                 int plusOperatorIndex = source.LastIndexOf('+', index);
@@ -2471,7 +2471,7 @@ internal static class JavaToPythonMethodTranslator
             int plusOperatorIndex = nameEndIndex;
             while (rightChar == '+')
             {
-                if (AppCore.IsAborted == true)
+                if (AppCore.IsAborted)
                     return;
 
                 int nextPlusIndex = source.IndexOf('+', plusOperatorIndex);
@@ -2529,7 +2529,7 @@ internal static class JavaToPythonMethodTranslator
             index = -1;
             while ((index = CodeText.IndexOfWord(source, method, index + 1, true)) > -1)
             {
-                if (AppCore.IsAborted == true)
+                if (AppCore.IsAborted)
                     return;
 
                 int closeIndex = index + method.Length;
@@ -2540,7 +2540,7 @@ internal static class JavaToPythonMethodTranslator
         index = -1;
         while ((index = CodeText.IndexOfOutsideLiterals(source, "\"", index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int end_index = CodeText.FindStringLiteralEnd(source, index);
@@ -2560,7 +2560,7 @@ internal static class JavaToPythonMethodTranslator
                 {
                     // If the literal is inside parentheses that do not belong to a call, the whole
                     // parenthesized group is treated as the string expression.
-                    if (Brackets.IsInsideBrackets(source, index, BracketType.Round) == true)
+                    if (Brackets.IsInsideBrackets(source, index, BracketType.Round))
                     {
                         int startIndex = Brackets.FindOpen(source, index, BracketType.Round);
                         if (startIndex > 0 && Identifiers.IsIdentifierCharacter(CodeText.PreviousNonSpaceChar(source, startIndex - 1)))
@@ -2637,7 +2637,7 @@ internal static class JavaToPythonMethodTranslator
             int index = -1;
             while ((index = CodeText.IndexOfOutsideLiterals(source, cast, index + 1, true)) > -1)
             {
-                if (AppCore.IsAborted == true)
+                if (AppCore.IsAborted)
                     return;
 
                 // After a name the text is a call's argument list, not a cast.
@@ -2684,7 +2684,7 @@ internal static class JavaToPythonMethodTranslator
         int index = -1;
         while ((index = CodeText.IndexOfOutsideLiterals(source, "/", index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             if (index + 1 < source.Length && (source[index + 1] == '/' || source[index + 1] == '*'))
@@ -2757,7 +2757,7 @@ internal static class JavaToPythonMethodTranslator
         int index = -1;
         while ((index = CodeText.IndexOfWord(source, Keywords.New, index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int name_index = index + Keywords.New.Length;
@@ -2776,7 +2776,7 @@ internal static class JavaToPythonMethodTranslator
         index = -1;
         while ((index = CodeText.IndexOfOutsideLiterals(source, ".getMessage()", index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             string id = Qualifiers.GetQualifier(source, index + 1);
@@ -2798,7 +2798,7 @@ internal static class JavaToPythonMethodTranslator
         int index = -1;
         while ((index = CodeText.IndexOfWord(source, "String.join(", index + 1, true)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             int open_index = source.IndexOf('(', index);
@@ -3011,7 +3011,7 @@ internal static class JavaToPythonMethodTranslator
         int index = -1;
         while ((index = NextAdditiveOperator(source, index + 1)) > -1)
         {
-            if (AppCore.IsAborted == true)
+            if (AppCore.IsAborted)
                 return;
 
             string left = CodeParser.GetPrecedingOperand(source, index, ExpressionBoundary.Multiplicative);
