@@ -2501,9 +2501,8 @@ internal static class JavaToPythonMethodTranslator
                 operandToRight = CodeParser.StripOuterParentheses(operandToRight);  //remove left-associative parentheses
                 source = StringHelper.ReplaceAt(source, operandToRightIndex, operandToRightLength, "str(" + operandToRight + ")");
 
-                // The next operator is searched for after the operand, counting the five
-                // characters of "str()" (the operand grows by only three when outer parentheses
-                // were stripped).
+                // The next operator is searched for after the operand and the five characters of
+                // "str()".
                 plusOperatorIndex = operandToRightEnd + "str()".Length;
 
                 if (plusOperatorIndex == source.Length)
