@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 
 namespace JavaToPythonLogicCS
@@ -12,21 +10,21 @@ namespace JavaToPythonLogicCS
     {
         public bool IsComplexEnum { get; }
         public int ConstructorCount { get; private set; }
-        private readonly HashSet<string> _localTypes = new HashSet<string>();
+        private readonly HashSet<string> _fieldInitializerLines = new HashSet<string>();
         /// <summary>
         /// Static field lines are shared across all instances, so they build up until this is
         /// called.
         /// </summary>
         public static void ClearLocalTypes()
         {
-            _staticLocalTypes.Clear();
+            _sharedFieldInitializerLines.Clear();
         }
-        public ClassConversionCS(string type, string member, ClassKind variableType, IReadOnlyList<string> paramListTypes, bool isAnonymous, bool isTestStart, bool isComplexEnum) : base(type, member, variableType, paramListTypes, isAnonymous, isTestStart)
+        public ClassConversionCS(string name, string fullName, ClassKind kind, IReadOnlyList<string> typeParameters, bool isStatic, bool isFunctionalInterface, bool isComplexEnum) : base(name, fullName, kind, typeParameters, isStatic, isFunctionalInterface)
         {
             IsComplexEnum = isComplexEnum;
         }
 
-        public bool HasPublicAccess
+        public bool IsSimpleEnum
         {
             get
             {
@@ -51,11 +49,11 @@ namespace JavaToPythonLogicCS
 
             if (lines.Count > 0)
             {
-                foreach (string Line in lines)
+                foreach (string line in lines)
                 {
-                    if (Line.Trim() != "{" && Line.Trim() != "}")
+                    if (line.Trim() != "{" && line.Trim() != "}")
                     {
-                        _localTypes.Add(Line.Trim());
+                        _fieldInitializerLines.Add(line.Trim());
                     }
                 }
             }
@@ -72,10 +70,10 @@ namespace JavaToPythonLogicCS
             index++;
             lines.Insert(index, indent + "// instance fields found by Java to Python Converter:");
 
-            foreach (string LocalType in _localTypes)
+            foreach (string fieldLine in _fieldInitializerLines)
             {
                 index++;
-                lines.Insert(index, indent + "" + LocalType);
+                lines.Insert(index, indent + fieldLine);
             }
 
             index++;
@@ -91,10 +89,10 @@ namespace JavaToPythonLogicCS
             index++;
             lines.Insert(index, indent + "// instance fields found by Java to Python Converter:");
 
-            foreach (string LocalType in _staticLocalTypes)
+            foreach (string fieldLine in _sharedFieldInitializerLines)
             {
                 index++;
-                lines.Insert(index, indent + "" + LocalType);
+                lines.Insert(index, indent + fieldLine);
             }
 
             index++;
@@ -103,12 +101,12 @@ namespace JavaToPythonLogicCS
 
         public void AddField(string line)
         {
-            _localTypes.Add(line.Trim());
+            _fieldInitializerLines.Add(line.Trim());
         }
 
         public static void AddStaticField(string line)
         {
-            _staticLocalTypes.Add(line.Trim());
+            _sharedFieldInitializerLines.Add(line.Trim());
         }
 
 
@@ -116,7 +114,7 @@ namespace JavaToPythonLogicCS
         {
             get
             {
-                return _localTypes.Count > 0;
+                return _fieldInitializerLines.Count > 0;
             }
         }
 
@@ -124,10 +122,10 @@ namespace JavaToPythonLogicCS
         {
             get
             {
-                return _staticLocalTypes.Count > 0;
+                return _sharedFieldInitializerLines.Count > 0;
             }
         }
 
-        private static readonly HashSet<string> _staticLocalTypes = new HashSet<string>();
+        private static readonly HashSet<string> _sharedFieldInitializerLines = new HashSet<string>();
     }
 }

@@ -40,11 +40,11 @@ namespace JavaToPythonLogicCS
         /// </summary>
         public List<string> NestedTypes { get; } = new List<string>();
 
-        public CommentStateCS(string name, string fullName, ClassKind variableType, IReadOnlyList<string> typeParameters, bool isStatic, bool isFunctionalInterface)
+        public CommentStateCS(string name, string fullName, ClassKind kind, IReadOnlyList<string> typeParameters, bool isStatic, bool isFunctionalInterface)
         {
             Name = name ?? "";
             FullName = fullName == null || fullName.Length == 0 ? Name : fullName;
-            VariableType = variableType;
+            VariableType = kind;
             TypeParameters = typeParameters ?? new List<string>();
             IsStatic = isStatic;
             IsFunctionalInterface = isFunctionalInterface;

@@ -11,8 +11,8 @@ namespace JavaToPythonLogicCS
     /// </summary>
     internal sealed class CustomMemberDataCS
     {
-        public bool IsInterfaceMember { get; }
-        public bool IsDefaultMember { get; }
+        public bool IsOverridable { get; }
+        public bool IsAbstract { get; }
         public string Prefix { get; }
         public bool IsPrivate { get; }
         public MemberInfoCS Member { get; }
@@ -31,10 +31,10 @@ namespace JavaToPythonLogicCS
         /// in, so the object must be built while that context is on the owning class. A FileNode (the
         /// return type) is created only for methods with a return value.
         /// </summary>
-        public CustomMemberDataCS(string name, string fullClassName, string className, bool isPrivate, string genericConstraints, string genericArguments, bool isStatic, bool isGeneric, int parameterCount, int typeParameterCount, IReadOnlyList<VariableDeclarationInfo> methodParams, bool isVarArgs, string genericDeclaration, ClassInfoCS kind, string replacementName, bool isInterfaceMember, bool isDefaultMember, bool isExcluded)
+        public CustomMemberDataCS(string name, string fullClassName, string className, bool isPrivate, string returnTypeArguments, string returnArrayBrackets, bool hasReturnValue, bool isStatic, int parameterCount, int minimumArgumentCount, IReadOnlyList<VariableDeclarationInfo> methodParams, bool isVarArgs, string returnTypeName, ClassInfoCS kind, string replacementName, bool isOverridable, bool isAbstract, bool isExcluded)
         {
             Params = methodParams;
-            Member = new MemberInfoCS(name, isStatic, false, false, parameterCount, typeParameterCount, isVarArgs, isGeneric, isExcluded);
+            Member = new MemberInfoCS(name, hasReturnValue, false, false, parameterCount, minimumArgumentCount, isVarArgs, isStatic, isExcluded);
             Prefix = GlobalSettings.MemberPrefix.Trim();
             IsPrivate = isPrivate;
             ClassLevel = JavaClassTracker.Instance.ClassLevel;
@@ -42,11 +42,11 @@ namespace JavaToPythonLogicCS
             ClassName = className;
             Kind = kind;
             ReplacementName = replacementName;
-            IsInterfaceMember = isInterfaceMember;
-            IsDefaultMember = isDefaultMember;
+            IsOverridable = isOverridable;
+            IsAbstract = isAbstract;
             if (Member.HasReturnValue)
             {
-                FileNode = new VariablePrivateInfo(genericDeclaration, genericConstraints, genericArguments);
+                FileNode = new VariablePrivateInfo(returnTypeName, returnTypeArguments, returnArrayBrackets);
             }
         }
 
@@ -102,7 +102,7 @@ namespace JavaToPythonLogicCS
         /// Rewrites the single reference at position. It reports false when the member is excluded,
         /// has no class name, does not match, or its argument list cannot be found.
         /// </summary>
-        public bool ReplaceGlobalReference(ref string line, string callerName, ref int position, bool isStaticCall, ConversionContext context)
+        public bool ReplaceGlobalReference(ref string line, string callerName, ref int position, bool isDeclarationLine, ConversionContext context)
         {
             if (Member.IsExcluded)
             {
@@ -110,7 +110,7 @@ namespace JavaToPythonLogicCS
             }
 
             if (FullClassName.Length > 0
-                && MemberMatcher.IsMethodReference(line, Member.Name, position, ReferenceScope.Global, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, out string typeArguments, true, callerName, Member, isStaticCall, CodeOrigin.UserCode, Params, IsOverloaded, false, false, false)
+                && MemberMatcher.IsMethodReference(line, Member.Name, position, ReferenceScope.Global, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, out string typeArguments, true, callerName, Member, isDeclarationLine, CodeOrigin.UserCode, Params, IsOverloaded, false, false, false)
                 && AdjustReference(ref line, Member.Name, ref qualifier, typeArguments, false, 0, ref start, ref position, ref end, context))
             {
                 return true;
@@ -118,7 +118,7 @@ namespace JavaToPythonLogicCS
             return false;
         }
 
-        public void ReplaceClassLevelReferences(ref string line, string callerName, bool isStaticCall, ConversionContext context)
+        public void ReplaceClassLevelReferences(ref string line, string callerName, bool isDeclarationLine, ConversionContext context)
         {
             if (Member.IsExcluded)
             {
@@ -127,16 +127,16 @@ namespace JavaToPythonLogicCS
 
             if (CodeText.IndexOfWord(line, Member.Name, 0, true) > -1)
             {
-                ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, false, 0, context);
+                ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isDeclarationLine, false, 0, context);
             }
         }
 
         /// <summary>
         /// Static members are qualified at class level only. Instance members go through two
-        /// passes: private ones are first matched as member accesses under the global caller, then
+        /// passes: private ones are first matched as member accesses under callerName, then
         /// bare identifiers are matched at class level with outer-instance qualification.
         /// </summary>
-        public void ReplaceReferences(ref string line, string globalCallerName, string callerName, int outerLevel, bool isStaticCall, ConversionContext context)
+        public void ReplaceReferences(ref string line, string callerName, string enclosingClassName, int outerLevel, bool isDeclarationLine, ConversionContext context)
         {
             if (Member.IsExcluded)
             {
@@ -152,18 +152,18 @@ namespace JavaToPythonLogicCS
             {
                 if (CodeText.IndexOfWord(line, Member.Name, 0, true) > -1)
                 {
-                    ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, false, outerLevel, context);
+                    ReplaceAll(ref line, ReferenceScope.ClassLevel, enclosingClassName, isDeclarationLine, false, outerLevel, context);
                 }
             }
             else
             {
                 if (IsPrivate && CodeText.IndexOfWord(line, Member.Name, 0, true) > -1)
                 {
-                    ReplaceAll(ref line, ReferenceScope.Global, globalCallerName, isStaticCall, false, 0, context);
+                    ReplaceAll(ref line, ReferenceScope.Global, callerName, isDeclarationLine, false, 0, context);
                 }
                 if (CodeText.IndexOfWord(line, Member.Name, 0, true) > -1)
                 {
-                    ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, true, outerLevel, context);
+                    ReplaceAll(ref line, ReferenceScope.ClassLevel, enclosingClassName, isDeclarationLine, true, outerLevel, context);
                 }
             }
         }
@@ -172,7 +172,7 @@ namespace JavaToPythonLogicCS
         /// The search restarts at position + 1, where AdjustReference has moved position past
         /// anything it inserted, so an added prefix is not matched again.
         /// </summary>
-        private void ReplaceAll(ref string line, ReferenceScope scope, string callerName, bool isStaticCall, bool useOuterInstance, int outerLevel, ConversionContext context)
+        private void ReplaceAll(ref string line, ReferenceScope scope, string callerName, bool isDeclarationLine, bool useOuterInstance, int outerLevel, ConversionContext context)
         {
             int position = -1;
             while ((position = CodeText.IndexOfWord(line, Member.Name, position + 1, true)) > -1)
@@ -182,14 +182,14 @@ namespace JavaToPythonLogicCS
                     return;
                 }
 
-                if (MemberMatcher.IsMethodReference(line, Member.Name, position, scope, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, out string typeArguments, false, callerName, Member, isStaticCall, CodeOrigin.UserCode, Params, IsOverloaded, false, false, false))
+                if (MemberMatcher.IsMethodReference(line, Member.Name, position, scope, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, out string typeArguments, false, callerName, Member, isDeclarationLine, CodeOrigin.UserCode, Params, IsOverloaded, false, false, false))
                 {
                     AdjustReference(ref line, Member.Name, ref qualifier, typeArguments, useOuterInstance, outerLevel, ref start, ref position, ref end, context);
                     // A reference left unqualified that still starts with the member name is
                     // handed on so it can be qualified as an inherited member.
                     if (qualifier.Length == 0 && scope == ReferenceScope.ClassLevel && position < line.Length && CodeText.MatchesAt(line, position, Member.Name, false, true))
                     {
-                        MemberRegistry.Instance.ConvertThisFieldReference(ref line, position, callerName, isStaticCall, context);
+                        MemberRegistry.Instance.ConvertThisFieldReference(ref line, position, callerName, isDeclarationLine, context);
                     }
                 }
             }
@@ -236,13 +236,13 @@ namespace JavaToPythonLogicCS
                     typeArguments = GenericParameterFunctions.InferTypeArguments(line, position, end, Params);
                 }
 
-                string declaration = FileNode.TypeName;
-                string constraints = FileNode.GenericParameters;
-                string arguments = FileNode.ArrayBrackets;
+                string typeName = FileNode.TypeName;
+                string genericParameters = FileNode.GenericParameters;
+                string arrayBrackets = FileNode.ArrayBrackets;
                 VariablePrivateInfo resolvedNode;
-                if (GenericParameterFunctions.ResolveGenerics(typeArguments, FileNode.DeclaredType, qualifier, ref declaration, ref constraints, ref arguments, false))
+                if (GenericParameterFunctions.ResolveGenerics(typeArguments, FileNode.DeclaredType, qualifier, ref typeName, ref genericParameters, ref arrayBrackets, false))
                 {
-                    resolvedNode = new VariablePrivateInfo(declaration, constraints, arguments);
+                    resolvedNode = new VariablePrivateInfo(typeName, genericParameters, arrayBrackets);
                 }
                 else
                 {
@@ -386,8 +386,8 @@ namespace JavaToPythonLogicCS
         }
 
         /// <summary>
-        /// Reloads the generic declaration from the context when the origin id is valid, and keeps
-        /// the old node when nothing is stored. FileNode must not be null here.
+        /// Reloads the return type from TypeAliasRegistry when it has an alias index, and keeps the
+        /// old node when nothing is stored. Does nothing when FileNode is null.
         /// </summary>
         public void UpdateFileNode()
         {
@@ -396,8 +396,8 @@ namespace JavaToPythonLogicCS
                 string declarationText = TypeAliasRegistry.Instance.GetAliasTargetAt(FileNode.DeclaredType.AliasIndex);
                 if (declarationText.Length > 0)
                 {
-                    CodeParser.SplitDeclaredType(declarationText, out string declaration, out string constraints, out string arguments);
-                    FileNode = new VariablePrivateInfo(declaration, constraints, arguments);
+                    CodeParser.SplitDeclaredType(declarationText, out string typeName, out string typeArguments, out string arrayBrackets);
+                    FileNode = new VariablePrivateInfo(typeName, typeArguments, arrayBrackets);
                 }
             }
         }

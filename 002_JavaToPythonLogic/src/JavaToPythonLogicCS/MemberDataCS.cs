@@ -1,5 +1,4 @@
 using JavaToPythonLogic;
-using System;
 using System.Collections.Generic;
 using LorriVik_for_Java_To_Python_Logic;
 
@@ -28,7 +27,7 @@ namespace JavaToPythonLogicCS
         /// The class level comes from the shared context at construction. Unlike methods, every
         /// field gets a FileNode, so AdjustReference can always use it.
         /// </summary>
-        public MemberDataCS(string name, bool isClassMember, string fullClassName, string className, bool isPrivate, ClassInfoCS kind, string replacementName, int declarationLevel, bool isConstant, bool isStatic, string genericConstraints, string genericArguments, string genericDeclaration)
+        public MemberDataCS(string name, bool isClassMember, string fullClassName, string className, bool isPrivate, ClassInfoCS kind, string replacementName, int declarationLevel, bool isConstant, bool isStatic, string typeArguments, string arrayBrackets, string typeName)
         {
             Name = name;
             IsStatic = isStatic;
@@ -41,7 +40,7 @@ namespace JavaToPythonLogicCS
             ClassName = className;
             Kind = kind;
             ReplacementName = replacementName;
-            FileNode = new VariablePrivateInfo(genericDeclaration, genericConstraints, genericArguments);
+            FileNode = new VariablePrivateInfo(typeName, typeArguments, arrayBrackets);
         }
 
         /// <summary>
@@ -68,21 +67,21 @@ namespace JavaToPythonLogicCS
             return clone;
         }
 
-        public bool ReplaceGlobalReference(ref string line, string callerName, ref int position, bool isStaticCall, ConversionContext context)
+        public bool ReplaceGlobalReference(ref string line, string callerName, ref int position, bool isDeclarationLine, ConversionContext context)
         {
-            if (FullClassName.Length > 0 && MemberMatcher.IsFieldReference(line, Name, position, ReferenceScope.Global, IsStatic, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, true, callerName, isStaticCall, CodeOrigin.UserCode, false))
+            if (FullClassName.Length > 0 && MemberMatcher.IsFieldReference(line, Name, position, ReferenceScope.Global, IsStatic, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, true, callerName, isDeclarationLine, CodeOrigin.UserCode, false))
             {
-                AdjustReference(ref line, ref qualifier, false, 0, ref start, ref position, ref end, context, isStaticCall);
+                AdjustReference(ref line, ref qualifier, false, 0, ref start, ref position, ref end, context, isDeclarationLine);
                 return true;
             }
             return false;
         }
 
-        public void ReplaceClassLevelReferences(ref string line, string callerName, bool isStaticCall, ConversionContext context)
+        public void ReplaceClassLevelReferences(ref string line, string callerName, bool isDeclarationLine, ConversionContext context)
         {
             if (CodeText.IndexOfWord(line, Name, 0, true) > -1)
             {
-                ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, false, 0, context);
+                ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isDeclarationLine, false, 0, context);
             }
         }
 
@@ -91,7 +90,7 @@ namespace JavaToPythonLogicCS
         /// class level only. Instance fields get a global member pass when private, then a
         /// class-level identifier pass, which is skipped for the pseudo-fields "this" and "super".
         /// </summary>
-        public void ReplaceReferences(ref string line, string globalCallerName, string callerName, int outerLevel, bool isStaticCall, ConversionContext context)
+        public void ReplaceReferences(ref string line, string callerName, string enclosingClassName, int outerLevel, bool isDeclarationLine, ConversionContext context)
         {
             if (MemberRegistry.Instance.IsIgnoredField(Name))
             {
@@ -107,31 +106,31 @@ namespace JavaToPythonLogicCS
             {
                 if (CodeText.IndexOfWord(line, Name, 0, true) > -1)
                 {
-                    ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, false, outerLevel, context);
+                    ReplaceAll(ref line, ReferenceScope.ClassLevel, enclosingClassName, isDeclarationLine, false, outerLevel, context);
                 }
             }
             else
             {
                 if (IsPrivate && CodeText.IndexOfWord(line, Name, 0, true) > -1)
                 {
-                    ReplaceAll(ref line, ReferenceScope.Global, globalCallerName, isStaticCall, false, 0, context);
+                    ReplaceAll(ref line, ReferenceScope.Global, callerName, isDeclarationLine, false, 0, context);
                 }
                 if (Name != PythonKeywords.Self && Name != PythonKeywords.Super && CodeText.IndexOfWord(line, Name, 0, true) > -1)
                 {
-                    ReplaceAll(ref line, ReferenceScope.ClassLevel, callerName, isStaticCall, true, outerLevel, context);
+                    ReplaceAll(ref line, ReferenceScope.ClassLevel, enclosingClassName, isDeclarationLine, true, outerLevel, context);
                 }
             }
         }
 
-        public void ReplaceLocalReferences(ref string line, string callerName, bool isStaticCall, ConversionContext context)
+        public void ReplaceLocalReferences(ref string line, string callerName, bool isDeclarationLine, ConversionContext context)
         {
             if (CodeText.IndexOfWord(line, Name, 0, true) > -1)
             {
-                ReplaceAll(ref line, ReferenceScope.Local, callerName, isStaticCall, false, 0, context);
+                ReplaceAll(ref line, ReferenceScope.Local, callerName, isDeclarationLine, false, 0, context);
             }
         }
 
-        private void ReplaceAll(ref string line, ReferenceScope scope, string callerName, bool isStaticCall, bool useOuterInstance, int outerLevel, ConversionContext context)
+        private void ReplaceAll(ref string line, ReferenceScope scope, string callerName, bool isDeclarationLine, bool useOuterInstance, int outerLevel, ConversionContext context)
         {
             int position = -1;
             // Local scope matches plain identifiers with no qualifier, so it uses an empty
@@ -148,9 +147,9 @@ namespace JavaToPythonLogicCS
                     int localStart = position;
                     int localEnd = position + Name.Length;
                     string localQualifier = "";
-                    if (MemberMatcher.IsLocalReference(line, Name, position, isStaticCall, false))
+                    if (MemberMatcher.IsLocalReference(line, Name, position, isDeclarationLine, false))
                     {
-                        AdjustReference(ref line, ref localQualifier, useOuterInstance, outerLevel, ref localStart, ref position, ref localEnd, context, isStaticCall);
+                        AdjustReference(ref line, ref localQualifier, useOuterInstance, outerLevel, ref localStart, ref position, ref localEnd, context, isDeclarationLine);
                     }
                 }
                 return;
@@ -163,13 +162,13 @@ namespace JavaToPythonLogicCS
                     return;
                 }
 
-                if (MemberMatcher.IsFieldReference(line, Name, position, scope, IsStatic, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, false, callerName, isStaticCall, CodeOrigin.UserCode, false))
+                if (MemberMatcher.IsFieldReference(line, Name, position, scope, IsStatic, ClassName, ClassLevel, EnclosingClassNames, out string qualifier, out int start, out int end, false, callerName, isDeclarationLine, CodeOrigin.UserCode, false))
                 {
-                    AdjustReference(ref line, ref qualifier, useOuterInstance, outerLevel, ref start, ref position, ref end, context, isStaticCall);
+                    AdjustReference(ref line, ref qualifier, useOuterInstance, outerLevel, ref start, ref position, ref end, context, isDeclarationLine);
                     // this and super are never handed on for inherited-member qualification.
-                    if (qualifier.Length == 0 && scope == ReferenceScope.ClassLevel && Name != "this" && Name != "super" && position < line.Length && CodeText.MatchesAt(line, position, Name, false, true))
+                    if (qualifier.Length == 0 && scope == ReferenceScope.ClassLevel && Name != PythonKeywords.Self && Name != PythonKeywords.Super && position < line.Length && CodeText.MatchesAt(line, position, Name, false, true))
                     {
-                        MemberRegistry.Instance.ConvertThisFieldReference(ref line, position, callerName, isStaticCall, context);
+                        MemberRegistry.Instance.ConvertThisFieldReference(ref line, position, callerName, isDeclarationLine, context);
                     }
                 }
             }
@@ -179,7 +178,7 @@ namespace JavaToPythonLogicCS
         /// Same step order as the method version, but generics are always resolved with no type
         /// arguments, and the static qualifier is changed only while the name is still at position.
         /// </summary>
-        private void AdjustReference(ref string line, ref string qualifier, bool useOuterInstance, int outerLevel, ref int start, ref int position, ref int end, ConversionContext context, bool isStaticCall)
+        private void AdjustReference(ref string line, ref string qualifier, bool useOuterInstance, int outerLevel, ref int start, ref int position, ref int end, ConversionContext context, bool isDeclarationLine)
         {
             if (qualifier.Length == 0 && context != null && (context._isStaticMethod || context.IsInMethodBody) && IsStatic && ClassName.Length > 0)
             {
@@ -190,13 +189,13 @@ namespace JavaToPythonLogicCS
                 end = end + classPrefix.Length;
             }
 
-            string declaration = FileNode.TypeName;
-            string constraints = FileNode.GenericParameters;
-            string arguments = FileNode.ArrayBrackets;
+            string typeName = FileNode.TypeName;
+            string genericParameters = FileNode.GenericParameters;
+            string arrayBrackets = FileNode.ArrayBrackets;
             VariablePrivateInfo resolvedNode;
-            if (GenericParameterFunctions.ResolveGenerics("", FileNode.DeclaredType, qualifier, ref declaration, ref constraints, ref arguments, false))
+            if (GenericParameterFunctions.ResolveGenerics("", FileNode.DeclaredType, qualifier, ref typeName, ref genericParameters, ref arrayBrackets, false))
             {
-                resolvedNode = new VariablePrivateInfo(declaration, constraints, arguments);
+                resolvedNode = new VariablePrivateInfo(typeName, genericParameters, arrayBrackets);
             }
             else
             {
@@ -227,7 +226,7 @@ namespace JavaToPythonLogicCS
 
             // Constant fields, non-class members and qualified or static names get no "self.". A
             // rename still applies to them.
-            if (Name != "this" && Name != "super" && position < line.Length && CodeText.MatchesAt(line, position, Name, false, true))
+            if (Name != PythonKeywords.Self && Name != PythonKeywords.Super && position < line.Length && CodeText.MatchesAt(line, position, Name, false, true))
             {
                 string selfPrefix = "";
                 if (ReplacementName.Length > 0)
@@ -258,8 +257,8 @@ namespace JavaToPythonLogicCS
                 string declarationText = TypeAliasRegistry.Instance.GetAliasTargetAt(FileNode.DeclaredType.AliasIndex);
                 if (declarationText.Length > 0)
                 {
-                    CodeParser.SplitDeclaredType(declarationText, out string declaration, out string constraints, out string arguments);
-                    FileNode = new VariablePrivateInfo(declaration, constraints, arguments);
+                    CodeParser.SplitDeclaredType(declarationText, out string typeName, out string typeArguments, out string arrayBrackets);
+                    FileNode = new VariablePrivateInfo(typeName, typeArguments, arrayBrackets);
                 }
             }
         }
