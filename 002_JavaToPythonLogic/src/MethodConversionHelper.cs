@@ -1,19 +1,18 @@
-using System;
 using System.Collections.Generic;
 using LorriVik_for_Java_To_Python_Logic;
-using System.Linq;
 
 internal static class MethodConversionHelper
 {
 	/// <summary>
-	/// Converts each call argument using the matching parameter type; anyInstanceChanges is set
-	/// when any conversion alters an argument outside the varargs part.
+	/// Converts each call argument using the matching parameter type; changed is set when any
+	/// conversion alters an argument outside the varargs part, or when an array argument is spread
+	/// into *args.
 	/// </summary>
-	public static string ConvertCallArguments (string parameterString, MemberInfoCS method, IReadOnlyList<VariableDeclarationInfo> cSharpParamItems, string returnTypeName, string returnTypeArgs, out bool anyInstanceChanges)
+	public static string ConvertCallArguments (string argumentText, MemberInfoCS method, IReadOnlyList<VariableDeclarationInfo> declaredParameters, string qualifier, string typeArguments, out bool changed)
 	{
-		anyInstanceChanges = false;
+		changed = false;
 		string convertedParams = "";
-		List<string> parameters = CodeText.SplitOutsideBrackets(parameterString, ',', false);
+		List<string> parameters = CodeText.SplitOutsideBrackets(argumentText, ',', false);
 		for (int paramIndex = 0; paramIndex < parameters.Count; paramIndex++)
 		{
 			if (paramIndex > 0)
@@ -23,14 +22,13 @@ internal static class MethodConversionHelper
 
 			string param = parameters[paramIndex].Trim();
 
-			VariableTypeConverter paramDet;
+			VariableTypeConverter parameterConverter;
 			if (method.HasVarArgs)
 			{
 				bool passedDirectly = false;
-				string before, between, after;
 				// A single argument at the varargs position that is the last one and passes this
 				// test is passed as it is, with no per-element conversion.
-				if (paramIndex == method.MinimumArgumentCount && paramIndex == parameters.Count - 1 && TypeAnalyzer.SplitTypeName(param, out before, out between, out after, false, false) && after.Length > 0)
+				if (paramIndex == method.MinimumArgumentCount && paramIndex == parameters.Count - 1 && TypeAnalyzer.SplitTypeName(param, out _, out _, out string after, false, false) && after.Length > 0)
 				{
 					passedDirectly = true;
 				}
@@ -43,35 +41,35 @@ internal static class MethodConversionHelper
 					{
 						// Every argument at or past the varargs position is converted with the
 						// type of the varargs parameter.
-						VariableTypeConverter varArgDet = new VariableTypeConverter(cSharpParamItems[method.MinimumArgumentCount].TypeName, cSharpParamItems[method.MinimumArgumentCount].GenericParameters, "");
-						varArgDet.TryConvertValue(ref param, false);
+						VariableTypeConverter varArgConverter = new VariableTypeConverter(declaredParameters[method.MinimumArgumentCount].TypeName, declaredParameters[method.MinimumArgumentCount].GenericParameters, "");
+						varArgConverter.TryConvertValue(ref param, false);
 					}
 					if (spreadArray)
 					{
 						param = "*" + param;
-						anyInstanceChanges = true;
+						changed = true;
 					}
 					convertedParams += param;
 					continue;
 				}
 			}
 
-			string typeName = cSharpParamItems[paramIndex].TypeName;
-			string typeArgs = cSharpParamItems[paramIndex].GenericParameters;
-			string typeSuffix = cSharpParamItems[paramIndex].ArrayBrackets;
+			string typeName = declaredParameters[paramIndex].TypeName;
+			string typeArgs = declaredParameters[paramIndex].GenericParameters;
+			string typeSuffix = declaredParameters[paramIndex].ArrayBrackets;
 			// When the parameter type depends on the return type's type arguments, a specialised
 			// type is built; otherwise the parameter's own stored type is used.
-			if (GenericParameterFunctions.ResolveGenerics(returnTypeArgs, cSharpParamItems[paramIndex].DeclaredType, returnTypeName, ref typeName, ref typeArgs, ref typeSuffix, false))
+			if (GenericParameterFunctions.ResolveGenerics(typeArguments, declaredParameters[paramIndex].DeclaredType, qualifier, ref typeName, ref typeArgs, ref typeSuffix, false))
 			{
-				paramDet = new VariableTypeConverter(typeName, typeArgs, typeSuffix);
+				parameterConverter = new VariableTypeConverter(typeName, typeArgs, typeSuffix);
 			}
 			else
 			{
-				paramDet = cSharpParamItems[paramIndex].TypeConverter;
+				parameterConverter = declaredParameters[paramIndex].TypeConverter;
 			}
-			if (paramDet != null && paramDet.TryConvertValue(ref param, false))
+			if (parameterConverter != null && parameterConverter.TryConvertValue(ref param, false))
 			{
-				anyInstanceChanges = true;
+				changed = true;
 			}
 
 			convertedParams += param;
@@ -79,50 +77,47 @@ internal static class MethodConversionHelper
 		return convertedParams;
 	}
 
-	public static void RemoveModifiers (ref string VBnetMethod)
+	public static void RemoveModifiers (ref string header)
 	{
-		string modifiers = TypeNames.GetAccessModifier(VBnetMethod);
+		string modifiers = TypeNames.GetAccessModifier(header);
 		if (modifiers.Length > 0)
 		{
-			VBnetMethod = CodeText.ReplaceFirstCode(VBnetMethod, modifiers + " ", "", false, true);
+			header = CodeText.ReplaceFirstCode(header, modifiers + " ", "", false, true);
 		}
 	}
 
 	/// <summary>
-	/// Swaps currentString for otherString inside str, then moves startLine and endLine by the
-	/// change in length so they still point at the same text.
+	/// Swaps qualifier for className inside line, then moves position and end by the change in
+	/// length so they still point at the same text.
 	/// </summary>
-	public static void AdjustStaticQualifier (ref string str, string otherString, ref string currentString, ref int currentStringIndex, ref int startLine, ref int endLine)
+	public static void AdjustStaticQualifier (ref string line, string className, ref string qualifier, ref int qualifierStart, ref int position, ref int end)
 	{
-		if (currentString.Length == 0)
+		if (qualifier.Length == 0)
 		{
 			return;
 		}
 
-		if (currentString == PythonKeywords.Self || currentString == PythonKeywords.Super)
+		if (qualifier == PythonKeywords.Self || qualifier == PythonKeywords.Super)
 		{
-			str = StringHelper.ReplaceAt(str, currentStringIndex, currentString.Length, otherString);
-			int changeLength = otherString.Length - currentString.Length;
-			startLine += changeLength;
-			endLine += changeLength;
-			currentString = otherString;
+			line = StringHelper.ReplaceAt(line, qualifierStart, qualifier.Length, className);
+			int changeLength = className.Length - qualifier.Length;
+			position += changeLength;
+			end += changeLength;
+			qualifier = className;
 		}
 		else
 		{
-			string before, between, after;
-			// Beyond the two special values, the swap happens only when otherString differs from
-			// the whole current string but matches the text in front of a split part.
-			if (! TypeAnalyzer.IsSameType(currentString, otherString) && TypeAnalyzer.SplitTypeName(currentString, out before, out between, out after, false, false) && TypeAnalyzer.IsSameType(before, otherString))
+			// Beyond the two special values, the swap happens only when className differs from
+			// the whole qualifier but matches the text in front of a split part.
+			if (! TypeAnalyzer.IsSameType(qualifier, className) && TypeAnalyzer.SplitTypeName(qualifier, out string before, out _, out _, false, false) && TypeAnalyzer.IsSameType(before, className))
 			{
-				str = StringHelper.ReplaceAt(str, currentStringIndex, currentString.Length, otherString);
-				int changeLength = otherString.Length - currentString.Length;
-				startLine += changeLength;
-				endLine += changeLength;
-				currentString = otherString;
+				line = StringHelper.ReplaceAt(line, qualifierStart, qualifier.Length, className);
+				int changeLength = className.Length - qualifier.Length;
+				position += changeLength;
+				end += changeLength;
+				qualifier = className;
 			}
 		}
-
-		return;
 	}
 
 	/// <summary>
@@ -141,7 +136,7 @@ internal static class MethodConversionHelper
 
 		StatementRecognizer.StripCommentDecoration(lines);
 
-		bool tempInsideCommentBlock = false;
+		bool insideCommentBlock = false;
 		bool doubleSlashesRemoved = false;
 		bool addblankline = false;
 
@@ -198,7 +193,7 @@ internal static class MethodConversionHelper
 						lines[i] = "ignore";
 						continue;
 					}
-					else if (Options.ImportOptions.CommentedOutRegionTag.Length > 0 && ! tempInsideCommentBlock && CodeText.IndexOfOutsideLiterals(commentStr, pyDocMarker, 0, true) > -1)
+					else if (Options.ImportOptions.CommentedOutRegionTag.Length > 0 && ! insideCommentBlock && CodeText.IndexOfOutsideLiterals(commentStr, pyDocMarker, 0, true) > -1)
 					{
 						int commentDelimiterIndex = StringHelper.IndexOf(commentStr, CommentHelper.CommentLinePrefix);
 						if (CodeText.MatchesAt(commentStr, (commentDelimiterIndex + CommentHelper.CommentLinePrefix.Length), pyDocMarker, true, true))
@@ -210,7 +205,7 @@ internal static class MethodConversionHelper
 					}
 				}
 
-				if (! tempInsideCommentBlock)
+				if (! insideCommentBlock)
 				{
 					if (CodeText.MatchesAt(commentStr, 0, CommentHelper.CommentLinePrefix, true, true))
 					{
@@ -223,7 +218,7 @@ internal static class MethodConversionHelper
 						continue;
 					}
 				}
-				ConvertBlockComment(ref commentStr, lines, ref lineNumber, ref tempInsideCommentBlock, ref doubleSlashesRemoved, out bool blankLineNeeded);
+				ConvertBlockComment(ref commentStr, lines, ref lineNumber, ref insideCommentBlock, ref doubleSlashesRemoved, out _);
 				ConversionMessages.InsertMessagesBefore(lines, i, out int addLines);
 				// Lines may have been inserted before i, so i is moved forward to keep commentStr
 				// written back to the line it came from.
@@ -251,9 +246,9 @@ internal static class MethodConversionHelper
 		}
 	}
 
-	private static void ConvertBlockComment (ref string commentStr, List<string> lines, ref int currentIndex, ref bool insideCommentBlock, ref bool doubleSlashesRemoved, out bool blankLineneeded)
+	private static void ConvertBlockComment (ref string commentStr, List<string> lines, ref int currentIndex, ref bool insideCommentBlock, ref bool doubleSlashesRemoved, out bool blankLineNeeded)
 	{
-		blankLineneeded = false;
+		blankLineNeeded = false;
 
 		if (insideCommentBlock)
 		{
@@ -262,14 +257,14 @@ internal static class MethodConversionHelper
 			{
 				commentStr = commentStr.Remove(endComment, 2);
 				commentStr = "//" + commentStr;
-				blankLineneeded = true;
+				blankLineNeeded = true;
 				insideCommentBlock = false;
 				doubleSlashesRemoved = false;
 			}
 			else
 			{
 				commentStr = "//" + commentStr;
-				blankLineneeded = true;
+				blankLineNeeded = true;
 			}
 		}
 		else if (CodeText.IndexOfOutsideLiterals(commentStr, "/*", 0, true) > -1)
@@ -323,7 +318,7 @@ internal static class MethodConversionHelper
 							commentStr = "//" + commentStr.Remove(startComment, 2);
 							doubleSlashesRemoved = true;
 						}
-						blankLineneeded = true;
+						blankLineNeeded = true;
 					}
 					else
 					{
@@ -333,11 +328,11 @@ internal static class MethodConversionHelper
 						if (CodeText.PreviousNonSpaceChar(commentStr, startComment - 1) == '{')
 						{
 							int bracketStart = commentStr.LastIndexOf('{', startComment);
-							string tempComment = commentStr.Substring(startComment);
+							string commentText = commentStr.Substring(startComment);
 							currentIndex = currentIndex + 1;
 							lines.Insert(currentIndex, CodeText.GetIndent(commentStr) + "{");
 							currentIndex = currentIndex + 1;
-							lines.Insert(currentIndex, CodeText.GetIndent(commentStr) + tempComment);
+							lines.Insert(currentIndex, CodeText.GetIndent(commentStr) + commentText);
 							commentStr = commentStr.Substring(0, bracketStart).TrimEnd();
 							insideCommentBlock = false;
 							return;
@@ -363,7 +358,7 @@ internal static class MethodConversionHelper
 					{
 						commentStr = commentStr.Remove(endComment, 2);
 						commentStr = StringHelper.ReplaceAt(commentStr, startComment, 2, "//");
-						blankLineneeded = true;
+						blankLineNeeded = true;
 					}
 					else
 					{
@@ -379,7 +374,7 @@ internal static class MethodConversionHelper
 	/// Removes the leading "@@"-style annotations and reports them. Override alone is not reported;
 	/// every other annotation is, including any annotation with arguments.
 	/// </summary>
-	public static void ExtractAnnotations (ref string VBnetMethod, out string annotations, out bool overrideExists, out bool functionalInterfaceExists)
+	public static void ExtractAnnotations (ref string text, out string annotations, out bool overrideExists, out bool functionalInterfaceExists)
 	{
 		annotations = "";
 		overrideExists = false;
@@ -389,7 +384,7 @@ internal static class MethodConversionHelper
 
 		int atIndex;
 		int currentIndex = 0;
-		while (currentIndex < VBnetMethod.Length && (atIndex = StringHelper.IndexOf(VBnetMethod, "@@", currentIndex)) > -1)
+		while (currentIndex < text.Length && (atIndex = StringHelper.IndexOf(text, "@@", currentIndex)) > -1)
 		{
 			if (AppCore.IsAborted)
 			{
@@ -397,17 +392,17 @@ internal static class MethodConversionHelper
 			}
 			// The scan stops at a marker inside round brackets, so annotations on parameters are
 			// not removed from the method text.
-			if (Brackets.IsInsideBrackets(VBnetMethod, atIndex, BracketType.Round))
+			if (Brackets.IsInsideBrackets(text, atIndex, BracketType.Round))
 			{
 				break;
 			}
 
-			string annotation = Identifiers.GetQualifiedIdentifier(VBnetMethod, atIndex + "@@".Length);
-			int startAnnotationText = StringHelper.IndexOf(VBnetMethod, annotation, atIndex);
-			if (CodeText.NextNonSpaceChar(VBnetMethod, startAnnotationText + annotation.Length) == '(')
+			string annotation = Identifiers.GetQualifiedIdentifier(text, atIndex + "@@".Length);
+			int startAnnotationText = StringHelper.IndexOf(text, annotation, atIndex);
+			if (CodeText.NextNonSpaceChar(text, startAnnotationText + annotation.Length) == '(')
 			{
-				int startParen = CodeText.IndexOfOutsideLiterals(VBnetMethod, '(', startAnnotationText);
-				int endParen = Brackets.FindClosingBracket(VBnetMethod, startParen);
+				int startParen = CodeText.IndexOfOutsideLiterals(text, '(', startAnnotationText);
+				int endParen = Brackets.FindClosingBracket(text, startParen);
 				annotationsExists = true;
 				currentIndex = endParen + 1;
 			}
@@ -431,11 +426,10 @@ internal static class MethodConversionHelper
 		}
 
 		// The text before currentIndex is dropped but its leading indentation is kept.
-		VBnetMethod = CodeText.GetIndent(VBnetMethod) + VBnetMethod.Substring(currentIndex).TrimStart();
+		text = CodeText.GetIndent(text) + text.Substring(currentIndex).TrimStart();
 		if (annotationsExists)
 		{
 			ConversionMessages.AddMessage(MessageKind.Annotations);
 		}
-		_ = annotations.Length;
 	}
 }

@@ -1,8 +1,6 @@
 using JavaToPythonLogicCS;
 using JavaToPythonLogic;
-using System;
 using System.Collections.Generic;
-using System.Linq;
 
 /// <summary>
 /// Turns one Java method or constructor declaration into a Python-style signature in place,
@@ -11,26 +9,26 @@ using System.Linq;
 /// </summary>
 internal static class MethodDeclarationConverter
 {
-	public static void ConvertMethodDeclaration (ref string VBnetMethod, string originalReturnType, bool keepModifiers, out bool isSynchronized, out string methodReturnType, out ParsedType methodReturnTypeObj, bool convertTypes, ConversionContext item, out int anonymousClassParamCount, bool isConstructor)
+	public static void ConvertMethodDeclaration (ref string methodHeader, string className, bool keepModifiers, out bool isSynchronized, out string methodName, out ParsedType methodReturnTypeObj, bool convertTypes, ConversionContext context, out int parameterCount, bool isConstructor)
 	{
-		methodReturnType = TypeNames.GetMethodName(VBnetMethod);
+		methodName = TypeNames.GetMethodName(methodHeader);
 		methodReturnTypeObj = null;
-		anonymousClassParamCount = 0;
+		parameterCount = 0;
 
 		// Constructors skip the strictfp and synchronized checks, so these features are reported
 		// only for ordinary methods.
-		if (! isConstructor && CodeText.IndexOfWord(VBnetMethod, "strictfp ", 0, true) > -1)
+		if (! isConstructor && CodeText.IndexOfWord(methodHeader, "strictfp ", 0, true) > -1)
 		{
-			VBnetMethod = CodeText.ReplaceFirstCode(VBnetMethod, "strictfp ", "", false, true);
+			methodHeader = CodeText.ReplaceFirstCode(methodHeader, "strictfp ", "", false, true);
 			ConversionMessages.AddMessage(MessageKind.Strictfp);
 		}
 
 		// The search looks for "synchronized" with no trailing space but removes "synchronized "
 		// with one, so a keyword directly followed by another character is flagged without being
 		// stripped.
-		if (! isConstructor && CodeText.IndexOfWord(VBnetMethod, "synchronized", 0, true) > -1)
+		if (! isConstructor && CodeText.IndexOfWord(methodHeader, "synchronized", 0, true) > -1)
 		{
-			VBnetMethod = CodeText.ReplaceFirstCode(VBnetMethod, "synchronized ", "", false, true);
+			methodHeader = CodeText.ReplaceFirstCode(methodHeader, "synchronized ", "", false, true);
 			isSynchronized = true;
 			ConversionMessages.AddMessage(MessageKind.SynchronizedMethod);
 		}
@@ -41,116 +39,113 @@ internal static class MethodDeclarationConverter
 
 		// Everything from the throws keyword onward is cut off, so this has to run before the
 		// parameter list and return type are parsed.
-		int throwsIndex = CodeText.IndexOfOutsideLiterals(VBnetMethod, Keywords.Throws, 0, true);
+		int throwsIndex = CodeText.IndexOfOutsideLiterals(methodHeader, Keywords.Throws, 0, true);
 		if (throwsIndex > -1)
 		{
 			//remove the throws clause
-			VBnetMethod = VBnetMethod.Substring(0, throwsIndex).TrimEnd();
+			methodHeader = methodHeader.Substring(0, throwsIndex).TrimEnd();
 			ConversionMessages.AddMessage(MessageKind.MethodThrowsClause);
 		}
 
 		//remove the modifiers
-		string modifiers = TypeNames.GetOtherModifiers(VBnetMethod);
+		string modifiers = TypeNames.GetOtherModifiers(methodHeader);
 		if (modifiers.Length > 0)
 		{
 			// When the modifiers sit between spaces they collapse to one space, which keeps the
 			// neighbouring tokens apart; otherwise they are removed outright.
-			if (CodeText.IndexOfOutsideLiterals(VBnetMethod, " " + modifiers + " ", 0, true) > -1)
+			if (CodeText.IndexOfOutsideLiterals(methodHeader, " " + modifiers + " ", 0, true) > -1)
 			{
-				VBnetMethod = CodeText.ReplaceCode(VBnetMethod, " " + modifiers + " ", " ", false, true);
+				methodHeader = CodeText.ReplaceCode(methodHeader, " " + modifiers + " ", " ", false, true);
 			}
 			else
 			{
-				VBnetMethod = CodeText.ReplaceCode(VBnetMethod, modifiers, "", false, true);
+				methodHeader = CodeText.ReplaceCode(methodHeader, modifiers, "", false, true);
 			}
 		}
 
-		int startParen = VBnetMethod.IndexOf('(');
+		int startParen = methodHeader.IndexOf('(');
 		int endParen;
 		if (startParen > -1)
 		{
 			//convert the parameter list
-			endParen = Brackets.FindClosingBracket(VBnetMethod, startParen);
+			endParen = Brackets.FindClosingBracket(methodHeader, startParen);
 			if (endParen > -1)
 			{
-				string convertedParams = MethodDeclarationConverter.ConvertParameters(Brackets.GetInnerText(VBnetMethod, startParen, endParen), convertTypes, false, -1, item);
+				string convertedParams = MethodDeclarationConverter.ConvertParameters(Brackets.GetInnerText(methodHeader, startParen, endParen), convertTypes, false, -1, context);
 				if (convertedParams.Length > 0)
 				{
-					VBnetMethod = StringHelper.ReplaceAt(VBnetMethod, startParen + 1, endParen - startParen - 1, convertedParams);
+					methodHeader = StringHelper.ReplaceAt(methodHeader, startParen + 1, endParen - startParen - 1, convertedParams);
 					// The count comes from the rewritten list, so a declaration with no parameters
 					// leaves it at zero.
-					anonymousClassParamCount = CodeText.SplitOutsideBrackets(convertedParams, ',', false).Count;
+					parameterCount = CodeText.SplitOutsideBrackets(convertedParams, ',', false).Count;
 				}
 			}
 		}
 
 		//move the generic type parameters to just before the parameter list
-		int lessThanIndex = VBnetMethod.IndexOf('<');
+		int lessThanIndex = methodHeader.IndexOf('<');
 		// Only a type-parameter list that comes before the opening parenthesis is moved; a '<'
 		// inside the parameters belongs to a parameter type.
 		if (lessThanIndex > -1 && lessThanIndex < startParen)
 		{
-			int tempGreaterIndex = Brackets.FindClosingAngle(VBnetMethod, lessThanIndex);
-			if (tempGreaterIndex > -1 && TypeNames.HasOnlyModifiers(VBnetMethod.Substring(0, lessThanIndex).Trim()))
+			int closeAngleIndex = Brackets.FindClosingAngle(methodHeader, lessThanIndex);
+			if (closeAngleIndex > -1 && TypeNames.HasOnlyModifiers(methodHeader.Substring(0, lessThanIndex).Trim()))
 			{
-				if (VBnetMethod[tempGreaterIndex + 1] == ' ')
+				if (methodHeader[closeAngleIndex + 1] == ' ')
 				{
-					if (lessThanIndex <= 0 || VBnetMethod[lessThanIndex - 1] != ' ')
+					if (lessThanIndex <= 0 || methodHeader[lessThanIndex - 1] != ' ')
 					{
 						//remove space
-						VBnetMethod = VBnetMethod.Remove(tempGreaterIndex + 1, 1);
+						methodHeader = methodHeader.Remove(closeAngleIndex + 1, 1);
 						// Removing a character before the parenthesis moves it one place left, so
 						// startParen is kept in step before the insert below.
 						startParen--;
 					}
 				}
 
-				string greaterThan = VBnetMethod.Substring(lessThanIndex, 1 + tempGreaterIndex - lessThanIndex);
+				string typeParameterList = methodHeader.Substring(lessThanIndex, 1 + closeAngleIndex - lessThanIndex);
 				// The insert comes before the remove because startParen is counted on the
 				// unshortened string; removing first would move the parenthesis and the insert
 				// would land in the wrong place.
-				VBnetMethod = VBnetMethod.Insert(startParen, greaterThan);
-				VBnetMethod = VBnetMethod.Remove(lessThanIndex, greaterThan.Length);
-				if (VBnetMethod[lessThanIndex] == ' ')
+				methodHeader = methodHeader.Insert(startParen, typeParameterList);
+				methodHeader = methodHeader.Remove(lessThanIndex, typeParameterList.Length);
+				if (methodHeader[lessThanIndex] == ' ')
 				{
-					VBnetMethod = VBnetMethod.Remove(lessThanIndex, 1);
+					methodHeader = methodHeader.Remove(lessThanIndex, 1);
 				}
 
-				if (lessThanIndex > 0 && VBnetMethod[lessThanIndex - 1] != ' ')
+				if (lessThanIndex > 0 && methodHeader[lessThanIndex - 1] != ' ')
 				{
-					VBnetMethod = VBnetMethod.Insert(lessThanIndex, " ");
+					methodHeader = methodHeader.Insert(lessThanIndex, " ");
 				}
 
-				CodeText.CollapseSpaces(ref VBnetMethod);
-
-				// The move shifts the parenthesis, so its position is found again.
-				startParen = VBnetMethod.IndexOf('(');
+				CodeText.CollapseSpaces(ref methodHeader);
 			}
 		}
 
-		if (isConstructor && originalReturnType.Length == 0)
+		if (isConstructor && className.Length == 0)
 		{
 			ConversionMessages.AddMessage(MessageKind.ConstructorOutsideOfClass);
 		}
 
 		if (! keepModifiers)
 		{
-			MethodConversionHelper.RemoveModifiers(ref VBnetMethod);
+			MethodConversionHelper.RemoveModifiers(ref methodHeader);
 		}
 
 		if (! isConstructor)
 		{
 			//get the return type
-			string returnType = TypeNames.GetReturnType(VBnetMethod);
+			string returnType = TypeNames.GetReturnType(methodHeader);
 			if (returnType.Length == 0)
 			{
 				if (Options.PythonOptions.IncludeTypeHints)
 				{
 					// With an empty return type the annotation is always "None", and a leftover
 					// "void " is removed.
-					VBnetMethod = VBnetMethod + " -:> None";
+					methodHeader = methodHeader + " -:> None";
 				}
-				VBnetMethod = CodeText.ReplaceFirstCode(VBnetMethod, "void ", "", false, true);
+				methodHeader = CodeText.ReplaceFirstCode(methodHeader, "void ", "", false, true);
 			}
 			else
 			{
@@ -158,14 +153,13 @@ internal static class MethodDeclarationConverter
 				methodReturnTypeObj = new ParsedType(typeName, typeArgs, arrayBrackets);
 				if (Options.PythonOptions.IncludeTypeHints)
 				{
-					string gtrThan = " -:> " + Common.PythonTypeHint(typeName, typeArgs, arrayBrackets, item, false);
-					VBnetMethod = VBnetMethod + gtrThan;
+					methodHeader = methodHeader + " -:> " + Common.PythonTypeHint(typeName, typeArgs, arrayBrackets, context, false);
 				}
 				// The return type is removed only after its annotation has been built from the
 				// parsed name, arguments and brackets.
-				VBnetMethod = CodeText.ReplaceFirstCode(VBnetMethod, returnType + " ", "", false, true);
+				methodHeader = CodeText.ReplaceFirstCode(methodHeader, returnType + " ", "", false, true);
 			}
-			CodeText.CollapseSpaces(ref VBnetMethod);
+			CodeText.CollapseSpaces(ref methodHeader);
 		}
 	}
 
@@ -173,22 +167,20 @@ internal static class MethodDeclarationConverter
 	/// Splits a comma-separated Java parameter list and rebuilds it as names, each with an optional
 	/// "*" for varargs and an optional type hint; an empty input gives an empty result.
 	/// </summary>
-	public static string ConvertParameters (string _params, bool convertTypes, bool useMatchParamCount, int matchParamCount, ConversionContext item)
+	public static string ConvertParameters (string parameterList, bool convertTypes, bool useMatchParamCount, int matchParamCount, ConversionContext context)
 	{
-		if (_params.Length > 0)
+		if (parameterList.Length > 0)
 		{
-			List<string> paramList = CodeText.SplitOutsideBrackets(_params, ',', false);
-			string temp = "";
+			List<string> paramList = CodeText.SplitOutsideBrackets(parameterList, ',', false);
+			string result = "";
 			for (int i = 0; i < paramList.Count; i++)
 			{
 				if (i > 0)
 				{
-					temp = temp + ", ";
+					result = result + ", ";
 				}
-				string paramTemp = paramList[i].Trim();
-				string paramName, paramArrayBrackets, paramTypeArgs, paramType;
-				bool isVarArg, isFinal;
-				if (SeparateType(ref paramTemp, out paramName, out paramArrayBrackets, out paramTypeArgs, out paramType, out isVarArg, out isFinal))
+				string parameter = paramList[i].Trim();
+				if (SeparateType(ref parameter, out string paramName, out string paramArrayBrackets, out string paramTypeArgs, out string paramType, out bool isVarArg, out bool isFinal))
 				{
 					if (isFinal && ! JavaClassTracker.Instance.IsSourceInfoPass)
 					{
@@ -204,10 +196,10 @@ internal static class MethodDeclarationConverter
 
 					if (convertTypes)
 					{
-						MemberDataCS dtType = MemberRegistry.Instance.AddLocalVariable(paramName, useMatchParamCount ? matchParamCount : 0, false, paramTypeArgs, paramArrayBrackets, paramType);
-						if (dtType != null && dtType.ReplacementName.Length > 0)
+						MemberDataCS variable = MemberRegistry.Instance.AddLocalVariable(paramName, useMatchParamCount ? matchParamCount : 0, false, paramTypeArgs, paramArrayBrackets, paramType);
+						if (variable != null && variable.ReplacementName.Length > 0)
 						{
-							paramName = dtType.ReplacementName;
+							paramName = variable.ReplacementName;
 						}
 					}
 				}
@@ -215,25 +207,24 @@ internal static class MethodDeclarationConverter
 				{
 					// When the parameter cannot be split into a type and a name, the trimmed text
 					// is used unchanged as the name.
-					paramName = paramTemp;
+					paramName = parameter;
 				}
 
 				if (isVarArg)
 				{
-					temp = temp + "*" + paramName.Trim();
+					result = result + "*" + paramName.Trim();
 				}
 				else
 				{
-					temp = temp + paramName.Trim();
+					result = result + paramName.Trim();
 				}
 
 				if (Options.PythonOptions.IncludeTypeHints)
 				{
-					string ptrType = ": " + Common.PythonTypeHint(paramType, paramTypeArgs, paramArrayBrackets, item, false);
-					temp = temp + ptrType;
+					result = result + ": " + Common.PythonTypeHint(paramType, paramTypeArgs, paramArrayBrackets, context, false);
 				}
 			}
-			return temp;
+			return result;
 		}
 		return "";
 	}
@@ -242,68 +233,68 @@ internal static class MethodDeclarationConverter
 	/// Splits one parameter into type, type arguments, array brackets and name, and notes final and
 	/// varargs; it returns false when no name can be found.
 	/// </summary>
-	public static bool SeparateType (ref string _param, out string pName, out string pArrayBrackets, out string pTypeArgs, out string pType, out bool isParamArray, out bool isFinal)
+	public static bool SeparateType (ref string parameter, out string pName, out string pArrayBrackets, out string pTypeArgs, out string pType, out bool isVarArgs, out bool isFinal)
 	{
 		pTypeArgs = "";
 
-		isParamArray = false;
+		isVarArgs = false;
 		isFinal = false;
 
-		MethodConversionHelper.ExtractAnnotations(ref _param, out string annotations, out bool overrideExists, out bool functionalInterfaceExists);
+		MethodConversionHelper.ExtractAnnotations(ref parameter, out _, out _, out _);
 
-		if (CodeText.IndexOfWord(_param, Keywords.Final, 0, true) > -1)
+		if (CodeText.IndexOfWord(parameter, Keywords.Final, 0, true) > -1)
 		{
 			isFinal = true;
-			_param = CodeText.ReplaceFirstCode(_param, Keywords.Final, "", false, true);
+			parameter = CodeText.ReplaceFirstCode(parameter, Keywords.Final, "", false, true);
 		}
 
-		_param = _param.Trim();
+		parameter = parameter.Trim();
 
-		if (_param.Contains("..."))
+		if (parameter.Contains("..."))
 		{
-			int varArgsIndex = StringHelper.IndexOf(_param, "...");
-			string temp = _param.Substring(0, varArgsIndex).Trim();
-			pName = _param.Substring(varArgsIndex + "...".Length).Trim();
-			isParamArray = true;
+			int varArgsIndex = StringHelper.IndexOf(parameter, "...");
+			string typeText = parameter.Substring(0, varArgsIndex).Trim();
+			pName = parameter.Substring(varArgsIndex + "...".Length).Trim();
+			isVarArgs = true;
 
-			string tempParam;
-			if (temp.EndsWith(']'))
+			string elementType;
+			if (typeText.EndsWith(']'))
 			{
-				int startBracket = Brackets.FindStartOfBracketGroups(temp, temp.Length - 1);
-				string tempArrayBrackets = temp.Substring(startBracket);
+				int startBracket = Brackets.FindStartOfBracketGroups(typeText, typeText.Length - 1);
+				string declaredBrackets = typeText.Substring(startBracket);
 
-				tempParam = temp.Substring(0, startBracket).TrimEnd();
+				elementType = typeText.Substring(0, startBracket).TrimEnd();
 				// A varargs parameter gets an extra array dimension ahead of any declared
 				// brackets, so "int[]... x" gives "[][]".
-				pArrayBrackets = "[]" + tempArrayBrackets;
+				pArrayBrackets = "[]" + declaredBrackets;
 			}
 			else
 			{
 				pArrayBrackets = "[]";
-				tempParam = temp;
+				elementType = typeText;
 			}
-			// The type is taken from temp, so brackets written before "..." stay in the type name
+			// The type is taken from typeText, so brackets written before "..." stay in the type name
 			// whenever type arguments are present.
-			int lessThanIndex = temp.IndexOf('<');
+			int lessThanIndex = typeText.IndexOf('<');
 			if (lessThanIndex > -1)
 			{
-				pType = temp.Substring(0, lessThanIndex).TrimEnd();
+				pType = typeText.Substring(0, lessThanIndex).TrimEnd();
 
-				int tempGreaterIndex = Brackets.FindClosingAngle(temp, lessThanIndex);
-				if (tempGreaterIndex > -1)
+				int closeAngleIndex = Brackets.FindClosingAngle(typeText, lessThanIndex);
+				if (closeAngleIndex > -1)
 				{
-					pTypeArgs = temp.Substring(lessThanIndex, 1 + tempGreaterIndex - lessThanIndex);
+					pTypeArgs = typeText.Substring(lessThanIndex, 1 + closeAngleIndex - lessThanIndex);
 				}
 			}
 			else
 			{
-				pType = tempParam;
+				pType = elementType;
 			}
 
 			return true;
 		}
 
-		Common.SplitDeclaration(_param, out pType, out pTypeArgs, out pArrayBrackets, out string remainderString);
+		Common.SplitDeclaration(parameter, out pType, out pTypeArgs, out pArrayBrackets, out string remainderString);
 
 		remainderString = remainderString.Trim();
 
@@ -314,14 +305,14 @@ internal static class MethodDeclarationConverter
 		}
 		// Whatever follows the name is checked for C-style brackets such as "int x[]", and these
 		// become the array brackets.
-		string remainderString2 = remainderString.Trim().Substring(pName.Length);
-		if (CodeText.MatchesAt(remainderString2, 0, '[', true))
+		string afterName = remainderString.Trim().Substring(pName.Length);
+		if (CodeText.MatchesAt(afterName, 0, '[', true))
 		{
-			remainderString2 = remainderString2.TrimStart();
-			int endBracket = Brackets.FindEndOfBracketGroups(remainderString2, 0);
+			afterName = afterName.TrimStart();
+			int endBracket = Brackets.FindEndOfBracketGroups(afterName, 0);
 			if (endBracket > -1)
 			{
-				pArrayBrackets = remainderString2.Substring(0, endBracket + 1);
+				pArrayBrackets = afterName.Substring(0, endBracket + 1);
 			}
 		}
 
