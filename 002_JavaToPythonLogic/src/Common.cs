@@ -17,7 +17,7 @@ internal static class Common
         switch (typeName)
         {
             case "String":
-                return "None";
+                return Keywords.NullValue;
             case "boolean":
             case "Boolean":
                 return "False";
@@ -35,13 +35,13 @@ internal static class Common
                 // reads '\0' as the NUL character.
                 return @"'\0'";
             case "Object":
-                return "None";
+                return Keywords.NullValue;
             default:
                 // Types not listed above but registered as numeric still default to 0.
                 if (MemberRegistry.Instance.IsNumericType(typeName))
                     return "0";
 
-                return "None";
+                return Keywords.NullValue;
         }
     }
 
@@ -111,9 +111,8 @@ internal static class Common
                         if (i > 0)
                             subtypes += ", ";
 
-                        string t, e, n;
-                        CodeParser.SplitDeclaredType(arguments[i], out t, out e, out n);
-                        subtypes += Common.PythonTypeHint(t, e, n, context, true);
+                        CodeParser.SplitDeclaredType(arguments[i], out string argTypeName, out string argTypeArguments, out string argArrayBrackets);
+                        subtypes += Common.PythonTypeHint(argTypeName, argTypeArguments, argArrayBrackets, context, true);
                     }
                 }
 
@@ -225,24 +224,24 @@ internal static class Common
         // in int[], are not taken as array brackets.
         if (CodeText.MatchesAt(rest, 0, '<', true))
         {
-            int last = CodeText.IndexOfOutsideLiterals(rest, '<', 0);
+            int openAngle = CodeText.IndexOfOutsideLiterals(rest, '<', 0);
 
-            if (last > -1)
+            if (openAngle > -1)
             {
-                int tgEnd = Brackets.FindClosingAngle(rest, last);
-                typeArguments = "<" + Brackets.GetContents(rest, last) + ">";
+                int closeAngle = Brackets.FindClosingAngle(rest, openAngle);
+                typeArguments = "<" + Brackets.GetContents(rest, openAngle) + ">";
 
-                // Check for Attribute.
-                if (rest.Length > tgEnd + 1 && rest[tgEnd + 1] == '.')
+                // A nested type after the arguments, as in Map<K, V>.Entry.
+                if (rest.Length > closeAngle + 1 && rest[closeAngle + 1] == '.')
                 {
-                    string ii = CodeParser.ReadIdentifier(rest, tgEnd + 1, IdentifierOptions.UnaryOps);
-                    typeArguments += "." + ii;
-                    rest = rest.Remove(tgEnd + 1, ii.Length + 1);
+                    string nestedName = CodeParser.ReadIdentifier(rest, closeAngle + 1, IdentifierOptions.UnaryOps);
+                    typeArguments += "." + nestedName;
+                    rest = rest.Remove(closeAngle + 1, nestedName.Length + 1);
                 }
 
-                // This removal runs after the one above, which only touched text after tgEnd, so
-                // last and tgEnd are still valid indexes.
-                rest = rest.Remove(last, 1 + tgEnd - last);
+                // This removal runs after the one above, which only touched text after
+                // closeAngle, so openAngle and closeAngle are still valid indexes.
+                rest = rest.Remove(openAngle, 1 + closeAngle - openAngle);
             }
         }
 
@@ -257,7 +256,7 @@ internal static class Common
                 rest = rest.Substring(end + 1);
             }
         }
-        else if (!rest.StartsWith(' ')) // Indicates, for example list[dimension1][dimension2][dimension3] data; where the first dimension must be given.
+        else if (!rest.StartsWith(' ')) // No brackets and no space after the type: not a declaration.
             return false;
 
         return true;

@@ -20,10 +20,7 @@ internal static class DeclarationConverter
         isTransient = false;
         typeName = "";
         isVar = false;
-        string types;
         int pos;
-        string word;
-        bool isModifier;
         System.Collections.Generic.List<string> fields;
         declaration = declaration.Trim();
         if (isField)
@@ -38,8 +35,8 @@ internal static class DeclarationConverter
                     // filled.
                     return false;
                 }
-                word = declaration.Substring(0, pos);
-                isModifier = false;
+                string word = declaration.Substring(0, pos);
+                bool isModifier = false;
 
                 if (word.IndexOf('<') == -1) // ignore something like "Map<String, V>"
                 {
@@ -99,7 +96,7 @@ internal static class DeclarationConverter
                 break;
             }
         }
-        Common.SplitDeclaration(declaration, out typeName, out generics, out dims, out types);
+        Common.SplitDeclaration(declaration, out typeName, out generics, out dims, out string declarators);
 
         // var is recognised only for locals. A var declaration is never split on commas, so a
         // single name is assumed.
@@ -109,11 +106,11 @@ internal static class DeclarationConverter
         }
         if (isVar)
         {
-            fields = new System.Collections.Generic.List<string>(new string[] { types });
+            fields = new System.Collections.Generic.List<string>(new string[] { declarators });
         }
         else
         {
-            fields = CodeText.SplitOutsideBrackets(types, ',', false);
+            fields = CodeText.SplitOutsideBrackets(declarators, ',', false);
         }
 
         for (int index = 0; index < fields.Count; index++)
@@ -134,12 +131,9 @@ internal static class DeclarationConverter
                 {
                     int eqPos = rest.IndexOf('=');
                     string value = rest.Substring(eqPos + 1).TrimStart().TrimEnd(';');
-                    string valueType;
-                    string valueGenerics;
-                    string valueDims;
                     // For var, the type is inferred from the initializer when possible, otherwise
-                    // it stays "var". With several names, the last inferred one wins.
-                    if (TypeAnalyzer.SplitTypeName(value, out valueType, out valueGenerics, out valueDims, false, false))
+                    // it stays "var".
+                    if (TypeAnalyzer.SplitTypeName(value, out string valueType, out string valueGenerics, out string valueDims, false, false))
                     {
                         typeName = valueType;
                         generics = valueGenerics;
@@ -247,8 +241,9 @@ internal static class DeclarationConverter
         {
             isFinal = true;
             int eqPos = CodeText.IndexOfOutsideLiterals(line, '=', 0);
-            // Final is kept only for a single value that this check accepts. Any other value, or
-            // no value at all, drops the keyword and records a notice.
+            // Final is dropped (with a notice) when there is no value, or when there is one value
+            // that is not a literal constant; a literal, or a declaration with several comma
+            // parts, keeps it.
             if (eqPos > -1) //check if not assigned "final" constant, like "0", "true", "3.1"
             {
                 string value = line.Substring(eqPos + 1).Trim().TrimEnd([';', ' ']);
@@ -267,23 +262,8 @@ internal static class DeclarationConverter
                 ConversionMessages.AddMessage(MessageKind.OriginalVariableMarkedFinal);
             }
         }
-        else
-        {
-            isFinal = false;
-        }
 
-        string modifiers;
-        string dims;
-        System.Collections.Generic.List<string> names;
-        bool hasInitializer;
-        System.Collections.Generic.List<string> initializers;
-        string generics;
-        bool isTransient;
-        System.Collections.Generic.List<string> nameDims;
-        bool hasNameDims;
-        string typeName;
-        bool isVar;
-        if (ParseDeclaration(line, false, out modifiers, out dims, out names, out hasInitializer, out initializers, out generics, out isTransient, out nameDims, out hasNameDims, out typeName, out isVar))
+        if (ParseDeclaration(line, false, out string modifiers, out string dims, out System.Collections.Generic.List<string> names, out bool hasInitializer, out System.Collections.Generic.List<string> initializers, out string generics, out _, out System.Collections.Generic.List<string> nameDims, out bool hasNameDims, out string typeName, out _))
         {
             if (names.Count > 1)
             {
@@ -306,7 +286,6 @@ internal static class DeclarationConverter
                 }
             }
 
-            bool constant = isFinal;
             string arrayDims;
             if (hasNameDims)
             {
@@ -341,7 +320,7 @@ internal static class DeclarationConverter
             }
             else if (arrayDims.Length > 0)
             {
-                val = "None";
+                val = Keywords.NullValue;
             }
             else if (declareClass)
             {
@@ -357,14 +336,14 @@ internal static class DeclarationConverter
             }
             else
             {
-                val = "None";
+                val = Keywords.NullValue;
             }
 
             line = line + " = " + val;
 
             // Records the variable against the current context depth so later steps can resolve
             // it.
-            MemberRegistry.Instance.AddLocalVariable(names[0], context.BlockStack.Count, constant, generics, arrayDims, typeName); // track variable data
+            MemberRegistry.Instance.AddLocalVariable(names[0], context.BlockStack.Count, isFinal, generics, arrayDims, typeName); // track variable data
         }
     }
 
@@ -372,34 +351,24 @@ internal static class DeclarationConverter
     /// Converts a field declaration. Static fields become class-level assignments; instance fields
     /// are written into the field initializer output when section is FieldInitializers.
     /// </summary>
-    public static void ConvertFieldDeclaration(ref string line, string memberScope, ScanPass section, bool replaceName, System.Collections.Generic.List<string> lines, ref int lineIndex, ConversionContext context, out bool isTransient, out bool hasInstance, out string typeHint)
+    public static void ConvertFieldDeclaration(ref string line, string memberScope, ScanPass section, bool replaceName, System.Collections.Generic.List<string> lines, ref int lineIndex, ConversionContext context, out bool isTransient, out bool isInstanceField, out string typeHint)
     {
         typeHint = "";
         bool isStatic = CodeText.IndexOfWord(line, Keywords.Static, 0, true) > -1;
-        hasInstance = !isStatic;
+        isInstanceField = !isStatic;
         bool isFinal = CodeText.IndexOfWord(line, Keywords.Final, 0, true) > -1; // check if original field was marked final
         // Marked constant only when static, final and initialised in the declaration.
-        bool isInitWithInstance = isStatic && isFinal && line.IndexOf('=') > -1; // a static field like "static final String s = new String("hi")";
+        bool isConstant = isStatic && isFinal && line.IndexOf('=') > -1; // a static field like "static final String s = new String("hi")";
         if (isStatic && isFinal)
         {
             // Puts the modifiers into the "static final" order before parsing.
             line = CodeText.ReplaceFirstCode(line, Keywords.Final + " " + Keywords.Static, Keywords.Static + " " + Keywords.Final, false, true);
         }
 
-        string modifiers;
-        string dims;
-        System.Collections.Generic.List<string> names;
-        bool hasInitializer;
-        System.Collections.Generic.List<string> initializers;
-        string generics;
-        System.Collections.Generic.List<string> nameDims;
-        bool hasNameDims;
-        string typeName;
-        bool isVar;
-        if (ParseDeclaration(line, true, out modifiers, out dims, out names, out hasInitializer, out initializers, out generics, out isTransient, out nameDims, out hasNameDims, out typeName, out isVar))
+        if (ParseDeclaration(line, true, out string modifiers, out string dims, out System.Collections.Generic.List<string> names, out bool hasInitializer, out System.Collections.Generic.List<string> initializers, out string generics, out isTransient, out System.Collections.Generic.List<string> nameDims, out bool hasNameDims, out string typeName, out _))
         {
 
-            bool isVolatile = CodeText.IndexOfWord(line, Keywords.Private + " ", 0, true) > -1;
+            bool isPrivate = CodeText.IndexOfWord(line, Keywords.Private + " ", 0, true) > -1;
             if (names.Count > 1)
             {
                 string typeText = typeName + generics + dims;
@@ -418,7 +387,6 @@ internal static class DeclarationConverter
                 }
             }
 
-            bool constant = isInitWithInstance;
             string arrayDims;
             if (hasNameDims)
             {
@@ -453,7 +421,7 @@ internal static class DeclarationConverter
             }
             else if (arrayDims.Length > 0)
             {
-                initVal = "None";
+                initVal = Keywords.NullValue;
             }
             else if (WrapperConversions.IsInstantiatedByDefault(typeName))
             {
@@ -478,26 +446,26 @@ internal static class DeclarationConverter
                         // Falls back to the static writer when no outputter is active.
                         if (outputter != null)
                         {
-                            outputter.AddField("this." + names[0] + " = " + initVal + "; //Dorbevo type hint: " + typeHint);
+                            outputter.AddField(PythonKeywords.Self + "." + names[0] + " = " + initVal + "; //Dorbevo type hint: " + typeHint);
                         }
                         else
                         {
-                            ClassConversionCS.AddStaticField("this." + names[0] + " = " + initVal + "; //Dorbevo type hint: " + typeHint);
+                            ClassConversionCS.AddStaticField(PythonKeywords.Self + "." + names[0] + " = " + initVal + "; //Dorbevo type hint: " + typeHint);
                         }
                     }
                     else if (outputter != null)
                     {
-                        outputter.AddField("this." + names[0] + " = " + initVal + ";");
+                        outputter.AddField(PythonKeywords.Self + "." + names[0] + " = " + initVal + ";");
                     }
                     else
                     {
-                        ClassConversionCS.AddStaticField("this." + names[0] + " = " + initVal + ";");
+                        ClassConversionCS.AddStaticField(PythonKeywords.Self + "." + names[0] + " = " + initVal + ";");
                     }
                 }
             }
             if (section == ScanPass.Members)
             {
-                MemberRegistry.Instance.AddField(names[0], isVolatile, memberScope, constant, isStatic, generics, arrayDims, typeName, replaceName);
+                MemberRegistry.Instance.AddField(names[0], isPrivate, memberScope, isConstant, isStatic, generics, arrayDims, typeName, replaceName);
                 // Instance fields need no separate declaration, because they are emitted as
                 // assignments in the initializer section.
                 if (isStatic) // only if field was static we need to write original field
@@ -505,7 +473,7 @@ internal static class DeclarationConverter
                     ClassConversionCS writer = MemberRegistry.Instance.CurrentClassInfo;
                     if (writer != null)
                     {
-                        writer.RegisterField(names[0], arrayDims.Length > 0, CodeOrigin.UserCode, isVolatile);
+                        writer.RegisterField(names[0], arrayDims.Length > 0, CodeOrigin.UserCode, isPrivate);
                     }
                 }
             }
@@ -514,13 +482,13 @@ internal static class DeclarationConverter
                 // For a local declaration whose name was already registered with a type, the
                 // registration is updated, and the name in the line is replaced with the stored
                 // one when replaceName is set.
-                if (section == ScanPass.LocalDeclaration && MemberRegistry.Instance.TryGetConvertedLocalName(names[0], out var temp, out var tempType) && tempType != ClassInfoCS.None)
+                if (section == ScanPass.LocalDeclaration && MemberRegistry.Instance.TryGetConvertedLocalName(names[0], out var convertedName, out var kind) && kind != ClassInfoCS.None)
                 {
-                    MemberRegistry.Instance.HandleSpecialKind(names[0], tempType);
+                    MemberRegistry.Instance.HandleSpecialKind(names[0], kind);
 
                     if (replaceName)
                     {
-                        line = CodeText.ReplaceFirstCode(line, names[0], temp, false, true);
+                        line = CodeText.ReplaceFirstCode(line, names[0], convertedName, false, true);
                     }
                 }
             }

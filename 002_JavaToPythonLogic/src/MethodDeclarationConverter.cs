@@ -145,7 +145,7 @@ internal static class MethodDeclarationConverter
 					// "void " is removed.
 					methodHeader = methodHeader + " -:> None";
 				}
-				methodHeader = CodeText.ReplaceFirstCode(methodHeader, "void ", "", false, true);
+				methodHeader = CodeText.ReplaceFirstCode(methodHeader, Keywords.Void + " ", "", false, true);
 			}
 			else
 			{

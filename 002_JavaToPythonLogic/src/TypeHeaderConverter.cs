@@ -1,6 +1,6 @@
 internal static class TypeHeaderConverter
 {
-    public static void ConvertClassHeader(string originalHeader, ref string header, System.Collections.Generic.List<string> interfaces, ConversionContext context, out string baseClass, out bool isSerializable, out bool isFinal, out bool isStatic, ref string baseList, System.Collections.Generic.List<string> typeParameters)
+    public static void ConvertClassHeader(string className, ref string header, System.Collections.Generic.List<string> interfaces, ConversionContext context, out string baseClass, out bool isSerializable, out bool isFinal, out bool isStatic, ref string baseList, System.Collections.Generic.List<string> typeParameters)
     {
         baseClass = "";
         int pos = 0;
@@ -8,9 +8,9 @@ internal static class TypeHeaderConverter
         isStatic = CodeText.IndexOfWord(header, Keywords.Static, pos, true) > -1;
 
         header = CodeText.ReplaceFirstCode(header, "strictfp ", "", false, true);
-        header = CodeText.ReplaceFirstCode(header, "abstract ", "", false, true);
+        header = CodeText.ReplaceFirstCode(header, Keywords.Abstract + " ", "", false, true);
         isFinal = CodeText.IndexOfWord(header, Keywords.Final, 0, true) > -1;
-        header = CodeText.ReplaceFirstCode(header, "final ", "", false, true);
+        header = CodeText.ReplaceFirstCode(header, Keywords.Final + " ", "", false, true);
         if (isStatic)
         {
             header = CodeText.ReplaceFirstCode(header, Keywords.Static + " ", "", false, true);
@@ -21,8 +21,8 @@ internal static class TypeHeaderConverter
         // header, so it is skipped.
         if (pos > -1 && !Brackets.IsInsideBrackets(header, pos, BracketType.Angle))
         {
-            string s = header.Substring(pos + Keywords.Implements.Length).Trim();
-            System.Collections.Generic.List<string> implemented = CodeText.SplitOutsideBrackets(s, ',', false);
+            string implementsList = header.Substring(pos + Keywords.Implements.Length).Trim();
+            System.Collections.Generic.List<string> implemented = CodeText.SplitOutsideBrackets(implementsList, ',', false);
             for (int n = 0; n < implemented.Count; n++)
             {
                 // Serializable adds no base class; only the flag is set, so a class implementing
@@ -175,29 +175,25 @@ internal static class TypeHeaderConverter
         header = CodeText.ReplaceFirstCode(header, Keywords.Static + " ", "", false, true);
 
         string bases = "";
-        int pos = 0;
-        pos = CodeText.IndexOfWord(header, Keywords.Extends, pos, true);
+        int pos = CodeText.IndexOfWord(header, Keywords.Extends, 0, true);
         // An extends inside angle brackets is a type parameter's bound; the search goes on past it.
         while (pos > -1 && Brackets.IsInsideBrackets(header, pos, BracketType.Angle))
             pos = CodeText.IndexOfWord(header, Keywords.Extends, pos + 1, true);
         if (pos > -1)
         {
-            if (!Brackets.IsInsideBrackets(header, pos, BracketType.Angle))
-            {
-                string s = header.Substring(pos + Keywords.Extends.Length).Trim();
-                header = header.Substring(0, pos).TrimEnd();
-                header = StripGenericParameters(header);
+            string extendsList = header.Substring(pos + Keywords.Extends.Length).Trim();
+            header = header.Substring(0, pos).TrimEnd();
+            header = StripGenericParameters(header);
 
-                System.Collections.Generic.List<string> superTypes = CodeText.SplitOutsideBrackets(s, ',', false);
-                for (int n = 0; n < superTypes.Count; n++)
+            System.Collections.Generic.List<string> superTypes = CodeText.SplitOutsideBrackets(extendsList, ',', false);
+            for (int n = 0; n < superTypes.Count; n++)
+            {
+                if (bases.Length > 0)
                 {
-                    if (bases.Length > 0)
-                    {
-                        bases += ", ";
-                    }
-                    string superType = superTypes[n].Trim();
-                    bases += StripGenericParameters(superType);
+                    bases += ", ";
                 }
+                string superType = superTypes[n].Trim();
+                bases += StripGenericParameters(superType);
             }
         }
         else
