@@ -26,18 +26,18 @@ internal sealed class ConvertEnum
     public void ConvertHeader(ref string line, ConversionContext context, ref DeclarationType declarationType, List<string> lines, int lineIndex, out bool isComplex)
     {
         isComplex = false;
-        string name1 = TypeNames.GetEnumName(line);
-        string prefix = JavaClassTracker.Instance.ClassName;
-        string name;
+        string enumName = TypeNames.GetEnumName(line);
+        string enclosingClassName = JavaClassTracker.Instance.ClassName;
+        string qualifiedName;
 
-        // The complexity lookup uses the namespace-qualified name, while the Python class is given
-        // the bare name.
-        if (prefix.Length > 0)
-            name = prefix + "." + name1;
+        // The complexity lookup uses the qualified name, while the Python class is given the bare
+        // name.
+        if (enclosingClassName.Length > 0)
+            qualifiedName = enclosingClassName + "." + enumName;
         else
-            name = name1;
+            qualifiedName = enumName;
 
-        _isComplex = MemberRegistry.Instance.IsSpecialClass(name);
+        _isComplex = MemberRegistry.Instance.IsSpecialClass(qualifiedName);
         // A complex enum is reported and commented out as a whole block, and no EnumBlock state is
         // pushed for it.
         if (_isComplex)
@@ -51,14 +51,13 @@ internal sealed class ConvertEnum
         line = CodeText.ReplaceCode(line, Keywords.Enum + " ", "", false, true);
         MethodConversionHelper.RemoveModifiers(ref line);
 
-        line = CodeText.GetIndent(line) + "class " + name1 + "(Enum):";
+        line = CodeText.GetIndent(line) + Keywords.Class + " " + enumName + "(Enum):";
         context.BlockStack.Push(new ConvState(BlockType.EnumBlock));
         declarationType = DeclarationType.ClassHeader;
 
-        string replacement;
         // An enum name that is a reserved word is replaced in the class header.
-        if (ReservedWords.TryGetReplacement(name1, out replacement))
-            line = CodeText.ReplaceCode(line, name1, replacement, false, true);
+        if (ReservedWords.TryGetReplacement(enumName, out string replacement))
+            line = CodeText.ReplaceCode(line, enumName, replacement, false, true);
     }
 
     /// <summary>
@@ -136,18 +135,18 @@ internal sealed class ConvertEnum
 
                 if (member.EndsWith(')')) // Then it is an Enum with a constant initializer.
                 {
-                    int tgEnd = Brackets.FindOpeningBracket(member, member.Length - 1);
-                    if (tgEnd > -1)
+                    int openParen = Brackets.FindOpeningBracket(member, member.Length - 1);
+                    if (openParen > -1)
                     {
-                        string ct = Brackets.GetContents(member, tgEnd, member.Length - 1);
+                        string argument = Brackets.GetContents(member, openParen, member.Length - 1);
 
                         // Only an integer initializer updates the running value. A non-integer
                         // argument leaves it unchanged, so the next implicit member continues from
                         // the value before.
-                        if (int.TryParse(ct, out int res))
-                            _lastValue = res.ToString();
+                        if (int.TryParse(argument, out int value))
+                            _lastValue = value.ToString();
 
-                        member = name + " = " + ct;
+                        member = name + " = " + argument;
                     }
                 }
                 else
@@ -155,9 +154,9 @@ internal sealed class ConvertEnum
                     int equalPos = member.IndexOf('=');
                     if (equalPos == -1) // If no constant value is given, the previous value plus 1 is used.
                     {
-                        string c = Expressions.IncrementValue(_lastValue);
-                        member = name + " = " + c;
-                        _lastValue = c;
+                        string nextValue = Expressions.IncrementValue(_lastValue);
+                        member = name + " = " + nextValue;
+                        _lastValue = nextValue;
                     }
                     else
                         _lastValue = member.Substring(equalPos + 1).Trim();
