@@ -1,8 +1,7 @@
 using System.Globalization;
 
 /// <summary>
-/// Expression helpers of the final pass and of the enum converter. (The operand and declaration
-/// parsers once called through this name are CodeParser's.)
+/// Expression helpers of the final pass and of the enum converter.
 /// </summary>
 internal static class Expressions
 {

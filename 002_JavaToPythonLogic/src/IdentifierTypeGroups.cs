@@ -59,12 +59,12 @@ internal static class IdentifierTypeGroups
     {
         outType = "";
         outGenerics = "";
-        bool conflicting = false;
+        bool replaced = false;
 
         if (typeName != null && GroupLeaders.TryGetValue(typeName, out string leader))
         {
             outType = leader;
-            conflicting = true;
+            replaced = true;
         }
 
         // The wildcards of a user class's type arguments are left to the class lookup.
@@ -82,16 +82,16 @@ internal static class IdentifierTypeGroups
             {
                 outType = typeName ?? "";
             }
-            conflicting = true;
+            replaced = true;
         }
 
         // The caller keeps only non-empty outputs, so the declared arguments are handed back too.
-        if (conflicting && outGenerics.Length == 0)
+        if (replaced && outGenerics.Length == 0)
         {
             outGenerics = genericParameters ?? "";
         }
 
-        return conflicting;
+        return replaced;
     }
 
     /// <summary>

@@ -64,7 +64,7 @@ internal static class Identifiers
         return text.Substring(begin, end - begin);
     }
 
-    private static int StartBackwards(string text, int index)
+    private static int SkipWhitespaceBackwards(string text, int index)
     {
         if (index < 0 || index >= text.Length)
             index = text.Length - 1;
@@ -81,7 +81,7 @@ internal static class Identifiers
     {
         if (string.IsNullOrEmpty(text))
             return "";
-        int end = StartBackwards(text, index);
+        int end = SkipWhitespaceBackwards(text, index);
         int i = end;
         while (i >= 0 && IsIdentifierCharacter(text[i]))
             i--;
@@ -93,7 +93,7 @@ internal static class Identifiers
     {
         if (string.IsNullOrEmpty(text))
             return "";
-        int end = StartBackwards(text, index);
+        int end = SkipWhitespaceBackwards(text, index);
         int i = end;
         while (i >= 0)
         {

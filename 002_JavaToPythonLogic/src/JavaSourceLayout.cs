@@ -11,8 +11,6 @@ using System.Text;
 /// </summary>
 internal static class JavaSourceLayout
 {
-    const string IndentUnit = "    ";
-
     public static string Prepare(string javaSource)
     {
         List<string> lines = new();
@@ -137,7 +135,7 @@ internal static class JavaSourceLayout
         if (line.IndexOf('\t', 0, count) == -1)
             return line;
 
-        return line.Substring(0, count).Replace("\t", IndentUnit) + line.Substring(count);
+        return line.Substring(0, count).Replace("\t", Indentation.Unit) + line.Substring(count);
     }
 
     /// <summary>
@@ -438,11 +436,11 @@ internal static class JavaSourceLayout
             if (depth >= 0)
             {
                 for (int d = 0; d < depth; d++)
-                    indent += IndentUnit;
+                    indent += Indentation.Unit;
                 return indent;
             }
 
-            return indent.Substring(Math.Min(indent.Length, -depth * IndentUnit.Length));
+            return indent.Substring(Math.Min(indent.Length, -depth * Indentation.Unit.Length));
         }
     }
 }

@@ -1,6 +1,6 @@
 using System.Text;
 
-/// <summary>Joins a final-pass line onto the output before it (ConvertJava).</summary>
+/// <summary>Merges a blank final-pass line into the blank line before it (ConvertJava).</summary>
 internal static class LineMerger
 {
     /// <summary>

@@ -1,6 +1,8 @@
 /// <summary>
 /// The kinds of message the converter writes as a comment before a line it could not convert
-/// faithfully. Each kind is registered once, with its text and severity, in ConversionMessages.
+/// faithfully. Each kind is registered once, with its text and severity, in
+/// AppTask.AddConversionMessages (with ConversionMessages.AddCommonMessages, JavaConversionMessages
+/// and PythonConversionMessages).
 /// </summary>
 internal enum MessageKind
 {

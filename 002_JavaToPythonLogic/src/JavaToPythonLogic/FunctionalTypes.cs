@@ -1,5 +1,3 @@
-using System;
-
 namespace JavaToPythonLogic
 {
     /// <summary>
@@ -63,7 +61,7 @@ namespace JavaToPythonLogic
         //16
         DoubleSupplier,
 
-        //17,
+        //17
         BooleanSupplier,
 
         //18
@@ -90,55 +88,55 @@ namespace JavaToPythonLogic
         //25
         LongBinaryOperator,
 
-        //26,
+        //26
         LongUnaryOperator,
 
         //27
         Function,
 
-        //28,
+        //28
         BiFunction,
 
-        //29,
+        //29
         IntFunction,
 
-        //30,
+        //30
         DoubleFunction,
 
-        //31,
+        //31
         LongFunction,
 
-        //32,
+        //32
         DoubleToIntFunction,
 
-        //33,
+        //33
         DoubleToLongFunction,
 
-        //34,
+        //34
         IntToDoubleFunction,
 
-        //35,
+        //35
         IntToLongFunction,
 
-        //36,
+        //36
         LongToDoubleFunction,
 
-        //37,
+        //37
         LongToIntFunction,
 
-        //38,
+        //38
         ToDoubleBiFunction,
 
-        //39,
+        //39
         ToDoubleFunction,
 
-        //40,
+        //40
         ToIntBiFunction,
 
-        //41,
+        //41
         ToIntFunction,
 
-        //42,
+        //42
         ToLongBiFunction,
 
         //43

@@ -1,5 +1,3 @@
-using JavaToPythonLogic;
-
 namespace JavaToPythonLogic
 {
     /// <summary>
