@@ -271,7 +271,7 @@ internal static class AnonymousClasses
         string simpleName = name[(name.LastIndexOf('.') + 1)..];
         JavaToPythonLogicCS.ClassConversionCS? sourceType = JavaToPythonLogic.MemberRegistry.Instance.FindClass(simpleName);
         if (sourceType is not null)
-            return sourceType.VariableType == ClassKind.InterfaceType;
+            return sourceType.Kind == ClassKind.InterfaceType;
 
         return KnownInterfaces.Contains(simpleName) || KnownInterfaces.Contains(name) || FunctionalInterfaces.IsFunctionalInterface(name);
     }

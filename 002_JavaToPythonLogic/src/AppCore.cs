@@ -288,7 +288,7 @@ public static class AppCore
         ReservedWords.Reset();
         KnownPackages.Clear();
         TypeAliasRegistry.Instance.Clear();
-        JavaToPythonLogicCS.ClassConversionCS.ClearLocalTypes();
+        JavaToPythonLogicCS.ClassConversionCS.ClearSharedFieldInitializers();
     }
 
     /// <summary>

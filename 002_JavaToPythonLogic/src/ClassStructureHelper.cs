@@ -118,7 +118,7 @@ internal static class ClassStructureHelper
     /// <summary>
     /// A block without a header at type level (TypeNames.OpensInitializerBlock only reports those): an instance
     /// initializer. The source-info pass has already given its statements to the constructors
-    /// (ClassConversionCS.FoundLocalType), so the whole block is removed here; its lines go to
+    /// (ClassConversionCS.AddInitializerBlock), so the whole block is removed here; its lines go to
     /// removedLines and are marked "ignore".
     /// </summary>
     public static void RemoveInitializerBlock(List<string> lines, int braceLine, List<string> removedLines)

@@ -304,10 +304,10 @@ internal sealed class ConversionContext
                                 break;
 
                             case DeclarationType.FieldDeclaration:
-                                // A field declaration may take up several lines. When the helper
-                                // consumes them, nothing else is written here.
-                                DeclarationConverter.ConvertFieldDeclaration(ref line, JavaClassTracker.Instance.GetSimpleClassName(), ScanPass.None, false, lines, ref startIndex, this, out _, out bool fieldLineConsumed, out typeHintWording);
-                                if (fieldLineConsumed)
+                                // An instance field is written with the field initializers, so
+                                // nothing else is written here for it.
+                                DeclarationConverter.ConvertFieldDeclaration(ref line, JavaClassTracker.Instance.GetSimpleClassName(), ScanPass.None, false, lines, ref startIndex, this, out _, out bool isInstanceField, out typeHintWording);
+                                if (isInstanceField)
                                     return;
 
                                 if (Options.PythonOptions.IncludeTypeHints)
@@ -1013,7 +1013,7 @@ internal sealed class ConversionContext
                     lines.Insert(insertIndex, startOfLine + Indentation.Unit + "this.outerInstance = outerInstance;");
                     MemberRegistry.Instance.AddLocalVariable("outerInstance", 0, false, owningClass, "", JavaClassTracker.Instance.OuterClassName);
 
-                    if (methodState is not null && methodState.HasLocalTypes)
+                    if (methodState is not null && methodState.HasFieldInitializers)
                     {
                         insertIndex++;
                         lines.Insert(insertIndex, "");
@@ -1021,14 +1021,14 @@ internal sealed class ConversionContext
                 }
             }
 
-            if (!_isStaticMethod && methodState is not null && methodState.HasLocalTypes)
+            if (!_isStaticMethod && methodState is not null && methodState.HasFieldInitializers)
             {
-                // With one field setup from HasLocalTypes, the setup is written inline. With several, a
+                // With one constructor, the field initializers are written inline. With several, a
                 // call to the shared setup method is inserted, unless the body starts with this(,
                 // whose target already runs the setup.
                 if (methodState.ConstructorCount == 1)
                 {
-                    methodState.InsertLocalFields(lines, ref openBraceLine, startOfLine);
+                    methodState.InsertFieldInitializers(lines, ref openBraceLine, startOfLine);
                 }
                 else if (methodState.ConstructorCount > 1)
                 {
@@ -1734,7 +1734,7 @@ internal sealed class ConversionContext
 
         ClassConversionCS directState = MemberRegistry.Instance.CurrentClassInfo;
 
-        if (directState is not null && directState.HasLocalTypes)
+        if (directState is not null && directState.HasFieldInitializers)
         {
             int nextLine = CodeParser.FindNextCodeLine(lines, lineIndex + 1);
             if (nextLine > -1 && CodeText.MatchesAt(lines[nextLine], 0, '{', true))
@@ -1757,7 +1757,7 @@ internal sealed class ConversionContext
                     nextLine++;
                     lines.Insert(nextLine, startOfLine + "{");
 
-                    directState.InsertLocalFields(lines, ref nextLine, startOfLine);
+                    directState.InsertFieldInitializers(lines, ref nextLine, startOfLine);
 
                     nextLine++;
                     lines.Insert(nextLine, startOfLine + "}");
@@ -1774,7 +1774,7 @@ internal sealed class ConversionContext
                     nextLine++;
                     lines.Insert(nextLine, startOfLine + "{");
 
-                    directState.InsertLocalFields(lines, ref nextLine, startOfLine);
+                    directState.InsertFieldInitializers(lines, ref nextLine, startOfLine);
 
                     nextLine++;
                     lines.Insert(nextLine, startOfLine + "}");
@@ -1917,14 +1917,14 @@ internal sealed class ConversionContext
 
         if (Unconverted.IsFollowedByBlock(line, lines, lineIndex, out _))
         {
-            TypeNames.AnalyzeTryWithResources(lines, lineIndex, out _, out int finallyFoundLine, out _, out bool hasOtherLinesInBetween, out bool hasCodeAfterBlock);
-            restructured = hasOtherLinesInBetween || hasCodeAfterBlock;
+            TypeNames.AnalyzeTryWithResources(lines, lineIndex, out _, out int resourceBlockEndLine, out _, out bool hasCatch, out bool hasFinally);
+            restructured = hasCatch || hasFinally;
 
             if (restructured)
             {
                 // Everything up to the finally line is indented one level, so it sits inside the
                 // new outer try block.
-                for (int i = lineIndex; i <= finallyFoundLine; i++)
+                for (int i = lineIndex; i <= resourceBlockEndLine; i++)
                 {
                     if (lines[i].Length > 0)
                         lines[i] = Indentation.Unit + lines[i];
@@ -1932,7 +1932,7 @@ internal sealed class ConversionContext
 
                 string startOfLine = CodeText.GetIndent(line);
 
-                lines.Insert(finallyFoundLine + 1, startOfLine + "}");
+                lines.Insert(resourceBlockEndLine + 1, startOfLine + "}");
                 lines.Insert(lineIndex, startOfLine + "{");
                 lines.Insert(lineIndex, startOfLine + "try");
 

@@ -55,7 +55,7 @@ internal static class IdentifierTypeGroups
     /// and "? super T" for Object). outType and outGenerics give the replacement, "" where the
     /// declared text stays.
     /// </summary>
-    public static bool AddIfAppropriate(string typeName, string genericParameters, out string outType, out string outGenerics)
+    public static bool TryGetConvertedType(string typeName, string genericParameters, out string outType, out string outGenerics)
     {
         outType = "";
         outGenerics = "";

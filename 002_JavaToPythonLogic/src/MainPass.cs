@@ -46,7 +46,7 @@ public static class MainPass
 			ScopeResets.Reset();
 			ScopeResets.ResetType();
 			ScopeResets.ResetMethod();
-			if (ConversionState.IsSnippet && ClassConversionCS.HasStaticLocalTypes)
+			if (ConversionState.IsSnippet && ClassConversionCS.HasSharedFieldInitializers)
 			{
 				processor.SetInMethodBody(false);
 				int insertIndex = 0;
@@ -55,7 +55,7 @@ public static class MainPass
 				lines.Insert(insertIndex, Indentation.Unit + "public void __init__()");
 				insertIndex++;
 				lines.Insert(insertIndex, Indentation.Unit + "{");
-				ClassConversionCS.InsertStaticLocalFields(lines, ref insertIndex, Indentation.Unit + Indentation.Unit);
+				ClassConversionCS.InsertSharedFieldInitializers(lines, ref insertIndex, Indentation.Unit + Indentation.Unit);
 				insertIndex++;
 				lines.Insert(insertIndex, Indentation.Unit + "}");
 			}

@@ -317,7 +317,7 @@ internal abstract class MemberRegistryBase
             return true;
         }
         ClassConversionCS classInfo = FindClass(name);
-        return classInfo != null && classInfo.VariableType == ClassKind.EnumType;
+        return classInfo != null && classInfo.Kind == ClassKind.EnumType;
     }
 
     /// <summary>

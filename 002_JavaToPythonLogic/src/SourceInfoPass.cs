@@ -90,7 +90,7 @@ public static class SourceInfoPass {
 						initializerWasCaptured = true;
 						ClassConversionCS classInfo = MemberRegistry.Instance.CurrentClassInfo;
 						if (classInfo != null) {
-							classInfo.FoundLocalType(lines, i);
+							classInfo.AddInitializerBlock(lines, i);
 						}
 					}
 				}
@@ -594,7 +594,7 @@ public static class SourceInfoPass {
 	/// </summary>
 	private static void RegisterBaseInterfaceMembers(string baseInterface, string baseInterfaceWithoutGenerics, string baseGenerics) {
 		ClassConversionCS classInfo = MemberRegistry.Instance.CurrentClassInfo;
-		if (classInfo == null || classInfo.VariableType != ClassKind.InterfaceType) {
+		if (classInfo == null || classInfo.Kind != ClassKind.InterfaceType) {
 			return;
 		}
 		if (classInfo.Name == baseInterfaceWithoutGenerics) {

@@ -232,7 +232,7 @@ internal sealed class SwitchConverter
 
         JavaToPythonLogicCS.ClassConversionCS type = JavaToPythonLogic.MemberRegistry.Instance.FindClass(typeName);
         if (type is not null)
-            return type.VariableType == ClassKind.EnumType ? typeName : "";
+            return type.Kind == ClassKind.EnumType ? typeName : "";
 
         // A library type: Java switches only on primitives, their boxes, String and enums.
         bool isSwitchableValue = typeName is "int" or "short" or "byte" or "char" or "Integer" or "Short" or "Byte" or "Character"

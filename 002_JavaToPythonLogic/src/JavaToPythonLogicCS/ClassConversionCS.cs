@@ -15,7 +15,7 @@ namespace JavaToPythonLogicCS
         /// Static field lines are shared across all instances, so they build up until this is
         /// called.
         /// </summary>
-        public static void ClearLocalTypes()
+        public static void ClearSharedFieldInitializers()
         {
             _sharedFieldInitializerLines.Clear();
         }
@@ -28,7 +28,7 @@ namespace JavaToPythonLogicCS
         {
             get
             {
-                return VariableType == ClassKind.EnumType && !IsComplexEnum;
+                return Kind == ClassKind.EnumType && !IsComplexEnum;
             }
         }
 
@@ -42,7 +42,7 @@ namespace JavaToPythonLogicCS
         /// each trimmed line except lone braces. The HashSet drops duplicates, and order is not
         /// kept.
         /// </summary>
-        public void FoundLocalType(List<string> fileLines, int lineNumber)
+        public void AddInitializerBlock(List<string> fileLines, int lineNumber)
         {
             List<string> lines = new List<string>();
             commonFunctions.AddContinuationStatement(fileLines, lineNumber, lines);
@@ -64,7 +64,7 @@ namespace JavaToPythonLogicCS
         /// inserting after it. A header line and a blank line are written even when the set is
         /// empty.
         /// </summary>
-        public void InsertLocalFields(List<string> lines, ref int index, string indent)
+        public void InsertFieldInitializers(List<string> lines, ref int index, string indent)
         {
 
             index++;
@@ -81,9 +81,9 @@ namespace JavaToPythonLogicCS
         }
 
         /// <summary>
-        /// Same layout as InsertLocalFields, but draws on the shared static set.
+        /// Same layout as InsertFieldInitializers, but draws on the shared static set.
         /// </summary>
-        public static void InsertStaticLocalFields(List<string> lines, ref int index, string indent)
+        public static void InsertSharedFieldInitializers(List<string> lines, ref int index, string indent)
         {
 
             index++;
@@ -110,7 +110,7 @@ namespace JavaToPythonLogicCS
         }
 
 
-        public bool HasLocalTypes
+        public bool HasFieldInitializers
         {
             get
             {
@@ -118,7 +118,7 @@ namespace JavaToPythonLogicCS
             }
         }
 
-        public static bool HasStaticLocalTypes
+        public static bool HasSharedFieldInitializers
         {
             get
             {

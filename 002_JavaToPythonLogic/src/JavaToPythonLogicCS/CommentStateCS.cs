@@ -16,7 +16,7 @@ namespace JavaToPythonLogicCS
     {
         public string Name { get; }
         public string FullName { get; }
-        public ClassKind VariableType { get; }
+        public ClassKind Kind { get; }
         public IReadOnlyList<string> TypeParameters { get; }
         public bool IsStatic { get; }
         public bool IsFunctionalInterface { get; }
@@ -44,7 +44,7 @@ namespace JavaToPythonLogicCS
         {
             Name = name ?? "";
             FullName = fullName == null || fullName.Length == 0 ? Name : fullName;
-            VariableType = kind;
+            Kind = kind;
             TypeParameters = typeParameters ?? new List<string>();
             IsStatic = isStatic;
             IsFunctionalInterface = isFunctionalInterface;
@@ -66,7 +66,7 @@ namespace JavaToPythonLogicCS
         {
             get
             {
-                return VariableType == ClassKind.ClassType && !IsStatic && FullName.IndexOf('.') > -1;
+                return Kind == ClassKind.ClassType && !IsStatic && FullName.IndexOf('.') > -1;
             }
         }
 
@@ -154,7 +154,7 @@ namespace JavaToPythonLogicCS
         /// </summary>
         public bool HandleInterfaceLine(string line, List<string> lines, int lineIndex)
         {
-            if (VariableType != ClassKind.InterfaceType || line == null)
+            if (Kind != ClassKind.InterfaceType || line == null)
             {
                 return false;
             }

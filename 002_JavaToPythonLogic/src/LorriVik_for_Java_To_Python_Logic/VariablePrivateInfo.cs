@@ -94,7 +94,7 @@ internal sealed class VariablePrivateInfo
         if (genericParameters.Length == 0 && TypeNames.IsListType(typeName))
             genericParameters = "<Object>";
 
-        bool hasConflictingTypes = IdentifierTypeGroups.AddIfAppropriate(typeName, genericParameters,
+        bool hasConflictingTypes = IdentifierTypeGroups.TryGetConvertedType(typeName, genericParameters,
             out string outputType, out string outputGenericParameters);
 
         // When type groups conflict, only the non-empty outputs replace the defaults, so an empty
@@ -150,7 +150,7 @@ internal sealed class VariablePrivateInfo
 
             MethodConversions = MethodConversionMap.GetConversions(TypeName, GenericParameters, baseType);
 
-            if (classDefinition != null && classDefinition.VariableType == ClassKind.EnumType)
+            if (classDefinition != null && classDefinition.Kind == ClassKind.EnumType)
                 IsEnum = true;
 
             // Only non-generic built-in types can be boxed primitives.
